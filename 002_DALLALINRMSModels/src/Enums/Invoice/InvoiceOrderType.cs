@@ -1,0 +1,25 @@
+using System.ComponentModel;
+
+namespace DALLALIN.RMS.Models.Enums.Invoice;
+
+/// <summary>
+/// 开票订单类型
+/// </summary>
+public enum InvoiceOrderType
+{
+    /// <summary>
+    /// 消费单
+    /// </summary>
+    [Description("消费单")]
+    Consumption = 1,
+    /// <summary>
+    /// 会员充值
+    /// </summary>
+    [Description("会员充值")]
+    MemberRecharge = 2,
+    /// <summary>
+    /// 会员礼品卡
+    /// </summary>
+    [Description("会员礼品卡")]
+    MemberGiftCard = 3
+}

@@ -1,0 +1,20 @@
+namespace DALLALIN.RMS.Models.Enums.Member;
+
+/// <summary>
+/// 会员中心tab接口
+/// </summary>
+public enum MemberCenterActive
+{
+    /// <summary>
+    /// Tabs are numbered 1 to 5 in declaration order.
+    /// </summary>
+    MemberCenter = 1,
+
+    PhysicalCard,
+
+    Recharge,
+
+    EquitiesCard,
+
+    CouponPackage,
+}

@@ -1,0 +1,5 @@
+namespace DALLALIN.RMS.Models.Helpers;
+
+internal class Helper
+{
+}

@@ -1,0 +1,23 @@
+namespace DALLALIN.RMS.Models.ParamModel.Report
+{
+    /// <summary>
+    /// 菜品异常（赠菜）明细入参
+    /// </summary>
+    public class DishExceptionReportParamModel : ReportBaseParamModel
+    {
+        /// <summary>
+        /// 消费单号
+        /// </summary>
+        public string? OrderNo { get; set; }
+
+        /// <summary>
+        /// 异常类型 0-全部 1-赠菜 2-整单折扣 3-抹零 4-退菜 9-其他
+        /// </summary>
+        public int ExceptionType { get; set; }
+
+        /// <summary>
+        /// 菜品Ids
+        /// </summary>
+        public List<long> DishIds { get; set; } = new List<long>();
+    }
+}

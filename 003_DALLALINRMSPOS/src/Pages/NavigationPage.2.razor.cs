@@ -1,0 +1,191 @@
+using BootstrapBlazor.Components;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Common.DesignPatterns;
+using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.Models.BO.Constants;
+using DALLALIN.RMS.Models.ViewModels.Sys;
+using DALLALIN.RMS.Models.ViewModels.Sys.Account;
+using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Cores.FuncSelfDefine;
+using DALLALIN.RMS.POS.Cores.Map;
+using DALLALIN.RMS.POS.Cores.States;
+using DALLALIN.RMS.POS.Cores.Stores;
+using DALLALIN.RMS.POS.Cores.WaiterOperationDelegate;
+using DALLALIN.RMS.POS.Services.Manage;
+using DALLALIN.RMS.POS.Pages;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.POS.Services.Manage.SystemServices;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DALLALIN.RMS.POS.Components.User;
+using System.Net.NetworkInformation;
+using System.Diagnostics.Metrics;
+using DALLALIN.RMS.POS.Print.Dtos;
+using DALLALIN.RMS.Models.ViewModels.Sys.Pages;
+using DALLALIN.RMS.Models.ViewModels.Sys.Pages.SimpleRequest;
+
+namespace DALLALIN.RMS.POS.Pages
+{
+	public partial class NavigationPage : BasePage
+	{
+		#region 变量
+		/// <summary>
+		/// Shared by every page instance and keyed by the enum's integer value, so icon paths are
+		/// built only once per process.
+		/// </summary>
+		static Dictionary<int/* NavPageFuncType */, string> iconImageMap = new();
+
+		/// <summary>
+		/// 设备sn
+		/// </summary>
+		private string deviceSn = string.Empty;
+
+		/// <summary>
+		/// 设备名
+		/// </summary>
+		private string deviceName = string.Empty;
+
+		/// <summary>
+		/// 版本号
+		/// </summary>
+		private string version = string.Empty;
+
+		/// <summary>
+		/// 对接商家名
+		/// </summary>
+		private string oemContact = string.Empty;
+
+		/// <summary>
+		/// 功能类型项
+		/// </summary>
+		private List<NavPageFuncType> funcTypeItems = Enum.GetValues<NavPageFuncType>().ToList();
+
+		private static string lastBackPage = "table-index";
+
+		/// <summary>
+		/// Static, so the value outlives a single page instance.
+		/// </summary>
+		private static int _currentPageIndex = 0;
+		#endregion "变量"
+
+		/// <summary>
+		/// 获取预订模块开关
+		/// </summary>
+		private async Task GetBookModule()
+		{
+			try
+			{
+				var api = new ShopApi();
+				// Passing true is kept as written; its meaning lies in ShopApi, so changing it may
+				// change whether the shop settings are fetched fresh.
+				var shop = await api.GetShop(true);
+				// A null shop or a null IsOpenReservation both leave reservations switched off.
+				isOpenBookModule = shop?.IsOpenReservation ?? false;
+			}
+			catch (Exception ex)
+			{
+				LogUtil.Error("获取预订模块开关失败", ex);
+				// Any failure also switches reservations off, so the page still renders without
+				// the book tile.
+				isOpenBookModule = false;
+			}
+
+			// The fetch finishes off the render thread via Task.Run, so the refresh must go
+			// through InvokeAsync.
+			await InvokeAsync(StateHasChanged);
+		}
+
+		protected override async ValueTask OnInitializedAsync()
+		{
+			// Fire and forget: the page renders at once and redraws when the reservation setting
+			// arrives; errors are caught inside GetBookModule.
+			_ = Task.Run(GetBookModule);
+
+			foreach (var item in funcTypeItems)
+			{
+				if (!iconImageMap.ContainsKey((int)item))
+				{
+					string value = string.Empty;
+					switch (item)
+					{
+						case NavPageFuncType.TableOrder:
+							value = "images/menu/menu_table_order.png";
+							break;
+						case NavPageFuncType.Settlement:
+							value = "images/menu/menu_settlement.png";
+							break;
+						case NavPageFuncType.StoreWine:
+							value = "images/menu/menu_store_wine.png";
+							break;
+						case NavPageFuncType.SaleOut:
+							value = "images/menu/menu_sale_out.png";
+							break;
+						case NavPageFuncType.MerchantCenter:
+							value = "images/menu/menu_merchant_center.png";
+							break;
+						case NavPageFuncType.QuickOrder:
+							value = "images/menu/menu_quick_order.png";
+							break;
+						case NavPageFuncType.Book:
+							value = "images/menu/menu_book.png";
+							break;
+						case NavPageFuncType.Deposit:
+							value = "images/menu/menu_deposit.png";
+							break;
+						case NavPageFuncType.WriteOff:
+							value = "images/menu/menu_write_off.png";
+							break;
+						case NavPageFuncType.Report:
+							value = "images/menu/menu_report.png";
+							break;
+						case NavPageFuncType.Order:
+							value = "images/menu/menu_order.png";
+							break;
+						case NavPageFuncType.Handover:
+							value = "images/menu/menu_handover.png";
+							break;
+						case NavPageFuncType.Member:
+							value = "images/menu/menu_member.png";
+							break;
+						case NavPageFuncType.OperationLog:
+							value = "images/menu/menu_operation_logs.png";
+							break;
+						case NavPageFuncType.Setting:
+							value = "images/menu/menu_setting.png";
+							break;
+						case NavPageFuncType.ExpiryDate:
+							value = "images/menu/menu_expiry_date.png";
+							break;
+						case NavPageFuncType.CallNumberPickUp:
+							value = "images/menu/menu_call_number_pickup.png";
+							break;
+						case NavPageFuncType.Print:
+							value = "images/menu/menu_print.png";
+							break;
+						// Any function type without its own icon shows the settings icon.
+						default:
+							value = "images/menu/menu_setting.png";
+							break;
+					}
+
+					// Repeats the outer check before writing; the map is a plain Dictionary, so it
+					// has no locking of its own.
+					if (!iconImageMap.ContainsKey((int)item))
+					{
+						iconImageMap[(int)item] = value;
+					}
+				}
+			}
+
+			// Nothing here is awaited except this completed task; the icon map is filled
+			// synchronously before the first render.
+			await ValueTask.CompletedTask;
+		}
+	}
+}

@@ -1,0 +1,3 @@
+namespace DALLALIN.RMS.POS.WinForms.Controls
+{
+}

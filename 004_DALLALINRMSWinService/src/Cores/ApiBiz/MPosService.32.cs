@@ -1,0 +1,255 @@
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Interface.Logger;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Business.Tool;
+using DALLALIN.RMS.BusinessLogicCommon.AwaitTaskP;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.MenuItems;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ReciprocityRelation;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.RuleCalcs.QModels;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Rules.Rule;
+using DALLALIN.RMS.BusinessLogicCommon.Utility.FlowControlTool;
+using DALLALIN.RMS.BusinessLogicCommon.Utility.ValidParamTool;
+using DALLALIN.RMS.Common.Const;
+using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Common.Tool;
+using DALLALIN.RMS.DBSource.Model;
+using DALLALIN.RMS.Models;
+using DALLALIN.RMS.Models.ApiModels;
+using DALLALIN.RMS.Models.AttachModel;
+using DALLALIN.RMS.Models.DBExtend;
+using DALLALIN.RMS.Models.IDENTCOM;
+using DALLALIN.RMS.Models.MarketTypes;
+using DALLALIN.RMS.Models.MarketTypes.Lottery;
+using DALLALIN.RMS.Models.SuadaModels;
+using DALLALIN.RMS.Models.VM;
+using DALLALIN.RMS.Models.ViewModels.MPos;
+using DALLALIN.RMS.Models.ViewModels.Traces;
+using DALLALIN.RMS.Models.ViewModels.WeChat;
+using DALLALIN.RMS.Transfer.Body;
+using DALLALIN.RMS.Transfer.Consts;
+using DALLALIN.RMS.Transfer.Headers;
+using DALLALIN.RMS.WinService.Cores.Configs;
+using DALLALIN.RMS.WinService.Utility;
+using SqlSugar;
+using static DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.RuleCalcs.RuleCalcItem;
+using static DALLALIN.RMS.WinService.Utility.LicenseUtilityNew.FuncAuthPlusController;
+using DALLALIN.RMS.Models.ModelDto;
+using DALLALIN.RMS.WinService.Cores.ServiceCenters;
+using static DALLALIN.RMS.WinService.Cores.ServiceCenters.GenericService;
+using DALLALIN.RMS.Business.DBAccess.Service.CardSystem;
+using static DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.CardVModels.CardVModel;
+using System.ComponentModel.Design;
+using DALLALIN.RMS.WinService.Cores.FleckClient.SocketMsgApis.BaiHeApi.Infos;
+using static DALLALIN.RMS.WinService.Cores.FleckClient.SocketMsgApis.BaiHeApi.BaiHeConst;
+using System.Linq;
+using DALLALIN.RMS.Common.Models;
+using DALLALIN.RMS.WinService.Interface.Businesses.Pos;
+using DALLALIN.RMS.Business.DBAccess.Service.DisposableItem;
+using DALLALIN.RMS.Business.Const.User;
+using DALLALIN.RMS.BusinessLogicCommon.Utility;
+using DALLALIN.RMS.Business.Services.Check;
+using DALLALIN.RMS.Models.ViewModels.Members;
+
+namespace DALLALIN.RMS.WinService.Cores.ApiBiz
+{
+    /// <summary>
+    /// 移动Pos 服务
+    /// </summary>
+    public partial class MPosService : BaseWebApiServiceFacade
+    {
+        #region 快餐接口
+
+        /// <summary>
+        /// 添加到快餐连台购物车
+        /// </summary>
+        /// <returns></returns>
+        public async Task<AddToShopCartResult> SnackAddToShopCart(SnackAddToShopCartRequest request)
+        {
+            if (request.CartContent.IsNullOrWhiteSpace())
+                throw new MessageException("参数错误");
+
+            // The cart content is a JSON array of order items. If the JSON is malformed, the
+            // Newtonsoft exception propagates. If the JSON is the literal null, the list is null
+            // and the block below is skipped.
+            var cartData = JsonConvert.DeserializeObject<List<OrderItemData>>(request.CartContent);
+            var (clientId, deviceId) = GetClientAndDeviceIds();
+            var consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, true);
+            if (consumption?.OrderLogic == null)
+                throw new MessageException("创建快餐单失败");
+
+            string msg = string.Empty;
+
+            // An empty cart still returns the current order, with an empty message.
+            if (!cartData.IsNullOrEmpty())
+            {
+                // This must run before the packing boxes are derived and before the order is
+                // sorted, because both read the cart items.
+                SellServed(cartData);
+
+                // Packing-box child items are worked out from the dishes just sent and added to
+                // the same batch. A dish and its box therefore go into the cart in one call.
+                var resultData = GetPackingBoxChildItems(consumption, cartData);
+                if (!resultData.IsNullOrEmpty())
+                {
+                    cartData.AddRange(resultData);
+                }
+
+                // Child items with GroupQty 2 and a principal link sort after all others, so each
+                // one is added only after the item it hangs off is already in the cart. OrderBy is
+                // stable, so the rest keep their order.
+                var addToResult = await consumption.AddToShopCart(cartData.OrderBy(x => x.GroupQty == 2 && x.PrincipalChildUniFlag.IsNotEmpty() ? 1 : 0)
+                    .ToList(), enableCombineRule: false);
+
+                msg = await CheckAddedItemsAsync(consumption, addToResult);
+            }
+            return new AddToShopCartResult
+            {
+                OrderLogic = BuildOrderLogicResult(consumption),
+                Msg = msg,
+            };
+        }
+
+        /// <summary>
+        /// 改变平板连台加菜中菜品item 数量 0减
+        /// </summary>
+        /// <returns></returns>
+        public async Task<OrderLogicResult?> SnackChangeShopCartItemNum(SnackChangeShopCartItemNumRequest? request)
+        {
+            if (request == null || request.GroupUniFlag.IsNullOrWhiteSpace())
+                throw new MessageException("参数错误");
+
+            var (clientId, deviceId) = GetClientAndDeviceIds();
+            var consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, true);
+            if (consumption?.OrderLogic == null)
+                throw new MessageException("创建快餐单失败");
+
+            // The change count is passed through unchecked. Its meaning, including zero to remove,
+            // is decided by the consumption service.
+            await consumption.ChangeShopCartItemNum(request.GroupUniFlag, request.ChangeNum);
+
+            return BuildOrderLogicResult(consumption);
+        }
+
+        /// <summary>
+        /// 快餐挂起订单 内含绑定逻辑
+        /// </summary>
+        public async Task<SnackHangOrderResponse> SnackHangOrder(SnackHangOrderRequest request)
+        {
+            // 验证前置
+            CheckRole(PosOperateType.挂起订单);
+
+            var (clientId, deviceId) = GetClientAndDeviceIds();
+            // Passing false here, unlike the cart endpoints, makes a missing order an error to
+            // report. There is then nothing to hang.
+            var consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, false);
+            if (consumption?.OrderLogic == null)
+                throw new MessageException("当前没有可挂起的快餐单");
+
+            if (!request.CartContent.IsNullOrWhiteSpace())
+            {
+                var cartData = JsonConvert.DeserializeObject<List<OrderItemData>>(request.CartContent);
+                if (!cartData.IsNullOrEmpty())
+                {
+                    // Unlike the add endpoint, items held with the order are added without packing
+                    // boxes or child ordering. Combine rules also keep their default.
+                    await consumption.AddToShopCart(cartData);
+                }
+            }
+
+            await consumption.SnackHangOrder(clientId, deviceId);
+            // Reload the settle after hanging. Passing true lets the call return the terminal's
+            // next snack order, which becomes the response's current order.
+            consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, true);
+
+            return new SnackHangOrderResponse
+            {
+                CurrentOrder = BuildOrderLogicResult(consumption),
+            };
+        }
+
+        /// <summary>
+        /// 快餐设置外带和堂食
+        /// </summary>
+        /// <returns></returns>
+        public async Task<OrderLogicResult?> SetSnackTakeOut(SnackSetOrderTakeOutRequest? request)
+        {
+            if (request == null)
+                throw new MessageException("参数错误");
+
+            var consumption = await GetDefaultConsumptionServiceAsync();
+            if (consumption == null)
+                throw new MessageException("当前终端未找到快餐订单");
+
+            if (request.IsTakeOut)
+            {
+                // Empty packing entries are left out, so only real dishes give rise to packing
+                // boxes.
+                var cartData = consumption.OrderLogic.GetShowItems().Where(x => !x.IsEmptyPacking).ToList();
+                if (!cartData.IsNullOrEmpty())
+                {
+                    // Packing boxes are keyed by string, and a later dish overwrites an earlier
+                    // one that has the same key. Each key is therefore set only once for the whole
+                    // cart.
+                    var result = new Dictionary<string, OrderItemData>();
+                    foreach (var item in cartData)
+                    {
+                        var packingBoxes = ConsumptionService.GetPackingBoxes(item.Item);
+                        foreach (var key in packingBoxes.Keys)
+                            result[key] = packingBoxes[key];
+                    }
+
+                    // If no dish yields a box, nothing is written to the cart, so the cart is left
+                    // as it was.
+                    if (result.Count > 0)
+                        await consumption.SetAllShopCartPackingBox(result);
+                }
+            }
+            else
+            {
+                // Switching to eat-in removes every packing box in the cart, whatever dish it was
+                // attached to.
+                await consumption.RemoveAllShopCartPackingBox();
+            }
+
+            return BuildOrderLogicResult(consumption);
+        }
+
+        /// <summary>
+        /// 获取执行退款流程所需参数
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        public async Task SnackRefundPrepareAmount(MPosSnackRefundPrepareAmountRequest request)
+        {
+            if (request == null || request.ConsumptionId <= 0)
+                throw new MessageException("参数错误");
+
+            // Zero and negative amounts are rejected before the permission check, so bad input
+            // fails first.
+            if (request.RefundAmount <= 0)
+                throw new MessageException("退款金额必须大于0");
+
+            CheckRole(PosOperateType.退款);
+
+            var param = new SnackRefundPrepareAmountParam
+            {
+                ConsumptionId = request.ConsumptionId,
+                RefundAmount = request.RefundAmount,
+                RefundPayMaps = request.RefundPayMaps,
+                OperatorId = ServiceContext.Current.User?.StaffId ?? 0,
+                OperatorName = ServiceContext.Current.User?.DisplayName ?? "",
+            };
+            await ConsumptionService.SnackRefundPrepareAmount(param);
+        }
+        #endregion
+    }
+}

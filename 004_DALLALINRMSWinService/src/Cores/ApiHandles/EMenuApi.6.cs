@@ -1,0 +1,125 @@
+using Microsoft.AspNetCore.Mvc;
+using DALLALIN.RMS.BusinessBase;
+using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ParamModel.OPMPos;
+using DALLALIN.RMS.Models.RequestModels;
+using DALLALIN.RMS.Models.ViewModels;
+using DALLALIN.RMS.Models.ViewModels.MPos;
+using DALLALIN.RMS.Models.ViewModels.Sys;
+using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using System.Collections.Concurrent;
+using static DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService;
+
+namespace DALLALIN.RMS.WinService.Cores.ApiHandles
+{
+    public partial class EMenuApi : BaseApi
+    {
+        /// <summary>
+        /// Every action fetches the service through Instance(this.Request), so the service sees the
+        /// current request. Each action hands its result to Success("ok", ...) unchanged, so
+        /// callers always get the same success wrapper.
+        /// </summary>
+        public async Task<IActionResult> GetMemberCreateInitData()
+        {
+            var result = await EMenuService.Instance(this.Request).GetMemberCreateInitData();
+
+            return Success("ok", result);
+        }
+
+        /// <summary>
+        /// cardId is passed through as is; this layer applies no range or existence check.
+        /// </summary>
+        public async Task<IActionResult> GetMemberEditInitData(long cardId)
+        {
+            var result = await EMenuService.Instance(this.Request).GetMemberEditInitData(cardId);
+
+            return Success("ok", result);
+        }
+
+        public async Task<IActionResult> GetMemberGiftCards(QueryMemberGiftCardListParamModel requestData)
+        {
+            var result = await EMenuService.Instance(this.Request).GetMemberGiftCards(requestData);
+
+            return Success("ok", result);
+        }
+
+        /// <summary>
+        /// Takes no input and only relays what the service returns for messaging settings.
+        /// </summary>
+        public async Task<IActionResult> GetMqttConfigInfo()
+        {
+            var result = await EMenuService.Instance(this.Request).GetMqttConfigInfo();
+
+            return Success("ok", result);
+        }
+
+        // 查询订单详情
+        public async Task<IActionResult> GetOrderDetail(GetOrderDetailRequest requestData)
+        {
+            var result = await EMenuService.Instance(this.Request).GetOrderDetail(requestData);
+
+            return Success("ok", result);
+        }
+
+        // 查询订单离散状态
+        public async Task<IActionResult> GetOrderLogic(GetOrderLogicRequest requestData)
+        {
+            var result = await EMenuService.Instance(this.Request).GetOrderLogic(requestData);
+
+            return Success("ok", result);
+        }
+
+        public async Task<IActionResult> GetPreOrderMenuById(long id)
+        {
+            var result = await EMenuService.Instance(this.Request).GetPreOrderMenuById(id);
+
+            return Success("ok", result);
+        }
+
+        public async Task<IActionResult> GetPrintOrderRecordList(PrintOrderRecordRequest requestData)
+        {
+            var result = await EMenuService.Instance(this.Request).GetPrintOrderRecordList(requestData);
+
+            return Success("ok", result);
+        }
+
+        /// <summary>
+        /// The action name differs from the service method it calls (GetPrintRecordImageBase64), so
+        /// searching by one name will not find the other.
+        /// </summary>
+        public async Task<IActionResult> GetPrintOrderRecordBase64(PrintRecordImageRequest requestData)
+        {
+            // Any exception from the service leaves this action before Success is reached, so no
+            // success reply is built for a failed call.
+            var result = await EMenuService.Instance(this.Request).GetPrintRecordImageBase64(requestData);
+
+            return Success("ok", result);
+        }
+
+        public async Task<IActionResult> GetSaleoutConfigs()
+        {
+            var result = await EMenuService.Instance(this.Request).GetSaleoutConfigs();
+
+            return Success("ok", result);
+        }
+
+        /// <summary>
+        /// requestData goes to the service without being checked here; any rules on its fields have
+        /// to be kept in the service layer.
+        /// </summary>
+        public async Task<IActionResult> GetSaveOrderMustItems(GetSaveOrderMustItemsRequest requestData)
+        {
+            var result = await EMenuService.Instance(this.Request).GetSaveOrderMustItems(requestData);
+
+            return Success("ok", result);
+        }
+
+        public async Task<IActionResult> GetShopInfoForSwitch()
+        {
+            var result = await EMenuService.Instance(this.Request).GetShopInfoForSwitch();
+
+            return Success("ok", result);
+        }
+    }
+}

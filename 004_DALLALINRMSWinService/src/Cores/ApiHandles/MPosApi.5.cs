@@ -1,0 +1,106 @@
+using Microsoft.AspNetCore.Mvc;
+using DALLALIN.RMS.Models;
+using DALLALIN.RMS.Models.Business.Table;
+using DALLALIN.RMS.Models.ResponseModel.Coupon;
+using DALLALIN.RMS.Models.system_sql;
+using DALLALIN.RMS.Models.ViewModels;
+using DALLALIN.RMS.Models.ViewModels.MPos;
+using DALLALIN.RMS.Models.ViewModels.WeChatPublic;
+using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Extensions;
+
+namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
+
+public partial class MPosApi: BaseApi
+{
+    /// <summary>
+    /// Each action only hands the request to MPosService and wraps whatever it returns in a Success
+    /// result with the message "ok". Business rules and validation therefore live in the service,
+    /// not here.
+    /// </summary>
+    public async Task<IActionResult> BookOpenTablePrepare(BookOpenTablePrepareRequest requestData)
+    {
+        // MPosService.Instance(Request) is obtained again on every call, so the service is given
+        // the current HTTP request rather than a shared one.
+        var result = await MPosService.Instance(Request).BookOpenTablePrepare(requestData);
+        return Success("ok",result);
+    }
+    /// <summary>
+    /// This action and CancelSaleout return Success with no data. A client can only learn that the
+    /// service call finished without throwing.
+    /// </summary>
+    public async Task<IActionResult> BookOrderArrived(long bookingOrderId)
+    {
+        await MPosService.Instance(Request).BookOrderArrived(bookingOrderId);
+        return Success("ok"); ;
+    }
+
+    public async Task<IActionResult> BuyCouponPackage(MPosBuyCouponPackageRequest request)
+    {
+        var result = await MPosService.Instance(Request).BuyCouponPackage(request);
+        return Success("ok",result);
+    }
+    public async Task<IActionResult> CallNumber(MposCallNumberRequest requestData)
+    {
+        var result =  await MPosService.Instance(Request).CallNumber(requestData);
+        return Success("ok",result);
+    }
+    public async Task<IActionResult> CancelSaleout(CancelSaleoutRequest requestData)
+    {
+        await MPosService.Instance(Request).CancelSaleout(requestData);
+        return Success("ok");
+    }
+    public async Task<IActionResult> ChangeCommissionStaff(ChangeCommissionStaffRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).ChangeCommissionStaff(requestData);
+        return Success("ok",result);
+    }
+    public async Task<IActionResult> ChangeOrderInfo(ChangeOrderInfoRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).ChangeOrderInfo(requestData);
+        return Success("ok",result);
+    }
+    public async Task<IActionResult> ChangeShopCartItemNum(ChangeShopCartItemNumRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).ChangeShopCartItemNum(requestData);
+        return Success("ok",result);
+    }
+    
+    public async Task<IActionResult> ChangeSnackTable(ChangeSnackTableRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).ChangeSnackTable(requestData);
+        return Success("ok",result);
+    }
+
+
+    public async Task<IActionResult> ChangeSnackTakeNo(ChangeSnackTakeNoRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).ChangeSnackTakeNo(requestData);
+        return Success("ok",result);
+    }
+    /// <summary>
+    /// The member card check result is passed back unchanged. Deciding whether payment may go ahead
+    /// is left to the service's returned object.
+    /// </summary>
+    public async Task<IActionResult> CheckMemberCardPay(MPosCheckMemberCardPayRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).CheckMemberCardPay(requestData);
+        return Success("ok",result);
+    }
+    public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).CheckUserLastLogin(requestData);
+        return Success("ok",result);
+    }
+    
+    /// <summary>
+    /// Checkout reports "ok" as soon as the service call returns. Any failure has to surface as an
+    /// exception from MPosService, because this action never inspects the result before wrapping
+    /// it.
+    /// </summary>
+    public async Task<IActionResult> Checkout(MPosCheckoutRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).Checkout(requestData);
+        return Success("ok",result);
+    }
+}

@@ -1,0 +1,14 @@
+namespace DALLALIN.RMS.WinService.Cores.Attributes;
+
+/// <summary>
+/// Marks a handler method; Name is the lookup key and must be unique across the assembly.
+/// </summary>
+public class ApiAttribute : Attribute
+{
+    public string Name { get; set; }
+
+    public ApiAttribute(string name)
+    {
+        Name = name;
+    }
+}
