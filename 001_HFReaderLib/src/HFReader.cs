@@ -2051,8 +2051,8 @@ namespace HF_ReaderLib
                     return ReceiveDataHandler.RecvStatus(reportData[6]);
                 }
 
-                // The hex string is passed as the converter produces it. SecurityStatus counts its
-                // offsets on that exact string.
+                // The hex string is passed as the converter produces it, with spaces; SecurityStatus
+                // drops them before counting its offsets.
                 blockStatus = SecurityStatus(Converter.ByteArrayToHexString(reportData.ToArray()), blockCount);
                 return 0;
             }
@@ -2161,7 +2161,7 @@ namespace HF_ReaderLib
                 // The statuses start at character 14 and take two characters per block. If the
                 // string is too short, an empty array is returned instead of one sized to
                 // blockCount.
-                oristatus = recdata.Substring(14, 2 * blockCount);
+                oristatus = recdata.Replace(" ", "").Substring(14, 2 * blockCount);
             }
             catch (Exception)
             {

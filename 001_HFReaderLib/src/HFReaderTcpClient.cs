@@ -111,9 +111,9 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    // Read blocks until at least one byte arrives, so the timeOut check above runs
-                    // only after each read returns.
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    // Read is called only when bytes are waiting, since a blocking Read would keep
+                    // the timeOut check above from running while the reader is silent.
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -237,7 +237,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -338,7 +338,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         //取RFID有效字节（4096是数组长度）
@@ -403,7 +403,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -468,7 +468,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -539,7 +539,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -629,7 +629,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -724,7 +724,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -808,7 +808,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -878,7 +878,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -946,7 +946,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1014,7 +1014,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1074,7 +1074,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1132,7 +1132,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1203,7 +1203,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1261,7 +1261,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1319,7 +1319,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1388,7 +1388,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1448,7 +1448,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1506,7 +1506,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1564,7 +1564,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1622,7 +1622,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1693,7 +1693,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1785,7 +1785,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1863,7 +1863,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1931,7 +1931,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -1981,9 +1981,9 @@ namespace HF_ReaderLib
             try
             {
                 // Character 14 is byte 7. For example, with 3 blocks this takes 6 characters,
-                // which become 3 two-character entries. The input is expected without spaces,
-                // because the offsets count two characters per byte.
-                data = recdata.Substring(14, 2 * blockCount);
+                // which become 3 two-character entries. Spaces are dropped first, because the
+                // offsets count two characters per byte.
+                data = recdata.Replace(" ", "").Substring(14, 2 * blockCount);
             }
             catch (Exception)
             {
@@ -2023,7 +2023,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2081,7 +2081,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2150,7 +2150,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2209,7 +2209,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2267,7 +2267,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2336,7 +2336,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2395,7 +2395,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2453,7 +2453,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2522,7 +2522,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2582,7 +2582,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2659,7 +2659,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2748,7 +2748,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2817,7 +2817,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2888,7 +2888,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -2957,7 +2957,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -3036,7 +3036,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -3234,7 +3234,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -3307,7 +3307,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
@@ -3401,7 +3401,7 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.Read(rec_data, 0, rec_data.Length);
+                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
                     if (num > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;

@@ -6,7 +6,7 @@ namespace HF_ReaderLib.Tool
 {
     static class Converter
     {
-        internal static byte[] GetCRC(byte[] pFrame)
+        internal static byte[] GetCRC(this byte[] pFrame)
         {
             // Reflected CRC-16 with polynomial 0x8408 and initial value 0xFFFF, no final XOR; the
             // masks with 0xFFFF do nothing after the ushort casts.
@@ -39,7 +39,7 @@ namespace HF_ReaderLib.Tool
         /// </summary>
         /// <param name="s"></param>
         /// <returns></returns>
-        internal static byte[] HexStringToByteArray(string s)
+        internal static byte[] HexStringToByteArray(this string s)
         {
             // Spaces are removed first so output of ByteArrayToHexString can be parsed back; an
             // odd remaining length makes Substring throw on the last pair.

@@ -1,7 +1,7 @@
 using SqlSugar;
 using System;
 using DALLALIN.RMS.BusinessLogicCommon;
-using BaseModel = DALLALIN.RMS.Models.Model;
+using BaseModel = DALLALIN.RMS.Models.Entitys.Model;
 using System.ComponentModel.DataAnnotations.Schema;
 namespace DALLALIN.RMS.Models.Entitys
 {

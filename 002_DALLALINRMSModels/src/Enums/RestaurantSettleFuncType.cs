@@ -70,5 +70,10 @@ public enum RestaurantSettleFuncType
     [Description("锁台")]
     LocalTable = 28,
     [Description("收订金")]
-    CollectDeposit = 29
+    CollectDeposit = 29,
+    /// <summary>
+    /// 自定义关闭：不参与按钮排序
+    /// </summary>
+    [Description("自定义关闭")]
+    RestaurantSettleCustomFuncClosed = 999
 }

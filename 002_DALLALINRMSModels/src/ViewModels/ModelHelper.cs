@@ -4,7 +4,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Utilities.JsonUtil;
 using DALLALIN.RMS.Models.Consts;
 using DALLALIN.RMS.Models.Entitys;
 

@@ -15,7 +15,7 @@ namespace DALLALIN.RMS.POS.Components;
 /// Keypad-driven text field: receives key batches from KeyService, filters them by InputType and
 /// pushes the result out through ValueChanged.
 /// </summary>
-public class KeyInputComp : BaseComponent, IDisposable
+public partial class KeyInputComp : BaseComponent, IDisposable
 {
     [Parameter]
     public int Length { get; set; }

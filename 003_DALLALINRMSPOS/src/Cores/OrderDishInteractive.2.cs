@@ -8,10 +8,6 @@ namespace DALLALIN.RMS.POS.Cores
     public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
     {
         #region 声明字段
-        /// <summary>
-        /// 订单消费服务
-        /// </summary>
-        public ConsumptionService Service;
         #endregion
 
         /// <summary>

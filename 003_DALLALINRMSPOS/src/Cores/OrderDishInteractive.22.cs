@@ -33,7 +33,7 @@ namespace DALLALIN.RMS.POS.Cores
     /// <summary>
     /// 结算点单页交互类
     /// </summary>
-    public sealed partial class OrderDishInteractive(AppMainWindowForms amwf) : BaseOrderDishInteractive(amwf), IAsyncDisposable
+    public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
     {
         #region Pay 现金支付，礼品卡支付
 
@@ -49,17 +49,17 @@ namespace DALLALIN.RMS.POS.Cores
             // prepayment.
             BusinessParams.CashPayParamVModel payPara = new()
             {
-                Amount = amwf.Service.OrderLogic.TotalObligationAmount,
+                Amount = this.Service.OrderLogic.TotalObligationAmount,
                 OperatorId = LocalData.CurrentStaffId,
                 OperatorName = LocalData.CurrentStaffName,
                 IsForPreparePay = false
             };
             // 现金支付
-            await amwf.Service.CashPay(payPara, payment);
+            await this.Service.CashPay(payPara, payment);
 
             // Reload the order before flagging success so that the obligation and item list shown
             // match the server after payment.
-            await amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
             // Set only after the order has been refreshed, so a following automatic checkout sees
             // the post-payment state.
             forceAutoCheckout = true;
@@ -82,7 +82,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             // A null or empty list means the search dialog was cancelled or nothing was picked, so
             // no payment is attempted.
-            var giftCards = await amwf.Container.AlertDialog.ShowDialog<SearchGiftCardDialog, List<GiftCardVModel>>(option);
+            var giftCards = await this.Container.AlertDialog.ShowDialog<SearchGiftCardDialog, List<GiftCardVModel>>(option);
             if (giftCards.IsNullOrEmpty())
                 return;
 
@@ -111,7 +111,7 @@ namespace DALLALIN.RMS.POS.Cores
                 }
             };
 
-            var resultType = await amwf.Container.AlertDialog
+            var resultType = await this.Container.AlertDialog
                 .ShowDialog<SelectGiftCardDialog, SelectGiftCardDialogResult>(option);
 
             // A null result means the selection dialog was closed without choosing an action.
@@ -131,7 +131,7 @@ namespace DALLALIN.RMS.POS.Cores
                     ComponentParamters = new Dictionary<string, object>
                         {
                             { "GiftCard", resultType.GiftCard },
-                            { "OrderLogic", amwf.Service.OrderLogic },
+                            { "OrderLogic", this.Service.OrderLogic },
                             { "OnSubmit",new Func<GiftCardPayEventArgs,Task>(GiftCardPayWithLogicOnSubmit) }
                         }
                 };
@@ -139,18 +139,18 @@ namespace DALLALIN.RMS.POS.Cores
                 // The dialog's own result is discarded; success is signalled only through
                 // GiftCardPayWithLogicOnSubmit, which the dialog invokes via the OnSubmit
                 // parameter.
-                await amwf.Container.AlertDialog.ShowDialog<GiftCardPayDialog, GiftCardPayDialogResult>(paraments);
+                await this.Container.AlertDialog.ShowDialog<GiftCardPayDialog, GiftCardPayDialogResult>(paraments);
 
                 // isSuccess is a shared flag that this method never resets, so it reads as
                 // whatever the submit callback or an earlier action left in it after the dialog
                 // closes.
                 if (isSuccess)
                 {
-                    await amwf.RefreshOrderDishes();
+                    await this.RefreshOrderDishes();
                     // Scrolls to the first item of payParam, a field this method never assigns
                     // here; whatever set it before decides the target, and an empty item list
                     // passes null.
-                    await amwf.DishInteractive.ViewList_ScrollToItemAsync(payParam.OrderItems.FirstOrDefault());
+                    await this.DishInteractive.ViewList_ScrollToItemAsync(payParam.OrderItems.FirstOrDefault());
                 }
             }
             else if (resultType.Action == SelectGiftCardDialogAction.Re_Select)
@@ -186,9 +186,9 @@ namespace DALLALIN.RMS.POS.Cores
             };
 
             // A failure here throws before the refresh, leaving isSuccess untouched.
-            await amwf.Service.ItemSwitchOrder(switchPara);
+            await this.Service.ItemSwitchOrder(switchPara);
 
-            await amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
 
             isSuccess = true;
         }
@@ -204,16 +204,16 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // The fee is always attached to the order currently loaded in OrderLogic, not one
             // chosen by the caller.
-            var orderId = amwf.Service.OrderLogic.OrderId;
+            var orderId = this.Service.OrderLogic.OrderId;
 
-            await amwf.Service.CreateOrderServiceFee(orderId, plan);
+            await this.Service.CreateOrderServiceFee(orderId, plan);
 
-            await amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
 
             isSuccess = true;
 
             // Redraw after the refresh so the new fee line appears with the reloaded totals.
-            amwf.DishInteractive.ContainerStateHasChanged();
+            this.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>
@@ -224,12 +224,12 @@ namespace DALLALIN.RMS.POS.Cores
         public async Task RemoveServiceFeeOfToOrder(long feeId)
         {
             // Removal is by fee id alone; the current order is not checked here.
-            await amwf.Service.RemoveOrderServiceFee(feeId);
-            await amwf.RefreshOrderDishes();
+            await this.Service.RemoveOrderServiceFee(feeId);
+            await this.RefreshOrderDishes();
 
             isSuccess = true;
 
-            amwf.DishInteractive.ContainerStateHasChanged();
+            this.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>
@@ -241,15 +241,15 @@ namespace DALLALIN.RMS.POS.Cores
         public async Task ChangeTimeServiceFeeStatusOfToOrder(long feeId, ServiceFeeTimeStatus status)
         {
             //挂起/启用时间费状态
-            await amwf.Service.ChangeTimeServiceFeeStatus([feeId], status);
+            await this.Service.ChangeTimeServiceFeeStatus([feeId], status);
 
             // A paused time fee changes the amount owed, so the order is reloaded before
             // redrawing.
-            await amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
 
             isSuccess = true;
 
-            amwf.DishInteractive.ContainerStateHasChanged();
+            this.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>

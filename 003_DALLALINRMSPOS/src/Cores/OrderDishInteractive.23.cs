@@ -14,8 +14,7 @@ namespace DALLALIN.RMS.POS.Cores
     /// <summary>
     /// 点餐页面交互
     /// </summary>
-    /// <param name="configuration">实例化参数</param>
-    public sealed partial class OrderDishInteractive(IConfiguration configuration) : BaseOrderDishInteractive(configuration), IAsyncDisposable
+    public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
     {
         /// <summary>
         /// 点菜章节（当使用支付宝口碑下单时，需要过检核验时使用）***弃用***
@@ -115,10 +114,6 @@ namespace DALLALIN.RMS.POS.Cores
             }
         }
 
-        public async ValueTask DisposeAsync()
-        {
-
-        }
 
         /// <summary>
         /// 标记餐台开台

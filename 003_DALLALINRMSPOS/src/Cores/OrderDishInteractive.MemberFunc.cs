@@ -155,24 +155,4 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             await SetOrCancelMultiSelect();
     }
 
-    /// <summary>
-    /// Stops without changing the fee when the permission check fails, and returns the unchanged
-    /// order logic. Otherwise the current staff and the authorising staff are recorded on the
-    /// parameter before the fee is changed.
-    /// </summary>
-    public async Task<ConsumptionLogic> ChangeServiceFee(long feeId, ChangeServiceFeeParamVModel param)
-    {
-        var hasRight = await Container.RightVerifyPower(PosOperateType.ChangeServiceFee);
-        if (!hasRight)
-        {
-            return Service.OrderLogic;
-        }
-        param.OperatorName = LocalData.CurrentStaffName;
-        param.OperatorId = LocalData.CurrentStaffId;
-        param.AuthId = LocalData.AuthStaffId;
-        param.AuthName = LocalData.AuthStaffName;
-        await Container.InvokeInLoadingWithLoadingTimer(() =>
-            Service.ModifyServiceFeeOne(feeId, param));
-        return Service.OrderLogic;
-    }
 }

@@ -397,49 +397,6 @@ namespace DALLALIN.RMS.POS.Cores
             return true;
         }
 
-        public async Task<Result> ShowDialog<Dialog, Result>(DialogCompOption option, Func<Dialog, Task> funAfterShow) where Dialog : BaseDialog<Result>
-        {
-            // Reassigned on every ShowDialog call, so ClosePageDialog always acts on whatever was
-            // last queued at the time it runs, not on the dialog opened here.
-            this.CloseLastDialogFunc = () =>
-             {
-                 var last = _queueDialog.LastOrDefault();
-                 if (last != null)
-                 {
-                     // Cancelling goes through the dialog's own ModelDialog so its cancel handling
-                     // runs; the continuation only turns the result into a completed task.
-                     return last.ModelDialog.Cancel().ContinueWith(t => true);
-                 }
-                 else
-                 {
-                     throw new ArgumentNullException();
-                 }
-             };
-
-            return await Container.Invoke(async () =>
-            {
-                // Forced on for every dialog shown through this path, which overrides any
-                // IsThrowExceptionIfCancel=false the caller set, so cancelling here surfaces as an
-                // exception.
-                option.IsThrowExceptionIfCancel = true;
-                option.Interactive = this;
-                return await DialogContext.Control.ShowDialog<Dialog, Result>(option, funAfterShow);
-            }, async () =>
-            {
-                var dialog = _queueDialog.LastOrDefault();
-                if (dialog != null)
-                {
-                    await dialog.Button_OK_Click();
-                }
-            }, async () =>
-            {
-                var dialog = _queueDialog.LastOrDefault();
-                if (dialog != null)
-                {
-                    await dialog.Button_Cancel_Click();
-                }
-            });
-        }
 
 
 

@@ -584,7 +584,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// 清零
         /// </summary>
         /// <returns></returns>
-        private async Task<bool> ClearZero()
+        public async Task<bool> ClearZero()
         {
             var waitTime = 5000;
             // The clear-zero command is sent and then the flag is polled until it turns true or
@@ -630,32 +630,6 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 _clearZeroResult = false;
             }
-        }
-
-        /// <summary>
-        /// 去皮
-        /// </summary>
-        /// <returns></returns>
-        private async Task<bool> PeelSkin()
-        {
-            var waitTime = 5000;
-            // This works the same way as ClearZero, but for tare. It waits on _peelSkinResult,
-            // which UpdatePeelSkinResult sets.
-            await WaitWithTimeout(
-                actionCallback: () =>
-                {
-                    serialPort.Send(new byte[] { 0xAA, 0x06, 0x6E, 0xC2, 0x55 });
-                },
-                stopCallback: () => _peelSkinResult,
-                TimeSpan.FromMilliseconds(waitTime)
-            );
-
-            if (_peelSkinResult)
-                LogUtil.Info($"【去皮成功】");
-            else
-                LogUtil.Info($"【去皮失败】【{waitTime}】秒内未获取到重量");
-
-            return _peelSkinResult;
         }
 
         /// <summary>

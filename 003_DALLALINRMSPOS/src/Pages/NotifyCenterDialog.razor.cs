@@ -10,7 +10,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels.NoteMsgModels;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Pages.Order;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -7,7 +7,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using System;
 using System.Threading.Tasks;
 

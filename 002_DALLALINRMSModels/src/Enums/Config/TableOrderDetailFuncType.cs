@@ -46,5 +46,10 @@ public enum TableOrderDetailFuncType
     [Description("收订金")]
     CollectDeposit = 160,
     [Description("操作日志")]
-    SystemLog = 170
+    SystemLog = 170,
+    /// <summary>
+    /// 自定义关闭：不参与按钮排序
+    /// </summary>
+    [Description("自定义关闭")]
+    TableOrderDetailCustomFuncClosed = 999
 }

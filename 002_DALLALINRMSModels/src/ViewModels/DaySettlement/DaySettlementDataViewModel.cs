@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Middleware.User;
-using DALLALIN.RMS.Models.ViewModels.ApiResult;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using MessagePack;
 using System.Text.Json.Serialization;

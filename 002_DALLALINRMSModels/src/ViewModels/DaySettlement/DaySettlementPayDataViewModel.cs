@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Utils;
 using DALLALIN.RMS.Models.ViewModels.Handover;
 using MessagePack;
 using Newtonsoft.Json;

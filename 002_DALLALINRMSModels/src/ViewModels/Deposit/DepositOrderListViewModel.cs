@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Middleware.User;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 
 namespace DALLALIN.RMS.Models.ViewModels.Deposit

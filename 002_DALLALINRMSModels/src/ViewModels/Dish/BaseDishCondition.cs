@@ -1,4 +1,3 @@
-using DALLALIN.RMS.Models.Enums.Base;
 
 namespace DALLALIN.RMS.Models.ViewModels.Dish
 {

@@ -1,5 +1,4 @@
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.Dishes;
 namespace DALLALIN.RMS.Models.ViewModels.MPos
 {
     /// <summary>

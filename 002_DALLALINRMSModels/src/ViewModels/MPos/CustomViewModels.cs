@@ -9,7 +9,6 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.Enums.Invoice;
-using DALLALIN.RMS.Models.Enums.TakeMeel;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.Invoice;

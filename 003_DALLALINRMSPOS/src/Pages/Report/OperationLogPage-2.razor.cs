@@ -19,7 +19,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {
-    public partial class OperationLogPage : BasePage
+    public partial class OperationLogPage_2 : BasePage
     {
         private List<SelectedItem> FunctionItems = new List<SelectedItem>();
 

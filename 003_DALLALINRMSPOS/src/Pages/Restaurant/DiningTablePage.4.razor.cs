@@ -34,7 +34,6 @@ using Helpers = HF_ReaderLib.Helpers;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 
-[Route("/table-index")]
 public partial class DiningTablePage : POS.Components.Cores.BasePage, IOrderDishInteractive
 {
     #region

@@ -21,7 +21,7 @@ using DALLALIN.RMS.POS.Components.Dialogs;
 using DALLALIN.RMS.POS.Components.Layout;
 using DALLALIN.RMS.POS.Components.Layouts;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Pages.Cafeteria;
 using SqlSugar;
 using System.Collections.Generic;
@@ -33,7 +33,6 @@ using Task = System.Threading.Tasks.Task;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {
-    [Route("/table-index")]
     public partial class DiningTablePage : BasePage, IOrderDishInteractive
     {
         private async Task ClearTableClick()

@@ -32,100 +32,8 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant;
 /// <summary>
 /// 桌台界面
 /// </summary>
-[Route("/table-index")]
 public partial class DiningTablePage : BasePage, IOrderDishInteractive
 {
-    protected override async Task OnInitializedAsync()
-    {
-        try
-        {
-            AddShortcutKey(KeyboardHelper.VirtualKeyCode.ESCAPE, Guest_HomeBtnClick);
-
-            onlineConfig = DataCache.Instance.OnlineConfig;
-            localConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn());
-            // The wallpaper is fetched (and downloaded if not yet local) only when a custom
-            // wallpaper is configured and the default is not in use.
-            if (onlineConfig.TableBackgroupCardCustomColor != null && !onlineConfig.TableBackgroupCardCustomColor.IsUseDefaultWallpaper
-                  && !onlineConfig.TableBackgroupCardCustomColor.Wallpaper.IsNullOrWhiteSpace())
-            {
-                bgImageBase64 = await ImageUtil.GetLocalImgForBase64AndAutoDown(onlineConfig.TableBackgroupCardCustomColor.Wallpaper);
-            }
-
-            // Hiding wins over the show mode; mode 0 means detail, any other value means preview.
-            showTablePageDetailStatus = localConfig.HideTablePageDetailStatus ? TablePageDetailStatus.Hidden
-                : (localConfig.TablePageDetailShowMode == 0 ? TablePageDetailStatus.DetailMode : TablePageDetailStatus.PreviewMode);
-
-            // Table ordering must be enabled either alone or together with the other home mode;
-            // otherwise the page sends the user back to the navigation menu.
-            if (onlineConfig.OrderingMode != PosHomeType.RestaurantTable && onlineConfig.OrderingMode != PosHomeType.Both)
-            {
-                await AlertDialog.ShowErrorMessage("没有开启正餐点餐");
-                NavigateToPage("navigation-menu");
-                return;
-            }
-            // The table page always runs in mode 1; the save is not awaited so opening the page is
-            // not held up by persisting the setting.
-            if (localConfig.RunMode != 1)
-            {
-                localConfig.RunMode = 1;
-                _ = new PosConfigService().SavePosConfigAsync(WindowsHelper.GetDeviceSn(), localConfig, nameof(localConfig.RunMode));
-            }
-            tableCardInfo = LocalData.StandardTableCardInfo;
-            await SetQuicklyFuncItem();
-            // A deep copy, so hiding floors below leaves the shared cache untouched.
-            allAreas = DataCache.Instance.Floors.DeepCloneByEmit();
-            // Floors are hidden only when the option is on and at least one id is listed.
-            if (localConfig.IsHidePartFloor && !localConfig.HideFloorIds.IsNullOrEmpty())
-            {
-                allAreas = allAreas.Where(x => !localConfig.HideFloorIds.Contains(x.Id)).ToList();
-            }
-
-            tableStatusCountMaps = Enum.GetValues<DiningTableStatusType>()
-                                        .ToDictionary(k => k, v => 0);
-
-            //获取桌码配置的
-            Dictionary<DiningTableStatusType, int> validTypes = localConfig.TableFilterCustomizeRow!.DragDropItems
-                                                        .Where(x => x.IsShow)
-                                                        .OrderBy(x => x.SortIndex)
-                                                        .ToDictionary(k => (DiningTableStatusType)k.Id,
-                                   v => 0);
-            // Keeps only statuses that the customized filter row marks as shown and that exist in
-            // the enum, in SortIndex order; every counter starts at zero and is filled when table
-            // data arrives.
-            tableStatusCountMaps = validTypes.Keys.Where(x => tableStatusCountMaps.ContainsKey(x))
-                                         .ToDictionary(
-                                             key => key,
-                                             key => tableStatusCountMaps[key]
-                                         );
-
-            // Subscribes before the manual refresh and query so the change they raise reaches
-            // GetTableData.
-            TableOrderDataManager.DataChanged += TableOrderDataManager_DataChanged;
-            TableOrderDataManager.OnManualDataChanged();
-            await TableOrderDataManager.ManaulQuery();
-            await PopupOrderSheetRemind();
-            // When a shift still needs opening, the open-shift dialog is shown automatically.
-            bool isNeedOpenHandover = await HandoverService.IsNeedOpenHandoverAsync();
-            if (isNeedOpenHandover)//自动弹窗开班
-            {
-                var dialogOption = new DialogCompOption
-                {
-                    Title = "开班",
-                    IsKeyboard = false,
-                    Size = Size.Medium,
-                    ComponentParamters = new Dictionary<string, object>()
-                    {
-                    }
-                };
-
-                await AlertDialog.ShowDialog<OpenHandoverDialog, DialogResult>(dialogOption);
-            }
-        }
-        catch (Exception ex)
-        {
-            LogUtil.Error("加载桌台界面异常！", ex);
-        }
-    }
     /// <summary>
     /// Event handler for table data changes, so it is async void and must catch everything itself;
     /// an escaped exception would not reach any caller.
@@ -176,7 +84,6 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
             }
         }
     }
-    private LongPressTableEvent leftMenuTable;
     private async Task TableMenuForLongPress(Point point, TableOrderVModel table)
     {
         leftMenuTable = new LongPressTableEvent

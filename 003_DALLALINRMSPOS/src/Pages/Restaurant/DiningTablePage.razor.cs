@@ -312,12 +312,6 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             }
         }
 
-        private Task CloseTableDetail()
-        {
-            showOrderDetail = false;
-            return Task.CompletedTask;
-        }
-
         #endregion
 
 

@@ -181,13 +181,6 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             await RefreshDishSaleOutCacheData();
         }
 
-        private bool IsCurrentOrder(EventsManager.MsgEventArgs e)
-        {
-            var data = e.Data.ToString().DeserializeObject<OrderMsgVO>();
-            // Matches against the shown consolidated order id, so events for other orders are
-            // ignored.
-            return data.DiningOrder.DiningOrderId == groupInfo.ShowConOrderId;
-        }
         async void OnOrderDishPrinted(object sender, EventsManager.MsgEventArgs e)
         {
         }

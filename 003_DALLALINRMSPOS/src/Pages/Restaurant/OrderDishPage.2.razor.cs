@@ -24,7 +24,7 @@ using DALLALIN.RMS.Models.ViewModels.Table;
 using DALLALIN.RMS.Models.ViewModels.Waiter;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Cores.Models.WxLargeScreen;
 using DALLALIN.RMS.POS.Cores.Printers;

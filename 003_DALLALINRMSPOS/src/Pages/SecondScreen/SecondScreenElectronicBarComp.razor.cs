@@ -8,7 +8,7 @@ using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using Timer = System.Threading.Timer;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen

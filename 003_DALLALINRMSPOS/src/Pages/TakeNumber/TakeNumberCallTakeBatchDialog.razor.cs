@@ -9,7 +9,7 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.Models.ParamModel.TakeNumber;
 using DALLALIN.RMS.Models.ViewModels.TakeNumber;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Models.Take;
 
 namespace DALLALIN.RMS.POS.Pages.TakeNumber

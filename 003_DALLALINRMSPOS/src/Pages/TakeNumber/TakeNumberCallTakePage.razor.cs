@@ -13,7 +13,7 @@ using DALLALIN.RMS.Models.ViewModels.TakeNumber;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Components.GeneralPager;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.POS.Pages.TakeNumber;
 using SqlSugar;

@@ -80,23 +80,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     #region 价格和折扣
 
     /// <summary>
-    /// 校验退菜特殊权限
-    /// </summary>
-    /// <param name="consumptionId"></param>
-    /// <param name="allItems"></param>
-    /// <param name="returnItems"></param>
-    /// <param name="authUser"></param>
-    /// <returns></returns>
-    private async Task ReturnOrderItemsAsync(long consumptionId, List<OrderItemData> allItems, Dictionary<long, decimal> returnItems, LoginInfo authUser)
-    {
-        // When no authorizing user is passed in, the one from the current authorization context is
-        // used.
-        if (authUser is null) authUser = GetAuthorizedLoginInfo();
-        var result = await ConsumptionService.CheckReturnItemsSpecialPermission(consumptionId, allItems, returnItems, authUser);
-        ThrowIfAuthorizationFailed(result);
-    }
-
-    /// <summary>
     /// 整单手动折扣（改扣率或减免金额）
     /// </summary>
     /// <param name="service"></param>
@@ -270,20 +253,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     #endregion
 
     #region 其他
-
-    /// <summary>
-    /// 清台
-    /// </summary>
-    /// <param name="request"></param>
-    /// <returns></returns>
-    /// <exception cref="MessageException"></exception>
-    public async Task ClearTable(ClearTableRequest request)
-    {
-        var service = await GetDefaultConsumptionServiceAsync();
-        var operatorId = ServiceContext.Current.User?.StaffId ?? 0;
-        var operatorName = ServiceContext.Current.User?.DisplayName ?? "";
-        await service.ClearTable(operatorId, operatorName);
-    }
 
     #endregion
 }

@@ -27,16 +27,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     #region 会员相关
 
     /// <summary>
-    /// 获取会员卡详情
-    /// </summary>
-    /// <param name="cardId"></param>
-    /// <returns></returns>
-    public async Task<CardDetailVModel> GetMemberCardById(long cardId)
-    {
-        return await new MemberApi().GetMemberCardById(cardId);
-    }
-
-    /// <summary>
     /// 获得会员优惠券列表
     /// </summary>
     /// <param name="memberId"></param>
@@ -172,15 +162,6 @@ public partial class MPosService : BaseWebApiServiceFacade
         // A null request is replaced with a default query object, so the member API always
         // receives a non-null parameter.
         return await memberApi.GetMemberGiftCards(requestData ?? new DALLALIN.RMS.Models.ParamModel.Member.QueryMemberGiftCardListParamModel());
-    }
-
-    /// <summary>
-    /// 获取会员标签列表
-    /// </summary>
-    /// <returns></returns>
-    public async Task<List<DropDownResponseVModel>?> GetMemberTags()
-    {
-        return await new MemberApi().GetMemberTags();
     }
 
     #endregion

@@ -166,20 +166,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     }
 
     /// <summary>
-    /// 指定/取消会员券
-    /// </summary>
-    public async Task<PushMemberCouponResponse> PushMemberCoupon(MPosPushCouponRequest request)
-    {
-        var param = new PushMemberCouponParamModel
-        {
-            ConsumptionId = request.ConsumptionId,
-            PushCouponIds = request.PushCouponIds
-        };
-        var response = await Client().PostAsync<PushMemberCouponResponse, PushMemberCouponParamModel>($"/api/consumption/pushMembercoupon", param);
-        return response;
-    }
-
-    /// <summary>
     /// 再次打印
     /// </summary>
     public async Task PrintOrderMenuAgainAsync(long id)

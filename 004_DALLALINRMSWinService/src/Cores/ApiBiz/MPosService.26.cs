@@ -187,41 +187,5 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             };
         }
 
-        public async Task<MPosReturnOrderResult> ReturnOrder(MPosReturnOrderRequest request)
-        {
-
-            if (request == null || request.ConsumptionId <= 0)
-                throw new MessageException("参数错误");
-
-            // The permission check runs before the order is loaded, so a caller without the return
-            // right fails without touching the order.
-            var auth = CheckRole(PosOperateType.退单);
-
-            var service = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
-            var consumption = service.OrderLogic.Consumption;
-            // Only orders in the checked-out state can be returned; any other status is refused
-            // with a message.
-            if (consumption.ConsumptionStatus != DiningOrderStatus.已结账)
-                throw new MessageException($"订单状态非结账状态，无法操作");
-
-            // Operator fields come from the current user and fall back to 0 and empty when there
-            // is no user; the authorising staff come from the permission check and may differ from
-            // the operator.
-            var reason = new ReturnOrderParamVModel
-            {
-                ConsumptionId = request.ConsumptionId,
-                ReasonId = request.ReasonId,
-                ReasonName = request.ReasonName,
-                PrintKitBill = request.PrintKitBill,
-                OperatorId = ServiceContext.Current.User?.StaffId ?? 0,
-                OperatorName = ServiceContext.Current.User?.DisplayName ?? string.Empty,
-                AuthId = auth.StaffId,
-                AuthName = BuildStaffLabel(auth)
-            };
-
-            await ConsumptionService.ReturnOrder(reason);
-
-            return new MPosReturnOrderResult { Success = true };
-        }
     }
 }

@@ -149,14 +149,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return result;
         }
 
-        /// <summary>
-        /// No permission check is made here; the tag ids go straight to MemberApi.
-        /// </summary>
-        public async Task SaveMemberTags(long memberId, List<long> tagIds)
-        {
-            await new MemberApi().SaveMemberTags(memberId, tagIds);
-        }
-
         public async Task SavePreOrderMenuInfo(PosPreorderMenuInfo model)
         {
             // An Id of 0 means a new menu and needs the create right. Existing menus need the
@@ -187,48 +179,5 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
 
-        /// <summary>
-        /// 保存沽清
-        /// </summary>
-        /// <param name="request"></param>
-        /// <returns></returns>
-        /// <exception cref="MessageException"></exception>
-        public async Task SaveSaleout(SaveSaleoutRequest request)
-        {
-            //参数判断
-            if (request?.SaleOutModel == null)
-            {
-                throw new MessageException("沽清参数错误");
-            }
-            CheckRole(Role.PosOperateType.Mpos沽清, "");
-            //保存沽清数据
-            var saleOutService = new SaleoutService();
-
-            await saleOutService.SaveSaleout(request.SaleOutModel, request.TimespanConfigList, request.IsAllSaleout);
-            // Counted only after the save returns without throwing, so the upload worker sees one
-            // more pending note.
-            NoteUploadWorker.IncrementNeedUploadNotes();
-        }
-
-        /// <summary>
-        /// 批量保存沽清
-        /// </summary>
-        /// <param name="request"></param>
-        /// <returns></returns>
-        /// <exception cref="MessageException"></exception>
-        public async Task SaveSaleouts(SaveSaleoutsRequest request)
-        {
-            //参数判断
-            if (request == null || request.SaleOutModel == null 
-                                || request.Dishes.IsNullOrEmpty())
-            {
-                throw new MessageException("批量沽清参数错误");
-            }
-            CheckRole(Role.PosOperateType.Mpos沽清, "");
-            //保存沽清数据
-            var saleOutService = new SaleoutService();
-            await saleOutService.SaveSaleouts(request.Dishes, request.SaleOutModel, request.TimespanConfigList, request.IsAllSaleout);
-            NoteUploadWorker.IncrementNeedUploadNotes();
-        }
     }
 }

@@ -198,8 +198,4 @@ public partial class MPosService : BaseWebApiServiceFacade
         };
     }
 
-    public async Task<MemberResponse> SearchMemberByMobile(string mobile)
-    {
-        return await new MemberApi().SearchMemberByMobile(mobile);
-    }
 }

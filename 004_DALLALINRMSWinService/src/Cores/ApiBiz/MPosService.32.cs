@@ -140,43 +140,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
-        /// 快餐挂起订单 内含绑定逻辑
-        /// </summary>
-        public async Task<SnackHangOrderResponse> SnackHangOrder(SnackHangOrderRequest request)
-        {
-            // 验证前置
-            CheckRole(PosOperateType.挂起订单);
-
-            var (clientId, deviceId) = GetClientAndDeviceIds();
-            // Passing false here, unlike the cart endpoints, makes a missing order an error to
-            // report. There is then nothing to hang.
-            var consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, false);
-            if (consumption?.OrderLogic == null)
-                throw new MessageException("当前没有可挂起的快餐单");
-
-            if (!request.CartContent.IsNullOrWhiteSpace())
-            {
-                var cartData = JsonConvert.DeserializeObject<List<OrderItemData>>(request.CartContent);
-                if (!cartData.IsNullOrEmpty())
-                {
-                    // Unlike the add endpoint, items held with the order are added without packing
-                    // boxes or child ordering. Combine rules also keep their default.
-                    await consumption.AddToShopCart(cartData);
-                }
-            }
-
-            await consumption.SnackHangOrder(clientId, deviceId);
-            // Reload the settle after hanging. Passing true lets the call return the terminal's
-            // next snack order, which becomes the response's current order.
-            consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, true);
-
-            return new SnackHangOrderResponse
-            {
-                CurrentOrder = BuildOrderLogicResult(consumption),
-            };
-        }
-
-        /// <summary>
         /// 快餐设置外带和堂食
         /// </summary>
         /// <returns></returns>
@@ -223,33 +186,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return BuildOrderLogicResult(consumption);
         }
 
-        /// <summary>
-        /// 获取执行退款流程所需参数
-        /// </summary>
-        /// <param name="request"></param>
-        /// <returns></returns>
-        public async Task SnackRefundPrepareAmount(MPosSnackRefundPrepareAmountRequest request)
-        {
-            if (request == null || request.ConsumptionId <= 0)
-                throw new MessageException("参数错误");
-
-            // Zero and negative amounts are rejected before the permission check, so bad input
-            // fails first.
-            if (request.RefundAmount <= 0)
-                throw new MessageException("退款金额必须大于0");
-
-            CheckRole(PosOperateType.退款);
-
-            var param = new SnackRefundPrepareAmountParam
-            {
-                ConsumptionId = request.ConsumptionId,
-                RefundAmount = request.RefundAmount,
-                RefundPayMaps = request.RefundPayMaps,
-                OperatorId = ServiceContext.Current.User?.StaffId ?? 0,
-                OperatorName = ServiceContext.Current.User?.DisplayName ?? "",
-            };
-            await ConsumptionService.SnackRefundPrepareAmount(param);
-        }
         #endregion
     }
 }

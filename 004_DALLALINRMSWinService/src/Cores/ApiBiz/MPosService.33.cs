@@ -224,28 +224,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return snackHangOrderOperationResponse;
         }
 
-        public async Task<ThirdCouponPrepareResponseModel> ThirdGroupCouponPrepare(ThirdGroupCouponPrepareRequest request)
-        {
-            if (request == null || request.CouponCode.IsNullOrWhiteSpace())
-            {
-                throw new MessageException("请输入券码");
-            }
-            // Spaces are stripped so that codes typed or scanned in groups match the platform's
-            // code.
-            string couponCode = request.CouponCode.Replace(" ", "");
-            // RMSThird in the request means no platform was chosen, so the platform is detected
-            // from the coupon code itself.
-            ThirdPlatformType platformType = request.ThirdPlatformType != ThirdPlatformType.RMSThird ? request.ThirdPlatformType : DetectThirdPlatformType(couponCode);
-            ThirdCouponPrepareRequestModel prepareRequestModel = new ThirdCouponPrepareRequestModel()
-            {
-                CouponCode = couponCode,
-                ThirdPlatformType = platformType,
-            };
-            BusinessThirdCouponApi api = new BusinessThirdCouponApi();
-            ThirdCouponPrepareResponseModel info = await api.CouponPrepare(prepareRequestModel);
-            return info;
-        }
-
         public async Task<OrderLogicResult> ThirdGroupCouponPay(ThirdGroupCouponVerifyRequest request)
         {
             if (request == null || request.ConsumptionId <= 0 || request.CouponCode.IsNullOrWhiteSpace())

@@ -38,19 +38,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
     {
         #region 备货堂食菜-部分上菜
 
-        /// <summary>
-        /// 更新出餐流水单堂食菜部分上菜标记
-        /// </summary>
-        /// <param name="request"></param>
-        public async Task UpdateHasCheckMustDishStatus(UpdateHasCheckMustDishStatusRequest request)
-        {
-            // The consumption service is resolved from the order context type, so the same id can
-            // map to different order sources.
-            var consumptionSvr =
-                await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
-            await consumptionSvr.UpdateHasCheckMustDishStatus();
-        }
-
         #endregion
 
         #region 修改剩余数量

@@ -188,67 +188,7 @@ public partial class MPosService : BaseWebApiServiceFacade
     #endregion
 
     #region 暂存单
-    /// <summary>
-    /// 创建消费押金
-    /// </summary>
-    public async Task<OrderLogicResult> CreateConsumptionDeposit(MPosCreateConsumptionDepositRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.CreateConsumptionDeposit(request);
-    }
 
-    /// <summary>
-    /// 变更订单附属信息（包含口味做法，自动调整价格）
-    /// </summary>
-    public async Task<OrderLogicResult> ChangeOrderInfo(ChangeOrderInfoRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.ChangeOrderInfo(request);
-    }
-
-    /// <summary>
-    /// 变更提成员工
-    /// </summary>
-    public async Task<OrderLogicResult> ChangeCommissionStaff(ChangeCommissionStaffRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.ChangeCommissionStaff(request);
-    }
-    /// <summary>
-    /// 获取暂存单菜品标记的必点菜
-    /// </summary>
-    public async Task<GetSaveOrderMustItemsResult> GetSaveOrderMustItems(GetSaveOrderMustItemsRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.GetSaveOrderMustItems(request);
-    }
-    /// <summary>
-    /// 菜品展开规则调价
-    /// </summary>
-    public async Task<OrderLogicResult> AutoChangeOriginalItemPrice(AutoChangeOriginalItemPriceRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.AutoChangeOriginalItemPrice(request);
-    }
-    /// <summary>
-    ///  设置单点数量（批量点菜）
-    /// </summary>
-    public async Task<OrderLogicResult> SetGroupSaveOrderDishRange(SetGroupSaveOrderDishRangeRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.SetGroupSaveOrderDishRange(request);
-    }
-    /// <summary>
-    /// 暂存单下单
-    /// </summary>
-    public async Task<SubmitOrderResult> SubmitOrder(SubmitOrderRequest request)
-    {
-        // Submission is forwarded unchanged. Any multi-device or meal-time permission checks are
-        // not applied by this wrapper.
-        return await ApiServiceFacade.MPosAppApiService.SubmitOrder(request);
-    }
-
-    /// <summary>
-    /// 辅助单下单
-    /// </summary>
-    public async Task<SaveSnackOrderResult> SaveSnackOrder(SaveSnackOrderRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.SaveSnackOrder(request);
-    }
     #endregion
 
     /// <summary>
@@ -333,23 +273,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     }
 
     /// <summary>
-    /// 获取会员开卡关联数据
-    /// </summary>
-    public async Task<MemberCreateInitDataResult> GetMemberCreateInitData()
-    {
-        return await ApiServiceFacade.MPosAppApiService.GetMemberCreateInitData();
-    }
-
-    /// <summary>
-    /// 获取会员卡资料
-    /// </summary>
-    public async Task<MPosMemberEditInitDataResult> GetMemberEditInitData(long cardId)
-    {
-
-        return await ApiServiceFacade.MPosAppApiService.GetMemberEditInitData(cardId);
-    }
-    
-    /// <summary>
     /// 根据手机号查询会员
     /// </summary>
     public async Task<MemberResponse> SearchMemberByMobile(string mobile)
@@ -371,14 +294,6 @@ public partial class MPosService : BaseWebApiServiceFacade
     public async Task<List<StoredValueActivityResponse>> GetStoredValueActivityList(long cardLevelId, long cardTypeId)
     {
         return await ApiServiceFacade.MPosAppApiService.GetStoredValueActivityList(cardLevelId, cardTypeId);
-    }
-
-    /// <summary>
-    /// 会员充值
-    /// </summary>
-    public async Task<MemberCardRechargeResponse> MemberRecharge(MPosMemberRechargeRequest request)
-    {
-        return await ApiServiceFacade.MPosAppApiService.MemberRecharge(request);
     }
 
     /// <summary>
@@ -414,14 +329,6 @@ public partial class MPosService : BaseWebApiServiceFacade
         return await ApiServiceFacade.MPosAppApiService.GetCouponTemplates(name, couponType);
     }
     
-    /// <summary>
-    /// 获取会员已领取的优惠券列表
-    /// </summary>
-    public async Task<MPosMemberCouponListResult> GetMemberCouponList(long memberId)
-    {
-        return await ApiServiceFacade.MPosAppApiService.GetMemberCouponList(memberId);
-    }
-
     /// <summary>
     /// A coupon is usable at an org only if its template is in the cached template records and has
     /// a scope config. The org must also pass the scope rules and the coupon must not be expired.

@@ -27,50 +27,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 {
     public partial class MPosService : BaseWebApiServiceFacade
     {
-        /// <summary>
-        /// Rejects an empty cart payload. Null or empty deserialized content is not an error: the
-        /// order logic is returned unchanged with an empty message.
-        /// </summary>
-        private async Task<AddToShopCartResult> AddToShopCart(AddToShopCartRequest request)
-        {
-            ConsumptionService consumptionService = null;
-            string cachedText = string.Empty;
-            if (request.CartContent.IsNullOrWhiteSpace())
-            {
-                throw new MessageException("参数错误");
-            }
-            List<OrderItemData> items = JsonConvert.DeserializeObject<List<OrderItemData>>(request.CartContent);
-            consumptionService = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
-            cachedText = string.Empty;
-            if (!items.IsNullOrEmpty())
-            {
-                bool isSnack = request.OrderContextType == MPosOrderContextType.Snack;
-                BuildTableOrderVersionMap(items);
-                // Items with ItemType 55 are sorted ahead of all others, because the descending
-                // key is 1 for them and 0 for the rest. OrderBy is stable, so the relative order
-                // inside each group stays as the request sent it.
-                List<OrderItemData> addedItems = await consumptionService.AddToShopCart((from m in items
-                                                                   orderby ((m.ItemType == 55) ? 1 : 0) descending
-                                                                   select m).ToList(), false);
-                cachedText = await CheckAddedItemsAsync(consumptionService, addedItems);
-                if (isSnack)
-                {
-                    return new AddToShopCartResult
-                    {
-                        OrderLogic = BuildOrderLogicResult(consumptionService),
-                        Msg = cachedText
-                    };
-                }
-                // Pending changes are flushed only for non-snack orders. Snack orders return above
-                // without a flush, and this path is also reached when the cart is empty.
-                await FlushPending();
-            }
-            return new AddToShopCartResult
-            {
-                OrderLogic = BuildOrderLogicResult(consumptionService),
-                Msg = cachedText
-            };
-        }
 
         /// <summary>
         /// Applies gifting to the newly added items whose gift reason id is above zero. It returns

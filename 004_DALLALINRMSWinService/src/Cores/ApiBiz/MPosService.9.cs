@@ -195,26 +195,6 @@ public partial class MPosService : BaseWebApiServiceFacade
 
     #region 挂单相关方法
 
-    /// <summary>
-    /// 获取小吃外卖挂单列表
-    /// </summary>
-    /// <returns></returns>
-    public async Task<SnackHangOrderListResponse> GetSnackHangOrders()
-    {
-        var orderBusiness = new OrderBusiness();
-        // The list is read without awaiting, while the count is awaited separately, so the two
-        // come from separate reads.
-        var hangOrders = orderBusiness.GetSnackHangOrders();
-
-        var response = new SnackHangOrderListResponse
-        {
-            HangOrderCount = await orderBusiness.GetSnackHangOrderCount(),
-            Items = hangOrders.Select(ToSnackHangOrderItem).ToList()
-        };
-
-        return response;
-    }
-
     #endregion
     #region 会员相关方法
 

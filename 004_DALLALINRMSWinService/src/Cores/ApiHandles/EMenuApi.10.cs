@@ -14,12 +14,14 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Order;
 using DALLALIN.RMS.WinService.Base.Model;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
     public partial class EMenuApi : BaseApi
     {
 
+        [Api("DALLALIN.EMenu.Test")]
         public async Task<IActionResult> ReturnOk()
         {
             // Task.FromResult wraps an already finished result, so this endpoint does no work and
@@ -27,6 +29,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return await Task.FromResult<IActionResult>(this.Success("ok"));
         }
 
+        [Api("DALLALIN.EMenu.VerifyPower")]
         public async Task<IActionResult> VerifyPower(PosOperateType operateType)
         {
             // Runs synchronously although the method is async, so the async signature only matches
@@ -36,6 +39,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return this.Success("ok" , flag);
         }
 
+        [Api("DALLALIN.EMenu.VerifyCardPwd")]
         public async Task<IActionResult> VerifyCardPwd([FromBody] VerifyCardPwdRequest requestData)
         {
             // The service is resolved per call from the current Request, so each endpoint works
@@ -49,6 +53,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 移交储值卡
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.TransferDeposit")]
         public async Task<IActionResult> TransferDeposit([FromBody] DepositOrderTransferParamModel requestData)
         {
             var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).TransferDeposit(requestData);
@@ -58,6 +63,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 更新是否要勾选必点菜
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.UpdateHasCheckMustDishStatus")]
         public async Task<IActionResult> UpdateHasCheckMustDishStatus([FromBody] UpdateHasCheckMustDishStatusRequest requestData)
         {
             await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).UpdateHasCheckMustDishStatus(requestData);
@@ -70,6 +76,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ValidMemberVerifyCode")]
         public async Task<IActionResult> ValidMemberVerifyCode([FromBody] ValidMemberVerifyCodeRequest requestData)
         {
             var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ValidMemberVerifyCode(requestData);
@@ -80,6 +87,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.UpdateMember")]
         public async Task<IActionResult> UpdateMember([FromBody] MPosMemberEditRequest request)
         {
             var card = await EMenuService.Instance(Request).UpdateMember(request);
@@ -89,6 +97,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 更新套餐售罄数量
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.UpdateSaleoutLeftNum")]
         public async Task<IActionResult> UpdateSaleoutLeftNum(CompressedDataRequest compressed)
         {
             // The body arrives Zstd-compressed inside CompressedDataRequest.data, so it must be
@@ -105,6 +114,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 使用优惠券
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.UseCoupons")]
         public async Task<IActionResult> UseCoupons([FromBody] MPosUseCouponsRequest requestData)
         {
             // Coupon use returns no data, so the client has to query again to see the updated
@@ -116,6 +126,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 使用储值
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.UseDeposit")]
         public async Task<IActionResult> UseDeposit([FromBody] MPosUseDepositRequest requestData)
         {
             var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).UseDeposit(requestData);
@@ -125,6 +136,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 第三方验证KEY
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ThirdGroupCouponPrepare")]
         public async Task<IActionResult> ThirdGroupCouponPrepare([FromBody] ThirdGroupCouponPrepareRequest requestData)
         {
             var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ThirdGroupCouponPrepare(requestData);
@@ -134,6 +146,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 第三方核销
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ThirdGroupCouponVerify")]
         public async Task<IActionResult> ThirdGroupCouponVerify(ThirdGroupCouponVerifyRequest requestData)
         {
             // Unlike the prepare step, this parameter has no [FromBody], so ASP.NET Core binds it
@@ -146,6 +159,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ToggleTestOrder")]
         public async Task<IActionResult> ToggleTestOrder([FromBody] MPosToggleTestRequest requestData)
         {
             // The service's result is returned as is, so the caller can read the order's state

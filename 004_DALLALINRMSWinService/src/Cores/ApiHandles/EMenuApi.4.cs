@@ -9,6 +9,7 @@ using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.Menu;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -17,22 +18,11 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
     /// </summary>
     public partial class EMenuApi : BaseApi
     {
-        /// <summary>
-        /// 修改购物车菜品数量
-        /// </summary>
-        public async Task<IActionResult> ChangeShopCartItemNum(ChangeShopCartItemNumRequest requestData)
-        {
-            // The service is obtained from the current Request on every call, so it works against
-            // this request's context and this handler keeps no state between calls.
-            var data = await EMenuService.Instance(Request).ChangeShopCartItemNum(requestData);
-            // The handler does no validation or mapping of its own, and whatever the service
-            // returns, including null, is handed to Success unchanged.
-            return Success("ok", data);
-        }
 
         /// <summary>
         /// 检测会员码支付
         /// </summary>
+        [Api("DALLALIN.EMenu.CheckMemberCardPay")]
         public async Task<IActionResult> CheckMemberCardPay(MPosCheckMemberCardPayRequest requestData)
         {
             var data = await EMenuService.Instance(Request).CheckMemberCardPay(requestData);
@@ -42,6 +32,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 检测员工上次登录
         /// </summary>
+        [Api("DALLALIN.EMenu.CheckUserLastLogin")]
         public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
         {
             var data = await EMenuService.Instance(Request).CheckUserLastLogin(requestData);
@@ -51,6 +42,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 结账
         /// </summary>
+        [Api("DALLALIN.EMenu.Checkout")]
         public async Task<IActionResult> Checkout(MPosCheckoutRequest requestData)
         {
             // Checkout is only awaited once, so a failure inside the service propagates out of
@@ -62,6 +54,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 清台
         /// </summary>
+        [Api("DALLALIN.EMenu.ClearTable")]
         public async Task<IActionResult> ClearTable(ClearTableRequest requestData)
         {
             // Clearing a table yields no result object, so only the "ok" message is returned,
@@ -73,6 +66,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 消费码扫码支付
         /// </summary>
+        [Api("DALLALIN.EMenu.ConsumptionScanPay")]
         public async Task<IActionResult> ConsumptionScanPay(ConsumptionScanPayRequest requestData)
         {
             var data = await EMenuService.Instance(Request).ConsumptionScanPay(requestData);
@@ -82,6 +76,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 查询消费码扫码支付
         /// </summary>
+        [Api("DALLALIN.EMenu.ConsumptionScanPayQuery")]
         public async Task<IActionResult> ConsumptionScanPayQuery(ConsumptionScanPayQueryRequest requestData)
         {
             var data = await EMenuService.Instance(Request).ConsumptionScanPayQuery(requestData);
@@ -91,6 +86,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 创建消费订单并使用保证金支付
         /// </summary>
+        [Api("DALLALIN.EMenu.CreateConsumptionDeposit")]
         public async Task<IActionResult> CreateConsumptionDeposit(MPosCreateConsumptionDepositRequest requestData)
         {
             // The order creation and the deposit payment both happen in this single service call,
@@ -102,6 +98,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 创建保证金订单
         /// </summary>
+        [Api("DALLALIN.EMenu.CreateDeposit")]
         public async Task<IActionResult> CreateDeposit(DepositOrderCreateModel requestData)
         {
             var data = await EMenuService.Instance(Request).CreateDeposit(requestData);
@@ -111,6 +108,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 删除预结菜
         /// </summary>
+        [Api("DALLALIN.EMenu.DeletePreOrderMenu")]
         public async Task<IActionResult> DeletePreOrderMenu(long id)
         {
             // The id arrives as a bare long with no range check here, so zero or negative values
@@ -122,6 +120,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 通过退押金订单转餐单
         /// </summary>
+        [Api("DALLALIN.EMenu.DepositChangeConsumption")]
         public async Task<IActionResult> DepositChangeConsumption(MPosDepositChangeConsumptionRequest requestData)
         {
             var data = await EMenuService.Instance(Request).DepositChangeConsumption(requestData);
@@ -131,6 +130,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 退押金订单全额退
         /// </summary>
+        [Api("DALLALIN.EMenu.DepositFullRefund")]
         public async Task<IActionResult> DepositFullRefund(MPosDepositFullRefundRequest requestData)
         {
             var data = await EMenuService.Instance(Request).DepositFullRefund(requestData);
@@ -140,6 +140,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 创建订单并使用押金支付
         /// </summary>
+        [Api("DALLALIN.EMenu.DepositPayWithCreate")]
         public async Task<IActionResult> DepositPayWithCreate(MPosDepositPayWithCreateRequest requestData)
         {
             // Creation and payment likewise run in one service call, and only its combined result

@@ -7,11 +7,13 @@ using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
     public partial class EMenuApi : BaseApi
     {
+        [Api("DALLALIN.EMenu.DepositRefund")]
         [HttpPost]
         public async Task<IActionResult> DepositRefund(MPosDepositRefundRequest requestData)
         {
@@ -23,6 +25,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             // callers get one response shape whatever the data type is.
             return Success("ok", result);
         }
+        [Api("DALLALIN.EMenu.DishOperation")]
         [HttpPost]
         public async Task<IActionResult> DishOperation([FromBody] DishOperationRequest requestData)
         {
@@ -30,6 +33,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", model);
         }
 
+        [Api("DALLALIN.EMenu.FindTableOrderList")]
         [HttpPost]
         public async Task<IActionResult> FindTableOrderList(FindTableOrderListRequest requestData)
         {
@@ -40,6 +44,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// This is a GET with no parameters, so the full package list is returned and no filtering
         /// happens here.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetAllCouponPackages")]
         [HttpGet]
         /// <summary>
         /// 获取所有卡包列表
@@ -51,6 +56,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", model);
         }
 
+        [Api("DALLALIN.EMenu.GetCanUseBalanceForConsume")]
         [HttpPost]
         public async Task<IActionResult> GetCanUseBalanceForConsume(MPosCanUseBalanceRequest requestData)
         {
@@ -62,6 +68,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// Because this is a GET, the properties of the request model are read from the query
         /// string. Only Name and CouponType are passed on.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetCouponTemplates")]
         [HttpGet]
         /// <summary>
         /// 获取卡券模板列表
@@ -78,6 +85,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="packageId">卡包ID</param>
         /// <returns>卡券模板列表</returns>
+        [Api("DALLALIN.EMenu.GetCouponTemplatesByPackageId")]
         [HttpGet]
         public async Task<IActionResult> GetCouponTemplatesByPackageId(long packageId)
         {
@@ -85,6 +93,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", model);
         }
 
+        [Api("DALLALIN.EMenu.GetCreditCustomerList")]
         [HttpPost]
         public async Task<IActionResult> GetCreditCustomerList(GetCreditCustomerListRequest requestData)
         {
@@ -96,6 +105,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// The id comes from the query or route as a long. A missing value binds to 0, and the
         /// service decides what that returns.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetDepositOrderDetail")]
         [HttpGet]
         public async Task<IActionResult> GetDepositOrderDetail(long id)
         {
@@ -103,6 +113,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", order);
         }
 
+        [Api("DALLALIN.EMenu.GetDepositOrderList")]
         [HttpPost]
         /// <summary>
         /// 获取订金单列表
@@ -120,6 +131,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="cardId">卡片ID</param>
         /// <returns>卡片详情视图模型</returns>
+        [Api("DALLALIN.EMenu.GetMemberCardById")]
         [HttpGet]
         public async Task<IActionResult> GetMemberCardById(long cardId)
         {
@@ -127,6 +139,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", model);
         }
 
+        [Api("DALLALIN.EMenu.GetMemberCouponList")]
         [HttpGet]
         public async Task<IActionResult> GetMemberCouponList(long memberId)
         {
@@ -138,6 +151,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// This action accepts both GET and POST. Removing either verb would break the clients that
         /// call it that way.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetMemberCreateInitData")]
         [HttpGet]
         [HttpPost]
         /// <summary>

@@ -9,27 +9,18 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Sys;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using System.Collections.Concurrent;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 using static DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
     public partial class EMenuApi : BaseApi
     {
-        /// <summary>
-        /// Every action fetches the service through Instance(this.Request), so the service sees the
-        /// current request. Each action hands its result to Success("ok", ...) unchanged, so
-        /// callers always get the same success wrapper.
-        /// </summary>
-        public async Task<IActionResult> GetMemberCreateInitData()
-        {
-            var result = await EMenuService.Instance(this.Request).GetMemberCreateInitData();
-
-            return Success("ok", result);
-        }
 
         /// <summary>
         /// cardId is passed through as is; this layer applies no range or existence check.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetMemberEditInitData")]
         public async Task<IActionResult> GetMemberEditInitData(long cardId)
         {
             var result = await EMenuService.Instance(this.Request).GetMemberEditInitData(cardId);
@@ -37,6 +28,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", result);
         }
 
+        [Api("DALLALIN.EMenu.GetMemberGiftCards")]
         public async Task<IActionResult> GetMemberGiftCards(QueryMemberGiftCardListParamModel requestData)
         {
             var result = await EMenuService.Instance(this.Request).GetMemberGiftCards(requestData);
@@ -47,6 +39,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// Takes no input and only relays what the service returns for messaging settings.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetMqttConfigInfo")]
         public async Task<IActionResult> GetMqttConfigInfo()
         {
             var result = await EMenuService.Instance(this.Request).GetMqttConfigInfo();
@@ -55,6 +48,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         // 查询订单详情
+        [Api("DALLALIN.EMenu.GetOrderDetail")]
         public async Task<IActionResult> GetOrderDetail(GetOrderDetailRequest requestData)
         {
             var result = await EMenuService.Instance(this.Request).GetOrderDetail(requestData);
@@ -63,6 +57,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         // 查询订单离散状态
+        [Api("DALLALIN.EMenu.GetOrderLogic")]
         public async Task<IActionResult> GetOrderLogic(GetOrderLogicRequest requestData)
         {
             var result = await EMenuService.Instance(this.Request).GetOrderLogic(requestData);
@@ -70,6 +65,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", result);
         }
 
+        [Api("DALLALIN.EMenu.GetPreOrderMenuById")]
         public async Task<IActionResult> GetPreOrderMenuById(long id)
         {
             var result = await EMenuService.Instance(this.Request).GetPreOrderMenuById(id);
@@ -77,6 +73,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", result);
         }
 
+        [Api("DALLALIN.EMenu.GetPrintOrderRecordList")]
         public async Task<IActionResult> GetPrintOrderRecordList(PrintOrderRecordRequest requestData)
         {
             var result = await EMenuService.Instance(this.Request).GetPrintOrderRecordList(requestData);
@@ -88,6 +85,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// The action name differs from the service method it calls (GetPrintRecordImageBase64), so
         /// searching by one name will not find the other.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetPrintRecordImageBase64")]
         public async Task<IActionResult> GetPrintOrderRecordBase64(PrintRecordImageRequest requestData)
         {
             // Any exception from the service leaves this action before Success is reached, so no
@@ -97,6 +95,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", result);
         }
 
+        [Api("DALLALIN.EMenu.GetSaleoutConfigs")]
         public async Task<IActionResult> GetSaleoutConfigs()
         {
             var result = await EMenuService.Instance(this.Request).GetSaleoutConfigs();
@@ -108,6 +107,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// requestData goes to the service without being checked here; any rules on its fields have
         /// to be kept in the service layer.
         /// </summary>
+        [Api("DALLALIN.EMenu.GetSaveOrderMustItems")]
         public async Task<IActionResult> GetSaveOrderMustItems(GetSaveOrderMustItemsRequest requestData)
         {
             var result = await EMenuService.Instance(this.Request).GetSaveOrderMustItems(requestData);
@@ -115,6 +115,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             return Success("ok", result);
         }
 
+        [Api("DALLALIN.EMenu.GetShopInfoForSwitch")]
         public async Task<IActionResult> GetShopInfoForSwitch()
         {
             var result = await EMenuService.Instance(this.Request).GetShopInfoForSwitch();

@@ -3,6 +3,7 @@ using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using System.Threading.Tasks;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -16,6 +17,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.GetShopInfoFromCloud")]
         public async Task<IActionResult> GetShopInfoFromCloud(GetShopInfoFromCloudRequest request)
         {
             // The service is obtained per call with the current Request, so each call works
@@ -33,6 +35,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.Login")]
         public async Task<IActionResult> Login(LoginRequest requestData)
         {
             // The request is handed over unchecked. A null or incomplete LoginRequest reaches the
@@ -46,6 +49,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="cardLevelId"></param>
         /// <param name="cardTypeId"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.GetStoredValueActivityList")]
         public async Task<IActionResult> GetStoredValueActivityList(long cardLevelId, long cardTypeId)
         {
             // Both ids are passed through as received. Zero or negative values are not filtered
@@ -59,6 +63,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.MemberLogin")]
         public async Task<IActionResult> MemberLogin(MemberLoginRequest requestData)
         {
             var result = await EMenuService.Instance(Request).MemberLogin(requestData);
@@ -70,6 +75,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.MemberOpenCard")]
         public async Task<IActionResult> MemberOpenCard(MposMemberOpenCardRequest request)
         {
             var result = await EMenuService.Instance(Request).MemberOpenCard(request);
@@ -81,6 +87,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.MemberRecharge")]
         public async Task<IActionResult> MposMemberRecharge(MPosMemberRechargeRequest request)
         {
             // The action name MposMemberRecharge differs from the service method MemberRecharge.
@@ -94,6 +101,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.OpenTable")]
         public async Task<IActionResult> OpenTable(AddOrderVModel requestData)
         {
             // Opening a table takes the AddOrderVModel order model, not a dedicated request type.
@@ -107,6 +115,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.OrderOperation")]
         public async Task<IActionResult> OrderOperation(OrderOperationRequest requestData)
         {
             // One entry point carries several order operations. Which one runs is decided inside
@@ -121,6 +130,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.PrepareAmount")]
         public async Task<IActionResult> PrepareAmount(PrepareAmountRequest requestData)
         {
             var result = await EMenuService.Instance(Request).PrepareAmount(requestData);
@@ -132,6 +142,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.PushCoupon")]
         public async Task<IActionResult> PushCoupon(MPosPushCouponRequest request)
         {
             var result = await EMenuService.Instance(Request).PushCoupon(request);
@@ -143,6 +154,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.QueryAndSaveCoupons")]
         public async Task<IActionResult> QueryAndSaveCoupons(MPosQueryAndSaveCouponsRequest requestData)
         {
             var result = await EMenuService.Instance(Request).QueryAndSaveCoupons(requestData);
@@ -154,6 +166,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.QueryConsumeList")]
         public async Task<IActionResult> QueryConsumeList(MPosMemberPageRequest request)
         {
             // This and QueryMemberCouponList share MPosMemberPageRequest. A change to that type

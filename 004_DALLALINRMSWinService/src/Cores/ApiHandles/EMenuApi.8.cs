@@ -4,6 +4,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -16,6 +17,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 查询订单操作日志
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.QueryOrderOperationLogs")]
         [HttpPost("order/operation/log/query")]
         public async Task<IActionResult> QueryOrderOperationLogs(OrderOperationLogRequest requestData)
         {
@@ -29,6 +31,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 查询点单中台的订单列表
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.QueryShopOrders")]
         [HttpPost("shoporder/list/fortable")]
         public async Task<IActionResult> QueryShopOrders(ShopOrderListRequest requestData)
         {
@@ -39,6 +42,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 订单重新结算
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ReSettle")]
         [HttpPost("re/settle")]
         public async Task<IActionResult> ReSettle(MPosReSettleRequest requestData)
         {
@@ -51,6 +55,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 退货获取退款金额
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.RefundPrepareAmount")]
         [HttpPost("refundprepareamount")]
         public async Task<IActionResult> RefundPrepareAmount(MPosRefundPrepareAmountRequest requestData)
         {
@@ -63,6 +68,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// MPos端退货
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ReturnOrder")]
         [HttpPost("return/order")]
         public async Task<IActionResult> ReturnOrder(MPosReturnOrderRequest requestData)
         {
@@ -75,6 +81,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// MPos端按小票类型补印
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.RepairPrintByTicketType")]
         [HttpPost("reprint/ticket")]
         public async Task<IActionResult> RepairPrintByTicketType(RepairPrintByTicketTypeRequest requestData)
         {
@@ -86,6 +93,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.RepairPrintOrderRecord")]
         [HttpPost("reprint/update")]
         public async Task<IActionResult> RepairPrintOrderRecord(RepairPrintRecordRequest requestData)
         {
@@ -99,6 +107,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.RevokePay")]
         [HttpPost("revoke/pay")]
         public async Task<IActionResult> RevokePay(MPosRevokePayRequest requestData)
         {
@@ -110,6 +119,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 获取会员流水
         /// </summary>
+        [Api("DALLALIN.EMenu.QueryScoreFlowList")]
         [HttpPost("member/score/flow")]
         public async Task<IActionResult> QueryScoreFlowList(MPosMemberFlowPageRequest request)
         {
@@ -119,6 +129,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 余额充值/充值赠送/退款/实体卡充值赠送 列表
         /// </summary>
+        [Api("DALLALIN.EMenu.QueryRechargeOrders")]
         [HttpPost("member/recharge")]
         public async Task<IActionResult> QueryRechargeOrders(MPosMemberPageRequest request)
         {
@@ -129,6 +140,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 套餐购买订单
         /// </summary>
+        [Api("DALLALIN.EMenu.QueryCouponPackageOrders")]
         [HttpPost("member/package/orders")]
         public async Task<IActionResult> QueryCouponPackageOrders(MPosMemberPageRequest request)
         {
@@ -138,6 +150,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 退还订单押金
         /// </summary>
+        [Api("DALLALIN.EMenu.RefundDepositOrder")]
         [HttpPost("deposit/refund")]
         public async Task<IActionResult> RefundDepositOrder(DepositOrderRefundParamModel requestData)
         {
@@ -149,6 +162,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 补打押金缴存小票
         /// </summary>
+        [Api("DALLALIN.EMenu.ReprintDepositReceipt")]
         [HttpGet("reprint/deposit/{id}")]
         public async Task<IActionResult> ReprintDepositReceipt(long id)
         {

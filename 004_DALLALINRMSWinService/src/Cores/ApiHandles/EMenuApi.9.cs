@@ -9,6 +9,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ResponseModel.Member;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -23,6 +24,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="compressed"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SaveSaleout")]
         public async Task<IActionResult> SaveSaleout(CompressedDataRequest compressed)
         {
             // The request body holds Zstd-compressed JSON text in data, so it must be decompressed
@@ -42,6 +44,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="compressed"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SaveSaleouts")]
         public async Task<IActionResult> SaveSaleouts(CompressedDataRequest compressed)
         {
             // This path is the same as SaveSaleout except for the request type and the service
@@ -60,6 +63,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SavePreOrderMenu")]
         public async Task<IActionResult> SavePreOrderMenu(PosPreorderMenuInfo model)
         {
             // This endpoint reads the model bound straight from the request, with no decompression
@@ -75,6 +79,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SubmitOrder")]
         public async Task<IActionResult> SubmitOrder(SubmitOrderRequest requestData)
         {
             // The message is always "ok". Whatever the service reports about the order travels
@@ -90,6 +95,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SaveTempCookingList")]
         public async Task<IActionResult> SaveTempCookingList(SaveTempCookingListRequest requestData)
         {
             // The same call serves both saving and fetching the temporary list. The result is
@@ -106,6 +112,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 同步餐厅-菜品信息
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SyncBaseData")]
         public async Task<IActionResult> SyncBaseData(BaseDataCacheSyncRequest requestData)
         {
             // One request syncs the menu list, the menu groups and the restaurant dish data
@@ -121,22 +128,12 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SettlePay")]
         public async Task<IActionResult> SettlePay(MPosSettlePayRequest requestData)
         {
             // The message is always "ok". Callers must read the payment outcome from result, not
             // from the message.
             MPosSettlePayResult result = await EMenuService.Instance(this.Request).SettlePay(requestData);
-            return Success("ok", result);
-        }
-        /// <summary>
-        /// 撤销付款
-        /// </summary>
-        /// <param name="requestData"></param>
-        /// <returns></returns>
-        public async Task<IActionResult> RevokePay(MPosRevokePayRequest requestData)
-        {
-            // As with SettlePay, the revoke outcome is carried only by result.
-            MPosRevokePayResult result = await EMenuService.Instance(this.Request).RevokePay(requestData);
             return Success("ok", result);
         }
         #endregion
@@ -147,6 +144,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="mobile"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SearchMemberByMobile")]
         public async Task<IActionResult> SearchMemberByMobile(string mobile)
         {
             // The mobile value is passed through without validation, so a null or empty number
@@ -159,6 +157,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SearchMemberCard")]
         public async Task<IActionResult> SearchMemberCard(SearchMemberCardRequest requestData)
         {
             List<CardVModel> result = await EMenuService.Instance(this.Request).SearchMemberCard(requestData);
@@ -169,6 +168,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SendMemberVerifyCode")]
         public async Task<IActionResult> SendMemberVerifyCode(SendMemberVerifyCodeRequest requestData)
         {
             SendMemberVerifyCodeResult result = await EMenuService.Instance(this.Request).SendMemberVerifyCode(requestData);
@@ -179,6 +179,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.SetHasMemberChecked")]
         public async Task<IActionResult> SetHasMemberChecked(MPosSetHasMemberCheckedRequest requestData)
         {
             // This endpoint returns no data. Success means only that the awaited call finished
@@ -191,6 +192,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.EMenu.ScanCouponPrepare")]
         public async Task<IActionResult> ScanCouponPrepare(MPosScanCouponPrepareRequest requestData)
         {
             var result = await EMenuService.Instance(this.Request).ScanCouponPrepare(requestData);

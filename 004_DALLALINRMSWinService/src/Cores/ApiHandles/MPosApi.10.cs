@@ -7,6 +7,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 #endregion
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
@@ -20,6 +21,7 @@ public partial class MPosApi:BaseApi
     /// 开台
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.OpenTable")]
     public async Task<IActionResult> OpenTable(AddOrderVModel requestData)
     {
         // A fresh MPosService is obtained from the current request on each call, so the service
@@ -34,6 +36,7 @@ public partial class MPosApi:BaseApi
     /// 准备金额
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.PrepareAmount")]
     public async Task<IActionResult> PrepareAmount(PrepareAmountRequest requestData)
     {
         var qps = await MPosService.Instance(this.Request).PrepareAmount(requestData);
@@ -41,21 +44,10 @@ public partial class MPosApi:BaseApi
     }
 
     /// <summary>
-    /// 打印预点菜单
-    /// </summary>
-    /// <returns></returns>
-    public async Task<IActionResult> PrintPreOrderMenu(long id)
-    {
-        // Printing gives no payload back, so only the "ok" message is returned once the print call
-        // completes.
-        await MPosService.Instance(this.Request).PrintPreOrderMenu(id);
-        return Success("ok");
-    }
-
-    /// <summary>
     /// 获取消费记录列表
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.QueryConsumeList")]
     public async Task<IActionResult> QueryConsumeList(MPosMemberPageRequest request)
     {
         // Paging rules for the member record queries (consumption, coupon packages, top-ups) come
@@ -68,6 +60,7 @@ public partial class MPosApi:BaseApi
     /// 获取券包购买记录
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.QueryCouponPackageOrders")]
     public async Task<IActionResult> QueryCouponPackageOrders(MPosMemberPageRequest request)
     {
         var qps = await MPosService.Instance(this.Request).QueryCouponPackageOrders(request);
@@ -78,6 +71,7 @@ public partial class MPosApi:BaseApi
     /// 获取储值列表
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.QueryRechargeOrders")]
     public async Task<IActionResult> QueryRechargeOrders(MPosMemberPageRequest request)
     {
         var qps = await MPosService.Instance(this.Request).QueryRechargeOrders(request);
@@ -100,6 +94,7 @@ public partial class MPosApi:BaseApi
     /// 会员充值
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.MemberRecharge")]
     public async Task<IActionResult> MemberRecharge(MPosMemberRechargeRequest request)
     {
         // Top-up runs entirely in the service; this action adds no validation of the amount or
@@ -112,6 +107,7 @@ public partial class MPosApi:BaseApi
     /// 会员推送优惠券
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.PushCoupon")]
     public async Task<IActionResult> PushCoupon(MPosPushCouponRequest request)
     {
         var qps = await MPosService.Instance(this.Request).PushCoupon(request);
@@ -123,6 +119,7 @@ public partial class MPosApi:BaseApi
     /// 查询操作日志
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.QueryOrderOperationLogs")]
     public async Task<IActionResult> QueryOrderOperationLogs(OrderOperationLogRequest requestData)
     {
         var qps = await MPosService.Instance(this.Request).QueryOrderOperationLogs(requestData);
@@ -133,6 +130,7 @@ public partial class MPosApi:BaseApi
     /// 执行订单操作
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.OrderOperation")]
     public async Task<IActionResult> OrderOperation(OrderOperationRequest requestData)
     {
         // Every order operation goes through this single entry point, and the request decides
@@ -145,6 +143,7 @@ public partial class MPosApi:BaseApi
     /// 查询券和上传券
     /// </summary>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.QueryAndSaveCoupons")]
     public async Task<IActionResult> QueryAndSaveCoupons(MPosQueryAndSaveCouponsRequest requestData)
     {
         // Querying and saving coupons happen in one service call, so both steps share a single
@@ -158,6 +157,7 @@ public partial class MPosApi:BaseApi
     /// </summary>
     /// <param name="requestData"></param>
     /// <returns></returns>
+    [Api("DALLALIN.MPOS.OpenHandover")]
     public async Task<IActionResult> OpenHandover(MPosOpenHandoverRequest requestData)
     {
         var qps = await MPosService.Instance(this.Request).OpenHandover(requestData);

@@ -4,6 +4,7 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -14,6 +15,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 会员卡积分流水列表（分页）
         /// </summary>
+        [Api("DALLALIN.MPOS.QueryScoreFlowList")]
         public async Task<IActionResult> MemberCardScoreFlowPage([FromBody] MPosMemberFlowPageRequest request)
         {
             // Every action builds the service from the current Request, so each call gets an
@@ -30,6 +32,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 查询零食单列表
         /// </summary>
+        [Api("DALLALIN.MPOS.QueryShopOrders")]
         public async Task<IActionResult> ShopOrderList([FromBody] ShopOrderListRequest requestData)
         {
             var result = await MPosService.Instance(Request).QueryShopOrders(requestData);
@@ -39,6 +42,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 零食单复结
         /// </summary>
+        [Api("DALLALIN.MPOS.ReSettle")]
         public async Task<IActionResult> ReSettle([FromBody] MPosReSettleRequest requestData)
         {
             var result = await MPosService.Instance(Request).ReSettle(requestData);
@@ -48,6 +52,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 补打订单打印记录
         /// </summary>
+        [Api("DALLALIN.MPOS.RepairPrintOrderRecord")]
         public async Task<IActionResult> RepairPrintOrderRecord([FromBody] RepairPrintRecordRequest requestData)
         {
             var result = await MPosService.Instance(Request).RepairPrintOrderRecord(requestData);
@@ -57,6 +62,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 补打印：按单据类型补打记录
         /// </summary>
+        [Api("DALLALIN.MPOS.RepairPrintByTicketType")]
         public async Task<IActionResult> RepairPrintByTicketType([FromBody] RepairPrintByTicketTypeRequest requestData)
         {
             var result = await MPosService.Instance(Request).RepairPrintByTicketType(requestData);
@@ -68,6 +74,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 押金退还接口
         /// </summary>
+        [Api("DALLALIN.MPOS.RefundDepositOrder")]
         public async Task<IActionResult> RefundDepositOrder([FromBody] DepositOrderRefundParamModel requestData)
         {
             var result = await MPosService.Instance(Request).RefundDepositOrder(requestData);
@@ -77,6 +84,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 重印押金单小票
         /// </summary>
+        [Api("DALLALIN.MPOS.ReprintDepositReceipt")]
         public async Task<IActionResult> ReprintDepositReceipt(long id)
         {
             // id binds from the route or query string rather than the body, unlike the other
@@ -89,17 +97,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         // ==================== WCT 订单与退款协议 ====================
 
         /// <summary>
-        /// 拒绝 WCT 订单
-        /// </summary>
-        public async Task<IActionResult> RejectWctOrder([FromBody] RejectWctOrderRequest requestData)
-        {
-            var result = await MPosService.Instance(Request).RejectWctOrder(requestData);
-            return Success("ok", result);
-        }
-
-        /// <summary>
         /// 订单退款预计算
         /// </summary>
+        [Api("DALLALIN.MPOS.RefundPrepareAmount")]
         public async Task<IActionResult> RefundPrepareAmount([FromBody] MPosRefundPrepareAmountRequest requestData)
         {
             // This is the pre-calculation step. It only passes the request on and returns the
@@ -111,6 +111,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 订单退款
         /// </summary>
+        [Api("DALLALIN.MPOS.ReturnOrder")]
         public async Task<IActionResult> ReturnOrder([FromBody] MPosReturnOrderRequest requestData)
         {
             var result = await MPosService.Instance(Request).ReturnOrder(requestData);
@@ -120,6 +121,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 撤销支付
         /// </summary>
+        [Api("DALLALIN.MPOS.RevokePay")]
         public async Task<IActionResult> RevokePay([FromBody] MPosRevokePayRequest requestData)
         {
             var result = await MPosService.Instance(Request).RevokePay(requestData);
@@ -129,6 +131,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 结账单转回购物车
         /// </summary>
+        [Api("DALLALIN.MPOS.RestoreSnackOrderToCart")]
         public async Task<IActionResult> RestoreSnackOrderToCart([FromBody] RestoreSnackOrderToCartRequest requestData)
         {
             var result = await MPosService.Instance(Request).RestoreSnackOrderToCart(requestData);
@@ -138,6 +141,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 保存会员标签
         /// </summary>
+        [Api("DALLALIN.MPOS.SaveMemberTags")]
         public async Task<IActionResult> SaveMemberTags(long memberId, [FromBody] List<long> tagIds)
         {
             // memberId binds from the route or query string, while the tag ids come from the JSON

@@ -7,6 +7,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -18,6 +19,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 保存预点单菜品列表
         /// </summary>
+        [Api("DALLALIN.MPOS.SavePreOrderMenu")]
         [HttpPost("/Microsoft/Api/MPos/PosPreorderMenuInfo/Save")]
         public async Task<IActionResult> PosPreorderMenuSave(PosPreorderMenuInfo model)
         {
@@ -31,6 +33,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 保存销售出品单
         /// </summary>
+        [Api("DALLALIN.MPOS.SaveSaleout")]
         [HttpPost("/Microsoft/Api/MPos/Sales/Saleout/Save")]
         public async Task<IActionResult> SaveSaleout([FromBody] CompressedDataRequest compressed)
         {
@@ -49,6 +52,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 批量保存销售出品单
         /// </summary>
+        [Api("DALLALIN.MPOS.SaveSaleouts")]
         [HttpPost("/Microsoft/Api/MPos/Sales/Saleout/Saves")]
         public async Task<IActionResult> SaveSaleouts([FromBody] CompressedDataRequest compressed)
         {
@@ -66,6 +70,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <remarks>
         /// 成功时 data 为 SaveSnackOrderResult。
         /// </remarks>
+        [Api("DALLALIN.MPOS.SaveSnackOrder")]
         [HttpPost("/Microsoft/Api/MPos/Sales/SnackOrder/Save")]
         public async Task<IActionResult> SaveSnackOrder(SaveSnackOrderRequest requestData)
         {
@@ -79,6 +84,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <remarks>
         /// 成功时 data 为 SaveTempCookingListResult。
         /// </remarks>
+        [Api("DALLALIN.MPOS.SaveTempCookingList")]
         [HttpPost("/Microsoft/Api/MPos/Sales/TempCookingList/Save")]
         public async Task<IActionResult> SaveTempCookingList(SaveTempCookingListRequest requestData)
         {
@@ -89,6 +95,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 扫码优惠券预处理
         /// </summary>
+        [Api("DALLALIN.MPOS.ScanCouponPrepare")]
         [HttpPost("/Microsoft/Api/MPos/Sales/MPosScanCouponPrepare")]
         public async Task<IActionResult> MPosScanCouponPrepare(MPosScanCouponPrepareRequest requestData)
         {
@@ -99,6 +106,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 根据手机号查询会员
         /// </summary>
+        [Api("DALLALIN.MPOS.SearchMemberByMobile")]
         [HttpPost("/Microsoft/Api/MPos/Sales/SearchMemberByMobile")]
         public async Task<IActionResult> SearchMemberByMobile(string mobile)
         {
@@ -112,6 +120,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 根据会员查询会员卡
         /// </summary>
+        [Api("DALLALIN.MPOS.SearchMemberCard")]
         [HttpPost("/Microsoft/Api/MPos/Sales/SearchMemberCard")]
         public async Task<IActionResult> SearchMemberCard(SearchMemberCardRequest requestData)
         {
@@ -132,6 +141,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 发送会员验证码
         /// </summary>
+        [Api("DALLALIN.MPOS.SendMemberVerifyCode")]
         [HttpPost("/Microsoft/Api/MPos/Member/SendMemberVerifyCode")]
         public async Task<IActionResult> SendMemberVerifyCode(SendMemberVerifyCodeRequest requestData)
         {
@@ -142,6 +152,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 服务费操作
         /// </summary>
+        [Api("DALLALIN.MPOS.ServiceFeeOperation")]
         [HttpPost("/Microsoft/Api/MPos/OP1012ServiceFeeOperation")]
         public async Task<IActionResult> ServiceFeeOperation(ServiceFeeOperationRequest requestData)
         {
@@ -152,6 +163,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 分项/加单落库（OP1030SetGroupSaveOrderDishRange）
         /// </summary>
+        [Api("DALLALIN.MPOS.SetGroupSaveOrderDishRange")]
         [HttpPost("/Microsoft/Api/MPos/OP1030SetGroupSaveOrderDishRange")]
         public async Task<IActionResult> SetGroupSaveOrderDishRange(SetGroupSaveOrderDishRangeRequest requestData)
         {
@@ -162,6 +174,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 设置会员已识卡标记
         /// </summary>
+        [Api("DALLALIN.MPOS.SetHasMemberChecked")]
         [HttpPost("/Microsoft/Api/MPos/Pos/SetHasMemberChecked")]
         public async Task<IActionResult> SetHasMemberChecked(MPosSetHasMemberCheckedRequest request)
         {

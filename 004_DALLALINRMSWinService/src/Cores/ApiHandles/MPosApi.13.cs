@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.ViewModels.MPos;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -14,6 +15,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 结算支付-服务于POS端(手持POS)
         /// </summary>
        
+        [Api("DALLALIN.MPOS.SettlePay")]
         public async Task<IActionResult> MPosSettlePayAsync(MPosSettlePayRequest requestData)
         {
 
@@ -28,6 +30,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 加入购物车-服务于POS端(手持POS)
         /// </summary>
 
+        [Api("DALLALIN.MPOS.SnackAddToShopCart")]
         public async Task<IActionResult> MPosSnackAddToShopCartAsync(SnackAddToShopCartRequest requestData)
         {
 
@@ -39,6 +42,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         ///批量修改购物车内的商品数量--服务于POS端(手持POS)
         /// </summary>
 
+        [Api("DALLALIN.MPOS.SnackChangeShopCartItemNum")]
         public async Task<IActionResult> MPosSnackChangeShopCartItemNumAsync(SnackChangeShopCartItemNumRequest requestData)
         {
 
@@ -50,6 +54,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 挂单接口--服务于POS端(手持POS)
         /// </summary>
 
+        [Api("DALLALIN.MPOS.SnackHangOrder")]
         public async Task<IActionResult> MPosSnackHangOrderAsync(SnackHangOrderRequest requestData)
         {
 
@@ -61,6 +66,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 提交退货退款金额-服务于POS端(手持POS)
         /// </summary>
 
+        [Api("DALLALIN.MPOS.SnackRefundPrepareAmount")]
         public async Task<IActionResult> MPosSnackRefundPrepareAmountAsync(MPosSnackRefundPrepareAmountRequest requestData)
         {
 
@@ -74,6 +80,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
        
 
+        [Api("DALLALIN.MPOS.SnackSetOrderTakeOut")]
         public async Task<IActionResult> MPosSnackSetOrderTakeOutAsync(SnackSetOrderTakeOutRequest requestData)
         {
 
@@ -84,6 +91,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 提交订单接口--服务于POS端(手持POS)
         /// </summary>
 
+        [Api("DALLALIN.MPOS.SubmitOrder")]
         public async Task<IActionResult> MPosSnackSubmitOrderAsync(SubmitOrderRequest requestData)
         {
             var result = await ApiBiz.MPosService.Instance(Request).SubmitOrder(requestData);
@@ -93,6 +101,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         ///  下载基础资料--服务于POS端(手持POS)
         /// </summary>
     
+        [Api("DALLALIN.MPOS.SyncBaseData")]
         public async Task<IActionResult> SyncBaseDataAsync(BaseDataCacheSyncRequest requestData)
         {
             // Base data for the till comes back as the result object inside the standard "ok"
@@ -125,6 +134,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 取挂单--服务于POS端(手持POS)
         /// </summary>
+        [Api("DALLALIN.MPOS.TakeSnackHangOrder")]
         public async Task<IActionResult> MPosTakeSnackHangOrderAsync(TakeSnackHangOrderRequest requestData)
         {
             var result = await ApiBiz.MPosService.Instance(Request).TakeSnackHangOrder(requestData);
@@ -133,6 +143,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 返回成功结果
         /// </summary>
+        [Api("DALLALIN.MPOS.Test")]
         public async Task<IActionResult> CheckVersionAsync()
         {
             // No work is done here; the fixed "ok" reply lets a handheld till check that the
@@ -146,6 +157,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData">4.8 团购预下购-接口参数</param>
         /// <returns>4.8 团购预下购-返回结果</returns>
+        [Api("DALLALIN.MPOS.ThirdGroupCouponPrepare")]
         public async Task<IActionResult> MPosThirdGroupCouponPrepareAsync(ThirdGroupCouponPrepareRequest requestData)
         {
             // The group-buy coupon prepare result is passed back unchanged to the handheld caller.

@@ -8,6 +8,7 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.WeChatPublic;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Extensions;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
 
@@ -18,6 +19,7 @@ public partial class MPosApi: BaseApi
     /// result with the message "ok". Business rules and validation therefore live in the service,
     /// not here.
     /// </summary>
+    [Api("DALLALIN.MPOS.BookOpenTablePrepare")]
     public async Task<IActionResult> BookOpenTablePrepare(BookOpenTablePrepareRequest requestData)
     {
         // MPosService.Instance(Request) is obtained again on every call, so the service is given
@@ -29,43 +31,45 @@ public partial class MPosApi: BaseApi
     /// This action and CancelSaleout return Success with no data. A client can only learn that the
     /// service call finished without throwing.
     /// </summary>
+    [Api("DALLALIN.MPOS.BookOrderArrived")]
     public async Task<IActionResult> BookOrderArrived(long bookingOrderId)
     {
         await MPosService.Instance(Request).BookOrderArrived(bookingOrderId);
         return Success("ok"); ;
     }
 
+    [Api("DALLALIN.MPOS.BuyCouponPackage")]
     public async Task<IActionResult> BuyCouponPackage(MPosBuyCouponPackageRequest request)
     {
         var result = await MPosService.Instance(Request).BuyCouponPackage(request);
         return Success("ok",result);
     }
-    public async Task<IActionResult> CallNumber(MposCallNumberRequest requestData)
-    {
-        var result =  await MPosService.Instance(Request).CallNumber(requestData);
-        return Success("ok",result);
-    }
+    [Api("DALLALIN.MPOS.CancelSaleout")]
     public async Task<IActionResult> CancelSaleout(CancelSaleoutRequest requestData)
     {
         await MPosService.Instance(Request).CancelSaleout(requestData);
         return Success("ok");
     }
+    [Api("DALLALIN.MPOS.ChangeCommissionStaff")]
     public async Task<IActionResult> ChangeCommissionStaff(ChangeCommissionStaffRequest requestData)
     {
         var result = await MPosService.Instance(Request).ChangeCommissionStaff(requestData);
         return Success("ok",result);
     }
+    [Api("DALLALIN.MPOS.ChangeOrderInfo")]
     public async Task<IActionResult> ChangeOrderInfo(ChangeOrderInfoRequest requestData)
     {
         var result = await MPosService.Instance(Request).ChangeOrderInfo(requestData);
         return Success("ok",result);
     }
+    [Api("DALLALIN.MPOS.ChangeShopCartItemNum")]
     public async Task<IActionResult> ChangeShopCartItemNum(ChangeShopCartItemNumRequest requestData)
     {
         var result = await MPosService.Instance(Request).ChangeShopCartItemNum(requestData);
         return Success("ok",result);
     }
     
+    [Api("DALLALIN.MPOS.ChangeSnackTable")]
     public async Task<IActionResult> ChangeSnackTable(ChangeSnackTableRequest requestData)
     {
         var result = await MPosService.Instance(Request).ChangeSnackTable(requestData);
@@ -73,6 +77,7 @@ public partial class MPosApi: BaseApi
     }
 
 
+    [Api("DALLALIN.MPOS.ChangeSnackTakeNo")]
     public async Task<IActionResult> ChangeSnackTakeNo(ChangeSnackTakeNoRequest requestData)
     {
         var result = await MPosService.Instance(Request).ChangeSnackTakeNo(requestData);
@@ -82,11 +87,13 @@ public partial class MPosApi: BaseApi
     /// The member card check result is passed back unchanged. Deciding whether payment may go ahead
     /// is left to the service's returned object.
     /// </summary>
+    [Api("DALLALIN.MPOS.CheckMemberCardPay")]
     public async Task<IActionResult> CheckMemberCardPay(MPosCheckMemberCardPayRequest requestData)
     {
         var result = await MPosService.Instance(Request).CheckMemberCardPay(requestData);
         return Success("ok",result);
     }
+    [Api("DALLALIN.MPOS.CheckUserLastLogin")]
     public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
     {
         var result = await MPosService.Instance(Request).CheckUserLastLogin(requestData);
@@ -98,6 +105,7 @@ public partial class MPosApi: BaseApi
     /// exception from MPosService, because this action never inspects the result before wrapping
     /// it.
     /// </summary>
+    [Api("DALLALIN.MPOS.Checkout")]
     public async Task<IActionResult> Checkout(MPosCheckoutRequest requestData)
     {
         var result = await MPosService.Instance(Request).Checkout(requestData);

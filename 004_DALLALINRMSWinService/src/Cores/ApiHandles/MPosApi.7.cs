@@ -15,6 +15,7 @@ using System;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -24,6 +25,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取全部礼包
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetAllCouponPackages")]
         public virtual async Task<IActionResult> GetAllCouponPackages()
         {
             // Every endpoint gets its service through MPosService.Instance(Request), passing the
@@ -37,6 +39,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetBookOrders")]
         public virtual async Task<IActionResult> GetBookOrders([FromBody] GetBookOrdersRequest requestData)
         {
             return Success("ok", await MPosService.Instance(Request).GetBookOrders(requestData));
@@ -46,6 +49,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取会员余额
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetCanUseBalanceForConsume")]
         public virtual async Task<IActionResult> GetCanUseBalanceForConsume([FromBody] MPosCanUseBalanceRequest requestData)
         {
             return Success("ok", await MPosService.Instance(Request).GetCanUseBalanceForConsume(requestData));
@@ -56,6 +60,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetCouponTemplates")]
         public async Task<IActionResult> GetCouponTemplateList([FromBody] MPosGetCouponTemplatesRequest request)
         {
             // The request is dereferenced here, so a missing JSON body that binds to null fails
@@ -68,6 +73,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 按礼包ID查询查询卡券，供MPOS跟进礼包ID查询使用
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetCouponTemplatesByPackageId")]
         public virtual async Task<IActionResult> GetCouponTemplatesByPackageId(long packageId)
         {
             // packageId is bound from the query string or route, so a missing value arrives as 0.
@@ -80,6 +86,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetCreditCustomerList")]
         public virtual async Task<IActionResult> GetCreditCustomerList([FromBody] GetCreditCustomerListRequest requestData)
         {
             return Success("ok", await MPosService.Instance(Request).GetCreditCustomerList(requestData));
@@ -90,6 +97,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetCurrentSnackOrder")]
         public virtual async Task<IActionResult> GetCurrentSnackOrder([FromBody] GetCurrentSnackOrderRequest requestData)
         {
             return Success("ok", await MPosService.Instance(Request).GetCurrentSnackOrder(requestData));
@@ -98,6 +106,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// MPOS 获取寄存订单
         /// </summary>
+        [Api("DALLALIN.MPOS.GetDepositOrderDetail")]
         public virtual async Task<IActionResult> GetDepositOrderDetail(long id)
         {
             // The id comes from the query string or route. If it is absent, the long defaults to 0
@@ -108,6 +117,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// MPOS 获取寄存订单
         /// </summary>
+        [Api("DALLALIN.MPOS.GetDepositOrderList")]
         public virtual async Task<IActionResult> GetDepositOrderList(DepositOrderListParamModel requestData)
         {
             // Unlike the other list queries, this parameter has no [FromBody], so the model is
@@ -116,19 +126,10 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         /// <summary>
-        /// 取号机票详情查询
-        /// </summary>
-        /// <param name="requestData"></param>
-        /// <returns></returns>
-        public virtual async Task<IActionResult> GetInProductionTakeNumberList([FromBody] MposInProductionListRequest requestData)
-        {
-            return Success("ok", await MPosService.Instance(Request).GetInProductionTakeNumberList(requestData));
-        }
-
-        /// <summary>
         /// 获取门店局域网连接信息
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetLanConnectionInfo")]
         public virtual async Task<IActionResult> GetLanConnectionInfo()
         {
             return Success("ok", await MPosService.Instance(Request).GetLanConnectionInfo());
@@ -139,6 +140,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="cardId">卡片Id</param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMemberCardById")]
         public virtual async Task<IActionResult> GetMemberCardById(long cardId)
         {
             // As with the deposit lookup, a missing cardId binds as 0 rather than being rejected

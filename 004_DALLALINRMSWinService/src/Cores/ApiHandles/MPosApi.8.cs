@@ -10,6 +10,7 @@ using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.ApiBiz.Sync;
 using DALLALIN.RMS.WinService.Cores.ConstModel;
 using DALLALIN.RMS.WinService.Cores.Filters;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -23,6 +24,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="memberId"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMemberCouponList")]
         public async Task<IActionResult> GetMemberCouponList(long memberId)
         {
             // Every action here follows one pattern: it resolves the service for the current
@@ -36,6 +38,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取会员创建前置数据
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMemberCreateInitData")]
         public async Task<IActionResult> GetMemberCreateInitData()
         {
             var response = await MPosService.Instance(Request).GetMemberCreateInitData();
@@ -48,6 +51,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="cardId"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMemberEditInitData")]
         public async Task<IActionResult> GetMemberEditInitData(long cardId)
         {
             // This action takes a card id, while the coupon list takes a member id. Passing one in
@@ -59,6 +63,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <summary>
         /// 获取会员礼品卡列表
         /// </summary>
+        [Api("DALLALIN.MPOS.GetMemberGiftCards")]
         public async Task<IActionResult> GetMemberGiftCards(QueryMemberGiftCardListParamModel requestData)
         {
             var response = await MPosService.Instance(Request).GetMemberGiftCards(requestData);
@@ -69,6 +74,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取会员标签
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMemberTags")]
         public async Task<IActionResult> GetMemberTags()
         {
             var response = await MPosService.Instance(Request).GetMemberTags();
@@ -80,6 +86,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取Mqtt配置信息
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetMqttConfigInfo")]
         public async Task<IActionResult> GetMqttConfigInfo()
         {
             // The MQTT settings are returned to the terminal as they are. Anything the service
@@ -94,6 +101,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetOrderDetail")]
         public async Task<IActionResult> GetOrderDetail(GetOrderDetailRequest requestData)
         {
             var response = await MPosService.Instance(Request).GetOrderDetail(requestData);
@@ -107,6 +115,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetOrderLogic")]
         public async Task<IActionResult> GetOrderLogic(GetOrderLogicRequest requestData)
         {
             // Any failure thrown by the service call propagates out of the action, so Success is
@@ -122,6 +131,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="id"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetPreOrderMenuById")]
         public async Task<IActionResult> GetPreOrderMenuById(long id)
         {
             var response = await MPosService.Instance(Request).GetPreOrderMenuById(id);
@@ -134,6 +144,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetPrintOrderRecordList")]
         public async Task<IActionResult> GetPrintOrderRecordList(PrintOrderRecordRequest requestData)
         {
             var response = await MPosService.Instance(Request).GetPrintOrderRecordList(requestData);
@@ -145,6 +156,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetPrintRecordImageBase64")]
         public async Task<IActionResult> GetPrintRecordImageBase64(PrintRecordImageRequest requestData)
         {
             // The image comes back as a Base64 string inside the JSON body, so a large receipt
@@ -157,6 +169,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取沽清设置信息
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetSaleoutConfigs")]
         public async Task<IActionResult> GetSaleoutConfigs()
         {
             var response = await MPosService.Instance(Request).GetSaleoutConfigs();
@@ -169,6 +182,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetSaveOrderMustItems")]
         public async Task<IActionResult> GetSaveOrderMustItems(GetSaveOrderMustItemsRequest requestData)
         {
             // The items in this response are the ones an order must include before it is saved.

@@ -2,27 +2,18 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
     public partial class MPosApi : BaseApi
     {
-        /// <summary>
-        /// 挂单菜查询
-        /// </summary>
-        /// <returns></returns>
-        public async Task<IActionResult> GetSaveOrderMustItems(GetSaveOrderMustItemsRequest requestData)
-        {
-            // Every action here forwards to the service and wraps the result with Success("ok",
-            // ...); a failure thrown by the service is not caught in this class.
-            var res = await MPosService.Instance(Request).GetSaveOrderMustItems(requestData);
-            return Success("ok", res);
-        }
 
         /// <summary>
         /// No request parameter is taken; the shop information for switching comes only from what
         /// the service reads itself.
         /// </summary>
+        [Api("DALLALIN.MPOS.GetShopInfoForSwitch")]
         public async Task<IActionResult> GetShopInfoForSwitch()
         {
             var res = await MPosService.Instance(Request).GetShopInfoForSwitch();
@@ -33,6 +24,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 远程结账用户信息获取
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetShopInfoFromCloud")]
         public async Task<IActionResult> GetShopInfoFromCloud(GetShopInfoFromCloudRequest request)
         {
             var res = await MPosService.Instance(Request).GetShopInfoFromCloud(request);
@@ -43,6 +35,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetSnackHangOrderCount")]
         public async Task<IActionResult> GetSnackHangOrderCount(SnackHangOrderCountRequest requestData)
         {
             var res = await MPosService.Instance(Request).GetSnackHangOrderCount(requestData);
@@ -53,6 +46,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetSnackHangOrderList")]
         public async Task<IActionResult> GetSnackHangOrderList(SnackHangOrderListRequest requestData)
         {
             var res = await MPosService.Instance(Request).GetSnackHangOrderList(requestData);
@@ -62,6 +56,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取当前可用的储值活动
         /// </summary>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.GetStoredValueActivityList")]
         public async Task<IActionResult> GetStoredValueActivityList(long cardLevelId, long cardTypeId)
         {
             // Both card ids are bound from the request as plain longs, so a value the request
@@ -71,41 +66,10 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         /// <summary>
-        /// 叫号列表查询
-        /// </summary>
-        /// <param name="requestData"></param>
-        /// <returns></returns>
-        public async Task<IActionResult> GetTakeNumberOrderList(MposTakeNumberListRequest requestData)
-        {
-            var res = await MPosService.Instance(Request).GetTakeNumberOrderList(requestData);
-            return Success("ok", res);
-        }
-        /// <summary>
-        /// 外卖单详情查询
-        /// </summary>
-        /// <returns></returns>
-        public async Task<IActionResult> GetWctOrderDetail(long id)
-        {
-            // The order id is forwarded as is; a missing id arrives as 0 rather than being
-            // rejected here.
-            var res = await MPosService.Instance(Request).GetWctOrderDetail(id);
-            return Success("ok", res);
-        }
-        /// <summary>
-        /// 外卖单列表查询
-        /// </summary>
-        /// <param name="requestData"></param>
-        /// <returns></returns>
-        public async Task<IActionResult> GetWctOrders(GetWctOrdersRequest requestData)
-        {
-            var res = await MPosService.Instance(Request).GetWctOrders(requestData);
-            return Success("ok", res);
-        }
-
-        /// <summary>
         /// Takes no input and, going by its name, fills shop information from the local network
         /// instead of the cloud path used by GetShopInfoFromCloud.
         /// </summary>
+        [Api("DALLALIN.MPOS.InitShopInfoByLAN")]
         public async Task<IActionResult> InitShopInfoByLAN()
         {
             var res = await MPosService.Instance(Request).InitShopInfoByLAN();
@@ -117,6 +81,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.Login")]
         public async Task<IActionResult> Login(LoginRequest requestData)
         {
             // Staff login and member-card login are separate actions with their own request types
@@ -129,6 +94,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="requestData"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.MemberLogin")]
         public async Task<IActionResult> MemberLogin(MemberLoginRequest requestData)
         {
             var res = await MPosService.Instance(Request).MemberLogin(requestData);
@@ -139,6 +105,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
+        [Api("DALLALIN.MPOS.MemberOpenCard")]
         public async Task<IActionResult> MemberOpenCard(MposMemberOpenCardRequest request)
         {
             var res = await MPosService.Instance(Request).MemberOpenCard(request);

@@ -7,7 +7,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Extensions;
 using Microsoft.AspNetCore.Components;
 using SqlSugar;

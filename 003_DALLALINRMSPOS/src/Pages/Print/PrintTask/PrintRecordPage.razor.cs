@@ -11,7 +11,7 @@ using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Components.Dialogs;
-using DALLALIN.RMS.POS.Cores.LocalData;
+using static DALLALIN.RMS.POS.Cores.LocalData;
 using System.Collections.Generic;
 
 namespace DALLALIN.RMS.POS.Pages.Print.PrintTask

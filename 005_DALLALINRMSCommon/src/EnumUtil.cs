@@ -1,0 +1,13 @@
+namespace DALLALIN.RMS.Common
+{
+    /// <summary>
+    /// 枚举工具
+    /// </summary>
+    public static class EnumUtil
+    {
+        /// <summary>
+        /// 枚举的全部值，按声明顺序
+        /// </summary>
+        public static List<T> GetEnumList<T>() where T : struct, Enum => Enum.GetValues<T>().ToList();
+    }
+}

@@ -1,0 +1,9 @@
+namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.GiftCard;
+
+/// <summary>
+/// 礼品卡高级配置
+/// <para>Read from the template JSON; no part of the program reads a member of it yet.</para>
+/// </summary>
+public class GiftCardAdvancedConfig
+{
+}

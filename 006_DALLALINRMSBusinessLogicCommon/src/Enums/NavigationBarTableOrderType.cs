@@ -1,0 +1,87 @@
+using System.ComponentModel;
+
+namespace DALLALIN.RMS.BusinessLogicCommon.Enums;
+
+/// <summary>
+/// 导航栏按钮类型（桌台点餐/快速点餐页）
+/// </summary>
+public enum NavigationBarTableOrderType
+{
+    /// <summary>
+    /// 桌台点餐
+    /// </summary>
+    [Description("桌台点餐")]
+    RestaurantPage = 1,
+
+    /// <summary>
+    /// 快速点餐
+    /// </summary>
+    [Description("快速点餐")]
+    FastOrder = 2,
+
+    /// <summary>
+    /// 封签
+    /// </summary>
+    [Description("封签")]
+    MenuPrintSeal = 3,
+
+    /// <summary>
+    /// 沽清
+    /// </summary>
+    [Description("沽清")]
+    MenuSaleout = 4,
+
+    /// <summary>
+    /// 效期
+    /// </summary>
+    [Description("效期")]
+    MenuExpired = 5,
+
+    /// <summary>
+    /// 叫号
+    /// </summary>
+    [Description("叫号")]
+    MenuTakeNumber = 6,
+
+    /// <summary>
+    /// 预订
+    /// </summary>
+    [Description("预订")]
+    MenuBill = 7,
+
+    /// <summary>
+    /// 订金
+    /// </summary>
+    [Description("订金")]
+    MenuDeposit = 8,
+
+    /// <summary>
+    /// 订单
+    /// </summary>
+    [Description("订单")]
+    MenuOrders = 9,
+
+    /// <summary>
+    /// 会员
+    /// </summary>
+    [Description("会员")]
+    MenuMember = 10,
+
+    /// <summary>
+    /// 菜品码
+    /// </summary>
+    [Description("菜品码")]
+    MenuPrintCode = 11,
+
+    /// <summary>
+    /// 点餐
+    /// </summary>
+    [Description("点餐")]
+    MenuDiningTable = 12,
+
+    /// <summary>
+    /// 挂账
+    /// </summary>
+    [Description("挂账")]
+    MenuCreditManagement = 13,
+}

@@ -1,0 +1,57 @@
+namespace DALLALIN.RMS.BusinessLogicCommon.Models;
+
+/// <summary>
+/// 菜品（由 BiDishInfo 同名属性复制）
+/// </summary>
+public class DishModel
+{
+    /// <summary>
+    /// 菜品Id
+    /// </summary>
+    public long DishId { get; set; }
+
+    /// <summary>
+    /// 类别Id
+    /// </summary>
+    public long DishTypeId { get; set; }
+
+    /// <summary>
+    /// 菜品编号
+    /// </summary>
+    public string DishSerial { get; set; }
+
+    /// <summary>
+    /// 菜品名称
+    /// </summary>
+    public string DishName { get; set; }
+
+    /// <summary>
+    /// 菜品别名
+    /// </summary>
+    public string DishAlias { get; set; }
+
+    /// <summary>
+    /// 助记码
+    /// </summary>
+    public string MnemonicCode { get; set; }
+
+    /// <summary>
+    /// 图片地址
+    /// </summary>
+    public string ImageUrl { get; set; }
+
+    /// <summary>
+    /// 菜品描述
+    /// </summary>
+    public string DishDescription { get; set; }
+
+    /// <summary>
+    /// 是否需确认重量
+    /// </summary>
+    public int IsConfirmWeight { get; set; }
+
+    /// <summary>
+    /// 保质期
+    /// </summary>
+    public string ShelfLife { get; set; }
+}

@@ -1,0 +1,22 @@
+namespace DALLALIN.RMS.BusinessLogicCommon.Models;
+
+/// <summary>
+/// 菜品规格
+/// </summary>
+public class DishSpecViewModel
+{
+    /// <summary>
+    /// 规格Id
+    /// </summary>
+    public long SpecId { get; set; }
+
+    /// <summary>
+    /// 价格
+    /// </summary>
+    public decimal DishPrice { get; set; }
+
+    /// <summary>
+    /// 条码
+    /// </summary>
+    public string Barcode { get; set; }
+}

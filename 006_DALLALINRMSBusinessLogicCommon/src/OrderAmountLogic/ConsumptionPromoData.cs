@@ -1,0 +1,79 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+
+namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+
+/// <summary>
+/// 消费单优惠数据
+/// </summary>
+public class ConsumptionPromoData
+{
+    /// <summary>
+    /// Id
+    /// </summary>
+    public long Id { get; set; }
+
+    /// <summary>
+    /// 活动Id
+    /// </summary>
+    public long ActivityId { get; set; }
+
+    /// <summary>
+    /// 优惠码
+    /// </summary>
+    public PromotionCode PromoCode { get; set; }
+
+    /// <summary>
+    /// 规则计算方式
+    /// </summary>
+    public int RuleCalType { get; set; }
+
+    /// <summary>
+    /// 优惠金额
+    /// </summary>
+    public decimal TotalPromoAmount { get; set; }
+
+    /// <summary>
+    /// 菜品分组唯一标识
+    /// </summary>
+    public string ItemGroupUniFlag { get; set; }
+
+    /// <summary>
+    /// 分组标签
+    /// </summary>
+    public string GroupTag { get; set; }
+
+    /// <summary>
+    /// 授权人Id
+    /// </summary>
+    public long AuthId { get; set; }
+
+    /// <summary>
+    /// 授权员工Id
+    /// </summary>
+    public long AuthStaffId { get; set; }
+
+    /// <summary>
+    /// 优惠Id
+    /// </summary>
+    public long PromoId { get; set; }
+
+    /// <summary>
+    /// 活动名称
+    /// </summary>
+    public string ActivityName { get; set; }
+
+    /// <summary>
+    /// 优惠券Id
+    /// </summary>
+    public long CouponId { get; set; }
+
+    /// <summary>
+    /// 本次使用数量
+    /// </summary>
+    public int CurrentUseNum { get; set; }
+
+    /// <summary>
+    /// 数量
+    /// </summary>
+    public decimal Quantity { get; set; }
+}

@@ -1,0 +1,124 @@
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+
+namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+
+/// <summary>
+/// 订单数据（金额计算使用的订单）
+/// </summary>
+public class OrderData
+{
+    /// <summary>
+    /// Id
+    /// </summary>
+    public long Id { get; set; }
+
+    /// <summary>
+    /// 品牌Id
+    /// </summary>
+    public long BrandId { get; set; }
+
+    /// <summary>
+    /// 门店Id
+    /// </summary>
+    public long OrgId { get; set; }
+
+    /// <summary>
+    /// 门店编码
+    /// </summary>
+    public string ShopCode { get; set; }
+
+    /// <summary>
+    /// 门店名称
+    /// </summary>
+    public string ShopName { get; set; }
+
+    /// <summary>
+    /// 营业日期
+    /// </summary>
+    public DateTime BusinessDate { get; set; }
+
+    /// <summary>
+    /// 消费单Id
+    /// </summary>
+    public long ConsumptionId { get; set; }
+
+    /// <summary>
+    /// 桌台Id
+    /// </summary>
+    public long TableId { get; set; }
+
+    /// <summary>
+    /// 桌台名称
+    /// </summary>
+    public string TableName { get; set; }
+
+    /// <summary>
+    /// 桌台显示名称
+    /// </summary>
+    public string DisplayTableName { get; set; }
+
+    /// <summary>
+    /// 区域名称
+    /// </summary>
+    public string FloorName { get; set; }
+
+    /// <summary>
+    /// 台卡号
+    /// </summary>
+    public string TableCardNo { get; set; }
+
+    /// <summary>
+    /// 桌台备注
+    /// </summary>
+    public string TableRemarkExtra { get; set; }
+
+    /// <summary>
+    /// 人数
+    /// </summary>
+    public int PeopleNum { get; set; }
+
+    /// <summary>
+    /// 服务员Id
+    /// </summary>
+    public long WaiterId { get; set; }
+
+    /// <summary>
+    /// 团单序号
+    /// </summary>
+    public int GroupSerial { get; set; }
+
+    /// <summary>
+    /// 是否宴会（1是）
+    /// </summary>
+    public int IsBanquet { get; set; }
+
+    /// <summary>
+    /// 宴会类型
+    /// </summary>
+    public long BanquetType { get; set; }
+
+    /// <summary>
+    /// 宴会桌数
+    /// </summary>
+    public int TableBanquetNum { get; set; }
+
+    /// <summary>
+    /// 营业时段Id
+    /// </summary>
+    public long BusinessTimespanId { get; set; }
+
+    /// <summary>
+    /// 区域Id
+    /// </summary>
+    public long FloorId { get; set; }
+
+    /// <summary>
+    /// 创建时间
+    /// </summary>
+    public DateTime CreatedOn { get; set; }
+
+    /// <summary>
+    /// 订单业务扩展信息
+    /// </summary>
+    public OrderBusinessExtraVModel BusinessExtraVm { get; set; }
+}
