@@ -55,6 +55,11 @@ namespace DALLALIN.RMS.Common
         public static string ToFixDishNum(decimal num) => Math.Round(num, 3, MidpointRounding.AwayFromZero).ToString("0.###", CultureInfo.InvariantCulture);
 
         /// <summary>
+        /// 去掉小数末尾的 0（数值不变），例如 12.50 得 12.5，3.00 得 3
+        /// </summary>
+        public static decimal RemoveTrailingZeros(this decimal value) => value / 1.0000000000000000000000000000m;
+
+        /// <summary>
         /// 从 beginTime 到现在的时长描述：不足 1 分钟“刚刚”，不足 1 小时“X分钟”，不足 1 天“X小时Y分钟”；
         /// 满 1 天时，maxDays 大于 0 则“X天Y小时”（天数最多 maxDays），否则按总小时“X小时Y分钟”
         /// </summary>

@@ -8,7 +8,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon;
 /// <summary>
 /// 业务逻辑公共方法
 /// </summary>
-public static class LogicBiz
+public static partial class LogicBiz
 {
     /// <summary>
     /// 支付子方式名称：按支付账户类型（OnlinePaymentAccountType 的值）取其描述；

@@ -4,7 +4,6 @@ namespace SqlSugar
 {
     public class CodeFirstProvider
     {
-        private const int RowBytesBudget = 60000; // MySQL's row limit is 65535 bytes; longer strings go to TEXT
         private readonly SqlSugarClient _db;
         private int _stringDefaultLength = 255;
 
@@ -38,8 +37,7 @@ namespace SqlSugar
 
         private string CreateTableSql(EntityInfo entity)
         {
-            var budget = RowBytesBudget;
-            var lines = entity.Columns.Select(c => ColumnSql(c, ref budget)).ToList();
+            var lines = entity.Columns.Select(ColumnSql).ToList();
             var keys = entity.PrimaryKeys;
             if (keys.Count > 0)
                 lines.Add("PRIMARY KEY (" + string.Join(", ", keys.Select(k => ExpressionTranslator.Quote(k.DbColumnName))) + ")");
@@ -56,20 +54,19 @@ namespace SqlSugar
             var existing = new HashSet<string>(_db.Ado.SqlQuery<string>(
                 "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @table",
                 new SugarParameter("@table", entity.DbTableName)), StringComparer.OrdinalIgnoreCase);
-            var budget = 0; // added string columns without a length go to TEXT: the row's space is unknown
             foreach (var column in entity.Columns.Where(c => !existing.Contains(c.DbColumnName)))
-                _db.Ado.ExecuteCommand("ALTER TABLE " + ExpressionTranslator.Quote(entity.DbTableName) + " ADD COLUMN " + ColumnSql(column, ref budget));
+                _db.Ado.ExecuteCommand("ALTER TABLE " + ExpressionTranslator.Quote(entity.DbTableName) + " ADD COLUMN " + ColumnSql(column));
         }
 
         /// <summary>
         /// `name` type [NOT] NULL [DEFAULT ..] [AUTO_INCREMENT] [COMMENT ..]. Value-type columns are NOT NULL: numbers default to 0,
         /// dates to the current time (kept current on update too when the column is left out of both INSERT and UPDATE).
         /// </summary>
-        private string ColumnSql(EntityColumnInfo c, ref int budget)
+        private string ColumnSql(EntityColumnInfo c)
         {
             var clr = c.PropertyInfo.PropertyType;
             var underlying = Nullable.GetUnderlyingType(clr) ?? clr;
-            var type = DataType(c, underlying, ref budget);
+            var type = DataType(c, underlying);
             var sql = ExpressionTranslator.Quote(c.DbColumnName) + " " + type;
             var notNull = c.IsPrimarykey || c.IsIdentity || (!c.IsNullable && clr.IsValueType && Nullable.GetUnderlyingType(clr) == null);
             sql += notNull ? " NOT NULL" : " NULL";
@@ -82,23 +79,16 @@ namespace SqlSugar
             return sql;
         }
 
-        private string DataType(EntityColumnInfo c, Type t, ref int budget)
+        private string DataType(EntityColumnInfo c, Type t)
         {
             if (!string.IsNullOrWhiteSpace(c.DataType))
             {
                 if (c.DataType.Contains("(") || c.Length <= 0) return c.DataType;
                 return c.DataType + "(" + c.Length + (c.DecimalDigits > 0 ? "," + c.DecimalDigits : "") + ")";
             }
+            // Strings that set no length hold json, tickets and notes as well as names: only keys get a varchar.
             if (t == typeof(string))
-            {
-                var length = c.Length > 0 ? c.Length : _stringDefaultLength;
-                if (c.Length > 0 || c.IsPrimarykey || length * 4 <= budget)
-                {
-                    budget -= length * 4;
-                    return "varchar(" + length + ")";
-                }
-                return "text";
-            }
+                return c.Length > 0 || c.IsPrimarykey ? "varchar(" + (c.Length > 0 ? c.Length : _stringDefaultLength) + ")" : "longtext";
             if (t.IsEnum || t == typeof(int)) return "int";
             if (t == typeof(long)) return "bigint";
             if (t == typeof(short)) return "smallint";

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.POS.Applications;
 using DALLALIN.RMS.POS.Components.Cores;
 using System;
 using System.Linq;

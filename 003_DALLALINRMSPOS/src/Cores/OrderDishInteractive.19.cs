@@ -52,7 +52,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// returns false both when nothing was done and when the dish was turned into a gift
         /// instead. An unknown event type falls through to OtherAblePart, which returns true.
         /// </summary>
-        public async Task<bool> OrderDishEvent(OrderOpeationEventArgs opeationEventArg)
+        public async Task<bool> OrderDishEvent(OrderOpeationEventArg opeationEventArg)
         {
             // Cancels the selected dishes, or every dish when select-all is on. It first filters
             // out items that need no cancel, then turns combos with sent dishes into gifts. After
@@ -552,7 +552,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// Dispatches non-cancel order actions. Unknown event types return true with no effect.
         /// isSuccess tells the caller whether the order state changed.
         /// </summary>
-        public async Task<bool> OrderDishEventNormal(OrderOpeationEventArgs opeationEventArg)
+        public async Task<bool> OrderDishEventNormal(OrderOpeationEventArg opeationEventArg)
         {
             // For table-cost logic with a minimum-consumption item set, the single zero-price gift
             // item is replaced by a gift of the minimum-consumption item. SingleOrDefault throws

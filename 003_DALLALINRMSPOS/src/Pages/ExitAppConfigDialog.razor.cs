@@ -1,13 +1,9 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
-using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Dals.Setting;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Extends.Blazor;
 using DALLALIN.RMS.POS.Components.Cores;
 
 namespace DALLALIN.RMS.POS.Pages;

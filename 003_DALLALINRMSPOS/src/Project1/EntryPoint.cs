@@ -2,7 +2,11 @@ namespace Project1
 {
     #region
 
-    
+    using DALLALIN.RMS.Business;
+    using DALLALIN.RMS.Common.Json;
+    using DALLALIN.RMS.Common.Log;
+    using DALLALIN.RMS.POS;
+    using System.Windows.Forms;
 
     #endregion
 

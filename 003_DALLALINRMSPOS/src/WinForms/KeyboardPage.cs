@@ -1,6 +1,5 @@
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.WinForms.Controls;
-using DALLALIN.RMS.POS.WinForms.Extentions;
 using System;
 using System.ComponentModel;
 using System.Drawing;

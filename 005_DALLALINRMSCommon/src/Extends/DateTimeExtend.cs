@@ -100,6 +100,22 @@ namespace DALLALIN.RMS.Common.Extends
             return $"{(long)value.TotalHours:00}:{value.Minutes:00}:{value.Seconds:00}";
         }
 
+        /// <summary>
+        /// 秒数转为“X小时Y分钟”（不足 1 分钟的秒数舍去，负数按 0）；ignoreZero 为 true 时略去为 0 的单位，
+        /// 例如 3600 得“1小时”、1800 得“30分钟”，全为 0 得“0分钟”；为 false 时得“1小时0分钟”“0小时30分钟”
+        /// </summary>
+        /// <param name="seconds">秒数</param>
+        /// <param name="ignoreZero">是否略去为 0 的单位</param>
+        public static string ToHourMin(this int seconds, bool ignoreZero)
+        {
+            var totalMinutes = Math.Max(seconds, 0) / 60;
+            var hours = totalMinutes / 60;
+            var minutes = totalMinutes % 60;
+            if (!ignoreZero) return $"{hours}小时{minutes}分钟";
+            if (hours == 0) return $"{minutes}分钟";
+            return minutes == 0 ? $"{hours}小时" : $"{hours}小时{minutes}分钟";
+        }
+
         #endregion
     }
 }

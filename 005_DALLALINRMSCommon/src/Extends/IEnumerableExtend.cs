@@ -40,5 +40,18 @@ namespace DALLALIN.RMS.Common.Extends
         /// 用分隔符连接各元素的字符串
         /// </summary>
         public static string JoinString<T>(this IEnumerable<T> source, string separator = ",") => source == null ? string.Empty : string.Join(separator, source);
+
+        /// <summary>
+        /// 两段字节拼接为新数组（任一为 null 按空数组），例如串口分段收到的数据拼成完整帧
+        /// </summary>
+        public static byte[] Append(this byte[] source, byte[] bytes)
+        {
+            source ??= Array.Empty<byte>();
+            bytes ??= Array.Empty<byte>();
+            var result = new byte[source.Length + bytes.Length];
+            Buffer.BlockCopy(source, 0, result, 0, source.Length);
+            Buffer.BlockCopy(bytes, 0, result, source.Length, bytes.Length);
+            return result;
+        }
     }
 }

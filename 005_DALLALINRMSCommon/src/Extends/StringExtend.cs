@@ -56,6 +56,11 @@ namespace DALLALIN.RMS.Common.Extends
         }
 
         /// <summary>
+        /// 是否全部由数字 0-9 组成（null 或空串为否）
+        /// </summary>
+        public static bool IsNumber(this string value) => CommonUtil.IsNumber(value);
+
+        /// <summary>
         /// 手机号中间四位替换为 *，例如 13812345678 得 138****5678；不足 7 位原样返回
         /// </summary>
         public static string HideMoblie(this string mobile) => CommonUtil.HideMoblie(mobile);

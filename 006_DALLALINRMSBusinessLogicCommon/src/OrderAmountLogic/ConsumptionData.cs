@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 消费单数据（金额计算使用的消费单）
 /// </summary>
-public class ConsumptionData
+public partial class ConsumptionData
 {
     /// <summary>
     /// Id
@@ -191,4 +191,64 @@ public class ConsumptionData
     /// 修改时间
     /// </summary>
     public DateTime ModifiedOn { get; set; }
+
+    /// <summary>
+    /// 主订单Id
+    /// </summary>
+    public long MainOrderId { get; set; }
+
+    /// <summary>
+    /// 桌台Id（逗号分隔）
+    /// </summary>
+    public string TableIds { get; set; }
+
+    /// <summary>
+    /// 菜品应收合计
+    /// </summary>
+    public decimal ItemActualAmount { get; set; }
+
+    /// <summary>
+    /// 服务费原价合计
+    /// </summary>
+    public decimal ServiceOriginAmount { get; set; }
+
+    /// <summary>
+    /// 服务费应收合计
+    /// </summary>
+    public decimal ServiceActualAmount { get; set; }
+
+    /// <summary>
+    /// 赠送金额
+    /// </summary>
+    public decimal PresentAmount { get; set; }
+
+    /// <summary>
+    /// 退菜金额
+    /// </summary>
+    public decimal ReturnDishAmount { get; set; }
+
+    /// <summary>
+    /// 抹零金额
+    /// </summary>
+    public decimal AutoRoundoffAmount { get; set; }
+
+    /// <summary>
+    /// 优惠合计
+    /// </summary>
+    public decimal TotalPromoAmount { get; set; }
+
+    /// <summary>
+    /// 备注
+    /// </summary>
+    public string Remark { get; set; }
+
+    /// <summary>
+    /// 结账员工Id
+    /// </summary>
+    public long CheckoutStaffId { get; set; }
+
+    /// <summary>
+    /// 结账员工
+    /// </summary>
+    public string CheckoutStaffName { get; set; }
 }

@@ -6,7 +6,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// 消费单金额逻辑的数据：消费单、订单（含菜品与费用）、支付与优惠。
 /// <para>以 json 保存（挂单、预点菜、快照、跨进程传递），由 <see cref="SerializeAmountLogic"/> 与 <see cref="DeserializeAmountLogic"/> 读写。</para>
 /// </summary>
-public class ConsumptionLogic
+public partial class ConsumptionLogic
 {
     /// <summary>
     /// 消费单

@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 消费单优惠数据
 /// </summary>
-public class ConsumptionPromoData
+public partial class ConsumptionPromoData
 {
     /// <summary>
     /// Id

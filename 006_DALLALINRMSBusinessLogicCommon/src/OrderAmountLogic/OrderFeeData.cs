@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 订单费用数据（服务费、押金、预付款等）
 /// </summary>
-public class OrderFeeData
+public partial class OrderFeeData
 {
     /// <summary>
     /// Id

@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 订单菜品数据（点菜、购物车与金额计算使用的菜品条目）
 /// </summary>
-public class OrderItemData
+public partial class OrderItemData
 {
     /// <summary>
     /// Id

@@ -3,7 +3,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 一张订单及其菜品与费用
 /// </summary>
-public class OrderModel
+public partial class OrderModel
 {
     /// <summary>
     /// 订单

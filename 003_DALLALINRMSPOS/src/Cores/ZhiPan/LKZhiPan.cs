@@ -199,7 +199,7 @@ namespace DALLALIN.RMS.POS.Cores.ZhiPan
                     HardwareInfo info = default;
                     // The short 500 ms timeout keeps probing quick when a port has nothing
                     // attached.
-                    detected = _reader.GetInformation(ref info, DetectTimeoutMs) == 0;
+                    detected = _reader.GetInformation(out info, DetectTimeoutMs) == 0;
                 }
                 catch
                 {

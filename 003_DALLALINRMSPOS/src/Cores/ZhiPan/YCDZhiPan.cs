@@ -1,4 +1,3 @@
-using DALLALIN.IntelligentHardware.Contres;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DALLALIN.IntelligentHardware.Contre.Utils;
-using DALLALIN.RMS.Common.Utilities;
 
 
 namespace DALLALIN.RMS.POS.Cores.ZhiPan;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using DALLALIN.RMS.Common.Extensions;
 using DALLALIN.RMS.POS.Cores;
 
 namespace DALLALIN.RMS.POS.WinForms.Controls;

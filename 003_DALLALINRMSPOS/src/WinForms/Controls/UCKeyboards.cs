@@ -554,7 +554,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                 {
                     KeyboardHelper.SendEnter();
                 }
-                EventsManager.MsgEvent.Send("FULL_KEYBOARD_VISIBLE_CHANGED", new Cores.WindowsKeyboardManager.WindowsKeyboardVisibleParam() { Visible = false }, null);
+                Common.EventsManager.MsgEvent.Send("FULL_KEYBOARD_VISIBLE_CHANGED", new Cores.WindowsKeyboardManager.WindowsKeyboardVisibleParam() { Visible = false }, null);
                 return;
             }
         }

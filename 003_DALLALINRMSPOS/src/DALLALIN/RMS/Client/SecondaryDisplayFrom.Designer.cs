@@ -1,3 +1,6 @@
+using System.Drawing;
+using System.Windows.Forms;
+
 namespace DALLALIN.RMS.Client
 {
     partial class SecondaryDisplayFrom

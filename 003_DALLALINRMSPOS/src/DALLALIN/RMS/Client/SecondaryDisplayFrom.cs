@@ -6,6 +6,7 @@ using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages;
 using System.Globalization;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace DALLALIN.RMS.Client
 {

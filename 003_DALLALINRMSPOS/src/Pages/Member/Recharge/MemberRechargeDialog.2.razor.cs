@@ -2,9 +2,6 @@ using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Dto;
-using POS.Pages.Shared;
-using DALLALIN.RMS.Common.Global;
 using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Pages.Member.Recharge;

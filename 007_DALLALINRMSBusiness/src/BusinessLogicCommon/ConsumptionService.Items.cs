@@ -1,0 +1,240 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Models.Entitys;
+
+using SqlSugar;
+
+namespace DALLALIN.RMS.Business.Services
+{
+    /// <summary>
+    /// 消费单服务：菜品的退菜、外带，支付退款，微厨订单状态
+    /// </summary>
+    public partial class ConsumptionService
+    {
+        #region 部分退菜
+
+        /// <summary>
+        /// 已结账订单部分退菜：按条目退指定数量（退完整条标记退菜，否则拆出退菜条目），
+        /// 按各支付的退款金额退款（线上支付拒绝），重算并保存，记录快照与操作日志
+        /// </summary>
+        public static async Task OrderItemPartReturn(OrderItemPartReturnParamVModel param)
+        {
+            if (param?.ItemIdNumMaps == null || param.ItemIdNumMaps.Count == 0) throw new MessageException("请选择要退的菜品");
+            var logic = await CreateConsumptionLogicByConsumptionId(param.ConsumptionId);
+            var consumption = logic.Consumption;
+            string snapshot = ConsumptionLogic.SerializeAmountLogic(logic);
+            var now = DateTime.Now;
+
+            foreach (var (itemId, num) in param.ItemIdNumMaps)
+            {
+                var item = logic.OrderItems.FirstOrDefault(t => t.Id == itemId);
+                if (item == null) throw new MessageException("退菜的菜品不存在");
+                if (item.IsReturn == 1) throw new MessageException($"{item.ItemName}已退菜");
+                if (num <= 0 || num > item.ItemNum) throw new MessageException($"{item.ItemName}的退菜数量不正确");
+                if (num == item.ItemNum)
+                {
+                    MarkReturn(item);
+                }
+                else
+                {
+                    var returned = ConsumptionLogic.DeserializeAmountLogic(ConsumptionLogic.SerializeAmountLogic(new ConsumptionLogic
+                    {
+                        Orders = new List<OrderModel> { new OrderModel(new OrderData(), new List<OrderFeeData>(), new List<OrderItemData> { item }) }
+                    })).Orders[0].OrderItems[0];
+                    ResetIds(returned, item.Id == returned.Id ? 0 : item.Id);
+                    returned.ItemNum = num;
+                    MarkReturn(returned);
+                    item.ItemNum -= num;
+                    var order = logic.Orders.First(t => t.OrderItems.Contains(item));
+                    order.OrderItems.Insert(order.OrderItems.IndexOf(item) + 1, returned);
+                }
+            }
+
+            var pays = logic.Pays.Select(t => t.Pay).ToList();
+            foreach (var (payId, amount) in param.RefundPayMaps ?? new Dictionary<long, decimal>())
+            {
+                var pay = pays.FirstOrDefault(t => t.Id == payId);
+                if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
+                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
+            }
+
+            var db = Db;
+            var result = await db.UseTranAsync(async () =>
+            {
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
+                foreach (var (payId, amount) in param.RefundPayMaps ?? new Dictionary<long, decimal>())
+                {
+                    await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                }
+                long cid = consumption.Id;
+                decimal refundTotal = (param.RefundPayMaps ?? new Dictionary<long, decimal>()).Values.Sum();
+                await db.Updateable<PosConsumptionInfo>()
+                    .SetColumns(t => new PosConsumptionInfo { PaidAmount = t.PaidAmount - refundTotal, PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
+                    .Where(t => t.Id == cid).ExecuteCommandAsync();
+                await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
+                var names = string.Join("、", param.ItemIdNumMaps.Select(t => logic.GetOrderItemById(t.Key)?.ItemName + "×" + t.Value.ToString("0.##")));
+                await AddOperationLogAsync(db, consumption, "ReturnItem", "退菜", $"退菜：{names}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+            });
+            if (!result.IsSuccess) throw new MessageException("退菜失败：" + result.ErrorMessage);
+            NotifyUpload();
+        }
+
+        private static void MarkReturn(OrderItemData item)
+        {
+            item.IsReturn = 1;
+            foreach (var sub in item.AllSubItems()) MarkReturn(sub);
+        }
+
+        private static void ResetIds(OrderItemData item, long parentId)
+        {
+            item.Id = ConsumptionLogic.GetSnowFlakeId();
+            item.Guid = System.Guid.NewGuid().ToString("N");
+            if (parentId > 0) item.ParentItemId = parentId;
+            foreach (var sub in item.AllSubItems()) ResetIds(sub, item.Id);
+        }
+
+        /// <summary>
+        /// 记一笔支付退款（退款记录与支付的已退金额、次数）
+        /// </summary>
+        private static async Task RefundPayAsync(ISqlSugarClient db, PosConsumptionPayInfo pay, decimal refund, DateTime businessDate, DateTime now,
+            long operatorId, string operatorName, long authId, string authName)
+        {
+            await db.Insertable(new PosConsumptionPayRefundInfo
+            {
+                Id = ConsumptionLogic.GetSnowFlakeId(),
+                BrandId = pay.BrandId,
+                OrgId = pay.OrgId,
+                ShopCode = pay.ShopCode,
+                ShopName = pay.ShopName,
+                PaymentId = pay.Id,
+                ConsumptionId = pay.ConsumptionId,
+                ConsumptionSerialNumber = pay.ConsumptionSerialNumber,
+                BusinessDate = businessDate,
+                PaymentPatternType = pay.PaymentPatternType,
+                PaymentAccountType = pay.PaymentAccountType,
+                PaymentPatternId = pay.PaymentPatternId,
+                PaymentName = pay.PaymentName,
+                PaymentSubName = pay.PaymentSubName,
+                RefundAmount = refund,
+                RefundPrincipalAmount = refund,
+                RefundStatus = 1,
+                TradeTime = now,
+                CreatedBy = operatorId,
+                CreatedName = operatorName,
+                AuthId = authId,
+                AuthName = authName,
+                CreatedOn = now
+            }).ExecuteCommandAsync();
+            long payId = pay.Id;
+            await db.Updateable<PosConsumptionPayInfo>()
+                .SetColumns(t => new PosConsumptionPayInfo { RefundAmount = t.RefundAmount + refund, RefundPrincipalAmount = t.RefundPrincipalAmount + refund, RefundTimes = t.RefundTimes + 1, LastRefundTime = now, ModifiedOn = now })
+                .Where(t => t.Id == payId).ExecuteCommandAsync();
+            pay.RefundAmount += refund;
+        }
+
+        #endregion
+
+        #region 退预付
+
+        /// <summary>
+        /// 快餐退预付（押金）：各支付按金额退款（线上支付拒绝），退款合计须等于各支付退款之和，
+        /// 消费单的预付金额与已付金额相应减少
+        /// </summary>
+        public static async Task SnackRefundPrepareAmount(SnackRefundPrepareAmountParam param)
+        {
+            if (param == null || param.RefundAmount <= 0) throw new MessageException("退款金额必须大于0");
+            var maps = param.RefundPayMaps ?? new Dictionary<long, decimal>();
+            if (maps.Values.Sum() != param.RefundAmount) throw new MessageException("退款金额错误，与应退支付金额不匹配");
+            var logic = await CreateConsumptionLogicByConsumptionId(param.ConsumptionId);
+            var consumption = logic.Consumption;
+            var pays = logic.Pays.Select(t => t.Pay).ToList();
+            foreach (var (payId, amount) in maps)
+            {
+                var pay = pays.FirstOrDefault(t => t.Id == payId);
+                if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
+                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
+            }
+            var now = DateTime.Now;
+            var db = Db;
+            var result = await db.UseTranAsync(async () =>
+            {
+                foreach (var (payId, amount) in maps)
+                {
+                    await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                }
+                long cid = consumption.Id;
+                decimal refund = param.RefundAmount;
+                await db.Updateable<PosConsumptionInfo>()
+                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount - refund, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
+                    .Where(t => t.Id == cid).ExecuteCommandAsync();
+                await AddOperationLogAsync(db, consumption, "RefundPrepare", "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+            });
+            if (!result.IsSuccess) throw new MessageException("退预付失败：" + result.ErrorMessage);
+        }
+
+        #endregion
+
+        #region 挂单恢复
+
+        /// <summary>
+        /// 从挂单恢复：挂单内容（金额逻辑 json）中的购物车菜品并入本消费单的购物车并保存（记录设备与机台），挂单记录删除
+        /// </summary>
+        public async Task ReStoreFromHangOrder(long hangOrderId, string deviceSn, long terminalId)
+        {
+            var hang = await Db.Queryable<PosHangOrderInfo>().InSingleAsync(hangOrderId);
+            if (hang == null || hang.StatusCode != 0) throw new MessageException("挂单不存在");
+            var hangLogic = hang.HangContent.IsNullOrWhiteSpace() ? null : ConsumptionLogic.DeserializeAmountLogic(hang.HangContent);
+            var items = hangLogic?.OrderItems.Where(t => t.IsShopCart).ToList() ?? new List<OrderItemData>();
+            OrderLogic.AddToShopCart(items);
+            await SaveShopCartAsync(terminalId, deviceSn);
+            await DeleteHangOrder(hangOrderId);
+        }
+
+        #endregion
+
+        #region 外带
+
+        /// <summary>
+        /// 选中的菜品（及其子菜、做法、加料）设为外带并保存；购物车菜品只保存购物车
+        /// </summary>
+        public static async Task SetDishTakeout(ConsumptionService service, List<ShowOrderItemVModel> items)
+        {
+            if (service?.OrderLogic == null || items == null || items.Count == 0) return;
+            void Mark(OrderItemData item)
+            {
+                item.IsTakeOut = 1;
+                foreach (var sub in item.AllSubItems()) Mark(sub);
+            }
+            foreach (var show in items) Mark(show.FirstOriginItem);
+            await service.SaveShopCartAsync();
+            if (items.Any(t => !t.IsShopCart))
+            {
+                var db = Db;
+                var result = await db.UseTranAsync(async () => await ConsumptionDbMapper.SaveAsync(db, service.OrderLogic));
+                if (!result.IsSuccess) throw new MessageException("设置外带失败：" + result.ErrorMessage);
+            }
+        }
+
+        #endregion
+
+        #region 微厨订单
+
+        /// <summary>
+        /// 修改微厨订单的处理状态（0未处理 1消费成功 2消费失败 10接单 11拒绝 12暂不处理；拒单界面传 3），记录处理人与时间
+        /// </summary>
+        public static void SetWctOrderStatus(long wctOrderId, int status, long staffId, string staffName)
+        {
+            var now = DateTime.Now;
+            Db.Updateable<PosWctOrderInfo>()
+                .SetColumns(t => new PosWctOrderInfo { Status = status, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName, IsNewOrder = 0 })
+                .Where(t => t.Id == wctOrderId).ExecuteCommand();
+        }
+
+        #endregion
+    }
+}
