@@ -25,7 +25,10 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using System.Drawing;
 using static DALLALIN.RMS.POS.Cores.LocalData;
+using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 namespace DALLALIN.RMS.POS
 {

@@ -87,7 +87,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["credit/GetCreditCustomerSaveInfo"] = r => store.One("creditCustomers", "Id", r.L("id")),
     ["credit/GetCreditCustomerList"] = r => store.Summary(store.Query("creditCustomers", r.Body, eq: new[] { "SourceType", "Type" }, keyword: ("SearchKeyWord", new[] { "Name", "Phone" })), r.Body, "CustomerUseType", "StatusCountList"),
     ["credit/GetCreditTransactionList"] = r => store.Summary(store.Query("creditTransactions", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, keyword: ("SearchKeyWord", new[] { "CreditCustomerName", "CreditCustomerPhone", "TransactionNumber" }), range: "CreatedOn"), r.Body, "TransactionType", "TypeCountList"),
-    ["credit/GetCreditUnpaidList"] = r => store.Paged(store.Query("creditUnpaid", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, range: "CreatedOn"), r.Body),
+    ["credit/GetCreditUnpaidList"] = r => store.Paged(store.Query("creditUnpaid", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, range: "CreatedOn").Where(o => Store.Dec(o["PendingRepaymentAmount"]) > 0), r.Body),
     ["credit/GetRepaymentDetail"] = r => store.One("creditRepayments", "Id", r.L("id")),
     // deposit
     ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type:DepositType", "CreateBy:CreatedBy", "ConsumptionId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "CreatedOn", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
@@ -118,6 +118,61 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["wine/GetOrderDetail"] = r => store.One("wineOrders", "Id", r.L("id")),
     ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "OperateType", "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "OperateTime"), r.Body, "OperateType", "OperateTypeCountList"),
     ["wine/GetWinLab"] = r => store.Doc("wineLabs"),
+    // deposit payments (paid only when the test hook set the pay result), refunds, transfers, binding
+    ["deposit/DepositOrderPay"] = r => store.DepositPay(r.Body),
+    ["deposit/DepositOrderRefund"] = r => store.DepositRefund(r.Body),
+    ["deposit/DepositOrderTransfer"] = r => store.DepositTransfer(r.Body),
+    ["deposit/DepositBindConsumption"] = r => store.DepositBind(r.Body),
+    // credit customers, repayments (paid only when set) and their reversal
+    ["credit/CreditCustomerSave"] = r => store.CreditCustomerSave(r.Body),
+    ["credit/CreditRepaymentPay"] = r => store.CreditRepay(r.Body),
+    ["credit/CreditRepaymentPaySearch"] = r => store.One("creditRepayments", "TradeNo", r.S("tradeNo")),
+    ["credit/CreditRepaymentReverse"] = r => store.CreditReverse(r.Body),
+    ["credit/CreditRepaymentReverseSearch"] = r => store.One("creditReversals", "TradeNo", r.S("tradeNo")),
+    // member recharge (paid only when set), recharge refund, balance and score adjustments
+    ["member/RechargeOrderPay"] = r => store.Recharge(r.Body, saleCard: false),
+    ["member/PhysicalCardSaleAndRecharge"] = r => store.Recharge(r.Body, saleCard: true),
+    ["member/RechargeOrderRefund"] = r => store.RechargeRefund(r.Body),
+    ["member/BalanceChange"] = r => store.BalanceChange(Store.Bool(r["isStored"]), r["param"] as JsonObject),
+    ["member/ScoreChange"] = r => store.ScoreChange(Store.Bool(r["isIncrease"]), r["param"] as JsonObject),
+    // booking saves
+    ["booking/BookingOrderSave"] = r => store.BookingSave(r.Body),
+    ["booking/BookingOrderCancel"] = r => store.BookingStatus(r.L("BookingOrderId"), cancel: true, r.S("Reason")),
+    ["booking/BookingOrderArrived"] = r => store.BookingStatus(r.L("BookingOrderId"), cancel: false, null),
+    // invoices
+    ["invoice/ApplyInvoice"] = r => store.ApplyInvoice(r.Body, r.Shop),
+    ["invoice/InvoiceFlushRed"] = r => store.FlushRed(r.Body),
+    ["invoice/GetOpenInvoiceRecord"] = r => store.Query("invoiceRecords", r.Body, eq: new[] { "OrderType", "OrderId", "OrderNo:OrderSerial", "CardId", "InvoiceStatus" }, range: "InvoiceTime").ToList(),
+    // stored-value activities
+    ["activity/GetStoredValueActivities"] = r => store.Activities(r.L("activityType"), 0, 0),
+    ["activity/GetStoredValueActivityList"] = r => store.Activities(0, r.L("cardLevelId"), r.L("cardTypeId")),
+    // client versions
+    ["upgrade/GetClientLastVersion"] = r => store.All("clientUpgrades").Where(u => Store.Long(u["ClientType"]) == r.L("clientType") && Store.Long(u["PublishStatus"]) == 1).OrderByDescending(u => Store.Long(u["VersionId"])).FirstOrDefault(),
+    // expiry labels
+    ["expiry/GetExpiryMaterailList"] = r => store.ExpiryMaterials(),
+    ["expiry/SaveExpiryMaterailPrintRecord"] = r => store.SaveExpiryPrint(r["records"] as JsonArray),
+    ["expiry/GetExpiryMaterailBatchPrintRecord"] = r => store.ExpiryBatches(r.Body),
+    ["expiry/InvalidPrintRecord"] = r => store.ExpiryBatchOperate(r["items"] as JsonArray, invalid: true),
+    ["expiry/UseupPrintRecord"] = r => store.ExpiryBatchOperate(r["items"] as JsonArray, invalid: false),
+    ["expiry/GetExpiryMaterailPrintRecord"] = r => store.ExpiryPrintRecords(r.Body),
+    ["expiry/GetExpiryMaterailPrintRecordSummary"] = r => store.ExpiryPrintSummary(r.Body),
+    // shop config, terminal information
+    ["shopConfig/SaveSecondScreenSetting"] = r => store.SaveSecondScreen(r.Body, r.Shop),
+    ["shop/UploadTerminalInformation"] = r => store.SaveTerminal(r.Body),
+    // gift cards, member by mobile, wine orders of a member
+    ["member/GetMemberGiftCards"] = r => store.GiftCards(r.L("MemberId"), r.S("CardFaceNo")),
+    ["member/GetMemberByMobile"] = r => store.Where("cards", "Mobile", r.S("mobile")).Select(c => new JsonObject { ["MemberId"] = Store.Long(c["MemberId"]), ["MemberName"] = c["MemberName"]?.ToString(), ["Mobile"] = c["Mobile"]?.ToString() }).FirstOrDefault(),
+    ["wine/QueryWineOrders"] = r => store.Page(store.Query("wineOrders", r.Body, eq: new[] { "MemberId" }).OrderByDescending(o => Store.Date(o["CreatedOn"])), r.Body),
+    ["member/GetMemberLevel"] = r => store.MemberLevel(r.L("mbrId")),
+    ["shop/SaveShopConfig"] = r => store.SaveShopConfig(r.ShopCode, r.S("ShopConfig"), r["UpdateProperties"] as JsonArray),
+    // data sync: shop base data rows per table (data/sync_<table>.json, changed after lastSyncTime), consumption uploads kept per consumption
+    ["sync/DownloadData"] = r => store.DownloadData(r.S("tableName"), r["lastSyncTime"], (int)r.L("pageIndex"), (int)r.L("pageSize")),
+    ["sync/UploadConsumption"] = r => store.UploadConsumption(r.Body),
+    ["sync/UploadDishSaleout"] = r => store.KeepById("uploadedSaleouts", r["saleouts"] as JsonArray) + store.KeepById("uploadedSaleoutLogs", r["saleoutLogs"] as JsonArray),
+    ["sync/UploadOtherData"] = r => store.KeepById("uploadedHandovers", r["handovers"] as JsonArray) + store.KeepById("uploadedDaySettlements", r["daySettlements"] as JsonArray),
+    ["activity/GetGiftCardTemplate"] = r => store.One("giftCardTemplates", "Id", r.L("templateId")),
+    ["thirdCoupon/CouponReconciliation"] = r => store.CouponReconciliation(r.S("tradeNo"), r["coupons"] as JsonArray),
+    ["thirdTakeout/OperateOrder"] = r => store.OperateTakeoutOrder(r.L("thirdTakeoutOrderId"), (int)r.L("operationType")),
     // test hooks (a test's own call sets the payment outcome / reads the sms code it needs)
     ["test/SetPayResult"] = r => store.PayResult = (int)r.L("executeStatus"),
     ["test/AddForwardRequest"] = r => store.Add("forwardRequests", r.Body.DeepClone().AsObject()),
@@ -204,7 +259,7 @@ class Req
 }
 
 /// <summary>The data: one list of JSON records per collection (data/{name}.json), changed in memory by posts.</summary>
-class Store
+partial class Store
 {
     public const int Revoked = 3;
     private readonly Dictionary<string, JsonNode> _data = new(StringComparer.OrdinalIgnoreCase);

@@ -23,5 +23,7 @@ public enum ClientUpgradeType
     [Description("取餐屏")]
     MealPickupScreen = 5,
     [Description("移动POS")]
-    MPos = 6
+    MPos = 6,
+    [Description("POS")]
+    Pos = POS
 }

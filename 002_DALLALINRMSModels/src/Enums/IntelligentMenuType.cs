@@ -24,5 +24,29 @@ public enum IntelligentMenuType
 
      [Description("易创达")]
 
-     YiChuangDa103 = 4
+     YiChuangDa103 = 4,
+
+    /// <summary>同 LinRui</summary>
+    [Description("灵瑞")]
+    Lingrui = LinRui,
+
+    /// <summary>同 RongYiJie</summary>
+    [Description("容易捷")]
+    YCD = RongYiJie,
+
+    /// <summary>同 LanKai350L</summary>
+    [Description("蓝凯350L")]
+    Liangke = LanKai350L,
+
+    /// <summary>同 YiChuangDa103</summary>
+    [Description("易创达")]
+    Zhisong = YiChuangDa103,
+
+    /// <summary>同 LanKai350L</summary>
+    [Description("蓝凯350L")]
+    lk350L = LanKai350L,
+
+    /// <summary>同 YiChuangDa103</summary>
+    [Description("易创达")]
+    ycd103 = YiChuangDa103
 }

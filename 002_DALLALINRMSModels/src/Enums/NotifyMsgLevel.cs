@@ -16,5 +16,9 @@ public enum NotifyMsgLevel
     /// <summary>
     /// 员工级别
     /// </summary>
-    Staff
+    Staff,
+    /// <summary>
+    /// 告警（门店级别，同 Shop）
+    /// </summary>
+    WARNNING = Shop
 }

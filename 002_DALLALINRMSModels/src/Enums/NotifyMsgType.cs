@@ -51,6 +51,11 @@ public enum NotifyMsgType
     /// </summary>
     [Description("呼叫服务员")]
     CallWaiter = 2004,
+    /// <summary>
+    /// 同 CallWaiter
+    /// </summary>
+    [Description("呼叫服务员")]
+    WaiterCall = CallWaiter,
     #endregion
 
     #region 通知消息

@@ -9,4 +9,17 @@ public enum VerifyPowerStatus
     Ok = 2,
 
     AccountError = 3,
+
+    /// <summary>同 Ok（有权限）</summary>
+    YES = Ok,
+    /// <summary>同 Ok</summary>
+    Right = Ok,
+    /// <summary>同 Ok</summary>
+    Success = Ok,
+    /// <summary>同 Ok</summary>
+    有权限 = Ok,
+    /// <summary>同 NoPower（无权限）</summary>
+    NO = NoPower,
+    /// <summary>同 NoPower</summary>
+    Fail = NoPower,
 }

@@ -467,5 +467,15 @@ namespace DALLALIN.RMS.Models.ViewModels
         /// </summary>
         [Description("注销")]
         Logoff = ((int)LogType.POS + 1) * 1000000 + 991002,
+        /// <summary>
+        /// 同 Login（登录）
+        /// </summary>
+        [Description("登录")]
+        _1991000 = Login,
+        /// <summary>
+        /// 同 CancelBook
+        /// </summary>
+        [Description("取消预订")]
+        取消预订 = CancelBook,
     }
 }

@@ -53,7 +53,7 @@ namespace DALLALIN.RMS.Models.ViewModels
             // For example, function 3 takes operations 301 and 3002. An operation whose code
             // begins with the digits of more than one function code is listed under each of them.
             // An operation that matches none is left out of the catalogue.
-            LogOperationType[] listEnums = Enum.GetValues<LogOperationType>();
+            LogOperationType[] listEnums = Enum.GetValues<LogOperationType>().Distinct().ToArray();
 
             // Functions are added in this order, and the terminal lists them in the same order. A
             // new function needs its own block here, because enum values are not looped over.

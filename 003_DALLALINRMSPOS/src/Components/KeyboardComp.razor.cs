@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.Models.Enums;
+using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 namespace DALLALIN.RMS.POS.Components;
 

@@ -31,13 +31,14 @@ using System.Net.Http;
 using System.Runtime.Versioning;
 using System.ServiceProcess;
 using System.Threading;
+using Timer = System.Threading.Timer;
 using System.Threading.Tasks;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.EventsManager;
 
 namespace DALLALIN.RMS.POS.Cores;
 
-public class LocalData
+public partial class LocalData
 {
     /// <summary>
     /// 上一次有效登录员工姓名

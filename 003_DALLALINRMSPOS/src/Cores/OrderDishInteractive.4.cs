@@ -19,6 +19,8 @@ using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using SqlSugar;
 using DALLALIN.RMS.Payment;
+using DALLALIN.RMS.Common.Helpers;
+using static DALLALIN.RMS.Common.Helpers.MemoryCacheService;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -2,6 +2,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Client;
+using System.Windows.Forms;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -9,6 +9,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 
 namespace DALLALIN.RMS.POS.Cores

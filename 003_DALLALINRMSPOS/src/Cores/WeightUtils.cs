@@ -5,8 +5,6 @@ using System.Timers;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
-using DALLALIN.RMS.Common.Model;
-using DALLALIN.RMS.POS.Utils;
 using System.Diagnostics;
 using System.Linq;
 
@@ -98,9 +96,8 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 LogUtil.Info($"打开串口：<{steelyardParam.ToJsonString()}>");
                 this.steelyardParam = steelyardParam;
-                // The baud rate is a nested nullable value. It is unwrapped twice and then
-                // converted to int.
-                serialPort = new SerialPortExtension(this.steelyardParam.PortName, Convert.ToInt32(this.steelyardParam.BaudRate.Value.Value));
+                // The port and baud rate come from the param (Port, Baud).
+                serialPort = new SerialPortExtension(this.steelyardParam.Port, this.steelyardParam.Baud);
                 serialPort.Open();
 
                 LogUtil.Info($"发送天平命令");

@@ -204,7 +204,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.OperationFailed },
+                    { "status", (int)ActionResultCode.Failed },
                     { "msg", ex.Message }
                 });
             }
@@ -213,7 +213,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.AuthenticationFailure },
+                    { "status", (int)ActionResultCode.Relogin },
                     { "msg", ex.Message }
                 });
             }
@@ -222,7 +222,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.NeedHandOver },
+                    { "status", (int)ActionResultCode.NeedOpenHandover },
                     { "msg", ex.Message }
                 });
             }
@@ -231,7 +231,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.AuthorizationFailure },
+                    { "status", (int)ActionResultCode.Error },
                     { "msg", ex.Message }
                 });
             }
@@ -241,7 +241,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.LeaveToLoginUI },
+                    { "status", (int)ActionResultCode.CheckLoginError },
                     { "msg", ex.Message }
                 });
             }
@@ -250,7 +250,7 @@ namespace DALLALIN.RMS.WinService.Cores
             {
                 return Ok(new Dictionary<string, dynamic>
                 {
-                    { "status", (int)ActionResultCode.OperationFailed },
+                    { "status", (int)ActionResultCode.Failed },
                     { "msg", "请求连接超时！" }
                 });
             }
@@ -258,7 +258,7 @@ namespace DALLALIN.RMS.WinService.Cores
             LogUtil.Error("发生未知错误", ex);
             return Ok(new Dictionary<string, dynamic>
             {
-                { "status", (int)ActionResultCode.OperationFailed },
+                { "status", (int)ActionResultCode.Failed },
                 { "msg", "非常抱歉，系统运行发生了错误！" }
             });
         }
@@ -427,7 +427,7 @@ namespace DALLALIN.RMS.WinService.Cores
                 {
                     var result = new Dictionary<string, dynamic>
                 {
-                    { "status", ActionResultCode.OperationFailed },
+                    { "status", ActionResultCode.Failed },
                     { "msg", ex.Message }
                 };
                     return new OkObjectResult(result);
@@ -438,7 +438,7 @@ namespace DALLALIN.RMS.WinService.Cores
                     {
                         var result = new Dictionary<string, dynamic>
                     {
-                        { "status", ActionResultCode.NeedHandOver },
+                        { "status", ActionResultCode.NeedOpenHandover },
                         { "msg", ex.Message }
                     };
                         return new OkObjectResult(result);
@@ -448,7 +448,7 @@ namespace DALLALIN.RMS.WinService.Cores
                     {
                         var result = new Dictionary<string, dynamic>()
                     {
-                        { "status", ActionResultCode.AuthenticationFailure },
+                        { "status", ActionResultCode.Relogin },
                         { "msg", ex.Message }
                     };
                         return new OkObjectResult(result);
@@ -458,7 +458,7 @@ namespace DALLALIN.RMS.WinService.Cores
                     {
                         var result = new Dictionary<string, dynamic>()
                     {
-                        { "status", ActionResultCode.AuthenticationFailure },
+                        { "status", ActionResultCode.Relogin },
                         { "msg", ex.Message }
                     };
                         return new OkObjectResult(result);
@@ -468,7 +468,7 @@ namespace DALLALIN.RMS.WinService.Cores
                     {
                         var result = new Dictionary<string, dynamic>()
                     {
-                        { "status", ActionResultCode.OperationFailed },
+                        { "status", ActionResultCode.Failed },
                         { "msg", "请求连接超时！" }
                     };
                         return new OkObjectResult(result);
@@ -478,7 +478,7 @@ namespace DALLALIN.RMS.WinService.Cores
                     LogUtil.Error("发生未知错误", ex);
                     var result1 = new Dictionary<string, dynamic>()
                 {
-                    { "status", ActionResultCode.OperationFailed },
+                    { "status", ActionResultCode.Failed },
                     { "msg", "非常抱歉，系统运行发生了错误！" }
                 };
                     return new OkObjectResult(result1);

@@ -11,7 +11,6 @@ using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Extensions;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Enums.System;

@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Hosting;
-using Microsoft.IdentityModel.Tokens;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.WinService.Cores;

@@ -6,14 +6,12 @@ using Microsoft.Extensions.Hosting;
 
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.Data;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models;
 using Newtonsoft.Json;
 using print_server;
-using DALLALIN.RMS.Business.SocketTask;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Business;
 

@@ -9,12 +9,9 @@ using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Extends;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Wct;
-using DALLALIN.RMS.Business.SyncData;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MealPickupScreen;
 using DALLALIN.RMS.BusinessLogicCommon.MQTT;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common;
@@ -630,7 +627,7 @@ public class MqttMessageTask : BackgroundService
                                         , NotifyMsgLevel.WARNNING, ServiceContext.Current.Shop.OrgId
                                         , NotifyMsgType.WaiterCall, waiterCallMsg.Content
                                         , JsonConvert.SerializeObject(new { TableName = waiterCallMsg.TableName }));
-                                    TcpServerHostTask.SendPlayVoice($"桌台,{waiterCallMsg.TableName},有呼叫", VolumeLevel: true);
+                                    TcpServerHostTask.SendPlayVoice($"桌台,{waiterCallMsg.TableName},有呼叫", isVip: true);
                                     resposeModel = GetWctSuccessOkResponseData(messageInfo.MsgId);
                                     waiterCallMsg = null;
                                     break;
@@ -953,7 +950,7 @@ public class MqttMessageTask : BackgroundService
             try
             {
 
-                string data = new SystemBusinessStateBusiness().GetValue(BusinessStateKey.TAKENUMBERNOTIFY);
+                string data = new SystemBusinessStateBusiness().GetValue(BusinessStateKey.TakeNumberNotify);
                 if (data.IsNullOrEmpty())
                 {
                     return;

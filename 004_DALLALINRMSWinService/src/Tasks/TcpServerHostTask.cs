@@ -12,7 +12,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Helpers;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.Ma;
 using DALLALIN.RMS.WinService.Cores;
 using System;
 using System.Collections.Concurrent;

@@ -54,4 +54,34 @@ public class DishModel
     /// 保质期
     /// </summary>
     public string ShelfLife { get; set; }
+
+    /// <summary>
+    /// 菜品属性（1.单品 11.规格单品 21.套餐 22.自选套餐 23.规格套餐）
+    /// </summary>
+    public int DishProperty { get; set; }
+
+    /// <summary>
+    /// 缩略图地址
+    /// </summary>
+    public string ThumbnailImageUrl { get; set; }
+
+    /// <summary>
+    /// 是否当前时价菜（0-不是 1-是）
+    /// </summary>
+    public int IsCurrentPrice { get; set; }
+
+    /// <summary>
+    /// 是否临时菜品（0-不是 1-是）
+    /// </summary>
+    public int IsTemporary { get; set; }
+
+    /// <summary>
+    /// 是否打包盒菜品（0-不是 1-是）
+    /// </summary>
+    public int IsPackingBoxDish { get; set; }
+
+    /// <summary>
+    /// 是否餐位费菜品（0-不是 1-是）
+    /// </summary>
+    public int IsFeedingDish { get; set; }
 }

@@ -242,6 +242,17 @@ public partial class ConsumptionLogic
     }
 
     /// <summary>
+    /// 菜品是否还需选择必选做法/加料：某个要求最少选择数的做法类别，已选的做法与加料数量不足
+    /// </summary>
+    public static bool NeedMustSelectRequest(OrderItemData item)
+    {
+        var types = item?.MustRequestExtraVm?.MustRequestTypes;
+        if (types == null || types.Count == 0) return false;
+        var selected = (item.CookItems ?? new List<OrderItemData>()).Concat(item.FeedItems ?? new List<OrderItemData>()).Where(t => t.IsReturn == 0).ToList();
+        return types.Where(t => t.MinNum > 0).Any(t => selected.Where(s => s.RequestTypeId == t.TypeId).Sum(s => s.ItemNum) < t.MinNum);
+    }
+
+    /// <summary>
     /// 优惠名称
     /// </summary>
     public static string GetPromoName(PromotionCode promoCode)

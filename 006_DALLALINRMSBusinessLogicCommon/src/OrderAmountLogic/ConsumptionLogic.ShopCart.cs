@@ -31,7 +31,7 @@ public partial class ConsumptionLogic
             if (mergeSame && item.AllSubItems().Any() == false && item.FreeType == 0)
             {
                 var same = order.OrderItems.FirstOrDefault(t => t.IsShopCart && !t.IsRemoved && t.ItemId == item.ItemId && t.SpecId == item.SpecId
-                    && t.OrderUnitId == item.OrderUnitId && t.ItemPrice == item.ItemPrice && t.FreeType == 0 && t.IsReturn == 0 && t.AllSubItems().Any() == false);
+                    && t.OrderUnitId == item.OrderUnitId && SalePrice(t) == SalePrice(item) && t.FreeType == 0 && t.IsReturn == 0 && t.AllSubItems().Any() == false);
                 if (same != null)
                 {
                     same.ItemNum += item.ItemNum;
@@ -45,6 +45,8 @@ public partial class ConsumptionLogic
         CalcConsumptionAmount();
         return result;
     }
+
+    private static decimal SalePrice(OrderItemData item) => item.ItemPrice != 0 ? item.ItemPrice : item.ItemOriginPrice;
 
     private void PrepareShopCartItem(OrderItemData item, OrderModel order)
     {

@@ -39,6 +39,65 @@ public partial class OrderItemData
     public string PackageExtra { get; set; }
 
     /// <summary>
+    /// 做法类别Id（做法、加料条目）
+    /// </summary>
+    public long RequestTypeId { get; set; }
+
+    /// <summary>
+    /// 必选做法要求（json）
+    /// </summary>
+    public string DishMustRequestExtra { get; set; }
+
+    /// <summary>
+    /// 必选做法要求；没有要求时为 null
+    /// </summary>
+    [JsonIgnore]
+    public DishMustRequestExtraVModel MustRequestExtraVm => string.IsNullOrWhiteSpace(DishMustRequestExtra) ? null : (_mustRequestExtraVm ??= Parse<DishMustRequestExtraVModel>(DishMustRequestExtra));
+
+    private DishMustRequestExtraVModel _mustRequestExtraVm;
+
+    /// <summary>
+    /// 更新必选做法要求（null 为没有要求）
+    /// </summary>
+    public void RefreshMustRequestExtra(DishMustRequestExtraVModel extraVm)
+    {
+        _mustRequestExtraVm = extraVm;
+        DishMustRequestExtra = extraVm == null ? null : JsonConvert.SerializeObject(extraVm);
+    }
+
+    /// <summary>
+    /// 改价记录（json）
+    /// </summary>
+    public string ChangePriceExtra { get; set; }
+
+    /// <summary>
+    /// 是否改过价：1 是
+    /// </summary>
+    public int IsChangePrice { get; set; }
+
+    /// <summary>
+    /// 改价记录；没有改价时为 null
+    /// </summary>
+    [JsonIgnore]
+    public ChangePriceExtraVModel ChangePriceExtraVm => string.IsNullOrWhiteSpace(ChangePriceExtra) ? null : (_changePriceExtraVm ??= Parse<ChangePriceExtraVModel>(ChangePriceExtra));
+
+    private ChangePriceExtraVModel _changePriceExtraVm;
+
+    /// <summary>
+    /// 改价：售价与原价改为新价格，记录改价信息
+    /// </summary>
+    public void RefreshChangePriceExtra(ChangePriceExtraVModel extraVm)
+    {
+        _changePriceExtraVm = extraVm;
+        ChangePriceExtra = extraVm == null ? null : JsonConvert.SerializeObject(extraVm);
+        if (extraVm == null) return;
+        IsChangePrice = 1;
+        IsManualUpdateDishPrice = true;
+        ItemPrice = extraVm.LastPrice;
+        ItemOriginPrice = extraVm.LastPrice;
+    }
+
+    /// <summary>
     /// 业务扩展信息
     /// </summary>
     [JsonIgnore]

@@ -6,7 +6,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 /// <summary>
 /// 点单页对所选菜品可执行哪些操作的判断（未选或多选时传 null，均为不可执行）
 /// </summary>
-public static class BusinessHelper
+public static partial class BusinessHelper
 {
     private static bool IsOrdered(ShowOrderItemVModel item) => item?.Item != null && !item.Item.IsShopCart;
 

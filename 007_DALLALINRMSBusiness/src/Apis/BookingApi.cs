@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 预订接口（云端）
     /// </summary>
-    public class BookingApi : BaseApi
+    public partial class BookingApi : BaseApi
     {
         private const string Area = "booking";
 
@@ -48,6 +48,30 @@ namespace DALLALIN.RMS.Business.Apis
         {
             return await PostAsync<List<BookingOrderListSummaryResponseModel.BookingOrderStatusCountItem>>($"{Area}/GetMonthStatusCountSummary", param)
                    ?? new List<BookingOrderListSummaryResponseModel.BookingOrderStatusCountItem>();
+        }
+
+        /// <summary>
+        /// 保存预订单（Id 为 0 时新增），返回保存后的预订单
+        /// </summary>
+        public async Task<BookingOrderDetailViewModel> BookingOrderSaveAsync(BookingOrderDetailViewModel order)
+        {
+            return await PostAsync<BookingOrderDetailViewModel>($"{Area}/BookingOrderSave", order);
+        }
+
+        /// <summary>
+        /// 取消预订，返回取消后的预订单
+        /// </summary>
+        public async Task<BookingOrderDetailViewModel> BookingOrderCancelAsync(BookingOrderCancelParamModel param)
+        {
+            return await PostAsync<BookingOrderDetailViewModel>($"{Area}/BookingOrderCancel", param);
+        }
+
+        /// <summary>
+        /// 预订到店，返回到店后的预订单
+        /// </summary>
+        public async Task<BookingOrderDetailViewModel> BookingOrderArrivedAsync(BookingOrderArrivedParamModel param)
+        {
+            return await PostAsync<BookingOrderDetailViewModel>($"{Area}/BookingOrderArrived", param);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 订金接口（云端）
     /// </summary>
-    public class DepositApi : BaseApi
+    public partial class DepositApi : BaseApi
     {
         private const string Area = "deposit";
 
@@ -47,6 +47,38 @@ namespace DALLALIN.RMS.Business.Apis
         public async Task<DepositRefundResponseModel> DepositRefundSearchAsync(string tradeNo)
         {
             return await PostAsync<DepositRefundResponseModel>($"{Area}/DepositRefundSearch", new { tradeNo });
+        }
+
+        /// <summary>
+        /// 订金收款（新建订金单并支付）；支付结果见 PayStatus/Status
+        /// </summary>
+        public async Task<DepositOrderResponseModel> DepositOrderPayAsync(DepositOrderCreateModel param)
+        {
+            return await PostAsync<DepositOrderResponseModel>($"{Area}/DepositOrderPay", param);
+        }
+
+        /// <summary>
+        /// 订金退款（或多退部分转结）；退款结果见 PayStatus
+        /// </summary>
+        public async Task<DepositRefundResponseModel> DepositOrderRefundAsync(DepositOrderRefundParamModel param)
+        {
+            return await PostAsync<DepositRefundResponseModel>($"{Area}/DepositOrderRefund", param);
+        }
+
+        /// <summary>
+        /// 订金转结（剩余金额转出）
+        /// </summary>
+        public async Task<DepositOrderResponseModel> DepositOrderTransferAsync(DepositOrderTransferParamModel param)
+        {
+            return await PostAsync<DepositOrderResponseModel>($"{Area}/DepositOrderTransfer", param);
+        }
+
+        /// <summary>
+        /// 订金单绑定（或解绑）消费单
+        /// </summary>
+        public async Task<bool> DepositBindConsumptionAsync(DepositBindConsumptionParamModel param)
+        {
+            return await PostAsync<bool>($"{Area}/DepositBindConsumption", param);
         }
     }
 }

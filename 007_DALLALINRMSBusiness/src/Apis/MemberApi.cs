@@ -13,7 +13,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 会员接口（云端）：会员/会员卡查询、开卡、实体卡、流水、券、权益卡、券包等
     /// </summary>
-    public class MemberApi : BaseApi
+    public partial class MemberApi : BaseApi
     {
         private const string Area = "member";
 
@@ -373,6 +373,88 @@ namespace DALLALIN.RMS.Business.Apis
         public async Task<MemberBuyEquitiesCardResponse> QueryBuyEquitiesCardDetail(string orderNo)
         {
             return await PostAsync<MemberBuyEquitiesCardResponse>($"{Area}/QueryBuyEquitiesCardDetail", new { orderNo });
+        }
+
+        #endregion
+
+        #region 充值、余额与积分调整
+
+        /// <summary>
+        /// 会员卡充值支付；支付结果见 ExecuteStatus（2 为成功）
+        /// </summary>
+        public async Task<MemberCardRechargeResponse> RechargeOrderPay(MemberRechargeParamModel param)
+        {
+            return await PostAsync<MemberCardRechargeResponse>($"{Area}/RechargeOrderPay", param);
+        }
+
+        /// <summary>
+        /// 会员卡充值退款（撤销充值）
+        /// </summary>
+        public async Task<MemberCardRechargeResponse> RechargeOrderRefund(RevokeCardRechargeParam param)
+        {
+            return await PostAsync<MemberCardRechargeResponse>($"{Area}/RechargeOrderRefund", param);
+        }
+
+        /// <summary>
+        /// 实体卡售卡并充值；支付结果见 ExecuteStatus（2 为成功）
+        /// </summary>
+        public async Task<MemberCardRechargeResponse> PhysicalCardSaleAndRecharge(MemberRechargeParamModel param)
+        {
+            return await PostAsync<MemberCardRechargeResponse>($"{Area}/PhysicalCardSaleAndRecharge", param);
+        }
+
+        /// <summary>
+        /// 会员卡余额调整：isStored 为 true 时增加，否则扣减
+        /// </summary>
+        public async Task<MemberBalanceChangeResponse> BalanceChange(bool isStored, MemberCardBalanceChangeParamModel param)
+        {
+            return await PostAsync<MemberBalanceChangeResponse>($"{Area}/BalanceChange", new { isStored, param });
+        }
+
+        /// <summary>
+        /// 会员卡积分调整：isIncrease 为 true 时增加，否则扣减
+        /// </summary>
+        public async Task<MemberBalanceChangeResponse> ScoreChange(bool isIncrease, MemberCardScoreChangeParamModel param)
+        {
+            return await PostAsync<MemberBalanceChangeResponse>($"{Area}/ScoreChange", new { isIncrease, param });
+        }
+
+        #endregion
+
+        #region 礼品卡与会员查找
+
+        /// <summary>
+        /// 会员名下的礼品卡（按会员Id或卡面号）
+        /// </summary>
+        public async Task<List<GiftCardVModel>> GetMemberGiftCards(QueryMemberGiftCardListParamModel param)
+        {
+            return await PostAsync<List<GiftCardVModel>>($"{Area}/GetMemberGiftCards", param) ?? new List<GiftCardVModel>();
+        }
+
+        /// <summary>
+        /// 按卡面号查找礼品卡
+        /// </summary>
+        public async Task<List<GiftCardVModel>> GetMemberGiftCards(string cardFaceNo)
+        {
+            if (cardFaceNo.IsNullOrWhiteSpace()) return new List<GiftCardVModel>();
+            return await GetMemberGiftCards(new QueryMemberGiftCardListParamModel { CardFaceNo = cardFaceNo.Trim() });
+        }
+
+        /// <summary>
+        /// 会员当前等级；会员不存在（已失效）时返回 null
+        /// </summary>
+        public async Task<MemberLevel> GetMemberLevel(long mbrId)
+        {
+            return await PostAsync<MemberLevel>($"{Area}/GetMemberLevel", new { mbrId });
+        }
+
+        /// <summary>
+        /// 按手机号查找会员；不存在时返回 null
+        /// </summary>
+        public async Task<MemberVModel> GetMemberByMobile(string mobile)
+        {
+            if (mobile.IsNullOrWhiteSpace()) return null;
+            return await PostAsync<MemberVModel>($"{Area}/GetMemberByMobile", new { mobile = mobile.Trim() });
         }
 
         #endregion

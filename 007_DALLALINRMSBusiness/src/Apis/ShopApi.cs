@@ -8,7 +8,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 门店接口（云端）：门店注册、门店信息、扫码登录、MQTT 配置、文件上传
     /// </summary>
-    public class ShopApi : BaseApi
+    public partial class ShopApi : BaseApi
     {
         private const string Area = "shop";
 
@@ -66,6 +66,14 @@ namespace DALLALIN.RMS.Business.Apis
         public async Task<string> UploadFile(string filePath, int timeoutSeconds = DefaultTimeoutSeconds)
         {
             return await PostFileAsync<string>($"{Area}/UploadFile", filePath, timeoutSeconds);
+        }
+
+        /// <summary>
+        /// 上报终端信息（设备号、版本、IP/MAC、系统、磁盘剩余空间、安装路径）
+        /// </summary>
+        public async Task<bool> UploadTerminalInformation(BindTerminalRequestModel info)
+        {
+            return await PostAsync<bool>($"{Area}/UploadTerminalInformation", info);
         }
     }
 }

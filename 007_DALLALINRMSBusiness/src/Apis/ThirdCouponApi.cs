@@ -6,7 +6,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 三方平台券接口（云端转发到团购平台）
     /// </summary>
-    public class ThirdCouponApi : BaseApi
+    public partial class ThirdCouponApi : BaseApi
     {
         /// <summary>
         /// 验券准备：查询券码可核销的券信息

@@ -1,3 +1,4 @@
+using DALLALIN.RMS.Models.ParamModel.Wine;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 
 namespace DALLALIN.RMS.Business.Apis
@@ -5,7 +6,7 @@ namespace DALLALIN.RMS.Business.Apis
     /// <summary>
     /// 存酒接口（云端）
     /// </summary>
-    public class WineApi : BaseApi
+    public partial class WineApi : BaseApi
     {
         private const string Area = "wine";
 
@@ -31,6 +32,14 @@ namespace DALLALIN.RMS.Business.Apis
         public async Task<WineLabResponseModel> GetWinLabAsync(WineLabParamModel param)
         {
             return await PostAsync<WineLabResponseModel>($"{Area}/GetWinLab", param);
+        }
+
+        /// <summary>
+        /// 会员的存酒单（分页，含总数）
+        /// </summary>
+        public async Task<WineOrderPageListResponseModel> QueryWineOrders(QueryWineOrderPageListParamModel param)
+        {
+            return await PostAsync<WineOrderPageListResponseModel>($"{Area}/QueryWineOrders", param);
         }
     }
 }

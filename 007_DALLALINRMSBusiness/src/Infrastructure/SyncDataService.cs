@@ -17,7 +17,7 @@ namespace DALLALIN.RMS.Business.Infrastructure
     ///   sync/UploadConsumption 请求 { consumption, orders, orderDishes, orderFees, pays, payRefunds, promos, deposits, scores }，应答 data { cloudConsumptionId }
     /// 同步时间记录在 sync_data_log（按数据包的 DataType）。
     /// </summary>
-    public class SyncDataService : BaseApi
+    public partial class SyncDataService : BaseApi
     {
         #region 常量
 

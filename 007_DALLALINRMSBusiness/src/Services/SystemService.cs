@@ -14,7 +14,7 @@ namespace DALLALIN.RMS.Business.Services
     /// <summary>
     /// 系统服务：终端登记、雪花机器号分配、门店注册信息
     /// </summary>
-    public class SystemService : CommonBusiness
+    public partial class SystemService : CommonBusiness
     {
         /// <summary>
         /// 雪花机器号登记键前缀（pos_system_business_state.state_key = 前缀 + 客户端类型:客户端标识）

@@ -14,5 +14,9 @@ public enum BusinessStateKey
     /// <summary>
     /// 是否收到取号通知
     /// </summary>
-    TakeNumberNotify
+    TakeNumberNotify,
+    /// <summary>
+    /// 消息中心（MQTT）网络是否可用 1是
+    /// </summary>
+    MQTT_NETWORK
 }

@@ -19,5 +19,20 @@ public enum ClientType
 
     MPOS = 7,
 
-    EMenu = 8
+    EMenu = 8,
+
+    /// <summary>
+    /// POS客户端（同 POS）
+    /// </summary>
+    PosClient = POS,
+
+    /// <summary>
+    /// 同 POS
+    /// </summary>
+    Pos = POS,
+
+    /// <summary>
+    /// 本地服务（运行接口的终端，同 API）
+    /// </summary>
+    WinService = API
 }

@@ -15,6 +15,10 @@ namespace DALLALIN.RMS.Models.ParamModel.Member
         /// 会员卡等级ID
         /// </summary>
         public long CardLevelId { get; set; }
+        /// <summary>
+        /// 会员卡ID
+        /// </summary>
+        public long CardId { get; set; }
     }
 
     /// <summary>

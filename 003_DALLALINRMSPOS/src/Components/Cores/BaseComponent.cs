@@ -298,7 +298,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
                             saleout = new SaleOutVModel()
                             {
                                 Id = 0,
-                                ItemType = dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish,
+                                ItemType = (int)(dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
                                 DishId = dish.Dish.DishId,
                                 DishName = dish.Dish.DishName,
                                 SpecId = dish.Specs.FirstOrDefault().SpecId,
@@ -336,7 +336,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
                     SaleOutVModel saleOutDialogModel = new()
                     {
                         Id = 0,
-                        ItemType = dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish,
+                        ItemType = (int)(dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
                         DishId = 0,
                         DishName = string.Empty,
                         SpecId = 0,

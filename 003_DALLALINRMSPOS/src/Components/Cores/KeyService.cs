@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extensions;
-using DALLALIN.RMS.Common.KeyboardHelper;
+using static DALLALIN.RMS.Common.KeyboardHelper;
 
 namespace DALLALIN.RMS.POS.Components.Cores
 {

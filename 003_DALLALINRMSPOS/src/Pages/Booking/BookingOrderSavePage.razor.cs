@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.DataCache;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Printer.TicketPrinter;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Print;

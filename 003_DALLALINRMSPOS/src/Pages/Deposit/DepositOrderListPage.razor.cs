@@ -9,7 +9,7 @@ using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.PrintModel.BasePrintModel;
+using static DALLALIN.RMS.BusinessLogicCommon.PrintModel.BasePrintModel;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Deposit;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;

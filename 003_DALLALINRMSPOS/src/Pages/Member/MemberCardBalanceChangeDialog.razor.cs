@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.DataCache;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.Member;

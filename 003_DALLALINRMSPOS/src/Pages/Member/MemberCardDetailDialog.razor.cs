@@ -11,6 +11,7 @@ using DALLALIN.RMS.POS.Pages.Member.Recharge;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
+using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 namespace DALLALIN.RMS.POS.Pages.Member
 {

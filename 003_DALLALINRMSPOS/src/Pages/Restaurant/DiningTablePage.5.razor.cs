@@ -106,7 +106,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 if (orderDishInteractive.BindDishTypeIds == null)
                 {
                     List<long> ids = null;
-                    if (DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, ref ids))
+                    if (DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, out ids))
                     {
                         orderDishInteractive.BindDishTypeIds = ids;
                     }

@@ -15,7 +15,7 @@ using DALLALIN.RMS.Business.Services.RestaurantLink.Behavior;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Image;
-using DALLALIN.RMS.Common.KeyboardHelper;
+using static DALLALIN.RMS.Common.KeyboardHelper;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Common.Serialize;

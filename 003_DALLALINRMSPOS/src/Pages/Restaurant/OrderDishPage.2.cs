@@ -37,6 +37,7 @@ using DALLALIN.RMS.POS.ServerRunners;
 using DALLALIN.RMS.POS.MsgLogic;
 using DALLALIN.RMS.POS.Helpers.PrintLabels;
 using DALLALIN.RMS.POS.Cores.Interactives;
+using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {
@@ -87,7 +88,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 // A binding already set on the interactive wins; the cache is consulted only when
                 // none is set.
                 if (orderDishInteractive.BindDishTypeIds == null 
-                    && DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, ref typeIds))
+                    && DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, out typeIds))
                 {
                     orderDishInteractive.BindDishTypeIds = typeIds;
                 }

@@ -1,6 +1,5 @@
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
-using DALLALIN.RMS.Business.SyncData;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.WinService.Cores;
 using System;
@@ -54,7 +53,7 @@ namespace App.Sync
                 await System.Threading.Tasks.Task.Delay(1000 * 20, stoppingToken);
             }
         }
-        private DALLALIN.RMS.Business.SyncData.SyncDataService syncDataService = new DALLALIN.RMS.Business.SyncData.SyncDataService();
+        private DALLALIN.RMS.Business.Infrastructure.SyncDataService syncDataService = new DALLALIN.RMS.Business.Infrastructure.SyncDataService();
         private int errorTimes = 1;
     }
 }

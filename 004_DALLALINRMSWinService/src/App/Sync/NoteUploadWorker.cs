@@ -1,6 +1,5 @@
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
-using DALLALIN.RMS.Business.SyncData;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.WinService.Cores;
 using System;
@@ -38,7 +37,7 @@ namespace App.Sync
                 {
                     try
                     {
-                        await DALLALIN.RMS.Business.SyncData.SyncDataService.UploadDishSaleoutData();
+                        await DALLALIN.RMS.Business.Infrastructure.SyncDataService.UploadDishSaleoutData();
                         // The counter is lowered only after a successful upload, so a failed
                         // request is retried. Each success removes one request, however many are
                         // queued.

@@ -1,7 +1,6 @@
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.ViewModels.PosCommon;
-using DALLALIN.RMS.Models.ViewModels.Reports.TableCases;
 using System.Collections.Generic;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz;

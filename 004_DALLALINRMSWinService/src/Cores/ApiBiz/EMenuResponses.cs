@@ -1,10 +1,7 @@
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.StatisticsModel;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.VModels.RestaurantOperation;
-using DALLALIN.RMS.Models.VModels.Statistics;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz;
 

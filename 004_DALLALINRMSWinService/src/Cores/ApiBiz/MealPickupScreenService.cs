@@ -7,7 +7,6 @@ using DALLALIN.RMS.Business.Services.TakeNumber;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MealPickupScreen;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.WinService.Cores.ServerUtils.WebApi;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 {

@@ -1,4 +1,5 @@
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using System;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz

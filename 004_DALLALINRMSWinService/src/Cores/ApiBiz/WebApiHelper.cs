@@ -52,7 +52,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 {
                     throw new AuthorizationException("密码错误", "密码错误");
                 }
-                if (staff.IsEnable != EnableStatus.Enable)
+                if (staff.IsEnable != (int)EnableStatus.Enable)
                 {
                     throw new AuthorizationException("此账号已停用", "此账号已停用");
                 }

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Common;
@@ -44,7 +45,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             {
                 throw new MessageException("员工不存在！");
             }
-            if (staff.IsEnable != BusinessLogicCommon.Enums.EnableStatus.Enable)
+            if (staff.IsEnable != (int)BusinessLogicCommon.Enums.EnableStatus.Enable)
             {
                 throw new MessageException("用户已被停用！");
             }

@@ -1,11 +1,9 @@
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.JiagouScreenConfig;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.KitchenScreen;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MealPickupScreen;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.OrderPickupScreen;
 using DALLALIN.RMS.Common.Attributes;
+using DALLALIN.RMS.Models;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 

@@ -48,6 +48,11 @@ public class SaleOutVModel
     public string RequestName { get; set; }
 
     /// <summary>
+    /// 做法类型Id
+    /// </summary>
+    public long RequestTypeId { get; set; }
+
+    /// <summary>
     /// 做法类型名称
     /// </summary>
     public string RequestTypeName { get; set; }

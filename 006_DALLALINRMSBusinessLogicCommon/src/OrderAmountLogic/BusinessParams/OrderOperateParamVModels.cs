@@ -288,3 +288,47 @@ public class ManualRoundoffParamVModel : OrderOperateParamVModel
     /// </summary>
     public decimal Amount { get; set; }
 }
+
+/// <summary>
+/// 锁单参数
+/// </summary>
+public class LockOrderParamVModel : OrderOperateParamVModel
+{
+}
+
+/// <summary>
+/// 换台参数（当前选中的订单换到目标桌台）
+/// </summary>
+public class ChangeOrderTableParamVModel : OrderOperateParamVModel
+{
+    /// <summary>
+    /// 目标桌台Id
+    /// </summary>
+    public long TableId { get; set; }
+}
+
+/// <summary>
+/// 赠菜参数
+/// </summary>
+public class ManualPresentParamVModel : OrderOperateParamVModel
+{
+    /// <summary>
+    /// 所选菜品行的菜品组标识
+    /// </summary>
+    public string UniFlag { get; set; }
+
+    /// <summary>
+    /// 要赠送的菜品（条目Id → 赠送数量）
+    /// </summary>
+    public Dictionary<long, decimal> ItemIdNumMaps { get; set; } = new Dictionary<long, decimal>();
+
+    /// <summary>
+    /// 原因Id
+    /// </summary>
+    public long ReasonId { get; set; }
+
+    /// <summary>
+    /// 原因
+    /// </summary>
+    public string ReasonName { get; set; }
+}

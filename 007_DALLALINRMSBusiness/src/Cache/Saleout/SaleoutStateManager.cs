@@ -53,7 +53,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout
     /// <summary>
     /// 点菜页的售罄状态：进入点菜页时加载售罄数据，按购物车及弹窗中临时选择的菜品扣减剩余数量
     /// </summary>
-    public class SaleoutStateManager
+    public partial class SaleoutStateManager
     {
         #region 当前状态
 

@@ -14,7 +14,7 @@ namespace DALLALIN.RMS.Business.Services.Saleout
     /// <summary>
     /// 沽清服务：设置、取消沽清，修改剩余数量，营业日、餐段切换时重置数量
     /// </summary>
-    public class SaleoutService : CommonBusiness
+    public partial class SaleoutService : CommonBusiness
     {
         /// <summary>
         /// 沽清状态：启用
@@ -122,7 +122,11 @@ namespace DALLALIN.RMS.Business.Services.Saleout
             entity.RequestId = model.RequestId;
             entity.RequestName = model.RequestName ?? string.Empty;
             entity.RequestTypeName = model.RequestTypeName ?? string.Empty;
-            if (entity.RequestTypeId <= 0 && model.RequestId > 0)
+            if (model.RequestTypeId > 0)
+            {
+                entity.RequestTypeId = model.RequestTypeId;
+            }
+            else if (entity.RequestTypeId <= 0 && model.RequestId > 0)
             {
                 entity.RequestTypeId = DataCache.Instance.Cookings.Find(t => t.RequestId == model.RequestId)?.RequestTypeId ?? 0;
             }

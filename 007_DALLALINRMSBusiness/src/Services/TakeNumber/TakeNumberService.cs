@@ -18,7 +18,7 @@ namespace DALLALIN.RMS.Business.Services.TakeNumber
     /// <summary>
     /// 叫号取餐服务：叫号、取餐、撤销取餐、已取餐记录、系统自动取餐
     /// </summary>
-    public class TakeNumberService : CommonBusiness
+    public partial class TakeNumberService : CommonBusiness
     {
         /// <summary>
         /// 叫号状态：已叫号

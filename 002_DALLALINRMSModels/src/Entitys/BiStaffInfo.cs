@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using SqlSugar;
 
 namespace DALLALIN.RMS.Models.Entitys

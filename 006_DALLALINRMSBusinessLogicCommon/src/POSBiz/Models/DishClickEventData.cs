@@ -1,0 +1,19 @@
+using DALLALIN.RMS.BusinessLogicCommon.Models;
+
+namespace DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
+
+/// <summary>
+/// 点击菜品事件数据
+/// </summary>
+public class DishClickEventData
+{
+    /// <summary>
+    /// 点击的菜品
+    /// </summary>
+    public DishPriceModel Dish { get; set; }
+
+    /// <summary>
+    /// 点菜数量
+    /// </summary>
+    public decimal Num { get; set; }
+}
