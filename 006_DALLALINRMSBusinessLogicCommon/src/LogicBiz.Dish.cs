@@ -1,3 +1,4 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 namespace DALLALIN.RMS.BusinessLogicCommon;
@@ -15,9 +16,9 @@ public static partial class LogicBiz
         if (item.FreeType != 0) flags.Add(Tuple.Create("赠", "present"));
         if (item.IsTakeOut == 1) flags.Add(Tuple.Create("外带", "takeout"));
         if (item.IsTemp == 1) flags.Add(Tuple.Create("临", "temp"));
-        if (item.PackageFlag == 1 || item.ChildItems?.Count > 0 && item.PackageId > 0) flags.Add(Tuple.Create("套", "package"));
-        if (item.MultiFlag == 1) flags.Add(Tuple.Create("拼", "spell"));
-        if (item.ConfirmWeightStatus == 1) flags.Add(Tuple.Create("待称重", "weigh"));
+        if (item.PackageFlag == OrderDishPackageFlag.Package || item.ChildItems?.Count > 0 && item.PackageId > 0) flags.Add(Tuple.Create("套", "package"));
+        if (item.MultiFlag == OrderDishMultiFlag.Multi) flags.Add(Tuple.Create("拼", "spell"));
+        if (item.ConfirmWeightStatus == OrderDishConfirmWeightType.WaitConfirm) flags.Add(Tuple.Create("待称重", "weigh"));
         return flags;
     }
 

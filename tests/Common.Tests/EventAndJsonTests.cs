@@ -21,6 +21,21 @@ namespace Common.Tests
             Assert.Equal(new object[] { 1 }, got);
         }
 
+        [Fact]
+        public async Task Listener_registered_with_an_id_is_removed_only_for_that_id()
+        {
+            var got = new List<string>();
+            Func<object, MsgEventArgs, Task> Handler(string who) => (s, e) => { got.Add(who); return Task.CompletedTask; };
+            var a = Handler("a");
+            MsgEvent.Receive("T_EVT_ID", a, "comp1");
+            MsgEvent.Receive("T_EVT_ID", a, "comp2", false);
+            MsgEvent.Receive("T_EVT_ID", Handler("b"), "comp1");
+            await MsgEvent.Send("T_EVT_ID");
+            MsgEvent.RemoveListener("T_EVT_ID", a, "comp2");
+            await MsgEvent.Send("T_EVT_ID");
+            Assert.Equal(new[] { "a", "b", "b" }, got);
+        }
+
         private class Sample { public DateTime At { get; set; } public Sample Self { get; set; } }
 
         [Fact]

@@ -12,5 +12,6 @@ namespace DALLALIN.RMS.Models.Enums
         NoInitialized = 0,
         Initializing = 1,
         Initialized = 2,
+        Download = Initialized,
     }
 }

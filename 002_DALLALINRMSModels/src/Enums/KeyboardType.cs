@@ -10,4 +10,8 @@ public enum KeyboardType
     小写英文,
     数字,
     字符,
+    Upper = 大写英文,
+    Lower = 小写英文,
+    NumberChar = 数字,
+    SpecChar = 字符,
 }

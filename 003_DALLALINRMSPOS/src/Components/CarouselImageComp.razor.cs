@@ -6,7 +6,6 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Image;
 using DALLALIN.RMS.Common.Log;
-using DALLALIN.RMS.Print.Label;
 using DALLALIN.RMS.POS.Components.Cores;
 using System.IO;
 using System.Linq;

@@ -6,8 +6,6 @@ using Microsoft.JSInterop;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Cores.AttributeExtends;
-using DALLALIN.RMS.POS.Cores.Services;
 
 namespace DALLALIN.RMS.POS.Components;
 

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.Services;
 
 namespace DALLALIN.RMS.POS.Components;
 

@@ -8,7 +8,6 @@ using DALLALIN.RMS.Common.Image;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.Services;
 
 using System;
 using System.Runtime.InteropServices;

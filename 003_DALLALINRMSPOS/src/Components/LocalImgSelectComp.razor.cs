@@ -11,6 +11,7 @@ using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.POS.Cores.Models;
 using System.Collections.Concurrent;
 using System.Drawing;
+using Size = System.Drawing.Size;
 
 namespace DALLALIN.RMS.POS.Components;
 

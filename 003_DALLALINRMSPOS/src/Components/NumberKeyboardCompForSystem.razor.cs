@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.WindowsApi;
 using DALLALIN.RMS.POS.Cores;
 
 namespace DALLALIN.RMS.POS.Components;

@@ -4,7 +4,6 @@ using Microsoft.JSInterop;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Services;
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Entitys;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -11,17 +10,15 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.ModelsDB;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Extends;
-using DALLALIN.RMS.POS.Models.ExtraVModels;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using BootstrapBlazor.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores
 {

@@ -1,5 +1,4 @@
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.Entitys;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common.Extends;

@@ -4,10 +4,8 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Common.Enums;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Exceptions;
-using DALLALIN.RMS.Models.Entitys.Enums;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -22,7 +20,7 @@ namespace DALLALIN.RMS.POS.Cores;
 
 
 #pragma warning disable
-public static class LocalBusiness
+public static partial class LocalBusiness
 {
     static internal void PrivateStartCacheMonitor()
     {

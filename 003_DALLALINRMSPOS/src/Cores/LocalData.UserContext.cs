@@ -22,4 +22,16 @@ public partial class LocalData
             context.RequestTerminal = LocalData.TerminalInfo?.DeepCloneByEmit() ?? new DefaultRequestTerminal();
         }
     }
+
+    /// <summary>
+    /// 登录成功后记下当前用户：写入 CurrentUser，并留一份最近登录缓存（没有登录上下文的线程补用户数据时用它）
+    /// </summary>
+    public static void SetCurrentUser(LoginInfo loginInfo)
+    {
+        CurrentUser = loginInfo;
+        if (loginInfo != null)
+        {
+            RestLoginCache(loginInfo);
+        }
+    }
 }

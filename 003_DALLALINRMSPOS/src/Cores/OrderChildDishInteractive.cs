@@ -7,20 +7,13 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.Orders;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Models;
-using DALLALIN.RMS.LogManager;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Cores.Interactive.OrderDishesInteractive;
 using DALLALIN.RMS.POS.Pages.SharePages;
-using DALLALIN.RMS.POS.States;
-using DALLALIN.RMS.POS.Utils;
-using DALLALIN.RMS.POS.Utils.Prints;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -47,12 +40,12 @@ namespace DALLALIN.RMS.POS.Cores
         /// <summary>
         /// 获取全部商品类型
         /// </summary>
-        public Func<List<Models.Entitys.BiDishTypeInfo>>? GetAllDishTypes { get; set; }
+        public Func<List<RMS.Models.Entitys.BiDishTypeInfo>>? GetAllDishTypes { get; set; }
 
         /// <summary>
         /// 料理映射商品
         /// </summary>
-        public Func<Dictionary<long, List<Models.Entitys.BiDishRequestMapInfo>>> GetCookingMappingDishIdList { get; set; } = null!;
+        public Func<Dictionary<long, List<RMS.Models.Entitys.BiDishRequestMapInfo>>> GetCookingMappingDishIdList { get; set; } = null!;
 
         /// <summary>
         /// A missing provider gives an empty list, so lookups find nothing instead of throwing.
@@ -62,12 +55,12 @@ namespace DALLALIN.RMS.POS.Cores
             return this.GetAllDishes?.Invoke() ?? [];
         }
 
-        private List<Models.Entitys.BiDishTypeInfo> GetAllDishTypesEvent()
+        private List<RMS.Models.Entitys.BiDishTypeInfo> GetAllDishTypesEvent()
         {
             return this.GetAllDishTypes?.Invoke() ?? [];
         }
 
-        private Dictionary<long, List<Models.Entitys.BiDishRequestMapInfo>> GetCookingMappingDishIdListEvent()
+        private Dictionary<long, List<RMS.Models.Entitys.BiDishRequestMapInfo>> GetCookingMappingDishIdListEvent()
         {
             // A missing provider gives an empty map, so no dish has required cooking options.
             return this.GetCookingMappingDishIdList?.Invoke() ?? [];

@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.ComoboInterfaceReq;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;

@@ -5,16 +5,13 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.PrintModels.Components;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.POS.Dialogs;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Shared;
 using SqlSugar;
 using System.Threading.Tasks;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
-using DALLALIN.RMS.Business.Consumptions;
 using EventArgs = System.EventArgs;
 
 namespace DALLALIN.RMS.POS.Cores;

@@ -12,7 +12,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Models.Entity.Sys;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS;
 using DALLALIN.RMS.POS.Components;

@@ -4,38 +4,18 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.ModifyTable.OrderDish;
-using DALLALIN.RMS.BusinessLogicCommon.ModifyTable.Products;
-using DALLALIN.RMS.BusinessLogicCommon.ModifyTable.Tables;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Products;
-using DALLALIN.RMS.BusinessLogicCommon.Events;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.InputModels;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Orders;
-using DALLALIN.RMS.BusinessLogicCommon.ModelsWrapper;
-using DALLALIN.RMS.BusinessLogicCommon.Orders;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.POS.Components.Events;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using SqlSugar;
-using DALLALIN.RMS.Core.Device;
-using DALLALIN.RMS.Core.Device.DataStructures;
-using DALLALIN.RMS.Models.RequestModels.OnlineOrder;
-using DALLALIN.RMS.Models.RequestModels.OnlineOrder.BanquetBooking;
-using DALLALIN.RMS.Models.RequestModels.OnlineOrder.ProductSync;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Models;
-using DALLALIN.RMS.POS.Pages.Member.RegisterCard;
 using Flurl.Http;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Log;
-using DALLALIN.RMS.BusinessLogicCommon.LogsWriter;
-using JsonObject = BootstrapBlazor.Components.JsonObject;
 
 namespace DALLALIN.RMS.POS.Cores
 {

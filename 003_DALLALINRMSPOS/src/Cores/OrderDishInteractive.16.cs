@@ -7,18 +7,12 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.SubrogationLogic;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Exceptions;
-using DALLALIN.RMS.Models.Enum;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Pages.Common;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
-using DALLALIN.RMS.POS.Service.Models.Vo.Response.Order;
-using DALLALIN.RMS.POS.Service.Models.Vo.Response.PartnerPromo;
-using DALLALIN.RMS.POS.ViewModels;
-using DALLALIN.RMS.Common.Utils.ConvertUtils;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -3,13 +3,9 @@ using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.Common.DataVModels;
-using DALLALIN.RMS.POS.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Shared;
-using DALLALIN.RMS.POS.Shared.Cores;
-using Web.Common;
 
 namespace DALLALIN.RMS.POS.Cores
 {

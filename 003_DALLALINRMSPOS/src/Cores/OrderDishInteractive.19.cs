@@ -7,15 +7,12 @@ using Microsoft.Extensions.Logging;
 using NetCoreServer;
 
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Abstractions;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.NonStorage;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Helper;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
@@ -23,20 +20,10 @@ using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Helper;
-using DALLALIN.RMS.POS.Pages.CYZF;
-using DALLALIN.RMS.POS.Pages.Expense;
 using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.Snack;
-using DALLALIN.RMS.POS.Pages.Table;
-using DALLALIN.RMS.POS.Pages.Takeway_TakeFood;
-using DALLALIN.RMS.POS.Pages.Weight;
 using DALLALIN.RMS.POS.Shared;
-using DALLALIN.RMS.POS.Shared.Order;
 
-using DALLALIN.RMS.Print.VModels;
-using DALLALIN.RMS.Print.VModels.Printer;
-using DALLALIN.RMS.Print.VModels.Printer.Text;
 
 using System;
 using System.Collections.Generic;

@@ -8,16 +8,11 @@ using System.Threading.Tasks;
 
 using BootstrapBlazor.Components;
 
-using DALLALIN.RMS.Basic;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using static DALLALIN.RMS.POS.MV.ViewModel;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.POS.CommonPagePath;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Components.POSDialogContent;
-using DALLALIN.RMS.POS.Service.IPstProcessor;
 
 namespace DALLALIN.RMS.POS.Cores
 {

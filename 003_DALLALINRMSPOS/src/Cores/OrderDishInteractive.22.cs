@@ -1,32 +1,12 @@
-using DALLALIN.RMS.BusinessLogicCommon.Dtos;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Filters;
-using DALLALIN.RMS.BusinessLogicCommon.GoodsLogic;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Printer;
-using DALLALIN.RMS.BusinessLogicCommon.Stores;
-using DALLALIN.RMS.BusinessLogicCommon.VModels;
-using DALLALIN.RMS.BusinessLogicCommon.WxPayExt.TradingDtos;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Controllers;
-using DALLALIN.RMS.POS.Infrastructures;
-using DALLALIN.RMS.POS.Pages.OperationalStatistics;
-using DALLALIN.RMS.POS.Pages.POSPages.OrderToReplenish;
-using DALLALIN.RMS.POS.Pages.POSPages.Remind;
-using DALLALIN.RMS.POS.Pages.Shared.Components;
-using DALLALIN.RMS.POS.Pages.SharePages.ConsumptionOption;
-using DALLALIN.RMS.POS.Pages.SharePages.GiftCards;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
-using DALLALIN.RMS.POS.Pages.SharePages.ReturnDishes;
-using DALLALIN.RMS.POS.Pages.SharePages.Tables;
-using DALLALIN.RMS.POS.Printers;
-using DALLALIN.RMS.POS.Printers.PrintTemplate;
-using static DALLALIN.RMS.BusinessLogicCommon.Consts.ConsumptionOptionConsts;
 
 namespace DALLALIN.RMS.POS.Cores
 {

@@ -1,13 +1,11 @@
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Entity;
-using DALLALIN.RMS.Models.ViewModels.Activitie;
 using SqlSugar;
 using System.Collections;
 using System.Drawing.Printing;
 using System.Security.Cryptography;
-using static LogPower;
 using OrderLogic = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.OrderLogic;
 using PrintReceiptParams = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.PrintReceiptParams;
+using Microsoft.AspNetCore.Components;
 
 namespace DALLALIN.RMS.POS.Cores
 {

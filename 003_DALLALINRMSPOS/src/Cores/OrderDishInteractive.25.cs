@@ -1,39 +1,19 @@
 using HF_ReaderLib;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.Exceptions;
-using DALLALIN.RMS.Business.ExternalApiService.EleMeService;
-using DALLALIN.RMS.Business.ExternalApiService.MeiTuanService;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Common.DBModels;
-using DALLALIN.RMS.BusinessLogicCommon.ExternalAppModels;
-using DALLALIN.RMS.BusinessLogicCommon.ExternalAppModels.MeiTuan;
-using DALLALIN.RMS.BusinessLogicCommon.ModelExtensions;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ResponseModels;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.SubOrderLogic;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Shops;
 using DALLALIN.RMS.Common.Attributes;
-using DALLALIN.RMS.Common.Extensions;
-using DALLALIN.RMS.Common.Tools;
-using DALLALIN.RMS.Common.Utilities;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.POS.AppHost;
-using DALLALIN.RMS.POS.Common;
-using DALLALIN.RMS.POS.Common.HardDevices;
-using DALLALIN.RMS.POS.Common.UIComponents;
-using DALLALIN.RMS.POS.Component;
 using DALLALIN.RMS.POS.Pages.SharePages;
-using DALLALIN.RMS.POS.Pages.SharePages.Dialogs;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Properties;
 using DALLALIN.RMS.Print;
 using ZXing;
 using ZXing.Windows.Compatibility;
-using static DALLALIN.RMS.POS.Pages.SharePages.Pays.UnKnownPayTypeDialogShowView;
 
 namespace DALLALIN.RMS.POS.Cores
 {

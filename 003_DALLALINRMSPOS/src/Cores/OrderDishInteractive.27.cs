@@ -7,7 +7,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Pages.OrderDish.Dialogs;
 using DALLALIN.RMS.POS.Pages.SharePages;
 
 namespace DALLALIN.RMS.POS.Cores;

@@ -1,10 +1,8 @@
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.HttpComparison.Response;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.SimpleExtras;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;

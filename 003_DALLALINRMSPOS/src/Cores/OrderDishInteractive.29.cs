@@ -2,23 +2,16 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Database.Models;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Customer;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Tables;
-using DALLALIN.RMS.BusinessLogicCommon.LogicModel;
-using DALLALIN.RMS.BusinessLogicCommon.MenuLogic.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.ViewModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.DAL;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores
 {

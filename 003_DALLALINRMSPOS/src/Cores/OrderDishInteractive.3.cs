@@ -6,13 +6,10 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Logging;
 using DALLALIN.RMS.Models.ViewModels.Dish;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Shares.Order;
 using DALLALIN.RMS.POS.Pages.SharePages;
-using DALLALIN.RMS.POS.Services;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -1,7 +1,6 @@
 using System.Text.Json;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -10,7 +9,6 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Log;
-using DALLALIN.RMS.MTVLib;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -1,26 +1,14 @@
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.API;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.RequestModel;
-using DALLALIN.RMS.BusinessLogicCommon.Models.ThirdPartyDto;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.VModel;
-using DALLALIN.RMS.BusinessLogicCommon.VModel.POS;
 using DALLALIN.RMS.Common.Tasks;
-using DALLALIN.RMS.POS.Api;
-using DALLALIN.RMS.POS.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
-using DALLALIN.RMS.POS.Pages.SharePages.Modals;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
-using DALLALIN.RMS.POS.ViewModels;
-using DALLALIN.RMS.POS.ViewModels.Print.AddFoodTicket;
-using DALLALIN.RMS.POS.ViewModels.Print.PosPrinter;
 
-using static DALLALIN.RMS.POS.Helpers.Commons;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -7,14 +7,8 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Hardware;
-using DALLALIN.RMS.POS.UserControl;
-using DALLALIN.RMS.POS.Wwwroot.Frms.Dialogs;
-using DALLALIN.RMS.POS.Wwwroot.Frms.Settles;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Order;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using static DALLALIN.RMS.POS.Cores.PosResult;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -3,6 +3,7 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Client;
 using System.Windows.Forms;
+using System.Drawing;
 
 namespace DALLALIN.RMS.POS.Cores;
 

@@ -10,6 +10,64 @@ namespace DALLALIN.RMS.POS.Cores
     /// </summary>
     public partial class WeightUtils
     {
+        #region 状态、重量与单例字段（WeightUtils.2.cs 中的同名成员；该片段调用的测试方法与配置类不存在，留在编译之外）
+
+        /// <summary>
+        /// PS-1X系列 查询失败重试次数
+        /// </summary>
+        private readonly int ps1xMaxErrorTimes = 5;
+
+        /// <summary>
+        /// DBG系列 查询失败重试次数
+        /// </summary>
+        private readonly int dbgMaxErrorTimes = 20;
+
+        byte[] adspSerialBytes = new byte[0];
+
+        byte[] serialBytes = new byte[0];
+
+        /// <summary>
+        /// Every assignment broadcasts an event, even when the value did not change. Parsers set
+        /// Status before Weight, so listeners receive the status first.
+        /// </summary>
+        public WeightStatusEnum Status
+        {
+            get => _status;
+            set
+            {
+                _status = value;
+                Common.EventsManager.MsgEvent.Send("WEIGHT_STATUS_CHANGE", _status);
+            }
+        }
+
+        /// <summary>
+        /// Reports 未启用 until the first frame is parsed.
+        /// </summary>
+        WeightStatusEnum _status = WeightStatusEnum.未启用;
+
+        /// <summary>
+        /// Every assignment broadcasts an event, even when the value did not change.
+        /// </summary>
+        public decimal Weight
+        {
+            get => _weight;
+            set
+            {
+                _weight = value;
+                Common.EventsManager.MsgEvent.Send("WEIGHT_CHANGED", _weight);
+            }
+        }
+
+        decimal _weight = 0.000M;
+
+        private static object _lock = new object();
+        private static bool _isQuerying = false;
+
+        private static WeightUtils _instance = null;
+        static System.Threading.CancellationTokenSource cancellationToken = null;
+
+        #endregion
+
         /// <summary>
         /// 发送一次命令后轮询结果，直到 stopCallback 为 true 或超时
         /// </summary>

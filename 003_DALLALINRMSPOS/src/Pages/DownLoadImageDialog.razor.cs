@@ -4,15 +4,11 @@ using Flurl.Http;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Dals.Setting;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Image;
 using DALLALIN.RMS.Common.Log;
-using DALLALIN.RMS.Common.Networks;
-using DALLALIN.RMS.Print.PrintTemplate;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Extends.Blazor;
 
 namespace DALLALIN.RMS.POS.Pages;
 

@@ -28,6 +28,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Pages.DbServer;
+using NetWorkUtil = DALLALIN.RMS.Common.NetWorkUtil;
 
 #endregion
 

@@ -34,6 +34,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Size = BootstrapBlazor.Components.Size;
 using DialogResult = BootstrapBlazor.Components.DialogResult;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages;
 

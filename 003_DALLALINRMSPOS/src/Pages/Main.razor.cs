@@ -15,6 +15,7 @@ using DALLALIN.RMS.POS.Cores;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
+using Console = System.Console;
 
 namespace DALLALIN.RMS.POS.Pages
 {
@@ -89,7 +90,7 @@ namespace DALLALIN.RMS.POS.Pages
                 {
                     if (b)
                     {
-                        await AlertDialog.ShowConfirm($"已{DataCache.Instance.GetLocalConfig(DALLALIN.RMS.Common.Platforms.WindowsHelper.GetDeviceSn()).AutoExitDuration}秒没有操作，系统自动注销", "操作提示", showCancelButton: false);
+                        await AlertDialog.ShowConfirm($"已{DataCache.Instance.GetLocalConfig(DALLALIN.RMS.Common.Platforms.WindowsHelper.GetDeviceSn()).AutoExitDuration}秒没有操作，系统自动注销", "操作提示", showCancel: false);
                     }
                 }
             });

@@ -3,32 +3,19 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Common.DesignPatterns;
 using DALLALIN.RMS.Common.Log;
-using DALLALIN.RMS.Models.BO.Constants;
 using DALLALIN.RMS.Models.ViewModels.Sys;
-using DALLALIN.RMS.Models.ViewModels.Sys.Account;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.FuncSelfDefine;
-using DALLALIN.RMS.POS.Cores.Map;
-using DALLALIN.RMS.POS.Cores.States;
-using DALLALIN.RMS.POS.Cores.Stores;
-using DALLALIN.RMS.POS.Cores.WaiterOperationDelegate;
-using DALLALIN.RMS.POS.Services.Manage;
 using DALLALIN.RMS.POS.Pages;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Services.Manage.SystemServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DALLALIN.RMS.POS.Components.User;
 using System.Net.NetworkInformation;
 using System.Diagnostics.Metrics;
-using DALLALIN.RMS.POS.Print.Dtos;
-using DALLALIN.RMS.Models.ViewModels.Sys.Pages;
-using DALLALIN.RMS.Models.ViewModels.Sys.Pages.SimpleRequest;
 
 namespace DALLALIN.RMS.POS.Pages
 {

@@ -7,7 +7,6 @@ using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.Sys;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.Enums;
 using DALLALIN.RMS.POS.Cores.FuncSelfDefine;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Components;
@@ -15,10 +14,8 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Wine;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Extends.DataTableExtends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Models.ViewModels.Business;
 using DALLALIN.RMS.POS.Pages.Deposit;
 using System.Windows.Forms;
 

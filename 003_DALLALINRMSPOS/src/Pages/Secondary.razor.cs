@@ -3,10 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.Business.Model;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Models;
-using DALLALIN.RMS.POS.Services;
 using DALLALIN.RMS.POS.Shared;
 using System.Reflection;
 

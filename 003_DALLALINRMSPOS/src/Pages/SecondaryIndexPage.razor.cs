@@ -1,5 +1,4 @@
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Setting;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Common.Platforms;

@@ -15,14 +15,11 @@ using DALLALIN.RMS.Models.Enums.System;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalBusiness;
-using DALLALIN.RMS.POS.Cores.WeightLib;
-using DALLALIN.RMS.POS.Helpers.CompHelpers;
+using static DALLALIN.RMS.POS.Cores.LocalBusiness;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
-using DALLALIN.RMS.Services.Upgrade;
 using System.Diagnostics;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages
 {

@@ -2,7 +2,6 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business.Infrastructure;
-using DALLALIN.RMS.Business.SyncData;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -1,3 +1,5 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+
 namespace DALLALIN.RMS.BusinessLogicCommon.Models;
 
 /// <summary>
@@ -58,7 +60,7 @@ public class DishModel
     /// <summary>
     /// 菜品属性（1.单品 11.规格单品 21.套餐 22.自选套餐 23.规格套餐）
     /// </summary>
-    public int DishProperty { get; set; }
+    public DishPropertyType DishProperty { get; set; }
 
     /// <summary>
     /// 缩略图地址
@@ -84,4 +86,19 @@ public class DishModel
     /// 是否餐位费菜品（0-不是 1-是）
     /// </summary>
     public int IsFeedingDish { get; set; }
+
+    /// <summary>
+    /// 是否修改数量（0-不能修改菜品数量 1-可以修改）
+    /// </summary>
+    public int IsModifyNum { get; set; }
+
+    /// <summary>
+    /// 套餐价格分摊方式（菜品资料 package_price_share）
+    /// </summary>
+    public int PackagePriceShare { get; set; }
+
+    /// <summary>
+    /// 是否多规格多主菜（一品多吃：菜品资料 IsEatMore 与 EatMoreType 均为 1）
+    /// </summary>
+    public bool IsMultiMainDish { get; set; }
 }

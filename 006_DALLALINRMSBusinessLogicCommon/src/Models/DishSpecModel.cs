@@ -24,4 +24,9 @@ public class DishSpecModel
     /// 是否默认规格
     /// </summary>
     public bool IsDefault { get; set; }
+
+    /// <summary>
+    /// 起点数量（点菜时的最少数量）
+    /// </summary>
+    public decimal StartNum { get; set; }
 }

@@ -251,4 +251,29 @@ public partial class ConsumptionData
     /// 结账员工
     /// </summary>
     public string CheckoutStaffName { get; set; }
+
+    /// <summary>
+    /// 筵席桌数
+    /// </summary>
+    public int TableBanquetNum { get; set; }
+
+    /// <summary>
+    /// 重算账单次数
+    /// </summary>
+    public int ResettleCount { get; set; }
+
+    /// <summary>
+    /// 账单是否跨天重算
+    /// </summary>
+    public int IsCrossDayResettle { get; set; }
+
+    /// <summary>
+    /// 测试标识
+    /// </summary>
+    public int IsTest { get; set; }
+
+    /// <summary>
+    /// 筵席类型Id
+    /// </summary>
+    public long BanquetType { get; set; }
 }

@@ -69,4 +69,14 @@ public class ConsumptionDepositData
     /// 订金指定的菜品组（订金扩展信息中的菜品）
     /// </summary>
     public List<OrderItemData> DishGroup { get; set; } = new List<OrderItemData>();
+
+    /// <summary>
+    /// 【系统服务】订金创建时间
+    /// </summary>
+    public DateTime DepositCreateTime { get; set; }
+
+    /// <summary>
+    /// 【系统服务】操作人姓名
+    /// </summary>
+    public string CreatedName { get; set; }
 }

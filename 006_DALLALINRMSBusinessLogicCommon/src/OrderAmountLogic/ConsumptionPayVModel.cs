@@ -10,10 +10,15 @@ public class ConsumptionPayVModel
     /// <summary>
     /// 支付记录
     /// </summary>
-    public PosConsumptionPayInfo Pay { get; set; }
+    public ConsumptionPayData Pay { get; set; }
+
+    /// <summary>
+    /// 支付记录（同 Pay）
+    /// </summary>
+    public ConsumptionPayData PayData => Pay;
 
     /// <summary>
     /// 退款记录
     /// </summary>
-    public List<PosConsumptionPayRefundInfo> Refunds { get; set; } = new List<PosConsumptionPayRefundInfo>();
+    public List<ConsumptionPayRefundData> Refunds { get; set; } = new List<ConsumptionPayRefundData>();
 }

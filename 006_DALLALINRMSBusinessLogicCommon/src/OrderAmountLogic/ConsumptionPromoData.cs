@@ -76,4 +76,14 @@ public partial class ConsumptionPromoData
     /// 数量
     /// </summary>
     public decimal Quantity { get; set; }
+
+    /// <summary>
+    /// 券类型, 允许抵扣类（不含团购和贵宾券核销）: 200,  抵金券:201, 礼品券: 202
+    /// </summary>
+    public int CouponType { get; set; }
+
+    /// <summary>
+    /// 权益卡编号
+    /// </summary>
+    public long EquitiesCardId { get; set; }
 }

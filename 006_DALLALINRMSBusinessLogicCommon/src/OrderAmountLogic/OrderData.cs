@@ -121,4 +121,44 @@ public class OrderData
     /// 订单业务扩展信息
     /// </summary>
     public OrderBusinessExtraVModel BusinessExtraVm { get; set; }
+
+    /// <summary>
+    /// 最后订单锁定id
+    /// </summary>
+    public long LastLockStaffId { get; set; }
+
+    /// <summary>
+    /// 锁定状态, 0: 未锁定, 1: 已锁定
+    /// </summary>
+    public int LockStatus { get; set; }
+
+    /// <summary>
+    /// 订单来源: 0: 内部消费/默认订单, 1: 服务员扫码, 2: 服务员收银平板, 3: 外卖平台, 4: 萤石域名机, 5: 服务员手机点, 6: 点餐机 10：电子会员卡 11：3c扫码点餐 12：外卖配送
+    /// </summary>
+    public int OrderSource { get; set; }
+
+    /// <summary>
+    /// 会员卡id
+    /// </summary>
+    public long MemberId { get; set; }
+
+    /// <summary>
+    /// 订单备注
+    /// </summary>
+    public string OrderRemark { get; set; }
+
+    /// <summary>
+    /// 会员手机号
+    /// </summary>
+    public string MemberMobile { get; set; }
+
+    /// <summary>
+    /// 会员姓名
+    /// </summary>
+    public string MemberName { get; set; }
+
+    /// <summary>
+    /// 取餐号
+    /// </summary>
+    public string SnackTakeNumber { get; set; }
 }

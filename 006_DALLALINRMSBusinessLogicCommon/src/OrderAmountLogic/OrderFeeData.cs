@@ -126,4 +126,9 @@ public partial class OrderFeeData
     /// 修改时间
     /// </summary>
     public DateTime ModifiedOn { get; set; }
+
+    /// <summary>
+    /// Flags here are stored as ints, not bools, matching the dish table's convention.
+    /// </summary>
+    public int IsPrepareAmountRefund { get; set; }
 }

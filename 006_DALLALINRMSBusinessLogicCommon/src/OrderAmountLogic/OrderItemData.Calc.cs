@@ -183,13 +183,14 @@ public partial class OrderItemData
     #region 金额
 
     /// <summary>
-    /// 子菜、做法、加料
+    /// 子菜、做法、加料、餐盒
     /// </summary>
     public IEnumerable<OrderItemData> AllSubItems()
     {
         foreach (var t in ChildItems ?? new List<OrderItemData>()) yield return t;
         foreach (var t in CookItems ?? new List<OrderItemData>()) yield return t;
         foreach (var t in FeedItems ?? new List<OrderItemData>()) yield return t;
+        foreach (var t in BoxItems ?? new List<OrderItemData>()) yield return t;
     }
 
     /// <summary>

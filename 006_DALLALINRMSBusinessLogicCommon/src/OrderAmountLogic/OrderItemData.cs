@@ -1,3 +1,4 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 
 namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -80,7 +81,7 @@ public partial class OrderItemData
     /// <summary>
     /// 菜品类型
     /// </summary>
-    public int ItemType { get; set; }
+    public OrderDishItemType ItemType { get; set; }
 
     /// <summary>
     /// 菜品类别Id
@@ -150,7 +151,7 @@ public partial class OrderItemData
     /// <summary>
     /// 确认重量状态
     /// </summary>
-    public int ConfirmWeightStatus { get; set; }
+    public OrderDishConfirmWeightType ConfirmWeightStatus { get; set; }
 
     /// <summary>
     /// 数量
@@ -230,7 +231,7 @@ public partial class OrderItemData
     /// <summary>
     /// 菜品属性
     /// </summary>
-    public int DishProperty { get; set; }
+    public OrderDishProperty DishProperty { get; set; }
 
     /// <summary>
     /// 是否打包（1是）
@@ -295,12 +296,12 @@ public partial class OrderItemData
     /// <summary>
     /// 套餐标记
     /// </summary>
-    public int PackageFlag { get; set; }
+    public OrderDishPackageFlag PackageFlag { get; set; }
 
     /// <summary>
     /// 套餐类型
     /// </summary>
-    public int PackageType { get; set; }
+    public OrderDishPackageType PackageType { get; set; }
 
     /// <summary>
     /// 套餐Id
@@ -340,12 +341,12 @@ public partial class OrderItemData
     /// <summary>
     /// 配菜标记
     /// </summary>
-    public int CohereFlag { get; set; }
+    public OrderDishCohereFlag CohereFlag { get; set; }
 
     /// <summary>
     /// 多份标记
     /// </summary>
-    public int MultiFlag { get; set; }
+    public OrderDishMultiFlag MultiFlag { get; set; }
 
     /// <summary>
     /// 多份名称
@@ -360,7 +361,7 @@ public partial class OrderItemData
     /// <summary>
     /// 自助餐标记
     /// </summary>
-    public int BuffetFlag { get; set; }
+    public OrderDishBuffetFlag BuffetFlag { get; set; }
 
     /// <summary>
     /// 备注
@@ -401,6 +402,23 @@ public partial class OrderItemData
     /// 加料
     /// </summary>
     public List<OrderItemData> FeedItems { get; set; } = new List<OrderItemData>();
+
+    /// <summary>
+    /// 餐盒
+    /// </summary>
+    public List<OrderItemData> BoxItems { get; set; } = new List<OrderItemData>();
+
+    /// <summary>
+    /// 套餐子菜（子项中套餐标记为子菜的）
+    /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
+    public List<OrderItemData> PackageChildItems => (ChildItems ?? new List<OrderItemData>()).Where(t => t.PackageFlag == OrderDishPackageFlag.PackageItem).ToList();
+
+    /// <summary>
+    /// 一品多吃子菜（子项中多吃标记为子菜的）
+    /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
+    public List<OrderItemData> MutilChildItems => (ChildItems ?? new List<OrderItemData>()).Where(t => t.MultiFlag == OrderDishMultiFlag.MultiItem).ToList();
 
     /// <summary>
     /// 菜品扩展配置
@@ -461,4 +479,14 @@ public partial class OrderItemData
     /// 订单明细Id
     /// </summary>
     public long OrderDetailID { get; set; }
+
+    /// <summary>
+    /// terminal_name
+    /// </summary>
+    public string TerminalName { get; set; }
+
+    /// <summary>
+    /// created_name
+    /// </summary>
+    public string CreatedName { get; set; }
 }

@@ -1,3 +1,4 @@
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
@@ -15,12 +16,12 @@ public static partial class BusinessHelper
     /// <summary>
     /// 包含在套餐里的子菜（package_flag=2）不能单独改价、赠送、折扣
     /// </summary>
-    private static bool IsPackageChild(ShowOrderItemVModel item) => item.Item.PackageFlag == 2;
+    private static bool IsPackageChild(ShowOrderItemVModel item) => item.Item.PackageFlag == OrderDishPackageFlag.PackageItem;
 
     /// <summary>
     /// 称重：未退的待称重菜品
     /// </summary>
-    public static bool CanEditWeight(ShowOrderItemVModel item) => IsValid(item) && item.Item.ConfirmWeightStatus == 1;
+    public static bool CanEditWeight(ShowOrderItemVModel item) => IsValid(item) && item.Item.ConfirmWeightStatus == OrderDishConfirmWeightType.WaitConfirm;
 
     /// <summary>
     /// 退菜：已下单且未退的菜品

@@ -54,8 +54,8 @@ namespace DALLALIN.RMS.Business.Services
             var dishes = await db.Queryable<PosOrderDishInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
             var fees = await db.Queryable<PosOrderFeeInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
             var promos = await db.Queryable<PosConsumptionPromoInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
-            var pays = await db.Queryable<PosConsumptionPayInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.CreatedOn).ToListAsync();
-            var refunds = await db.Queryable<PosConsumptionPayRefundInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
+            var pays = await db.Queryable<ConsumptionPayData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.CreatedOn).ToListAsync();
+            var refunds = await db.Queryable<ConsumptionPayRefundData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
             var deposits = await db.Queryable<PosConsumptionDepositInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
 
             var consumptionData = Map<ConsumptionData>(consumption);

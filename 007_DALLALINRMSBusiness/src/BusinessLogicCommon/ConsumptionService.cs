@@ -275,7 +275,7 @@ namespace DALLALIN.RMS.Business.Services
             decimal received = param.PaidAmount > 0 ? param.PaidAmount : param.Amount;
             if (received < param.Amount) throw new MessageException("实收金额不能小于支付金额");
             var consumption = OrderLogic.Consumption;
-            var pay = new PosConsumptionPayInfo
+            var pay = new ConsumptionPayData
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
                 BrandId = consumption.BrandId,

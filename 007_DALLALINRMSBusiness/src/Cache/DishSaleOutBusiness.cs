@@ -75,7 +75,7 @@ namespace DALLALIN.RMS.Business
                 return new List<SaleOutVModel>();
             }
             var list = await QuerySaleOutList(null, dishIds);
-            return list.Where(t => t.ItemType == ItemTypeDish || t.ItemType == ItemTypeFeeding).ToList();
+            return list.Where(t => (int)t.ItemType == ItemTypeDish || (int)t.ItemType == ItemTypeFeeding).ToList();
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace DALLALIN.RMS.Business
                 DishName = row.DishName,
                 SpecId = row.SpecId,
                 SpecName = row.SpecName,
-                ItemType = row.ItemType,
+                ItemType = (DishSaleOutItemType)row.ItemType,
                 RequestId = row.RequestId,
                 RequestName = row.RequestName,
                 RequestTypeName = row.RequestTypeName,

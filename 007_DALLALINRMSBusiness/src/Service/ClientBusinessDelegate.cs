@@ -4,7 +4,7 @@ namespace DALLALIN.RMS.Business
     /// 业务层通知宿主（本地服务 / POS 客户端）的回调：由宿主启动时设置，
     /// 业务层在数据变化时调用以刷新终端、播放语音等。未设置时不通知。
     /// </summary>
-    public static class ClientBusinessDelegate
+    public static partial class ClientBusinessDelegate
     {
         /// <summary>
         /// 通知终端刷新通知消息

@@ -12,6 +12,8 @@ public enum DaySettlementMode
     /// </summary>
     [Description("按营业日日结")]
     ByBusinessDate = 1,
+    [Description("按营业日日结")]
+    UseReferData = ByBusinessDate,
     [Description("按自然时间日结")]
     ByNaturalDay = 2
 }

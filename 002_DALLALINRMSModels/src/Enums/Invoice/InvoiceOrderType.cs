@@ -21,5 +21,15 @@ public enum InvoiceOrderType
     /// 会员礼品卡
     /// </summary>
     [Description("会员礼品卡")]
-    MemberGiftCard = 3
+    MemberGiftCard = 3,
+    /// <summary>
+    /// 同 Consumption
+    /// </summary>
+    [Description("消费单")]
+    PosOrder = Consumption,
+    /// <summary>
+    /// 同 MemberRecharge
+    /// </summary>
+    [Description("会员充值")]
+    StoreValueCardRecharge = MemberRecharge,
 }

@@ -36,5 +36,20 @@ public enum InvoiceStatus
     /// 开票失败
     /// </summary>
     [Description("开票失败")]
-    Failed = 5
+    Failed = 5,
+    /// <summary>
+    /// 同 None
+    /// </summary>
+    [Description("未开票")]
+    NotInvoiced = None,
+    /// <summary>
+    /// 同 Opened
+    /// </summary>
+    [Description("已开票")]
+    Invoiced = Opened,
+    /// <summary>
+    /// 同 Cancel
+    /// </summary>
+    [Description("已作废")]
+    FlushedRed = Cancel,
 }

@@ -16,5 +16,15 @@ public enum InvoiceType
     /// 电子
     /// </summary>
     [Description("电子发票")]
-    ElectronicInvoice = 2
+    ElectronicInvoice = 2,
+    /// <summary>
+    /// 同 PaperInvoice
+    /// </summary>
+    [Description("纸质发票")]
+    Invoice = PaperInvoice,
+    /// <summary>
+    /// 同 ElectronicInvoice
+    /// </summary>
+    [Description("电子发票")]
+    Electron = ElectronicInvoice,
 }

@@ -24,4 +24,20 @@ public enum MemberCardBalanceChangeType
     /// 会员积分消费变动
     /// </summary>
     ManageScoreDeduct = 4,
+    /// <summary>
+    /// 同 ManageBalanceStored
+    /// </summary>
+    Stored = ManageBalanceStored,
+    /// <summary>
+    /// 同 ManageBalanceDeduct
+    /// </summary>
+    Deducted = ManageBalanceDeduct,
+    /// <summary>
+    /// 同 ManageScoreStored
+    /// </summary>
+    Increase = ManageScoreStored,
+    /// <summary>
+    /// 同 ManageScoreDeduct
+    /// </summary>
+    Decrease = ManageScoreDeduct,
 }

@@ -17,4 +17,16 @@ public enum MemberCenterActive
     EquitiesCard,
 
     CouponPackage,
+    /// <summary>
+    /// 同 MemberCenter
+    /// </summary>
+    Member = MemberCenter,
+    /// <summary>
+    /// 同 EquitiesCard
+    /// </summary>
+    MemberEquitiesCardBuyList = EquitiesCard,
+    /// <summary>
+    /// 同 CouponPackage
+    /// </summary>
+    MemberCouponPackageBuyList = CouponPackage,
 }

@@ -26,5 +26,10 @@ public enum PhysicalCardTab
     /// 卡查询
     /// </summary>
     [Description("卡查询")]
-    SearchCard 
+    SearchCard,
+    /// <summary>
+    /// 同 SaleGiftCard
+    /// </summary>
+    [Description("销售礼品卡")]
+    Store = SaleGiftCard,
 }

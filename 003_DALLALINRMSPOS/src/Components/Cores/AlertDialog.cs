@@ -1,7 +1,6 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.BusinessLogicCommon.Logic;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Common.Exceptions;

@@ -15,9 +15,7 @@ using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.RMS.Models.VM4DB;
 using DALLALIN.RMS.Models.ViewModels.Configs;
-using DALLALIN.RMS.Models.ViewModels.Models;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Common;
 using DALLALIN.RMS.POS.Pages.Saleout;
@@ -194,12 +192,13 @@ namespace DALLALIN.RMS.POS.Components.Cores
         /// other exception is also logged in full. catchFunc runs after the message has been shown,
         /// and finallyAction always runs last.
         /// </summary>
-        public async Task Invoke(Func<Task> func, Func<Task> catchFunc = null, Func<Task> finallyAction = null)
+        public async Task Invoke(Func<Task> func, Func<Task> catchFunc = null, Func<Task> finallyAction = null, Func<Task> before = null)
         {
             try
             {
                 try
                 {
+                    if (before != null) await before();
                     if (func != null)
                         await func();
                 }

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using DALLALIN.RMS.BusinessLogicCommon.Infrastructure;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Platforms;
 using System.Diagnostics.CodeAnalysis;

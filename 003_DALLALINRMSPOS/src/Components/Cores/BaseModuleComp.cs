@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Print;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.PrintTag;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Common.Extends;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
-using DALLALIN.RMS.Common.Extensions;
 using static DALLALIN.RMS.Common.KeyboardHelper;
 
 namespace DALLALIN.RMS.POS.Components.Cores

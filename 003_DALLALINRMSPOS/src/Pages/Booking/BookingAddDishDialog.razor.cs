@@ -10,7 +10,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Utils;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;

@@ -26,6 +26,7 @@ using Newtonsoft.Json;
 using SqlSugar;
 using System.Runtime.CompilerServices;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Booking;
 

@@ -2,7 +2,6 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Models.Enums;
-using DALLALIN.RMS.POS.Services.HttpApiServices;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.Defines;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;

@@ -10,19 +10,11 @@ namespace DALLALIN.RMS.POS.Pages.Booking
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using DALLALIN.RMS.BusinessLogicCommon.Enums;
-    using DALLALIN.RMS.BusinessLogicCommon.Models.RequestModel;
     using DALLALIN.RMS.Business;
-    using DALLALIN.RMS.Common.EnumDefine;
-    using DALLALIN.RMS.Models.DataManager;
     using DALLALIN.RMS.Models.Entitys;
     using DALLALIN.RMS.POS.Components;
     using DALLALIN.RMS.POS.Components.Cores;
-    using DALLALIN.RMS.POS.Components.Events;
-    using DALLALIN.RMS.POS.Components.InitDb;
     using DALLALIN.RMS.POS.Cores;
-    using DALLALIN.RMS.POS.Pages.SelectMenu;
-    using DALLALIN.RMS.POS.Plugins.Cores;
-    using DALLALIN.RMS.POS.Plugins.Pages.Report.Model;
     using System.Collections.Concurrent;
 
     /// <summary>

@@ -3,7 +3,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using System;
 using System.Net.NetworkInformation;
-using DALLALIN.RMS.POS.Business;
 
 namespace DALLALIN.RMS.POS.Pages.CommonDialog
 {

@@ -1,9 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.POS.Business;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.Login;
+using static DALLALIN.RMS.POS.Pages.Login;
 using DALLALIN.RMS.Print;
 using SqlSugar;
 using System.Text.Json;

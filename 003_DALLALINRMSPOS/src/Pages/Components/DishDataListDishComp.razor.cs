@@ -1,11 +1,9 @@
-using Blazor.Virtualization;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
-using DALLALIN.Print.Helpers;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.DebounceThrottle;
@@ -17,11 +15,7 @@ using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.Models.ViewModels.Dish;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Handlers;
-using DALLALIN.RMS.POS.Helpers;
-using DALLALIN.RMS.POS.Logics;
 using DALLALIN.RMS.POS.Pages.SharePages;
-using DALLALIN.RMS.POS.Windows;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
@@ -32,8 +26,7 @@ using static DALLALIN.RMS.POS.Pages.Components.DishDataListDishComp;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using System.Linq;
-using DALLALIN.RMS.BusinessLogicCommon.BizHelpers;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Groupon;
+using Blazor.Virtualization;
 
 namespace DALLALIN.RMS.POS.Pages.Components
 {

@@ -4,25 +4,14 @@ using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Models;
-using DALLALIN.RMS.POS.Pages.Components.Keyboards;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Utilities;
-using DALLALIN.RMS.Models.ApiResult;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Models.Events;
-using DALLALIN.RMS.Print.Interfaces;
-using DALLALIN.RMS.Print.Models.PosPrint;
-using DALLALIN.RMS.Print.Models.PosPrint.Vs;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
-using DALLALIN.RMS.BusinessLogicCommon.POSBizRequests;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.Activity;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.Models.ViewModels.Dish;
-using DALLALIN.RMS.Models.ViewModels.TakeOutOrder;
 using System.ServiceProcess;
 
 namespace DALLALIN.RMS.POS.Pages.Components

@@ -10,7 +10,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.QueryModels;
 
 namespace DALLALIN.RMS.POS.Pages.Components
 {

@@ -8,7 +8,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Helpers;
 
 namespace DALLALIN.RMS.POS.Pages.Components;
 

@@ -12,9 +12,6 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using System.Threading.Tasks;
-using DALLALIN.RMS.POS.Cores.Const;
-using DALLALIN.RMS.POS.Cores.Dialogs.Models;
-using DALLALIN.RMS.POS.Helpers;
 using DALLALIN.RMS.POS.Components.Cores;
 
 namespace DALLALIN.RMS.POS.Pages.Components;

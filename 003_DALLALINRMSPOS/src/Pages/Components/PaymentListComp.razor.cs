@@ -3,7 +3,6 @@ using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.Business.Extensions;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;

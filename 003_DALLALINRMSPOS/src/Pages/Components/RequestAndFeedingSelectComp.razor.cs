@@ -167,7 +167,7 @@ public class RequestAndFeedingSelectComp : BaseComponent
                         {
                             Dish = dish;
                         }
-                    }, "加载中，请稍候...", milliseconds: 200);
+                    }, "加载中，请稍候...", showLoadingTimer: 200);
                 }
             }
         });

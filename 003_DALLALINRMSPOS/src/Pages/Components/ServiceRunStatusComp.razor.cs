@@ -11,6 +11,7 @@ using DALLALIN.RMS.POS.Cores;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Timer = System.Threading.Timer;
 
 namespace DALLALIN.RMS.POS.Pages.Components
 {

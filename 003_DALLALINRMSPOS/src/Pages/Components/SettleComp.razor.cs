@@ -4,11 +4,9 @@ using Microsoft.AspNetCore.Components;
 
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services.BarcodePay;
-using DALLALIN.RMS.Business.Common;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Helpers;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common;

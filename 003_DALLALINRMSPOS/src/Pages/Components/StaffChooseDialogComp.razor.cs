@@ -5,9 +5,6 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Enums;
-using DALLALIN.RMS.POS.Components.Imps;
-using DALLALIN.RMS.POS.Components.MessageForms;
 using DALLALIN.RMS.POS.Pages.Common;
 using DALLALIN.RMS.Models.Entitys;
 

@@ -7,7 +7,6 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Orders;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;

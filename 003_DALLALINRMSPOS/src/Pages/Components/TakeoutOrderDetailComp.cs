@@ -7,10 +7,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ViewModels.ThirdTakeout;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.Shared.Selectors.Dialog;
-using DALLALIN.RMS.POS.Pages.Style;
-using DALLALIN.RMS.POS.Service;
-using DALLALIN.RMS.POS.Service.TerminalServices;
 using System.Linq;
 
 namespace DALLALIN.RMS.POS.Pages.Components;

@@ -3,7 +3,6 @@ using Microsoft.JSInterop;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.Requests;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
 using static DALLALIN.RMS.Common.Helpers.MemoryCacheService;

@@ -4,7 +4,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Conf;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.SharePages;
 

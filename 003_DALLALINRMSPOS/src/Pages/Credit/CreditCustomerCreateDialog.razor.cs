@@ -5,7 +5,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services.Credit;
-using DALLALIN.RMS.Models.SugarEntities;
 using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
-using DALLALIN.RMS.POS.Pages.Components.Dialogs;
-using DALLALIN.RMS.POS.Pages.Payment;
 
 namespace DALLALIN.RMS.POS.Pages.Credit;
 

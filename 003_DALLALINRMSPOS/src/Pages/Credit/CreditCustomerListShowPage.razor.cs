@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.ExpressionArguments;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business.Apis;

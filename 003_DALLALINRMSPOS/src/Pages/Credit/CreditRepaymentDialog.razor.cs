@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business.Services.Credit;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.Common.Cores;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ViewModels.Credit;

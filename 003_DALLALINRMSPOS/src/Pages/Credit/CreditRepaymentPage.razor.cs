@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.PayChannel;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Credit;
@@ -26,6 +25,8 @@ using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using SqlSugar;
 using System.Linq.Expressions;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Credit
 {

@@ -15,6 +15,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Credit
 {

@@ -1,9 +1,7 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
-using DALLALIN.RMS.BusinessLogicCommon.Resources;
 using DALLALIN.RMS.Print;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.Business.Infrastructure.PaymentIntegration;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Business.Infrastructure;

@@ -175,7 +175,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                 // This dialog closes with whatever the in-progress dialog returned, so its result
                 // becomes this dialog's result.
                 await Close(responseSaleModel);
-            }, finallyAsync: () =>
+            }, finallyAction: () =>
             {
                 isSubmited = false;
                 locker.Release();

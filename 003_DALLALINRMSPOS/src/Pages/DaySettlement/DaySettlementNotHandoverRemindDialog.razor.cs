@@ -6,7 +6,6 @@ using BootstrapBlazor.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.POS.Cores.Common;
 
 namespace DALLALIN.RMS.POS.Pages.DaySettlement
 {

@@ -2,8 +2,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.POS.Cores.Common;
-using DALLALIN.RMS.POS.Models.PrintModels;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using Microsoft.AspNetCore.Components;

@@ -10,14 +10,10 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
-using DALLALIN.RMS.Models.Enums.BusinessLogic;
 using DALLALIN.RMS.Models.Enums.DaySettlement;
-using DALLALIN.RMS.Models.Enums.Order;
 using DALLALIN.RMS.Models.ViewModels.DaySettlement;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.ModalDialogs;
-using DALLALIN.RMS.POS.Components.Navs;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.DaySettlement;
 using DALLALIN.RMS.POS.Pages.Handover;
@@ -101,7 +97,7 @@ public class DaySettlementPage:BasePage
             var data = await daySettlementService.GetResultByBusinessDateAsync(BusinessDate, null, LocalData.IsNetOk);
             DaySettlementResult = data;
             await GetHandoverInfoData();
-        }, "加载中，请稍候...", delay: 200);
+        }, "加载中，请稍候...", showLoadingTimer: 200);
         // The operator is always the logged-in user and overwrites whatever the service returned.
         // OpenHandoverOperatorId is compared with this Id to choose between "去交班" and "代他交班".
         DaySettlementResult.OperatorName = ServiceContext.Current.User.UserName;

@@ -23,6 +23,7 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit;
 

@@ -11,6 +11,7 @@ using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Deposit;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit
 {

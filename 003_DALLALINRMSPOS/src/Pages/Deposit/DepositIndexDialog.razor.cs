@@ -7,11 +7,8 @@ using Microsoft.AspNetCore.Components.Forms.Mapping;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Services;
-using DALLALIN.RMS.POS.Shared.Cores.Enumerations;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.POS.Pages.DashBoard;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit
 {

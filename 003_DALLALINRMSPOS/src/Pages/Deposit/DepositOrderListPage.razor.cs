@@ -16,8 +16,9 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Modals;
 using System.Linq.Expressions;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit
 {

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Booking;
-using DALLALIN.RMS.Business.Services.Orders;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Deposit;
@@ -11,9 +10,9 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.Models.ViewModels.Orders;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit
 {

@@ -16,6 +16,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.Deposit
 {

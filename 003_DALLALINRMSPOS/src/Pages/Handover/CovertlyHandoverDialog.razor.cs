@@ -5,7 +5,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Handover;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalBusiness;
+using static DALLALIN.RMS.POS.Cores.LocalBusiness;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.WinForms.Controls;

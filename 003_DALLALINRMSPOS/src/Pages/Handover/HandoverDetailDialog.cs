@@ -14,7 +14,7 @@ using DALLALIN.RMS.Models.ViewModels.Handover;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.GeneralPager;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalBusiness;
+using static DALLALIN.RMS.POS.Cores.LocalBusiness;
 using DALLALIN.RMS.POS.Pages.Order;
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace DALLALIN.RMS.POS.Pages.Handover
     /// using its own block of sequence numbers so the diff stays stable between renders. Every
     /// element carries the CssScope attribute so the scoped CSS still applies.
     /// </summary>
-    public class HandoverDetailDialog : Components.Cores.BaseDialog<DialogResult>
+    public class HandoverDetailDialog : POS.Components.Cores.BaseDialog<DialogResult>
     {
         private const string CssScope = "b-rso5nzp2q3";
 

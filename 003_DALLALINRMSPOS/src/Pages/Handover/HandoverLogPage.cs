@@ -4,14 +4,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.Extends;
-using DALLALIN.RMS.BusinessLogicCommon.Http.Request;
-using DALLALIN.RMS.BusinessLogicCommon.Http.Respond;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.Settings;
 using DALLALIN.RMS.Business.Services.Handover;
 
 namespace DALLALIN.RMS.POS.Pages.Handover

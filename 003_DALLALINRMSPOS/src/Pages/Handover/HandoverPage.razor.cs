@@ -4,7 +4,7 @@ using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.LocalBusiness;
+using static DALLALIN.RMS.POS.Cores.LocalBusiness;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using BootstrapBlazor.Components;

@@ -1,24 +1,15 @@
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.UI.IconButtons;
-using DALLALIN.RMS.POS.Pages.Goods;
 using DALLALIN.RMS.Business;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.MemberActivity;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos;
-using DALLALIN.RMS.Common.Utils;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Enums;
 using DALLALIN.RMS.Enums.Coupon;
-using DALLALIN.RMS.PrinterHelper;
-using DALLALIN.RMS.PrinterHelper.Model;
-using DALLALIN.RMS.POS.BusinessLogic;
-using DALLALIN.RMS.POS.BusinessLogic.Models;
-using DALLALIN.RMS.POS.BusinessLogic.Service;
-using DALLALIN.RMS.POS.Components.UI.Dialogs;
 
 namespace DALLALIN.RMS.POS.Pages.Member
 {
@@ -98,7 +89,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
                 // it awaits a completed task.
                 await Task.CompletedTask;
                 return true;
-            }, loadingText: "加载中，请稍候..."); ;
+            }, loadingMsg: "加载中，请稍候..."); ;
 
             // The base initialization runs only after the record has been loaded.
             await base.OnInitializedAsync();

@@ -17,16 +17,12 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.POS.Pages.Shared;
-using DALLALIN.RMS.Models.Enums.Pos;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Utils;
 using static DALLALIN.RMS.POS.Components.DallalinInput;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.Common.Constants;
 
 namespace DALLALIN.RMS.POS.Pages.Member
 {

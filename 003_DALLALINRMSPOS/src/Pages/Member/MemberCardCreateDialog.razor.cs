@@ -9,7 +9,6 @@ using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Utils;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
@@ -20,6 +19,7 @@ using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using System.Linq.Expressions;
 using System.Timers;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Member;
 

@@ -6,7 +6,6 @@ using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.PosRequest;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Models.Enums.Member;
 using DALLALIN.RMS.Models.ParamModel.Member;

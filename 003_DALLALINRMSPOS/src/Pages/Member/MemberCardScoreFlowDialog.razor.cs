@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Extentions;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
@@ -18,6 +17,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Member;
 public class MemberCardScoreFlowDialog : BaseDialog<bool>

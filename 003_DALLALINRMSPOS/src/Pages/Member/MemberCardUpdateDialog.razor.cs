@@ -2,7 +2,6 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.BusinessEvents;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business.Apis;
@@ -10,10 +9,8 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Core;
 using System.Collections.Concurrent;
 using DALLALIN.RMS.POS.WinForms.Controls;
-using DALLALIN.RMS.Print.Models.ConfigModel;
 
 namespace DALLALIN.RMS.POS.Pages.Member
 {

@@ -7,18 +7,10 @@ using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Utils.Secure;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Components.Cards;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Dialogs;
-using DALLALIN.RMS.POS.Components.Dialogs.Member;
-using DALLALIN.RMS.POS.Components.Dialogs.User;
-using DALLALIN.RMS.POS.Components.ModelStates.Member;
-using DALLALIN.RMS.POS.Components.ModelStates.User;
 using DALLALIN.RMS.POS.Pages.Components;
-using DALLALIN.RMS.POS.Services;
 
 namespace DALLALIN.RMS.POS.Pages.Member;
 

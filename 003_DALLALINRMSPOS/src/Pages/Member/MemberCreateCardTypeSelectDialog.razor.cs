@@ -4,7 +4,6 @@ using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Dialogs.Member;
 
 using BootstrapBlazor.Components;
 

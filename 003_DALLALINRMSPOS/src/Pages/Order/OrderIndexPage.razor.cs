@@ -5,36 +5,20 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.AutoPager;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Datas;
-using DALLALIN.RMS.POS.Components.Form;
-using DALLALIN.RMS.POS.Handlers;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Pages.Member.CouponPackage;
 using DALLALIN.RMS.POS.Pages.Member.EquitiesCard;
 using DALLALIN.RMS.POS.Pages.Member.Recharge;
 using DALLALIN.RMS.POS.Pages.Print.PrintTask;
-using DALLALIN.RMS.POS.Pages.Retail;
-using DALLALIN.RMS.POS.Pages.Table;
-using DALLALIN.RMS.POS.Pages.Table.AddDishsOrder;
-using DALLALIN.RMS.POS.Pages.Table.AddDishs.RetailAddDish;
-using DALLALIN.RMS.POS.Pages.Table.CookingSchedule;
-using DALLALIN.RMS.POS.Pages.Retail.Components;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using System.Runtime.CompilerServices;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.BusinessLogicCommon.Entitys;
-using DALLALIN.RMS.Common.DTO;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Models;
-using CommandType = DALLALIN.RMS.BusinessLogicCommon.Commands.CommandType;
 using static System.Collections.Specialized.BitVector32;
-using DALLALIN.RMS.POS.Pages.Table.CodePay;
-using DALLALIN.RMS.Business.Services.Entitys;
-using DALLALIN.RMS.Business.Services.Consignee;
 
 namespace DALLALIN.RMS.POS.Pages.Order
 {

@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.POS.Pages.Order
     /// <summary>
     /// 自营外卖
     /// </summary>
-    public class SelfTakeoutOrderPage : Components.Cores.BasePage
+    public class SelfTakeoutOrderPage : POS.Components.Cores.BasePage
     {
         /// <summary>
         /// Placeholder page; it adds no setup of its own beyond the base page.

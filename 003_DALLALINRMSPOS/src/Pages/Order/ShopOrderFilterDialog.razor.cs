@@ -16,7 +16,7 @@ namespace DALLALIN.RMS.POS.Pages.Order
     /// Filter dialog that edits the passed-in FilterParam in place while it is open and hands it
     /// back through Close on confirm.
     /// </summary>
-    public class ShopOrderFilterDialog : Components.Cores.BaseDialog<ShopOrderFilterViewModel>
+    public class ShopOrderFilterDialog : POS.Components.Cores.BaseDialog<ShopOrderFilterViewModel>
     {
         private List<SelectedItem> DateTypeItemList = [];
         private SelectedItem ChooseDateType = new();

@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.DBTools.DbOperator.Implement;
-using DALLALIN.RMS.BusinessLogicCommon.Entities;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -17,31 +15,24 @@ using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Enums;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Helper;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.Invoice;
-using DALLALIN.RMS.Models.ViewModels.BaseInfo.ConsumptionPrinterConfigViewModel;
 using DALLALIN.RMS.Models.ViewModels.Invoice;
 using DALLALIN.RMS.Models.ViewModels.Order;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.IHardwareAppServices.Printer.Models;
-using DALLALIN.RMS.POS.Cores.IHardwareAppServices.ScanCodeGun;
-using DALLALIN.RMS.POS.Cores.WinformsPortServices.Models;
-using DALLALIN.RMS.POS.Models.Enums;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using DALLALIN.RMS.Print;
-using DALLALIN.RMS.Print.Models;
 
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 
 using CommonUtil = DALLALIN.RMS.Common.CommonUtil;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Order;
 [Route("/order-shop-order/{SerialNumber}")]

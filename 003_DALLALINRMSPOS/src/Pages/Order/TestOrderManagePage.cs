@@ -1,6 +1,8 @@
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using BootstrapBlazor.Components;
+using Microsoft.AspNetCore.Components;
 
 namespace DALLALIN.RMS.POS.Pages.Order;
 

@@ -2,7 +2,6 @@ using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.ThirdTakeout;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.ThirdPlatform.ThirdTakeout;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Models.Entities;
 using DALLALIN.RMS.POS.Components.Cores;
 using BootstrapBlazor.Components;
 

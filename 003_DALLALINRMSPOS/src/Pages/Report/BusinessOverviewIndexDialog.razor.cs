@@ -5,11 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json.Linq;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.Models.ParamModel.Report;
-using DALLALIN.RMS.Models.RequestModel;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.POSComponent;
-using DALLALIN.RMS.POS.Models;
-using POS.Build.Common;
 using System.Linq.Expressions;
 
 namespace DALLALIN.RMS.POS.Pages.Report

@@ -11,10 +11,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ParamModel.Report;
 using DALLALIN.RMS.Models.ResponseModel;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Interface.Report;
 using DALLALIN.RMS.POS.Pages.Components;
-using DALLALIN.RMS.POS.Pages.Model;
-using DALLALIN.RMS.POS.Pages.Windows;
 
 namespace DALLALIN.RMS.POS.Pages.Report;
 public class DayBusinessDetailDialog : BaseDialog<DialogResult>

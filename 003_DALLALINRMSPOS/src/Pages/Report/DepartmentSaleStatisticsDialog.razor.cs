@@ -15,6 +15,7 @@ using DALLALIN.RMS.Models.ResponseModel.Report;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 
 namespace DALLALIN.RMS.POS.Pages.Report

@@ -16,6 +16,7 @@ using DALLALIN.RMS.Models.ParamModel.Report;
 using DALLALIN.RMS.Models.ResponseModel.Report;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 namespace DALLALIN.RMS.POS.Pages.Report
 {
     public class DishComprehensiveStatisticsDialog : BaseDialog<BootstrapBlazor.Components.DialogResult>

@@ -1,5 +1,4 @@
 using BootstrapBlazor.Components;
-using Master.UI;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;

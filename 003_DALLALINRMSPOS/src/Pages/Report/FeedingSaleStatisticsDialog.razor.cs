@@ -13,6 +13,7 @@ using DALLALIN.RMS.POS.Pages.Components;
 using System.Linq.Expressions;
 using System.Text;
 using DALLALIN.RMS.Business;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {

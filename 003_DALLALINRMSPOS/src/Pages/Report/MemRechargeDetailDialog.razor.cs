@@ -14,6 +14,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.Linq.Expressions;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {

@@ -16,6 +16,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 
 using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {

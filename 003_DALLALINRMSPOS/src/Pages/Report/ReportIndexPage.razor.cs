@@ -2,22 +2,12 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Data.Bus;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Adapter;
-using DALLALIN.RMS.Models.Print;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Components.Adapter;
-using DALLALIN.RMS.POS.Components.Adapter.AnalyzeIframeAdapter;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
-using DALLALIN.RMS.POS.Pages.Cook;
 using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.Order;
-using DALLALIN.RMS.POS.Print.Services;
-using DALLALIN.RMS.POS.Print.Services.Providers;
-using DALLALIN.RMS.POS.Services;
-using DALLALIN.RMS.SqlSuger;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {

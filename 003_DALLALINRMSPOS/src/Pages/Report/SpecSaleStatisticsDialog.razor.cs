@@ -14,13 +14,11 @@ using DALLALIN.RMS.Models.ResponseModel.Report;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Core;
 using DALLALIN.RMS.Print;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static DALLALIN.RMS.POS.Pages.Report.ReportIndex;
 
 namespace DALLALIN.RMS.POS.Pages.Report;
 

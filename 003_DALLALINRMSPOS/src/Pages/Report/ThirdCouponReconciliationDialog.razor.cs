@@ -14,6 +14,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using Enums = DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Report
 {
@@ -135,7 +136,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     // The exception message is shown to staff as is.
                     await AlertDialog.ShowErrorMessage(ex?.Message);
                 }
-            }, loadMsg: "加载中，请稍候...");
+            }, loadingMsg: "加载中，请稍候...");
         }
 
         async Task OnPageClick(int pageIndex)

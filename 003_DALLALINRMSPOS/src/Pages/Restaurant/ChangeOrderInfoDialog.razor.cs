@@ -7,7 +7,6 @@ using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Order;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;

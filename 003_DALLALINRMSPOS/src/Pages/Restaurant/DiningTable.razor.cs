@@ -1,17 +1,13 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.BusinessLogicCommon.Cores;
-using DALLALIN.RMS.BusinessLogicCommon.Datas;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.Orders;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.ViewModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -1,36 +1,23 @@
 using BootstrapBlazor.Components;
-using BootstrapBlazor.RCL.Components.Card;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.Http;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.RolePermissionVModel;
-using DALLALIN.RMS.BusinessLogicCommon.DishAssociatedBatch;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.PrintTransfer;
-using DALLALIN.RMS.BusinessLogicCommon.ServeTimeOut;
-using DALLALIN.RMS.BusinessLogicCommon.ServeTimingMonitor;
-using DALLALIN.RMS.BusinessLogicCommon.StoredProcedure;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Constant;
 using DALLALIN.RMS.Common.DebounceThrottle;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.TimeHelper;
-using DALLALIN.RMS.Models.CustomEntitys;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Resources;
 using static DALLALIN.RMS.POS.Pages.Restaurant.DiningTablePage;
 using BiFloorInfo = DALLALIN.RMS.Models.Entitys.BiFloorInfo;
-using Helpers = HF_ReaderLib.Helpers;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 

@@ -7,25 +7,16 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Image;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Common.Utils;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.Entitys.Orders.RequestParams;
-using DALLALIN.RMS.BusinessLogicCommon.Entitys.Tables;
-using DALLALIN.RMS.BusinessLogicCommon.Extends;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Enums.BizWeb;
 using DALLALIN.RMS.Models.Enums.Config;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.POSBiz;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Handover;
-using DALLALIN.RMS.POS.Pages.Orders;
-using DALLALIN.RMS.POS.Pages.Restaurant.DiningTableChildPages;
-using DALLALIN.RMS.POS.Utils;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 

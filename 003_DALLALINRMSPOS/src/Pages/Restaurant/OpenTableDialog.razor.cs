@@ -10,7 +10,6 @@ using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Order;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;

@@ -2,8 +2,6 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
-using DALLALIN.RMS.BusinessLogicCommon.Interfaces;
-using DALLALIN.RMS.BusinessLogicCommon.M_Tool;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
@@ -11,8 +9,6 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Attributes;
-using DALLALIN.RMS.Common.BusinessModels;
-using DALLALIN.RMS.Common.Constant;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Helpers;
@@ -20,17 +16,11 @@ using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.Models.ViewModels.Dish;
 using DALLALIN.RMS.Models.ViewModels.Order;
-using DALLALIN.RMS.Models.ViewModels.Table;
-using DALLALIN.RMS.Models.ViewModels.Waiter;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.Models.WxLargeScreen;
-using DALLALIN.RMS.POS.Cores.Printers;
-using DALLALIN.RMS.POS.Cores.Tasks;
 using DALLALIN.RMS.POS.Pages.Components;
-using DALLALIN.RMS.POS.Pages.Dialogs.Pay;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {

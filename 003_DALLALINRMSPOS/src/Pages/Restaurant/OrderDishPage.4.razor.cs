@@ -1,7 +1,6 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.RolePermissionVModel;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -9,13 +8,9 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Configure;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Pages.Restaurant.DishDialogs;
-using DALLALIN.RMS.POS.Pages.Restaurant.MarketingComps;
-using DALLALIN.RMS.POS.Pages.Restaurant.PosComps;
 using DALLALIN.RMS.Print;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant

@@ -1,10 +1,8 @@
-using DALLALIN.RMS.BusinessLogicCommon.AssociatedSpecials;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
 using BootstrapBlazor.Components;
-using DALLALIN.RMS.POS.Pages.Labels;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common;
@@ -14,24 +12,11 @@ using DALLALIN.RMS.Models.Enums;
 using SqlSugar;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.AmountOrderStorage;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.Config040;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Logs;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.DataProviders;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
-using DALLALIN.RMS.BusinessLogicCommon.POSModels;
-using DALLALIN.RMS.Common.Print;
-using DALLALIN.RMS.Common.Tool;
-using DALLALIN.RMS.Models.OnlineOrders;
-using DALLALIN.RMS.Models.OnlineOrders.Enums;
-using DALLALIN.RMS.POS.Components.UI.Interfaces;
-using DALLALIN.RMS.POS.Pages.Components.Dialogs;
-using DALLALIN.RMS.POS.Pages.Other;
-using DALLALIN.RMS.POS.Pages.Restaurant.FunctionPages;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 

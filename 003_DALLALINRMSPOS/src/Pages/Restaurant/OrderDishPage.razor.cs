@@ -27,7 +27,6 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.ViewModels;
 using DALLALIN.RMS.POS.Cores.ZhiPan;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;

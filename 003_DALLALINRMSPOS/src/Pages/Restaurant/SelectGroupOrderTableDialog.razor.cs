@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.Cores;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Business;
@@ -22,7 +21,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.AutoPager;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.BusinessLogicCommon.Orders.OperateRules.Models;
 
 using System.Diagnostics.CodeAnalysis;
 
@@ -135,7 +133,7 @@ public class SelectGroupOrderTableDialog : BaseDialog<List<TableOrderVModel>>
             // the main table (主台) in the header, so this ordering decides which table is the main
             // one.
             this.selectedTables = allTables.Where(t => SelectedItems.Contains(t.SignFlag)).ToList();
-            this.tableCardInfo = LocalData.GetOrderTableCardInformationSetting();
+            this.tableCardInfo = LocalData.GetTableCardInformationFuncGetIsShow();
         }
         catch (Exception ex)
         {

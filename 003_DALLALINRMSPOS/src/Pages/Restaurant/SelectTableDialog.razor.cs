@@ -248,7 +248,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 }
 
                 //桌台卡片信息
-                tableCardInfo = LocalData.A();
+                tableCardInfo = LocalData.GetTableCardInformationFuncGetIsShow();
 
                 // The default source is applied before BuildDisableTables, so the first disabled
                 // set already allows step-2 targets.

@@ -9,6 +9,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using System.Data;
 using System.Linq.Expressions;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {

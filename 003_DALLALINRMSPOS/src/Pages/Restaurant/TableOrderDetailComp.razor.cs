@@ -15,7 +15,6 @@ using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.POS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Components.DallalinPopover;

@@ -7,7 +7,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
 using System.ComponentModel.DataAnnotations;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.EnumEntitys;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {

@@ -20,6 +20,7 @@ using DALLALIN.RMS.Models.ViewModels.Saleout;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.Saleout
 {

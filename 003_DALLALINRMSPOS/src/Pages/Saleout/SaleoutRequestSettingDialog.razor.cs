@@ -6,9 +6,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
-using DALLALIN.RMS.Models.DTOs.Saleout;
 using DALLALIN.RMS.Models.ViewModels.Saleout;
-using DALLALIN.RMS.POS.ApiRequest.Saleout;
 using DALLALIN.RMS.POS.Components.Cores;
 
 

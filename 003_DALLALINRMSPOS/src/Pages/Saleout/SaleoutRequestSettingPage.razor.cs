@@ -1,4 +1,3 @@
-using Blazor.Virtualization;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -19,8 +18,8 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Saleout;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.ProductTags;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using Blazor.Virtualization;
 
 namespace DALLALIN.RMS.POS.Pages.Saleout
 {

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Utils.SecondScreen;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen
 {

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Setting;
-using DALLALIN.RMS.BusinessLogicCommon.ModelBiz;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components.Rendering;
-using DALLALIN.RMS.Business.BLL.SecondScreen;
 using System.Threading.Tasks;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen

@@ -11,15 +11,8 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.ViewModels;
-using DALLALIN.RMS.POS.Pages.Commons;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Response.ReponseEntitys;
-using DALLALIN.RMS.Models.Response.ReponseEntitys.SmallProDetailItems;
-using DALLALIN.RMS.Print.PrintModels;
-using DALLALIN.RMS.POS.Cores.ViewModels.POSPages;
-using DALLALIN.RMS.POS.Pages.RechargePayPages;
 using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen

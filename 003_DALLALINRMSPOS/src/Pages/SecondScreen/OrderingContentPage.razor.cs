@@ -13,7 +13,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Cores.Extends;
 using DALLALIN.RMS.POS.Pages.Components;
 using System.ComponentModel.DataAnnotations;
 

@@ -2,15 +2,9 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
+using static DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Core.AppStarts.Application;
-using DALLALIN.RMS.Models.RequestModel.Activity;
 using DALLALIN.RMS.Models.ResponseModel.Activity;
-using DALLALIN.RMS.POS.Modal;
-using DALLALIN.RMS.POS.Modals.Activity;
-using DALLALIN.RMS.POS.SecondScreen;
-using DALLALIN.RMS.POS.Shared.Dialog;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen
 {

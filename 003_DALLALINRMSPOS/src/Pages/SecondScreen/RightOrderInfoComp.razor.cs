@@ -1,7 +1,5 @@
-using Azure;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.Helpers;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;

@@ -4,7 +4,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.DallalinModal;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

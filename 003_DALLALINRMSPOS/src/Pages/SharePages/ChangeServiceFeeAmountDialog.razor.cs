@@ -7,7 +7,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.DallalinModal;
 using System.Threading.Tasks;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.DallalinModal;
 using System;
 using System.Threading.Tasks;
 

@@ -61,7 +61,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                 // button again.
                 selectedId = 0;
 
-            }, loadingMsg: "加载中，请稍候...", beginActionTime: 200);
+            }, loadingMsg: "加载中，请稍候...", showLoadingTimer: 200);
         }
         #endregion
 

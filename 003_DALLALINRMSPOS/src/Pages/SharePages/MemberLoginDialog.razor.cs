@@ -6,8 +6,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.ThridPartyService.QXDY;
-using DALLALIN.RMS.Business.Services.ThridPartyService.HaiKang;
 using DALLALIN.RMS.Print;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.POS.Cores;

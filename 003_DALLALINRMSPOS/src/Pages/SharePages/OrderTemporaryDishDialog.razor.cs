@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using KeyBoardType = DALLALIN.RMS.POS.WinForms.Controls.KeyBoardType;
 using DallalinInput = DALLALIN.RMS.POS.Components.DallalinInput;
+using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

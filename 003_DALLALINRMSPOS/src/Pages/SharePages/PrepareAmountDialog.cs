@@ -9,7 +9,6 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Components.CommonComponents;
 using DALLALIN.RMS.POS.Components.Cores;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Components.CommonComponents;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.WinForms.Controls;
 

@@ -1,4 +1,3 @@
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.PromotionActivity.PromotionActivityTimeConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.MemberActivity;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -8,10 +7,8 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Interfaces;
 using System.Threading.Tasks;
 
-using static DALLALIN.RMS.BusinessLogicCommon.IServices.IMemberActivityService;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 public partial class PromoActivityDetailDialog : BaseDialog<BootstrapBlazor.Components.DialogResult>

@@ -2,14 +2,11 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Models.PrintModels.ViewModels;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Pays;
 using DALLALIN.RMS.POS.Pages.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using DALLALIN.RMS.Print.Databases;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages

@@ -22,10 +22,8 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.WinForms;
 using DALLALIN.RMS.POS.WinForms.Controls;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessApis;
 using SqlSugar;
 using Dict = DALLALIN.RMS.BusinessLogicCommon.Domains;
-using DALLALIN.RMS.POS.Cores.Langs;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 

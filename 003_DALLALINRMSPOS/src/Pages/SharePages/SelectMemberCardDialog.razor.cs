@@ -33,7 +33,7 @@ public class SelectMemberCardDialog : BaseDialog<CardVModel>
     /// longer in it, the user sees the same error as when nothing was picked.
     /// </summary>
     public override Task Submit()
-        => base.Invoke(submit: async () =>
+        => base.Invoke(func: async () =>
         {
             // Any card with a matching id can be returned; with duplicate ids the first one wins.
             var card = Cards.FirstOrDefault(t => t.CardId == selectedCardId);

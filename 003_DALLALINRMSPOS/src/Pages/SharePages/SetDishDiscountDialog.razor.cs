@@ -14,7 +14,6 @@ using static DALLALIN.RMS.POS.Components.DallalinInput;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.AppLogic.Vmodels;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Extends;

@@ -7,8 +7,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Cores.EventHandlers;
-using DALLALIN.RMS.POS.Pages.CommonPage;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

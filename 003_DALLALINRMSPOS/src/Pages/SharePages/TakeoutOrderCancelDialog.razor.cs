@@ -8,7 +8,6 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.POS.Resources;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

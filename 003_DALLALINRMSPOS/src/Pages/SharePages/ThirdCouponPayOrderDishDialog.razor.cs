@@ -255,7 +255,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                     });
                     response = rep;
                     isOk = true;
-                }, "正在查询券信息...", showLoadingDelayMs: 200);
+                }, "正在查询券信息...", showLoadingTimer: 200);
 
                 if (!isOk)
                 {

@@ -12,7 +12,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Member;
-using DALLALIN.RMS.POS.Pages.Shared;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

@@ -138,7 +138,7 @@ public class VerifyMemberCardDialog : BaseDialog<DialogResult>
             leftTime = 60;
             StateHasChanged();
             StartSmsTimer();
-        }, msg: "短信发送中...",
+        }, loadingMsg: "短信发送中...",
             beforCancel: null!,
             afterCancel: null!);
     }

@@ -10,8 +10,6 @@ using DALLALIN.RMS.Models;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.ShopSetting.Dialog;
-using BootstrapBlazor.Extensions;
 
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting;

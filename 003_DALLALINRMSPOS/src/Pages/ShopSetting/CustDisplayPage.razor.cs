@@ -106,7 +106,7 @@ public class CustDisplayPage : BaseComponent
         {
             // Uses a 200 ms overlay delay so a fast local load does not flash the loading message.
             await RefreshGlobalConfig();
-        }, "加载中，请稍候...", loadingTimerDelay: 200);
+        }, "加载中，请稍候...", showLoadingTimer: 200);
     }
 
     public PosLocalConfigVModel localConfig = new PosLocalConfigVModel();
@@ -140,7 +140,7 @@ public class CustDisplayPage : BaseComponent
             await posConfigService.SavePosConfigAsync(WindowsHelper.GetDeviceSn(), localConfig, new string[] { nameof(PosLocalConfigVModel.CustDisplayEnable), nameof(PosLocalConfigVModel.CustDisplayBautRate), nameof(PosLocalConfigVModel.CustDisplayPort) });
 
             await AlertDialog.ShowInfoMessage("保存成功！");
-        }, "保存中...", loadingTimerDelay: 200);
+        }, "保存中...", showLoadingTimer: 200);
 
 
     }

@@ -6,7 +6,6 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Setting;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
 using SqlSugar;

@@ -5,8 +5,6 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Controls;
-using DALLALIN.RMS.Third.PUBLIC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

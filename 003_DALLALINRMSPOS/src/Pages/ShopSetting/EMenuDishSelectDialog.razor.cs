@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Base;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Models.Entitys;

@@ -4,16 +4,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Cons;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Models.ViewModels.System;
 using DALLALIN.RMS.Models.ViewModels.Print;
-using DALLALIN.RMS.POS.Assets.Components.Cash;
-using DALLALIN.RMS.POS.Assets.Components.Printer;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Keyboard;
-using DALLALIN.RMS.POS.Global.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +18,7 @@ using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Models.ViewModels.Configs;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting
 {

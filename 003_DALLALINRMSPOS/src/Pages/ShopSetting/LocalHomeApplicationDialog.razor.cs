@@ -1,7 +1,6 @@
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.BusinessLogicCommon.Biz.POS;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.POS;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Platforms;
@@ -165,7 +164,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                  // closes with No.
                  await Close(DialogResult.Yes);
              },
-             loadingTitle: "保存中...");
+             loadingMsg: "保存中...");
         }
         #endregion
 

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Cons;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.POS.Components.Cores;
 using System;

@@ -6,14 +6,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.Managers;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Models.GlobalModel.Configs;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Dialog;
 using DALLALIN.RMS.POS.Pages.ShopSetting.Terminal;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting

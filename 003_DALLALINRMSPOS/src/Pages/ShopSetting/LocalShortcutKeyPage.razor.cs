@@ -6,7 +6,6 @@ using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Dialogs;
 using System.Threading.Tasks;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting

@@ -1,14 +1,11 @@
-using Azure.Core;
 using Microsoft.AspNetCore.Components;
 using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Config;
-using DALLALIN.RMS.Business.Services.Sales;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Common.Platforms.Printer.PrintTemplate;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.Models.ViewModels.Print;

@@ -49,7 +49,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                  // 刷新配置
                  await RefreshGlobalConfig();
              },
-             loadingTitle: "加载中，请稍候...");
+             loadingMsg: "加载中，请稍候...");
         }
 
         private async Task RefreshGlobalConfig()
@@ -79,7 +79,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
 
                  await AlertDialog.ShowInfoMessage("保存成功！");
              },
-             loadingTitle: "保存中...");
+             loadingMsg: "保存中...");
         }
 
         #endregion

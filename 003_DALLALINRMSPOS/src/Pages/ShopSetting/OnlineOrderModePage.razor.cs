@@ -16,7 +16,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
     /// Lets staff pick the ordering mode: 1 is dine-in (order then pay), 2 is fast food (pay then
     /// order), 3 allows both. The choice is saved to the shop configuration.
     /// </summary>
-    public class OnlineOrderModePage:Components.Cores.BaseComponent
+    public class OnlineOrderModePage:POS.Components.Cores.BaseComponent
     {
 
         public ShopSystemConfigVModel shopConfig = new();

@@ -8,7 +8,6 @@ using DALLALIN.RMS.Business.Services.Config;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Pay;
 using DALLALIN.RMS.POS.Components.Cores;
-using Shared.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;

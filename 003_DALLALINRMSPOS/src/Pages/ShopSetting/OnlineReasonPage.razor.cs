@@ -18,7 +18,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
     /// Shows reason or notice lists by category. reasonNoticeType picks the tab set: 1 for reasons
     /// and 2 for notices.
     /// </summary>
-    public class OnlineReasonPage:Components.Cores.BaseComponent
+    public class OnlineReasonPage:POS.Components.Cores.BaseComponent
     {
         [Parameter]
         public int reasonNoticeType { get; set; }

@@ -13,11 +13,10 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services.Config;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models.ViewModels.ShopConfig;
-using DALLALIN.RMS.POS.Components.Modals;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting
 {
-    public class OnlineSerialNumberPage : Components.Cores.BaseComponent
+    public class OnlineSerialNumberPage : POS.Components.Cores.BaseComponent
     {
         private const string ScopeAttribute = "b-piu7npr66w";
 

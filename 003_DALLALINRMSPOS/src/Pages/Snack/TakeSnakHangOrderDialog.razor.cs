@@ -7,7 +7,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Common.Logger;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
 using System.Collections.Concurrent;

@@ -10,7 +10,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.Models.ParamModel.TakeNumber;
 using DALLALIN.RMS.Models.ViewModels.TakeNumber;
 using static DALLALIN.RMS.POS.Cores.LocalData;
-using DALLALIN.RMS.POS.Models.Take;
 
 namespace DALLALIN.RMS.POS.Pages.TakeNumber
 {

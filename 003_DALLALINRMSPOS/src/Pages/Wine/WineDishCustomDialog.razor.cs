@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.SelBoard.Models;
 
 namespace DALLALIN.RMS.POS.Pages.Wine;
 

@@ -2,7 +2,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Business.Services.Wine;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Model;
 using Microsoft.AspNetCore.Components;
 using System.Collections.Generic;
 using System.Linq;

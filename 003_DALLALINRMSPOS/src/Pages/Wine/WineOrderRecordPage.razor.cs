@@ -14,6 +14,7 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Wine;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Models.ViewModels;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 namespace DALLALIN.RMS.POS.Pages.Wine;
 

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Constraints;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 
 namespace DALLALIN.RMS.POS.Pages.Wine

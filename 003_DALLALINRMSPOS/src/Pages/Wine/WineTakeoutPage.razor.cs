@@ -7,14 +7,11 @@ using DALLALIN.RMS.Business.Services.Wine;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Wine;
-using DALLALIN.RMS.BusinessLogicCommon.Extends;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.SnowFlake;
-using DALLALIN.RMS.IoC;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Helpers;
 
 namespace DALLALIN.RMS.POS.Pages.Wine;
 

@@ -15,6 +15,7 @@ using DALLALIN.RMS.Models.Entitys.View;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Printer;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys.ApiModel;

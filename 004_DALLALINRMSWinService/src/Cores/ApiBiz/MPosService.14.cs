@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.EntityParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ViewModels;

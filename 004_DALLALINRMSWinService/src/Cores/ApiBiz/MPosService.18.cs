@@ -53,7 +53,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         {
             // Coupons whose template is not in the local cache are dropped from both lists rather
             // than reported as unusable.
-            var couponTemplate = couponsTemplates.FirstOrDefault(c => item.TemplateId == c.TemplateId);
+            var couponTemplate = couponsTemplates.FirstOrDefault(c => item.CouponTemplateId == c.CouponTemplateId);
             /* 没有找到对应的优惠券模板
             * 这里是没有找到相关联的优惠券模板，可能是数据在总部新增了，但是还没有下发到门店
             */
@@ -67,7 +67,7 @@ public partial class MPosService : BaseWebApiServiceFacade
             // one entry with Count 3.
             var existCoupon =
                 allList.FirstOrDefault(c =>
-                    c.TemplateId == couponTemplate.TemplateId && couponTemplate.GroupId == c.GroupId);
+                    c.CouponTemplateId == couponTemplate.CouponTemplateId && couponTemplate.GroupId == c.GroupId);
 
             /* 数据优化，这里可能同个券在集合里会出现多次，同个券，门店不同取值也不一定一样
             * 减少客户端处理序列化等开销，同个券取第一次出现的值

@@ -51,6 +51,28 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             };
         }
 
+        /// <summary>
+        /// MPos 获取云端配置信息
+        /// </summary>
+        public async Task<GetShopInfoFromCloudResult> GetShopInfoFromCloud(GetShopInfoFromCloudRequest request)
+        {
+            await Task.CompletedTask;
+
+            // 不依赖请求参数
+            string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(new
+            {
+                OrgId = SecurityUtil.DesEncrypt("<SHOP_KEY_CIPHER_KEY>", ShopConfig.Instance.ShopKey),
+                BranchCode = SecurityUtil.DesEncrypt("<SHOP_CODE_CIPHER_KEY>", ShopConfig.Instance.ShopCode),
+                BranchName = SecurityUtil.DesEncrypt("<SHOP_NAME_CIPHER_KEY>", ShopConfig.Instance.ShopName),
+                CloudBranchId = SecurityUtil.DesEncrypt("<ORG_ID_CIPHER_KEY>", ShopConfig.Instance.OrgId.ToString()),
+                AppCode = SecurityUtil.DesEncrypt("<APP_CODE_CIPHER_KEY>", DataCache.Instance.OfflineConfig.ApiRunFlag)
+            });
+
+            return new GetShopInfoFromCloudResult
+            {
+                Result = SecurityUtil.DesEncrypt("<RESULT_CIPHER_KEY>", jsonString)
+            };
+        }
         public async Task<GetShopInfoFromCloudResult> GetShopInfoFromCloudByPassword(GetShopInfoFromCloudRequest request)
         {
             if (request.ShopCode.IsNullOrWhiteSpace() || request.UserName.IsNullOrWhiteSpace() || request.Password.IsNullOrWhiteSpace())
@@ -162,6 +184,20 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             };
         }
 
+
+        public async Task<GetSaleoutConfigsResult> GetSaleoutConfigs()
+        {
+
+            var configs = await new DALLALIN.RMS.Business.Dals.DishSaleOutBusiness().QueryAsync<PosDishSaleOutInfo>(p => p.StatusCode == 1);
+
+            var apiData = configs.Select(DALLALIN.RMS.Business.Mappers.DishSaleOutMapper.MapToVModel).ToList();
+            var bytes = DALLALIN.RMS.BusinessLogicCommon.MessagePackSerializerHelper.MessagePackSerialize(apiData);
+            var results=new GetSaleoutConfigsResult
+            {
+                Data = Convert.ToBase64String(DALLALIN.RMS.Common.CompressUtil.CompressByZstd(bytes))
+            };
+            return results;
+        }
 
     }
 }

@@ -107,6 +107,44 @@ public partial class MPosService : BaseWebApiServiceFacade
     }
 
 
+    /// <summary>
+    /// 登录
+    /// </summary>
+    /// <param name="sessionId"></param>
+    /// <param name="loginInfo"></param>
+    /// <returns></returns>
+    private async Task<LoginResult> LoginWithSession(string sessionId, LoginInfo loginInfo)
+    {
+        //将登录信息存储到服务上下文
+        ServiceContext.Current.User = loginInfo;
+        // The session is saved and the service context set before the handover lookup and
+        // snowflake init, which run under this login's context.
+        WebApiHelper.SaveLoginSession(sessionId, this._request, loginInfo);
+        WebApiHelper.SetServiceContext(loginInfo, this._request);
+        //获取当前交班数据
+        var handover = await HandoverService.GetCurrentHandoverAsync();
+
+        //初始化雪花ID的workId
+        var snowFlakeWorkerId = new SystemService().InitSnowFlake(ClientType.Pos, WebApiHelper.GetClientDeviceId(_request));
+
+        // CurrentHandoverId is 0 when no handover is open, and TerminalId is 0 when the request
+        // has no terminal.
+        var result = new LoginResult()
+        {
+            StaffId = loginInfo.StaffId,
+            StaffSerial = loginInfo.LoginName,
+            StaffName = loginInfo.UserName,
+            SnowFlakeWorkerId = snowFlakeWorkerId,
+            BrandId = ShopConfig.Instance.BrandId,
+            LoginInfo = loginInfo,
+            CurrentHandoverId = handover?.Id ?? 0,
+            TerminalId = ServiceContext.Current.RequestTerminal?.DeviceId ?? 0,
+            CurrentPosVersion = Assembly.GetExecutingAssembly().GetName().Version?.ToString()
+        };
+
+        return result;
+    }
+
 
     /// <summary>
     /// 初始化店铺本地数据

@@ -10,6 +10,7 @@ using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Deposit;

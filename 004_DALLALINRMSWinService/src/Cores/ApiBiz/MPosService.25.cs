@@ -9,6 +9,7 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Models.ViewModels.MPos;
@@ -178,6 +179,49 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             await service.SaveAsync(model);
         }
 
+        /// <summary>
+        /// 保存沽清
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        /// <exception cref="MessageException"></exception>
+        public async Task SaveSaleout(SaveSaleoutRequest request)
+        {
+            //参数判断
+            if (request?.SaleOutModel == null)
+            {
+                throw new MessageException("沽清参数错误");
+            }
+            CheckRole(Role.PosOperateType.Mpos沽清, "");
+            //保存沽清数据
+            var saleOutService = new SaleoutService();
+
+            await saleOutService.SaveSaleout(request.SaleOutModel, request.TimespanConfigList, request.IsAllSaleout);
+            // Counted only after the save returns without throwing, so the upload worker sees one
+            // more pending note.
+            NoteUploadWorker.IncrementNeedUploadNotes();
+        }
+
+        /// <summary>
+        /// 批量保存沽清
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        /// <exception cref="MessageException"></exception>
+        public async Task SaveSaleouts(SaveSaleoutsRequest request)
+        {
+            //参数判断
+            if (request == null || request.SaleOutModel == null 
+                                || request.Dishes.IsNullOrEmpty())
+            {
+                throw new MessageException("批量沽清参数错误");
+            }
+            CheckRole(Role.PosOperateType.Mpos沽清, "");
+            //保存沽清数据
+            var saleOutService = new SaleoutService();
+            await saleOutService.SaveSaleouts(request.Dishes, request.SaleOutModel, request.TimespanConfigList, request.IsAllSaleout);
+            NoteUploadWorker.IncrementNeedUploadNotes();
+        }
 
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Pos;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Refund;

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;

@@ -35,7 +35,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.CheckUserLastLogin")]
         public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
         {
-            var data = await EMenuService.Instance(Request).CheckUserLastLogin(requestData);
+            var data = await EMenuService.Instance(Request).CheckUserLastLoginAsync(requestData);
             return Success("ok", data);
         }
 

@@ -40,7 +40,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The request is handed over unchecked. A null or incomplete LoginRequest reaches the
             // service as it is.
-            var result = await EMenuService.Instance(Request).Login(requestData);
+            var result = await EMenuService.Instance(Request).LoginAsync(requestData);
             return Success("ok", result);
         }
         /// <summary>

@@ -96,7 +96,7 @@ public partial class MPosApi: BaseApi
     [Api("DALLALIN.MPOS.CheckUserLastLogin")]
     public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
     {
-        var result = await MPosService.Instance(Request).CheckUserLastLogin(requestData);
+        var result = await MPosService.Instance(Request).CheckUserLastLoginAsync(requestData);
         return Success("ok",result);
     }
     

@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.InitShopInfoByLAN")]
         public async Task<IActionResult> InitShopInfoByLAN()
         {
-            var res = await MPosService.Instance(Request).InitShopInfoByLAN();
+            var res = await MPosService.Instance(Request).GetInitShopInfoByLANAsync();
             return Success("ok", res);
         }
 
@@ -86,7 +86,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Staff login and member-card login are separate actions with their own request types
             // and service calls.
-            var res = await MPosService.Instance(Request).Login(requestData);
+            var res = await MPosService.Instance(Request).LoginAsync(requestData);
             return Success("ok", res);
         }
         /// <summary>

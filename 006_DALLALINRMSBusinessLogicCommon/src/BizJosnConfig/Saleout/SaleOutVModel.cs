@@ -35,7 +35,7 @@ public class SaleOutVModel
     /// <summary>
     /// 沽清对象类型（菜品或做法）
     /// </summary>
-    public int ItemType { get; set; }
+    public DishSaleOutItemType ItemType { get; set; }
 
     /// <summary>
     /// 做法Id

@@ -19,7 +19,7 @@ namespace DALLALIN.RMS.Business.Services.Print
     /// <summary>
     /// 打印服务：组装小票、加入打印任务（批量保存为打印记录后由打印任务服务打印），打印机的本地维护
     /// </summary>
-    public class PrintService : PrintBaseService
+    public partial class PrintService : PrintBaseService
     {
         #region 属性
         /// <summary>

@@ -102,7 +102,7 @@ namespace DALLALIN.RMS.Business.Services.Saleout
                 entity = await db.Queryable<PosDishSaleOutInfo>().InSingleAsync(model.Id);
             }
             entity ??= await db.Queryable<PosDishSaleOutInfo>()
-                .Where(t => t.StatusCode == StatusEnabled && t.ItemType == model.ItemType && t.DishId == model.DishId && t.SpecId == model.SpecId && t.RequestId == model.RequestId)
+                .Where(t => t.StatusCode == StatusEnabled && t.ItemType == (int)model.ItemType && t.DishId == model.DishId && t.SpecId == model.SpecId && t.RequestId == model.RequestId)
                 .FirstAsync();
 
             var isNew = entity == null;
@@ -114,7 +114,7 @@ namespace DALLALIN.RMS.Business.Services.Saleout
                 CreatedBy = userId
             };
 
-            entity.ItemType = model.ItemType;
+            entity.ItemType = (int)model.ItemType;
             entity.DishId = model.DishId;
             entity.DishName = model.DishName ?? string.Empty;
             entity.SpecId = model.SpecId;

@@ -18,7 +18,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.CommonComponent;
 using DALLALIN.RMS.POS.Pages.CommonDialog;
 using DALLALIN.RMS.POS.Pages.Expiry;
 using DALLALIN.RMS.POS.Pages.Print;

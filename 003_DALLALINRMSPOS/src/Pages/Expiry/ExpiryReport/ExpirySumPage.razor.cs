@@ -14,7 +14,7 @@ using static DALLALIN.RMS.POS.Components.DallalinInput;
 
 namespace DALLALIN.RMS.POS.Pages.Expiry.ExpiryReport
 {
-    public partial class ExpirySumPage : Components.Cores.BasePage
+    public partial class ExpirySumPage : POS.Components.Cores.BasePage
     {
         private readonly ExpiryMaterialPrintRecordSummaryParamModel queryRequest;
         private List<ExpiryMaterialPrintRecordSummaryResponse> responseList;

@@ -21,6 +21,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using System.Collections.Generic;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
 {

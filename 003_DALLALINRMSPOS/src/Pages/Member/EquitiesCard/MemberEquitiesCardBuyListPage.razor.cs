@@ -13,6 +13,7 @@ using DALLALIN.RMS.POS.WinForms.Controls;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Member.EquitiesCard;
 

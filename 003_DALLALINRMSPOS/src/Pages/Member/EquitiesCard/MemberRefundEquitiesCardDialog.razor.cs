@@ -5,7 +5,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.Services;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 

@@ -2,11 +2,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Components.Utils;
 using DALLALIN.RMS.Models.Enums.Member;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using DALLALIN.RMS.Models.UIModel.Common;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
 
@@ -80,7 +78,7 @@ public partial class PhysicalCardIndexPage
             {
                 await AlertDialog.ShowErrorMessage("读卡错误,未读取到卡号");
             }
-        }, "读卡中...", minMilliSeconds: 200);
+        }, "读卡中...", showLoadingTimer: 200);
     }
 
     /// <summary>

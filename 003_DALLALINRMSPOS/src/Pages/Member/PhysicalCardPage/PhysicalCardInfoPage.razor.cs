@@ -9,18 +9,18 @@ using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Constants;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.Models.ViewModels;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
 {
     /// <summary>
     ///  实体卡详情页面
     /// </summary>
-    public class PhysicalCardInfoPage : Components.Cores.BasePage
+    public class PhysicalCardInfoPage : POS.Components.Cores.BasePage
     {
         /// <summary>
         /// 卡详情参数

@@ -17,7 +17,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
     /// <summary>
     ///  实体卡退卡页面
     /// </summary>
-    public class PhysicalCardRefundPage : Components.Cores.BasePage
+    public class PhysicalCardRefundPage : POS.Components.Cores.BasePage
     {
 
         /// <summary>

@@ -2,9 +2,7 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
-using DALLALIN.RMS.BusinessLogicCommon.Models.Common;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Common;
@@ -14,7 +12,6 @@ using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.Member.ComponentPages;
 using System.Threading.Tasks;
 
 namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage;

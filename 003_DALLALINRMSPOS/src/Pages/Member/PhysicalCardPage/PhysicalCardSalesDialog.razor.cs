@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Linq.Expressions;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
+using static DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.MemberActivity;
 using DALLALIN.RMS.Business.Services.BarcodePay;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
@@ -13,7 +13,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.ParamModel.Member;
-using DALLALIN.RMS.Models.ParamModel.MemberCard;
 using DALLALIN.RMS.Models.ResponseModel.Activity;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components.Cores;
@@ -26,17 +25,14 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.POS.Components;
-using DALLALIN.RMS.POS.Pages.MemberCard.GiftCardSale;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MemberCard.SaleOrBind;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Pages.Member.Recharge;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.POS.Cores.CacheManage;
 
 namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage;
 

@@ -12,7 +12,6 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
     using DALLALIN.RMS.Business.Apis;
     using DALLALIN.RMS.Models.ParamModel.Member;
     using DALLALIN.RMS.Models.ResponseModel.Member;
-    using DALLALIN.RMS.POS.Pages.Member.PhysicalCard;
 
     /// <summary>
     /// Dialog listing unsold physical cards that match the old card's type, so staff can pick one

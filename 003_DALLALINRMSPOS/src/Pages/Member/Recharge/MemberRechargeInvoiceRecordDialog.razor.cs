@@ -3,7 +3,6 @@ namespace DALLALIN.RMS.POS.Pages.Member.Recharge;
 using BootstrapBlazor.Components;
 using Business.Apis;
 using BusinessLogicCommon.Models;
-using Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
@@ -15,6 +14,7 @@ using Models.ViewModels.Invoice;
 using Order;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
 
 public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
 {

@@ -11,9 +11,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Enums.Invoice;
-using DALLALIN.RMS.Models.ParamModel.Invoice;
 using DALLALIN.RMS.Models.ParamModel.Member;
-using DALLALIN.RMS.Models.ResponseModel.Invoice;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Components;
@@ -24,6 +22,7 @@ using DALLALIN.RMS.POS.WinForms.Controls;
 using DialogResult = BootstrapBlazor.Components.DialogResult;
 using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
 using Size = BootstrapBlazor.Components.Size;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 
 

@@ -1,5 +1,4 @@
 using BootstrapBlazor.Components;
-using BootstrapBlazor.Sortable;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
 using DALLALIN.RMS.Common.Extends;

@@ -2,14 +2,11 @@ using BootstrapBlazor.Components;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.DomainServices;
-using DALLALIN.RMS.Business.DomainServices.Interfaces;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Helpers;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -17,6 +14,7 @@ using SqlSugar;
 using System.Linq;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Models.Entitys;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig;
 

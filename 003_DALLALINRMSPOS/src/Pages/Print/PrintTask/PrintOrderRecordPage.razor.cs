@@ -8,7 +8,6 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using static DALLALIN.RMS.POS.Cores.LocalData;
-using DALLALIN.RMS.POS.Extensions;
 using Microsoft.AspNetCore.Components;
 using SqlSugar;
 using System;

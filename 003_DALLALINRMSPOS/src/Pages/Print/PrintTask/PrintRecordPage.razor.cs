@@ -10,7 +10,6 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.Dialogs;
 using static DALLALIN.RMS.POS.Cores.LocalData;
 using System.Collections.Generic;
 

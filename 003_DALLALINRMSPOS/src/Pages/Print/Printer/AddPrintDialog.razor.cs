@@ -9,6 +9,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.Print.Tool;
 using System.Collections.Generic;
 using System.Threading;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Print.Printer
 {

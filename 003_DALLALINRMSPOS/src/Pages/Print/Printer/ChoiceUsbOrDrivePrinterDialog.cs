@@ -6,7 +6,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Print;
 
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Models;
 using DALLALIN.RMS.Print.PrintModel;
 using DALLALIN.RMS.Print.Tool;
 using DALLALIN.RMS.POS.Components;

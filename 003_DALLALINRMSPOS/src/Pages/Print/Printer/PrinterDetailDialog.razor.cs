@@ -97,7 +97,7 @@ public partial class PrinterDetailDialog : BaseDialog<DialogResult>
                 LogUtil.Error($"EditPrinterDialog.UpdatePrinterStatus：{err}");
                 await AlertDialog.ShowErrorMessage("保存异常：" + err.Message);
             }
-        }, msg: "加载中，请稍候...");
+        }, loadingMsg: "加载中，请稍候...");
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ public partial class PrinterDetailDialog : BaseDialog<DialogResult>
                 LogUtil.Error($"EditPrinterDialog.UpdatePrinterStatus：{err}");
                 await AlertDialog.ShowErrorMessage("保存异常：" + err.Message);
             }
-        }, msg: "加载中，请稍候...");
+        }, loadingMsg: "加载中，请稍候...");
     }
 
     /// <summary>

@@ -15,7 +15,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Print;
-using DALLALIN.RMS.BusinessLogicCommon.Attributes;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Models.Entitys;

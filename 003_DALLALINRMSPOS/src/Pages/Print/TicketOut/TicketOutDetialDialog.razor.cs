@@ -1,5 +1,4 @@
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.Common.Cores.Extends;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;

@@ -4,7 +4,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ViewModels.Print;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Models;
 
 namespace DALLALIN.RMS.POS.Pages.Print.TicketOut;
 

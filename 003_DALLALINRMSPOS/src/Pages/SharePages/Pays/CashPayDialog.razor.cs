@@ -2,28 +2,15 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Enums;
-using DALLALIN.RMS.Business.FunctionBll;
-using DALLALIN.RMS.Business.StoreApis.ClientApi;
-using DALLALIN.RMS.Business.StoreApis.Bll;
-using DALLALIN.RMS.Business.Stores.Vos;
-using DALLALIN.RMS.Business.SysApis.Vos;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
-using DALLALIN.RMS.POS.Collects.FastKeys;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Enums.Orders;
-using DALLALIN.RMS.POS.Pages.SharePages.OrderFasts.OrderViews;
-using DALLALIN.RMS.POS.WebCores;
 using DALLALIN.RMS.Models.Entitys;
 using static DALLALIN.RMS.POS.Components.DallalinInput;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.POS.Cores.App;
 using DALLALIN.RMS.POS.WinForms.Controls;
-using DALLALIN.RMS.POS.WinForms.Forms;
-using DALLALIN.RMS.POS.Cores.ResoureAuths;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 {

@@ -20,7 +20,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
     /// <summary>
     /// 自定义支付弹窗
     /// </summary>
-    public class CustomPayDialog : Components.Cores.BaseDialog<DialogResult>
+    public class CustomPayDialog : POS.Components.Cores.BaseDialog<DialogResult>
     {
         /// <summary>
         /// Scope attribute added to every rendered element so the dialog's isolated CSS rules
@@ -44,7 +44,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
         /// obligation do not raise the cap while the dialog is open.
         /// </summary>
         decimal maxPayAmount;
-        Components.DallalinInput inputComp;
+        POS.Components.DallalinInput inputComp;
 
         [Parameter]
         public ConsumptionLogic Settle { get; set; }

@@ -16,10 +16,7 @@ using System.Windows.Forms;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConsumptionOrderLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.POS.Business.BiWrapper;
-using DALLALIN.RMS.SystemConfig;
 using SqlSugar;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays

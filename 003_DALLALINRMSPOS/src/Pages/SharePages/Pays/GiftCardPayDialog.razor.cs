@@ -2,7 +2,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage;
-using DALLALIN.RMS.POS.Services;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 {

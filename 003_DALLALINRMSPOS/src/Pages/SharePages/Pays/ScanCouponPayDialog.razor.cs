@@ -8,14 +8,11 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Caches;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.SharePages.MemberLogins;
-using DALLALIN.RMS.POS.Pages.SharePages.SelectDialog;
 using DALLALIN.RMS.POS.WinForms.Controls;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays

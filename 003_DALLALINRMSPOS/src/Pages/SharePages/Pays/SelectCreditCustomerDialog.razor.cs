@@ -7,7 +7,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Models.Helper;
 using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using Microsoft.AspNetCore.Components;

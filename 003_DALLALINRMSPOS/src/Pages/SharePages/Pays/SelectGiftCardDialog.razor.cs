@@ -15,7 +15,6 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using DALLALIN.RMS.POS.Components.Scanners;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 

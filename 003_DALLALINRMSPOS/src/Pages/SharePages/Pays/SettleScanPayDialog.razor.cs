@@ -14,11 +14,10 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Components.OptionsPopover;
-using DALLALIN.RMS.POS.Components.Scanners;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using DALLALIN.RMS.Business.Services.BarcodePay;
+using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays;
 

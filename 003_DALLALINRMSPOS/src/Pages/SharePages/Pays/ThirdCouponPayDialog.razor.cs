@@ -10,7 +10,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.ThirdPlatform.ThirdCoupon;
-using DALLALIN.RMS.Models.Requests;
 using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;

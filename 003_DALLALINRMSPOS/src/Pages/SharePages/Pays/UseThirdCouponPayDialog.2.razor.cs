@@ -3,20 +3,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using DALLALIN.RMS.BusinessLogicCommon.BizEnum;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
-using DALLALIN.RMS.BusinessLogicCommon.BizModels;
-using DALLALIN.RMS.BusinessLogicCommon.BizStartup;
-using DALLALIN.RMS.BusinessLogicCommon.LocalMachine.Hardware;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.CloudRequest.CloudGuarantee;
-using DALLALIN.RMS.CloudRequest.CloudWebsiteLogin;
-using DALLALIN.RMS.CloudRequest.ServerApi.CloudCoupons;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Logs;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
-using DALLALIN.RMS.POS.Pages.Ordering;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 {

@@ -14,7 +14,6 @@ using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.Models.ViewModels.ShopConfig;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.POS.Pages.ShopSetting.Dialogs;
 using System.Linq.Expressions;
 using System.Text;
 using Color = BootstrapBlazor.Components.Color;

@@ -10,7 +10,6 @@ using Microsoft.JSInterop;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Platforms;
-using DALLALIN.RMS.Models.Entities;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components.Cores;

@@ -14,7 +14,6 @@ using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels.ShopConfig;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Cores.Statics;
 using System.Linq.Expressions;
 using System.Timers;
 using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;

@@ -6,7 +6,6 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.POS;
 using DALLALIN.RMS.Models.Enums.Config;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components.Cores;
-using DALLALIN.RMS.BusinessLogicCommon.POS;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Platforms;
 

@@ -10,8 +10,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.AutoPager;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using DALLALIN.RMS.POS.Pages.Views.Tables.Components;
-using DALLALIN.RMS.POS.Pages.Views.Tables.Orders.Components;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.POS;
 using DALLALIN.RMS.POS.Components.DallalinPopover;
 using DALLALIN.RMS.BusinessLogicCommon;

@@ -1,0 +1,407 @@
+using DALLALIN.RMS.Business.Dals;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Services.Print;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.Common;
+using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.Common.SnowFlake;
+using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.Enums.DaySettlement;
+using DALLALIN.RMS.Models.ViewModels.DaySettlement;
+using DALLALIN.RMS.Print;
+using Newtonsoft.Json;
+
+namespace DALLALIN.RMS.Business.Services.DaySettlement
+{
+    /// <summary>
+    /// 日结服务：按营业日（或手动时间段）汇总账单与收款，保存日结记录（营业日期由最后一次日结推进），查询日结记录与打印日结单
+    /// </summary>
+    public class DaySettlementService : CommonBusiness
+    {
+        /// <summary>
+        /// 已结账的账单状态
+        /// </summary>
+        private const int SettledConsumptionStatus = (int)DiningOrderStatus.ClearPaid;
+
+        /// <summary>
+        /// 支付记录状态：正常
+        /// </summary>
+        private const int PayStatusNormal = 1;
+
+        /// <summary>
+        /// 日结记录状态：正常
+        /// </summary>
+        private const int DaySettlementStatusNormal = 1;
+
+        /// <summary>
+        /// 创建日结服务
+        /// </summary>
+        public static DaySettlementService CreateService()
+        {
+            return new DaySettlementService();
+        }
+
+        #region 统计
+
+        /// <summary>
+        /// 统计营业日的日结数据
+        /// </summary>
+        /// <param name="businessDate">营业日期</param>
+        /// <param name="timeRange">手动日结时间段（自动日结为空：按营业日切换时间取一整天）</param>
+        /// <param name="isNetOk">网络是否正常（否则为离线数据）</param>
+        /// <param name="settledResult">已保存的日结结果（查看已日结的记录时传入，沿用其时间段、方式、操作人与日结时间）</param>
+        public async Task<DaySettlementResultViewModel> GetResultByBusinessDateAsync(DateTime businessDate, DateTimeRange timeRange, bool isNetOk, DaySettlementResultViewModel settledResult = null)
+        {
+            businessDate = businessDate.Date;
+            DateTime beginTime;
+            DateTime endTime;
+            if (settledResult != null && settledResult.EndTime > settledResult.BeginTime)
+            {
+                beginTime = settledResult.BeginTime;
+                endTime = settledResult.EndTime;
+            }
+            else if (timeRange != null && timeRange.EndTime > timeRange.BeginTime)
+            {
+                beginTime = timeRange.BeginTime;
+                endTime = timeRange.EndTime;
+            }
+            else
+            {
+                beginTime = businessDate + DataCache.Instance.BusinessDayStartTime;
+                endTime = beginTime.AddDays(1).AddSeconds(-1);
+            }
+
+            var result = new DaySettlementResultViewModel
+            {
+                BusinessDate = businessDate,
+                BeginTime = beginTime,
+                EndTime = endTime,
+                IsOffline = !isNetOk,
+                DaySettlementMode = settledResult?.DaySettlementMode > 0
+                    ? settledResult.DaySettlementMode
+                    : (int)(timeRange == null ? DaySettlementMode.ByBusinessDate : DaySettlementMode.ByNaturalDay),
+                OperatorId = settledResult?.OperatorId ?? ServiceContext.Current?.User?.StaffId ?? 0,
+                OperatorSerial = settledResult?.OperatorSerial ?? ServiceContext.Current?.User?.WorkCode,
+                OperatorName = settledResult?.OperatorName ?? ServiceContext.Current?.User?.UserName,
+                DaySettlementTime = settledResult?.DaySettlementTime ?? default
+            };
+
+            if (settledResult != null)
+            {
+                // 已日结：按保存的流水记录重新汇总
+                result.SettledOrderNum = settledResult.SettledOrderNum;
+                result.NotSettledOrderNum = settledResult.NotSettledOrderNum;
+                result.DataRecord = settledResult.DataRecord ?? new DaySettlementDataRecord();
+            }
+            else
+            {
+                await LoadDataRecordAsync(result, businessDate, timeRange, beginTime, endTime);
+            }
+
+            FillPayData(result);
+            FillBusinessData(result);
+            return result;
+        }
+
+        /// <summary>
+        /// 从数据库读取营业日（手动时间段内）的账单与收款，生成日结流水记录和账单数
+        /// </summary>
+        private async Task LoadDataRecordAsync(DaySettlementResultViewModel result, DateTime businessDate, DateTimeRange timeRange, DateTime beginTime, DateTime endTime)
+        {
+            var db = GetDb();
+            // 营业日内的账单；手动时间段时按开单时间再取时间段内的
+            var consumptions = await db.Queryable<PosConsumptionInfo>()
+                .Where(t => t.StatusCode == 0 && t.IsTest == 0 && t.BusinessDate == businessDate)
+                .ToListAsync();
+            if (timeRange != null)
+            {
+                consumptions = consumptions.Where(t => t.CreatedOn >= beginTime && t.CreatedOn <= endTime).ToList();
+            }
+            var settled = consumptions.Where(t => t.ConsumptionStatus == SettledConsumptionStatus).ToList();
+            result.SettledOrderNum = settled.Count;
+            result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus != SettledConsumptionStatus
+                && t.ConsumptionStatus > 0
+                && t.ConsumptionStatus < (int)DiningOrderStatus.LeftTable
+                && t.CancelTime == default);
+
+            var pays = await db.Queryable<PosConsumptionPayInfo>()
+                .Where(t => t.StatusCode == PayStatusNormal && t.IsTest == 0 && t.BusinessDate == businessDate)
+                .ToListAsync();
+            pays = pays.Where(t => t.IsSuccessPay).ToList();
+            if (timeRange != null)
+            {
+                pays = pays.Where(t => t.CreatedOn >= beginTime && t.CreatedOn <= endTime).ToList();
+            }
+
+            // 收款流水：同一账单同一支付方式合为一条（计一单）
+            result.DataRecord.LocalPayDataRecords = pays
+                .GroupBy(t => new { t.ConsumptionId, t.PaymentAccountType, t.PaymentName, t.IsForDeposit, IsRefund = t.RefundAmount > 0 })
+                .Select(g => new DaySettlementPayRecord
+                {
+                    BusinessType = g.Key.IsForDeposit == 1 ? BusinessType.Deposit : BusinessType.Cost,
+                    IsRefund = g.Key.IsRefund,
+                    OriginAmount = g.Sum(t => t.PaidAmount),
+                    IncomeAmount = g.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
+                    PromoAmount = g.Sum(t => t.PaidPromoAmount),
+                    PaymentAccountType = g.Key.PaymentAccountType,
+                    PaymentAccountTypeName = g.Key.PaymentName,
+                    OrderCount = 1
+                })
+                .ToList();
+
+            // 已结账单：按订单类型与来源汇总
+            result.DataRecord.OrderRecords = settled
+                .GroupBy(t => new { t.OrderType, t.OrderSource })
+                .Select(g => new DaySettlementOrderRecord
+                {
+                    OrderStatus = SettledConsumptionStatus,
+                    OrderType = (OrderType)g.Key.OrderType,
+                    OrderSource = (OrderSourceType)g.Key.OrderSource,
+                    OrderCount = g.Count(),
+                    OriginAmount = g.Sum(t => t.TotalOriginAmount),
+                    PromoAmount = g.Sum(t => t.TotalPromoAmount),
+                    IncomeAmount = g.Sum(t => t.TotalIncomeAmount),
+                    PeopleCount = g.Sum(t => t.PeopleNum),
+                    TableCount = g.Count(t => !t.TableIds.IsNullOrWhiteSpace()),
+                    TotalMinutes = g.Sum(t => t.TotalMinutes),
+                    ServiceIncomeAmount = g.Sum(t => t.ServiceIncomeAmount)
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// 收款数据（由收款流水汇总）：按支付方式汇总、收款合计（营业收款与订金分开）
+        /// </summary>
+        private static void FillPayData(DaySettlementResultViewModel result)
+        {
+            var records = result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>();
+            result.PayData.PayRecordSummarys = records
+                .GroupBy(t => new { t.PaymentAccountType, t.PaymentAccountTypeName })
+                .Select(g => new DaySettlementPayRecordSummaryViewModel
+                {
+                    PaymentAccountType = g.Key.PaymentAccountType,
+                    PaymentAccountTypeName = g.Key.PaymentAccountTypeName,
+                    OriginAmount = g.Sum(t => t.OriginAmount),
+                    IncomeAmount = g.Sum(t => t.IncomeAmount),
+                    PromoAmount = g.Sum(t => t.PromoAmount),
+                    OrderCount = g.Sum(t => t.OrderCount)
+                })
+                .OrderByDescending(t => t.IncomeAmount)
+                .ToList();
+
+            result.PayData.TotalPay = new DaySettlementTotalPayViewModel
+            {
+                BusinessAmount = records.Where(t => t.BusinessType != BusinessType.Deposit).Sum(t => t.IncomeAmount),
+                DepositAmount = records.Where(t => t.BusinessType == BusinessType.Deposit).Sum(t => t.IncomeAmount),
+            };
+            result.PayData.TotalPay.TotalAmount = result.PayData.TotalPay.BusinessAmount + result.PayData.TotalPay.DepositAmount;
+        }
+
+        /// <summary>
+        /// 营业数据（由已结账单记录汇总）：营业额、优惠、实收、单数，按订单来源统计
+        /// </summary>
+        private static void FillBusinessData(DaySettlementResultViewModel result)
+        {
+            var orders = (result.DataRecord.OrderRecords ?? new List<DaySettlementOrderRecord>())
+                .Where(t => t.OrderStatus == SettledConsumptionStatus).ToList();
+            result.BusinessData.Summary = new DaySettlementBusinessSummaryViewModel
+            {
+                OriginAmount = orders.Sum(t => t.OriginAmount),
+                PromoAmount = orders.Sum(t => t.PromoAmount),
+                IncomeAmount = orders.Sum(t => t.IncomeAmount),
+                OrderCount = orders.Sum(t => t.OrderCount)
+            };
+            result.BusinessData.OrderSourceStatistics = orders
+                .GroupBy(t => t.OrderSource)
+                .OrderBy(g => g.Key)
+                .Select(g => new DaySettlementOrderSourceStatistics
+                {
+                    OrderSource = g.Key,
+                    OrderCount = g.Sum(t => t.OrderCount),
+                    OriginAmount = g.Sum(t => t.OriginAmount),
+                    PromoAmount = g.Sum(t => t.PromoAmount),
+                    IncomeAmount = g.Sum(t => t.IncomeAmount),
+                    PeopleCount = g.Sum(t => t.PeopleCount)
+                })
+                .ToList();
+        }
+
+        #endregion
+
+        #region 日结记录
+
+        /// <summary>
+        /// 读取已保存的日结结果
+        /// </summary>
+        /// <param name="daySettlementId">日结Id</param>
+        public async Task<DaySettlementResultViewModel> GetResultByDaySettlementIdAsync(long daySettlementId)
+        {
+            var info = await GetDb().Queryable<PosDaySettlementInfo>().InSingleAsync(daySettlementId);
+            if (info == null)
+            {
+                throw new MessageException("日结记录不存在");
+            }
+            DaySettlementResultViewModel result = null;
+            if (!info.DaySettlementResult.IsNullOrWhiteSpace())
+            {
+                try
+                {
+                    result = JsonConvert.DeserializeObject<DaySettlementResultViewModel>(info.DaySettlementResult);
+                }
+                catch (Exception ex)
+                {
+                    LogUtil.Error($"日结[{daySettlementId}]数据解析失败", ex);
+                }
+            }
+            result ??= new DaySettlementResultViewModel();
+            result.BusinessDate = info.BusinessDate.Date;
+            result.BeginTime = info.BeginTime;
+            result.EndTime = info.EndTime;
+            result.DaySettlementMode = info.DaySettlementMode;
+            result.OperatorId = info.DaySettlementOperatorId;
+            result.OperatorSerial = info.DaySettlementOperatorSerial;
+            result.OperatorName = info.DaySettlementOperatorName;
+            result.DaySettlementTime = info.CreatedOn;
+            return result;
+        }
+
+        /// <summary>
+        /// 提交日结：保存日结记录（含日结数据），营业日期随之推进到下一天
+        /// </summary>
+        /// <param name="businessDate">营业日期</param>
+        /// <param name="result">日结数据</param>
+        public async Task SubmitDaySettlement(DateTime businessDate, DaySettlementResultViewModel result)
+        {
+            if (result == null)
+            {
+                throw new MessageException("日结数据为空");
+            }
+            businessDate = businessDate.Date;
+            var db = GetDb();
+            var nextDate = businessDate.AddDays(1);
+            var count = await db.Queryable<PosDaySettlementInfo>()
+                .Where(t => t.BusinessDate >= businessDate && t.BusinessDate < nextDate)
+                .CountAsync();
+            var user = ServiceContext.Current?.User;
+            var now = result.DaySettlementTime == default ? RMSDateTime.Now : result.DaySettlementTime;
+            var info = new PosDaySettlementInfo
+            {
+                Id = SnowFlakeUtil.GetId(),
+                BrandId = ShopConfig.Instance.BrandId,
+                OrgId = ShopConfig.Instance.OrgId,
+                ShopCode = ShopConfig.Instance.ShopCode,
+                ShopName = ShopConfig.Instance.ShopName,
+                BusinessDate = businessDate,
+                DaySettlementNo = long.Parse(businessDate.ToString("yyyyMMdd")) * 100 + count + 1,
+                DaySettlementMode = result.DaySettlementMode,
+                DaySettlementOperatorId = user?.StaffId ?? result.OperatorId,
+                DaySettlementOperatorSerial = user?.WorkCode ?? result.OperatorSerial,
+                DaySettlementOperatorName = user?.UserName ?? result.OperatorName,
+                BeginTime = result.BeginTime,
+                EndTime = result.EndTime,
+                BusinessPay = result.PayData?.TotalPay?.TotalAmount ?? 0,
+                BusinessIncome = result.BusinessData?.Summary?.IncomeAmount ?? 0,
+                DaySettlementResult = JsonConvert.SerializeObject(result),
+                CreatedOn = now,
+                CreatedBy = user?.StaffId ?? result.OperatorId,
+                StatusCode = DaySettlementStatusNormal,
+                SyncStatus = 0
+            };
+            await db.Insertable(info).ExecuteCommandAsync();
+            // 当前营业日期由最后一次日结决定
+            DataCache.Instance.RemoveCache<PosDaySettlementInfo>(false);
+            LogUtil.Info($"日结完成：营业日期 {businessDate:yyyy-MM-dd}，日结号 {info.DaySettlementNo}");
+        }
+
+        /// <summary>
+        /// 查询营业日期范围内的日结记录（同一营业日的后续日结挂在第一次日结下）
+        /// </summary>
+        /// <param name="beginDate">开始营业日期</param>
+        /// <param name="endDate">结束营业日期</param>
+        public async Task<List<DaySettlementRecordViewModel>> GetDaySettlementRecord(DateTime beginDate, DateTime endDate)
+        {
+            var begin = beginDate.Date;
+            var end = endDate.Date.AddDays(1);
+            var list = await GetDb().Queryable<PosDaySettlementInfo>()
+                .Where(t => t.BusinessDate >= begin && t.BusinessDate < end)
+                .OrderBy(t => t.DaySettlementNo)
+                .ToListAsync();
+            var records = new List<DaySettlementRecordViewModel>();
+            foreach (var day in list.GroupBy(t => t.BusinessDate.Date).OrderByDescending(t => t.Key))
+            {
+                long parentId = 0;
+                foreach (var item in day.OrderBy(t => t.DaySettlementNo))
+                {
+                    records.Add(new DaySettlementRecordViewModel
+                    {
+                        DaySettlementId = item.Id,
+                        DaySettlementNo = item.DaySettlementNo,
+                        OperatorName = item.DaySettlementOperatorName,
+                        DaySettlementTime = item.CreatedOn,
+                        BusinessDate = item.BusinessDate.Date,
+                        BusinessIncome = item.BusinessIncome,
+                        BusinessPay = item.BusinessPay,
+                        BeginTime = item.BeginTime,
+                        EndTime = item.EndTime,
+                        Remark = item.Remark,
+                        DaySettlementMode = Enum.IsDefined(typeof(DaySettlementMode), item.DaySettlementMode)
+                            ? ((DaySettlementMode)item.DaySettlementMode).GetDescription()
+                            : string.Empty,
+                        ParentDaySettlementId = parentId
+                    });
+                    if (parentId == 0)
+                    {
+                        parentId = item.Id;
+                    }
+                }
+            }
+            return records;
+        }
+
+        #endregion
+
+        #region 打印
+
+        /// <summary>
+        /// 打印日结单（营业日期、时间段、账单数、营业汇总、各支付方式收款）
+        /// </summary>
+        public async Task Print(DaySettlementResultViewModel result)
+        {
+            if (result == null)
+            {
+                return;
+            }
+            var model = new FieldsPrintModel
+            {
+                TicketName = PrintTicketType.DailyChange.GetDescription(),
+                OrgName = ShopConfig.Instance.ShopName,
+                OperatorName = ServiceContext.Current?.User?.DisplayName
+            }
+            .Add("营业日期", result.BusinessDate.ToString("yyyy-MM-dd"))
+            .Add("开始时间", result.BeginTime.ToString("yyyy-MM-dd HH:mm:ss"))
+            .Add("结束时间", result.EndTime.ToString("yyyy-MM-dd HH:mm:ss"))
+            .Add("日结人", result.OperatorName)
+            .Add("已结账单数", result.SettledOrderNum.ToString())
+            .Add("未结账单数", result.NotSettledOrderNum.ToString())
+            .Add("营业额", result.BusinessData.Summary.OriginAmount.ToFixedStr())
+            .Add("优惠金额", result.BusinessData.Summary.PromoAmount.ToFixedStr())
+            .Add("营业实收", result.BusinessData.Summary.IncomeAmount.ToFixedStr())
+            .Add("营业收款", result.PayData.TotalPay.BusinessAmount.ToFixedStr())
+            .Add("订金收款", result.PayData.TotalPay.DepositAmount.ToFixedStr())
+            .Add("收款合计", result.PayData.TotalPay.TotalAmount.ToFixedStr());
+            foreach (var pay in result.PayData.PayRecordSummarys)
+            {
+                model.Add(pay.PaymentAccountTypeName, $"{pay.IncomeAmount.ToFixedStr()}（{pay.OrderCount}单）");
+            }
+
+            var printService = new PrintService();
+            await printService.AddTicketPrintTask(model, PrintTicketType.DailyChange);
+            await printService.BatchSaveRecord();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+
+namespace Models.Tests;
+
+/// <summary>
+/// Rules of the order view models: a spec's sale info, and the coupon extra kept in a payment's BusinessExtra.
+/// </summary>
+public class OrderModelRulesTests
+{
+    [Fact]
+    public void Sale_info_uses_the_loaded_result_and_otherwise_the_spec_price()
+    {
+        var spec1 = new DishSpecModel { SpecId = 1, OriginPrice = 30m };
+        var spec2 = new DishSpecModel { SpecId = 2, OriginPrice = 40m };
+        var dish = new DishPriceModel { Specs = { spec1, spec2 } };
+        dish.SpecSaleInfos.Add(new DishSpecSaleResult { Spec = spec1, SalePrice = 25m, CanSale = false });
+
+        Assert.False(dish.GetSaleInfo(spec1).CanSale);
+        Assert.Equal(25m, dish.GetSaleInfo(spec1).SalePrice);
+        Assert.True(dish.GetSaleInfo(spec2).CanSale);
+        Assert.Equal(40m, dish.GetSaleInfo(spec2).SalePrice);
+    }
+
+    [Fact]
+    public void Coupon_extra_is_stored_in_business_extra_and_read_back()
+    {
+        var pay = new ConsumptionPayData { CouponExtraVm = new CouponPayExtraVModel { UsedCouponNum = 2, NoDeductionMsg = "" } };
+        var copy = new ConsumptionPayData { BusinessExtra = pay.BusinessExtra };
+
+        Assert.Equal(2, copy.CouponExtraVm.UsedCouponNum);
+        Assert.Equal(0, new ConsumptionPayData { BusinessExtra = "not json" }.ThirdCouponExtraVm.UsedCouponNum);
+    }
+}
