@@ -1,5 +1,6 @@
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 
 namespace Models.Tests;
@@ -31,5 +32,17 @@ public class OrderModelRulesTests
 
         Assert.Equal(2, copy.CouponExtraVm.UsedCouponNum);
         Assert.Equal(0, new ConsumptionPayData { BusinessExtra = "not json" }.ThirdCouponExtraVm.UsedCouponNum);
+    }
+
+    [Fact]
+    public void Changing_a_cart_item_spec_reprices_it()
+    {
+        var logic = new ConsumptionLogic();
+        var item = logic.AddToShopCart(new List<OrderItemData> { new OrderItemData { ItemId = 1, SpecId = 1, ItemNum = 2, ItemPrice = 10m, ItemOriginPrice = 10m } })[0];
+
+        Assert.True(logic.ChangeOrderItemSpec(item.GroupUniFlag, new ChangeOrderItemSpecParamVModel { SpecId = 2, SpecName = "大份", SalePrice = 15m }));
+        Assert.Equal(2, item.SpecId);
+        Assert.Equal(30m, item.TotalActualAmount);
+        Assert.False(logic.ChangeOrderItemSpec("missing", new ChangeOrderItemSpecParamVModel()));
     }
 }

@@ -14,7 +14,7 @@ namespace DALLALIN.RMS.Models.Entitys
     /// code that reads them. DishMerge and DishMappingType carry no listed values here.
     /// </summary>
     [SugarTable("bi_ticket_out")]
-    public class BiTicketOutInfo : Model
+    public partial class BiTicketOutInfo : Model
     {
         /// <summary>
         /// 主键

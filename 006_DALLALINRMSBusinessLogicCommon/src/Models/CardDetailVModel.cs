@@ -164,4 +164,24 @@ public class CardDetailVModel : CardVModel
     /// 是否未设密码
     /// </summary>
     public bool IsEmptyPwd { get; set; }
+
+    /// <summary>
+    /// 开卡门店
+    /// </summary>
+    public string OrgName { get; set; }
+
+    /// <summary>
+    /// 性别
+    /// </summary>
+    public int Sex { get; set; }
+
+    /// <summary>
+    /// 会员标签Id
+    /// </summary>
+    public List<long> TagIds { get; set; } = new List<long>();
+
+    /// <summary>
+    /// 显示名称（会员姓名，没有时为卡面号）
+    /// </summary>
+    public string DisplayName => string.IsNullOrWhiteSpace(MemberName) ? CardFaceNo : MemberName;
 }

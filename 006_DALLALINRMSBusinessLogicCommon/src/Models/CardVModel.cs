@@ -102,4 +102,9 @@ public class CardVModel
     /// 脱敏手机号（保留前3位和后4位）
     /// </summary>
     public string EncodeMobile => MaskHelper.MaskPhone(Mobile);
+
+    /// <summary>
+    /// 可用优惠券张数
+    /// </summary>
+    public int CouponCount { get; set; }
 }

@@ -1,3 +1,4 @@
+using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 
 namespace DALLALIN.RMS.BusinessLogicCommon.Models;
@@ -101,4 +102,24 @@ public class DishModel
     /// 是否多规格多主菜（一品多吃：菜品资料 IsEatMore 与 EatMoreType 均为 1）
     /// </summary>
     public bool IsMultiMainDish { get; set; }
+
+    /// <summary>
+    /// 是否启用（0-停用 1-启用）
+    /// </summary>
+    public int IsEnable { get; set; }
+
+    /// <summary>
+    /// 排序
+    /// </summary>
+    public int SortIndex { get; set; }
+
+    /// <summary>
+    /// 是否可混吃（0-否 1-是）
+    /// </summary>
+    public int IsAllowedMixDish { get; set; }
+
+    /// <summary>
+    /// 菜品扩展配置（菜品资料 ExtraConfigJson 解析）
+    /// </summary>
+    public DishConfigVModel Config { get; set; } = new DishConfigVModel();
 }

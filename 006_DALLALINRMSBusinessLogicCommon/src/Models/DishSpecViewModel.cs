@@ -19,4 +19,9 @@ public class DishSpecViewModel
     /// 条码
     /// </summary>
     public string Barcode { get; set; }
+
+    /// <summary>
+    /// 规格名称
+    /// </summary>
+    public string SpecName { get; set; }
 }

@@ -75,4 +75,14 @@ public class GiftCardVModel
     /// </summary>
     [JsonIgnore]
     public string EncodeCardFaceNo => MaskHelper.MaskPhone(CardFaceNo);
+
+    /// <summary>
+    /// 开卡门店
+    /// </summary>
+    public string OrgName { get; set; }
+
+    /// <summary>
+    /// 开卡时间
+    /// </summary>
+    public DateTime? IssueDate { get; set; }
 }

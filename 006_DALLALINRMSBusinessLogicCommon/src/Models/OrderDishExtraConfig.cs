@@ -14,4 +14,24 @@ public class OrderDishExtraConfig
     /// 套餐子菜分摊比例
     /// </summary>
     public decimal PackageSubShareRate { get; set; }
+
+    /// <summary>
+    /// 是否时价菜品（称重时可改价）
+    /// </summary>
+    public bool IsCurrentPrice { get; set; }
+
+    /// <summary>
+    /// 是否允许改价
+    /// </summary>
+    public bool IsAllowModifyPrice { get; set; }
+
+    /// <summary>
+    /// 是否允许手动打折
+    /// </summary>
+    public bool IsManualDiscount { get; set; }
+
+    /// <summary>
+    /// 套餐子菜原价（单份）
+    /// </summary>
+    public decimal PackageChildOriginPrice { get; set; }
 }

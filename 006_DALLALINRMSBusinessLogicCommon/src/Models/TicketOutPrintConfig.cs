@@ -29,4 +29,24 @@ public class TicketOutPrintConfig
     /// 做法打印方式
     /// </summary>
     public int PracticePrintType { get; set; }
+
+    /// <summary>
+    /// 打印方式（1 时可设置套餐子菜、加料的打印方式）
+    /// </summary>
+    public int PrintType { get; set; }
+
+    /// <summary>
+    /// 套餐子菜打印方式
+    /// </summary>
+    public int PackageSubDishPrintType { get; set; }
+
+    /// <summary>
+    /// 加料打印方式
+    /// </summary>
+    public int FeedingPrintType { get; set; }
+
+    /// <summary>
+    /// 是否打印换台单
+    /// </summary>
+    public bool IsPrintExchangeTableTicketValue { get; set; }
 }

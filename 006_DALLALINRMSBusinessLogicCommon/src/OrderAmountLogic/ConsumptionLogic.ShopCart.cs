@@ -1,3 +1,5 @@
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+
 namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 /// <summary>
@@ -95,6 +97,21 @@ public partial class ConsumptionLogic
         var item = FindShopCartItem(key);
         if (item == null) return false;
         RemoveItem(item);
+        CalcConsumptionAmount();
+        return true;
+    }
+
+    /// <summary>
+    /// 购物车菜品换规格（按菜品组标识或条目标识）：换成新规格及其售价并重算金额。返回是否找到
+    /// </summary>
+    public bool ChangeOrderItemSpec(string key, ChangeOrderItemSpecParamVModel param)
+    {
+        var item = FindShopCartItem(key);
+        if (item == null || param == null) return false;
+        item.SpecId = param.SpecId;
+        item.SpecName = param.SpecName;
+        item.ItemOriginPrice = param.SalePrice;
+        item.ItemPrice = param.SalePrice;
         CalcConsumptionAmount();
         return true;
     }

@@ -161,4 +161,14 @@ public class OrderData
     /// 取餐号
     /// </summary>
     public string SnackTakeNumber { get; set; }
+
+    /// <summary>
+    /// 整单备注列表
+    /// </summary>
+    public List<string> RemakList { get; set; }
+
+    /// <summary>
+    /// 整单备注文字（备注列表以逗号连接，没有列表时为订单备注）
+    /// </summary>
+    public string RemakStr => RemakList == null || RemakList.Count == 0 ? OrderRemark : string.Join(",", RemakList);
 }

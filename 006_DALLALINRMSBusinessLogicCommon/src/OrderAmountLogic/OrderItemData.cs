@@ -421,9 +421,26 @@ public partial class OrderItemData
     public List<OrderItemData> MutilChildItems => (ChildItems ?? new List<OrderItemData>()).Where(t => t.MultiFlag == OrderDishMultiFlag.MultiItem).ToList();
 
     /// <summary>
-    /// 菜品扩展配置
+    /// 菜品扩展配置（dish_extra 列的 json）
     /// </summary>
-    public OrderDishExtraConfig DishConfig { get; set; }
+    public string DishExtra { get; set; }
+
+    /// <summary>
+    /// 菜品扩展配置（由 DishExtra 解析，从不为 null；修改后用 RefreshDishConfig 写回）
+    /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
+    public OrderDishExtraConfig DishConfig => _dishConfig ??= (string.IsNullOrWhiteSpace(DishExtra) ? null : Parse<OrderDishExtraConfig>(DishExtra)) ?? new OrderDishExtraConfig();
+
+    private OrderDishExtraConfig _dishConfig;
+
+    /// <summary>
+    /// 更新菜品扩展配置（写回 DishExtra）
+    /// </summary>
+    public void RefreshDishConfig(OrderDishExtraConfig config)
+    {
+        _dishConfig = config;
+        DishExtra = config == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(config);
+    }
 
     /// <summary>
     /// 是否在购物车中

@@ -118,9 +118,9 @@ namespace DALLALIN.RMS.Business
             {
                 Id = plan.Id,
                 SettingPlanName = plan.SettingPlanName,
-                WhitoutOrderShowType = plan.WhitoutOrderShowType,
+                WhitoutOrderShowType = (SecondScreenWithoutOrderShowType)plan.WhitoutOrderShowType,
                 WhitoutOrderConfig = plan.WhitoutOrderConfig,
-                OrderingShowType = plan.OrderingShowType,
+                OrderingShowType = (SecondScreenOrderingShowType)plan.OrderingShowType,
                 OrderingConfig = plan.OrderingConfig,
                 IsEnable = plan.IsEnable,
             };

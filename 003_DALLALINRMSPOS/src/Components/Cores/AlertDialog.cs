@@ -490,6 +490,13 @@ namespace DALLALIN.RMS.POS.Components.Cores
 				}, loadingMsg);
 			}
 		}
+		/// <summary>
+		/// 显示以 DialogResult 为结果的弹窗（调用方不关心结果时使用）
+		/// </summary>
+		public Task<BootstrapBlazor.Components.DialogResult> ShowDialog<Dialog>(DialogCompOption option) where Dialog : BaseDialog<BootstrapBlazor.Components.DialogResult>
+		{
+			return ShowDialog<Dialog, BootstrapBlazor.Components.DialogResult>(option, null);
+		}
 		public async Task<Result> ShowDialog<Dialog, Result>(DialogCompOption option) where Dialog : BaseDialog<Result>
 		{
 			return await ShowDialog<Dialog, Result>(option, null);

@@ -20,6 +20,14 @@ namespace DALLALIN.RMS.POS.Pages.Components
         /// <summary>
         /// 其他页面
         /// </summary>
-        Other
+        Other,
+        /// <summary>
+        /// 未指定宿主
+        /// </summary>
+        None,
+        /// <summary>
+        /// 点菜（同 StandartOrderDish，部分组件以此名判断）
+        /// </summary>
+        DishOrderDish = StandartOrderDish
     }
 }

@@ -17,6 +17,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Handover;
+using Point = System.Drawing.Point;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 

@@ -19,6 +19,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Business;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

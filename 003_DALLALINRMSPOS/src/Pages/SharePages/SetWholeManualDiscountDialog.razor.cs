@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 

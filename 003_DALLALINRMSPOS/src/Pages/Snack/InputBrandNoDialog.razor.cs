@@ -4,6 +4,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.Snack;
 

@@ -54,7 +54,7 @@ namespace DALLALIN.RMS.POS.Pages.TakeNumber
 
             // The quick-batch dialog returns how many orders to act on; it is given the current
             // order count as MaxBatchCount, and a result of 0 or less is treated as cancelled.
-            var result = await DALLALIN.RMS.POS.Components.AlertDialog.ShowDialog<TakeNumberCallTakeQuickBatchDialog, int>(option);
+            var result = await AlertDialog.ShowDialog<TakeNumberCallTakeQuickBatchDialog, int>(option);
 
             // Only a positive count goes on, since OnBatchOperator reads 0 as "use the ticked
             // cards" and would run on the manual selection instead.
@@ -66,7 +66,7 @@ namespace DALLALIN.RMS.POS.Pages.TakeNumber
 
         private async Task OnTakeAll()
         {
-            if (await DALLALIN.RMS.POS.Components.AlertDialog.ShowConfirm($"当前共{Orders.Count}个订单，确认全部取餐?") == DialogResult.Yes)
+            if (await AlertDialog.ShowConfirm($"当前共{Orders.Count}个订单，确认全部取餐?") == DialogResult.Yes)
             {
                 // Passing the full count makes OnBatchOperator act on every order rather than only
                 // the ticked ones. With an empty list the count is 0, which falls back to the
@@ -132,7 +132,7 @@ namespace DALLALIN.RMS.POS.Pages.TakeNumber
                 }
                 catch (Exception ex)
                 {
-                    await DALLALIN.RMS.POS.Components.AlertDialog.ShowErrorMessage("叫号播报失败");
+                    await AlertDialog.ShowErrorMessage("叫号播报失败");
                 }
 
                 return;
@@ -168,7 +168,7 @@ namespace DALLALIN.RMS.POS.Pages.TakeNumber
                 }
                 catch (Exception ex)
                 {
-                    await DALLALIN.RMS.POS.Components.AlertDialog.ShowErrorMessage("取餐失败");
+                    await AlertDialog.ShowErrorMessage("取餐失败");
                 }
 
                 return;

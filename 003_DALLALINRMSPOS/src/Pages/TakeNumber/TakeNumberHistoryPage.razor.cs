@@ -15,6 +15,7 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using System.Linq;
 using SqlSugar;
 using DALLALIN.RMS.POS.WinForms.Controls;
+using Microsoft.JSInterop;
 
 public partial class TakeNumberHistoryPage : BasePage
 {

@@ -8,6 +8,7 @@ using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.Wine
 {

@@ -151,7 +151,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Filtering and paging for delivery orders come from GetWctOrdersRequest and are
             // applied by the service. The wrapper passes the request on unchanged.
-            var result = await MPosService.Instance(Request).GetWctOrders(requestData);
+            var result = await MPosService.Instance(Request).GetWctOrdersAsync(requestData);
             return Success("ok", result);
         }
 
@@ -165,7 +165,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The id here is the delivery order's own id, the same kind of value GetWctOrders
             // returns in its list.
-            var result = await MPosService.Instance(Request).GetWctOrderDetail(id);
+            var result = await MPosService.Instance(Request).GetWctOrderDetailAsync(id);
             return Success("ok", result);
         }
 
@@ -208,7 +208,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // This full list uses MposTakeNumberListRequest, while SearchTakeNumberCallList below
             // takes its own search request type. The two are kept as separate endpoints.
-            var result = await MPosService.Instance(Request).GetTakeNumberOrderList(requestData);
+            var result = await MPosService.Instance(Request).GetMposTakeNumberList(requestData);
             return Success("ok", result);
         }
 
@@ -222,7 +222,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The search result is returned as the service builds it, with no extra shaping in
             // this layer.
-            var result = await MPosService.Instance(Request).SearchTakeNumberCallList(requestData);
+            var result = await MPosService.Instance(Request).GetTakeNumberCallList(requestData);
             return Success("ok", result);
         }
 
@@ -278,7 +278,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Batch calling returns only "ok" with no payload. A caller can't learn from the reply
             // which numbers were called, so it has to reload the list to see the new state.
-            await MPosService.Instance(Request).BatchCallNumber(requestData);
+            await MPosService.Instance(Request).BatchCallNumberAsync(requestData);
             return Success("ok");
         }
 
@@ -292,7 +292,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // As with batch calling, batch meal hand-out returns no per-order result, only "ok". A
             // client that needs the outcome of each order must query again afterwards.
-            await MPosService.Instance(Request).BatchTakeMeel(requestData);
+            await MPosService.Instance(Request).BatchTakeMealAsync(requestData);
             return Success("ok");
         }
 
@@ -306,7 +306,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // This lists take-number orders that are still in production, kept apart from the call
             // and meal lists above.
-            var result = await MPosService.Instance(Request).GetInProductionTakeNumberList(requestData);
+            var result = await MPosService.Instance(Request).MPosGetInProductionListAsync(requestData);
             return Success("ok", result);
         }
 

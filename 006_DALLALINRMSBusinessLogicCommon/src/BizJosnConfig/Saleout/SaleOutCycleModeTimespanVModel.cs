@@ -18,12 +18,12 @@ public class SaleOutCycleModeTimespanVModel
     /// <summary>
     /// 开始时间
     /// </summary>
-    public DateTime BeginTime { get; set; }
+    public TimeSpan BeginTime { get; set; }
 
     /// <summary>
     /// 结束时间
     /// </summary>
-    public DateTime EndTime { get; set; }
+    public TimeSpan EndTime { get; set; }
 
     /// <summary>
     /// 可售数量

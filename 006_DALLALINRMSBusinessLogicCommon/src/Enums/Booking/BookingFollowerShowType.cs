@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 
 /// <summary>
-/// 预订桌台卡片跟进人显示方式（其余值显示客户经理）
+/// 预订桌台卡片跟进人显示方式（大于 1 时显示姓名：创建人或客户经理）
 /// </summary>
 public enum BookingFollowerShowType
 {
@@ -11,13 +11,13 @@ public enum BookingFollowerShowType
     /// 不显示
     /// </summary>
     [Description("不显示")]
-    Hide = 0,
+    Hide = 1,
 
     /// <summary>
     /// 显示创建人
     /// </summary>
     [Description("创建人")]
-    CreatedBy = 1,
+    CreatedBy = 2,
 
     /// <summary>
     /// 同 Hide

@@ -80,4 +80,22 @@ public class TableOrderVModel
     /// 桌台与订单的标识（桌台Id_订单Id，空台订单Id为 0）
     /// </summary>
     public string SignFlag => $"{TableId}_{CurrentOrder?.Id ?? 0}";
+
+    /// <summary>
+    /// 当前订单Id（空台为 0）
+    /// </summary>
+    public long OrderId => CurrentOrder?.Id ?? 0;
+
+    /// <summary>
+    /// 当前订单的菜品（含购物车中未下单的）
+    /// </summary>
+    [JsonIgnore]
+    public List<OrderItemData> CurrentOrderItems => CurrentOrder == null
+        ? new List<OrderItemData>()
+        : OrderLogic?.Orders?.FirstOrDefault(o => o.Order != null && o.Order.Id == CurrentOrder.Id)?.OrderItems ?? new List<OrderItemData>();
+
+    /// <summary>
+    /// 当前订单是否有购物车中未下单的菜品
+    /// </summary>
+    public bool HasShopCartItem => CurrentOrderItems.Any(t => t.IsShopCart && !t.IsRemoved);
 }

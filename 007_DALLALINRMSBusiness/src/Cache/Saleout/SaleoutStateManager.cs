@@ -351,8 +351,8 @@ namespace DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout
         /// </summary>
         private static bool IsInTimespan(SaleOutCycleModeTimespanVModel timespan, DateTime now)
         {
-            var begin = timespan.BeginTime.TimeOfDay;
-            var end = timespan.EndTime.TimeOfDay;
+            var begin = timespan.BeginTime;
+            var end = timespan.EndTime;
             var time = now.TimeOfDay;
             return begin <= end ? time >= begin && time < end : time >= begin || time < end;
         }

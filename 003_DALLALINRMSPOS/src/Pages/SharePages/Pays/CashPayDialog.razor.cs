@@ -11,6 +11,7 @@ using DALLALIN.RMS.Models.Entitys;
 using static DALLALIN.RMS.POS.Components.DallalinInput;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.WinForms.Controls;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 {

@@ -10,6 +10,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.Models.Entitys;
 using static DALLALIN.RMS.POS.Components.DallalinInput;
 using DALLALIN.RMS.Common.Extends;
+using Microsoft.JSInterop;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 {
