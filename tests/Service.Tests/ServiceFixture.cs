@@ -134,8 +134,8 @@ public sealed class ServiceFixture : IAsyncLifetime
     private async Task SeedAsync()
     {
         // on a fresh database the service makes its schema only once the shop is registered here
-        await ExecuteAsync("CREATE TABLE IF NOT EXISTS `system_config` (`key` varchar(255) NOT NULL, `value` varchar(255) DEFAULT NULL, " +
-                           "`remark` varchar(255) DEFAULT NULL, PRIMARY KEY (`key`)) DEFAULT CHARSET=utf8mb4");
+        await ExecuteAsync("CREATE TABLE IF NOT EXISTS `system_config` (`key` varchar(255) NOT NULL, `value` longtext DEFAULT NULL, " +
+                           "`remark` longtext DEFAULT NULL, PRIMARY KEY (`key`)) DEFAULT CHARSET=utf8mb4");
         await using (var connection = await OpenDbAsync())
         await using (var command = new MySqlCommand("SELECT `key`, `value` FROM `system_config` WHERE `key` IN (@k0, @k1, @k2)", connection))
         {
