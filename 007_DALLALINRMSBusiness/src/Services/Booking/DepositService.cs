@@ -69,32 +69,7 @@ namespace DALLALIN.RMS.Business.Services.Booking
         /// </summary>
         public async Task<DepositOrderResponseModel> DepositOrderPaySearchAsync(string tradeNo, CancellationTokenSource cancellationToken = null)
         {
-            if (tradeNo.IsNullOrWhiteSpace())
-            {
-                throw new MessageException("交易号为空");
-            }
-            var token = cancellationToken?.Token ?? CancellationToken.None;
-            var deadline = DateTime.Now + SearchTimeout;
-            DepositOrderResponseModel result = null;
-            while (true)
-            {
-                token.ThrowIfCancellationRequested();
-                result = await _api.DepositPaySearchAsync(tradeNo);
-                if (result != null && !IsPaying(result.PayStatus))
-                {
-                    return result;
-                }
-                if (DateTime.Now >= deadline)
-                {
-                    break;
-                }
-                await Task.Delay(SearchInterval, token);
-            }
-            if (result == null)
-            {
-                throw new MessageException("未查询到订金收款记录");
-            }
-            return result;
+            return await PollUntilSettledAsync(tradeNo, _api.DepositPaySearchAsync, t => t.PayStatus, "未查询到订金收款记录", cancellationToken?.Token ?? CancellationToken.None);
         }
 
         /// <summary>
@@ -130,32 +105,7 @@ namespace DALLALIN.RMS.Business.Services.Booking
         /// </summary>
         public async Task<DepositRefundResponseModel> DepositOrderRefundSearchAsync(string tradeNo, CancellationTokenSource cancellationToken = null)
         {
-            if (tradeNo.IsNullOrWhiteSpace())
-            {
-                throw new MessageException("交易号为空");
-            }
-            var token = cancellationToken?.Token ?? CancellationToken.None;
-            var deadline = DateTime.Now + SearchTimeout;
-            DepositRefundResponseModel result = null;
-            while (true)
-            {
-                token.ThrowIfCancellationRequested();
-                result = await _api.DepositRefundSearchAsync(tradeNo);
-                if (result != null && !IsPaying(result.PayStatus))
-                {
-                    return result;
-                }
-                if (DateTime.Now >= deadline)
-                {
-                    break;
-                }
-                await Task.Delay(SearchInterval, token);
-            }
-            if (result == null)
-            {
-                throw new MessageException("未查询到订金退款记录");
-            }
-            return result;
+            return await PollUntilSettledAsync(tradeNo, _api.DepositRefundSearchAsync, t => t.PayStatus, "未查询到订金退款记录", cancellationToken?.Token ?? CancellationToken.None);
         }
 
         /// <summary>
@@ -225,6 +175,30 @@ namespace DALLALIN.RMS.Business.Services.Booking
             {
                 param.BusinessDate = DateTime.Now;
             }
+        }
+
+        /// <summary>
+        /// 按交易号轮询结果，直到不再是支付中、被取消或超时；超时仍无结果时返回最后一次的结果，一直无结果时抛出 notFound
+        /// </summary>
+        internal static async Task<T> PollUntilSettledAsync<T>(string tradeNo, Func<string, Task<T>> search, Func<T, PayStatus> status, string notFound, CancellationToken token = default) where T : class
+        {
+            if (tradeNo.IsNullOrWhiteSpace())
+            {
+                throw new MessageException("交易号为空");
+            }
+            var deadline = DateTime.Now + SearchTimeout;
+            T result;
+            while (true)
+            {
+                token.ThrowIfCancellationRequested();
+                result = await search(tradeNo);
+                if ((result != null && !IsPaying(status(result))) || DateTime.Now >= deadline)
+                {
+                    break;
+                }
+                await Task.Delay(SearchInterval, token);
+            }
+            return result ?? throw new MessageException(notFound);
         }
 
         /// <summary>

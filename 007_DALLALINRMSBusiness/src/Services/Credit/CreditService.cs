@@ -15,9 +15,6 @@ namespace DALLALIN.RMS.Business.Services.Credit
     /// </summary>
     public class CreditService
     {
-        private static readonly TimeSpan SearchInterval = TimeSpan.FromSeconds(2);
-        private static readonly TimeSpan SearchTimeout = TimeSpan.FromSeconds(60);
-
         private readonly CreditApi _api = new CreditApi();
 
         /// <summary>
@@ -112,24 +109,9 @@ namespace DALLALIN.RMS.Business.Services.Credit
             return await SearchAsync(tradeNo, _api.CreditRepaymentReverseSearchAsync, "未查询到还款撤销记录");
         }
 
-        private static async Task<CreditRepaymentResponseModel> SearchAsync(string tradeNo, Func<string, Task<CreditRepaymentResponseModel>> search, string notFound)
+        private static Task<CreditRepaymentResponseModel> SearchAsync(string tradeNo, Func<string, Task<CreditRepaymentResponseModel>> search, string notFound)
         {
-            if (tradeNo.IsNullOrWhiteSpace())
-            {
-                throw new MessageException("交易号为空");
-            }
-            var deadline = DateTime.Now + SearchTimeout;
-            CreditRepaymentResponseModel result;
-            while (true)
-            {
-                result = await search(tradeNo);
-                if ((result != null && !DepositService.IsPaying(result.PayStatus)) || DateTime.Now >= deadline)
-                {
-                    break;
-                }
-                await Task.Delay(SearchInterval);
-            }
-            return result ?? throw new MessageException(notFound);
+            return DepositService.PollUntilSettledAsync(tradeNo, search, t => t.PayStatus, notFound);
         }
     }
 }
