@@ -126,10 +126,14 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         private static async Task<PosGlobalConfigVModel> GetGlobalConfig()
         {
-            if (!DbConnectHelper.IsDbOk) return null;
             try
             {
-                return await new PosConfigService().GetGlobalConfigFromDb();
+                if (DbConnectHelper.IsDbOk) return await new PosConfigService().GetGlobalConfigFromDb();
+                // 启动时端口先于数据库检查任务读取：按设置的连接直接读取，不改变连接状态
+                var connectionString = await DbConnectHelper.GetSettingConnectionString();
+                if (connectionString.IsNullOrWhiteSpace() || !await DbConnectHelper.CheckDbIsOK(connectionString)) return null;
+                using var db = DbConnectHelper.CreateClient(connectionString);
+                return await new PosConfigService().GetGlobalConfigFromDb(db);
             }
             catch (Exception ex)
             {

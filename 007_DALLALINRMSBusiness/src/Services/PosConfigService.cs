@@ -6,6 +6,7 @@ using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Configs;
+using SqlSugar;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -31,9 +32,9 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 从数据库读取全局配置（不走缓存），没有时返回 null
         /// </summary>
-        public async Task<PosGlobalConfigVModel> GetGlobalConfigFromDb()
+        public async Task<PosGlobalConfigVModel> GetGlobalConfigFromDb(ISqlSugarClient db = null)
         {
-            var config = await GetDb().Queryable<SystemConfigInfo>().Where(t => t.Key == GlobalConfigKey).FirstAsync();
+            var config = await (db ?? GetDb()).Queryable<SystemConfigInfo>().Where(t => t.Key == GlobalConfigKey).FirstAsync();
             if (config == null || config.Value.IsNullOrWhiteSpace())
             {
                 return null;
