@@ -40,6 +40,25 @@ public sealed class ServiceFixture : IAsyncLifetime
 
     public string BaseUrl => $"http://127.0.0.1:{Port}";
 
+    /// <summary>Port of the printer stand-in; every job it receives is a file in <see cref="PrinterFolder"/>.</summary>
+    public int PrinterPort { get; private set; }
+
+    public string PrinterFolder { get; } = Path.Combine(Path.GetTempPath(), "service-tests-printer-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>
+    /// Waits up to <paramref name="timeout"/> for <paramref name="done"/>; false when it never held.
+    /// </summary>
+    public async Task<bool> EventuallyAsync(Func<Task<bool>> done, TimeSpan timeout)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.Elapsed < timeout)
+        {
+            if (await done()) return true;
+            await Task.Delay(250);
+        }
+        return await done();
+    }
+
     public async Task InitializeAsync()
     {
         AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
@@ -48,6 +67,8 @@ public sealed class ServiceFixture : IAsyncLifetime
             Port = FreeLoopbackPort();
             await SeedAsync();
             await StartCloudAsync();
+            PrinterPort = FreeLoopbackPort();
+            Start("printer", Dir("PrinterDir"), "PrinterStub.dll", PrinterPort.ToString(), PrinterFolder, FreeLoopbackPort().ToString());
             _service = Start("service", Dir("ServiceDir"), "DALLALIN.RMS.WinService.dll");
             // the port it really listens on, as Kestrel prints it: the service picks it before its
             // database is opened, so it may take 8090 or the next free one instead of the seeded port
@@ -76,6 +97,7 @@ public sealed class ServiceFixture : IAsyncLifetime
         StopProcesses();
         AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
         if (_seeded) await RestoreAsync();
+        if (Directory.Exists(PrinterFolder)) Directory.Delete(PrinterFolder, true);
         Http.Dispose();
     }
 
@@ -164,7 +186,7 @@ public sealed class ServiceFixture : IAsyncLifetime
         }
     }
 
-    private static async Task<string> ReadConfigAsync(string key)
+    public static async Task<string> ReadConfigAsync(string key)
     {
         await using var connection = await OpenDbAsync();
         await using var command = new MySqlCommand("SELECT `value` FROM `system_config` WHERE `key` = @key", connection);
