@@ -76,7 +76,12 @@ public class BackgroundTaskTests
         try
         {
             // a POS terminal asks the host for an upload (RecoverTestCash = 23) over the host's TCP channel
-            var port = int.Parse((string)JsonNode.Parse(await ServiceFixture.ReadConfigAsync("PosGlobalConfig"))!["ServerHostPort"]!);
+            // the host saves its TCP port once its start-up task has run
+            string hostPort = null;
+            Assert.True(await _service.EventuallyAsync(async () =>
+                (hostPort = (string)JsonNode.Parse(await ServiceFixture.ReadConfigAsync("PosGlobalConfig"))?["ServerHostPort"]) != null,
+                TimeSpan.FromSeconds(30)), "the host saved no ServerHostPort");
+            var port = int.Parse(hostPort);
             var message = Encoding.UTF8.GetBytes("MSG:{\"Data\":{\"BizType\":23}}" + Consts.TcpMsgEndFlagsString);
             using (var client = new TcpClient())
             {
