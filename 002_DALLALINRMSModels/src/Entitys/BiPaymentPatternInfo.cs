@@ -22,6 +22,11 @@ public class BiPaymentPatternInfo : Model
     [SugarColumn(ColumnName = "org_id")]
     public long OrgId { get; set; }
     /// <summary>
+    /// 美食广场ID（门店配置 FoodCourtId，非美食广场为 0）
+    ///</summary>
+    [SugarColumn(ColumnName = "food_court_id")]
+    public long FoodCourtId { get; set; }
+    /// <summary>
     /// 支付方式ID
     ///</summary>
     [SugarColumn(ColumnName = "payment_pattern_id")]

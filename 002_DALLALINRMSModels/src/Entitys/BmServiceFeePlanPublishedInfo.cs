@@ -104,6 +104,7 @@ namespace DALLALIN.RMS.Models.Entitys
         /// </summary>
         [SugarColumn(ColumnName = "time_rule")]
         public string TimeRule { get; set; }
+        [SugarColumn(IsIgnore = true)] public DALLALIN.RMS.BusinessLogicCommon.Models.ServiceTimeRuleConfig TimeRuleVm => string.IsNullOrWhiteSpace(TimeRule) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<DALLALIN.RMS.BusinessLogicCommon.Models.ServiceTimeRuleConfig>(TimeRule);
         /// <summary>
         /// 全部楼层
         /// </summary>

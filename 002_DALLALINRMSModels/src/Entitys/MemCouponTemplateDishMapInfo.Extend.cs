@@ -36,6 +36,8 @@ public class MemCouponTemplateDishMapInfo: Model
 
     [SugarColumn(ColumnName = "spec_id")]
     public long SpecId { get; set; }
+    [SugarColumn(IsIgnore = true)] public DALLALIN.RMS.BusinessLogicCommon.Enums.DishDataType Type => (DALLALIN.RMS.BusinessLogicCommon.Enums.DishDataType)DataType;
+    [SugarColumn(IsIgnore = true)] public long ItemId => DataId;
 
     /// <summary>
     /// CreatedOrg is the only audit column on this map table.

@@ -18,6 +18,8 @@ public enum NotifyMsgType
     /// </summary>
     [Description("扫码点餐")]
     WctOrder = 1001,
+    [Description("外卖订单")] ThirdPartyOrderNew = TakeoutOrder,
+    [Description("扫码点餐")] PendingWorkOrder = WctOrder,
     /// <summary>
     /// 团购订单
     /// </summary>

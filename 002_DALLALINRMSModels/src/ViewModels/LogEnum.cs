@@ -310,6 +310,8 @@ namespace DALLALIN.RMS.Models.ViewModels
         /// </summary>
         [Description("发票冲红")]
         InvoiceFlushRed = ((int)LogType.POS + 1) * 1000000 + 201003,
+        [Description("会员卡套餐记录开具会员卡发票")] 会员卡套餐记录开具会员卡发票 = ((int)LogType.POS + 1) * 1000000 + 201004,
+        [Description("会员卡套餐记录作废会员卡发票")] 会员卡套餐记录作废会员卡发票 = ((int)LogType.POS + 1) * 1000000 + 201005,
         /// <summary>
         /// 挂账
         /// </summary>

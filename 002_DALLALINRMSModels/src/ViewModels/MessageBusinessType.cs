@@ -90,5 +90,7 @@ public enum MessageBusinessType
     LOCAL_TAKE_NUMBER_NOTIFY = NumberCalled, // 叫号通知
     LOCAL_TAKE_NUMBER_PLAY_VOICE = PlayVoice, // 播放语音
     LOCAL_ORDER_SUBMITTED = OrderSubmitted, // 订单已提交
-    LOCAL_ORDER_CHECKED_OUT = OrderCheckedOut // 订单已结账
+    LOCAL_ORDER_CHECKED_OUT = OrderCheckedOut, // 订单已结账
+    OrderDish = OrderSubmitted, // 下单（MPOS 下单后通知各终端）
+    AlreadyCheckOutConsumption = OrderCheckedOut, // 消费单已结账（MPOS 结账后通知各终端）
 }

@@ -18,7 +18,7 @@ public static class ICCardDeviceHelper
     public static bool UsedEntryCardReaderDevice
     {
         // Counts only internal readers with both a name and a type configured.
-        get { return DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList.Any(c => c.ReadCardType == Models.Enums.ReadCardType.Internal && !StringExtend.IsNullOrWhiteSpace(c.ReaderName) && !StringExtend.IsNullOrWhiteSpace(c.ReaderType)); }
+        get { return DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList.Any(c => c.ReadCardType == RMS.Models.Enums.ReadCardType.Internal && !StringExtend.IsNullOrWhiteSpace(c.ReaderName) && !StringExtend.IsNullOrWhiteSpace(c.ReaderType)); }
     }
 
     /// <summary>
@@ -28,8 +28,8 @@ public static class ICCardDeviceHelper
     public static string Reader(out string errMsg)
     {
         errMsg = string.Empty;
-        List<Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
-        foreach (Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
+        List<RMS.Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
+        foreach (RMS.Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
         {
             if (!item.ReaderType.IsNullOrWhiteSpace())
             {
@@ -94,8 +94,8 @@ public static class ICCardDeviceHelper
     /// <returns></returns>
     public static string Writer(string cardNo)
     {
-        List<Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
-        foreach (Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
+        List<RMS.Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
+        foreach (RMS.Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
         {
             if (!item.ReaderType.IsNullOrWhiteSpace())
             {
@@ -121,8 +121,8 @@ public static class ICCardDeviceHelper
     /// <returns></returns>
     public static string ResetToEmptyCard()
     {
-        List<Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
-        foreach (Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
+        List<RMS.Models.ViewModels.Configs.ReadCardMachine> readCardMachines = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()).ReadCardMachineList;
+        foreach (RMS.Models.ViewModels.Configs.ReadCardMachine item in readCardMachines)
         {
             if (!item.ReaderType.IsNullOrWhiteSpace())
             {

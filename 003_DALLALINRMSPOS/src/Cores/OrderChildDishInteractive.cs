@@ -500,7 +500,7 @@ namespace DALLALIN.RMS.POS.Cores
                     ComponentParamters = new Dictionary<string, object?>()
                     {
                         ["Dish"] = item,
-                        ["OnCookingSelected"] = new Func<OrderItemData, List<(Models.Entitys.BiRequestInfo reqInfo, Models.Entitys.BiDishRequestTypeMapInfo mapInfo)>, Task<OrderItemData?>>(async (dish, data) =>
+                        ["OnCookingSelected"] = new Func<OrderItemData, List<(RMS.Models.Entitys.BiRequestInfo reqInfo, RMS.Models.Entitys.BiDishRequestTypeMapInfo mapInfo)>, Task<OrderItemData?>>(async (dish, data) =>
                         {
                             List<OrderItemData> newAddItems = new();
                             foreach (var rt in data)

@@ -6,6 +6,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Shared;
+using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Cores
 {

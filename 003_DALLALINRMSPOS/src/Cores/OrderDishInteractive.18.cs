@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -28,15 +29,15 @@ namespace DALLALIN.RMS.POS.Cores
     {
         public async Task TryChangeManualReduceItem(ShowOrderItemVModel dish)
         {
-            var hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualOrderMinAmtReduct);
+            var hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderMinAmtReduct);
             if (!hasPower)
             {
                 return;
             }
-            await amwf.Container.InvokeInLoadingWithLoadingTimer(async () =>
+            await this.Container.InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await amwf.Service.CancelManualItemReduce(dish.Id);
-                await amwf.RefreshOrderDishes();
+                await this.Service.CancelManualItemReduce(dish.Id);
+                await this.RefreshOrderDishes();
                 // isSuccess is set only after the cancel and the refresh have both finished
                 // without throwing.
                 this.isSuccess = true;
@@ -48,11 +49,11 @@ namespace DALLALIN.RMS.POS.Cores
             bool hasPower;
             if (ev.Data.Type == ManualItemDiscountParamVModel.DiscountType.Sale)
             {
-                hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, accessPwd: () =>
+                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, accessPwd: () =>
                 {
                     // Works on a deep clone of the order logic and a copy of ev.Data, so this
                     // check never changes the live order or the caller's arguments.
-                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
+                    var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     // This callback stamps the locally stored authorizing staff as approver,
@@ -63,13 +64,13 @@ namespace DALLALIN.RMS.POS.Cores
                     data.OperatorName = DataCache.Instance.GetStaffDisplayNameById(data.OperatorId);
                     orderLogic.SetItemManualDiscount(data);
                     //多次折扣
-                    return UIHelper.CheckDiscountSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckDiscountSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
                        orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                        ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                        bs.PromoCode is PromotionCode.UserMultiDiscount).ToList(), LocalData.CurrentUser);
                 }, accessPwd2: loginInfo =>
                 {
-                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
+                    var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = loginInfo.StaffId;
@@ -78,7 +79,7 @@ namespace DALLALIN.RMS.POS.Cores
                     data.OperatorName = DataCache.Instance.GetStaffDisplayNameById(data.OperatorId);
                     orderLogic.SetItemManualDiscount(data);
                     //多次折扣
-                    return UIHelper.CheckDiscountSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckDiscountSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
                        orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                        ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                        bs.PromoCode is PromotionCode.UserMultiDiscount).ToList(), loginInfo);
@@ -86,9 +87,9 @@ namespace DALLALIN.RMS.POS.Cores
             }
             else
             {
-                hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, accessPwd: () =>
+                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, accessPwd: () =>
                 {
-                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
+                    var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = LocalData.AuthStaffId;
@@ -98,13 +99,13 @@ namespace DALLALIN.RMS.POS.Cores
                     orderLogic.SetItemManualDiscount(data);
                     // Price cuts are checked against ItemDiscReducePrice promotions on the same
                     // groups, through the reduction check rather than the discount check.
-                    return UIHelper.CheckReduceSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckReduceSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
                       orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                       ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                       bs.PromoCode is PromotionCode.ItemDiscReducePrice).ToList(), LocalData.CurrentUser);
                 }, accessPwd2: (loginInfo) =>
                 {
-                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
+                    var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = loginInfo.StaffId;
@@ -115,7 +116,7 @@ namespace DALLALIN.RMS.POS.Cores
                     // would result, so the live order is left untouched if the check fails or the
                     // dialog is cancelled.
                     orderLogic.SetItemManualDiscount(data);
-                    return UIHelper.CheckReduceSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckReduceSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
                       orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                       ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                       bs.PromoCode is PromotionCode.ItemDiscReducePrice).ToList(), loginInfo);
@@ -136,10 +137,10 @@ namespace DALLALIN.RMS.POS.Cores
             val.OperatorName = DataCache.Instance.GetStaffDisplayNameById(val.OperatorId);
             // The conflict check runs on the live order logic before anything is applied; an empty
             // or null message means there is no clash and no dialog is shown.
-            var conflictMsg = amwf.Service.OrderLogic.CheckManualItemDiscountPromoConflict(val);
+            var conflictMsg = this.Service.OrderLogic.CheckManualItemDiscountPromoConflict(val);
             if (!conflictMsg.IsNullOrEmpty())
             {
-                var msgRs = await amwf.Container.AlertDialog.ShowDialog<OrderPromoConflictMsgDialog, DialogResult>(
+                var msgRs = await this.Container.AlertDialog.ShowDialog<OrderPromoConflictMsgDialog, DialogResult>(
                     new DialogCompOption()
                     {
                         Title = "提醒",
@@ -155,13 +156,13 @@ namespace DALLALIN.RMS.POS.Cores
                     return;
                 }
             }
-            await amwf.Container.InvokeInLoadingWithLoadingTimer(async () =>
+            await this.Container.InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await amwf.Service.SetItemManualDiscount(val);
+                await this.Service.SetItemManualDiscount(val);
                 // The discount dialog is closed only after the service call returns, so if the
                 // call throws, the dialog stays open.
                 await ev.Sender.Close();
-                await amwf.RefreshOrderDishes();
+                await this.RefreshOrderDishes();
                 this.isSuccess = true;
             });
         }
@@ -170,12 +171,12 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // Only the new item number and unit number from the dialog result are sent. The order
             // dishes are not refreshed here, unlike in ChangeOrderNum.
-            await amwf.Service.ChangeSharCartWeight(dish.Id, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum);
+            await this.Service.ChangeSharCartWeight(dish.Id, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum);
         }
 
         public async Task ChangeOrderNum(ShowOrderItemVModel dish, decimal inputNum)
         {
-            var currntLogic = amwf.Service.OrderLogic;
+            var currntLogic = this.Service.OrderLogic;
             // Only an increase is checked; lowering the number or leaving it the same skips the
             // append check.
             var isAddItem = inputNum > dish.ItemNum;
@@ -192,14 +193,14 @@ namespace DALLALIN.RMS.POS.Cores
                     {
                         // A refused append is reported through the Success dialog, and the number
                         // is left as it was.
-                        await amwf.Container.AlertDialog.Success(verifyMsg);
+                        await this.Container.AlertDialog.Success(verifyMsg);
                         return;
                     }
                 }
             }
             //设置要数量需要的数量
-            await amwf.Service.SetItemNumInputNum(dish.Id, inputNum, amwf.Service.ZhuhaiCurrent!.CanChangeOrderNum);
-            await amwf.RefreshOrderDishes();
+            await this.Service.SetItemNumInputNum(dish.Id, inputNum, this.Service.ZhuhaiCurrent!.CanChangeOrderNum);
+            await this.RefreshOrderDishes();
         }
     }
 }

@@ -697,7 +697,7 @@ namespace DALLALIN.RMS.POS.Cores
                                     return true;
                                 }));
                                 var dsr = await dlg.ShowAsync();
-                                if (dsr != DialogResult.OK)
+                                if (dsr != DialogResult.Yes)
                                     return true;
                             }
                         }

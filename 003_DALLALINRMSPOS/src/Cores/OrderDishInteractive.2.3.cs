@@ -21,6 +21,7 @@ using SkiaSharp;
 using SqlSugar;
 using System.Collections.Concurrent;
 using System.Drawing;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores
 {

@@ -39,38 +39,38 @@ namespace DALLALIN.RMS.POS.Cores
             // always with true; the rest of the selection is left out of the call.
             if (items.Any(a => a.Item.IsUrgent == 1))
             {
-                await this.amwf.Service.SetItemIsUrgent(this.items.Where(a => a.Item.IsUrgent == 1).Select(a => a.Item.IOItemID).ToList(), true);
+                await this.Service.SetItemIsUrgent(this.items.Where(a => a.Item.IsUrgent == 1).Select(a => a.Item.IOItemID).ToList(), true);
             }
             else
             {
                 // With no urgent dish in the selection, every selected ID is sent, and the flag
                 // comes from the single current item's IsUrgent rather than from each dish.
-                await this.amwf.Service.SetItemIsUrgent(this.items.Select(a => a.Item.IOItemID).ToList(), this.item.Item.IsUrgent == 1);
+                await this.Service.SetItemIsUrgent(this.items.Select(a => a.Item.IOItemID).ToList(), this.item.Item.IsUrgent == 1);
             }
 
             // isSuccess is set only once the service call returns without throwing, so a failed
             // call leaves it unchanged and skips the reload.
             this.isSuccess = true;
-            await this.amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
         }
 
         public async Task ChangeOrderStateToCallUp()
         {
-            await this.amwf.Service.SetItemCallUp(items.Select(a => a.Item.IOItemID).ToList());
+            await this.Service.SetItemCallUp(items.Select(a => a.Item.IOItemID).ToList());
 
             this.isSuccess = true;
-            await this.amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
             // The message is shown after the reload, so the list behind the dialog already
             // reflects the sent dishes.
-            await this.amwf.Container.AlertDialog.ShowInfoMessage("起菜成功");
+            await this.Container.AlertDialog.ShowInfoMessage("起菜成功");
         }
 
         public async Task ChangeOrderStateToReturn(ReturnOrderItemParamVModel param)
         {
-            await this.amwf.Service.ReturnOrderItem(param);
+            await this.Service.ReturnOrderItem(param);
 
             this.isSuccess = true;
-            await this.amwf.RefreshOrderDishes();
+            await this.RefreshOrderDishes();
         }
 
         /// <summary>
@@ -79,19 +79,19 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         public async Task ChangeOrderStateToCallUp(List<string> result)
         {
-            await this.amwf.Service.SetItemCallUp(result);
-            await this.amwf.RefreshOrderDishes();
+            await this.Service.SetItemCallUp(result);
+            await this.RefreshOrderDishes();
             this.isSuccess = true;
-            await this.amwf.Container.AlertDialog.ShowInfoMessage("起菜成功");
+            await this.Container.AlertDialog.ShowInfoMessage("起菜成功");
         }
 
         public async Task ChangeOrderStateToRemind()
         {
-            await this.amwf.Service.ReminderOrderItem(items.Select(a => a.Item.IOItemID).ToList());
+            await this.Service.ReminderOrderItem(items.Select(a => a.Item.IOItemID).ToList());
 
             this.isSuccess = true;
-            await this.amwf.RefreshOrderDishes();
-            await this.amwf.Container.AlertDialog.ShowInfoMessage("催菜成功");
+            await this.RefreshOrderDishes();
+            await this.Container.AlertDialog.ShowInfoMessage("催菜成功");
         }
 
         /// <summary>
@@ -103,11 +103,11 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // The IDs come from the dialog result, not from items, so the reminder may cover a
             // different set than the selection.
-            await this.amwf.Service.ReminderOrderItem(result);
-            await this.amwf.RefreshOrderDishes();
+            await this.Service.ReminderOrderItem(result);
+            await this.RefreshOrderDishes();
 
             this.isSuccess = true;
-            await this.amwf.Container.AlertDialog.ShowInfoMessage("催菜成功");
+            await this.Container.AlertDialog.ShowInfoMessage("催菜成功");
         }
         #endregion
     }

@@ -22,20 +22,20 @@ namespace DALLALIN.RMS.POS.Cores
         public async Task ChangeDishInfo(ShowOrderItemVModel dish, List<OrderItemData> listOrderDishes)
         {
             // The saved change is confirmed to staff before the order list is reloaded.
-            await amwf.Service.ChangeShopCartMultilInfo(dish.Id, listOrderDishes);
-            await amwf.Container.AlertDialog.ShowInfoMessage("修改成功");
-            await amwf.RefreshOrderDishes();
+            await this.Service.ChangeShopCartMultilInfo(dish.Id, listOrderDishes);
+            await this.Container.AlertDialog.ShowInfoMessage("修改成功");
+            await this.RefreshOrderDishes();
         }
         public async Task ChangePackageInfo(ShowOrderItemVModel packageItem, List<OrderItemData> listOrderDishes)
         {
-            await amwf.Service.ChangeShopCartPackageInfo(packageItem.Id, listOrderDishes);
-            await amwf.Container.AlertDialog.ShowInfoMessage("修改成功");
-            await amwf.RefreshOrderDishes();
+            await this.Service.ChangeShopCartPackageInfo(packageItem.Id, listOrderDishes);
+            await this.Container.AlertDialog.ShowInfoMessage("修改成功");
+            await this.RefreshOrderDishes();
         }
 
         public async Task PrintItemKitNote(bool printForCook, bool printForRefund)
         {
-            var result = await amwf.Service.GetPrintItemKitNoticVmodel(printForCook, printForRefund);
+            var result = await this.Service.GetPrintItemKitNoticVmodel(printForCook, printForRefund);
             // When nothing needs to go to the cook, the order is still refreshed and the call
             // counts as a success, so callers treat "nothing to print" the same as a finished
             // print.
@@ -43,37 +43,37 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 // The print and refresh run inside RunPosDirectWork, and isSuccess is set only if
                 // the print call completes without throwing.
-                await amwf.RunPosDirectWork(async () =>
+                await this.RunPosDirectWork(async () =>
                 {
-                    await amwf.Service.PrintItemKitNote(result);
-                    await amwf.RefreshOrderDishes();
+                    await this.Service.PrintItemKitNote(result);
+                    await this.RefreshOrderDishes();
                     isSuccess = true;
                 });
             }
             else
             {
-                await amwf.RefreshOrderDishes();
+                await this.RefreshOrderDishes();
                 isSuccess = true;
             }
         }
 
         public async Task PrintOrderKitNote()
         {
-            var result = await amwf.Service.GetPrintOrderKitNoticVmodel();
+            var result = await this.Service.GetPrintOrderKitNoticVmodel();
             // Whole-order notes follow the same rule as item notes: print only when flagged for
             // the cook, otherwise just refresh.
             if (result.IsPrintForCooker)
             {
-                await amwf.RunPosDirectWork(async () =>
+                await this.RunPosDirectWork(async () =>
                 {
-                    await amwf.Service.PrintOrderKitNote(result);
-                    await amwf.RefreshOrderDishes();
+                    await this.Service.PrintOrderKitNote(result);
+                    await this.RefreshOrderDishes();
                     isSuccess = true;
                 });
             }
             else
             {
-                await amwf.RefreshOrderDishes();
+                await this.RefreshOrderDishes();
                 isSuccess = true;
             }
         }
@@ -86,12 +86,12 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         public async Task ManualRoundoffConsumption(decimal amount)
         {
-            var handler = await UIHelper.CheckManualRoundOffSpecialPermission(amwf.Container.AlertDialog, amwf.Service.OrderLogic.Consumption.Id, amount, LocalData.CurrentUser);
+            var handler = await UIHelper.CheckManualRoundOffSpecialPermission(this.Container.AlertDialog, this.Service.OrderLogic.Consumption.Id, amount, LocalData.CurrentUser);
             if (!string.IsNullOrWhiteSpace(handler))
             {
                 // The record keeps the authorizing staff separate from the operator, since the
                 // permission check may be passed by someone other than the current user.
-                await amwf.Service.ManualRoundoff(new ManualRoundoffParamVModel()
+                await this.Service.ManualRoundoff(new ManualRoundoffParamVModel()
                 {
                     AuthId = LocalData.AuthStaffId,
                     AuthName = LocalData.AuthStaffName,
@@ -101,25 +101,25 @@ namespace DALLALIN.RMS.POS.Cores
                 });
                 // Refresh only after the round-off is saved, so staff see the recalculated bill
                 // rather than the old total.
-                await amwf.RefreshOrderDishes();
+                await this.RefreshOrderDishes();
                 isSuccess = true;
             }
         }
 
         public async Task ManualRoundoffConsumption()
         {
-            amwf.Container.NumberKeyBoard.NumberTitle = L["输入抹零额"];
+            this.Container.NumberKeyBoard.NumberTitle = L["输入抹零额"];
             // The keypad's upper limit is decimal.MaxValue, so it sets no real cap on the amount;
             // the permission check receives the entered value as it stands.
-            var result = await amwf.Container.NumberKeyBoard.ShowNumberKeyBoard(decimal.MaxValue, false, false, false, false, false, false, false, false);
+            var result = await this.Container.NumberKeyBoard.ShowNumberKeyBoard(decimal.MaxValue, false, false, false, false, false, false, false, false);
             // A null result means the keypad was dismissed, so no permission prompt is shown and
             // the order is unchanged.
             if (result.HasValue)
             {
-                var handler = await UIHelper.CheckManualRoundOffSpecialPermission(amwf.Container.AlertDialog, amwf.Service.OrderLogic.Consumption.Id, result.Value, LocalData.CurrentUser);
+                var handler = await UIHelper.CheckManualRoundOffSpecialPermission(this.Container.AlertDialog, this.Service.OrderLogic.Consumption.Id, result.Value, LocalData.CurrentUser);
                 if (!string.IsNullOrWhiteSpace(handler))
                 {
-                    await amwf.Service.ManualRoundoff(new ManualRoundoffParamVModel()
+                    await this.Service.ManualRoundoff(new ManualRoundoffParamVModel()
                     {
                         AuthId = LocalData.AuthStaffId,
                         AuthName = LocalData.AuthStaffName,
@@ -127,7 +127,7 @@ namespace DALLALIN.RMS.POS.Cores
                         OperatorName = LocalData.CurrentStaffName,
                         Amount = result.Value,
                     });
-                    await amwf.RefreshOrderDishes();
+                    await this.RefreshOrderDishes();
                     isSuccess = true;
                 }
             }

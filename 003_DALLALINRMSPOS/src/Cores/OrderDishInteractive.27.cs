@@ -138,7 +138,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         });
         // The success message shows only when the loading wrapper hands back a logic instance.
         if (result is not null)
-            await Container.AlertDialog.ShowSuccessMessage("操作成功！");
+            await Container.AlertDialog.ShowInfoMessage("操作成功！");
         return result;
     }
 }

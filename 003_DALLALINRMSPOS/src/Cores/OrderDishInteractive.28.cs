@@ -206,7 +206,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task<OrderItemData> CancelManualUpdateDishPrice(OrderItemData i)
     {
-        var (result, data) = await Container.AlertDialog.ShowConfirmMessage("确认取消当前菜品手动改价！");
+        var result = await Container.AlertDialog.ShowConfirm("确认取消当前菜品手动改价！") == DialogResult.Yes;
         // Declining the confirmation returns null before any lookup or service call.
         if (!result) return null;
         var (dishes, _) = Service.OrderLogic.GetItemsRange(x => x.GroupUniFlag == i.GroupUniFlag);

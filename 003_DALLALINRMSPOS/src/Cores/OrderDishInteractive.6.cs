@@ -13,6 +13,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 
 namespace DALLALIN.RMS.POS.Cores
 {

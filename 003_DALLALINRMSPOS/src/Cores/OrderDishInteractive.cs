@@ -538,7 +538,7 @@ namespace DALLALIN.RMS.POS.Cores
             return ExecuteOpeation(new OrderOpeationEventArg
             {
                 EventType = OrderOpeationEventType.OnOrderFeeSelect,
-                ExtraData = fee,
+                Tag = fee,
             });
         }
 
@@ -581,16 +581,16 @@ namespace DALLALIN.RMS.POS.Cores
                             break;
                         case OrderOpeationEventType.ToCheckOutPage:
                             {
-                                // The cast needs ExtraData to be null or a PayOpeationTagVModel;
+                                // The cast needs Tag to be null or a PayOpeationTagVModel;
                                 // any other type throws InvalidCastException, which the catch
                                 // below turns into false.
-                                var payParam = (PayOpeationTagVModel?)opeationEventArg.ExtraData;
+                                var payParam = (PayOpeationTagVModel?)opeationEventArg.Tag;
                                 await HandleZhiPanBuiness(payParam);
                                 break;
                             }
                         case OrderOpeationEventType.StandartChangeOrderInfo:
                             {
-                                var payParam = (PayOpeationTagVModel?)opeationEventArg.ExtraData;
+                                var payParam = (PayOpeationTagVModel?)opeationEventArg.Tag;
                                 DialogHelper.ShowDialog(new DishPackingDialogComp() { IsChangeOrderInfo = true }, new DialogCompOption
                                 {
                                     OnClickOk = async (res, comp) =>
@@ -616,7 +616,7 @@ namespace DALLALIN.RMS.POS.Cores
                                             await ExecuteOpeation(new OrderOpeationEventArg
                                             {
                                                 EventType = payParam?.EventType ?? OrderOpeationEventType.ToCheckOutPage,
-                                                ExtraData = payParam,
+                                                Tag = payParam,
                                             });
                                         }
                                     }
@@ -733,7 +733,7 @@ namespace DALLALIN.RMS.POS.Cores
                 payParam.PayWayGroup = paywaysGroup.FirstOrDefault(s => s.Key == payParam.PayWayGroup.Key);
             }
             BootstrapBlazor.Components.DialogResult result = await this.ShowSettleDialog();
-            if (result == BootstrapBlazor.Components.DialogResult.OK)
+            if (result == BootstrapBlazor.Components.DialogResult.Yes)
             {
                 // Automatic pay-off runs only when the settle dialog returned OK, the activity
                 // needs logon and the service is still there after dialog use.

@@ -7,6 +7,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.POS.Pages.Common;
 
 namespace DALLALIN.RMS.POS.Cores
 {

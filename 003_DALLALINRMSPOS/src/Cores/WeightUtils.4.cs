@@ -7,7 +7,6 @@ using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Extends;
 using Flurl.Util;
 using ZXing;
-using DALLALIN.RMS.POS.ViewModels;
 using System.Runtime.InteropServices.ComTypes;
 using System.Collections.Concurrent;
 

@@ -5,6 +5,7 @@ using BootstrapBlazor.Components;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.POS.Components.Cores;
 
 namespace DALLALIN.RMS.POS.Cores
 {

@@ -192,6 +192,12 @@ public enum DiningOrderStatus
     /// 同 ClearPaid
     /// </summary>
     [Description("已结账")]
+    Settled = ClearPaid,
+
+    /// <summary>
+    /// 同 ClearPaid
+    /// </summary>
+    [Description("已结账")]
     Completed = ClearPaid,
 
     /// <summary>

@@ -32,6 +32,12 @@ public enum OrderPromoType
     Coupon = 2,
 
     /// <summary>
+    /// 优惠券（同 Coupon）
+    /// </summary>
+    [Description("优惠券")]
+    优惠券 = Coupon,
+
+    /// <summary>
     /// 会员券
     /// </summary>
     [Description("会员券")]

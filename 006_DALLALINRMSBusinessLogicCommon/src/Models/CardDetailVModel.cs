@@ -181,6 +181,11 @@ public class CardDetailVModel : CardVModel
     public List<long> TagIds { get; set; } = new List<long>();
 
     /// <summary>
+    /// 卡状态
+    /// </summary>
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.Member.MemCardStatus CardStatus { get; set; }
+
+    /// <summary>
     /// 显示名称（会员姓名，没有时为卡面号）
     /// </summary>
     public string DisplayName => string.IsNullOrWhiteSpace(MemberName) ? CardFaceNo : MemberName;

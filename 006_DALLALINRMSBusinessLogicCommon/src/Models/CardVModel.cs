@@ -107,4 +107,9 @@ public class CardVModel
     /// 可用优惠券张数
     /// </summary>
     public int CouponCount { get; set; }
+
+    /// <summary>
+    /// 会员持有的权益卡
+    /// </summary>
+    public List<MemberEquitiesCardVModel> EquitiesCards { get; set; } = new List<MemberEquitiesCardVModel>();
 }

@@ -24,4 +24,9 @@ public class DishSpecViewModel
     /// 规格名称
     /// </summary>
     public string SpecName { get; set; }
+
+    /// <summary>
+    /// 菜品规格关联Id（bi_dish_spec_map.id）
+    /// </summary>
+    public long Id { get; set; }
 }

@@ -21,6 +21,11 @@ public class ChangePriceExtraVModel
     public string Reason { get; set; }
 
     /// <summary>
+    /// 改价原因Id（手动输入原因为 0）
+    /// </summary>
+    public long ReasonId { get; set; }
+
+    /// <summary>
     /// 改价人Id
     /// </summary>
     public long OperatorId { get; set; }

@@ -21,6 +21,11 @@ public class ConsumptionDepositData
     public long DepositId { get; set; }
 
     /// <summary>
+    /// 订金单Id（同 DepositId）
+    /// </summary>
+    public long DepositOrderId => DepositId;
+
+    /// <summary>
     /// 订金单号
     /// </summary>
     public string DepositSerial { get; set; }

@@ -22,7 +22,7 @@ public partial class ConsumptionLogic
     /// <summary>
     /// 登录的会员卡
     /// </summary>
-    public CardVModel CardInfo { get; set; }
+    public CardDetailVModel CardInfo { get; set; }
 
     /// <summary>
     /// 雪花Id生成方法（服务启动时设为 SnowFlakeUtil.GetId）；未设置时用本地时间序号

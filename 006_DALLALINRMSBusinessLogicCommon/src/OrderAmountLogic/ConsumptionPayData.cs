@@ -42,6 +42,12 @@ public class ConsumptionPayData : PosConsumptionPayInfo
     }
 
     /// <summary>
+    /// 业务扩展信息（团购券核销与撤销记录，与券扩展信息同存于 BusinessExtra 的 json）
+    /// </summary>
+    [SugarColumn(IsIgnore = true)]
+    public PayBizExtraInfoVModel BizExtraInfo => PayBizExtraInfoVModel.Read(BusinessExtra);
+
+    /// <summary>
     /// 从 BusinessExtra 读出扩展信息，为空或不是该类型的 json 时返回空对象
     /// </summary>
     private T ReadExtra<T>() where T : new()

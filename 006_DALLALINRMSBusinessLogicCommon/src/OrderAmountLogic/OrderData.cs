@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 订单数据（金额计算使用的订单）
 /// </summary>
-public class OrderData
+public partial class OrderData
 {
     /// <summary>
     /// Id
@@ -161,6 +161,16 @@ public class OrderData
     /// 取餐号
     /// </summary>
     public string SnackTakeNumber { get; set; }
+
+    /// <summary>
+    /// 号码牌（快餐取餐号码牌，多号码以逗号分隔）
+    /// </summary>
+    public string BrandNo { get; set; }
+
+    /// <summary>
+    /// 号码牌类型
+    /// </summary>
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.SnackBrandNoType BrandNoType { get; set; }
 
     /// <summary>
     /// 整单备注列表

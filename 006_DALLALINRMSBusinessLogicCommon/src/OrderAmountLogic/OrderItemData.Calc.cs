@@ -270,6 +270,16 @@ public class OrderItemBizExtraVModel
     /// 是否来自电子秤
     /// </summary>
     public bool FromElecScale { get; set; }
+
+    /// <summary>
+    /// 点菜时选择的赠送原因Id（大于 0 表示加入购物车时赠送）
+    /// </summary>
+    public long GiftReasonId { get; set; }
+
+    /// <summary>
+    /// 点菜时选择的赠送原因
+    /// </summary>
+    public string GiftReasonName { get; set; }
 }
 
 /// <summary>

@@ -506,4 +506,14 @@ public partial class OrderItemData
     /// created_name
     /// </summary>
     public string CreatedName { get; set; }
+
+    /// <summary>
+    /// 营销员（提成员工）Id
+    /// </summary>
+    public long WaiterId { get; set; }
+
+    /// <summary>
+    /// 营销员（提成员工）
+    /// </summary>
+    public string WaiterName { get; set; }
 }

@@ -80,6 +80,7 @@ namespace DALLALIN.RMS.Business.Services
             var depositDatas = deposits.Select(Map<ConsumptionDepositData>).ToList();
 
             var logic = ConsumptionLogic.CreateConsumptionLogic(consumptionData, payModels, promoDatas, depositDatas, orderModels);
+            logic.TotalPromoActivites = await ConsumptionService.LoadPromoActivitiesAsync(db);
             return logic;
         }
 

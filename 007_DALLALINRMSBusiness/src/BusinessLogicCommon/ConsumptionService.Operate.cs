@@ -196,12 +196,13 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 联台加台：加入的订单改属主单的消费单，编为联台序号；原消费单没有其他订单时取消；重算主消费单
+        /// 联台加台：加入的订单改属主单的消费单，编为联台序号；原消费单没有其他订单时取消；重算主消费单。
+        /// db 为调用方的连接：其中已有事务时在该事务中执行（由调用方提交），否则自开事务
         /// </summary>
-        public static async Task AddGroupOrders(GroupAddOrdersParamVModel param)
+        public static async Task AddGroupOrders(GroupAddOrdersParamVModel param, ISqlSugarClient db = null)
         {
             if (param?.MainOrder == null) throw new MessageException("联台主台数据异常");
-            var db = Db;
+            db ??= Db;
             long mainOrderId = param.MainOrder.OrderId;
             var mainOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(mainOrderId);
             if (mainOrder == null) throw new MessageException("联台主台数据异常");
@@ -212,7 +213,7 @@ namespace DALLALIN.RMS.Business.Services
             if (addOrders.Count != addOrderIds.Count) throw new MessageException("联台的订单不存在");
             if (addOrders.Any(t => t.ConsumptionId == mainCid)) throw new MessageException("选中的桌台已是联台状态");
 
-            var result = await db.UseTranAsync(async () =>
+            var work = async () =>
             {
                 int serial = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == mainCid && t.StatusCode == 0).MaxAsync(t => t.GroupSerial);
                 if (serial == 0)
@@ -247,7 +248,13 @@ namespace DALLALIN.RMS.Business.Services
                 await RefreshConsumptionTablesAsync(db, mainCid, param.OperatorId, param.OperatorName);
                 var main = await db.Queryable<PosConsumptionInfo>().InSingleAsync(mainCid);
                 await AddOperationLogAsync(db, Map(main), "GroupOrder", "联台", "联台：" + string.Join(",", addOrders.Select(t => t.TableName)), param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
-            });
+            };
+            if (db.Ado.IsAnyTran())
+            {
+                await work();
+                return;
+            }
+            var result = await db.UseTranAsync(work);
             if (!result.IsSuccess) throw new MessageException("联台失败：" + (result.ErrorException is MessageException ? result.ErrorException.Message : result.ErrorMessage));
         }
 

@@ -59,13 +59,15 @@ namespace DALLALIN.RMS.Business.Services
         #region 创建
 
         /// <summary>
-        /// 读取消费单的全部数据（订单、菜品、费用、优惠、支付、订金）组成金额逻辑；消费单不存在时抛出异常
+        /// 读取消费单的全部数据（订单、菜品、费用、优惠、支付、订金）组成金额逻辑；消费单不存在时抛出异常。
+        /// db 为调用方的连接（在其事务中读取），为 null 时新建；consumption 为已读取的消费单记录，为 null 时按 consumptionId 读取
         /// </summary>
-        public static async Task<ConsumptionLogic> CreateConsumptionLogicByConsumptionId(long consumptionId)
+        public static async Task<ConsumptionLogic> CreateConsumptionLogicByConsumptionId(long consumptionId, ISqlSugarClient db = null, PosConsumptionInfo consumption = null)
         {
-            var consumption = await Db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
+            db ??= Db;
+            consumption ??= await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
             if (consumption == null) throw new MessageException("消费单不存在");
-            return await ConsumptionDbMapper.LoadAsync(Db, consumption);
+            return await ConsumptionDbMapper.LoadAsync(db, consumption);
         }
 
         /// <summary>
@@ -162,11 +164,11 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 菜品加入购物车并保存
+        /// 菜品加入购物车并保存；enableCombineRule 时与购物车中相同的菜品合并数量
         /// </summary>
-        public async Task<List<OrderItemData>> AddToShopCart(List<OrderItemData> items, bool mergeSame = false)
+        public async Task<List<OrderItemData>> AddToShopCart(List<OrderItemData> items, bool enableCombineRule = false)
         {
-            var result = OrderLogic.AddToShopCart(items, mergeSame);
+            var result = OrderLogic.AddToShopCart(items, enableCombineRule);
             await SaveShopCartAsync();
             return result;
         }

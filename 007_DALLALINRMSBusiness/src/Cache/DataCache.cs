@@ -346,7 +346,7 @@ namespace DALLALIN.RMS.Business
                         ShelfLife = dish.ShelfLife,
                     },
                     Specs = specs.TryGetValue(dish.DishId, out var dishSpecs)
-                        ? dishSpecs.Select(s => new DishSpecViewModel { SpecId = s.SpecId, DishPrice = s.DishPrice, Barcode = s.Barcode }).ToList()
+                        ? dishSpecs.Select(s => new DishSpecViewModel { Id = s.Id, SpecId = s.SpecId, DishPrice = s.DishPrice, Barcode = s.Barcode }).ToList()
                         : new List<DishSpecViewModel>(),
                 };
             }

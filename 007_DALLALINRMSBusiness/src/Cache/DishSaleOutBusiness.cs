@@ -98,7 +98,7 @@ namespace DALLALIN.RMS.Business
         /// <summary>
         /// 售罄记录转视图模型
         /// </summary>
-        private static SaleOutVModel ToVModel(PosDishSaleOutInfo row)
+        internal static SaleOutVModel ToVModel(PosDishSaleOutInfo row)
         {
             var timespans = new List<SaleOutCycleModeTimespanVModel>();
             if (!row.TimespanConfig.IsNullOrWhiteSpace())

@@ -16,7 +16,7 @@ namespace DALLALIN.RMS.Business.Dals
     /// <summary>
     /// 订单数据访问：消费单、桌台订单、挂单、微厨订单、快照的查询
     /// </summary>
-    public class OrderBusiness : CommonBusiness
+    public partial class OrderBusiness : CommonBusiness
     {
         /// <summary>
         /// 桌台上仍占用的订单状态之外的状态（已离台、已取消、已退单）
@@ -152,7 +152,7 @@ namespace DALLALIN.RMS.Business.Dals
         /// 全部桌台及其当前订单（未清台、未离台、未取消、未退单）。同一桌台有多张订单时第一张为当前订单，其余为拼桌订单；
         /// includeOrderLogic 为 true 时读取各订单所属消费单的金额逻辑
         /// </summary>
-        public async Task<List<TableOrderVModel>> FindTableOrderList(bool includeOrderLogic)
+        public async Task<List<TableOrderVModel>> FindTableOrderList(bool includeOrderLogic = false)
         {
             var db = GetDb();
             var tables = await db.Queryable<BiDiningTableInfo>().Where(t => t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
@@ -181,6 +181,7 @@ namespace DALLALIN.RMS.Business.Dals
                 model.TableShareOrders = tableOrders.Skip(1).Select(o => CreateTableOrder(table, o, floors, logics)).ToList();
                 result.Add(model);
             }
+            await AttachTableBookOrders(db, result);
             return result;
         }
 

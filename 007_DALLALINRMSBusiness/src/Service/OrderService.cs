@@ -13,7 +13,7 @@ namespace DALLALIN.RMS.Business.Services
     /// <summary>
     /// 订单服务：开台建单、快餐机台的当前快餐单
     /// </summary>
-    public static class OrderService
+    public static partial class OrderService
     {
         /// <summary>
         /// 已结束的订单状态（不再占用桌台）

@@ -11,7 +11,7 @@ namespace DALLALIN.RMS.Business.Services.ThirdTakeout
     /// 云端接口：
     ///   thirdTakeout/OperateOrder 请求 { thirdTakeoutOrderId, operationType }（operationType 同 pos_third_takeout_order_task.operation_type）
     /// </summary>
-    public class ThirdTakeoutService : BaseApi
+    public partial class ThirdTakeoutService : BaseApi
     {
         /// <summary>
         /// 任务状态：待执行

@@ -11,7 +11,7 @@ namespace DALLALIN.RMS.Business.Services
     /// <summary>
     /// 账号服务：员工登录、登录信息生成、操作权限校验
     /// </summary>
-    public class AccountService : CommonBusiness
+    public partial class AccountService : CommonBusiness
     {
         #region 登录
 

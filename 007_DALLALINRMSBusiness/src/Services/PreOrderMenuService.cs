@@ -13,14 +13,14 @@ namespace DALLALIN.RMS.Business.Services
     public class PreOrderMenuService : CommonBusiness
     {
         /// <summary>
-        /// 数据状态：正常
+        /// 数据状态：正常（POS 保存时写 1，查到 0 按不存在处理）
         /// </summary>
-        private const int StatusNormal = 0;
+        private const int StatusNormal = 1;
 
         /// <summary>
         /// 数据状态：删除
         /// </summary>
-        private const int StatusDeleted = 1;
+        private const int StatusDeleted = 0;
 
         /// <summary>
         /// 按Id查询预点菜单，不存在或已删除时返回 null

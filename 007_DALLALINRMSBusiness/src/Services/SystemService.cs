@@ -84,7 +84,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 为本客户端分配雪花机器号（同一客户端沿用已分配的号），并设置到 SnowFlakeUtil
         /// </summary>
-        public long InitSnowFlake(ClientType clientType, string clientId)
+        public int InitSnowFlake(ClientType clientType, string clientId)
         {
             var key = SnowFlakeKeyPrefix + (int)clientType + ":" + clientId;
             var db = GetDb();
@@ -121,7 +121,7 @@ namespace DALLALIN.RMS.Business.Services
             }
             SnowFlakeUtil.WorkerId = result.Data;
             LogUtil.Info($"雪花机器号：{result.Data}（{clientType} {clientId}）");
-            return result.Data;
+            return (int)result.Data;
         }
 
         /// <summary>

@@ -23,5 +23,13 @@ public enum WctOrderImportStatus
     /// 已拒绝
     /// </summary>
     Rejected = 4,
+    /// <summary>
+    /// 同 Error（导入出错，上报云端）
+    /// </summary>
+    ErrorOfSystem = Error,
+    /// <summary>
+    /// 同 Rejected（商户拒单，不再导入）
+    /// </summary>
+    PermanentError = Rejected,
     #endregion
 }

@@ -43,5 +43,17 @@ namespace DALLALIN.RMS.Models.ResponseModel.Activity
         }
         public string OtherConfig { get; set; }
         public string AdvancedConfig { get; set; }
+
+        /// <summary>
+        /// 活动开始时间（同 BeginDate）
+        /// </summary>
+        [JsonIgnore]
+        public DateTime ActivityBeginTime => BeginDate;
+
+        /// <summary>
+        /// 活动结束时间（同 EndDate）
+        /// </summary>
+        [JsonIgnore]
+        public DateTime ActivityEndTime => EndDate;
     }
 }

@@ -9,6 +9,21 @@ namespace DALLALIN.RMS.Models.ViewModels.MPos
     {
         Restaurant = 0,   // 餐厅主流程（桌台才读取配置，门店取默认）
         Snack      = 1,   // 门店主流程（门店读取配置，桌台取默认）
+        FastFoot   = Snack, // 快餐：同门店主流程（下单走快餐保存，不通知桌台刷新）
+        // 以下上下文终端不会上送（请求只带 0/1），各接口据此判断是否跳过通知桌台刷新
+        EatIn = 2,   // 堂食用券
+        Buffet = 3,   // 自助餐订金支付
+        SnackIncomplete = 4,   // 未完成的快餐单撤销支付
+        Takeout = 5,   // 外卖服务费
+        PreviewOrder = 6,   // 预览单结账
+        DrawerOrderContext = 7,   // 快餐抽屉单保存（GetConsumptionServiceAsync 固定传入）
+        Shopping = 8,   // 购物车订单操作
+        DepositOrder = 9,   // 订金单退预付款
+        Extra = 10,  // 押金附加单
+        AfterPayment = 11,  // 付款后押金
+        DineInBookingFirstAdd = 12,  // 预订首次加菜结账
+        下单车 = 13,  // 下单车清空购物车
+        美团 = 14,  // 美团订单修改
     }
 
     public class AddToShopCartRequest

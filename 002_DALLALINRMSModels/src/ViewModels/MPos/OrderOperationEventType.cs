@@ -107,5 +107,26 @@ public enum OrderOperationEventType
     /// <summary>
     /// 照片墙点数
     /// </summary>
-    PhotoCountSticks = 29
+    PhotoCountSticks = 29,
+    换桌 = ChangeTable, // 同 ChangeTable
+    并单 = MergeOrder, // 同 MergeOrder
+    预结 = PreSettle, // 同 PreSettle
+    打印预结单 = PrintPreSettleBill, // 同 PrintPreSettleBill
+    作废 = RevokeOrder, // 同 RevokeOrder
+    设置表头 = EditOrderRemark, // 同 EditOrderRemark
+    手动选择促销活动 = UsePromoActivity, // 同 UsePromoActivity
+    清除促销活动 = CancelUsePromoActivity, // 同 CancelUsePromoActivity
+    打印预览单 = PrintPreOrder, // 同 PrintPreOrder
+    清除整单打折 = CancelWholeOrderDiscount, // 同 CancelWholeOrderDiscount
+    整单打折 = WholeOrderDiscount, // 同 WholeOrderDiscount
+    整单免单 = FreeOrder, // 同 FreeOrder
+    抹零 = ManualRoundoff, // 同 ManualRoundoff
+    清除会员价 = UseOrCancelMemberPrice, // 同 UseOrCancelMemberPrice
+    清空会员日 = UseOrCancelMemberDay, // 同 UseOrCancelMemberDay
+    联台 = GroupOrder, // 同 GroupOrder
+    取消联台 = CancelGroupOrder, // 同 CancelGroupOrder
+    修改联台 = ChangeGroupOrder, // 同 ChangeGroupOrder
+    撤销促销活动 = RevokePromo, // 同 RevokePromo
+    补打小票 = ReprintTableBill, // 同 ReprintTableBill
+    解锁 = LockTable, // 同 LockTable
 }

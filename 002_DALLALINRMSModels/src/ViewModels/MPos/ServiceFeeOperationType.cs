@@ -27,5 +27,11 @@ public enum ServiceFeeOperationType
     /// <summary>
     /// 修改起始时间
     /// </summary>
-    ChangeBeginTime = 6
+    ChangeBeginTime = 6,
+    新增服务费 = Create, // 同 Create
+    废弃服务费 = Cancel, // 同 Cancel
+    修改服务费原金额 = ChangeAmount, // 同 ChangeAmount
+    更新计时服务费状态 = ChangeTimeStatus, // 同 ChangeTimeStatus
+    更新计时服务费暂停时间 = SetStopDuration, // 同 SetStopDuration
+    更新计时服务费开始时间 = ChangeBeginTime, // 同 ChangeBeginTime
 }

@@ -378,5 +378,41 @@ namespace DALLALIN.RMS.POS.Cores.Models
         /// 延迟下单
         /// </summary>
         PartOrderDish,
+        /// <summary>
+        /// 普通下单
+        /// </summary>
+        NormalOrder,
+        /// <summary>
+        /// 后付款
+        /// </summary>
+        PostPay,
+        /// <summary>
+        /// 条码扫描
+        /// </summary>
+        BarcodeScan,
+        /// <summary>
+        /// 扫码支付
+        /// </summary>
+        QrCodePay,
+        /// <summary>
+        /// 分组下单
+        /// </summary>
+        GroupSaveOrder,
+        /// <summary>
+        /// 切换页面
+        /// </summary>
+        ChangePage,
+        /// <summary>
+        /// 去结账页
+        /// </summary>
+        ToCheckOutPage,
+        /// <summary>
+        /// 会员卡信息变更
+        /// </summary>
+        CardInfoChange,
+        /// <summary>
+        /// 选择订单费用
+        /// </summary>
+        OnOrderFeeSelect,
     }
 }

@@ -16,9 +16,9 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         /// </summary>
         public async Task OnDirectCancel()
         {
-            // OK tells the cancel dialog to go ahead without a refund; callers tell the two
+            // Yes tells the cancel dialog to go ahead without a refund; callers tell the two
             // outcomes apart only by this result value.
-            await Close(DialogResult.OK);
+            await Close(DialogResult.Yes);
         }
 
         /// <summary>
@@ -27,9 +27,9 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         /// </summary>
         public async Task OnGoToRefund()
         {
-            // Continue, not OK, signals the refund path, so the caller must check for it before
+            // No, not Yes, signals the refund path, so the caller must check for it before
             // treating the close as a plain cancel.
-            await Close(DialogResult.Continue);
+            await Close(DialogResult.No);
         }
     }
 }

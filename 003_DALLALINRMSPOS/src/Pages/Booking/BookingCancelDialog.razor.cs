@@ -195,7 +195,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                 await BaseService.AddSystemOperationLog(LogOperationType.取消预订, "");
                 await AlertDialog.ShowInfoMessage("取消成功");
                 // 取消成功返回 OK 以便调用方刷新数据
-                await Close(DialogResult.OK);
+                await Close(DialogResult.Yes);
             });
         }
     }

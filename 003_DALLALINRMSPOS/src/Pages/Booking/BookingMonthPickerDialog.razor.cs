@@ -42,7 +42,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
             // If no tile was clicked, PickerMonth is still default(DateTime), so that value is
             // what gets stored.
             SelectedMonth = PickerMonth;
-            await this.Close(DialogResult.OK);
+            await this.Close(DialogResult.Yes);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

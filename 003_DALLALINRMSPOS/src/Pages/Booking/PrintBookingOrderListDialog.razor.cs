@@ -5,7 +5,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.Models.ViewModels.Booking;
-using AlertDialog = DALLALIN.RMS.POS.Components.Dialogs.Alert.AlertDialog;
+using AlertDialog = DALLALIN.RMS.POS.Components.Cores.AlertDialog;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Business;
 using System.Linq;

@@ -13,7 +13,6 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.Common;
 using DALLALIN.RMS.POS.Shared;
 using DALLALIN.RMS.POS.WinForms.Controls;
-using DALLALIN.RMS.Print.Template;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Log;

@@ -70,7 +70,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             var d = new DialogCompOption()
             {
                 Title = "扫码支付",
-                Size = Size.Full,
+                FullScreen = true,
                 ComponentParamters = new Dictionary<string, object?>
             {
                 { nameof(CreditRepaymentScanPayInputDialog.PayAmount), ParamModel.OperationAmount },{ "ParamModel", ParamModel }
@@ -104,7 +104,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                 var d = new DialogCompOption()
                 {
                     Title = "",
-                    Size = Size.Full,
+                    FullScreen = true,
                     ComponentParamters = new Dictionary<string, object?>
                     {
                         { "ParamModel", ParamModel }
@@ -121,7 +121,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             var d = new DialogCompOption()
             {
                 Title = "修改收款金额",
-                Size = Size.Full,
+                FullScreen = true,
                 ComponentParamters = new Dictionary<string, object?>
                 {
                     { nameof(ScanPayAmountDialog.PayAmount), maxRepayment }

@@ -304,7 +304,7 @@ namespace DALLALIN.RMS.POS.Pages.DaySettlement
                 DialogResult result = await AlertDialog.ShowDialog<DaySettlementConfirmDialog, DialogResult>(dialogOption);
 
                 // 用户确认
-                if (result != DialogResult.Cancel)
+                if (result != DialogResult.Close)
                 {
                     // The figures are queried again instead of reusing the displayed ones, because
                     // orders may have changed while the dialog was open.

@@ -11,8 +11,6 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.Member;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using IDialogService = BootstrapBlazor.Components.IDialogService;
-using Select = DALLALIN.RMS.POS.Components.Select;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;

@@ -3,6 +3,12 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
+using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.Models.ViewModels.Order;
+using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 
 namespace DALLALIN.RMS.POS.Pages.Order;
 

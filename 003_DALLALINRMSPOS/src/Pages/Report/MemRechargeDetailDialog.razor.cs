@@ -254,7 +254,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
             builder.AddComponentParameter(29, "Class", "m-search-bar__bs-datetime-range");
             builder.AddComponentParameter(30, "ShowSidebar", true);
             builder.AddComponentParameter(31, "AutoCloseClickSideBar", true);
-            builder.AddComponentParameter(32, "RenderMode", DateTimeRangeRenderMode.Date);
+            builder.AddComponentParameter(32, "RenderMode", DateTimeRangeRenderMode.Single);
             builder.AddComponentParameter(33, "ShowClearButton", false);
             builder.AddComponentParameter(34, "Value", dateTimeRangeValue);
             // Changing a filter only updates the stored value. A new query runs only when Search

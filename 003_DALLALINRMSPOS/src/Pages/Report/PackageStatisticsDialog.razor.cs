@@ -249,7 +249,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
             builder.AddComponentParameter(1, "Class", "m-search-bar__bs-datetime-range");
             builder.AddComponentParameter(2, "ShowSidebar", true);
             builder.AddComponentParameter(3, "AutoCloseClickSideBar", true);
-            builder.AddComponentParameter(4, "RenderMode", DateTimeRangeRenderMode.Date);
+            builder.AddComponentParameter(4, "RenderMode", DateTimeRangeRenderMode.Single);
             builder.AddComponentParameter(5, "ShowClearButton", false);
             builder.AddComponentParameter(6, "Value", dateTimeRangeValue);
             builder.AddComponentParameter(7, "ValueChanged", EventCallback.Factory.Create<DateTimeRangeValue>(this, value => dateTimeRangeValue = value));

@@ -51,10 +51,10 @@ namespace DALLALIN.RMS.POS.Pages.Report
                 // 初始化团购平台选项
                 couponSourceItems = new List<SelectedItem>
                 {
-                    new SelectedItem { Value = $"{(int)Enums.ThirdPlatform.ThirdPlatformType.meituan}", Text = Enums.ThirdPlatform.ThirdPlatformType.meituan.GetDescription() },
-                    new SelectedItem { Value = $"{(int)Enums.ThirdPlatform.ThirdPlatformType.pdd}", Text = Enums.ThirdPlatform.ThirdPlatformType.pdd.GetDescription() },
-                    new SelectedItem { Value = $"{(int)Enums.ThirdPlatform.ThirdPlatformType.douYin}", Text = Enums.ThirdPlatform.ThirdPlatformType.douYin.GetDescription() },
-                    new SelectedItem { Value = $"{(int)Enums.ThirdPlatform.ThirdPlatformType.ele}", Text = Enums.ThirdPlatform.ThirdPlatformType.ele.GetDescription() }
+                    new SelectedItem { Value = $"{(int)BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.meituan}", Text = BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.meituan.GetDescription() },
+                    new SelectedItem { Value = $"{(int)BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.pdd}", Text = BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.pdd.GetDescription() },
+                    new SelectedItem { Value = $"{(int)BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.douYin}", Text = BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.douYin.GetDescription() },
+                    new SelectedItem { Value = $"{(int)BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.ele}", Text = BusinessLogicCommon.Enums.ThirdPlatform.ThirdPlatformType.ele.GetDescription() }
                 };
 
                 // 初始化统计方式选项
@@ -221,7 +221,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                 control.AddComponentParameter(2, "Class", "m-search-bar__bs-datetime-range");
                 control.AddComponentParameter(3, "ShowSidebar", true);
                 control.AddComponentParameter(4, "AutoCloseClickSideBar", true);
-                control.AddComponentParameter(5, "RenderMode", DateTimeRangeRenderMode.Date);
+                control.AddComponentParameter(5, "RenderMode", DateTimeRangeRenderMode.Single);
                 control.AddComponentParameter(6, "ShowClearButton", false);
                 control.AddComponentParameter(7, "Value", dateTimeRangeValue);
                 control.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<DateTimeRangeValue>(this, v => dateTimeRangeValue = v));

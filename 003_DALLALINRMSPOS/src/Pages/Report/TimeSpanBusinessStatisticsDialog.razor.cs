@@ -438,7 +438,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                 b.AddComponentParameter(2, "Class", "m-search-bar__bs-datetime-range");
                 b.AddComponentParameter(3, "ShowSidebar", true);
                 b.AddComponentParameter(4, "AutoCloseClickSideBar", true);
-                b.AddComponentParameter(5, "RenderMode", DateTimeRangeRenderMode.Date);
+                b.AddComponentParameter(5, "RenderMode", DateTimeRangeRenderMode.Single);
                 b.AddComponentParameter(6, "ShowClearButton", false);
                 b.AddComponentParameter(7, "Value", dateTimeRangeValue);
                 b.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<DateTimeRangeValue>(this, value => dateTimeRangeValue = value));

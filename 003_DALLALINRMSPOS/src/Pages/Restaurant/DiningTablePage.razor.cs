@@ -43,6 +43,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using Microsoft.VisualBasic;
 using Timer = System.Threading.Timer;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {
@@ -262,12 +263,12 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             // every visible item. The flat items also appear in the dropdown.
             flattenFuncItems = navigationBarTable_AllFuncs
                                     .Where(v => v.IsShow)
-                                    .OrderBy(t => t.SortIndex).Take(2).Select(t => new SelectedItem(t.Id.ToString(), t.Text) { Icon = t.Icon }).ToList();
+                                    .OrderBy(t => t.SortIndex).Take(2).Select(t => new SelectedItem(t.Id.ToString(), t.Text)).ToList();
 
             quicklyFuncItems = navigationBarTable_AllFuncs
                 .Where(v => v.IsShow)
                 .OrderBy(t => t.SortIndex)
-                .Select(t => new SelectedItem(t.Id.ToString(), t.Text) { Icon = t.Icon }).ToList();// 下面的下拉选择
+                .Select(t => new SelectedItem(t.Id.ToString(), t.Text)).ToList();// 下面的下拉选择
 
             //更名为“快捷”更名为“快餐”
             foreach (var item in flattenFuncItems)

@@ -21,6 +21,7 @@ using DALLALIN.RMS.POS.Cores;
 using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
+using DALLALIN.RMS.Business;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {

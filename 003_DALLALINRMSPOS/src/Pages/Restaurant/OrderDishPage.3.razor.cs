@@ -348,7 +348,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 builder.OpenComponent<ZhiPanComp>(142);
                 builder.AddComponentParameter(143, "OnConnectionChanged", EventCallback.Factory.Create<ZhiPanConnectionEventArgs>(this, OnZhiPanConnection));
                 builder.AddComponentParameter(144, "OnTagRead", EventCallback.Factory.Create<ZhiPanTagReadEventArgs>(this, OnZhiPanTagRead));
-                builder.AddComponentReferenceCapture(145, component => zhiPanComp = (ZhiPanComp)component);
+                builder.AddComponentReferenceCapture(145, component => _zhiPanComp = (ZhiPanComp)component);
                 builder.CloseComponent();
             }
 
@@ -441,7 +441,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 builder.AddAttribute(392, "b-ae60anrmeu");
                 builder.OpenComponent<OrderDishShopCartNumOperationComp>(393);
                 builder.AddComponentParameter(394, "OnOpeationClick", EventCallback.Factory.Create<OrderOpeationEventArg>(this, orderDishInteractive.ExecuteOpeation));
-                builder.AddComponentReferenceCapture(395, component => shopCartNumOperationComp = (OrderDishShopCartNumOperationComp)component);
+                builder.AddComponentReferenceCapture(395, component => numOperationComp = (OrderDishShopCartNumOperationComp)component);
                 builder.CloseComponent();
                 builder.CloseElement();
             }
@@ -492,7 +492,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 builder.AddComponentParameter(421, "GetOrderDishDatas", new Func<Tuple<List<BiDishTypeInfo>, List<DishPriceModel>>>(GetDishDatas));
                 builder.AddComponentParameter(422, "IsEnabledGroupVerity", new Func<bool>(IsEnabledGroupVerity));
                 builder.AddComponentParameter(423, "CheckDishSaleout", new Func<DishPriceModel, DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout.SaleoutCheckResult>(CheckDishSaleout));
-                builder.AddComponentReferenceCapture(424, component => dishDataListComp = (DishDataListComp)component);
+                builder.AddComponentReferenceCapture(424, component => compDishList = (DishDataListComp)component);
                 builder.CloseComponent();
             }
             else

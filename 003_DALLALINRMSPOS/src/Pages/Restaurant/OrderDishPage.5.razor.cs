@@ -44,9 +44,9 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
     {
         if (this.IsCurrentOrder(e))
         {
-            // InitData runs inside Invoke, so the reload and the re-render that follows happen on
+            // RefreshDishData runs inside Invoke, so the reload and the re-render that follows happen on
             // the renderer's dispatcher even when the message arrives on another thread.
-            await this.Invoke(async () => { await this.InitData(); });
+            await this.Invoke(async () => { await this.RefreshDishData(); });
         }
     }
 

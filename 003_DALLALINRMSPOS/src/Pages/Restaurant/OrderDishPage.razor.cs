@@ -28,6 +28,7 @@ using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Cores.ZhiPan;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant;
 

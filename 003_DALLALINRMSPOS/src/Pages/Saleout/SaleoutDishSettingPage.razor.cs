@@ -21,6 +21,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Saleout
 {

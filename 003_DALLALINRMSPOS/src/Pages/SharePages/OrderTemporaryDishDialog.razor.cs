@@ -4,6 +4,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 using KeyBoardType = DALLALIN.RMS.POS.WinForms.Controls.KeyBoardType;
 using DallalinInput = DALLALIN.RMS.POS.Components.DallalinInput;
 using BootstrapBlazor.Components;
+using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Business;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

@@ -23,7 +23,7 @@ using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.WinForms;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using SqlSugar;
-using Dict = DALLALIN.RMS.BusinessLogicCommon.Domains;
+using DALLALIN.RMS.Business;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 

@@ -16,6 +16,7 @@ using DALLALIN.RMS.Business.Services;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 

@@ -310,7 +310,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages {
         // The success message is awaited before the dialog closes, so it shows while the dialog is
         // still open.
         await AlertDialog.ShowInfoMessage("保存成功！");
-        await Close(DialogResult.Cancel);
+        await Close(DialogResult.Close);
       }, "加载中，请稍候...");
     }
 

@@ -19,6 +19,7 @@ using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.Enums.Coupon;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages;
 

@@ -15,6 +15,7 @@ using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.ViewModels.Configs;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.CustDisplay;
+using SerialPort = DALLALIN.RMS.POS.Cores.CustDisplay.SerialPort;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting;
 

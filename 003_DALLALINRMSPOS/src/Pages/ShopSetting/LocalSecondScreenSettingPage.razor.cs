@@ -197,11 +197,11 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
             // form's UI thread rather than the Blazor render context.
             mainForm.Invoke(new Action(() =>
             {
-                using OpenFileDialog openFileDialog = new OpenFileDialog();
+                using System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
                 openFileDialog.Multiselect = false;
                 openFileDialog.Title = "请选择图片";
                 openFileDialog.Filter = "图片(*.jpg,*.jpeg,*.png,*.gif,*.bmp)|*.jpg;*.jpeg;*.png;*.gif;*.bmp";
-                if (openFileDialog.ShowDialog() == DialogResult.OK)
+                if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     filename = openFileDialog.FileName;
                 }

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using User = DALLALIN.RMS.Models.ViewModels.Configs.User;
 using Microsoft.Extensions.DependencyInjection;
 using System.IO.Ports;
 

@@ -63,6 +63,7 @@ using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Pages.Handover;
+using DALLALIN.RMS.POS.Pages.Views.SnackOrders.Dish.Components;
 namespace DALLALIN.RMS.POS.Pages.Snack
 {
     public partial class SnackOrderDishPage : BasePage, IOrderDishInteractive

@@ -128,7 +128,7 @@ public partial class WineDishOutsideInputDialog : BaseDialog<WineSaveDishItemVie
 			return;
 		}
 
-		ResDish.Id = Common.SnowFlake.SnowFlakeUtil.GetId();
+		ResDish.Id = RMS.Common.SnowFlake.SnowFlakeUtil.GetId();
 
 		// 0 means whole bottles typed on the keypad; any other value reads the percent selection.
 		if (ResDish.IsSaleAsOpeningBottle == 0)

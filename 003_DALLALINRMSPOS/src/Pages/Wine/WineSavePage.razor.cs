@@ -21,6 +21,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Wine;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Common.SnowFlake;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Wine;
 

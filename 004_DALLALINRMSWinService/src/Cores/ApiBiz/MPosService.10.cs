@@ -1,7 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using DALLALIN.RMS.Business.Services.MPos;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.MPos;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http.Features;
@@ -19,8 +17,6 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.Business.Services.Revamp;
-using DALLALIN.RMS.BusinessLogicCommon.Factory;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 {

@@ -3,30 +3,22 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon;
-using DALLALIN.RMS.BusinessLogicCommon.Constant;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Extensions;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Common;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Settings;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Sugar;
 using DALLALIN.RMS.WinService.Cores.Exceptions;
-using DALLALIN.RMS.WinService.Cores.Extensions;
 using SqlSugar;
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
-using WeihanLi.Common.Helpers;
-using XT.Commons.Enums;
-using XT.Commons.Extends;
-using XT.Models.ViewModels.MResult;
 using static DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.ManualOrderDiscountParamVModel;
 using static DALLALIN.RMS.Models.ViewModels.MPos.CheckUserLastLoginRequest;
 
@@ -104,7 +96,7 @@ public partial class MPosService : BaseWebApiServiceFacade
 
         //查询抹零、改价记录
         var promoCode = param.Type == DiscountType.DiscountRate ? PromotionCode.ManualOrderDiscountRate : PromotionCode.ManualOrderDiscountAmount;
-        var orderPromos = orderLogic.ConsumptionPromos.Where(p => p.PromotionCode == promoCode.ToString()).ToList();
+        var orderPromos = orderLogic.ConsumptionPromos.Where(p => p.PromoCode == promoCode).ToList();
         // When the discount produces no promotion of the matching code, no special-permission
         // check is made.
         if (!orderPromos.IsNullOrEmpty())
@@ -147,7 +139,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         var operatorName = ServiceContext.Current.User?.DisplayName ?? "";
         
         //判断是否需要授权结账问题
-        var isSpecialPromotion = service.OrderLogic.ConsumptionPromos.Where(c => CoreConsts.SPECIALPERMISSIONPROMOTIONCODE.Contains(c.PromotionCode)).ToList();
+        var isSpecialPromotion = service.OrderLogic.ConsumptionPromos.Where(c => CoreConsts.SPECIALPERMISSIONPROMOTIONCODE.Contains(c.PromoCode)).ToList();
         // Re-authorization is required only when the first matching special promotion carries a
         // nonzero AuthId. Other matches in the list are still passed to the permission check, but
         // they do not decide whether it runs.

@@ -5,14 +5,11 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.EntityParams;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ViewModels;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.WinService.Infrastructure;
 using SqlSugar;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz

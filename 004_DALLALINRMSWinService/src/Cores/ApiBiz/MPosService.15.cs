@@ -352,7 +352,7 @@ public partial class MPosService : BaseWebApiServiceFacade
 
                 // Moving within the current bill is refused if the target table belongs to any
                 // order on this consumption, not only the main one.
-                if (consumptionService.OrderLogic.Orders.Any(order => order.Table.Id == moveParam.TableId))
+                if (consumptionService.OrderLogic.Orders.Any(order => order.Order.TableId == moveParam.TableId))
                 {
                     throw new MessageException("目标桌台不能为当前桌台");
                 }

@@ -15,7 +15,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 {
     public partial class MPosService : BaseWebApiServiceFacade
     {
-        [QueryMethod(HandleType = "FindTableOrderList", ActionAttr = true)]
         public async Task<FindTableOrderListResult> FindTableOrderList(FindTableOrderListRequest request)
         {
             // A null request is treated as a default one, so ForceFull and GlobalVersion can be
@@ -97,7 +96,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 deletedTableKeys);
         }
 
-        [InvokerMethod(HandleType = "ReminderOrderItem", ActionAttr = true)]
         public async Task ReminderOrderItem(List<string> dishKeys, ConsumptionService service)
         {
             // Nothing is reminded if any of the given keys matches an OrderPkey among the current
@@ -108,7 +106,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             await service.ReminderOrderItem(dishKeys);
         }
 
-        [InvokerMethod(HandleType = "SetItemIsUrgent", ActionAttr = true)]
         public async Task SetItemIsUrgent(List<string> dishKeys, ConsumptionService service)
         {
             var currentitems = service.OrderLogic?.GetShowItems()?.Where(x => dishKeys.Contains(x.PKey));
@@ -125,7 +122,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             }
         }
 
-        [InvokerMethod(HandleType = "SetItemWaitCall", ActionAttr = true)]
         public async Task SetItemWaitCall(List<string> dishKeys, ConsumptionService service)
         {
             var currentitems = service.OrderLogic?.GetShowItems()?.Where(x => dishKeys.Contains(x.PKey));
@@ -140,7 +136,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             }
         }
 
-        [InvokerMethod(HandleType = "SetItemCallUp", ActionAttr = true)]
         public async Task SetItemCallUp(List<string> dishKeys, ConsumptionService service)
         {
             // An empty key list makes no call.
@@ -148,7 +143,6 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 await service.SetItemCallUp(dishKeys);
         }
 
-        [InvokerMethod(HandleType = "SetDishTakeout", ActionAttr = true)]
         public async Task SetDishTakeout(List<string> dishKeys, ConsumptionService service)
         {
             var currentitems = service.OrderLogic.GetShowItems().Where(x => dishKeys.Contains(x.PKey));

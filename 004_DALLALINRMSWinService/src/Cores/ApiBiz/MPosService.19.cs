@@ -188,7 +188,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         public async Task<GetSaleoutConfigsResult> GetSaleoutConfigs()
         {
 
-            var configs = await new DALLALIN.RMS.Business.Dals.DishSaleOutBusiness().QueryAsync<PosDishSaleOutInfo>(p => p.StatusCode == 1);
+            var configs = await new DALLALIN.RMS.Business.DishSaleOutBusiness().QueryAsync<PosDishSaleOutInfo>(p => p.StatusCode == 1);
 
             var apiData = configs.Select(DALLALIN.RMS.Business.Mappers.DishSaleOutMapper.MapToVModel).ToList();
             var bytes = DALLALIN.RMS.BusinessLogicCommon.MessagePackSerializerHelper.MessagePackSerialize(apiData);

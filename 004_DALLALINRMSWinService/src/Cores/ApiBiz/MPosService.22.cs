@@ -18,14 +18,9 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Enum.SysEnum;
-using DALLALIN.RMS.Models.ParamModel.Consumptions;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using DALLALIN.RMS.Models.ViewModels.Biz;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.OnlineOrder;
-using DALLALIN.RMS.Models.ViewModels.PosExtParam.Shop;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz;
 

@@ -5,72 +5,28 @@ using Newtonsoft.Json.Linq;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Business;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Entitys;
-using DALLALIN.RMS.Business.Excels;
-using DALLALIN.RMS.Business.Handlers;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.ClearingStrategies;
-using DALLALIN.RMS.Business.Services.ClearingStrategies.LoaderDataStrategies.SaveLoaderDataStrategies;
-using DALLALIN.RMS.Business.Services.ServiceFacades;
-using DALLALIN.RMS.Business.Services.TradeEntry;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Consumption;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Energy;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Factory;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Integral;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.JhfPayment;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Product;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.Generates;
-using DALLALIN.RMS.BusinessLogicCommon.JhfPayment;
-using DALLALIN.RMS.BusinessLogicCommon.JhfPayment.PayBarCodes;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Discount;
 using DALLALIN.RMS.Common.Exceptions;
-using DALLALIN.RMS.Common.Expressions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Helper.Data;
-using DALLALIN.RMS.Common.Helper.Data.Xml;
-using DALLALIN.RMS.Common.Helper.File;
-using DALLALIN.RMS.Common.Helper.IO;
-using DALLALIN.RMS.Common.Helper.Security;
-using DALLALIN.RMS.Common.Helper.Time;
-using DALLALIN.RMS.Common.Mqtts.MqttTopicName;
-using DALLALIN.RMS.Common.Rpcs.AdhesiveApis;
 using DALLALIN.RMS.Common.SnowFlake;
-using DALLALIN.RMS.Common.SqlSugar.Extensions;
-using DALLALIN.RMS.Common.VModels;
-using DALLALIN.RMS.Common.WinSocketAPI;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.DbContexts;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel;
-using DALLALIN.RMS.Models.ParamModel.JsonObjs;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.BAL;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
-using DALLALIN.RMS.Models.ViewModels.HardwareDevice;
-using DALLALIN.RMS.Models.ViewModels.JhfPayment;
-using DALLALIN.RMS.Models.ViewModels.JhfPayment.PayBarCodes;
-using DALLALIN.RMS.Models.ViewModels.JhfPayment.StandardProtocols;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.Product;
-using DALLALIN.RMS.Mqtts;
-using DALLALIN.RMS.Publish;
-using DALLALIN.RMS.WinService.Cores.HardDevice;
-using DALLALIN.RMS.WinService.Cores.Handlers;
-using DALLALIN.RMS.WinService.Cores.Handlers.Messages;
-using DALLALIN.RMS.WinService.Handlers.HanderDevice.PrintTemplate;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -206,9 +162,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 GiveCoupons = request.Coupons
                     .Select(item => new GiveCouponConfig
                     {
-                        Name = item.Name,
-                        Quantity = item.Quantity,
-                        CouponId = item.CouponId
+                        CouponTemplateName = item.CouponTemplateName,
+                        GiveCount = item.GiveCount,
+                        CouponTemplateId = item.CouponTemplateId
                     })
                     .ToList(),
                 MemberId = request.MemberId,
@@ -300,15 +256,15 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 // Logs are compared by the name of their OperateType, not by value, so both the
                 // filter list and this side go through ToString(). Renaming either enum member
                 // silently moves those invoice logs into the other mode.
-                matchedLogs = matchedLogs.FindAll(log => filterOperateTypeNames.Contains(log.OperateType.ToString()));
+                matchedLogs = matchedLogs.FindAll(log => filterOperateTypeNames.Contains(log.OperationType.ToString()));
             }
             else
             {
-                matchedLogs = matchedLogs.FindAll(log => !filterOperateTypeNames.Contains(log.OperateType.ToString()));
+                matchedLogs = matchedLogs.FindAll(log => !filterOperateTypeNames.Contains(log.OperationType.ToString()));
             }
 
             // 按时间倒序排序
-            matchedLogs = matchedLogs.OrderByDescending(x => x.OperateTime).ToList();
+            matchedLogs = matchedLogs.OrderByDescending(x => x.OperationTime).ToList();
 
             var result = new OrderOperationLogResult
             {

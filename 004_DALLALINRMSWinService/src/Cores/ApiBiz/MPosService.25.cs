@@ -149,7 +149,7 @@ public partial class MPosService : BaseWebApiServiceFacade
     /// </summary>
     /// <param name="request">拒单请求</param>
     /// <returns></returns>
-    public static async Task<WctOrderOperationResult> RejectWctOrder(RejectWctOrderRequest request)
+    public async Task<WctOrderOperationResult> RejectWctOrder(RejectWctOrderRequest request)
     {
         var result = new WctOrderOperationResult();
 
@@ -247,7 +247,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         }
 
         var tickets = await PrintRecordService.GetPrintOrderRecordListByOrderId(orderIds);
-        var updatedTickets = tickets.Where(t => t.TicketType == request.TicketType).ToList();
+        var updatedTickets = tickets.Where(t => (int)t.PrintTicketType == request.TicketType).ToList();
 
         foreach (var ticket in updatedTickets)
         {

@@ -38,9 +38,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             var service = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
 
             var orderLogic = service.OrderLogic;
-            // The payment is matched on PaymentPatternId. Only the first match is used, so a
-            // duplicate id on the order is never looked at.
-            var payVmodel = orderLogic.Pays.FirstOrDefault(a => a.Pay.PaymentPatternId == request.PayId);
+            // The payment is matched on its own record id, the PayId the revoke is handed on with.
+            var payVmodel = orderLogic.Pays.FirstOrDefault(a => a.Pay.Id == request.PayId);
 
             // Missing and unsuccessful payments are both rejected. Nothing is revoked and no
             // service call is made.
@@ -63,7 +62,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 PayId = request.PayId
             };
 
-            switch (payVmodel.Pay.PaymentPatternType)
+            switch ((PaymentPatternType)payVmodel.Pay.PaymentPatternType)
             {
                 case PaymentPatternType.现金支付:
                     await service.RevokeCashPay(paramVModel);
@@ -123,7 +122,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                         // Only coupons from the first trade record whose code also appears under a
                         // record with a positive verification channel are revoked. If none match,
                         // the list is empty and that is what gets passed on.
-                        couponCodes = refundCouponDetails.Where(a => recalCouponCodes.Any(b => b.CouponCode == a.CouponCode)).ToList();
+                        couponCodes = refundCouponDetails.Where(a => recalCouponCodes.Any(b => b.Code == a.Code)).ToList();
                     }
                     
                     await service.RevokeGroupCouponPay(paramVModel, couponCodes);

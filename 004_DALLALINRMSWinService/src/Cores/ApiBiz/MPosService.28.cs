@@ -51,7 +51,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         CheckRole(PosOperateType.Order_SaveOrder, "");
         BuildTableOrderVersionMap(orderItems);
         CheckMealTimeLimit(consumption14);
-        await CheckAddedItemsAsync(consumption14, orderItems);
+        await ApplyPresentItemsAsync(consumption14, orderItems);
         await GetPackingBoxChildItems(consumption14, orderItems);
         var user = ServiceContext.Current?.User;
         OrderDishParam scanParam = new OrderDishParam

@@ -3,15 +3,14 @@ using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Helpers;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Utilities;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Helpers;
@@ -19,13 +18,11 @@ using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.TakeNumber;
-using DALLALIN.RMS.WinService.Local;
 using DALLALIN.RMS.WinService.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 {

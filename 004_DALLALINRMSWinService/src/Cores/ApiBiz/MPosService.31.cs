@@ -16,15 +16,9 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using Newtonsoft.Json;
 using SqlSugar;
-using BasePayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.BasePayParamVModel;
 using BankPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.BankPayParamVModel;
 using CashPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.CashPayParamVModel;
 using CustomPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.CustomPayParamVModel;
-using DeductionCouponPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.DeductionCouponPayParamVModel;
-using DepositPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.DepositPayParamVModel;
-using GiftCardPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.GiftCardPayParamVModel;
-using MemberCardPayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.MemberCardPayParamVModel;
-using MemberScorePayParamVModel = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.MemberScorePayParamVModel;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz;
 
@@ -52,7 +46,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         var consumptionService = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
 
         // 2. 获取支付方式信息
-        var paymentTypeInfo = DataCache.Instance.PaymentTypes.FirstOrDefault(p => p.Id == request.PaymentTypeId);
+        var paymentTypeInfo = DataCache.Instance.PaymentTypes.FirstOrDefault(p => p.PaymentPatternId == request.PaymentPatternId);
         if (paymentTypeInfo == null)
         {
             throw new MessageException("支付方式不存在");

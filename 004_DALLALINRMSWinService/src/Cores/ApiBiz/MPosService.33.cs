@@ -3,98 +3,34 @@ using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Pos;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Refund;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.System;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.Other;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Services;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Helpers;
-using DALLALIN.RMS.Common.Helpers.Logs;
-using DALLALIN.RMS.Common.Utils;
-using DALLALIN.RMS.DBCommon.Const;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.Sales;
-using DALLALIN.RMS.Common.Utils.FileHelper;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel;
 using DALLALIN.RMS.Models.ParamModel.TakeNumber;
 using DALLALIN.RMS.Models.ParamModel.ThirdPlatform.ThirdCoupon;
 using DALLALIN.RMS.Models.ResponseModel;
-using DALLALIN.RMS.Models.ResponseModel.ShiftChange;
 using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
-using DALLALIN.RMS.Models.ViewModels.Customer;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.MqttMsg;
-using DALLALIN.RMS.Models.ViewModels.Settings;
-using DALLALIN.RMS.WinService.Cores.Mqtt.Base;
-using DALLALIN.RMS.WinService.Cores.ReprintService;
-using DALLALIN.RMS.WinService.Helpers;
-using DALLALIN.RMS.WinService.PosPrint;
 using DALLALIN.RMS.WinService.Tasks;
 using SqlSugar;
 using System.Collections.Concurrent;
 using BusinessDataCache = DALLALIN.RMS.Business.DataCache;
-using BusinessConsumptionDetailService = DALLALIN.RMS.Business.Services.ConsumptionDetailService;
 using BusinessConsumptionService = DALLALIN.RMS.Business.Services.ConsumptionService;
-using BusinessCustomized = DALLALIN.RMS.Business.Customized;
 using BusinessInfrastructure = DALLALIN.RMS.Business.Infrastructure;
-using BusinessInventoryService = DALLALIN.RMS.Business.Services.InventoryService;
 using BusinessOrderService = DALLALIN.RMS.Business.Services.OrderService;
-using BusinessPOSOrderFacilityService = DALLALIN.RMS.Business.Services.POSOrderFacilityService;
-using BusinessPrintDataPackageService = DALLALIN.RMS.Business.Services.PrintDataPackageService;
-using BusinessPrinterService = DALLALIN.RMS.Business.Services.PrinterService;
-using BusinessRecipeService = DALLALIN.RMS.Business.Services.RecipeService;
-using BusinessRefundService = DALLALIN.RMS.Business.Services.RefundService;
-using BusinessSaleOutService = DALLALIN.RMS.Business.Services.SaleOutService;
-using BusinessSalesDailyService = DALLALIN.RMS.Business.Services.SalesDailyService;
-using BusinessShiftChangeService = DALLALIN.RMS.Business.Services.ShiftChangeService;
-using BusinessStaffInfoService = DALLALIN.RMS.Business.Services.StaffInfoService;
-using BusinessSummaryService = DALLALIN.RMS.Business.Services.Summary.SummaryService;
-using BusinessSyncToCloud = DALLALIN.RMS.Business.Services.SyncToCloud;
 using BusinessTakeNumberService = DALLALIN.RMS.Business.Services.TakeNumber.TakeNumberService;
-using BusinessTableAreaService = DALLALIN.RMS.Business.Services.TableAreaService;
-using BusinessTableInfoService = DALLALIN.RMS.Business.Services.TableInfoService;
 using BusinessThirdCouponApi = DALLALIN.RMS.Business.Apis.ThirdCouponApi;
-using BusinessTimeCacheService = DALLALIN.RMS.Business.Services.TimeCacheService;
-using BusinessUnpaidConsumptionService = DALLALIN.RMS.Business.Services.UnpaidConsumptionService;
-using BusinessWaitingOrderService = DALLALIN.RMS.Business.Services.WaitingOrderService;
-using BusinessWatingCallService = DALLALIN.RMS.Business.Services.WatingCallService;
-using BusinessPOSBizThirdWaiMaiService = DALLALIN.RMS.BusinessLogicCommon.POSBiz.Services.ThirdWaimai.ThirdWaiMaiService;
-using BusinessInfrastructureConfigService = DALLALIN.RMS.Business.Infrastructure.ConfigService;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.OrderNew;
-using DALLALIN.RMS.Business.Services.Order;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Settle;
-using DALLALIN.RMS.BusinessLogicCommon.Constants;
-using DALLALIN.RMS.Models.ViewModels.Settings.Print;
-using DALLALIN.RMS.BusinessLogicCommon.IdleProducts;
-using DALLALIN.RMS.BusinessLogicCommon.RecipeLogic;
-using DALLALIN.RMS.Business.Services.CloudService;
-using DALLALIN.RMS.Business.Services.SalesDailys.NewTypes;
-using DALLALIN.RMS.Business.Services.SalesDailys.NewTypes.NewT0812;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Customer;
-using DALLALIN.RMS.BusinessLogicCommon.Helpers.Job;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ParamVModelEnums;
-using DALLALIN.RMS.Models.CheckWorkRecord;
-using MqttBusinessLogicService = DALLALIN.RMS.BusinessLogicCommon.POSBiz.Services.MqttBusinessLogicService;
 using Business = DALLALIN.RMS.Business;
-using DALLALIN.RMS.WinService.BusLogic;
-using DALLALIN.RMS.WinService.Cores.Mqtt.Base.SyncOrder;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Discounts.BusParams;
-using DALLALIN.RMS.Models.ViewModels.ElectronicLabel;
-using static DALLALIN.RMS.Business.Infrastructure.CacheService;
-using DALLALIN.RMS.Common.Consts;
-using DALLALIN.RMS.Business.Services.ElectronicLabel;
-using DALLALIN.RMS.WinService.Cores.Mqtt.Base.MPos;
-using DALLALIN.RMS.WinService.Cores.Mqtt;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -136,7 +72,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
             // These validations and the packing-box expansion must finish before the save, because
             // the save works from the same showOrderItemVModels list.
-            await CheckAddedItemsAsync(scId, showOrderItemVModels);
+            await ApplyPresentItemsAsync(scId, showOrderItemVModels);
             await GetPackingBoxChildItems(scId, showOrderItemVModels);
             // With no current user the operator id falls back to 0 and the name to empty, and the
             // order is still saved.
@@ -239,10 +175,10 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             // platform is detected from the cleaned code and not taken from the request.
             ThirdPlatformType platformType = request.ThirdPlatformType != ThirdPlatformType.RMSThird ? request.ThirdPlatformType : DetectThirdPlatformType(couponCode);
             List<BiPaymentPatternInfo> payments = DataCache.Instance.GetCheckoutGroupCouponPayments();
-            // The payment method is matched by comparing the platform's integer value as a string
-            // with the payment Type. If nothing matches, the first configured group-buy payment is
+            // The payment method is matched by comparing the platform's integer value
+            // with the payment's PaymentPatternType. If nothing matches, the first configured group-buy payment is
             // used. The call fails only when none are configured.
-            BiPaymentPatternInfo payment = payments.FirstOrDefault(x => x.Type == ((int)platformType).SafeString());
+            BiPaymentPatternInfo payment = payments.FirstOrDefault(x => x.PaymentPatternType == (int)platformType);
             if (payment == null)
             {
                 payment = payments.FirstOrDefault();

@@ -1,22 +1,14 @@
 using App.Sync;
 using MQTTnet;
-using MQTTnet.Client;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Managers;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.Basic;
 using DALLALIN.RMS.Business.Services.Booking;
-using DALLALIN.RMS.Business.Services.Counter;
-using DALLALIN.RMS.Business.Services.Coupon;
-using DALLALIN.RMS.Business.Services.Deposit;
 using DALLALIN.RMS.Business.Services.Handover;
-using DALLALIN.RMS.Business.Services.Integrate;
-using DALLALIN.RMS.Business.Services.MPos;
-using DALLALIN.RMS.Business.Services.Order;
 using DALLALIN.RMS.Business.Services.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Saleout;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
@@ -25,7 +17,6 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.ParamModel.Bill;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
@@ -173,7 +164,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
                 // A deposit tied to a consumption can be carried over only once that consumption
                 // is settled. A missing consumption is rejected separately, just above.
-                if (associatedConsumption.ConsumptionStatus != (int)OrderStatus.Settled)
+                if (associatedConsumption.ConsumptionStatus != (int)DiningOrderStatus.Settled)
                 {
                     throw new MessageException("消费单未结账，不能结转");
                 }
@@ -234,7 +225,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             var consumption = orderBusiness.GetConsumptionById(request.ConsumptionId);
             // A missing consumption and an unsettled one give the same message. Only settled
             // orders can be marked as tests.
-            if (consumption == null || consumption.ConsumptionStatus != (int)OrderStatus.Settled)
+            if (consumption == null || consumption.ConsumptionStatus != (int)DiningOrderStatus.Settled)
             {
                 throw new MessageException("消费单未结账，无法标注测试单");
             }

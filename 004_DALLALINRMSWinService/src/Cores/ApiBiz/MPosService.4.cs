@@ -1,94 +1,30 @@
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.AppLogic.Consts;
-using DALLALIN.RMS.Business.CommonHelper;
 using DALLALIN.RMS.Business.Infrastructure;
-using DALLALIN.RMS.Business.IService.Operate;
-using DALLALIN.RMS.Business.Manager;
-using DALLALIN.RMS.Business.DALLALINClient;
-using DALLALIN.RMS.Business.Server.TcpMessage.Services;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.Cache;
-using DALLALIN.RMS.Business.Services.Lib.SyncCloudData;
-using DALLALIN.RMS.Business.Services.Member;
-using DALLALIN.RMS.Business.SignalR.HubService;
-using DALLALIN.RMS.Business.WinService.Cores.Manager.Entity;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Activity;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Go;
-using DALLALIN.RMS.BusinessLogicCommon.Cache.Memory;
-using DALLALIN.RMS.BusinessLogicCommon.Consts;
-using DALLALIN.RMS.BusinessLogicCommon.DACheckout;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Coupon;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Organization;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.Event;
-using DALLALIN.RMS.BusinessLogicCommon.Factory;
-using DALLALIN.RMS.BusinessLogicCommon.Helper;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Condition.OrderConditionAdjustment;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionActivity.Coupons;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionGroupItem.GroupItemTreatment;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionLevel;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionTableFee;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionTarget;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionTarget.ExpenseTarget;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Constant;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleComboTime;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleDish2DishAdd;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleDish2DishDiscount;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleDishPrice2Dish;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleDishPriceAdd;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Dish.DishRules.RuleDishPriceDiscount;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
-using DALLALIN.RMS.BusinessLogicCommon.DiscountLogic.PreferentialProcessingLogic;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient.Payment;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient.Refund;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Common.Consts;
-using DALLALIN.RMS.Common.Core;
-using DALLALIN.RMS.Common.Excel;
-using DALLALIN.RMS.Common.Excel.Models;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Helpers;
-using DALLALIN.RMS.Customization.Business;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.Entitys.Organization;
 using DALLALIN.RMS.Models.ParamModel;
 using DALLALIN.RMS.Models.ParamModel.Coupon;
-using DALLALIN.RMS.Models.ParamModel.Organization;
-using DALLALIN.RMS.Models.ParamModel.Payment;
-using DALLALIN.RMS.Models.ParamModel.Pay;
-using DALLALIN.RMS.Models.ParamModel.Print;
-using DALLALIN.RMS.Models.ParamModel.Resupply;
-using DALLALIN.RMS.Models.ParamModel.Settlement;
-using DALLALIN.RMS.Models.ParamModel.ShallSettle;
-using DALLALIN.RMS.Models.ParamModel.Table;
-using DALLALIN.RMS.Models.PosModel;
-using DALLALIN.RMS.Models.Request.ConsumeOrder;
-using DALLALIN.RMS.Models.ViewModels.AssetManagement;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.Models.ViewModels.Go;
-using DALLALIN.RMS.Models.ViewModels.Item;
-using DALLALIN.RMS.Models.ViewModels.Payment;
 using DALLALIN.RMS.Models.ViewModels.Print;
-using DALLALIN.RMS.Models.ViewModels.Table;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Pay;
-using DALLALIN.RMS.Models.ViewModels.Resupply;
-using DALLALIN.RMS.Models.ViewModels.Setting.Cache;
-using DALLALIN.RMS.Models.ViewModels.Settlement;
-using DALLALIN.RMS.Models.ViewModels.ShallSettle;
 using SqlSugar;
 using System;
 using System.Collections.Generic;
@@ -97,43 +33,11 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
-using DALLALIN.RMS.BusinessLogicCommon.Cache.DACheckout;
-using DALLALIN.RMS.BusinessLogicCommon.DACheckout.Request;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Items.Handlers;
-using DALLALIN.RMS.BusinessLogicCommon.DiningAmount.Models;
-using DALLALIN.RMS.BusinessLogicCommon.DiningAmount;
-using DALLALIN.RMS.BusinessLogicCommon.DiscountLogic.Service;
 using NetCoreServer;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient.Refund.RefundAppClient;
 using DALLALIN.RMS.Models.ResponseModel.Activity;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using DALLALIN.RMS.Models.ResponseModel.Payment;
-using DALLALIN.RMS.BusinessLogicCommon.MinapPay;
-using DALLALIN.RMS.Business.Services.BizLogic;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.PointManager;
-using DALLALIN.RMS.BusinessLogicCommon.GroupMealNetMode.Model;
-using DALLALIN.RMS.BusinessLogicCommon.GroupMealNetMode;
-using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ConditionAdjustment.ConditionCouponSpecial;
-using DALLALIN.RMS.Common.WeDa;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient.Refund.RefundDevolveClient;
-using DALLALIN.RMS.Business.AppLogic.Config;
-using DALLALIN.RMS.Common.Entitys.Member;
 using IDbConnection = System.Data.IDbConnection;
-using DALLALIN.RMS.DAO.Mappers;
-using DALLALIN.RMS.Common.VersionHelper;
-using DALLALIN.RMS.Business.ApiServices;
-using DALLALIN.RMS.BusinessLogicCommon.DiscountParam.Models;
-using DALLALIN.RMS.BusinessLogicCommon.DA.Utils;
-using DALLALIN.RMS.BusinessLogicCommon.Result;
-using DALLALIN.RMS.Models.BizJosnConfig;
-using DALLALIN.RMS.Common.Entitys.Order;
-using DALLALIN.RMS.BusinessLogicCommon.DALLALINPaymentClient.RequestData;
-using DALLALIN.RMS.Business.Services.Push;
-using DALLALIN.RMS.BusinessLogicCommon.Constant;
-using DALLALIN.RMS.BusinessLogicCommon.MPosAppService.Model;
-using DALLALIN.RMS.BusinessLogicCommon.MPosAppService;
-using DALLALIN.RMS.Models.Response.MPosApp;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiBiz;
 
@@ -204,7 +108,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         }
         else
         {
-            return itemList.Where(a => a.IsSendKitchen == 0 && !a.IsRemoved).Select(a => a.ItemId).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().ToList();
+            return itemList.Where(a => a.IsSendKitchen == 0 && !a.IsRemoved).Select(a => a.GroupUniFlag).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().ToList();
         }
     }
 
@@ -215,7 +119,7 @@ public partial class MPosService : BaseWebApiServiceFacade
     private static List<ShowOrderItemVModel> GetShowItemsByKeys(ConsumptionService service, List<string> itemIds)
     {
         var keySet = itemIds.ToHashSet();
-        return service.OrderLogic.GetShowItems().Where(a => keySet.Contains(a.ItemId)).ToList();
+        return service.OrderLogic.GetShowItems().Where(a => keySet.Contains(a.GroupUniFlag)).ToList();
     }
 
     /// <summary>
@@ -337,7 +241,7 @@ public partial class MPosService : BaseWebApiServiceFacade
     private bool IsCouponUsableInOrg(MemberCouponListResponse coupon, long orgId)
     {
         var templateScopes = DataCache.Instance.CouponTemplateRecord;
-        var scope = templateScopes.FirstOrDefault(s => s.Id == coupon.TemplateId);
+        var scope = templateScopes.FirstOrDefault(s => s.CouponTemplateId == coupon.CouponTemplateId);
         if (scope == null)
         {
             return false;

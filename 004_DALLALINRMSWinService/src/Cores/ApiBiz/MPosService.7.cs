@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Extends;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Invoice;
@@ -109,7 +108,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return string.Empty;
         }
 
-        public static async Task<MPosApplyInvoiceResult> ApplyInvoice(MPosApplyInvoiceRequest request)
+        public async Task<MPosApplyInvoiceResult> ApplyInvoice(MPosApplyInvoiceRequest request)
         {
             if (request == null || request.ConsumptionId <= 0)
             {
@@ -170,7 +169,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             };
         }
 
-        private async Task<OrderLogicResult> AutoChangeOriginalItemPrice(AutoChangeOriginalItemPriceRequest request)
+        public async Task<OrderLogicResult> AutoChangeOriginalItemPrice(AutoChangeOriginalItemPriceRequest request)
         {
             // A null request or an empty key-to-price map is rejected before any service is
             // loaded.

@@ -2,93 +2,34 @@ using App.Sync;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Dals.Sales;
-using DALLALIN.RMS.Business.Exports.Table;
-using DALLALIN.RMS.Business.Handler;
 using DALLALIN.RMS.Business.Infrastructure;
-using DALLALIN.RMS.Business.Provider;
-using DALLALIN.RMS.Business.Retails;
 using DALLALIN.RMS.Business.Services.BarcodePay;
 using DALLALIN.RMS.Business.Services.Booking;
-using DALLALIN.RMS.Business.Services.CashierReport;
-using DALLALIN.RMS.Business.Services.Commission;
-using DALLALIN.RMS.Business.Services.FastWaiteOrder;
 using DALLALIN.RMS.Business.Services.Handover;
-using DALLALIN.RMS.Business.Services.Member;
-using DALLALIN.RMS.Business.Services.MPos;
-using DALLALIN.RMS.Business.Services.OrderPromotionPlan;
-using DALLALIN.RMS.Business.Services.PosSetting;
-using DALLALIN.RMS.Business.Services.Pricing;
-using DALLALIN.RMS.Business.Services.Reports;
-using DALLALIN.RMS.Business.Services.RunningWater;
 using DALLALIN.RMS.Business.Services.Saleout;
-using DALLALIN.RMS.Business.Services.Table;
 using DALLALIN.RMS.Business.Services.TakeNumber;
-using DALLALIN.RMS.Business.Services.TakeOut;
-using DALLALIN.RMS.Business.Services.Vector;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
-using DALLALIN.RMS.BusinessLogicCommon.BizJsonConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.BarcodePay;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.OrderPromotionPlan;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Reverse;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.TableArea;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
-using DALLALIN.RMS.BusinessLogicCommon.Models.CardService;
-using DALLALIN.RMS.BusinessLogicCommon.Models.ContinuedPromotionCalculate;
-using DALLALIN.RMS.BusinessLogicCommon.Models.OuterPromotionPlan.PromotionPlanCalculate.Models;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.File;
-using DALLALIN.RMS.Common.HttpRequest;
-using DALLALIN.RMS.Common.Notice;
-using DALLALIN.RMS.Common.Notice.Models;
-using DALLALIN.RMS.Common.ObjectMap;
 using DALLALIN.RMS.Common.SnowFlake;
-using DALLALIN.RMS.Common.WeiXinPushMessage;
-using DALLALIN.RMS.Common.弹出输入框;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.BIEntitys;
-using DALLALIN.RMS.Models.Business.Printers;
-using DALLALIN.RMS.Models.Dtos.Role;
-using DALLALIN.RMS.Models.Dtos.Runner;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.FastWaterOrder;
-using DALLALIN.RMS.Models.HandoverModels;
-using DALLALIN.RMS.Models.OrderPromotionPlan;
-using DALLALIN.RMS.Models.Param.ParamModel;
 using DALLALIN.RMS.Models.ParamModel.Coupon;
 using DALLALIN.RMS.Models.ParamModel.Member;
-using DALLALIN.RMS.Models.ParamModel.Order;
-using DALLALIN.RMS.Models.ParamModel.Payment;
-using DALLALIN.RMS.Models.ParamModel.Saleout;
-using DALLALIN.RMS.Models.ParamModel.TableModel;
 using DALLALIN.RMS.Models.ParamModel.TakeNumber;
-using DALLALIN.RMS.Models.ProductionDepartment;
-using DALLALIN.RMS.Models.ProductionDepartment.Dto;
-using DALLALIN.RMS.Models.ProductionDepartment.Printing;
-using DALLALIN.RMS.Models.Requests.MPos.Banquet;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
 using DALLALIN.RMS.Models.ResponseModel.Member;
-using DALLALIN.RMS.Models.ResponseModel.Payment;
-using DALLALIN.RMS.Models.ResponseModel.Pos;
 using DALLALIN.RMS.Models.ResponseModel.Report;
-using DALLALIN.RMS.Models.ResponseModel.Saleout;
-using DALLALIN.RMS.Models.ResponseModel.Table;
-using DALLALIN.RMS.Models.ResponseModel.TakeNumber;
-using DALLALIN.RMS.Models.ResponseModel.Vector;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.Pos;
-using DALLALIN.RMS.Models.ViewModels.RetailGoods;
-using DALLALIN.RMS.Models.ViewModels.SaleInvoice;
-using DALLALIN.RMS.Models.ViewModels.TCP;
 using DALLALIN.RMS.WinService.Tasks;
 using SqlSugar;
 using System;
@@ -124,7 +65,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         {
             BookingOrderId = bookingOrderDetail.Id,
             BookingTableCount = bookingOrderDetail.BookingTableCount,
-            TableIds = bookingOrderDetail.BookingTableConfigObject?.Select(item => item.Id).ToList() ?? new List<long>(),
+            TableIds = bookingOrderDetail.BookingTableConfigObject?.Select(item => item.TableId).ToList() ?? new List<long>(),
             IsSelectTable = !bookingOrderDetail.BookingTableConfigObject.IsNullOrEmpty(),
             OccupiedTableNames = new List<string>()
         };
@@ -141,7 +82,7 @@ public partial class MPosService : BaseWebApiServiceFacade
             // OccupiedTableNames.
             foreach (var tableId in result.TableIds)
             {
-                var table = tables.FirstOrDefault(item => item.Id == tableId);
+                var table = tables.FirstOrDefault(item => item.TableId == tableId);
                 if (table == null || !table.IsEmpty)
                 {
                     needSelectCount++;

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.DataHelpers;
-using DALLALIN.RMS.Business.DBContexts;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.Common.Caches;
+using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
-using DALLALIN.RMS.Common.Utils;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.Views;
 using Newtonsoft.Json;
 using Task = System.Threading.Tasks.Task;
 
@@ -139,10 +135,10 @@ public partial class MPosService : BaseWebApiServiceFacade
         var consumptionId = service.OrderLogic.Consumption.Id;
         var consumptionPromos = service.OrderLogic.ConsumptionPromos;
 
-        var fullReducePromos = consumptionPromos.Where(p => p.BasePromoData.PromoCode == (int)PromotionCode.满减优惠).ToList();
+        var fullReducePromos = consumptionPromos.Where(p => (int)p.PromoCode == (int)PromotionCode.满减优惠).ToList();
 
         var manualItemDiscPromos =
-            consumptionPromos.Where(p => p.BasePromoData.PromoCode == (int)PromotionCode.单品折扣).ToList();
+            consumptionPromos.Where(p => (int)p.PromoCode == (int)PromotionCode.单品折扣).ToList();
 
         if (fullReducePromos.IsNullOrEmpty() && manualItemDiscPromos.IsNullOrEmpty()) return;
 

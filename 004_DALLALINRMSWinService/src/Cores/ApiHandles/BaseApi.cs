@@ -64,6 +64,20 @@ public class BaseApi
         };
         return GetResult(obj);
     }
+
+    /// <summary>
+    /// 数据不存在
+    /// </summary>
+    /// <returns></returns>
+    protected ActionResult DataIsNotExisted()
+    {
+        var obj = new Dictionary<string, object>
+        {
+            { "status", (int)DALLALIN.RMS.Models.Enums.WebApi.ActionResultCode.Failed },
+            { "msg", "数据不存在" }
+        };
+        return GetResult(obj);
+    }
     
     /// <summary>
     /// 抛Msg异常

@@ -5,14 +5,10 @@ using Newtonsoft.Json;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common;
-using DALLALIN.RMS.Models.ResponseModel.Common;
 using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
-using DALLALIN.RMS.Models.ViewModels.Business;
-using DALLALIN.RMS.Models.ViewModels.Common;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Order;
-using DALLALIN.RMS.WinService.Base.Model;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 
@@ -79,7 +75,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.ValidMemberVerifyCode")]
         public async Task<IActionResult> ValidMemberVerifyCode([FromBody] ValidMemberVerifyCodeRequest requestData)
         {
-            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ValidMemberVerifyCode(requestData);
+            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ValidVerifyCode(requestData);
             return this.Success("ok" , result);
         }
         /// <summary>
@@ -151,7 +147,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Unlike the prepare step, this parameter has no [FromBody], so ASP.NET Core binds it
             // by its own model binding rules rather than forcing the body.
-            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ThirdGroupCouponVerify(requestData);
+            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ThirdGroupCouponPay(requestData);
             return this.Success("ok" , result);
         }
         /// <summary>
@@ -164,7 +160,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The service's result is returned as is, so the caller can read the order's state
             // after the toggle.
-            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).ToggleTestOrder(requestData);
+            var result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(Request).MPosToggleTestAsync(requestData);
             return this.Success("ok" , result);
         }
     }

@@ -1,33 +1,14 @@
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Common;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Integral;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Printers;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.Interfaces.Pos.NumberGenerator;
 using DALLALIN.RMS.Common.Attributes;
-using DALLALIN.RMS.Common.Utils;
-using DALLALIN.RMS.Common.Utils.Http;
-using DALLALIN.RMS.Common.Utils.LocalCache;
 using DALLALIN.RMS.Models.Consts;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
-using DALLALIN.RMS.Models.ViewModels.Api.EMenu;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.Models.ViewModels.Memeber;
-using DALLALIN.RMS.Models.ViewModels.MiniProgram;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.Pos;
-using DALLALIN.RMS.Models.ViewModels.Printer;
-using DALLALIN.RMS.Models.ViewModels.Restaurant;
-using DALLALIN.RMS.Models.ViewModels.Semlog;
-using DALLALIN.RMS.WinService.Configs;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
-using DALLALIN.RMS.WinService.Cores.ApiBiz.KDS;
-using DALLALIN.RMS.WinService.Cores.ApiHandles.Pos;
 using DALLALIN.RMS.WinService.Cores.Attributes;
-using DALLALIN.RMS.WinService.Cores.ExternalProvider.WxApi;
-using DALLALIN.RMS.WinService.Cores.WebSocket;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
 
@@ -59,7 +40,7 @@ public partial class EMenuApi : BaseApi
 	[Api("DALLALIN.Pos.BatchDeleteCartItems")]
 	public async Task<IActionResult> BatchDeleteCartItems(BatchDeleteCartItemsRequest requestData)
 	{
-		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).BatchDeleteCartItems(requestData);
+		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).DeleteItemCart(requestData);
 		return Success("ok", ret);
 	}
 

@@ -1,12 +1,8 @@
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
-using DALLALIN.RMS.Business.Menus;
-using DALLALIN.RMS.Common.Core;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Tables;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
-using DALLALIN.RMS.Models.ViewModels.Menu;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
@@ -25,7 +21,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.CheckMemberCardPay")]
         public async Task<IActionResult> CheckMemberCardPay(MPosCheckMemberCardPayRequest requestData)
         {
-            var data = await EMenuService.Instance(Request).CheckMemberCardPay(requestData);
+            var data = await EMenuService.Instance(Request).CheckMemberCardPayAsync(requestData);
             return Success("ok", data);
         }
 
@@ -47,7 +43,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Checkout is only awaited once, so a failure inside the service propagates out of
             // this handler before Success is reached.
-            var data = await EMenuService.Instance(Request).Checkout(requestData);
+            var data = await EMenuService.Instance(Request).MposCheckOut(requestData);
             return Success("ok", data);
         }
 
@@ -79,7 +75,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.ConsumptionScanPayQuery")]
         public async Task<IActionResult> ConsumptionScanPayQuery(ConsumptionScanPayQueryRequest requestData)
         {
-            var data = await EMenuService.Instance(Request).ConsumptionScanPayQuery(requestData);
+            var data = await EMenuService.Instance(Request).QueryConsumptionPayStatus(requestData);
             return Success("ok", data);
         }
 

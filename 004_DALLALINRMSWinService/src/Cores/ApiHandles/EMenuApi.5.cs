@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.Business.BizActionBase;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using System;
@@ -60,7 +59,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpPost]
         public async Task<IActionResult> GetCanUseBalanceForConsume(MPosCanUseBalanceRequest requestData)
         {
-            var mode = await EMenuService.Instance(Request).GetCanUseBalanceForConsume(requestData);
+            var mode = await EMenuService.Instance(Request).MPosCanUseBalanceAsync(requestData);
             return Success("ok", mode);
         }
 
@@ -109,7 +108,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpGet]
         public async Task<IActionResult> GetDepositOrderDetail(long id)
         {
-            var order = await EMenuService.Instance(Request).GetDepositOrderDetail(id);
+            var order = await EMenuService.Instance(Request).GetDepositOrderDetailAsync(id);
             return Success("ok", order);
         }
 
@@ -122,7 +121,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <returns>订金单列表</returns>
         public async Task<IActionResult> GetDepositOrderList(Models.ViewModels.Deposit.DepositOrderListParamModel requestData)
         {
-            var list = await EMenuService.Instance(Request).GetDepositOrderList(requestData);
+            var list = await EMenuService.Instance(Request).GetDepositOrderListAsync(requestData);
             return Success("ok", list);
         }
 

@@ -1,9 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
-using DALLALIN.RMS.BusinessBase;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.Member;
-using DALLALIN.RMS.Models.ParamModel.OPMPos;
-using DALLALIN.RMS.Models.RequestModels;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Sys;
@@ -51,7 +48,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.GetOrderDetail")]
         public async Task<IActionResult> GetOrderDetail(GetOrderDetailRequest requestData)
         {
-            var result = await EMenuService.Instance(this.Request).GetOrderDetail(requestData);
+            var result = await EMenuService.Instance(this.Request).GetOrderLogic(requestData);
 
             return Success("ok", result);
         }
@@ -68,7 +65,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.GetPreOrderMenuById")]
         public async Task<IActionResult> GetPreOrderMenuById(long id)
         {
-            var result = await EMenuService.Instance(this.Request).GetPreOrderMenuById(id);
+            var result = await EMenuService.Instance(this.Request).GetPreOrderMenu(id);
 
             return Success("ok", result);
         }
@@ -76,7 +73,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.GetPrintOrderRecordList")]
         public async Task<IActionResult> GetPrintOrderRecordList(PrintOrderRecordRequest requestData)
         {
-            var result = await EMenuService.Instance(this.Request).GetPrintOrderRecordList(requestData);
+            var result = await EMenuService.Instance(this.Request).PrintOrderRecord(requestData);
 
             return Success("ok", result);
         }
@@ -90,7 +87,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Any exception from the service leaves this action before Success is reached, so no
             // success reply is built for a failed call.
-            var result = await EMenuService.Instance(this.Request).GetPrintRecordImageBase64(requestData);
+            var result = await EMenuService.Instance(this.Request).PrintRecordImage(requestData);
 
             return Success("ok", result);
         }

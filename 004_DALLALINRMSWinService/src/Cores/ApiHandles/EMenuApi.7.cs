@@ -157,7 +157,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.QueryAndSaveCoupons")]
         public async Task<IActionResult> QueryAndSaveCoupons(MPosQueryAndSaveCouponsRequest requestData)
         {
-            var result = await EMenuService.Instance(Request).QueryAndSaveCoupons(requestData);
+            var result = await EMenuService.Instance(Request).QueryAndSaveCouponsAsync(requestData);
             return Success("ok", result);
         }
 

@@ -24,7 +24,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             // Every action gets the service through EMenuService.Instance with the current
             // Request, so each call sees this request's context. The result is awaited before it
             // is wrapped, so an exception from the service never produces an "ok" response.
-            return Success("ok", await EMenuService.Instance(Request).QueryOrderOperationLogs(requestData));
+            return Success("ok", await EMenuService.Instance(Request).GetOrderOperationLogs(requestData));
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpPost("shoporder/list/fortable")]
         public async Task<IActionResult> QueryShopOrders(ShopOrderListRequest requestData)
         {
-            return Success("ok", await EMenuService.Instance(Request).QueryShopOrders(requestData));
+            return Success("ok", await EMenuService.Instance(Request).GetShopOrders(requestData));
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Re-settling changes an existing order. "ok" only means the awaited call returned;
             // the outcome is in the returned data.
-            return Success("ok", await EMenuService.Instance(Request).ReSettle(requestData));
+            return Success("ok", await EMenuService.Instance(Request).ReSettleMemberOrder(requestData));
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // This only computes the refund amount for a return. It is separate from return/order,
             // which performs the return.
-            return Success("ok", await EMenuService.Instance(Request).RefundPrepareAmount(requestData));
+            return Success("ok", await EMenuService.Instance(Request).StandartRefundPrepareAmount(requestData));
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Updates the reprint record, as opposed to reprint/ticket, which reprints by ticket
             // type.
-            return Success("ok", await EMenuService.Instance(Request).RepairPrintOrderRecord(requestData));
+            return Success("ok", await EMenuService.Instance(Request).RepairPrintRecord(requestData));
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Revoking a payment reports "ok" whenever the service returns, so callers must read
             // the returned data for the outcome.
-            return Success("ok", await EMenuService.Instance(Request).RevokePay(requestData));
+            return Success("ok", await EMenuService.Instance(Request).MPosRevokePay(requestData));
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // This endpoint reads the model bound straight from the request, with no decompression
             // step, unlike the sold-out endpoints.
-            await EMenuService.Instance(this.Request).SavePreOrderMenu(model);
+            await EMenuService.Instance(this.Request).SavePreOrderMenuInfo(model);
             return Success("ok");
         }
         #endregion
@@ -195,7 +195,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.EMenu.ScanCouponPrepare")]
         public async Task<IActionResult> ScanCouponPrepare(MPosScanCouponPrepareRequest requestData)
         {
-            var result = await EMenuService.Instance(this.Request).ScanCouponPrepare(requestData);
+            var result = await EMenuService.Instance(this.Request).MPosScanCouponPrepare(requestData);
             return Success("ok", result);
         }
         #endregion

@@ -2,7 +2,6 @@
 
 using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Mvc;
-using DALLALIN.RMS.Models.Requests.Member;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.MPos;
@@ -86,7 +85,7 @@ public partial class MPosApi:BaseApi
     {
         // Points flow uses its own MPosMemberFlowPageRequest rather than the shared member page
         // request.
-        var qps = await MPosService.Instance(this.Request).QueryCardScoreFlow(request);
+        var qps = await MPosService.Instance(this.Request).QueryScoreFlowList(request);
         return Success("ok", qps);
     }
 
@@ -122,7 +121,7 @@ public partial class MPosApi:BaseApi
     [Api("DALLALIN.MPOS.QueryOrderOperationLogs")]
     public async Task<IActionResult> QueryOrderOperationLogs(OrderOperationLogRequest requestData)
     {
-        var qps = await MPosService.Instance(this.Request).QueryOrderOperationLogs(requestData);
+        var qps = await MPosService.Instance(this.Request).GetOrderOperationLogs(requestData);
         return Success("ok", qps);
     }
 
@@ -148,7 +147,7 @@ public partial class MPosApi:BaseApi
     {
         // Querying and saving coupons happen in one service call, so both steps share a single
         // request.
-        var qps = await MPosService.Instance(this.Request).QueryAndSaveCoupons(requestData);
+        var qps = await MPosService.Instance(this.Request).QueryAndSaveCouponsAsync(requestData);
         return Success("ok", qps);
     }
 

@@ -35,7 +35,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.QueryShopOrders")]
         public async Task<IActionResult> ShopOrderList([FromBody] ShopOrderListRequest requestData)
         {
-            var result = await MPosService.Instance(Request).QueryShopOrders(requestData);
+            var result = await MPosService.Instance(Request).GetShopOrders(requestData);
             return Success("ok", result);
         }
 
@@ -45,7 +45,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.ReSettle")]
         public async Task<IActionResult> ReSettle([FromBody] MPosReSettleRequest requestData)
         {
-            var result = await MPosService.Instance(Request).ReSettle(requestData);
+            var result = await MPosService.Instance(Request).ReSettleMemberOrder(requestData);
             return Success("ok", result);
         }
 
@@ -55,7 +55,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.RepairPrintOrderRecord")]
         public async Task<IActionResult> RepairPrintOrderRecord([FromBody] RepairPrintRecordRequest requestData)
         {
-            var result = await MPosService.Instance(Request).RepairPrintOrderRecord(requestData);
+            var result = await MPosService.Instance(Request).RepairPrintRecord(requestData);
             return Success("ok", result);
         }
 
@@ -104,7 +104,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // This is the pre-calculation step. It only passes the request on and returns the
             // computed result; the refund itself happens in ReturnOrder.
-            var result = await MPosService.Instance(Request).RefundPrepareAmount(requestData);
+            var result = await MPosService.Instance(Request).StandartRefundPrepareAmount(requestData);
             return Success("ok", result);
         }
 
@@ -124,7 +124,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.RevokePay")]
         public async Task<IActionResult> RevokePay([FromBody] MPosRevokePayRequest requestData)
         {
-            var result = await MPosService.Instance(Request).RevokePay(requestData);
+            var result = await MPosService.Instance(Request).MPosRevokePay(requestData);
             return Success("ok", result);
         }
 

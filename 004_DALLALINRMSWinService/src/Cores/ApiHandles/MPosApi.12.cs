@@ -26,7 +26,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             // The request binds without [FromBody], unlike the sale-out endpoints, so the MVC
             // model binder decides where PosPreorderMenuInfo is read from. This call returns
             // nothing, and a success reply only means the save did not throw.
-            await MPosService.Instance(Request).SavePreOrderMenu(model);
+            await MPosService.Instance(Request).SavePreOrderMenuInfo(model);
             return Success("ok");
         }
 
@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpPost("/Microsoft/Api/MPos/Sales/MPosScanCouponPrepare")]
         public async Task<IActionResult> MPosScanCouponPrepare(MPosScanCouponPrepareRequest requestData)
         {
-            var result = await MPosService.Instance(Request).ScanCouponPrepare(requestData);
+            var result = await MPosService.Instance(Request).MPosScanCouponPrepare(requestData);
             return Success("ok", result);
         }
 
@@ -134,7 +134,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpPost("/Microsoft/Api/MPos/MposTakeNumberSearch")]
         public async Task<IActionResult> MposTakeNumberSearch(MposTakeNumberSearchRequest requestData)
         {
-            var result = await MPosService.Instance(Request).SearchTakeNumberCallList(requestData);
+            var result = await MPosService.Instance(Request).GetTakeNumberCallList(requestData);
             return Success("ok", result);
         }
 
@@ -156,7 +156,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [HttpPost("/Microsoft/Api/MPos/OP1012ServiceFeeOperation")]
         public async Task<IActionResult> ServiceFeeOperation(ServiceFeeOperationRequest requestData)
         {
-            var result = await MPosService.Instance(Request).ServiceFeeOperation(requestData);
+            var result = await MPosService.Instance(Request).CreateOrderServiceFee(requestData);
             return Success("ok", result);
         }
 

@@ -84,7 +84,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         public async Task<IActionResult> MPosSnackSetOrderTakeOutAsync(SnackSetOrderTakeOutRequest requestData)
         {
 
-            var result = await ApiBiz.MPosService.Instance(Request).SnackSetOrderTakeOut(requestData);
+            var result = await ApiBiz.MPosService.Instance(Request).SetSnackTakeOut(requestData);
             return Success("ok", result);
         }
         /// <summary>
@@ -117,7 +117,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Meal pickup returns no payload; the till gets only "ok" once the business layer
             // finishes without throwing.
-            await ApiBiz.MPosService.Instance(Request).TakeMeel(requestData);
+            await ApiBiz.MPosService.Instance(Request).MposTakeMeel(requestData);
             return Success("ok");
         }
         /// <summary>
@@ -128,7 +128,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Cancelling a pickup returns "ok" with no data in the same way, after the business
             // layer has finished.
-            await ApiBiz.MPosService.Instance(Request).TakeMeelCancel(requestData);
+            await ApiBiz.MPosService.Instance(Request).MposTakeMeelCancel(requestData);
             return Success("ok");
         }
         /// <summary>
@@ -137,7 +137,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.TakeSnackHangOrder")]
         public async Task<IActionResult> MPosTakeSnackHangOrderAsync(TakeSnackHangOrderRequest requestData)
         {
-            var result = await ApiBiz.MPosService.Instance(Request).TakeSnackHangOrder(requestData);
+            var result = await ApiBiz.MPosService.Instance(Request).TakeSnackHangOrderRequest(requestData);
             return Success("ok", result);
         }
         /// <summary>

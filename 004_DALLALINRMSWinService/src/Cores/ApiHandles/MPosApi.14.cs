@@ -5,8 +5,6 @@ using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.ViewModels;
-using DALLALIN.RMS.Models.ViewModels.Api;
-using DALLALIN.RMS.Models.ViewModels.Common;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiHandles;
@@ -24,7 +22,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.ThirdGroupCouponVerify")]
         public async Task<IActionResult> ThirdGroupCouponVerify(ThirdGroupCouponVerifyRequest requestData)
         {
-            OrderLogicResult rsp = await MPosService.Instance(this.Request).ThirdGroupCouponVerify(requestData);
+            OrderLogicResult rsp = await MPosService.Instance(this.Request).ThirdGroupCouponPay(requestData);
             return Success("ok",rsp);
         }
 
@@ -35,7 +33,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.ToggleTestOrder")]
         public async Task<IActionResult> ToggleTestOrder(MPosToggleTestRequest requestData)
         {
-            var rsp = await MPosService.Instance(this.Request).ToggleTestOrder(requestData);
+            var rsp = await MPosService.Instance(this.Request).MPosToggleTestAsync(requestData);
             return Success("ok",rsp);
         }
 
@@ -96,7 +94,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.ValidMemberVerifyCode")]
         public async Task<IActionResult> ValidMemberVerifyCode(ValidMemberVerifyCodeRequest requestData)
         {
-            var rsp = await MPosService.Instance(this.Request).ValidMemberVerifyCode(requestData);
+            var rsp = await MPosService.Instance(this.Request).ValidVerifyCode(requestData);
             return Success("ok", rsp);
         }
 

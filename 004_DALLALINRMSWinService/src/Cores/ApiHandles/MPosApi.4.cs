@@ -2,101 +2,16 @@ using Microsoft.AspNetCore.Mvc;
 using MQTTnet;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
-using DALLALIN.RMS.BusinessLogicCommon.Booking;
-using DALLALIN.RMS.BusinessLogicCommon.CaptchaHelper;
-using DALLALIN.RMS.BusinessLogicCommon.Channel;
-using DALLALIN.RMS.BusinessLogicCommon.ChannelFoodDetail;
-using DALLALIN.RMS.BusinessLogicCommon.Dictionary;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Order;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Payment;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
-using DALLALIN.RMS.BusinessLogicCommon.ExternalInterfaceMenu;
-using DALLALIN.RMS.BusinessLogicCommon.Food;
-using DALLALIN.RMS.BusinessLogicCommon.Food.Adjust;
-using DALLALIN.RMS.BusinessLogicCommon.Food.Category;
-using DALLALIN.RMS.BusinessLogicCommon.Food.Detail;
-using DALLALIN.RMS.BusinessLogicCommon.Food.FixedPackage;
-using DALLALIN.RMS.BusinessLogicCommon.Kitchen.KitchenArea;
-using DALLALIN.RMS.BusinessLogicCommon.Kitchen.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Miscellaneous;
-using DALLALIN.RMS.BusinessLogicCommon.Order;
-using DALLALIN.RMS.BusinessLogicCommon.Order.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Order.Recommended;
-using DALLALIN.RMS.BusinessLogicCommon.Other;
-using DALLALIN.RMS.BusinessLogicCommon.Payment;
-using DALLALIN.RMS.BusinessLogicCommon.Payment.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Payment.Request.Common;
-using DALLALIN.RMS.BusinessLogicCommon.Print.NetPrint;
-using DALLALIN.RMS.BusinessLogicCommon.Print.PrintRule;
-using DALLALIN.RMS.BusinessLogicCommon.Promotion;
-using DALLALIN.RMS.BusinessLogicCommon.Promotion.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Promotion.Request;
-using DALLALIN.RMS.BusinessLogicCommon.Promotion.Response;
-using DALLALIN.RMS.BusinessLogicCommon.Role.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Table;
-using DALLALIN.RMS.BusinessLogicCommon.Table.Map;
-using DALLALIN.RMS.BusinessLogicCommon.Table.Map.Model;
-using DALLALIN.RMS.BusinessLogicCommon.Table.Model;
-using DALLALIN.RMS.Common.BackHelper;
 using DALLALIN.RMS.Common.Json;
-using DALLALIN.RMS.Common.Redis.MessageQueue;
-using DALLALIN.RMS.Common.Redis.Utils;
-using DALLALIN.RMS.Common.SnowflakeHelper;
-using DALLALIN.RMS.Models.Codes;
-using DALLALIN.RMS.Models.Entity;
-using DALLALIN.RMS.Models.Entity.Food;
-using DALLALIN.RMS.Models.Entity.FoodPackage;
-using DALLALIN.RMS.Models.Entity.Kitchen;
-using DALLALIN.RMS.Models.Entity.KitchenArea;
-using DALLALIN.RMS.Models.Entity.Order;
-using DALLALIN.RMS.Models.Entity.Payment;
-using DALLALIN.RMS.Models.IModels;
-using DALLALIN.RMS.Models.Models;
-using DALLALIN.RMS.Models.Models.Book;
-using DALLALIN.RMS.Models.Models.ExtraMenu;
-using DALLALIN.RMS.Models.Models.Kitchen;
-using DALLALIN.RMS.Models.Models.Open;
-using DALLALIN.RMS.Models.Models.Others;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Booking;
-using DALLALIN.RMS.Models.ViewModels.Call;
-using DALLALIN.RMS.Models.ViewModels.CaptchaHelper;
-using DALLALIN.RMS.Models.ViewModels.Channel;
-using DALLALIN.RMS.Models.ViewModels.Enum;
-using DALLALIN.RMS.Models.ViewModels.ExtraMenu;
-using DALLALIN.RMS.Models.ViewModels.ExtraMenu.Base;
-using DALLALIN.RMS.Models.ViewModels.Food;
-using DALLALIN.RMS.Models.ViewModels.Food.Detail;
-using DALLALIN.RMS.Models.ViewModels.Food.Kitchen;
-using DALLALIN.RMS.Models.ViewModels.Food.Model;
-using DALLALIN.RMS.Models.ViewModels.Kitchen;
-using DALLALIN.RMS.Models.ViewModels.Kitchen.Model;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Order;
-using DALLALIN.RMS.Models.ViewModels.Order.Request;
-using DALLALIN.RMS.Models.ViewModels.Order.Response;
-using DALLALIN.RMS.Models.ViewModels.Payment;
-using DALLALIN.RMS.Models.ViewModels.Payment.Request;
-using DALLALIN.RMS.Models.ViewModels.Payment.Response;
 using DALLALIN.RMS.Models.ViewModels.Print;
-using DALLALIN.RMS.Models.ViewModels.Printer.Request.Order;
-using DALLALIN.RMS.Models.ViewModels.Printer.Request.PrintRule;
-using DALLALIN.RMS.Models.ViewModels.Printer.Request.ReleaseOrder;
-using DALLALIN.RMS.Models.ViewModels.Printer.Response.Order;
-using DALLALIN.RMS.Models.ViewModels.Promotion;
-using DALLALIN.RMS.Models.ViewModels.Promotion.Common;
-using DALLALIN.RMS.Models.ViewModels.Promotion.Request;
-using DALLALIN.RMS.Models.ViewModels.Promotion.Response;
-using DALLALIN.RMS.Models.ViewModels.Table;
-using DALLALIN.RMS.Models.ViewModels.Table.Map;
-using DALLALIN.RMS.Models.ViewModels.Table.Model;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.ApiHandles;
 using DALLALIN.RMS.WinService.Cores.Attributes;
-using DALLALIN.RMS.WinService.Cores.Attributes.Filter;
-using DALLALIN.RMS.WinService.Cores.Attributes.UrlPatch;
-using DALLALIN.RMS.WinService.Cores.MqttClientHelper;
-using DALLALIN.RMS.WinService.Cores.SocketHelper;
 using System;
 using System.Collections.Concurrent;
 using System.Net.NetworkInformation;
@@ -121,8 +36,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             // Each handler gets an MPosService bound to the current Request and forwards to it.
             // The service call decides what happens for an unknown or already removed id; this
             // layer adds no check before it.
-            var result = await MPosService.Instance(Request).DeletePreOrderMenu(id);
-            return Success("ok", result);
+            await MPosService.Instance(Request).DeletePreOrderMenu(id);
+            return Success("ok");
         }
 
         /// <summary>
@@ -136,8 +51,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             // The held order is looked up again by id at print time, so the printout shows
             // whatever the order holds now. Printing does not delete the held order; that is done
             // through DeletePreOrderMenu.
-            var result = await MPosService.Instance(Request).PrintPreOrderMenu(id);
-            return Success("ok", result);
+            await MPosService.Instance(Request).PrintOrderMenuAgainAsync(id);
+            return Success("ok");
         }
 
         #region 酒店外卖订单查询
@@ -250,8 +165,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The route name and the method name both use the spelling "TakeMeel". Clients call
             // the route string in the Api attribute, so renaming it would break existing callers.
-            var result = await MPosService.Instance(Request).TakeMeel(requestData);
-            return Success("ok", result);
+            await MPosService.Instance(Request).MposTakeMeel(requestData);
+            return Success("ok");
         }
 
         /// <summary>
@@ -264,8 +179,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // Cancelling reverses a meal hand-out for one take-number order. The route keeps the
             // same "TakeMeel" spelling as the hand-out endpoint.
-            var result = await MPosService.Instance(Request).TakeMeelCancel(requestData);
-            return Success("ok", result);
+            await MPosService.Instance(Request).MposTakeMeelCancel(requestData);
+            return Success("ok");
         }
 
         /// <summary>

@@ -1,13 +1,10 @@
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models;
-using DALLALIN.RMS.Models.Business.Table;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
-using DALLALIN.RMS.Models.system_sql;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.WeChatPublic;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
-using DALLALIN.RMS.WinService.Extensions;
+using DALLALIN.RMS.Common.Attributes;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
@@ -24,7 +21,7 @@ public partial class MPosApi: BaseApi
     {
         // MPosService.Instance(Request) is obtained again on every call, so the service is given
         // the current HTTP request rather than a shared one.
-        var result = await MPosService.Instance(Request).BookOpenTablePrepare(requestData);
+        var result = await MPosService.Instance(Request).OpenTablePrepare(requestData);
         return Success("ok",result);
     }
     /// <summary>
@@ -90,10 +87,12 @@ public partial class MPosApi: BaseApi
     [Api("DALLALIN.MPOS.CheckMemberCardPay")]
     public async Task<IActionResult> CheckMemberCardPay(MPosCheckMemberCardPayRequest requestData)
     {
-        var result = await MPosService.Instance(Request).CheckMemberCardPay(requestData);
+        var result = await MPosService.Instance(Request).CheckMemberCardPayAsync(requestData);
         return Success("ok",result);
     }
     [Api("DALLALIN.MPOS.CheckUserLastLogin")]
+    [SkipAuthorize]
+    [SkipHandover]
     public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
     {
         var result = await MPosService.Instance(Request).CheckUserLastLoginAsync(requestData);
@@ -108,7 +107,7 @@ public partial class MPosApi: BaseApi
     [Api("DALLALIN.MPOS.Checkout")]
     public async Task<IActionResult> Checkout(MPosCheckoutRequest requestData)
     {
-        var result = await MPosService.Instance(Request).Checkout(requestData);
+        var result = await MPosService.Instance(Request).MposCheckOut(requestData);
         return Success("ok",result);
     }
 }

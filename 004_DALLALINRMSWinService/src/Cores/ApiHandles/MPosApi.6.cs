@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
-using DALLALIN.RMS.WinService.Mvc;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
@@ -41,7 +40,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.ConsumptionScanPayQuery")]
         public async Task<IActionResult> ConsumptionScanPayQuery(ConsumptionScanPayQueryRequest requestData)
         {
-            var result = await MPosService.Instance(Request).ConsumptionScanPayQuery(requestData);
+            var result = await MPosService.Instance(Request).QueryConsumptionPayStatus(requestData);
             return Success("ok", result);
         }
 

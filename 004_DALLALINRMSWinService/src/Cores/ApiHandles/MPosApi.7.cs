@@ -1,16 +1,9 @@
 using Microsoft.AspNetCore.Mvc;
-using DALLALIN.RMS.Common.Enums;
-using DALLALIN.RMS.Common.Helper;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.RequestModel.Coupon;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.POSSET;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
-using DALLALIN.RMS.WinService.Cores.Common;
-using DALLALIN.RMS.WinService.Cores.Filters;
-using DALLALIN.RMS.WinService.Cores.IocAutofac;
 using System;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -26,7 +19,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetAllCouponPackages")]
-        public virtual async Task<IActionResult> GetAllCouponPackages()
+        public async Task<IActionResult> GetAllCouponPackages()
         {
             // Every endpoint gets its service through MPosService.Instance(Request), passing the
             // current request, and wraps the result with the "ok" message.
@@ -40,9 +33,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="requestData"></param>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetBookOrders")]
-        public virtual async Task<IActionResult> GetBookOrders([FromBody] GetBookOrdersRequest requestData)
+        public async Task<IActionResult> GetBookOrders([FromBody] GetBookOrdersRequest requestData)
         {
-            return Success("ok", await MPosService.Instance(Request).GetBookOrders(requestData));
+            return Success("ok", await MPosService.Instance(Request).GetBookOrdersAsync(requestData));
         }
 
         /// <summary>
@@ -50,9 +43,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetCanUseBalanceForConsume")]
-        public virtual async Task<IActionResult> GetCanUseBalanceForConsume([FromBody] MPosCanUseBalanceRequest requestData)
+        public async Task<IActionResult> GetCanUseBalanceForConsume([FromBody] MPosCanUseBalanceRequest requestData)
         {
-            return Success("ok", await MPosService.Instance(Request).GetCanUseBalanceForConsume(requestData));
+            return Success("ok", await MPosService.Instance(Request).MPosCanUseBalanceAsync(requestData));
         }
 
         /// <summary>
@@ -74,7 +67,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetCouponTemplatesByPackageId")]
-        public virtual async Task<IActionResult> GetCouponTemplatesByPackageId(long packageId)
+        public async Task<IActionResult> GetCouponTemplatesByPackageId(long packageId)
         {
             // packageId is bound from the query string or route, so a missing value arrives as 0.
             var data = await MPosService.Instance(Request).GetCouponTemplatesByPackageId(packageId);
@@ -87,7 +80,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="requestData"></param>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetCreditCustomerList")]
-        public virtual async Task<IActionResult> GetCreditCustomerList([FromBody] GetCreditCustomerListRequest requestData)
+        public async Task<IActionResult> GetCreditCustomerList([FromBody] GetCreditCustomerListRequest requestData)
         {
             return Success("ok", await MPosService.Instance(Request).GetCreditCustomerList(requestData));
         }
@@ -98,31 +91,31 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="requestData"></param>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetCurrentSnackOrder")]
-        public virtual async Task<IActionResult> GetCurrentSnackOrder([FromBody] GetCurrentSnackOrderRequest requestData)
+        public async Task<IActionResult> GetCurrentSnackOrder([FromBody] GetCurrentSnackOrderRequest requestData)
         {
-            return Success("ok", await MPosService.Instance(Request).GetCurrentSnackOrder(requestData));
+            return Success("ok", await MPosService.Instance(Request).GetCurrentSnackOrderAsync(requestData));
         }
 
         /// <summary>
         /// MPOS 获取寄存订单
         /// </summary>
         [Api("DALLALIN.MPOS.GetDepositOrderDetail")]
-        public virtual async Task<IActionResult> GetDepositOrderDetail(long id)
+        public async Task<IActionResult> GetDepositOrderDetail(long id)
         {
             // The id comes from the query string or route. If it is absent, the long defaults to 0
             // and the lookup still runs with that value.
-            return Success("ok", await MPosService.Instance(Request).GetDepositOrderDetail(id));
+            return Success("ok", await MPosService.Instance(Request).GetDepositOrderDetailAsync(id));
         }
 
         /// <summary>
         /// MPOS 获取寄存订单
         /// </summary>
         [Api("DALLALIN.MPOS.GetDepositOrderList")]
-        public virtual async Task<IActionResult> GetDepositOrderList(DepositOrderListParamModel requestData)
+        public async Task<IActionResult> GetDepositOrderList(DepositOrderListParamModel requestData)
         {
             // Unlike the other list queries, this parameter has no [FromBody], so the model is
             // bound from the query string, form or route values instead of a JSON body.
-            return Success("ok", await MPosService.Instance(Request).GetDepositOrderList(requestData));
+            return Success("ok", await MPosService.Instance(Request).GetDepositOrderListAsync(requestData));
         }
 
         /// <summary>
@@ -130,9 +123,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetLanConnectionInfo")]
-        public virtual async Task<IActionResult> GetLanConnectionInfo()
+        public async Task<IActionResult> GetLanConnectionInfo()
         {
-            return Success("ok", await MPosService.Instance(Request).GetLanConnectionInfo());
+            return Success("ok", await MPosService.Instance(Request).GetLanConnectionInfoAsync());
         }
 
         /// <summary>
@@ -141,7 +134,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="cardId">卡片Id</param>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetMemberCardById")]
-        public virtual async Task<IActionResult> GetMemberCardById(long cardId)
+        public async Task<IActionResult> GetMemberCardById(long cardId)
         {
             // As with the deposit lookup, a missing cardId binds as 0 rather than being rejected
             // here.
@@ -152,9 +145,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 获取可选券查询
         /// </summary>
         /// <param name="memberId"></param>
-        [Filter(typeof(CheckMinPosVersion), Arguments = new object[] { "1.4.4" })]
-        [NonSameUrlConstraint]
-        public virtual async Task<IActionResult> GetMemberCoupons(long memberId)
+        public async Task<IActionResult> GetMemberCoupons(long memberId)
         {
             // The attributes above pass "1.4.4" to the CheckMinPosVersion filter, and they run
             // before this method. Keep the version string in step with the terminals that call

@@ -2,14 +2,9 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.Member;
-using DALLALIN.RMS.Models.Shared;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
-using DALLALIN.RMS.Models.ViewModels.Sta;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
-using DALLALIN.RMS.WinService.Cores.ApiBiz.Sync;
-using DALLALIN.RMS.WinService.Cores.ConstModel;
-using DALLALIN.RMS.WinService.Cores.Filters;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
@@ -104,7 +99,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.GetOrderDetail")]
         public async Task<IActionResult> GetOrderDetail(GetOrderDetailRequest requestData)
         {
-            var response = await MPosService.Instance(Request).GetOrderDetail(requestData);
+            var response = await MPosService.Instance(Request).GetOrderLogic(requestData);
             return Success("ok", response);
         }
 
@@ -134,7 +129,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.GetPreOrderMenuById")]
         public async Task<IActionResult> GetPreOrderMenuById(long id)
         {
-            var response = await MPosService.Instance(Request).GetPreOrderMenuById(id);
+            var response = await MPosService.Instance(Request).GetPreOrderMenu(id);
             return Success("ok", response);
         }
 
@@ -147,7 +142,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         [Api("DALLALIN.MPOS.GetPrintOrderRecordList")]
         public async Task<IActionResult> GetPrintOrderRecordList(PrintOrderRecordRequest requestData)
         {
-            var response = await MPosService.Instance(Request).GetPrintOrderRecordList(requestData);
+            var response = await MPosService.Instance(Request).PrintOrderRecord(requestData);
             return Success("ok", response);
         }
 
@@ -161,7 +156,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             // The image comes back as a Base64 string inside the JSON body, so a large receipt
             // image makes the response about a third larger than the raw bytes.
-            var response = await MPosService.Instance(Request).GetPrintRecordImageBase64(requestData);
+            var response = await MPosService.Instance(Request).PrintRecordImage(requestData);
             return Success("ok", response);
         }
 

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
+using DALLALIN.RMS.Common.Attributes;
 using DALLALIN.RMS.WinService.Cores.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
@@ -82,6 +83,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="requestData"></param>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.Login")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> Login(LoginRequest requestData)
         {
             // Staff login and member-card login are separate actions with their own request types

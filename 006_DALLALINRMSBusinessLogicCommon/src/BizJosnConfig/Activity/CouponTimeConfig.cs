@@ -29,6 +29,11 @@ public class CouponTimeConfig
     public int EffectiveDay { get; set; }
 
     /// <summary>
+    /// 赠送后延迟生效天数（有效天数类型：从今天起延后几天开始生效）
+    /// </summary>
+    public int DelayDay { get; set; }
+
+    /// <summary>
     /// 可用周期
     /// </summary>
     public MemCycleType Cycle { get; set; }

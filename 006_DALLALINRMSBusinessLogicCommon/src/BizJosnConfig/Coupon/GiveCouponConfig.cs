@@ -37,4 +37,10 @@ public class GiveCouponConfig
         get => GiveCount.ToString();
         set => GiveCount = int.TryParse(value, out var count) ? count : 0;
     }
+
+    /// <summary>
+    /// 赠送张数（同 GiveCount）
+    /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
+    public int Count => GiveCount;
 }

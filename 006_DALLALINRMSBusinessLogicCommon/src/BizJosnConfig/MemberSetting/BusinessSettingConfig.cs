@@ -18,5 +18,9 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MemberSetting
         public bool IsUseCouponNeedPassword { get; set; }
         /// <summary>积分抵扣需验证密码</summary>
         public bool IsScorePayNeedPassword { get; set; }
+        /// <summary>会员卡储值支付需验证密码</summary>
+        public bool IsCardPayNeedPassword { get; set; }
+        /// <summary>储值支付免密限额（不超过时免验证密码，0 为不免密）</summary>
+        public decimal CardPayFreeCheckAmount { get; set; }
     }
 }

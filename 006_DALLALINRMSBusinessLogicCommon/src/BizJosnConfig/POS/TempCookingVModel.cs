@@ -1,3 +1,5 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+
 namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.POS;
 
 /// <summary>
@@ -23,7 +25,7 @@ public class TempCookingVModel
     /// <summary>
     /// 加价方式
     /// </summary>
-    public int PriceType { get; set; }
+    public RomRequestPriceType PriceType { get; set; }
 
     /// <summary>
     /// 是否加价

@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Saleout;
 /// <summary>
 /// 菜品/做法沽清设置
 /// </summary>
-public class SaleOutVModel
+public partial class SaleOutVModel
 {
     /// <summary>
     /// 沽清记录Id

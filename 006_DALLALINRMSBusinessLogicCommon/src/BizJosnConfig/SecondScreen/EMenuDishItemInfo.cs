@@ -21,5 +21,9 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen
         public int SpicyLevel { get; set; }
         /// <summary>推荐度（0 不显示）</summary>
         public int RecommendScore { get; set; }
+        /// <summary>规格名称</summary>
+        public string SpecName { get; set; }
+        /// <summary>价格（规格原价）</summary>
+        public decimal Price { get; set; }
     }
 }

@@ -196,4 +196,5 @@ public enum PosOperateType
     退单 = 185,
     退款 = 186,
     预结 = 187,
+    Mpos沽清 = 188,
 }

@@ -19,4 +19,14 @@ public class CopyOrderItemParamVModel
     /// 目标桌台与其订单：(桌台Id, 订单Id)
     /// </summary>
     public List<Tuple<long, long>> TableOrderIdMaps { get; set; } = new List<Tuple<long, long>>();
+
+    /// <summary>
+    /// 操作人Id
+    /// </summary>
+    public long OperatorId { get; set; }
+
+    /// <summary>
+    /// 操作人
+    /// </summary>
+    public string OperatorName { get; set; }
 }

@@ -1,3 +1,5 @@
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+
 namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 
 /// <summary>
@@ -24,4 +26,9 @@ public class ReturnOrderItemParamVModel : OrderOperateParamVModel
     /// 原因
     /// </summary>
     public string ReasonName { get; set; }
+
+    /// <summary>
+    /// 退菜类型
+    /// </summary>
+    public OrderDishReturnType ReturnType { get; set; }
 }

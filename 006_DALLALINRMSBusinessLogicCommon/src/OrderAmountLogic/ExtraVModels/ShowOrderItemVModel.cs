@@ -5,7 +5,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 /// <summary>
 /// 显示用的菜品行（主菜品与其子菜、做法、加料）
 /// </summary>
-public class ShowOrderItemVModel
+public partial class ShowOrderItemVModel
 {
     /// <summary>
     /// 由主菜品生成

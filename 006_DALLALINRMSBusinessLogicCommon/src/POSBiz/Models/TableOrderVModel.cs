@@ -87,6 +87,11 @@ public class TableOrderVModel
     public long OrderId => CurrentOrder?.Id ?? 0;
 
     /// <summary>
+    /// 桌台订单键：桌台Id:订单Id:消费单Id（桌台订单增量刷新的版本键）
+    /// </summary>
+    public string TableKey => $"{TableId}:{OrderId}:{CurrentOrder?.ConsumptionId ?? 0}";
+
+    /// <summary>
     /// 当前订单的菜品（含购物车中未下单的）
     /// </summary>
     [JsonIgnore]
@@ -98,4 +103,14 @@ public class TableOrderVModel
     /// 当前订单是否有购物车中未下单的菜品
     /// </summary>
     public bool HasShopCartItem => CurrentOrderItems.Any(t => t.IsShopCart && !t.IsRemoved);
+
+    /// <summary>
+    /// 桌台上当天未到店的预订（空桌时显示）
+    /// </summary>
+    public List<TableBookOrderVModel> BookOrders { get; set; } = new List<TableBookOrderVModel>();
+
+    /// <summary>
+    /// 当前订单的消费单Id（空桌为 0）
+    /// </summary>
+    public long ConsumptionId => CurrentOrder?.ConsumptionId ?? 0;
 }

@@ -32,6 +32,7 @@ using DALLALIN.RMS.Models.ResponseModel.Expiry;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq.Expressions;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Expiry.ExpiryBoard;
 

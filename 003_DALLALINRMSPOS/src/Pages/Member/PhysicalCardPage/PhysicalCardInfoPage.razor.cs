@@ -219,11 +219,11 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
                     builder.AddMarkupContent(59, "<div class=\"other-info__item-label\">绑定会员：</div>");
                     builder.OpenElement(60, "div");
                     builder.AddAttribute(61, "class", "other-info__item-control");
-                    builder.OpenComponent<Components.DallalinInput>(62);
+                    builder.OpenComponent<POS.Components.DallalinInput>(62);
                     builder.AddComponentParameter(63, "Class", "other-info__dallalin-stepper");
                     builder.AddComponentParameter(64, "IsDisabled", false);
                     builder.AddComponentParameter(65, "PlaceHolder", "请输入");
-                    builder.AddComponentParameter(66, "InputType", Components.DallalinInput.DallalinInputType.Number);
+                    builder.AddComponentParameter(66, "InputType", POS.Components.DallalinInput.DallalinInputType.Number);
                     builder.AddComponentParameter(67, "UseInputEvent", true);
                     builder.AddComponentParameter(68, "IsAutoFocus", true);
                     builder.AddComponentParameter(69, "Value", _phone);

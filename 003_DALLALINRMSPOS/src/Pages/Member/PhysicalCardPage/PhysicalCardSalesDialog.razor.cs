@@ -33,6 +33,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Pages.Member.Recharge;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Business.Services;
 
 namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage;
 

@@ -75,7 +75,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
         // Blocks confirming with nothing picked. The dialog stays open after the error message.
         if (CurrentCard == null)
         {
-            await DALLALIN.RMS.POS.Components.Cores.Dialogs.Message.AlertDialog.ShowErrorMessage("请选择会员卡");
+            await AlertDialog.ShowErrorMessage("请选择会员卡");
             return;
         }
         await Close(CurrentCard);

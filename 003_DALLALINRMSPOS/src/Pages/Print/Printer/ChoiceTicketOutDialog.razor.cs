@@ -80,7 +80,7 @@ public partial class ChoiceTicketOutDialog : BaseDialog<DialogResult>
             ComponentParamters = new Dictionary<string, object>() { ["ViewModel"] = viewModel }
         };
         var result = await AlertDialog.ShowDialog<EditTicketOutDialog, DialogResult>(option);
-        if (result == DialogResult.OK)
+        if (result == DialogResult.Yes)
         {
             // Reloading after a successful edit or add refreshes the names and related printers
             // shown on each card.
@@ -147,7 +147,7 @@ public partial class ChoiceTicketOutDialog : BaseDialog<DialogResult>
             ComponentParamters = new Dictionary<string, object>() { ["ViewModel"] = ticketOut }
         };
         var result = await AlertDialog.ShowDialog<EditTicketOutDialog, DialogResult>(option);
-        if (result == DialogResult.OK)
+        if (result == DialogResult.Yes)
         {
             await InitData();
             this.StateHasChanged();
@@ -184,7 +184,7 @@ public partial class ChoiceTicketOutDialog : BaseDialog<DialogResult>
                 {
                     //更新内存数据
                     await PrintService.RelatedTicketOut(this.PrinterVModel.PrinterId, mapTicketOutList);
-                    await this.Close(DialogResult.OK);
+                    await this.Close(DialogResult.Yes);
                 }
             }
             catch (Exception ex)

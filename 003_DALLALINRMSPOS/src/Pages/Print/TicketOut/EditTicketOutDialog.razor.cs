@@ -29,6 +29,7 @@ using DALLALIN.RMS.POS.Pages.CommonDialog;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ResponseModel.TicketOut;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel;
+using PrintService = DALLALIN.RMS.Business.Services.Print.PrintService;
 
 namespace DALLALIN.RMS.POS.Pages.Print.TicketOut;
 

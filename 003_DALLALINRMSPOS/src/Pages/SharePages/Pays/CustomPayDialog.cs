@@ -166,7 +166,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
             builder.OpenElement(25, "div");
             builder.AddAttribute(26, "class", "m-keypad-input__content");
             builder.AddAttribute(27, CssScope);
-            builder.OpenComponent<Components.DallalinInput>(28);
+            builder.OpenComponent<POS.Components.DallalinInput>(28);
             builder.AddComponentParameter(29, "Class", "m-keypad-input__dallalin-stepper");
             // Bounds are passed as strings; Max uses the current culture's decimal formatting.
             builder.AddComponentParameter(30, "Min", "0");
@@ -174,7 +174,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
             builder.AddComponentParameter(32, "IsAutoFocus", true);
             builder.AddComponentParameter(33, "KeyBoardType", KeyBoardType.Null);
             builder.AddComponentParameter(34, "ShowClear", true);
-            builder.AddComponentParameter(35, "InputType", Components.DallalinInput.DallalinInputType.Decimal);
+            builder.AddComponentParameter(35, "InputType", POS.Components.DallalinInput.DallalinInputType.Decimal);
             builder.AddComponentParameter(36, "UseInputEvent", true);
             builder.AddComponentParameter(37, "Value", payAmount);
             builder.AddComponentParameter(38, "ValueChanged", EventCallback.Factory.Create<string>(this, async (string value) =>
@@ -182,7 +182,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
                 payAmount = value;
                 await PayAmountChanged();
             }));
-            builder.AddComponentReferenceCapture(39, value => inputComp = (Components.DallalinInput)value);
+            builder.AddComponentReferenceCapture(39, value => inputComp = (POS.Components.DallalinInput)value);
             builder.CloseComponent();
             builder.CloseElement();
 
@@ -208,7 +208,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
 
             builder.CloseElement();
             builder.AddMarkupContent(50, "\r\n        ");
-            builder.OpenComponent<Components.NumberKeyboardCompForSystem>(51);
+            builder.OpenComponent<POS.Components.NumberKeyboardCompForSystem>(51);
             builder.AddComponentParameter(52, "Class", "m-keyboard-modal__keyboard");
             builder.AddComponentParameter(53, "BeforSendKey", new Func<Task>(OnBeforSendKey));
             builder.CloseComponent();

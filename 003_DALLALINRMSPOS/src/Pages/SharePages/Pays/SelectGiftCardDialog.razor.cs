@@ -17,6 +17,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using BootstrapBlazor.Components;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays;
 
@@ -55,7 +56,7 @@ public partial class SelectGiftCardDialog : BaseDialog<SelectGiftCardDialogResul
             }
         };
         var result = await AlertDialog.ShowDialog<PhysicalCardSalesDialog, DialogResult>(option);
-        if (result == DialogResult.OK)
+        if (result == DialogResult.Yes)
         {
             await InvokeInLoading(async () =>
             {

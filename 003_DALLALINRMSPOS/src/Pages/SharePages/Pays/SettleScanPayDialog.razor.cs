@@ -119,9 +119,9 @@ public partial class SettleScanPayDialog : BaseDialog<DialogResult>
             }
         };
         var result = await AlertDialog.ShowDialog<ScanPayInputDialog, DialogResult>(option);
-        if (result == DialogResult.OK)
+        if (result == DialogResult.Yes)
         {
-            await Close(DialogResult.OK);
+            await Close(DialogResult.Yes);
         }
     }
 
@@ -230,9 +230,9 @@ public partial class SettleScanPayDialog : BaseDialog<DialogResult>
                 }
             };
             var result = await AlertDialog.ShowDialog<BeginScanPayDialog, DialogResult>(option);
-            if (result == DialogResult.OK)
+            if (result == DialogResult.Yes)
             {
-                await Close(DialogResult.OK);
+                await Close(DialogResult.Yes);
                 return;
             }
         }, null, () =>

@@ -16,6 +16,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using OrderAmountLogic = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages.Pays;
 

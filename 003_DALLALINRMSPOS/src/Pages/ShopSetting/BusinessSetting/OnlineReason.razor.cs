@@ -7,6 +7,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.Models.Enums;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting.BusinessSetting
 {

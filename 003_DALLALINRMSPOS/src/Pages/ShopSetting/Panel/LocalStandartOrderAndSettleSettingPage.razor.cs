@@ -151,7 +151,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.Panel
                 var shopConfigSaveViewModel = new ShopConfigViewModel();
                 // The whole shop config is sent as JSON, compressed with Zstandard and
                 // Base64-encoded, while UpdateProperties limits which fields the service updates.
-                shopConfigSaveViewModel.ShopConfig = Convert.ToBase64String(Common.CompressUtil.CompressByZstd(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(shopConfig))));
+                shopConfigSaveViewModel.ShopConfig = Convert.ToBase64String(RMS.Common.CompressUtil.CompressByZstd(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(shopConfig))));
 
                 // Only TableCardAmountFloorShow is listed, and this panel offers no control for
                 // it, so the value saved is the one just loaded.

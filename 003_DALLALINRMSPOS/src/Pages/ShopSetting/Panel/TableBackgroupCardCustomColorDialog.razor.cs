@@ -17,6 +17,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 using System.Linq.Expressions;
 using System.Timers;
 using MouseEventArgs = Microsoft.AspNetCore.Components.Web.MouseEventArgs;
+using BizJosnConfig = DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting.Panel;
 

@@ -62,4 +62,14 @@ public abstract class BaseCouponVModel
     /// 剩余可用次数
     /// </summary>
     public int UnusedNum => TotalNum - UseNum;
+
+    /// <summary>
+    /// 券名称
+    /// </summary>
+    public string CouponName { get; set; }
+
+    /// <summary>
+    /// 券码
+    /// </summary>
+    public string CouponNo { get; set; }
 }

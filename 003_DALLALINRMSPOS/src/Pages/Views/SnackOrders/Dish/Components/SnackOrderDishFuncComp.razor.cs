@@ -60,7 +60,7 @@ public class SnackOrderDishFuncComp : BaseComponent, IDisposable
     /// <summary>
     /// 当前组件的Id
     /// </summary>
-    string Id = Common.CommonUtil.ConvertTo62(Common.SnowFlake.SnowFlakeUtil.GetId());
+    string Id = RMS.Common.CommonUtil.ConvertTo62(RMS.Common.SnowFlake.SnowFlakeUtil.GetId());
 
     private DallalinPopover moreFuncComp;
 
@@ -109,7 +109,7 @@ public class SnackOrderDishFuncComp : BaseComponent, IDisposable
     private void InitFuncSelfSetting()
     {
         //自定义显示功能项
-        localConfig = DataCache.Instance.GetLocalConfig(Common.Platforms.WindowsHelper.GetDeviceSn());
+        localConfig = DataCache.Instance.GetLocalConfig(RMS.Common.Platforms.WindowsHelper.GetDeviceSn());
         // Passes every real enum value so that values added later are appended to the saved
         // configuration, and existing entries keep their order and visibility.
         var allFuncTypeItems2 = Enum.GetValues<SnackOrderDishFuncType>().Where(t => t != SnackOrderDishFuncType.未用_占位容错).Cast<Enum>().ToList();
