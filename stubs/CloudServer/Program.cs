@@ -113,7 +113,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["sms/SendMemberVerifyCode"] = r => store.SendCode(r.S("mobile")),
     ["sms/ValidMemberVerifyCode"] = r => store.CheckCode(r.S("mobile"), r.S("code")),
     // others
-    ["thirdCoupon/CouponPrepare"] = r => store.All("thirdCoupons").FirstOrDefault(c => c["CouponCode"]?.ToString() == r.S("CouponCode") && Store.Long(c["ThirdPlatformType"]) == r.L("ThirdPlatformType")) ?? throw new Refused("券码无效或已核销"),
+    ["thirdCoupon/CouponPrepare"] = r => store.All("thirdCoupons").FirstOrDefault(c => c["CouponCode"]?.ToString() == r.S("CouponCode") && Store.Long(c["ThirdPlatformType"]) == r.L("ThirdPlatformType") && !Store.IsConsumed(c)) ?? throw new Refused("券码无效或已核销"),
     ["wct/UploadOrderImportStatus"] = r => store.Upsert("wctImportStatus", "Id", r.Body)["Id"]?.ToString(),
     ["wine/GetOrderDetail"] = r => store.One("wineOrders", "Id", r.L("id")),
     ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "OperateType", "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "OperateTime"), r.Body, "OperateType", "OperateTypeCountList"),
@@ -173,8 +173,18 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["activity/GetGiftCardTemplate"] = r => store.One("giftCardTemplates", "Id", r.L("templateId")),
     ["thirdCoupon/CouponReconciliation"] = r => store.CouponReconciliation(r.S("tradeNo"), r["coupons"] as JsonArray),
     ["thirdTakeout/OperateOrder"] = r => store.OperateTakeoutOrder(r.L("thirdTakeoutOrderId"), (int)r.L("operationType")),
+    // consumption scan pay (paying until the test hook sets the result), its refund; third-party coupon consume and revoke
+    ["barcodePay/Pay"] = r => store.BarcodePay(r.Body),
+    ["barcodePay/Query"] = r => store.BarcodePayQuery(r.S("tradeNo")),
+    ["barcodePay/Refund"] = r => store.BarcodePayRefund(r.Body),
+    ["thirdCoupon/CouponConsume"] = r => store.ThirdCouponConsume(r.Body),
+    ["thirdCoupon/CouponRevoke"] = r => store.ThirdCouponRevoke(r.Body),
+    // wine: order search, cabinet locations and expiry labels
+    ["wine/GetOrderList"] = r => store.Page(store.Query("wineOrders", r.Body, eq: new[] { "MemberId", "Status" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" })).OrderByDescending(o => Store.Date(o["CreatedOn"])), r.Body),
+    ["wine/SaveLocation"] = r => store.SaveWineLab("LocationItems", r.Body),
+    ["wine/SaveExpiredLab"] = r => store.SaveWineLab("ExpiredLabItems", r.Body),
     // test hooks (a test's own call sets the payment outcome / reads the sms code it needs)
-    ["test/SetPayResult"] = r => store.PayResult = (int)r.L("executeStatus"),
+    ["test/SetPayResult"] = r => store.SetPayResult(r.S("tradeNo"), (int)r.L("executeStatus")),
     ["test/AddForwardRequest"] = r => store.Add("forwardRequests", r.Body.DeepClone().AsObject()),
     ["test/SmsCode"] = r => store.Codes.TryGetValue(r.S("mobile") ?? "", out var c) ? c.Code : null,
 };

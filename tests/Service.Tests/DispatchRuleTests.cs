@@ -1,7 +1,7 @@
 namespace Service.Tests;
 
 /// <summary>
-/// The rules POST /api applies before it runs a handler: request time, sign, handler name.
+/// The rules POST /api applies around a handler: request time, sign, handler name, login, and a failing job's answer.
 /// </summary>
 [Collection(ServiceCollection.Name)]
 public class DispatchRuleTests
@@ -38,6 +38,32 @@ public class DispatchRuleTests
 
         Assert.Equal(1, (int)result["status"]);
         Assert.Equal("非常抱歉，系统运行发生了错误！", (string)result["msg"]);
+        Assert.Null(result["data"]);
+    }
+
+    [Fact]
+    public async Task JobWithoutLogin_AsksToLogInAgain()
+    {
+        var headers = new Dictionary<string, string>
+        {
+            ["SessionID"] = ServiceFixture.DevicePrefix + "nobody-session", ["Operator-Id"] = ServiceFixture.StaffId.ToString()
+        };
+
+        var result = await _service.CallAsync("DALLALIN.MPOS.FindTableOrderList", "{}", headers: headers);
+
+        Assert.Equal(3, (int)result["status"]);
+        Assert.Equal("您还未登陆，不能进行此操作！", (string)result["msg"]);
+    }
+
+    [Fact]
+    public async Task FailingJob_ReportsItsMessage()
+    {
+        var headers = await _service.SignInAsync();
+
+        var result = await _service.CallAsync("DALLALIN.MPOS.OpenTable", ServiceFixture.Json(new { TableId = 990000000000199, PeopleNum = 2 }), headers: headers);
+
+        Assert.Equal(1, (int)result["status"]);
+        Assert.Equal("桌台不存在", (string)result["msg"]);
         Assert.Null(result["data"]);
     }
 }

@@ -15,7 +15,7 @@ namespace Service.Tests;
 /// Seeds the shop and host rows of system_config, runs the cloud stand-in and the local service as
 /// processes, and puts everything back at the end.
 /// </summary>
-public sealed class ServiceFixture : IAsyncLifetime
+public sealed partial class ServiceFixture : IAsyncLifetime
 {
     public const string ConnectionString = "Server=127.0.0.1;Port=3306;Database=rms;User ID=rms;Password=rms_pass;";
     public const string ShopCode = "S1001";
@@ -24,7 +24,7 @@ public sealed class ServiceFixture : IAsyncLifetime
     // the service's settings/appconfig.json points at this address
     private const string CloudUrl = "http://127.0.0.1:5080";
     private static readonly TimeSpan StartTimeout = TimeSpan.FromSeconds(60);
-    private static readonly string[] SeededKeys = { "ShopCode", "ShopKey", "PosGlobalConfig" };
+    private static readonly string[] SeededKeys = { "ShopCode", "ShopKey", "PosGlobalConfig", "ShopSystemConfig" };
 
     private readonly Dictionary<string, string> _savedValues = new();
     private readonly List<Process> _processes = new();
@@ -82,6 +82,8 @@ public sealed class ServiceFixture : IAsyncLifetime
                 (int)(await CallAsync("DALLALIN.MPOS.MealPickupScreen.GetConfig"))["status"] == 0
                 && await TableExistsAsync("pos_take_number")
                 && (string)JsonNode.Parse(await ReadConfigAsync("PosGlobalConfig"))?["WebAPIPort"] == Port.ToString());
+            // the base rows go in once the schema is there; the service reads them on first use
+            await SeedShopAsync();
         }
         catch
         {
@@ -159,7 +161,7 @@ public sealed class ServiceFixture : IAsyncLifetime
         await ExecuteAsync("CREATE TABLE IF NOT EXISTS `system_config` (`key` varchar(255) NOT NULL, `value` longtext DEFAULT NULL, " +
                            "`remark` longtext DEFAULT NULL, PRIMARY KEY (`key`)) DEFAULT CHARSET=utf8mb4");
         await using (var connection = await OpenDbAsync())
-        await using (var command = new MySqlCommand("SELECT `key`, `value` FROM `system_config` WHERE `key` IN (@k0, @k1, @k2)", connection))
+        await using (var command = new MySqlCommand("SELECT `key`, `value` FROM `system_config` WHERE `key` IN (@k0, @k1, @k2, @k3)", connection))
         {
             for (var i = 0; i < SeededKeys.Length; i++) command.Parameters.AddWithValue("@k" + i, SeededKeys[i]);
             await using var reader = await command.ExecuteReaderAsync();
@@ -171,6 +173,8 @@ public sealed class ServiceFixture : IAsyncLifetime
         await UpsertConfigAsync("ShopCode", ShopCode);
         await UpsertConfigAsync("ShopKey", ShopKey);
         await UpsertConfigAsync("PosGlobalConfig", hostConfig.ToJsonString());
+        // shifts on: every job but login and opening a shift needs the open shift
+        await UpsertConfigAsync("ShopSystemConfig", new JsonObject { ["IsOpenHandover"] = 1 }.ToJsonString());
     }
 
     private static Task UpsertConfigAsync(string key, string value) =>
@@ -179,6 +183,7 @@ public sealed class ServiceFixture : IAsyncLifetime
 
     private async Task RestoreAsync()
     {
+        await CleanShopAsync();
         foreach (var key in SeededKeys)
         {
             if (_savedValues.TryGetValue(key, out var value)) await UpsertConfigAsync(key, value);

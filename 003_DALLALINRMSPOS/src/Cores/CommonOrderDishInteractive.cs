@@ -272,8 +272,8 @@ namespace DALLALIN.RMS.POS.Cores
         {
             await Container.Invoke(async () =>
             {
-                var confirm = await Container.AlertDialog.ShowConfirm("确认清空已选菜品吗？", "操作提示", true, movable: true,
-                        size: Size.Small, okText: "确认", cancelText: "取消");
+                var confirm = await Container.AlertDialog.ShowConfirm("确认清空已选菜品吗？", "操作提示", true,
+                        size: Size.Small, confirmText: "确认", cancelText: "取消");
                 //确认结果
                 if (confirm == DialogResult.Yes)
                 {
@@ -442,7 +442,7 @@ namespace DALLALIN.RMS.POS.Cores
             // through remove then add, with merging and seat multiplication both turned off.
             if (item.Item.MultiFlag == OrderDishMultiFlag.Muti)
             {
-                var result = await orderDishHelper.SetOrderDishMultiEatInfo(item.Item, item.Item.MutilChildItems);
+                var result = await orderDishHelper.EditOrderMultiDish(item.Item, item.Item.MutilChildItems);
                 if (result.Item1)
                 {
                     var result2 = result.Item2;
@@ -491,7 +491,7 @@ namespace DALLALIN.RMS.POS.Cores
                 else
                 {
                     var unitCookings = packageItem.FirstOriginItem.PackageChildItems;
-                    var result = await orderDishHelper.OrderPackage(packageItem.FirstOriginItem, unitCookings, allDishTypes, allDishes);
+                    var result = await orderDishHelper.EditOrderPackageDish(packageItem.FirstOriginItem, unitCookings, allDishTypes, allDishes);
                     if (result.Item1)
                     {
                         var result2 = result.Item2;

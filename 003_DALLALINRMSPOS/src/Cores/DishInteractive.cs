@@ -130,7 +130,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// <summary>
         /// 檢測是否為空
         /// </summary>
-        ShowOrderItemVModel CheckIsEmptySelectedDish(bool throwErrMsg, string errMsg);
+        ShowOrderItemVModel CheckIsEmptySelectedDish(bool throwErrMsg = true, string errMsg = "");
 
         /// <summary>
         /// 批量選中檢測是否為空

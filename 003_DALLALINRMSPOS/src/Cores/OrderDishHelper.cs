@@ -82,9 +82,9 @@ public class OrderDishHelper
     /// </summary>
     public static int firstLoadTime { get; private set; }
 
-    public OrderDishHelper(OrderDishHelper.OrderDishFromType fromType)
+    public OrderDishHelper(OrderDishHelper.OrderDishFromType orderDishFromType)
     {
-        _fromType = fromType;
+        _fromType = orderDishFromType;
         AlertDialog = WindowsHelper.ServiceProvider.GetRequiredService<AlertDialog>();
         // Starts the 100 ms window that OrderDish uses to ignore taps arriving while the screen is
         // still loading. Because the field is static, the newest instance sets it for all.

@@ -103,7 +103,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // rule; every other type falls to SelectReduceTypeDiscount with the reduce rule.
         var hasPromoRight = ev.Data.Type == ManualOrderDiscountParamVModel.DiscountType.Promotion
             ? await Container.RightVerifyPower(PosOperateType.SelectPromotionTypeDiscount,
-                                               getCalculateTempProductInfo: () =>
+                                               andOtherPower: () =>
                                                {
                                                    // The permission check works on deep copies of the
                                                    // order logic and the discount data, so applying the
@@ -127,7 +127,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                                                                   service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                   LocalData.CurrentUser);
                                                },
-                                               loginStaffOptionSelectedFunc: loginInfo =>
+                                               checkOtherPower: loginInfo =>
                                                {
                                                    // This branch runs when another staff member logs in
                                                    // to authorize, so the copy is stamped with that
@@ -147,7 +147,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                                                                   loginInfo);
                                                })
             : await Container.RightVerifyPower(PosOperateType.SelectReduceTypeDiscount,
-                                               getCalculateTempProductInfo: () =>
+                                               andOtherPower: () =>
                                                {
                                                    var service1 = Service.OrderLogic.DeepClone();
                                                    var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
@@ -162,7 +162,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                                                                 service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                 LocalData.CurrentUser);
                                                },
-                                               loginStaffOptionSelectedFunc: loginInfo =>
+                                               checkOtherPower: loginInfo =>
                                                {
                                                    var service1 = Service.OrderLogic.DeepClone();
                                                    var v1       = ObjectCopyUtil.DeepCloneByEmit(val);

@@ -7,6 +7,7 @@ using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Shared;
 using BootstrapBlazor.Components;
+using DALLALIN.RMS.Models.Entitys;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -18,7 +19,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// IsForPreparePay marks it as a pre-payment, and unlike a full payment it does not trigger
         /// the cash box count.
         /// </summary>
-        async Task BankPrepayEvent(PrepareAmountParam payParam, ConsumptionPaymentData payment)
+        async Task BankPrepayEvent(PrepareAmountParam payParam, BiPaymentPatternInfo payment)
         {
             await Service.BankPay(new BankPayParamVModel
             {
@@ -37,7 +38,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// <summary>
         /// This mirrors BankPrepayEvent but goes through the custom payment channel.
         /// </summary>
-        async Task CustomPrepayEvent(PrepareAmountParam payParam, ConsumptionPaymentData payment)
+        async Task CustomPrepayEvent(PrepareAmountParam payParam, BiPaymentPatternInfo payment)
         {
             await Service.CustomPay(new CustomPayParamVModel
             {

@@ -49,7 +49,7 @@ namespace DALLALIN.RMS.POS.Cores
             bool hasPower;
             if (ev.Data.Type == ManualItemDiscountParamVModel.DiscountType.Sale)
             {
-                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, accessPwd: () =>
+                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, andOtherPower: () =>
                 {
                     // Works on a deep clone of the order logic and a copy of ev.Data, so this
                     // check never changes the live order or the caller's arguments.
@@ -57,7 +57,7 @@ namespace DALLALIN.RMS.POS.Cores
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     // This callback stamps the locally stored authorizing staff as approver,
-                    // whereas accessPwd2 stamps the staff from the login info it receives.
+                    // whereas checkOtherPower stamps the staff from the login info it receives.
                     data.AuthId = LocalData.AuthStaffId;
                     data.AuthName = DataCache.Instance.GetStaffDisplayNameById(data.AuthId);
                     data.OperatorId = LocalData.CurrentStaffId;
@@ -68,7 +68,7 @@ namespace DALLALIN.RMS.POS.Cores
                        orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                        ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                        bs.PromoCode is PromotionCode.UserMultiDiscount).ToList(), LocalData.CurrentUser);
-                }, accessPwd2: loginInfo =>
+                }, checkOtherPower: loginInfo =>
                 {
                     var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
@@ -87,7 +87,7 @@ namespace DALLALIN.RMS.POS.Cores
             }
             else
             {
-                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, accessPwd: () =>
+                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, andOtherPower: () =>
                 {
                     var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作
@@ -103,7 +103,7 @@ namespace DALLALIN.RMS.POS.Cores
                       orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                       ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                       bs.PromoCode is PromotionCode.ItemDiscReducePrice).ToList(), LocalData.CurrentUser);
-                }, accessPwd2: (loginInfo) =>
+                }, checkOtherPower: (loginInfo) =>
                 {
                     var orderLogic = this.Service.OrderLogic.DeepClone();
                     //模拟修改操作

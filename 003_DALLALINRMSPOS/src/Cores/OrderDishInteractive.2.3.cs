@@ -22,6 +22,7 @@ using SqlSugar;
 using System.Collections.Concurrent;
 using System.Drawing;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using Size = BootstrapBlazor.Components.Size;
 
 namespace DALLALIN.RMS.POS.Cores
 {

@@ -7,6 +7,7 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
+using DALLALIN.RMS.Models.Entitys;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -22,7 +23,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         /// <param name="payment">支付方式（现金）</param>
         /// <returns></returns>
-        public async Task CashPay(Payment payment)
+        public async Task CashPay(BiPaymentPatternInfo payment)
         {
             // The cash amount is always the whole outstanding obligation; partial cash is not
             // taken here. IsForPreparePay false marks this as a settlement payment, not a
@@ -52,7 +53,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         /// <param name="payment">支付方式（礼品卡）</param>
         /// <returns></returns>
-        public async Task GiftCardPay(Payment payment)
+        public async Task GiftCardPay(BiPaymentPatternInfo payment)
         {
             DialogCompOption option = new()
             {
@@ -76,7 +77,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// <param name="giftCards">礼品卡列表</param>
         /// <param name="memberCard">会员卡</param>
         /// <returns></returns>
-        private async Task GiftCardPayWithLogic(Payment payment, List<GiftCardVModel> giftCards, CardDetailVModel? memberCard = null)
+        private async Task GiftCardPayWithLogic(BiPaymentPatternInfo payment, List<GiftCardVModel> giftCards, CardDetailVModel? memberCard = null)
         {
             // MemberCard is passed even when null; the selection dialog receives the key either
             // way.

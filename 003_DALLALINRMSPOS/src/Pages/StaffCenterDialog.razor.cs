@@ -175,7 +175,7 @@ namespace DALLALIN.RMS.POS.Pages
         /// <returns></returns>
         private async Task SetMinimiz()
         {
-            WindowsHelper.ServiceProvider.GetRequiredService<MainApp>().WindowState = FormWindowState.Minimized;
+            WindowsHelper.ServiceProvider.GetRequiredService<MainApp>().WindowState = System.Windows.Forms.FormWindowState.Minimized;
             await Close();
         }
 
@@ -208,7 +208,7 @@ namespace DALLALIN.RMS.POS.Pages
             if (!await RightVerifyPower(PosOperateType.OpenCashBox))
                 return;
 
-            await Print.OpenCashBox();
+            await LocalBusiness.Print.OpenCashBox();
             await AlertDialog.ShowInfoMessage("操作成功！");
         }
 
@@ -310,7 +310,7 @@ namespace DALLALIN.RMS.POS.Pages
                             }
 
                             var result = await AlertDialog.ShowConfirm("<div>检查到有新的版本，是否更新？</div><div style='text-align:left;font-size:1.05rem'>" + lastUpgradePack.UpgradeDetails + "</div>", "升级提醒",
-                                        isHtml: true, userHtml: true, size: BootstrapBlazor.Components.Size.Small, okText: "立即更新", noText: "暂不升级");
+                                        size: BootstrapBlazor.Components.Size.Small, confirmText: "立即更新", cancelText: "暂不升级");
 
                             if (result != BootstrapBlazor.Components.DialogResult.Yes)
                             {

@@ -16,11 +16,6 @@ public class CardDetailVModel : CardVModel
     public long MbrRankId { get; set; }
 
     /// <summary>
-    /// 等级Id
-    /// </summary>
-    public long LevelId { get; set; }
-
-    /// <summary>
     /// 卡号
     /// </summary>
     public string CardSerialNo { get; set; }

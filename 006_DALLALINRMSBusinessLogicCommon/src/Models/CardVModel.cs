@@ -44,6 +44,11 @@ public class CardVModel
     public long MemberRankId { get; set; }
 
     /// <summary>
+    /// 等级Id
+    /// </summary>
+    public long LevelId { get; set; }
+
+    /// <summary>
     /// 会员姓名
     /// </summary>
     public string MemberName { get; set; }

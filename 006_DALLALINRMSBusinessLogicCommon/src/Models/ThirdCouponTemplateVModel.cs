@@ -31,6 +31,31 @@ public class ThirdCouponTemplateVModel
     public ScopeConfigVModel ScopeConfig { get; set; }
 
     /// <summary>
+    /// 三方券商品名称
+    /// </summary>
+    public string ThirdCouponItemName { get; set; }
+
+    /// <summary>
+    /// 券面额
+    /// </summary>
+    public decimal FaceAmount { get; set; }
+
+    /// <summary>
+    /// 售价
+    /// </summary>
+    public decimal SalePrice { get; set; }
+
+    /// <summary>
+    /// 使用规则说明
+    /// </summary>
+    public string UseRuleDescription { get; set; }
+
+    /// <summary>
+    /// 券适用的菜品（DataId 为菜品Id，SpecId 为规格Id）
+    /// </summary>
+    public List<DALLALIN.RMS.Models.Entitys.MemCouponTemplateDishMapInfo> DishMapInfos { get; set; } = new List<DALLALIN.RMS.Models.Entitys.MemCouponTemplateDishMapInfo>();
+
+    /// <summary>
     /// 基础配置
     /// </summary>
     public class BasicConfigVModel

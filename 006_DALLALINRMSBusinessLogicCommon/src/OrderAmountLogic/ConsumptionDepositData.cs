@@ -3,7 +3,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 /// <summary>
 /// 消费单使用的订金（pos_consumption_deposit）
 /// </summary>
-public class ConsumptionDepositData
+public partial class ConsumptionDepositData
 {
     /// <summary>
     /// Id

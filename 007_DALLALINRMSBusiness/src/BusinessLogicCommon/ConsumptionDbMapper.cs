@@ -81,6 +81,9 @@ namespace DALLALIN.RMS.Business.Services
 
             var logic = ConsumptionLogic.CreateConsumptionLogic(consumptionData, payModels, promoDatas, depositDatas, orderModels);
             logic.TotalPromoActivites = await ConsumptionService.LoadPromoActivitiesAsync(db);
+            // 会员登录时写入的会员卡信息（CardExtra），重新加载后仍在
+            if (consumption.CardId > 0 && !string.IsNullOrWhiteSpace(consumption.CardExtra))
+                logic.CardInfo = JsonConvert.DeserializeObject<DALLALIN.RMS.BusinessLogicCommon.Models.CardDetailVModel>(consumption.CardExtra);
             return logic;
         }
 

@@ -94,7 +94,7 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             long tableId = param.TableId;
             var table = await db.Queryable<BiDiningTableInfo>().InSingleAsync(tableId);
-            if (table == null || table.StatusCode != 0) throw new MessageException("目标桌台不存在");
+            if (table == null || table.StatusCode != 1) throw new MessageException("目标桌台不存在");
             var released = new List<int> { (int)DiningOrderStatus.LeftTable, (int)DiningOrderStatus.Cancel, (int)DiningOrderStatus.BackOrdered };
             bool occupied = await db.Queryable<PosOrderInfo>()
                 .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus)).AnyAsync();

@@ -98,12 +98,13 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 读取消费单服务（不含购物车）
+        /// 读取消费单服务，购物车中的菜品并入主订单（移动点餐的加菜与下单分在两次请求）
         /// </summary>
         public async Task<ConsumptionService> GetConsumptionAsync(long consumptionId)
         {
             OrderLogic = await CreateConsumptionLogicByConsumptionId(consumptionId);
             ShopCart = null;
+            await LoadShopCartAsync();
             return this;
         }
 

@@ -155,7 +155,7 @@ namespace DALLALIN.RMS.Business.Dals
         public async Task<List<TableOrderVModel>> FindTableOrderList(bool includeOrderLogic = false)
         {
             var db = GetDb();
-            var tables = await db.Queryable<BiDiningTableInfo>().Where(t => t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
+            var tables = await db.Queryable<BiDiningTableInfo>().Where(t => t.StatusCode == 1).OrderBy(t => t.SortIndex).ToListAsync();
             var floors = (await db.Queryable<BiFloorInfo>().ToListAsync()).GroupBy(t => t.FloorId).ToDictionary(t => t.Key, t => t.First().FloorName);
             var released = ReleasedOrderStatus;
             var orders = await db.Queryable<PosOrderInfo>()

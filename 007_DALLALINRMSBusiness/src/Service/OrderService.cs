@@ -34,7 +34,7 @@ namespace DALLALIN.RMS.Business.Services
             if (param == null || param.TableId <= 0) throw new MessageException("开台参数错误！");
             var db = DbConnectHelper.Db;
             long tableId = param.TableId;
-            var table = await db.Queryable<BiDiningTableInfo>().Where(t => t.DiningTableId == tableId && t.StatusCode == 0).FirstAsync();
+            var table = await db.Queryable<BiDiningTableInfo>().Where(t => t.DiningTableId == tableId && t.StatusCode == 1).FirstAsync();
             if (table == null) throw new MessageException("桌台不存在");
 
             var released = ReleasedOrderStatus;

@@ -64,6 +64,7 @@ namespace DALLALIN.RMS.Business.Services
                     };
                     await db.Insertable(terminal).ExecuteCommandAsync();
                     LogUtil.Info($"登记终端：{terminal.TerminalName}（{deviceId}）");
+                    DataCache.Instance.RemoveCache<BiTerminalInfo>(false);
                 }
             }
             finally

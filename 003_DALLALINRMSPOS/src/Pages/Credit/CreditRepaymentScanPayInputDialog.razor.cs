@@ -8,6 +8,7 @@ using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.WinForms.Controls;
 using static DALLALIN.RMS.POS.Components.DallalinInput;
+using Size = BootstrapBlazor.Components.Size;
 
 namespace DALLALIN.RMS.POS.Pages.Credit
 {

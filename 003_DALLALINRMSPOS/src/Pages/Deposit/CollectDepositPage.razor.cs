@@ -184,7 +184,7 @@ public class CollectDepositPage : BaseComponent
         await Invoke(async () =>
         {
             //校验收银权限
-            var authResult = await RightVerifyPower(PosOperateType.订金收款, errorTitle: "");
+            var authResult = await RightVerifyPower(PosOperateType.订金收款);
             if (authResult)
             {
                 //校验视图客户信息

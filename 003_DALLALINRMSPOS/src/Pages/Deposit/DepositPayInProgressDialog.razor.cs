@@ -135,7 +135,7 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
         {
             if (cancellationToken != null)
             {
-                var dret = await AlertDialog.ShowConfirm("您确定需要撤销？", "操作提示", showHiddenButton: true, beforeButton: true);
+                var dret = await AlertDialog.ShowConfirm("您确定需要撤销？", "操作提示");
                 // Any answer but Yes closes the dialog with an empty result and leaves the poll
                 // running; only Yes cancels it.
                 if (dret != DialogResult.Yes)

@@ -98,7 +98,7 @@ public class CovertlyHandoverDialog : BaseDialog<DialogResult>
 
         // The drawer command is sent through the print channel, which is why the message reports
         // that a print instruction was sent.
-        await Print.OpenCashBox();
+        await LocalBusiness.Print.OpenCashBox();
         await AlertDialog.ShowInfoMessage("已发送打印指令！");
     }
 

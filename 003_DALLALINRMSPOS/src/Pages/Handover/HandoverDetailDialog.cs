@@ -290,7 +290,7 @@ namespace DALLALIN.RMS.POS.Pages.Handover
                 return;
             }
 
-            await Print.OpenCashBox();
+            await LocalBusiness.Print.OpenCashBox();
             await AlertDialog.ShowInfoMessage("已发送打印指令！");
         }
 

@@ -230,7 +230,7 @@ namespace DALLALIN.RMS.POS.Pages.Handover
             }
             // The drawer is opened through the print service, which is why the message speaks of a
             // print instruction.
-            await Print.OpenCashBox();
+            await LocalBusiness.Print.OpenCashBox();
             await AlertDialog.ShowInfoMessage("已发送打印指令！");
         }
 

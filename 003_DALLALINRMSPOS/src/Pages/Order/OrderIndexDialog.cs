@@ -44,7 +44,7 @@ namespace DALLALIN.RMS.POS.Pages.Order
         /// <summary>
         /// 设置参数
         /// </summary>
-        internal void SetTabIndex(string tabIdx, string dataValue)
+        internal void SetTabIndex(string tabIdx, string dataValue = null)
         {
             // Can be called from outside before or after the first render; StateHasChanged is
             // needed because this does not go through Blazor's parameter flow.

@@ -50,7 +50,7 @@ namespace DALLALIN.RMS.POS.Pages.Order
         /// 切换Tab
         /// </summary>
         /// <param name="tabIdx"></param>
-        internal void SetTabIndex(string tabIdx, string dataValue)
+        internal void SetTabIndex(string tabIdx, string dataValue = null)
         {
             this.TabIndex = tabIdx;
             this.DataValue = dataValue;

@@ -773,14 +773,14 @@ public partial class ShopOrderPage
         {
             await Invoke(async () =>
             {
-                if (!await RightVerifyPower(PosOperateType.退单, 0, checkAuthPermission: () =>
+                if (!await RightVerifyPower(PosOperateType.退单, 0, andOtherPower: () =>
                     {
                         // The items checked for special return permission exclude lines already
                         // returned and LastService free items. The dictionary is keyed by item id,
                         // so duplicate ids would throw. The same check runs for the logged-in user
                         // or for an authorising staff member.
                         return UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, _consumptionLogic.Consumption.Id, _consumptionLogic.OrderItems, _consumptionLogic.OrderItems.Where(t => t.IsReturn != 1 && t.FreeType != FreeDishType.LastService).ToDictionary(k => k.Id, v => v.ItemNum), LocalData.CurrentUser);
-                    }, checkAuthStaffPermission: (authStaff) =>
+                    }, checkOtherPower: (authStaff) =>
                     {
                         return UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, _consumptionLogic.Consumption.Id, _consumptionLogic.OrderItems, _consumptionLogic.OrderItems.Where(t => t.IsReturn != 1 && t.FreeType != FreeDishType.LastService).ToDictionary(k => k.Id, v => v.ItemNum), authStaff);
                     }))
@@ -962,7 +962,7 @@ public partial class ShopOrderPage
             {
                 if (snackService.OrderLogic.GetShopCartItems().IsNullOrEmpty() == false)
                 {
-                    if (await AlertDialog.ShowConfirm("当前设备购物车占用中，请清空购物车再操作！", "操作提示", enableFooter: true, size: Size.Small, submitText: "去处理", cancelText: "取消") == DialogResult.Yes)
+                    if (await AlertDialog.ShowConfirm("当前设备购物车占用中，请清空购物车再操作！", "操作提示", size: Size.Small, confirmText: "去处理", cancelText: "取消") == DialogResult.Yes)
                     {
                         NavigateToPage("/snack-orderdish-index");
                     }
@@ -1492,7 +1492,7 @@ public partial class ShopOrderPage
                 // Otherwise loading this order would mix it with another.
                 if (snackService.OrderLogic.GetShopCartItems().IsNullOrEmpty() == false)
                 {
-                    if (await AlertDialog.ShowConfirm("当前设备购物车占用中，请清空购物车再操作！", "操作提示", enableFooter: true, size: Size.Small, submitText: "去处理", cancelText: "取消") == DialogResult.Yes)
+                    if (await AlertDialog.ShowConfirm("当前设备购物车占用中，请清空购物车再操作！", "操作提示", size: Size.Small, confirmText: "去处理", cancelText: "取消") == DialogResult.Yes)
                     {
                         NavigateToPage("/snack-orderdish-index");
                     }

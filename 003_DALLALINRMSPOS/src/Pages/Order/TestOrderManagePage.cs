@@ -9,6 +9,8 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using Newtonsoft.Json;
+using DALLALIN.RMS.Common.Extends;
 
 namespace DALLALIN.RMS.POS.Pages.Order;
 

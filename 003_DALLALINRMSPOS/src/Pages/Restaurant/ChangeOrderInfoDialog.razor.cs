@@ -751,7 +751,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                     }
                     builder.OpenElement(3, "div");
                     builder.AddAttribute(4, "class", "coi-props__content");
-                    builder.OpenComponent<OpenTableKeyboardComp>(5);
+                    builder.OpenComponent<NumberKeyboardCompForSystem>(5);
                     builder.AddComponentParameter(6, "Class", "coi-props__keyboard");
                     builder.AddComponentParameter(7, "BeforSendKey", new Func<Task>(OnBeforSendKey));
                     builder.AddComponentParameter(8, "ClearInput", new Func<Task>(OnClearInput));

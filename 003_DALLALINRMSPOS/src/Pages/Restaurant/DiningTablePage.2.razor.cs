@@ -368,9 +368,9 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
             }
         },
         //失败回调函数，不进行提示
-        finishFunc: null,
+        catchFunc: null,
         //执行完的回调函数，重置业务状态
-        completeFunc: () =>
+        finallyAction: () =>
         {
             isBusinessing = false;
             return Task.CompletedTask;

@@ -445,7 +445,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 await consumeService.RepairPrintTableBill();
 
                 await AlertDialog.ShowInfoMessage("补打成功");
-            }, showTipsMessageBeforeInvoke: "加载中，请稍候...");
+            }, loadingMsg: "加载中，请稍候...");
 
         }
 
@@ -457,7 +457,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 await consumeService.PrintPreSettleBill();
 
                 await AlertDialog.ShowInfoMessage("补打成功");
-            }, showTipsMessageBeforeInvoke: "加载中，请稍候...");
+            }, loadingMsg: "加载中，请稍候...");
 
         }
 

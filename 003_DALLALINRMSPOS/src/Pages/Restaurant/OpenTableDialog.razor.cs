@@ -1024,7 +1024,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                     }
                     builder.OpenElement(239, "div");
                     builder.AddAttribute(240, "class", "ot-props__content");
-                    builder.OpenComponent<OpenTableKeyboardComp>(242);
+                    builder.OpenComponent<NumberKeyboardCompForSystem>(242);
                     builder.AddComponentParameter(243, "Class", "ot-props__keyboard");
                     builder.AddComponentParameter(244, "BeforSendKey", new Func<Task>(OnBeforSendKey));
                     builder.AddComponentParameter(245, "ClearInput", new Func<Task>(OnClearInput));

@@ -22,6 +22,7 @@ using static DALLALIN.RMS.POS.Cores.LocalData;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.Business;
+using Timer = System.Threading.Timer;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {

@@ -538,9 +538,9 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
             await InvokeAsync(async () =>
             {
                 await AlertDialog.ShowConfirm("订单已被其他设备结账", "操作提示",
-                    showConfirmBtn: false, showCancelBtn: true,
-                    shortcutSize: Size.Small,
-                    confirmBtnText: "确认", cancelBtnText: "取消");
+                    showConfirm: false, showCancel: true,
+                    size: Size.Small,
+                    confirmText: "确认", cancelText: "取消");
                 // The page closes whatever the user picks in the prompt, since the order is
                 // already settled.
                 await Close();

@@ -329,7 +329,7 @@ public class SelectGroupOrderTableDialog : BaseDialog<List<TableOrderVModel>>
                 extInfo += "<li>已参与的优惠仅保留赠送、单品手动折扣(减免)，其它优惠将移除</li>";
             if (selected.Any(t => !t.IsEmpty && t.OrderLogic.CardInfo != null))
                 extInfo += "<li>会员信息将被移除</li>";
-            if (!extInfo.IsNullOrWhiteSpace() && await AlertDialog.ShowConfirm($"<div>联台后将发生如下变化，是否继续？</div><div>{extInfo}</div>", "联台提醒", isScrolling: true, size: Size.Small, buttonYesText: "继续", buttonNoText: "取消") != DialogResult.Yes)
+            if (!extInfo.IsNullOrWhiteSpace() && await AlertDialog.ShowConfirm($"<div>联台后将发生如下变化，是否继续？</div><div>{extInfo}</div>", "联台提醒", size: Size.Small, confirmText: "继续", cancelText: "取消") != DialogResult.Yes)
                 return;
 
             // The dialog result is only the added tables, not the preselected ones.

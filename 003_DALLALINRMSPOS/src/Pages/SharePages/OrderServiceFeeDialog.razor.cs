@@ -127,7 +127,7 @@ public class OrderServiceFeeDialog : BaseDialog<DialogResult>
                 // confirmation. Any answer other than Yes leaves the fee untouched.
                 if(fee.ServiceFeeType == ServiceFeePlanType.Time)
                 {
-                    var r = await AlertDialog.ShowConfirm($"<div>撤销该服务费将清除计时及计费信息，确定要撤销吗？</div>(后续再次勾选将重新开始计时)<div>", "操作提示", show_footer: true, message_as_markup: true, size: Size.Small, confim_button_text: "确定撤销", cancel_button_text: "取消");
+                    var r = await AlertDialog.ShowConfirm($"<div>撤销该服务费将清除计时及计费信息，确定要撤销吗？</div>(后续再次勾选将重新开始计时)<div>", "操作提示", size: Size.Small, confirmText: "确定撤销", cancelText: "取消");
                     if (r != DialogResult.Yes)
                         return;
                 }

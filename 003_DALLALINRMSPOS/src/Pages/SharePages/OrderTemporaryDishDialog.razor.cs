@@ -8,6 +8,7 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Common.Extends;
 
 namespace DALLALIN.RMS.POS.Pages.SharePages
 {

@@ -297,7 +297,7 @@ public class SetWholeManualDiscountDialog : BaseDialog<BootstrapBlazor.Component
     /// <summary>
     /// The reason is checked before the amount, so staff see the missing reason first. Range
     /// failures throw MessageException, which is left for Invoke to handle. The dialog closes only
-    /// through onSuccess.
+    /// after CanClosed is set on a submit that did not throw.
     /// </summary>
     public override Task Submit()
     {
@@ -306,6 +306,7 @@ public class SetWholeManualDiscountDialog : BaseDialog<BootstrapBlazor.Component
             if (reasonText.IsNullOrWhiteSpace())
             {
                 await AlertDialog.ShowErrorMessage("请填写原因");
+                CanClosed = true;
                 return;
             }
 
@@ -337,18 +338,15 @@ public class SetWholeManualDiscountDialog : BaseDialog<BootstrapBlazor.Component
                 ReasonName = reasonText,
                 DiscountOrAmount = discountOrAmount
             };
-            // The caller applies the discount. If it throws, onSuccess is skipped and the dialog
+            // The caller applies the discount. If it throws, CanClosed is not set and the dialog
             // stays open.
             await OnSubmit.InvokeAsync(new ManualOrderDiscountEventArgs
             {
                 Sender = this,
                 Data = orderDiscountParamVModel
             });
-        }, onSuccess: () =>
-        {
             // Setting CanClosed after a successful submit lets the base dialog close.
             CanClosed = true;
-            return Task.CompletedTask;
         });
     }
 

@@ -71,7 +71,7 @@ public class UseCouponDialog : BaseDialog<DialogResult>
             {
                 _currentCoupons =
                     await new CouponApi().QueryCouponList(OrderLogic.CardInfo!.MemberId, _usedCouponIds.ToList(), true);
-            }, "加载中，请稍候...", delayLoadingTime: 200);
+            }, "加载中，请稍候...", showLoadingTimer: 200);
             // If the query returns null, SaveCoupons is not called and the lines below read
             // _copyOrdrLogic, which is only set inside this branch.
             if (_currentCoupons != null)

@@ -231,7 +231,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                         await InvokeInLoadingWithLoadingTimer(async () =>
                         {
                             await Service.SetHasMemberChecked();
-                        }, timeSpan: 200);
+                        }, showLoadingTimer: 200);
                     }
 
                     await UseCoupon(this, new UseCouponParamVModel

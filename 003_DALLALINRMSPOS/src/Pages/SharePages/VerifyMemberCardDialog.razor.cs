@@ -138,9 +138,7 @@ public class VerifyMemberCardDialog : BaseDialog<DialogResult>
             leftTime = 60;
             StateHasChanged();
             StartSmsTimer();
-        }, loadingMsg: "短信发送中...",
-            beforCancel: null!,
-            afterCancel: null!);
+        }, loadingMsg: "短信发送中...");
     }
 
 
@@ -230,9 +228,7 @@ public class VerifyMemberCardDialog : BaseDialog<DialogResult>
                 {
                     await AlertDialog.ShowErrorMessage("密码错误");
                 }
-            }, "验证中...",
-                beforCancel: null!,
-                afterCancel: null!);
+            }, "验证中...");
         }
         else if (currentVerifyType == 2)
         {
@@ -257,9 +253,7 @@ public class VerifyMemberCardDialog : BaseDialog<DialogResult>
                 {
                     await AlertDialog.ShowErrorMessage("验证码错误");
                 }
-            }, "验证中...",
-                beforCancel: null!,
-                afterCancel: null!);
+            }, "验证中...");
         }
     }
 

@@ -58,7 +58,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                 PosConfigService posConfigService = new PosConfigService();
                 // Persists only IsAutoStart from localConfig; the registry is updated afterwards,
                 // so a registry failure still leaves the saved setting changed.
-                await posConfigService.SavePosConfigAsync(WindowsHelper.GetDeviceSn(), localConfig, propsNames: nameof(localConfig.IsAutoStart));
+                await posConfigService.SavePosConfigAsync(WindowsHelper.GetDeviceSn(), localConfig, nameof(localConfig.IsAutoStart));
                 await SetStartupForAllUsers(localConfig.IsAutoStart);
                 await AlertDialog.ShowInfoMessage("保存成功！");
 

@@ -186,11 +186,11 @@ public partial class EMenuDesignPage : BaseDialog<string>
     {
         await Invoke(async () =>
         {
-            var filePath = await JsInvoke<string>("selectImageFile");
+            var filePath = await InvokeAsync<string>("selectImageFile");
             // A cancelled picker returns an empty path and nothing happens.
             if (string.IsNullOrEmpty(filePath)) return;
 
-            var base64 = await JsInvoke<string>("convertFileToBase64", filePath);
+            var base64 = await InvokeAsync<string>("convertFileToBase64", filePath);
             // The base64 result only gates success. The callers upload from the file path.
             if (!string.IsNullOrEmpty(base64))
             {

@@ -143,7 +143,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                 // opened.
                 ThrowMsgExIF(string.IsNullOrWhiteSpace(localConfig.BalanceType), "请选择电子秤型号");
                 await CheckBalance();
-                await InvokeInLoading(() => WeightUtils.TestBalance(localConfig.BalanceType, localConfig.BalancePort, localConfig.BalanceBaudRate, AlertDialog), "测试中...");
+                await InvokeInLoading(() => WeightUtils.SteelyardTest(AlertDialog, localConfig.BalanceType, localConfig.BalancePort, localConfig.BalanceBaudRate, null, null, null, null), "测试中...");
             });
         }
 

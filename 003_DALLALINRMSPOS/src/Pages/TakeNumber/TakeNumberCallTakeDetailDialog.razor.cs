@@ -9,6 +9,7 @@ using DALLALIN.RMS.Models.ViewModels.TakeNumber;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using System;
+using OrderAmountLogic = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 namespace DALLALIN.RMS.POS.Pages.TakeNumber
 {

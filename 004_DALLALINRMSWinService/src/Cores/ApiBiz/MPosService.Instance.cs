@@ -177,5 +177,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         {
             _request = request;
         }
+
+        /// <summary>
+        /// 会员登录到单据、订金转收款要用本服务的单据上下文，由本服务注册给移动端接口服务
+        /// </summary>
+        static MPosService()
+        {
+            ApiServiceFacade.MPosAppApiService.MemberLoginHandler = request => new MPosService(null).MemberAccountLoginAsync(request);
+            ApiServiceFacade.MPosAppApiService.DepositPayWithCreateHandler = request => new MPosService(null).MPosSettleDepositPayWithCreate(request);
+        }
     }
 }

@@ -6,6 +6,7 @@ using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -29,6 +30,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 检测员工上次登录
         /// </summary>
         [Api("DALLALIN.EMenu.CheckUserLastLogin")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> CheckUserLastLogin(CheckUserLastLoginRequest requestData)
         {
             var data = await EMenuService.Instance(Request).CheckUserLastLoginAsync(requestData);

@@ -4,6 +4,7 @@ using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using System.Threading.Tasks;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -36,6 +37,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="requestData"></param>
         /// <returns></returns>
         [Api("DALLALIN.EMenu.Login")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> Login(LoginRequest requestData)
         {
             // The request is handed over unchecked. A null or incomplete LoginRequest reaches the

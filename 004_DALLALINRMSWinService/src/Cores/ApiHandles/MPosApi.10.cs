@@ -157,6 +157,7 @@ public partial class MPosApi:BaseApi
     /// <param name="requestData"></param>
     /// <returns></returns>
     [Api("DALLALIN.MPOS.OpenHandover")]
+    [SkipHandover]
     public async Task<IActionResult> OpenHandover(MPosOpenHandoverRequest requestData)
     {
         var qps = await MPosService.Instance(this.Request).OpenHandover(requestData);

@@ -23,6 +23,7 @@ using DALLALIN.RMS.Models.ResponseModel.Activity;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using static DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.GiftCard.GiftCardGiveConfig;
 using static DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
+using DALLALIN.RMS.Common.Extends;
 
 namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
 {
@@ -146,7 +147,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
                     ActivityList = list;
 
                     return true;
-                }, "加载中，请稍候...", delayTime: 200);
+                }, "加载中，请稍候...", showLoadingTimer: 200);
 
 
 

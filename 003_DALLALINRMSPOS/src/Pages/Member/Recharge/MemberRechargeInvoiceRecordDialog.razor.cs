@@ -15,6 +15,7 @@ using Order;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using DateTimeRange = BootstrapBlazor.Components.DateTimeRange;
+using DALLALIN.RMS.Common.Extends;
 
 public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
 {

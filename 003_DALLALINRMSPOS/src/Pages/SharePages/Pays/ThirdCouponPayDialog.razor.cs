@@ -223,7 +223,7 @@ public partial class ThirdCouponPayDialog : BaseDialog<ThirdCouponPayDialogResul
             // confirm before redeeming it.
             if (response.ThirdCouponTemplateVModel.ThirdCouponType == 2 && response.ThirdCouponTemplateVModel.BasicConfig.DeductionRule == 0)
             {
-                var useConfirmResult = await AlertDialog.ShowConfirm("该券未设置可使用菜品，是否直接使用？", "操作提示", isShowCancelButton: true, isBackdrop: true, size: Size.Small, confirmButtonText: "去核销", cancelButtonText: "不使用");
+                var useConfirmResult = await AlertDialog.ShowConfirm("该券未设置可使用菜品，是否直接使用？", "操作提示", showCancel: true, size: Size.Small, confirmText: "去核销", cancelText: "不使用");
                 if (useConfirmResult != DialogResult.Yes)
                 {
                     return;

@@ -1,0 +1,148 @@
+using System.Collections.Concurrent;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using MySqlConnector;
+
+namespace Service.Tests;
+
+/// <summary>
+/// The shop's base rows that the handheld and e-menu jobs work on (a staff member, a floor with tables,
+/// cash, a booking) under ids no real row has, the sign-in those jobs need, and the removal of what
+/// the jobs wrote.
+/// </summary>
+public sealed partial class ServiceFixture
+{
+    public const long StaffId = 990000000000101;
+    public const string StaffSerial = "SVCTEST01";
+    public const string StaffPassword = "pw-1001";
+    public const long FloorId = 990000000000111;
+    public const long CashPatternId = 990000000000141;
+    public const long BookingId = 990000000000151;
+    public const string DevicePrefix = "service-tests-";
+
+    /// <summary>One table for each test that opens one, so the tests run in any order.</summary>
+    public static class Tables
+    {
+        public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124;
+        public static readonly long[] All = { List, EMenu, Checkout, Member };
+    }
+
+    // shifts left open before the run: closed while it runs, opened again afterwards
+    private readonly List<long> _foreignOpenHandovers = new();
+    private readonly ConcurrentBag<long> _consumptions = new();
+
+    /// <summary>A bill a test made; its rows in every table that names the bill go at the end.</summary>
+    public void Track(long consumptionId) => _consumptions.Add(consumptionId);
+
+    public static string Json(object value) => JsonSerializer.Serialize(value);
+
+    /// <summary>
+    /// Headers of the handheld signed in as the seeded staff member (DALLALIN.MPOS.Login), with the
+    /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false.
+    /// </summary>
+    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true, string device = "mpos")
+    {
+        var headers = new Dictionary<string, string>
+        {
+            ["SessionID"] = DevicePrefix + device + "-session", ["DeviceId"] = DevicePrefix + device,
+            ["Terminal-Type"] = "6", ["Operator-Id"] = StaffId.ToString()
+        };
+        var login = await CallAsync("DALLALIN.MPOS.Login", Json(new { UserName = StaffSerial, Password = StaffPassword }), headers: headers);
+        Assert.True((int)login["status"] == 0, login.ToJsonString());
+        if (openHandover)
+        {
+            var opened = await CallAsync("DALLALIN.MPOS.OpenHandover", "{}", headers: headers);
+            Assert.True((int)opened["status"] == 0, opened.ToJsonString());
+            headers["Handover-Id"] = ((long)opened["data"]!["HandoverId"]).ToString();
+        }
+        return headers;
+    }
+
+    /// <summary>Opens a seeded table through DALLALIN.MPOS.OpenTable and returns its bill id.</summary>
+    public async Task<long> OpenTableAsync(long tableId, IDictionary<string, string> headers, string name = "DALLALIN.MPOS.OpenTable")
+    {
+        var opened = await CallAsync(name, Json(new { TableId = tableId, PeopleNum = 2 }), headers: headers);
+        Assert.True((int)opened["status"] == 0, opened.ToJsonString());
+        var consumptionId = (long)opened["data"]!["ConsumptionId"];
+        Track(consumptionId);
+        return consumptionId;
+    }
+
+    /// <summary>Cart content of <paramref name="count"/> portions of one dish at 12.50.</summary>
+    public static string Cart(decimal count) =>
+        Json(new[] { new { ItemId = 990000000000131, ItemName = "Test noodles", ItemNum = count, ItemOriginPrice = 12.5m, ItemPrice = 12.5m } });
+
+    public static async Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters)
+    {
+        await using var connection = await OpenDbAsync();
+        await using var command = new MySqlCommand(sql, connection);
+        foreach (var (parameterName, value) in parameters) command.Parameters.AddWithValue(parameterName, value);
+        return await command.ExecuteScalarAsync();
+    }
+
+    /// <summary>Closes the shifts the seeded staff member opened (none other is open during the run).</summary>
+    public static Task CloseTestHandoversAsync() =>
+        ExecuteAsync("UPDATE `pos_handover` SET `is_close` = 1 WHERE `is_close` = 0 AND `open_handover_operator_id` = @staff", ("@staff", StaffId));
+
+    private async Task SeedShopAsync()
+    {
+        await ExecuteAsync("INSERT INTO `bi_staff` (`staff_id`, `staff_serial`, `staff_name`, `login_password`, `is_enable`, `is_system`, `status_code`) " +
+                           "VALUES (@id, @serial, 'Service test', MD5(@password), 1, 1, 1)", ("@id", StaffId), ("@serial", StaffSerial), ("@password", StaffPassword));
+        await ExecuteAsync("INSERT INTO `bi_floor` (`floor_id`, `floor_name`, `status_code`) VALUES (@id, 'Test floor', 1)", ("@id", FloorId));
+        for (var i = 0; i < Tables.All.Length; i++)
+        {
+            await ExecuteAsync("INSERT INTO `bi_dining_table` (`dining_table_id`, `floor_id`, `table_serial`, `table_name`, `table_people_num`, `sort_index`, `table_status`, `status_code`) " +
+                               "VALUES (@id, @floor, @serial, @name, 4, @sort, 1, 1)",
+                ("@id", Tables.All[i]), ("@floor", FloorId), ("@serial", "TT" + i), ("@name", "Test table " + i), ("@sort", 9000 + i));
+        }
+        await ExecuteAsync("INSERT INTO `bi_payment_pattern` (`id`, `payment_pattern_id`, `payment_pattern_type`, `payment_pattern_name`, `is_enable`, `status_code`) " +
+                           "VALUES (@id, @id, 10, 'Test cash', 1, 1)", ("@id", CashPatternId));
+        await ExecuteAsync("INSERT INTO `pos_booking_order` (`id`, `serial_number`, `status`, `booking_time`, `expected_arrive_time`, `diner_count`, `customer_name`, `status_code`) " +
+                           "VALUES (@id, 'TB1', 1, @time, @time, 4, 'Test guest', 0)", ("@id", BookingId), ("@time", DateTime.Now.AddHours(2)));
+
+        await using var connection = await OpenDbAsync();
+        await using (var command = new MySqlCommand("SELECT `id` FROM `pos_handover` WHERE `is_close` = 0 AND `status_code` = 1", connection))
+        await using (var reader = await command.ExecuteReaderAsync())
+        {
+            while (await reader.ReadAsync()) _foreignOpenHandovers.Add(reader.GetInt64(0));
+        }
+        foreach (var id in _foreignOpenHandovers) await ExecuteAsync("UPDATE `pos_handover` SET `is_close` = 1 WHERE `id` = @id", ("@id", id));
+    }
+
+    private async Task CleanShopAsync()
+    {
+        // the service never made its schema: nothing was seeded
+        if (!await TableExistsAsync("bi_staff")) return;
+
+        foreach (var consumptionId in _consumptions.Distinct())
+        {
+            foreach (var table in await TablesWithColumnAsync("consumption_id"))
+            {
+                await ExecuteAsync($"DELETE FROM `{table}` WHERE `consumption_id` = @id", ("@id", consumptionId));
+            }
+            await ExecuteAsync("DELETE FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId));
+        }
+        await ExecuteAsync("DELETE FROM `pos_handover` WHERE `open_handover_operator_id` = @staff", ("@staff", StaffId));
+        foreach (var id in _foreignOpenHandovers) await ExecuteAsync("UPDATE `pos_handover` SET `is_close` = 0 WHERE `id` = @id", ("@id", id));
+        await ExecuteAsync("DELETE FROM `pos_api_session` WHERE `staff_id` = @staff", ("@staff", StaffId));
+        await ExecuteAsync("DELETE FROM `bi_terminal` WHERE `unique_code` LIKE @device", ("@device", DevicePrefix + "%"));
+        await ExecuteAsync("DELETE FROM `pos_system_business_state` WHERE `state_key` LIKE @device", ("@device", "%:" + DevicePrefix + "%"));
+        await ExecuteAsync("DELETE FROM `pos_booking_order` WHERE `id` = @id", ("@id", BookingId));
+        await ExecuteAsync("DELETE FROM `bi_payment_pattern` WHERE `id` = @id", ("@id", CashPatternId));
+        foreach (var id in Tables.All) await ExecuteAsync("DELETE FROM `bi_dining_table` WHERE `dining_table_id` = @id", ("@id", id));
+        await ExecuteAsync("DELETE FROM `bi_floor` WHERE `floor_id` = @id", ("@id", FloorId));
+        await ExecuteAsync("DELETE FROM `bi_staff` WHERE `staff_id` = @id", ("@id", StaffId));
+    }
+
+    private static async Task<List<string>> TablesWithColumnAsync(string column)
+    {
+        var tables = new List<string>();
+        await using var connection = await OpenDbAsync();
+        await using var command = new MySqlCommand(
+            "SELECT `TABLE_NAME` FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND COLUMN_NAME = @column", connection);
+        command.Parameters.AddWithValue("@column", column);
+        await using var reader = await command.ExecuteReaderAsync();
+        while (await reader.ReadAsync()) tables.Add(reader.GetString(0));
+        return tables;
+    }
+}
