@@ -30,6 +30,8 @@ public sealed partial class ServiceFixture
     // shifts left open before the run: closed while it runs, opened again afterwards
     private readonly List<long> _foreignOpenHandovers = new();
     private readonly ConcurrentBag<long> _consumptions = new();
+    // bill serial counters before the run (id -> last serial), put back afterwards
+    private readonly Dictionary<long, long> _serials = new();
 
     /// <summary>A bill a test made; its rows in every table that names the bill go at the end.</summary>
     public void Track(long consumptionId) => _consumptions.Add(consumptionId);
@@ -40,11 +42,11 @@ public sealed partial class ServiceFixture
     /// Headers of the handheld signed in as the seeded staff member (DALLALIN.MPOS.Login), with the
     /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false.
     /// </summary>
-    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true, string device = "mpos")
+    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true)
     {
         var headers = new Dictionary<string, string>
         {
-            ["SessionID"] = DevicePrefix + device + "-session", ["DeviceId"] = DevicePrefix + device,
+            ["SessionID"] = DevicePrefix + "mpos-session", ["DeviceId"] = DevicePrefix + "mpos",
             ["Terminal-Type"] = "6", ["Operator-Id"] = StaffId.ToString()
         };
         var login = await CallAsync("DALLALIN.MPOS.Login", Json(new { UserName = StaffSerial, Password = StaffPassword }), headers: headers);
@@ -101,6 +103,11 @@ public sealed partial class ServiceFixture
                            "VALUES (@id, 'TB1', 1, @time, @time, 4, 'Test guest', 0)", ("@id", BookingId), ("@time", DateTime.Now.AddHours(2)));
 
         await using var connection = await OpenDbAsync();
+        await using (var command = new MySqlCommand("SELECT `id`, `last_serial` FROM `pos_order_serial_number`", connection))
+        await using (var reader = await command.ExecuteReaderAsync())
+        {
+            while (await reader.ReadAsync()) _serials[reader.GetInt64(0)] = reader.GetInt64(1);
+        }
         await using (var command = new MySqlCommand("SELECT `id` FROM `pos_handover` WHERE `is_close` = 0 AND `status_code` = 1", connection))
         await using (var reader = await command.ExecuteReaderAsync())
         {
@@ -132,6 +139,23 @@ public sealed partial class ServiceFixture
         foreach (var id in Tables.All) await ExecuteAsync("DELETE FROM `bi_dining_table` WHERE `dining_table_id` = @id", ("@id", id));
         await ExecuteAsync("DELETE FROM `bi_floor` WHERE `floor_id` = @id", ("@id", FloorId));
         await ExecuteAsync("DELETE FROM `bi_staff` WHERE `staff_id` = @id", ("@id", StaffId));
+        foreach (var id in await IdsAsync("SELECT `id` FROM `pos_order_serial_number`"))
+        {
+            if (_serials.TryGetValue(id, out var last))
+                await ExecuteAsync("UPDATE `pos_order_serial_number` SET `last_serial` = @last WHERE `id` = @id", ("@id", id), ("@last", last));
+            else
+                await ExecuteAsync("DELETE FROM `pos_order_serial_number` WHERE `id` = @id", ("@id", id));
+        }
+    }
+
+    private static async Task<List<long>> IdsAsync(string sql)
+    {
+        var ids = new List<long>();
+        await using var connection = await OpenDbAsync();
+        await using var command = new MySqlCommand(sql, connection);
+        await using var reader = await command.ExecuteReaderAsync();
+        while (await reader.ReadAsync()) ids.Add(reader.GetInt64(0));
+        return ids;
     }
 
     private static async Task<List<string>> TablesWithColumnAsync(string column)

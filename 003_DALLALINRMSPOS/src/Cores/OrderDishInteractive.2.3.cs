@@ -94,11 +94,11 @@ namespace DALLALIN.RMS.POS.Cores
                         }
                     }
                     // Checkout runs inside the loading wrapper so the indicator and timer stay up
-                    // until StandartCheckOut finishes. The waiver is settled through the standard
-                    // checkout path, using freeParam, rather than a separate one.
+                    // until StandartFreeOrder finishes. The waiver is settled through the free-order
+                    // path of the service, using freeParam.
                     await Container.InvokeInLoadingWithLoadingTimer(async () =>
                     {
-                        await Service.StandartCheckOut(freeParam);
+                        await Service.StandartFreeOrder(freeParam);
                     });
                 }
             }

@@ -64,8 +64,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     public async Task RepairPrintKitBillAllAsync((bool IsEntire, bool IsByType)? result, List<ShowOrderItemVModel> selectItems)
     {
         // result must be non-null: .Value throws InvalidOperationException when no print option
-        // was chosen. Only the selected items' OrderItemUid values are sent for reprinting.
-        await Service.RepairPrintKitBill(selectItems.Select(a => a.OrderItemUid).ToList(), result.Value.IsByType, result.Value.IsEntire);
+        // was chosen. Only the selected items' GroupUniFlag values are sent for reprinting.
+        await Service.RepairPrintKitBill(selectItems.Select(a => a.GroupUniFlag).ToList(), result.Value.IsByType, result.Value.IsEntire);
 
         await Container.AlertDialog.ShowInfoMessage("补打成功");
         await RefreshOrderDishes();

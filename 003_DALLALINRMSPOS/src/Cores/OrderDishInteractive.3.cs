@@ -216,7 +216,7 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
         IsExecuteFuncBusinessing = false;
     }
     
-    private async Task OrderHandScaleDish(DishPriceModel dish,decimal weight)
+    public async Task OrderHandScaleDish(DishPriceModel dish,decimal weight)
     {
         if(orderDishHelper is null || Service is null || Service.OrderLogic is null) return;
         var orderDish = BusinessLogicBiz.OrderOneDish(dish, dish.Specs.FirstOrDefault(),weight);

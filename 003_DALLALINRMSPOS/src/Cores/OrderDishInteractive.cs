@@ -2,6 +2,7 @@ using BootstrapBlazor.Components;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -208,24 +209,24 @@ namespace DALLALIN.RMS.POS.Cores
             }
             if (Service.OrderLogic.CardInfo != null && Service.OrderLogic.CardInfo.IsStored)
             {
-                var lastPayMember = Service.OrderLogic.Pays.Where(s => s.PayType == (int)PayType.StoredPay);
+                var lastPayMember = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.MemberStoreValue);
 
                 // Where never returns null, so the null-conditional is inert; with no stored-value
                 // pays the sum is 0.
-                decimal memberPayAmount = lastPayMember?.Sum(s => s.Amount) ?? 0;
+                decimal memberPayAmount = lastPayMember?.Sum(s => s.Pay.PaidAmount) ?? 0;
 
-                var lastPayCoupon = Service.OrderLogic.Pays.Where(s => s.PayType == (int)PayType.Coupon);
+                var lastPayCoupon = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.Coupons);
                 decimal payScoreAmount = default(decimal), usedScore = default(decimal);
                 if (lastPayCoupon.Any())
                 {
-                    payScoreAmount = lastPayCoupon.Sum(s => s.Amount);
-                    usedScore = lastPayCoupon.Sum(s => s.Score);
+                    payScoreAmount = lastPayCoupon.Sum(s => s.Pay.PaidAmount);
+                    usedScore = lastPayCoupon.Sum(s => s.Pay.UsedScore);
                 }
 
                 // The newest stored-value pay is used because its CardExtra holds the card
                 // snapshot taken after that deduction, e.g. balance 100 before a 30 pay gives 70
                 // here.
-                var lastPayInfo = Service.OrderLogic.Pays.Where(s => s.PayType == (int)PayType.StoredPay).OrderByDescending(s => s.PayTime)
+                var lastPayInfo = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.MemberStoreValue).OrderByDescending(s => s.Pay.SuccessTime)
                         .FirstOrDefault();
                 string?cardExtra = lastPayInfo?.Pay?.CardExtra;
                 var lastBalance = Service.OrderLogic.CardInfo.ActualMoney;
@@ -323,10 +324,10 @@ namespace DALLALIN.RMS.POS.Cores
 
             ShowOrderItemVModel? item = DishInteractive.CheckIsEmptySelectedDish();
 
-            long typeId = item.Item.BiDishInfo.TypeId;
+            long typeId = item.Item.DishTypeId;
 
             var dbType = DataCache.Instance.DishTypes.FirstOrDefault(x => x.Id == typeId);
-            if (dbType != null && dbType.DisplayTypeName == "小吃" && dbType.TakeNumberInputCounters == 1)
+            if (dbType != null && dbType.DishTypeName == "小吃" && dbType.TakeNumberInputCounters == 1)
             {
                 // A counter connection is required before asking for the number, so the dialog is
                 // never shown without somewhere to send it.
@@ -347,7 +348,7 @@ namespace DALLALIN.RMS.POS.Cores
                 {
                     // The after-show callback confirms the dialog right away, so the number dialog
                     // closes with its preset value unless its own OK handling stops that.
-                    await this.ModelDialog.Ok();
+                    await dialogComp.Submit();
                 });
 
                 return asyncResult;
@@ -422,7 +423,7 @@ namespace DALLALIN.RMS.POS.Cores
                 {
                     // Card refresh is fired through Invoke without awaiting; the operation below
                     // can therefore run before the card detail finishes refreshing.
-                    this.Invoke(async () =>
+                    this.Container.Invoke(async () =>
                     {
                         await this.RefreshMemberCardDetailInfo(card);
                     });
@@ -441,7 +442,7 @@ namespace DALLALIN.RMS.POS.Cores
                         && DataCache.Instance.CurrentActivityMember?.BirthMonth == 0
                         && !PayTypeExtension.ListCardWithBalancePayType.Contains(Service.OrderLogic.LastPayMethod))
                     {
-                        this.Invoke(async () =>
+                        this.Container.Invoke(async () =>
                         {
                             await ExecuteOpeation(new OrderOpeationEventArg()
                             {
@@ -464,7 +465,7 @@ namespace DALLALIN.RMS.POS.Cores
                 // rethrown, so callers always see MemberLogin complete.
                 await this.Container.Invoke(async () =>
                 {
-                    await this.Container.InteractiveDialogs.MsgQuestionOk(e.Message);
+                    await this.Container.AlertDialog.ShowErrorMessage(e.Message);
                 });
             }
 
@@ -501,13 +502,13 @@ namespace DALLALIN.RMS.POS.Cores
                 if (DataCache.Instance.OnlineConfig.OrderingPayTypeShowingNeedPay == 1 &&
                     Service.OrderLogic.NeedPayAmount <= 0)
                 {
-                    await Container.InteractiveDialogs.MsgQuestionOk("应收不能小于0");
+                    await Container.AlertDialog.ShowErrorMessage("应收不能小于0");
                     return;
                 }
             }
             catch (Exception e)
             {
-                await Container.InteractiveDialogs.MsgQuestionOk("应收不能小于0");
+                await Container.AlertDialog.ShowErrorMessage("应收不能小于0");
                 return;
             }
 
@@ -649,14 +650,14 @@ namespace DALLALIN.RMS.POS.Cores
                 catch (Exception ex)
                 {
                     LogUtil.Error($"handleOpeation", ex);
-                    Container.ShowMessage(ex.Message);
+                    Container.AlertDialog.ShowErrorMessage(ex.Message);
                     return false;
                 }
 
             }, async () =>
              {
-                 await this.ModelDialog.Ok();
-                 await this.ModelDialog.Cancel();
+                 await this.BackToOrder();
+                 await this.BackToOrder();
              });
 
 
@@ -711,7 +712,7 @@ namespace DALLALIN.RMS.POS.Cores
             }
 
 
-            this.Invoke(async () =>
+            this.Container.Invoke(async () =>
             {
                 await this.ShowSettleAndPay(payParam, ActivityCheckoutHelper.CheckIsNeedLogon(activityCfg));
             });
@@ -815,7 +816,7 @@ namespace DALLALIN.RMS.POS.Cores
 
                     if (res == NextFoodChangeNumResult.Change)
                     {
-                        this.Invoke(async () =>
+                        this.Container.Invoke(async () =>
                         {
                             // Selection after refresh is the row with the same unique key; if none
                             // matches, null is passed as the default selection.

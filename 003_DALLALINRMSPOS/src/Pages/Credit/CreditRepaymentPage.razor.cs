@@ -286,7 +286,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
         {
             // Permission is checked before any validation or dialog, so an operator without the
             // right never sees the amount error or a payment dialog.
-            if (!await RightVerifyPower((PosOperateType)PosOperateTypeMgr.挂账客还款, 0))
+            if (!await RightVerifyPower(PosOperateType.挂账客还款, 0))
             {
                 return;
             }

@@ -135,10 +135,10 @@ public partial class CustomerCreditRecordPage : BasePage
                 Size = Size.Large,
                 ComponentParamters = new Dictionary<string, object>()
                 {
-                    ["TransactionId"] = id
+                    ["TransactionRecordId"] = id, ["CustomerId"] = CustomerId
                 }
             };
-            var diaRes = await AlertDialog.ShowDialog<CreditRepaymentDetailDialog, DialogResult>(option);
+            var diaRes = await AlertDialog.ShowDialog<CreditRepaymentRecordDetailDialog, DialogResult>(option);
         }
         if (type == CreditTransactionType.CancelRepayment) //撤销还款
         {
@@ -149,10 +149,10 @@ public partial class CustomerCreditRecordPage : BasePage
                 Size = Size.Large,
                 ComponentParamters = new Dictionary<string, object>()
                 {
-                    ["TransactionId"] = id
+                    ["TransactionRecordId"] = id, ["CustomerId"] = CustomerId
                 }
             };
-            var diaRes = await AlertDialog.ShowDialog<CreditRepaymentReverseDetailDialog, DialogResult>(option);
+            var diaRes = await AlertDialog.ShowDialog<CreditRepaymentRecordDetailDialog, DialogResult>(option);
         }
     }
 

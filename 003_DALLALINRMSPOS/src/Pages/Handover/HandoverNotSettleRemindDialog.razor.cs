@@ -27,7 +27,7 @@ public partial class HandoverNotSettleRemindDialog : BaseDialog<DialogResult>
         // the user goes to settle.
         await Close(DialogResult.No);
         // Set before navigation so the order page opens filtered to unsettled orders.
-        ShopOrderPage.InitFilterOrderStatus = (int)EnumOrderStatus.NotSettle;
+        ShopOrderPage.InitFilterOrderStatus = (int)BusinessLogicCommon.Enums.FilterConsumpotionOrderStatus.TakeOrder;
         NavigateToPage("/order-index/1");
     }
 

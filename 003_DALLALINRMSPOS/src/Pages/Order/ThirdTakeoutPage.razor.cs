@@ -22,7 +22,7 @@ namespace DALLALIN.RMS.POS.Pages.Order;
 
 public partial class ThirdTakeoutPage : BaseComponent, IDisposable
 {
-    private ThirdTakeoutOrderTab _tabOrderStatus = ThirdTakeoutOrderTab.待接单;
+    private ThirdTakeoutOrderTab _tabOrderStatus = ThirdTakeoutOrderTab.WatingAcceptOrder;
 
     private ThirdTakeoutOrderVModel _selectedOrder;
 
@@ -152,7 +152,7 @@ public partial class ThirdTakeoutPage : BaseComponent, IDisposable
         }
 
         //如果是历史订单，再作状态过滤
-        if (ThirdTakeoutOrderTab.历史订单 == _tabOrderStatus)
+        if (ThirdTakeoutOrderTab.HistoryOrder == _tabOrderStatus)
         {
             // 0 shows all history orders, 1 shows only orders not in 完成, and 3 shows only 完成. Any
             // other value applies no status filter.

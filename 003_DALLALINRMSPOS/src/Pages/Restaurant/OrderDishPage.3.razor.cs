@@ -410,7 +410,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             {
                 builder.OpenElement(169, "div");
                 builder.AddAttribute(170, "class", "order__member-action order__member-action--clear ");
-                builder.AddAttribute(171, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, orderDishInteractive.ClearShopCart));
+                builder.AddAttribute(171, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, orderDishInteractive.ClearAllShopCartItemItems));
                 builder.AddAttribute(172, "b-ae60anrmeu");
                 builder.AddMarkupContent(173, "清空");
                 builder.CloseElement();
@@ -481,7 +481,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             {
                 builder.OpenComponent<DishDataListComp>(414);
                 builder.AddComponentParameter(415, "HasOrderNum", new Func<GetDishOrderNumbersArg, decimal>(GetDishOrderNums));
-                builder.AddComponentParameter(416, "OnDishClick", EventCallback.Factory.Create<DishClickEventData>(this, orderDishInteractive.OnOrderDish));
+                builder.AddComponentParameter(416, "OnDishClick", EventCallback.Factory.Create<DishClickEventData>(this, orderDishInteractive.DishClickAsync));
                 builder.AddComponentParameter(417, "SearchKeyword", keyword);
                 builder.AddComponentParameter(418, "UseShowPlan", true);
                 builder.AddComponentParameter(419, "OnOpeationClick", EventCallback.Factory.Create<OrderOpeationEventArg>(this, orderDishInteractive.ExecuteOpeation));

@@ -532,7 +532,7 @@ namespace DALLALIN.RMS.POS.Pages.Snack
                 if (!consumptionService.OrderLogic.MainOrder.Order.BusinessExtraVm.HasCheckMustDish)
                 {
                     await consumptionService.UpdateHasCheckMustDishStatus();
-                    await orderDishInteractive.RequestAllCheckHasMustRequestDish();
+                    await orderDishInteractive.CreateOrderMustPlanDishes();
                 }
 
                 // The second screen is updated only when the order has items.
@@ -1148,11 +1148,11 @@ namespace DALLALIN.RMS.POS.Pages.Snack
                                 .FirstOrDefault(t => t.Item.ItemType == OrderDishItemType.Dish && t.Item.ItemId == elecSaleAutoAddDish.Dish.DishId && t.Item.BizExtraVm.FromElecScale);
                             if (existed == null)
                             {
-                                await orderDishInteractive.ShopCartOrderDish(elecSaleAutoAddDish, weight);
+                                await orderDishInteractive.OrderHandScaleDish(elecSaleAutoAddDish, weight);
                             }
                             else if (existed.Item.ItemNum != weight)
                             {
-                                await orderDishInteractive.ShopCartOrderDish(existed, weight);
+                                await orderDishInteractive.ChangeOrderNum(existed, weight);
                             }
                         });
                     }

@@ -11,6 +11,7 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Order;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -18,6 +19,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
     {
 
         [Api("DALLALIN.EMenu.Test")]
+        [SkipAuthorize]
+        [SkipSign]
         public async Task<IActionResult> ReturnOk()
         {
             // Task.FromResult wraps an already finished result, so this endpoint does no work and

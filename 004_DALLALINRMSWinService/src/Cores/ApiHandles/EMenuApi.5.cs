@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -33,6 +34,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         [Api("DALLALIN.EMenu.FindTableOrderList")]
+        [SkipAuthorize]
         [HttpPost]
         public async Task<IActionResult> FindTableOrderList(FindTableOrderListRequest requestData)
         {

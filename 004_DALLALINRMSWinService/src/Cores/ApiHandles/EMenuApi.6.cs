@@ -113,6 +113,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         [Api("DALLALIN.EMenu.GetShopInfoForSwitch")]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> GetShopInfoForSwitch()
         {
             var result = await EMenuService.Instance(this.Request).GetShopInfoForSwitch();

@@ -19,6 +19,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// <param name="request"></param>
         /// <returns></returns>
         [Api("DALLALIN.EMenu.GetShopInfoFromCloud")]
+        [SkipAuthorize]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> GetShopInfoFromCloud(GetShopInfoFromCloudRequest request)
         {
             // The service is obtained per call with the current Request, so each call works

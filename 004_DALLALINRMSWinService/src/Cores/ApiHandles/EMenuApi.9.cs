@@ -10,6 +10,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -113,6 +114,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.EMenu.SyncBaseData")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> SyncBaseData(BaseDataCacheSyncRequest requestData)
         {
             // One request syncs the menu list, the menu groups and the restaurant dish data

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -102,6 +103,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
     
         [Api("DALLALIN.MPOS.SyncBaseData")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> SyncBaseDataAsync(BaseDataCacheSyncRequest requestData)
         {
             // Base data for the till comes back as the result object inside the standard "ok"
@@ -144,6 +147,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// 返回成功结果
         /// </summary>
         [Api("DALLALIN.MPOS.Test")]
+        [SkipAuthorize]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> CheckVersionAsync()
         {
             // No work is done here; the fixed "ok" reply lets a handheld till check that the

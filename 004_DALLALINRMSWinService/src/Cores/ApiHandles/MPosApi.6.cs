@@ -4,6 +4,7 @@ using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -104,6 +105,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         }
 
         [Api("DALLALIN.MPOS.FindTableOrderList")]
+        [SkipAuthorize]
         public async Task<IActionResult> FindTableOrderList(FindTableOrderListRequest requestData)
         {
             var result = await MPosService.Instance(Request).FindTableOrderList(requestData);

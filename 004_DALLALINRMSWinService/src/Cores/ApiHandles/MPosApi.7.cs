@@ -123,6 +123,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetLanConnectionInfo")]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> GetLanConnectionInfo()
         {
             return Success("ok", await MPosService.Instance(Request).GetLanConnectionInfoAsync());

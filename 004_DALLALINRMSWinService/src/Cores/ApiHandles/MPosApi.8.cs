@@ -6,6 +6,7 @@ using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.MPos;
 using DALLALIN.RMS.WinService.Cores.ApiBiz;
 using DALLALIN.RMS.WinService.Cores.Attributes;
+using DALLALIN.RMS.Common.Attributes;
 
 namespace DALLALIN.RMS.WinService.Cores.ApiHandles
 {
@@ -82,6 +83,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetMqttConfigInfo")]
+        [SkipAuthorize]
+        [SkipHandover]
         public async Task<IActionResult> GetMqttConfigInfo()
         {
             // The MQTT settings are returned to the terminal as they are. Anything the service

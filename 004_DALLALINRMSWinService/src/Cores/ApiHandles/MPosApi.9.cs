@@ -15,6 +15,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// the service reads itself.
         /// </summary>
         [Api("DALLALIN.MPOS.GetShopInfoForSwitch")]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> GetShopInfoForSwitch()
         {
             var res = await MPosService.Instance(Request).GetShopInfoForSwitch();
@@ -26,6 +28,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// </summary>
         /// <returns></returns>
         [Api("DALLALIN.MPOS.GetShopInfoFromCloud")]
+        [SkipAuthorize]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> GetShopInfoFromCloud(GetShopInfoFromCloudRequest request)
         {
             var res = await MPosService.Instance(Request).GetShopInfoFromCloud(request);
@@ -71,6 +76,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         /// instead of the cloud path used by GetShopInfoFromCloud.
         /// </summary>
         [Api("DALLALIN.MPOS.InitShopInfoByLAN")]
+        [SkipAuthorize]
+        [SkipHandover]
+        [SkipSign]
         public async Task<IActionResult> InitShopInfoByLAN()
         {
             var res = await MPosService.Instance(Request).GetInitShopInfoByLANAsync();

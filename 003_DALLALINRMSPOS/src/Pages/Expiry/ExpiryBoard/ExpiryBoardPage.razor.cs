@@ -103,7 +103,7 @@ public class ExpiryBoardPage : BasePage
             // Only enabled label printers on the current terminal with PrinterStatus 1 are
             // offered. The first one becomes the default choice. If the list is empty,
             // checkedPrinterInfo keeps its previous value.
-            printerInfos = DataCache.Instance.PrinterInfos.Where(x => x.IsEnable == (int)BusinessLogicCommon.Enums.EnableStatusEnum.启用 && x.TerminalId == ServiceContext.CurrentRunTerminalInfo.TerminalId && x.PrinterType == (int)PrinterTypeEnum.标签机 && x.PrinterStatus==1).ToList();
+            printerInfos = DataCache.Instance.PrinterInfos.Where(x => x.IsEnable == (int)BusinessLogicCommon.Enums.EnableStatusEnum.启用 && x.TerminalId == ServiceContext.CurrentRunTerminalInfo.TerminalId && x.PrinterType == (int)BusinessLogicCommon.Enums.Print.PrinterType.Label && x.PrinterStatus==1).ToList();
 
             if (printerInfos.Count > 0)
             {
@@ -625,7 +625,7 @@ public class ExpiryBoardPage : BasePage
             await printService.AddTicketPrintTask(item, BusinessLogicCommon.Enums.PrintTicketType.果蜂效期贴标签小票, false, string.Empty, null, checkedPrinterInfo.PrinterId, printCount);
         }
 
-        await printService.BatchSaveRecord(null);
+        await printService.BatchSaveRecord();
 
         await AlertDialog.ShowInfoMessage("已发送打印命令");
         await Task.CompletedTask;
