@@ -89,7 +89,7 @@ public class ModelRulesTests
 
         var pay = ModelHelper.CreateTempPaymentInfo(pattern, consumption, accountType, DateTime.Today, 8, 9, "P-1", DateTime.Now);
 
-        Assert.Equal((int)PayStatus.Conformed, pay.PayStatus);
+        Assert.Equal(PayStatus.Conformed, pay.PayStatus);
         Assert.False(pay.IsSuccessPay);
         Assert.Equal(expectedSubName, pay.PaymentSubName);
         Assert.Equal(string.Empty, pay.PaymentPatternSerial);
@@ -103,7 +103,7 @@ public class ModelRulesTests
     [InlineData(1, false)]
     public void Only_pay_status_3_and_8_count_as_a_successful_payment(int status, bool expected)
     {
-        Assert.Equal(expected, new PosConsumptionPayInfo { PayStatus = status }.IsSuccessPay);
+        Assert.Equal(expected, new PosConsumptionPayInfo { PayStatus = (PayStatus)status }.IsSuccessPay);
     }
 
     #endregion

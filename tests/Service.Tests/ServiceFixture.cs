@@ -18,7 +18,8 @@ namespace Service.Tests;
 public sealed partial class ServiceFixture : IAsyncLifetime
 {
     public const string ConnectionString = "Server=127.0.0.1;Port=3306;Database=rms;User ID=rms;Password=rms_pass;";
-    public const string ShopCode = "S1001";
+    // 14 characters: the service's MQTT task connects only for such a code (data/shops.json of the cloud stand-in)
+    public const string ShopCode = "S1001000000001";
     public const string ShopKey = "test-shop-key-1001";
 
     // the service's settings/appconfig.json points at this address
@@ -66,6 +67,9 @@ public sealed partial class ServiceFixture : IAsyncLifetime
         {
             Port = FreeLoopbackPort();
             await SeedAsync();
+            await SnapshotAsync("sync_data_log");
+            await SnapshotAsync("pos_system_business_state", "`state_key` = 'MQTT_NETWORK'");
+            await StartBrokerAsync();
             await StartCloudAsync();
             PrinterPort = FreeLoopbackPort();
             Start("printer", Dir("PrinterDir"), "PrinterStub.dll", PrinterPort.ToString(), PrinterFolder, FreeLoopbackPort().ToString());
@@ -98,7 +102,9 @@ public sealed partial class ServiceFixture : IAsyncLifetime
         _disposed = true;
         StopProcesses();
         AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
+        await StopBrokerAsync();
         if (_seeded) await RestoreAsync();
+        await RestoreSnapshotsAsync();
         if (Directory.Exists(PrinterFolder)) Directory.Delete(PrinterFolder, true);
         Http.Dispose();
     }

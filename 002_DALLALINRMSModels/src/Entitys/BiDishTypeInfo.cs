@@ -111,6 +111,12 @@ public class BiDishTypeInfo : Model
     public int StatusCode { get; set; }
 
     /// <summary>
+    /// 上级类别Id（由近到远沿 ParentId 向上，不含本类别；缓存加载时填写）
+    /// </summary>
+    [SugarColumn(IsIgnore = true)]
+    public List<long> DishTypeParentPath { get; set; }
+
+    /// <summary>
     /// Builds a display model from this category row. Only DishTypeId, DishTypeName,
     /// DishTypeSerial, MnemonicCode and ParentId are carried over; sort order, level, department,
     /// income subject, audit columns and StatusCode are left at the model's defaults. A caller that

@@ -157,4 +157,26 @@ public class BiPrinterInfo : Model
     ///</summary>
     [SugarColumn(ColumnName = "status_code")]
     public int StatusCode { get; set; }
+
+    /// <summary>
+    /// 出单记录的打印时间（按订单查询菜品出单记录时填写）
+    /// </summary>
+    [SugarColumn(IsIgnore = true)]
+    public DateTime PrintTime { get; set; }
+
+    /// <summary>
+    /// 出单记录的打印失败信息（打印成功时为空）
+    /// </summary>
+    [SugarColumn(IsIgnore = true)]
+    public string PrintErrorMsg { get; set; }
+
+    /// <summary>
+    /// 出单记录的打印时间
+    /// </summary>
+    public DateTime GetPrintTime() => PrintTime;
+
+    /// <summary>
+    /// 出单记录的打印失败信息
+    /// </summary>
+    public string GetErrorMessage() => PrintErrorMsg;
 }

@@ -29,5 +29,26 @@ namespace DALLALIN.RMS.Models.Entitys
                 }
             }
         }
+
+        /// <summary>
+        /// 显示在方案名称旁的标签（出品类型名称）
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        [JsonIgnore]
+        public string Tip { get; set; }
+
+        /// <summary>
+        /// 方案打印的票据类型名称（类型名称*份数，顿号分隔）
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        [JsonIgnore]
+        public string RelatedTicketTypeName { get; set; }
+
+        /// <summary>
+        /// 方案关联的桌台/区域名称（全部桌台时为“全部桌台”）
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        [JsonIgnore]
+        public string RelatedTableName { get; set; }
     }
 }

@@ -40,7 +40,7 @@ namespace DALLALIN.RMS.Models.Entitys
         /// 分单类型：1 小票模式 2 膳道模式
         /// </summary>
         [SugarColumn(ColumnName = "ticket_out_type")]
-        public int TicketOutType { get; set; }
+        public DALLALIN.RMS.BusinessLogicCommon.Enums.RomTicketOutType TicketOutType { get; set; }
         /// <summary>
         /// 订单类型List
         /// </summary>

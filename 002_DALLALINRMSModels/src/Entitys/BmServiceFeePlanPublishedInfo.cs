@@ -106,6 +106,11 @@ namespace DALLALIN.RMS.Models.Entitys
         public string TimeRule { get; set; }
         [SugarColumn(IsIgnore = true)] public DALLALIN.RMS.BusinessLogicCommon.Models.ServiceTimeRuleConfig TimeRuleVm => string.IsNullOrWhiteSpace(TimeRule) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<DALLALIN.RMS.BusinessLogicCommon.Models.ServiceTimeRuleConfig>(TimeRule);
         /// <summary>
+        /// 收费规则说明
+        /// </summary>
+        [SugarColumn(ColumnName = "rule_desc")]
+        public string RuleDesc { get; set; }
+        /// <summary>
         /// 全部楼层
         /// </summary>
         [SugarColumn(ColumnName = "is_all_floor")]

@@ -40,7 +40,7 @@ public class PosConsumptionPayInfo : Model
     /// 支付模式类别：1现金，2储值卡，3礼卷，4优惠券，5折扣，6礼品卡，7积分，8第三方支付
     /// </summary>
     [SugarColumn(ColumnName = "payment_pattern_type")]
-    public int PaymentPatternType { get; set; }
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.PaymentPatternType PaymentPatternType { get; set; }
     /// <summary>
     /// 账款类别，为系统字典，见会计科目分类
     /// </summary>
@@ -305,7 +305,7 @@ public class PosConsumptionPayInfo : Model
     /// 支付状态
     /// </summary>
     [SugarColumn(ColumnName = "pay_status")]
-    public int PayStatus { get; set; }
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.PayStatus PayStatus { get; set; }
     /// <summary>
     /// 支付失败请求信息
     /// </summary>
@@ -482,7 +482,7 @@ public class PosConsumptionPayInfo : Model
     [IgnoreMember]
     [Newtonsoft.Json.JsonIgnore]
     [System.Text.Json.Serialization.JsonIgnore]
-    public bool IsSuccessPay => PayStatus == 3 || PayStatus == 8;
+    public bool IsSuccessPay => (int)PayStatus == 3 || (int)PayStatus == 8;
 
     /// <summary>
     /// Backing cache for PaymentPatternExtraVm. It is null until the first successful read, and

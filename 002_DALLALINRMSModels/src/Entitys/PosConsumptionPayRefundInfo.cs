@@ -73,7 +73,7 @@ public class PosConsumptionPayRefundInfo : Model
     /// 支付模式类别：1现金，2储值卡，3礼卷，4优惠券，5折扣，6礼品卡，7积分，8第三方支付
     /// </summary>
     [SugarColumn(ColumnName = "payment_pattern_type")]
-    public int PaymentPatternType { get; set; }
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.PaymentPatternType PaymentPatternType { get; set; }
 
     /// <summary>
     /// 账款类别，为系统字典，见会计科目分类
@@ -193,7 +193,7 @@ public class PosConsumptionPayRefundInfo : Model
     /// 退款状态（1.退款中 2.退款成功 3.退款失败）
     /// </summary>
     [SugarColumn(ColumnName = "refund_status")]
-    public int RefundStatus { get; set; }
+    public DALLALIN.RMS.BusinessLogicCommon.Enums.RefundStatus RefundStatus { get; set; }
 
     /// <summary>
     /// 退款时间

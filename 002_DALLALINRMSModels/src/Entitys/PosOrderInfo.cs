@@ -48,7 +48,7 @@ namespace DALLALIN.RMS.Models.Entitys
         /// 订单状态
         /// </summary>
         [SugarColumn(ColumnName = "order_status")]
-        public int OrderStatus { get; set; }
+        public DALLALIN.RMS.BusinessLogicCommon.Enums.DiningOrderStatus OrderStatus { get; set; }
         /// <summary>
         /// 营业日
         /// </summary>
@@ -791,6 +791,32 @@ namespace DALLALIN.RMS.Models.Entitys
                 // Non-null once parsed from an object; null only in the JSON-null case described
                 // above.
                 return _extraInfo;
+            }
+        }
+
+        /// <summary>
+        /// 换桌信息（ChangeTableExtra 的 JSON 解析结果；为空或不是 JSON 时为 null）
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        [IgnoreMember]
+        [JsonIgnore]
+        [System.Text.Json.Serialization.JsonIgnore]
+        public ChangeTableExtraVModel ChangeTableExtraVm
+        {
+            get
+            {
+                if (string.IsNullOrWhiteSpace(ChangeTableExtra))
+                {
+                    return null;
+                }
+                try
+                {
+                    return JsonConvert.DeserializeObject<ChangeTableExtraVModel>(ChangeTableExtra);
+                }
+                catch (JsonException)
+                {
+                    return null;
+                }
             }
         }
     }

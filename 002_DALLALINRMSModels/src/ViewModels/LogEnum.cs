@@ -313,6 +313,16 @@ namespace DALLALIN.RMS.Models.ViewModels
         [Description("会员卡套餐记录开具会员卡发票")] 会员卡套餐记录开具会员卡发票 = ((int)LogType.POS + 1) * 1000000 + 201004,
         [Description("会员卡套餐记录作废会员卡发票")] 会员卡套餐记录作废会员卡发票 = ((int)LogType.POS + 1) * 1000000 + 201005,
         /// <summary>
+        /// 订单申请开票
+        /// </summary>
+        [Description("订单申请开票")]
+        PosOrderApplyInvoiceAdd = ((int)LogType.POS + 1) * 1000000 + 201006,
+        /// <summary>
+        /// 订单开票退回
+        /// </summary>
+        [Description("订单开票退回")]
+        PosOrderApplyInvoiceBack = ((int)LogType.POS + 1) * 1000000 + 201007,
+        /// <summary>
         /// 挂账
         /// </summary>
         [Description("挂账")]

@@ -59,9 +59,9 @@ namespace DALLALIN.RMS.Models.ViewModels
                 PayFailMsg = string.Empty,
                 PaymentName = pay.PaymentPatternName, //支付名称
                 PaymentPatternId = pay.PaymentPatternId,
-                PaymentPatternType = pay.PaymentPatternType,
+                PaymentPatternType = (PaymentPatternType)pay.PaymentPatternType,
                 PayNo = payNo,
-                PayStatus = (int)PayStatus.Conformed,
+                PayStatus = PayStatus.Conformed,
                 PrincipalPaidAmount = 0,
                 RefundAmount = 0,
                 RefundPrincipalAmount = 0,

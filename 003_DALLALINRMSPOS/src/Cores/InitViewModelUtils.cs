@@ -55,7 +55,7 @@ namespace DALLALIN.RMS.POS.Cores
                 RelatedTerminal = tickout.RelatedTerminal,
                 OrgId = tickout.OrgId,
                 TicketOutName = tickout.TicketOutName,
-                TicketOutType = (RomTicketOutType)tickout.TicketOutType,
+                TicketOutType = tickout.TicketOutType,
             };
             var dishes = DataCache.Instance.Dishes;
             var dishTypes = DataCache.Instance.DishTypes;

@@ -161,7 +161,7 @@ public static partial class LocalBusiness
     /// </summary>
     public static bool CanMergeOrder(TableOrderVModel table)
     {
-        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != (int)DiningOrderStatus.None)
+        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != DiningOrderStatus.None)
         {
             if (table.CurrentOrder.GroupSerial > 0) { return false; }
             return true;
@@ -176,7 +176,7 @@ public static partial class LocalBusiness
     /// </summary>
     public static bool CanSwitTable(TableOrderVModel table)
     {
-        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != (int)DiningOrderStatus.None)
+        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != DiningOrderStatus.None)
         {
             if (table.CurrentOrder.GroupSerial > 0) { return false; }
 
@@ -193,7 +193,7 @@ public static partial class LocalBusiness
     /// </summary>
     public static bool CanTableShare(TableOrderVModel table)
     {
-        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != (int)DiningOrderStatus.None)
+        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != DiningOrderStatus.None)
         {
             if (table.CurrentOrder.VirtualTableSerial > 0) { return false; }
 
@@ -204,7 +204,7 @@ public static partial class LocalBusiness
 
     public static bool CanPrintTableBill(TableOrderVModel table)
     {
-        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != (int)DiningOrderStatus.None)
+        if (table.IsEmpty == false && table.CurrentOrder.OrderStatus != DiningOrderStatus.None)
         {
 
             return true;
@@ -220,7 +220,7 @@ public static partial class LocalBusiness
     {
         if (table.IsEmpty == false)
         {
-            if (table.CurrentOrder.OrderStatus == (int)DiningOrderStatus.Settling)
+            if (table.CurrentOrder.OrderStatus == DiningOrderStatus.Settling)
             {
                 return true;
             }

@@ -333,7 +333,7 @@ public partial class LocalData
 
     #region 本地服务启动关闭任务
     private static bool _isStartTask = false;
-    public class Tasks
+    public partial class Tasks
     {
         #region 动态附加服务
 

@@ -39,11 +39,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // already holds. Any change counts, not just success. The bill is reloaded and isSuccess
         // is set even if the new status is not PaySuccess, and only PaySuccess shows the amount
         // message.
-        if (result != null && result.PayStatus != (int)pay.PayStatus)
+        if (result != null && result.PayStatus != pay.PayStatus)
         {
             await RefreshConsumptionService();
             await RefreshOrderDishes();
-            if (result.PayStatus == (int)ConsumptionPayStatusEnum.PaySuccess)
+            if (result.PayStatus == BusinessLogicCommon.Enums.PayStatus.Success)
             {
                 await Container.AlertDialog.ShowInfoMessage($"扫码支付成功{result.PaidAmount}元");
             }

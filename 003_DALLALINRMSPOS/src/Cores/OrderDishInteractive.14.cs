@@ -124,7 +124,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
                                                                                                   service1.Consumption.Id,
                                                                                                   service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
+                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                   LocalData.CurrentUser);
                                                },
                                                checkOtherPower: loginInfo =>
@@ -143,7 +143,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
                                                                                                   service1.Consumption.Id,
                                                                                                   service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
+                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                   loginInfo);
                                                })
             : await Container.RightVerifyPower(PosOperateType.SelectReduceTypeDiscount,
@@ -159,7 +159,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
                                                                                                 service1.Consumption.Id,
                                                                                                 service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
+                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                 LocalData.CurrentUser);
                                                },
                                                checkOtherPower: loginInfo =>
@@ -174,7 +174,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
                                                                                                 service1.Consumption.Id,
                                                                                                 service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
+                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                 loginInfo);
                                                });
 

@@ -35,7 +35,7 @@ namespace DALLALIN.RMS.POS.Cores
             // The card comparison runs only after the first two conditions pass. The cast throws
             // if CardInfo is not a CardVModel, and a null CardInfo fails on CardId.
             return model.Pay.IsSuccessPay
-                && model.Pay.PaymentPatternType == (int)PaymentPatternType.Reckoning
+                && model.Pay.PaymentPatternType == PaymentPatternType.Reckoning
                 && model.Pay.CardId == ((CardVModel)Service.OrderLogic.CardInfo).CardId;
         }
 
@@ -50,7 +50,7 @@ namespace DALLALIN.RMS.POS.Cores
         bool ConditionToDetermineWifiOrderInfo(ConsumptionPayVModel model)
         {
             return model.Pay.IsSuccessPay
-                && model.Pay.PaymentPatternType == (int)PaymentPatternType.Wifi
+                && model.Pay.PaymentPatternType == PaymentPatternType.Wifi
                 && model.Pay.CardId == ((CardVModel)Service.OrderLogic.CardInfo).CardId;
         }
 
@@ -66,11 +66,11 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // Unlike the reckoning and WIFI checks, this one also accepts a payment that is not
             // yet successful, as long as its status is Credit.
-            if (model.Pay.IsSuccessPay || model.Pay.PayStatus == (int)PayStatus.Credit)
+            if (model.Pay.IsSuccessPay || model.Pay.PayStatus == PayStatus.Credit)
             {
                 // Either settlement mode counts here, so an order matching the reckoning or WIFI
                 // check also matches this one.
-                if (model.Pay.PaymentPatternType == (int)PaymentPatternType.Reckoning || model.Pay.PaymentPatternType == (int)PaymentPatternType.Wifi)
+                if (model.Pay.PaymentPatternType == PaymentPatternType.Reckoning || model.Pay.PaymentPatternType == PaymentPatternType.Wifi)
                 {
                     return model.Pay.CardId == ((CardVModel)Service.OrderLogic.CardInfo).CardId;
                 }

@@ -39,13 +39,13 @@ namespace DALLALIN.RMS.POS.Cores
             // always with true; the rest of the selection is left out of the call.
             if (items.Any(a => a.Item.IsUrgent == 1))
             {
-                await this.Service.SetItemIsUrgent(this.items.Where(a => a.Item.IsUrgent == 1).Select(a => a.Item.IOItemID).ToList(), true);
+                await this.Service.SetItemIsUrgent(this.items.Where(a => a.Item.IsUrgent == 1).Select(a => a.Item.GroupUniFlag).ToList(), true);
             }
             else
             {
                 // With no urgent dish in the selection, every selected ID is sent, and the flag
                 // comes from the single current item's IsUrgent rather than from each dish.
-                await this.Service.SetItemIsUrgent(this.items.Select(a => a.Item.IOItemID).ToList(), this.item.Item.IsUrgent == 1);
+                await this.Service.SetItemIsUrgent(this.items.Select(a => a.Item.GroupUniFlag).ToList(), this.item.Item.IsUrgent == 1);
             }
 
             // isSuccess is set only once the service call returns without throwing, so a failed
@@ -56,7 +56,7 @@ namespace DALLALIN.RMS.POS.Cores
 
         public async Task ChangeOrderStateToCallUp()
         {
-            await this.Service.SetItemCallUp(items.Select(a => a.Item.IOItemID).ToList());
+            await this.Service.SetItemCallUp(items.Select(a => a.Item.GroupUniFlag).ToList());
 
             this.isSuccess = true;
             await this.RefreshOrderDishes();
@@ -87,7 +87,7 @@ namespace DALLALIN.RMS.POS.Cores
 
         public async Task ChangeOrderStateToRemind()
         {
-            await this.Service.ReminderOrderItem(items.Select(a => a.Item.IOItemID).ToList());
+            await this.Service.ReminderOrderItem(items.Select(a => a.Item.GroupUniFlag).ToList());
 
             this.isSuccess = true;
             await this.RefreshOrderDishes();

@@ -131,7 +131,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // indicator stays up until the view is rebuilt.
         var result = await Container.InvokeInLoadingWithLoadingTimer(async () =>
         {
-            await Service.ManualCancelPromoActivity(activityId);
+            await Service.ClearPromoByActivityId(activityId);
             await RefreshOrderDishes();
             Container.StateHasChanged();
             return Service.OrderLogic;

@@ -124,7 +124,7 @@ namespace DALLALIN.RMS.POS.Cores
             // cart untouched.
             var allItems = ObjectCopyUtil.DeepCloneByEmit(Service.OrderLogic.OrderItems);
 
-            foreach (var item in allItems.Where(x => presentItemSubmitCounts.ContainsKey(x.UniKey))) { item.FreeType = FreeDishType.NoFree; }
+            foreach (var item in allItems.Where(x => presentItemSubmitCounts.ContainsKey(x.UniqueKey))) { item.FreeType = FreeDishType.NoFree; }
 
             var consumption = Service.OrderLogic.Consumption;
 

@@ -6,6 +6,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.ViewModels.Dish;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
@@ -83,7 +84,7 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
                 else
                 {
                     res =OrderDishHelper.SetGroupPackageDishesResult(currentOrderDish, selectDishes, currentOrderDish.ItemOriginPrice,
-                        currentOrderDish.ItemName);
+                        currentOrderDish.ItemName, 1);
                 }
                 await ShowAllDishList(res);
             }
@@ -154,7 +155,7 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
         catch (Exception ex)
         {
             // Errors are logged only; IsExecuteFuncBusinessing is not reset on this path.
-            LogService.Log(LogLevel.Error, ex, sender: nameof(OrderDishInteractive));
+            LogUtil.Error(nameof(OrderDishInteractive), ex);
         }
         
     }

@@ -58,7 +58,7 @@ namespace DALLALIN.RMS.POS.Cores
                         {
                             "ParamModel",
                             new DepositOrderRefundAndTransferParamModel {
-                                RemainAmount = Service.OrderLogic.ConsumptionDeposits.Sum(x => x.Remain),
+                                RemainAmount = Service.OrderLogic.ConsumptionDeposits.Sum(x => x.BalanceAmount),
                                 TableNames = Service.OrderLogic.Consumption.TableNames,
                                 IsOnlyTransfer = depositHandlingPolicyForRemainingBalance == 3,
                                 Items = Service.OrderLogic.ConsumptionDeposits.Select(x => new DepositOrderRefundParamModel {
@@ -75,7 +75,7 @@ namespace DALLALIN.RMS.POS.Cores
 
                 // A null result skips the message, but an empty list counts as "no success" and
                 // still shows it. One success among several failures shows nothing.
-                if(responseModelList != null && !responseModelList.Any(x => x.Status == DepositRefundResponseStatus.Success)) {
+                if(responseModelList != null && !responseModelList.Any(x => x.PayStatus == PayStatus.SUCCESS)) {
                     await Container.AlertDialog.ShowInfoMessage("退订金失败！");
                 }
             }
@@ -92,7 +92,7 @@ namespace DALLALIN.RMS.POS.Cores
                         {
                             "ParamModel",
                             new DepositOrderRefundAndTransferParamModel {
-                                RemainAmount = Service.OrderLogic.ConsumptionDeposits.Sum(x => x.Remain),
+                                RemainAmount = Service.OrderLogic.ConsumptionDeposits.Sum(x => x.BalanceAmount),
                                 TableNames = Service.OrderLogic.Consumption.TableNames,
                                 Items = Service.OrderLogic.ConsumptionDeposits.Select(x => new DepositOrderRefundParamModel {
                                     
@@ -108,7 +108,7 @@ namespace DALLALIN.RMS.POS.Cores
 
                 // An empty list shows the failure message, and null does not. Callers must tell
                 // null apart from an empty list.
-                if(responseModelList != null && !responseModelList.Any(x => x.Status == DepositRefundResponseStatus.Success)) {
+                if(responseModelList != null && !responseModelList.Any(x => x.PayStatus == PayStatus.SUCCESS)) {
                     await Container.AlertDialog.ShowInfoMessage("退订金失败！");
                 }
             }

@@ -74,8 +74,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 ComponentParamters = new Dictionary<string, object?>
                 {
                     ["Dish"] = item.FirstOriginItem,
-                    ["OnCookingSelected"] = new Func<OrderItemData, List<(BiRequestInfo, BiDishRequestTypeMapInfo)>, Task<OrderItemData>>(OnCookingSelectedAsync),
-                    ["OnChangeFeedingNum"] = new Func<OrderItemData, (OrderItemData itemData, int feedNum), Task<OrderItemData>>(OnChangeFeedingNumAsync),
+                    ["OnCookingSelected"] = new Func<OrderItemData, List<(BiRequestInfo, BiDishRequestTypeMapInfo)>, Task<OrderItemData>>(CookingOrFeedingSelected),
+                    ["OnChangeFeedingNum"] = new Func<OrderItemData, (OrderItemData itemData, int feedNum), Task<OrderItemData>>(ChangeFeedingNum),
                 },
             };
             // The two paths differ in who shows the dialog: the page dialog stack here, or the
@@ -216,6 +216,44 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             // Set after showing, so the next page dialog can close this one.
             CloseLastDialogFunc = CloseDialog;
             return await dialogTcs.Task;
+
+            // 对话框内容：渲染 TDialog 并传入参数，渲染完成后记下组件实例
+            void BodyTemplate(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+            {
+                int index = 0;
+                builder.OpenComponent(index++, typeof(TDialog));
+                foreach (var item in componentParamters)
+                {
+                    builder.AddAttribute(index++, item.Key, item.Value);
+                }
+                builder.AddComponentReferenceCapture(index++, com =>
+                {
+                    dialogComp = (TDialog)com;
+                    returnTaskAfterRender.TrySetResult(true);
+                });
+                builder.CloseComponent();
+            }
+
+            // 标题栏的关闭按钮
+            void HeaderTemplate(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+            {
+                int index = 0;
+                builder.OpenComponent(index++, typeof(Button));
+                builder.AddAttribute(index++, "Color", Color.None);
+                builder.AddAttribute(index++, "class", "btn-close");
+                builder.AddAttribute(index++, "aria-label", "Close");
+                builder.AddAttribute(index++, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(option, CloseDialog));
+                builder.CloseComponent();
+            }
+
+            // 关闭本对话框
+            async Task CloseDialog()
+            {
+                if (dialogComp != null)
+                {
+                    await dialogComp.Close();
+                }
+            }
         }
         finally
         {

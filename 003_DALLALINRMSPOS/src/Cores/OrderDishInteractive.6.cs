@@ -55,7 +55,7 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 // The change and the member-price refresh run together inside one loading
                 // indicator, so the screen stays busy until both finish.
-                await SurchargeAddToOrderInner(orderId, plan);
+                await Service.CreateOrderServiceFee(orderId, plan);
 
                 await AfterOrderDishInteractive();
             });
@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await SurchargeRemoveFromOrderInner(feeId);
+                await Service.RemoveOrderServiceFee(feeId);
 
                 await AfterOrderDishInteractive();
             });
@@ -89,7 +89,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await InnerSurchargeTimeStatusChange(feeId, status);
+                await Service.ChangeTimeServiceFeeStatus([feeId], status);
 
                 await AfterOrderDishInteractive();
             });
@@ -124,7 +124,7 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
                 {
-                    await InnerEditSurchargeDuration(stopDuration, feeId);
+                    await Service.TimerServiceStopDuration(feeId, stopDuration);
 
                     await AfterOrderDishInteractive();
                 });
@@ -149,7 +149,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await InnerChangeServiceFee(feeId, param);
+                await Service.ChangeServieFeeOriginAmount(feeId, param);
 
                 await AfterOrderDishInteractive();
             });
@@ -166,7 +166,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await InnerChangeServiceFeeBeginTime(feeId, beginTime);
+                await Service.ChangeServieFeeBeginTime(feeId, beginTime);
 
                 await AfterOrderDishInteractive();
             });

@@ -157,7 +157,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// </summary>
     public async Task ClearOrderServiceFee(long feeId)
     {
-        await Service.CancelFee(feeId);
+        await Service.RemoveOrderServiceFee(feeId);
         await RefreshOrderDishes();
         // Unlike creating a fee, cancelling one clears isSuccess, so a later fee cancellation
         // undoes the success flag set by any earlier action.

@@ -1,7 +1,10 @@
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.Models.Entitys;
 
 namespace DALLALIN.RMS.POS.Cores;
 
@@ -10,6 +13,20 @@ namespace DALLALIN.RMS.POS.Cores;
 /// </summary>
 public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {
+    #region 支付
+
+    /// <summary>
+    /// 本次支付操作所选的支付方式（随支付参数传给支付服务）
+    /// </summary>
+    private BiPaymentPatternInfo payment;
+
+    /// <summary>
+    /// 等待扫码支付结果的取消令牌，随本实例保留
+    /// </summary>
+    private readonly List<CancellationTokenSource> cancellationTokens = new List<CancellationTokenSource>();
+
+    #endregion
+
     #region 沽清
 
     /// <summary>
@@ -61,8 +78,67 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         if (addItem.Item.PackageFlag != OrderDishPackageFlag.Main && ConsumptionLogic.NeedMustSelectRequest(addItem.Item))
         {
             DishInteractive.ContainerStateHasChanged();
-            await OnMustRequestSelect(addItem, true);
+            await AfterSelectCookingWithRequestOrEditOrderItem(addItem);
             await RefreshOrderDishes();
+        }
+    }
+
+    #endregion
+
+    #region 智盘
+
+    /// <summary>
+    /// 智盘标签：标签块数据是绑定菜品的编码（DishSerial），点一份该菜品并把标签Uid记在菜品上；
+    /// 订单中已有该标签的菜品时跳过（同一盘子只点一次）。处理中读到的标签丢弃
+    /// </summary>
+    public async Task HandleZhiPanTag(string blockData, string uid)
+    {
+        if (string.IsNullOrWhiteSpace(blockData) || isHandleZhiPanBuiness)
+        {
+            return;
+        }
+        isHandleZhiPanBuiness = true;
+        try
+        {
+            var code = blockData.Trim();
+            var item = ListDishes?.FirstOrDefault(x => x.Dish.DishSerial == code);
+            if (item == null)
+            {
+                return;
+            }
+            if (!uid.IsNullOrWhiteSpace() && Service?.OrderLogic?.OrderItems?.Any(x => x.BizExtraVm?.ZhiPanTagUid == uid) == true)
+            {
+                return;
+            }
+            var dish = item.DeepCloneByEmit();
+            // 多规格菜品需选规格，标签不点
+            if (dish.Specs.Count != 1)
+            {
+                return;
+            }
+            var data = await orderDishHelper.OrderDish(dish, 1, ListTypes, AllDishList);
+            if (data.IsNullOrEmpty())
+            {
+                return;
+            }
+            if (!uid.IsNullOrWhiteSpace())
+            {
+                foreach (var d in data)
+                {
+                    d.BizExtraVm.ZhiPanTagUid = uid;
+                    d.RefreshBizExtra(d.BizExtraVm);
+                }
+            }
+            await ShowAllDishList(data);
+            await AfterOrderDish();
+        }
+        catch (Exception ex)
+        {
+            LogUtil.Error($"处理智盘标签{blockData}错误", ex);
+        }
+        finally
+        {
+            isHandleZhiPanBuiness = false;
         }
     }
 

@@ -209,13 +209,13 @@ namespace DALLALIN.RMS.POS.Cores
             }
             if (Service.OrderLogic.CardInfo != null && Service.OrderLogic.CardInfo.IsStored)
             {
-                var lastPayMember = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.MemberStoreValue);
+                var lastPayMember = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == PaymentPatternType.MemberStoreValue);
 
                 // Where never returns null, so the null-conditional is inert; with no stored-value
                 // pays the sum is 0.
                 decimal memberPayAmount = lastPayMember?.Sum(s => s.Pay.PaidAmount) ?? 0;
 
-                var lastPayCoupon = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.Coupons);
+                var lastPayCoupon = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == PaymentPatternType.Coupons);
                 decimal payScoreAmount = default(decimal), usedScore = default(decimal);
                 if (lastPayCoupon.Any())
                 {
@@ -226,7 +226,7 @@ namespace DALLALIN.RMS.POS.Cores
                 // The newest stored-value pay is used because its CardExtra holds the card
                 // snapshot taken after that deduction, e.g. balance 100 before a 30 pay gives 70
                 // here.
-                var lastPayInfo = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == (int)PaymentPatternType.MemberStoreValue).OrderByDescending(s => s.Pay.SuccessTime)
+                var lastPayInfo = Service.OrderLogic.Pays.Where(s => s.Pay.PaymentPatternType == PaymentPatternType.MemberStoreValue).OrderByDescending(s => s.Pay.SuccessTime)
                         .FirstOrDefault();
                 string?cardExtra = lastPayInfo?.Pay?.CardExtra;
                 var lastBalance = Service.OrderLogic.CardInfo.ActualMoney;
@@ -324,7 +324,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             ShowOrderItemVModel? item = DishInteractive.CheckIsEmptySelectedDish();
 
-            long typeId = item.Item.DishTypeId;
+            long typeId = item.Item.ItemTypeId;
 
             var dbType = DataCache.Instance.DishTypes.FirstOrDefault(x => x.Id == typeId);
             if (dbType != null && dbType.DishTypeName == "小吃" && dbType.TakeNumberInputCounters == 1)

@@ -16,6 +16,6 @@ namespace DALLALIN.RMS.BusinessLogicCommon.Models
         /// <summary>排序</summary>
         public long Sort { get; set; }
         /// <summary>分类下的菜品</summary>
-        public List<long> DishIds { get; set; } = new List<long>();
+        public HashSet<long> DishIds { get; set; } = new HashSet<long>();
     }
 }

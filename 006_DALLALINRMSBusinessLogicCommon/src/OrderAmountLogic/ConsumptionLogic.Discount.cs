@@ -313,7 +313,7 @@ public partial class ConsumptionLogic
         CalcConsumptionAmount();
         decimal amount = (Pays ?? new List<ConsumptionPayVModel>())
             .Where(t => t.Pay != null && t.Pay.IsSuccessPay)
-            .Where(t => !isExclude || t.Pay.PaymentPatternType != (int)paymentPatternType)
+            .Where(t => !isExclude || t.Pay.PaymentPatternType != paymentPatternType)
             .Sum(t => Math.Max(0, t.Pay.PaidIncomeAmount - t.Pay.RefundAmount));
         return Math.Max(0, Math.Min(amount, NeedPayAmount));
     }

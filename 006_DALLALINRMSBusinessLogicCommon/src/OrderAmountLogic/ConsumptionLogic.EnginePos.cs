@@ -2,6 +2,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.MemberActivity;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.DeductionCoupon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos;
@@ -327,7 +328,7 @@ public partial class ConsumptionLogic
         };
         promo.RefreshExtra(new ConsumptionPromoExtraVModel
         {
-            CouponGroupId = coupon.GroupId.ToString(),
+            CouponGroupId = coupon.GroupId,
             PromoInfoVm = new PromoInfoVModel { NotUseReason = notUseReason }
         });
         ConsumptionPromos.Add(promo);
@@ -345,13 +346,8 @@ public partial class ConsumptionLogic
     {
         if (coupon == null) throw new MessageException("请选择抵扣券");
         CalcConsumptionAmount();
-        JObject config = null;
-        if (!string.IsNullOrWhiteSpace(coupon.BasicConfig))
-        {
-            try { config = JToken.Parse(coupon.BasicConfig) as JObject; } catch (JsonException) { config = null; }
-        }
-        decimal faceValue = config?["FaceValue"]?.ToObject<decimal?>() ?? 0;
-        decimal cost = config?["CouponCost"]?.ToObject<decimal?>() ?? 0;
+        decimal faceValue = coupon.BasicConfig?.FaceValue ?? 0;
+        decimal cost = coupon.BasicConfig?.CouponCost ?? 0;
         decimal obligation = TotalObligationAmount;
         int usedNum = Math.Max(0, num);
         if (faceValue > 0)
@@ -442,18 +438,405 @@ public partial class ConsumptionLogic
             ConsumptionId = consumption.Id,
             ConsumptionSerialNumber = consumption.SerialNumber,
             BusinessDate = consumption.BusinessDate,
-            PaymentPatternType = (int)type,
+            PaymentPatternType = type,
             PaymentName = name,
             ExchangeRate = 1,
             TotalPaidAmount = amount,
             PaidAmount = amount,
             PaidIncomeAmount = amount,
             PrincipalPaidAmount = amount,
-            PayStatus = (int)PayStatus.Success,
+            PayStatus = PayStatus.Success,
             SuccessTime = now,
             CreatedOn = now,
             ModifiedOn = now
         };
+    }
+
+    #endregion
+    #region 点单界面
+
+    /// <summary>
+    /// 主订单Id
+    /// </summary>
+    [JsonIgnore]
+    public long OrderId => MainOrder?.Order?.Id ?? 0;
+
+    /// <summary>
+    /// 会员Id：登录的会员卡的会员，没有时为消费单的会员
+    /// </summary>
+    [JsonIgnore]
+    public long MemberId => CardInfo != null && CardInfo.MemberId > 0 ? CardInfo.MemberId : Consumption?.MemberId ?? 0;
+
+    /// <summary>
+    /// 购物车菜品的营销员（提成员工）Id：第一个设置了营销员的购物车菜品的营销员，没有时为 0
+    /// </summary>
+    [JsonIgnore]
+    public long ShopCartCommissStaffId => GetShopCartItems().FirstOrDefault(t => t.WaiterId > 0)?.WaiterId ?? 0;
+
+    /// <summary>
+    /// 购物车菜品的营销员（提成员工）名称
+    /// </summary>
+    [JsonIgnore]
+    public string ShopCartCommissStaffName => GetShopCartItems().FirstOrDefault(t => t.WaiterId > 0)?.WaiterName;
+
+    /// <summary>
+    /// 可退的预付金额：已收金额超出应收的部分
+    /// </summary>
+    [JsonIgnore]
+    public decimal AllowRefundDepositAmount => Math.Max(0, ReceivedAmount - NeedPayAmount);
+
+    /// <summary>
+    /// 是否可以结账：消费单未结束（未结账、未离台、未取消），且有已下单（未退）的菜品
+    /// </summary>
+    public bool CanCheckOut()
+    {
+        var status = Consumption?.ConsumptionStatus ?? DiningOrderStatus.None;
+        if (status >= DiningOrderStatus.ClearPaid)
+        {
+            return false;
+        }
+        return OrderItems.Any(t => !t.IsShopCart && t.IsReturn == 0);
+    }
+
+    /// <summary>
+    /// 按菜品组标识（或条目标识、条目Id）找菜品（含套餐子菜）
+    /// </summary>
+    private List<OrderItemData> FindItemsByKey(string key)
+    {
+        if (string.IsNullOrEmpty(key))
+        {
+            return new List<OrderItemData>();
+        }
+        return OrderItems
+            .SelectMany(t => OrderModel.GetItemAllSubItems(t, true, false))
+            .Where(t => t.GroupUniFlag == key || t.Guid == key || t.Id.ToString() == key)
+            .ToList();
+    }
+
+    /// <summary>
+    /// 购物车中称重菜品（按菜品组标识）的重量：数量改为称得的数量（不是增减），点菜单位数量大于 0 时一并改，
+    /// 标记为已确认重量，重算金额。返回是否找到
+    /// </summary>
+    public bool ChangeSharCartWeight(string groupUniFlag, decimal itemNum, decimal orderUnitNum)
+    {
+        var items = FindItemsByKey(groupUniFlag).Where(t => t.IsShopCart).ToList();
+        foreach (var item in items)
+        {
+            item.ItemNum = itemNum;
+            item.Quantity = itemNum;
+            item.Weight = itemNum;
+            if (orderUnitNum > 0)
+            {
+                item.OrderUnitNum = orderUnitNum;
+            }
+            item.ConfirmWeightStatus = OrderDishConfirmWeightType.Confirmed;
+        }
+        CalcConsumptionAmount();
+        return items.Count > 0;
+    }
+
+    /// <summary>
+    /// 菜品（按菜品组标识，购物车或已下单）改价：售价与原价改为 changePrice.LastPrice，保留改价记录（原价取第一次改价前的价格），重算金额；
+    /// 已退或已赠送的菜品不能改价
+    /// </summary>
+    public void ChangeItemPrice(string groupUniFlag, ChangePriceExtraVModel changePrice)
+    {
+        if (changePrice == null || changePrice.LastPrice < 0) throw new MessageException("价格不正确");
+        var items = FindItemsByKey(groupUniFlag);
+        if (items.Count == 0) throw new MessageException("菜品不存在");
+        foreach (var item in items)
+        {
+            if (item.IsReturn == 1 || item.FreeType != 0) throw new MessageException("已退或已赠送的菜品不能改价");
+            var extra = JsonConvert.DeserializeObject<ChangePriceExtraVModel>(JsonConvert.SerializeObject(changePrice));
+            if (extra.OriginalPrice == 0) extra.OriginalPrice = item.ChangePriceExtraVm?.OriginalPrice ?? item.ItemOriginPrice;
+            if (extra.LastChangeTime == default) extra.LastChangeTime = DateTime.Now;
+            item.RefreshChangePriceExtra(extra);
+        }
+        CalcConsumptionAmount();
+    }
+
+    /// <summary>
+    /// 菜品（按菜品组标识）的备注改为 remarks（备注文字以逗号连接），金额不变
+    /// </summary>
+    public void SetItemRemarks(List<string> groupUniFlags, List<string> remarks)
+    {
+        foreach (var key in groupUniFlags ?? new List<string>())
+        {
+            foreach (var item in FindItemsByKey(key))
+            {
+                item.RemakList = remarks == null ? new List<string>() : new List<string>(remarks);
+                item.Remark = string.Join(",", item.RemakList.Where(t => !string.IsNullOrWhiteSpace(t)));
+            }
+        }
+    }
+
+    /// <summary>
+    /// 整单备注（主订单）改为 remarks，金额不变
+    /// </summary>
+    public void SetOrderRemarks(List<string> remarks)
+    {
+        var order = MainOrder?.Order;
+        if (order == null)
+        {
+            return;
+        }
+        order.RemakList = remarks == null ? new List<string>() : new List<string>(remarks);
+        order.OrderRemark = string.Join(",", order.RemakList.Where(t => !string.IsNullOrWhiteSpace(t)));
+    }
+
+    /// <summary>
+    /// 购物车中的套餐（按菜品组标识）换成编辑后的套餐行（主菜与子菜），规则见 ReplaceShopCartGroup。返回是否找到
+    /// </summary>
+    public bool ChangeShopCartPackageInfo(string groupUniFlag, List<OrderItemData> packageItems)
+    {
+        var main = packageItems?.FirstOrDefault(t => t.PackageFlag == OrderDishPackageFlag.Package);
+        return ReplaceShopCartGroup(groupUniFlag, packageItems, main);
+    }
+
+    /// <summary>
+    /// 购物车中的菜品组（套餐、一品多吃、拼菜）换成编辑后的行：items 中 main 为主菜（为 null 时取第一行），其余为子菜。
+    /// 主菜在原位置替换，保留原菜品组标识（及未设置时的原条目Id、标识）；原主菜的子菜挂在 ChildItems 下时新子菜也挂在主菜下，
+    /// 否则与原来一样平铺在购物车中（原平铺的子菜一并换掉），子菜的父项改为新主菜；重算金额。返回是否找到
+    /// </summary>
+    private bool ReplaceShopCartGroup(string groupUniFlag, List<OrderItemData> items, OrderItemData main)
+    {
+        if (items == null || items.Count == 0)
+        {
+            return false;
+        }
+        foreach (var order in Orders ?? new List<OrderModel>())
+        {
+            var list = order.OrderItems ?? new List<OrderItemData>();
+            var old = list.FirstOrDefault(t => t.IsShopCart && !t.IsRemoved && (t.GroupUniFlag == groupUniFlag || t.Guid == groupUniFlag || t.Id.ToString() == groupUniFlag));
+            if (old == null)
+            {
+                continue;
+            }
+            main ??= items[0];
+            bool nested = (old.ChildItems?.Count ?? 0) > 0;
+            list.RemoveAll(t => t.IsShopCart && t != old && t.ParentItemId == old.Id);
+            int index = list.IndexOf(old);
+            list.Remove(old);
+            main.GroupUniFlag = old.GroupUniFlag;
+            if (main.Id == 0) main.Id = old.Id;
+            if (string.IsNullOrEmpty(main.Guid)) main.Guid = old.Guid;
+            var children = items.Where(t => t != main).ToList();
+            foreach (var child in children)
+            {
+                child.ParentItemId = main.Id;
+                child.PrincipalChildUniFlag = main.GroupUniFlag;
+            }
+            var inserts = new List<OrderItemData> { main };
+            if (nested)
+            {
+                main.ChildItems = children;
+            }
+            else
+            {
+                inserts.AddRange(children);
+            }
+            foreach (var item in inserts)
+            {
+                PrepareShopCartItem(item, order);
+            }
+            list.InsertRange(Math.Max(0, index), inserts);
+            order.OrderItems = list;
+            CalcConsumptionAmount();
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// 购物车中的一品多吃（按菜品组标识）换成编辑后的行（主菜与各吃法子菜），规则见 ReplaceShopCartGroup。返回是否找到
+    /// </summary>
+    public bool ChangeShopCartMultilInfo(string groupUniFlag, List<OrderItemData> multiItems)
+    {
+        var main = multiItems?.FirstOrDefault(t => t.MultiFlag != OrderDishMultiFlag.MultiItem);
+        return ReplaceShopCartGroup(groupUniFlag, multiItems, main);
+    }
+
+    /// <summary>
+    /// 购物车中的拼菜（按菜品组标识）换成编辑后的行（拼菜主菜与子菜），规则见 ReplaceShopCartGroup。返回是否找到
+    /// </summary>
+    public bool ChangeShopCartCohereDishInfo(string groupUniFlag, List<OrderItemData> cohereItems)
+    {
+        var main = cohereItems?.FirstOrDefault(t => t.CohereFlag == OrderDishCohereFlag.Cohere);
+        return ReplaceShopCartGroup(groupUniFlag, cohereItems, main);
+    }
+
+    /// <summary>
+    /// 菜品部分的优惠汇总（分摊到菜品的优惠，同一优惠合并金额），用于点单界面显示
+    /// </summary>
+    public List<ConsumptionPromoData> GetOrderDishPromoSummary()
+    {
+        return GetSettlePromoSummary()
+            .Where(t => (ConsumptionPromos ?? new List<ConsumptionPromoData>()).Any(p => p.PromoCode == t.PromoCode && p.ActivityId == t.ActivityId && p.CouponId == t.CouponId && !string.IsNullOrWhiteSpace(p.ItemGroupUniFlag)))
+            .ToList();
+    }
+
+    /// <summary>
+    /// 可选的手动抹零：抹角（去掉角和分）、抹分（去掉分），金额为待付金额中被抹去的部分，返回（名称，金额）；
+    /// 已有抹零时按抹零前的待付金额计算
+    /// </summary>
+    public List<(string name, decimal amount)> GetManualAllowRoundoffAmounts()
+    {
+        decimal roundOff = (ConsumptionPromos ?? new List<ConsumptionPromoData>()).Where(t => t.PromoCode == PromotionCode.PresentMaling).Sum(t => t.TotalPromoAmount);
+        decimal amount = TotalObligationAmount + roundOff;
+        return new List<(string name, decimal amount)>
+        {
+            ("抹分", amount - Math.Floor(amount * 10) / 10),
+            ("抹角", amount - Math.Floor(amount)),
+        };
+    }
+
+    /// <summary>
+    /// 使用单品手动折扣/减免会失效的优惠：所选菜品上已有的单品手动优惠（会被替换），返回其名称
+    /// </summary>
+    public List<string> CheckManualItemDiscountPromoConflict(ManualItemDiscountParamVModel param)
+    {
+        var flags = GetManualDiscountItems(param?.GroupUniFlags ?? new List<string>())
+            .Select(t => string.IsNullOrEmpty(t.GroupUniFlag) ? t.Guid : t.GroupUniFlag).ToHashSet();
+        return PromoNames((ConsumptionPromos ?? new List<ConsumptionPromoData>())
+            .Where(t => flags.Contains(t.ItemGroupUniFlag) && (t.PromoCode == PromotionCode.ItemManualDiscount || t.PromoCode == PromotionCode.ItemManualCoupon)));
+    }
+
+    /// <summary>
+    /// 使用整单手动折扣/减免会失效的优惠：已有的整单手动折扣/减免（会被替换），返回其名称
+    /// </summary>
+    public List<string> CheckManualOrderDiscountPromoConflict(ManualOrderDiscountParamVModel param)
+    {
+        return PromoNames((ConsumptionPromos ?? new List<ConsumptionPromoData>())
+            .Where(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount));
+    }
+
+    /// <summary>
+    /// 免单会失效的优惠：已有的免单优惠（会被替换），返回其名称
+    /// </summary>
+    public List<string> CheckManualFreeOrderPromoConflict(FreeOrderParamVModel param)
+    {
+        return PromoNames((ConsumptionPromos ?? new List<ConsumptionPromoData>())
+            .Where(t => t.PromoCode == PromotionCode.ManualFreeOrderAmountPromo));
+    }
+
+    private static List<string> PromoNames(IEnumerable<ConsumptionPromoData> promos)
+    {
+        return promos.Select(t => string.IsNullOrWhiteSpace(t.ActivityName) ? GetPromoName(t.PromoCode) : t.ActivityName).Distinct().ToList();
+    }
+
+    /// <summary>
+    /// 已结账订单的退菜（在金额逻辑上）：按条目Id退指定数量，退全部时标记为退菜，退部分时拆出退菜的一行；
+    /// 重算金额。已退的菜品与超出数量的退菜不允许
+    /// </summary>
+    public void ReturnOrderItem(ReturnOrderItemParamVModel param)
+    {
+        if (param == null || param.ItemIdNumMaps == null || param.ItemIdNumMaps.Count == 0) throw new MessageException("请选择要退的菜品");
+        foreach (var (itemId, num) in param.ItemIdNumMaps)
+        {
+            var item = GetOrderItemById(itemId) ?? throw new MessageException("菜品不存在");
+            if (item.IsReturn == 1) throw new MessageException($"{item.ItemName}已退");
+            if (num <= 0 || num > item.ItemNum) throw new MessageException($"{item.ItemName}的退菜数量不正确");
+            if (num == item.ItemNum)
+            {
+                MarkReturn(item);
+                continue;
+            }
+            var list = FindContainingList(item);
+            var returned = JsonConvert.DeserializeObject<OrderItemData>(JsonConvert.SerializeObject(item));
+            ResetReturnCopyIds(returned, 0);
+            decimal rate = num / item.ItemNum;
+            ScaleNum(returned, rate);
+            ScaleNum(item, 1 - rate);
+            MarkReturn(returned);
+            if (list != null)
+            {
+                list.Insert(list.IndexOf(item) + 1, returned);
+            }
+        }
+        CalcConsumptionAmount();
+
+        void MarkReturn(OrderItemData data)
+        {
+            data.IsReturn = 1;
+            foreach (var sub in data.AllSubItems()) MarkReturn(sub);
+        }
+
+        void ScaleNum(OrderItemData data, decimal rate)
+        {
+            data.ItemNum = Round(data.ItemNum * rate);
+            data.Quantity = data.ItemNum;
+            foreach (var sub in data.AllSubItems()) ScaleNum(sub, rate);
+        }
+    }
+
+    /// <summary>
+    /// 菜品所在的列表：订单的菜品列表，或上级菜品的子菜、做法、加料、餐盒列表
+    /// </summary>
+    private List<OrderItemData> FindContainingList(OrderItemData item)
+    {
+        foreach (var order in Orders ?? new List<OrderModel>())
+        {
+            if (order.OrderItems == null) continue;
+            if (order.OrderItems.Contains(item)) return order.OrderItems;
+            foreach (var parent in order.OrderItems.SelectMany(t => OrderModel.GetItemAllSubItems(t, true, false)))
+            {
+                foreach (var list in new[] { parent.ChildItems, parent.CookItems, parent.FeedItems, parent.BoxItems })
+                {
+                    if (list != null && list.Contains(item)) return list;
+                }
+            }
+        }
+        return null;
+    }
+
+    private static void ResetReturnCopyIds(OrderItemData item, long parentId)
+    {
+        item.Id = GetSnowFlakeId();
+        item.Guid = System.Guid.NewGuid().ToString("N");
+        item.GroupUniFlag = item.Guid;
+        item.OrderDetailID = 0;
+        if (parentId != 0) item.ParentItemId = parentId;
+        foreach (var sub in item.AllSubItems()) ResetReturnCopyIds(sub, item.Id);
+    }
+
+    #endregion
+    #region 金额重算
+
+    /// <summary>
+    /// 重算金额，可先刷新费用与清理优惠：refreshServiceFee 按服务费方案重算非计时服务费（改过金额的不算），
+    /// refreshTimeServiceFee 计时服务费重算到现在，removeInvalidItemPromos 去掉所属菜品已不在（或已退）的菜品优惠，
+    /// removeZeroPromos 去掉金额为 0 的优惠；都为 false 时与 CalcConsumptionAmount() 相同
+    /// </summary>
+    public void CalcConsumptionAmount(bool refreshServiceFee, bool refreshTimeServiceFee, bool removeInvalidItemPromos, bool removeZeroPromos)
+    {
+        var now = DateTime.Now;
+        foreach (var fee in OrderFees.Where(t => t.IsChangedAmount == 0 && t.FeeRuleVm?.ServiceFeePlan != null))
+        {
+            if (IsTimeServiceFee(fee))
+            {
+                if (refreshTimeServiceFee)
+                {
+                    fee.OriginAmount = fee.ActualAmount = CalcTimeServiceFee(fee, now);
+                }
+            }
+            else if (refreshServiceFee)
+            {
+                fee.OriginAmount = fee.ActualAmount = CalcServiceFee(fee.OrderId, fee.FeeRuleVm);
+            }
+        }
+        if (removeInvalidItemPromos && ConsumptionPromos != null)
+        {
+            var flags = OrderItems.Where(t => t.IsReturn == 0)
+                .SelectMany(t => OrderModel.GetItemAllSubItems(t, true, false))
+                .Select(t => string.IsNullOrEmpty(t.GroupUniFlag) ? t.Guid : t.GroupUniFlag)
+                .ToHashSet();
+            ConsumptionPromos.RemoveAll(t => !string.IsNullOrWhiteSpace(t.ItemGroupUniFlag) && !flags.Contains(t.ItemGroupUniFlag));
+        }
+        if (removeZeroPromos && ConsumptionPromos != null)
+        {
+            ConsumptionPromos.RemoveAll(t => t.TotalPromoAmount == 0);
+        }
+        CalcConsumptionAmount();
     }
 
     #endregion

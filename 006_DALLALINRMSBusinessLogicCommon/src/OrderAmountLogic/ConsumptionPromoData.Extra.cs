@@ -82,7 +82,7 @@ public class ConsumptionPromoExtraVModel
     /// <summary>
     /// 券组Id（同一组券合并显示）
     /// </summary>
-    public string CouponGroupId { get; set; }
+    public long CouponGroupId { get; set; }
 
     /// <summary>
     /// 优惠使用信息

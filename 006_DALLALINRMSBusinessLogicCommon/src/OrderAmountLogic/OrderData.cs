@@ -135,7 +135,7 @@ public partial class OrderData
     /// <summary>
     /// 订单来源: 0: 内部消费/默认订单, 1: 服务员扫码, 2: 服务员收银平板, 3: 外卖平台, 4: 萤石域名机, 5: 服务员手机点, 6: 点餐机 10：电子会员卡 11：3c扫码点餐 12：外卖配送
     /// </summary>
-    public int OrderSource { get; set; }
+    public Enums.OrderSourceType OrderSource { get; set; }
 
     /// <summary>
     /// 会员卡id

@@ -5,6 +5,13 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 public partial class OrderModel
 {
     /// <summary>
+    /// 由订单与费用组成（没有菜品）
+    /// </summary>
+    public OrderModel(OrderData order, List<OrderFeeData> orderFees) : this(order, orderFees, new List<OrderItemData>())
+    {
+    }
+
+    /// <summary>
     /// 按套餐的份数重算套餐子菜的数量：列表中的套餐（套餐标记为套餐的行，没有时为第一行）份数不变，
     /// 其余各行（及套餐自身的子项）数量 = 每份数量(MultipleNum) × 套餐份数（没有每份数量的行不变）；各行的做法与加料数量 = 每份数量 × 所属行的数量；重算各行金额
     /// </summary>

@@ -33,7 +33,7 @@ namespace DALLALIN.RMS.Business.Services
             var now = DateTime.Now;
             await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsCallUp = 1, CallUpTime = now, ModifiedOn = now })
                 .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
-            foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) item.IsCallUp = 1;
+            foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) { item.IsCallUp = 1; item.CallUpTime = now; }
         }
 
         /// <summary>
@@ -46,6 +46,7 @@ namespace DALLALIN.RMS.Business.Services
             var now = DateTime.Now;
             await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { RemindCount = t.RemindCount + 1, LastRemindTime = now, ModifiedOn = now })
                 .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
+            foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) { item.RemindCount++; item.LastRemindTime = now; }
         }
 
         /// <summary>
@@ -60,11 +61,13 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsUrgent = 1, UrgentRemindCount = t.UrgentRemindCount + 1, LastUrgentRemindTime = now, ModifiedOn = now })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
+                foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) { item.IsUrgent = 1; item.UrgentRemindCount++; item.LastUrgentRemindTime = now; }
             }
             else
             {
                 await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsUrgent = 0, ModifiedOn = now })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
+                foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) item.IsUrgent = 0;
             }
         }
 

@@ -122,7 +122,7 @@ namespace DALLALIN.RMS.Business.Services
                 PaymentSubName = pay.PaymentSubName,
                 RefundAmount = refund,
                 RefundPrincipalAmount = refund,
-                RefundStatus = 1,
+                RefundStatus = RefundStatus.Refunding,
                 TradeTime = now,
                 CreatedBy = operatorId,
                 CreatedName = operatorName,

@@ -53,7 +53,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = (int)DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 await AddOperationLogAsync(db, consumption, "ReturnOrder", "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
@@ -132,7 +132,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)toStatus, ResettleCount = t.ResettleCount + 1, LastResettleTime = now, IsCrossDayResettle = crossDayFlag, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = (int)toStatus, IsClearTable = 0, ResettleCount = t.ResettleCount + 1, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = toStatus, IsClearTable = 0, ResettleCount = t.ResettleCount + 1, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, "ReSettle", "反结账", $"反结账，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
@@ -375,15 +375,16 @@ namespace DALLALIN.RMS.Business.Services
         #region 授权额度
 
         /// <summary>
-        /// 授权额度的权限类型（pos_staff_authorizer_amount_map.premission_type）
+        /// 授权额度的权限类型（pos_staff_authorizer_amount_map.premission_type，与 RolePermissionLimitType 同值）
         /// </summary>
         private enum AuthorizerPermissionType
         {
             Discount = 1,
-            Reduce = 2,
-            Present = 3,
-            FreeOrder = 4,
-            RoundOff = 5
+            Present = 2,
+            Return = 3,
+            Reduce = 4,
+            FreeOrder = 5,
+            RoundOff = 6
         }
 
         private static readonly Dictionary<AuthorizerPermissionType, PromotionCode[]> PermissionPromoCodes = new()

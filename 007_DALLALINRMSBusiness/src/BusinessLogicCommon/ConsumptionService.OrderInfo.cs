@@ -95,13 +95,13 @@ namespace DALLALIN.RMS.Business.Services
             long tableId = param.TableId;
             var table = await db.Queryable<BiDiningTableInfo>().InSingleAsync(tableId);
             if (table == null || table.StatusCode != 1) throw new MessageException("目标桌台不存在");
-            var released = new List<int> { (int)DiningOrderStatus.LeftTable, (int)DiningOrderStatus.Cancel, (int)DiningOrderStatus.BackOrdered };
+            var released = new List<DiningOrderStatus> { DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered };
             bool occupied = await db.Queryable<PosOrderInfo>()
                 .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus)).AnyAsync();
             if (occupied) throw new MessageException($"桌台[{table.TableName}]已被占用");
             var floor = await db.Queryable<BiFloorInfo>().InSingleAsync(table.FloorId);
             long orderId = order.Id;
-            string changeExtra = $"{order.TableName}->{table.TableName}";
+            string changeExtra = Newtonsoft.Json.JsonConvert.SerializeObject(new DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels.ChangeTableExtraVModel { OriTableName = order.TableName });
             string floorName = floor?.FloorName;
             var now = DateTime.Now;
             var result = await db.UseTranAsync(async () =>

@@ -201,8 +201,8 @@ namespace DALLALIN.RMS.Business.Services
             {
                 // 先保存目标消费单（菜品改属目标），再保存本消费单（不会把已转走的菜品标记删除）
                 await ConsumptionDbMapper.SaveAsync(db, aimLogic, param.OperatorId, param.OperatorName);
-                await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == (int)DiningOrderStatus.Ordered)
-                    .Where(t => t.Id == aimOrderId && t.OrderStatus < (int)DiningOrderStatus.Ordered).ExecuteCommandAsync();
+                await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == DiningOrderStatus.Ordered)
+                    .Where(t => t.Id == aimOrderId && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
                 await AddOperationLogAsync(db, OrderLogic.Consumption, "SwitchItem", "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 await AddOperationLogAsync(db, aimLogic.Consumption, "SwitchItem", "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
@@ -275,7 +275,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, toLogic, param.OperatorId, param.OperatorName);
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = (int)DiningOrderStatus.Cancel, IsClearTable = 1, StatusCode = 1, CancelReason = content, CancelTime = now, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, StatusCode = 1, CancelReason = content, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.Id == fromOrderId).ExecuteCommandAsync();
                 await db.Updateable<PosShopCartInfo>().SetColumns(t => t.ConsumptionId == toCid).Where(t => t.ConsumptionId == fromCid && t.StatusCode == 0).ExecuteCommandAsync();
                 if (!sameConsumption)

@@ -112,7 +112,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 long cid = OrderLogic.Consumption.Id;
                 var businessDate = OrderLogic.Consumption.BusinessDate.Date;
-                var finished = new List<int> { (int)DiningOrderStatus.ClearPaid, (int)DiningOrderStatus.LeftTable, (int)DiningOrderStatus.Cancel, (int)DiningOrderStatus.BackOrdered };
+                var finished = new List<DiningOrderStatus> { DiningOrderStatus.ClearPaid, DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered };
                 bool used = await Db.Queryable<PosOrderInfo>()
                     .Where(t => t.BrandNo == brandNo && t.ConsumptionId != cid && t.StatusCode == 0 && t.BusinessDate == businessDate && !finished.Contains(t.OrderStatus))
                     .AnyAsync();
@@ -199,8 +199,8 @@ namespace DALLALIN.RMS.Business.Services
                         .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 1, CancelTime = now, ModifiedOn = now })
                         .Where(t => t.Id == currentId && t.ConsumptionStatus < (int)DiningOrderStatus.SnackOrdered).ExecuteCommandAsync();
                     await db.Updateable<PosOrderInfo>()
-                        .SetColumns(t => new PosOrderInfo { OrderStatus = (int)DiningOrderStatus.Cancel, StatusCode = 1, ModifiedOn = now })
-                        .Where(t => t.ConsumptionId == currentId && t.OrderStatus < (int)DiningOrderStatus.SnackOrdered).ExecuteCommandAsync();
+                        .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, StatusCode = 1, ModifiedOn = now })
+                        .Where(t => t.ConsumptionId == currentId && t.OrderStatus < DiningOrderStatus.SnackOrdered).ExecuteCommandAsync();
                 });
                 if (!result.IsSuccess) throw new MessageException("恢复订单失败：" + result.ErrorMessage);
             }

@@ -244,9 +244,8 @@ namespace DALLALIN.RMS.Business.Services
             {
                 throw new MessageException("抵扣券不在有效期内");
             }
-            var config = ParseJObject(coupon.BasicConfig);
-            decimal faceValue = config?["FaceValue"]?.ToObject<decimal?>() ?? 0;
-            decimal cost = config?["CouponCost"]?.ToObject<decimal?>() ?? 0;
+            decimal faceValue = coupon.BasicConfig?.FaceValue ?? 0;
+            decimal cost = coupon.BasicConfig?.CouponCost ?? 0;
             if (faceValue <= 0 && param.Amount <= 0) throw new MessageException("抵扣券面额错误");
             OrderLogic.CalcConsumptionAmount();
             if (OrderLogic.TotalObligationAmount <= 0) throw new MessageException("订单已付清，不需要再用券");

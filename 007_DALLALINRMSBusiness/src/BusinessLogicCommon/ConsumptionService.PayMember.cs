@@ -248,7 +248,7 @@ namespace DALLALIN.RMS.Business.Services
                 BusinessType = businessType,
                 PaymentPatternId = pay.PaymentPatternId,
                 PaymentPatternName = pay.PaymentName,
-                PaymentPatternType = pay.PaymentPatternType,
+                PaymentPatternType = (int)pay.PaymentPatternType,
                 PaymentAccountType = pay.PaymentAccountType,
                 OperationAmount = principal + gift,
                 PayActualAmount = principal + gift,
@@ -268,7 +268,7 @@ namespace DALLALIN.RMS.Business.Services
                 BusinessId = OrderLogic.Consumption.Id,
                 PaymentPatternId = pay.PaymentPatternId,
                 PaymentPatternName = pay.PaymentName,
-                PaymentPatternType = pay.PaymentPatternType,
+                PaymentPatternType = (int)pay.PaymentPatternType,
                 OperationAmount = pay.PaidAmount,
                 PayActualAmount = pay.PaidAmount,
                 Remark = $"消费单{OrderLogic.Consumption.SerialNumber}{remark}"

@@ -38,13 +38,13 @@ namespace DALLALIN.RMS.Business.Services
 
             if (undoRemote != null) await undoRemote(pay);
 
-            int oldStatus = pay.PayStatus;
+            var oldStatus = pay.PayStatus;
             var now = DateTime.Now;
-            pay.PayStatus = (int)PayStatus.Reversed;
+            pay.PayStatus = PayStatus.Reversed;
             pay.ModifiedOn = now;
             OrderLogic.CalcConsumptionAmount();
             long payId = pay.Id;
-            int status = pay.PayStatus;
+            var status = pay.PayStatus;
             decimal prepare = pay.IsForDeposit == 1 ? pay.PaidAmount : 0;
             var consumption = OrderLogic.Consumption;
             var db = Db;

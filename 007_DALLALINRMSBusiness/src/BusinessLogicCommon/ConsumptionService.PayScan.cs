@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.Business.Services
                 ?? throw new MessageException("未配置支付账号");
 
             var pay = NewPayData(FindPayment(PaymentPatternType.ScanCode), PaymentPatternType.ScanCode, "扫码支付", param.Amount, param.OperatorId, param.OperatorName);
-            pay.PayStatus = (int)PayStatus.Paying;
+            pay.PayStatus = PayStatus.Paying;
             pay.SuccessTime = default;
             pay.PayNo = $"{(int)BusinessType.Cost}{ShopConfig.Instance.ShopCode}{SnowFlakeUtil.GetId()}";
             pay.PayBarcode = barcode;
@@ -101,7 +101,7 @@ namespace DALLALIN.RMS.Business.Services
                     TerminalId = terminalId,
                     PaymentPatternId = pay.PaymentPatternId,
                     PaymentPatternName = pay.PaymentName,
-                    PaymentPatternType = pay.PaymentPatternType,
+                    PaymentPatternType = (int)pay.PaymentPatternType,
                     PaymentAccountType = pay.PaymentAccountType,
                     BarCode = barcode,
                     JhfMerchantCode = account.JHFMerchantCode,
@@ -172,7 +172,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionPayInfo { PaymentPatternId = payment.PaymentPatternId, PaymentName = payment.PaymentPatternName })
                     .Where(t => t.Id == payId).ExecuteCommandAsync();
             }
-            if (pay.PayStatus == (int)PayStatus.Fail)
+            if (pay.PayStatus == PayStatus.Fail)
             {
                 throw new MessageException("扫码支付失败：" + pay.PayFailMsg);
             }
@@ -188,7 +188,7 @@ namespace DALLALIN.RMS.Business.Services
         private async Task FinishBarcodePayAsync(PosConsumptionPayInfo pay, PayStatus status, BarcodePayResponseModel response, string failMsg)
         {
             var now = DateTime.Now;
-            pay.PayStatus = (int)status;
+            pay.PayStatus = status;
             pay.PayFailMsg = failMsg;
             pay.ModifiedOn = now;
             if (status == PayStatus.Success)
@@ -200,7 +200,7 @@ namespace DALLALIN.RMS.Business.Services
             OrderLogic.CalcConsumptionAmount();
             var db = Db;
             long payId = pay.Id;
-            int payStatus = pay.PayStatus;
+            var payStatus = pay.PayStatus;
             string msg = pay.PayFailMsg;
             DateTime successTime = pay.SuccessTime;
             string thirdTradeNo = pay.ThirdTradeNo;

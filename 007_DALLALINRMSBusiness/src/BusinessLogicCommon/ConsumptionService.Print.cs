@@ -42,9 +42,9 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param?.OperatorId ?? 0, param?.OperatorName);
                 long cid = consumption.Id;
-                int status = (int)toStatus;
-                int prePay = (int)DiningOrderStatus.PrePay;
-                int clearPaid = (int)DiningOrderStatus.ClearPaid;
+                var status = toStatus;
+                var prePay = DiningOrderStatus.PrePay;
+                var clearPaid = DiningOrderStatus.ClearPaid;
                 if (undo)
                 {
                     await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { OrderStatus = status, ModifiedOn = DateTime.Now })

@@ -66,7 +66,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 long tableId = source.TableId;
                 existing = await db.Queryable<PosOrderInfo>()
-                    .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && t.OrderStatus < (int)DiningOrderStatus.ClearPaid)
+                    .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && t.OrderStatus < DiningOrderStatus.ClearPaid)
                     .OrderByDescending(t => t.CreatedOn).FirstAsync();
             }
 
@@ -149,8 +149,8 @@ namespace DALLALIN.RMS.Business.Services
                 }
                 await ConsumptionDbMapper.SaveAsync(db, logic, staffId, staffName);
                 long mainOrderId = main.Order.Id;
-                await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == (int)status)
-                    .Where(t => t.Id == mainOrderId && t.OrderStatus < (int)DiningOrderStatus.Ordered).ExecuteCommandAsync();
+                await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == status)
+                    .Where(t => t.Id == mainOrderId && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 long id = wctOrder.Id;
                 long consumptionId = logic.Consumption.Id;
                 string serial = logic.Consumption.SerialNumber;

@@ -223,8 +223,8 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(Db, OrderLogic, operatorId, operatorName);
                 long cid = OrderLogic.Consumption.Id;
-                await Db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == (int)status)
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && t.OrderStatus < (int)DiningOrderStatus.Ordered).ExecuteCommandAsync();
+                await Db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == status)
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 if (ShopCart != null)
                 {
                     await Db.Deleteable<PosShopCartInfo>().In(ShopCart.Id).ExecuteCommandAsync();
@@ -289,7 +289,7 @@ namespace DALLALIN.RMS.Business.Services
                 ConsumptionSerialNumber = consumption.SerialNumber,
                 BusinessDate = consumption.BusinessDate,
                 PaymentPatternId = payment?.PaymentPatternId ?? 0,
-                PaymentPatternType = payment?.PaymentPatternType ?? 0,
+                PaymentPatternType = (PaymentPatternType)(payment?.PaymentPatternType ?? 0),
                 PaymentPatternSerial = payment?.PaymentPatternSerial,
                 PaymentName = payment?.PaymentPatternName ?? defaultPaymentName,
                 ExchangeRate = 1,
@@ -299,7 +299,7 @@ namespace DALLALIN.RMS.Business.Services
                 PaidIncomeAmount = param.Amount,
                 PrincipalPaidAmount = param.Amount,
                 Remark = param.Remark,
-                PayStatus = (int)PayStatus.Success,
+                PayStatus = PayStatus.Success,
                 SuccessTime = DateTime.Now,
                 CreatedBy = param.OperatorId,
                 CreatedName = param.OperatorName,
@@ -362,7 +362,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { CheckoutBusinessDate = consumption.BusinessDate, LastCheckoutStaffId = consumption.CheckoutStaffId, LastCheckoutStaffName = consumption.CheckoutStaffName })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await Db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = (int)DiningOrderStatus.ClearPaid, BillDate = now, CheckoutStaffId = consumption.CheckoutStaffId, CheckoutStaffName = consumption.CheckoutStaffName, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.ClearPaid, BillDate = now, CheckoutStaffId = consumption.CheckoutStaffId, CheckoutStaffName = consumption.CheckoutStaffName, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
@@ -380,12 +380,12 @@ namespace DALLALIN.RMS.Business.Services
                 throw new MessageException("订单未结账，不能清台");
             }
             long cid = consumption.Id;
-            int status = consumption.ConsumptionStatus == DiningOrderStatus.ClearPaid ? (int)DiningOrderStatus.LeftTable : (int)DiningOrderStatus.Cancel;
+            var status = consumption.ConsumptionStatus == DiningOrderStatus.ClearPaid ? DiningOrderStatus.LeftTable : DiningOrderStatus.Cancel;
             await Db.UseTranAsync(async () =>
             {
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { IsClearTable = 1, OrderStatus = status, ModifiedOn = DateTime.Now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
-                await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = status, ModifiedOn = DateTime.Now })
+                await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)status, ModifiedOn = DateTime.Now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await Db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
             });

@@ -246,7 +246,7 @@ namespace DALLALIN.RMS.Business
         /// <summary>
         /// 菜品分类
         /// </summary>
-        public List<BiDishTypeInfo> DishTypes => GetEntityList<BiDishTypeInfo>(nameof(DishTypes), q => q.Where(t => t.StatusCode == StatusNormal).OrderBy(t => t.SortIndex));
+        public List<BiDishTypeInfo> DishTypes => GetCache(nameof(DishTypes), db => FillDishTypeParentPath(db.Queryable<BiDishTypeInfo>().Where(t => t.StatusCode == StatusNormal).OrderBy(t => t.SortIndex).ToList()), typeof(BiDishTypeInfo));
 
         /// <summary>
         /// 菜品（含停售）
@@ -373,9 +373,9 @@ namespace DALLALIN.RMS.Business
         /// <summary>
         /// 按ID取套餐子菜视图（子菜可以是停售菜品），没有时返回 null
         /// </summary>
-        public DishViewModel FindPackageSubDishViewList(long dishId)
+        public DishPriceModel FindPackageSubDishViewList(long dishId)
         {
-            return AllDishViewMap.TryGetValue(dishId, out var view) ? view : null;
+            return AllDishViewMap.TryGetValue(dishId, out var view) ? view.ToDishPriceModel() : null;
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace DALLALIN.RMS.Business
                     ShowTypeName = d.DishShowTypeName,
                     ParentId = d.ParentId,
                     Sort = d.SortIndex,
-                    DishIds = maps.Where(m => m.PlanId == p.PlanId && m.DishShowTypeId == d.DishShowTypeId).Select(m => m.DishId).ToList(),
+                    DishIds = maps.Where(m => m.PlanId == p.PlanId && m.DishShowTypeId == d.DishShowTypeId).Select(m => m.DishId).ToHashSet(),
                 }).ToList(),
             }).ToList();
         }, typeof(BmDishShowPlanInfo), typeof(BmDishShowPlanDetailInfo), typeof(BmDishShowPlanDetailMapInfo));
@@ -477,7 +477,7 @@ namespace DALLALIN.RMS.Business
                 ShowTypeId = l.LabelId,
                 ShowTypeName = l.LabelName,
                 Sort = l.SortIndex,
-                DishIds = maps.Where(m => m.LabelId == l.LabelId).Select(m => m.DishId).Distinct().ToList(),
+                DishIds = maps.Where(m => m.LabelId == l.LabelId).Select(m => m.DishId).ToHashSet(),
             }).ToList();
         }, typeof(BiDishLabelInfo), typeof(BiDishLabelMapInfo));
 

@@ -16,11 +16,11 @@ namespace DALLALIN.RMS.Business.BaseDataCache
         }
 
         /// <summary>
-        /// 标签下的菜品ID，标签不存在时为空列表
+        /// 标签下的菜品ID，标签不存在时为空集合
         /// </summary>
-        public static List<long> GetLabelDishIds(long labelId)
+        public static HashSet<long> GetLabelDishIds(long labelId)
         {
-            return DataCache.Instance.OrderLabelDishTypes.Find(t => t.ShowTypeId == labelId)?.DishIds ?? new List<long>();
+            return DataCache.Instance.OrderLabelDishTypes.Find(t => t.ShowTypeId == labelId)?.DishIds ?? new HashSet<long>();
         }
     }
 }

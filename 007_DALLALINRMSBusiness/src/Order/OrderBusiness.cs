@@ -21,9 +21,9 @@ namespace DALLALIN.RMS.Business.Dals
         /// <summary>
         /// 桌台上仍占用的订单状态之外的状态（已离台、已取消、已退单）
         /// </summary>
-        private static readonly List<int> ReleasedOrderStatus = new List<int>
+        private static readonly List<DiningOrderStatus> ReleasedOrderStatus = new List<DiningOrderStatus>
         {
-            (int)DiningOrderStatus.LeftTable, (int)DiningOrderStatus.Cancel, (int)DiningOrderStatus.BackOrdered
+            DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered
         };
 
         #region 消费单

@@ -30,7 +30,7 @@ namespace DALLALIN.RMS.Business.Services
                 {
                     throw new MessageException("支付记录不存在");
                 }
-                if (payInfo.PayStatus != pay.PayStatus || payInfo.PayStatus != (int)PayStatus.Paying)
+                if (payInfo.PayStatus != pay.PayStatus || payInfo.PayStatus != PayStatus.Paying)
                 {
                     return payInfo;
                 }

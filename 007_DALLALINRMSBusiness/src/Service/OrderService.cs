@@ -18,9 +18,9 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 已结束的订单状态（不再占用桌台）
         /// </summary>
-        private static readonly List<int> ReleasedOrderStatus = new List<int>
+        private static readonly List<DiningOrderStatus> ReleasedOrderStatus = new List<DiningOrderStatus>
         {
-            (int)DiningOrderStatus.ClearPaid
+            DiningOrderStatus.ClearPaid
         };
 
         #region 开台
@@ -39,7 +39,7 @@ namespace DALLALIN.RMS.Business.Services
 
             var released = ReleasedOrderStatus;
             var busy = await db.Queryable<PosOrderInfo>()
-                .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus) && t.OrderStatus < (int)DiningOrderStatus.ClearPaid)
+                .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus) && t.OrderStatus < DiningOrderStatus.ClearPaid)
                 .AnyAsync();
             if (busy && !param.TableShare) throw new MessageException($"桌台【{table.TableName}】已开台");
 
@@ -79,7 +79,7 @@ namespace DALLALIN.RMS.Business.Services
                 BanquetType = param.BanquetTypeId,
                 TableBanquetNum = param.BanquetNum,
                 BusinessTimespanId = param.BusinessTimespanId,
-                OrderSource = (int)param.OrderSource,
+                OrderSource = param.OrderSource,
                 OrderRemark = param.OrderRemark,
                 MemberId = param.MemberCard?.MemberId ?? 0,
                 MemberName = param.MemberCard?.MemberName,
@@ -131,7 +131,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo
                     {
-                        OrderStatus = (int)DiningOrderStatus.TakeOrder,
+                        OrderStatus = DiningOrderStatus.TakeOrder,
                         OrderType = (int)param.OrderType,
                         OrderProperty = (int)param.PropertyType,
                         TableRemark = param.TableRemark,
@@ -231,7 +231,7 @@ namespace DALLALIN.RMS.Business.Services
                 BusinessDate = businessDate,
                 ConsumptionId = cid,
                 PeopleNum = 1,
-                OrderSource = (int)OrderSourceType.POS,
+                OrderSource = OrderSourceType.POS,
                 SnackTakeNumber = snackTakeNumber,
                 CreatedOn = now
             };
@@ -260,7 +260,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, logic);
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = (int)DiningOrderStatus.TakeOrder, OrderProperty = (int)OrderPropertyType.Snack, BillDate = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.TakeOrder, OrderProperty = (int)OrderPropertyType.Snack, BillDate = now })
                     .Where(t => t.Id == oid).ExecuteCommandAsync();
                 await db.Insertable(new PosShopCartInfo
                 {

@@ -7,6 +7,8 @@ namespace DALLALIN.RMS.Models.Enums.Invoice;
 /// </summary>
 public enum InvoiceOrderType
 {
+    [Description("全部")]
+    All = 0,
     /// <summary>
     /// 消费单
     /// </summary>

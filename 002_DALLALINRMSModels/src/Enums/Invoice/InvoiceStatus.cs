@@ -7,6 +7,8 @@ namespace DALLALIN.RMS.Models.Enums.Invoice;
 /// </summary>
 public enum InvoiceStatus
 {
+    [Description("全部")]
+    All = -1,
     /// <summary>
     /// 未开票
     /// </summary>

@@ -22,7 +22,7 @@ namespace DALLALIN.RMS.Models.ParamModel.Member
         /// <summary>
         /// 档位ID
         /// </summary>
-        public int GearPositionId { get; set; }
+        public long GearPositionId { get; set; }
         /// <summary>
         /// 档位名称
         /// </summary>

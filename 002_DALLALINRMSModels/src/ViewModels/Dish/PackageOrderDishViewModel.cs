@@ -13,6 +13,11 @@ namespace DALLALIN.RMS.Models.ViewModels.Dish
     {
         public OrderItemData OrderDishModel { get; set; }
         public bool IsPackageMust { get; set; }
+
+        /// <summary>
+        /// Preselected in its group: a required dish with a quantity above zero.
+        /// </summary>
+        public bool IsSelected => OrderDishModel != null && OrderDishModel.ItemNum > 0 && IsPackageMust;
         public bool IsGroupDish { get; set; }
 
         public string SpecName { get; set; }

@@ -297,7 +297,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
                             saleout = new SaleOutVModel()
                             {
                                 Id = 0,
-                                ItemType = (int)(dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
+                                ItemType = (dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
                                 DishId = dish.Dish.DishId,
                                 DishName = dish.Dish.DishName,
                                 SpecId = dish.Specs.FirstOrDefault().SpecId,
@@ -335,7 +335,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
                     SaleOutVModel saleOutDialogModel = new()
                     {
                         Id = 0,
-                        ItemType = (int)(dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
+                        ItemType = (dish.Dish.IsFeedingDish == 1 ? BusinessLogicCommon.Enums.DishSaleOutItemType.Feeding : BusinessLogicCommon.Enums.DishSaleOutItemType.Dish),
                         DishId = 0,
                         DishName = string.Empty,
                         SpecId = 0,

@@ -156,24 +156,24 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                     {
                         BookingTableSearchType.All => AreaTables.SelectMany(x => x.Tables).Count(),
                         BookingTableSearchType.Free => AreaTables.SelectMany(x => x.Tables).Where(x => x.BookingOrderItems.Count == 0 && x.IsEmpty).Count(),
-                        BookingTableSearchType.NoFree => AreaTables.SelectMany(x => x.Tables).Where(x => !x.IsEmpty).Count(),
-                        BookingTableSearchType.NormalBooking => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasNormal).Count(),
-                        BookingTableSearchType.BanquetBooking => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasBanquet).Count(),
-                        BookingTableSearchType.TableProcessed => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasArrived).Count(),
-                        BookingTableSearchType.AlreadyOrderedFood => AreaTables.SelectMany(x => x.Tables).Where(x => !x.HasOrderDish).Count(),
-                        BookingTableSearchType.OtherType => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasOrderDish).Count(),
+                        BookingTableSearchType.DuringMeal => AreaTables.SelectMany(x => x.Tables).Where(x => !x.IsEmpty).Count(),
+                        BookingTableSearchType.Normal => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasNormal).Count(),
+                        BookingTableSearchType.Banquet => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasBanquet).Count(),
+                        BookingTableSearchType.Arrived => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasArrived).Count(),
+                        BookingTableSearchType.NotOrderDish => AreaTables.SelectMany(x => x.Tables).Where(x => !x.HasOrderDish).Count(),
+                        BookingTableSearchType.HasOrderDish => AreaTables.SelectMany(x => x.Tables).Where(x => x.HasOrderDish).Count(),
                         _ => 0
                     },
                     TableClass = serchType switch
                     {
                         BookingTableSearchType.All => "all",
                         BookingTableSearchType.Free => "free",
-                        BookingTableSearchType.NoFree => "during-meal",
-                        BookingTableSearchType.NormalBooking => "normal-booking",
-                        BookingTableSearchType.BanquetBooking => "banquet-booking",
-                        BookingTableSearchType.TableProcessed => "arrived",
-                        BookingTableSearchType.AlreadyOrderedFood => "not-order-dish",
-                        BookingTableSearchType.OtherType => "has-order-dish",
+                        BookingTableSearchType.DuringMeal => "during-meal",
+                        BookingTableSearchType.Normal => "normal-booking",
+                        BookingTableSearchType.Banquet => "banquet-booking",
+                        BookingTableSearchType.Arrived => "arrived",
+                        BookingTableSearchType.NotOrderDish => "not-order-dish",
+                        BookingTableSearchType.HasOrderDish => "has-order-dish",
                         _ => "",
                     }
                 };
@@ -258,12 +258,12 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                     {
                         BookingTableSearchType.All => a.Tables,
                         BookingTableSearchType.Free => a.Tables.Where(x => x.BookingOrderItems.Count == 0 && x.IsEmpty).ToList(),
-                        BookingTableSearchType.NoFree => a.Tables.Where(x => !x.IsEmpty).ToList(),
-                        BookingTableSearchType.NormalBooking => a.Tables.Where(x => x.HasNormal).ToList(),
-                        BookingTableSearchType.BanquetBooking => a.Tables.Where(x => x.HasBanquet).ToList(),
-                        BookingTableSearchType.TableProcessed => a.Tables.Where(x => x.HasArrived).ToList(),
-                        BookingTableSearchType.AlreadyOrderedFood => a.Tables.Where(x => !x.HasOrderDish).ToList(),
-                        BookingTableSearchType.OtherType => a.Tables.Where(x => x.HasOrderDish).ToList(),
+                        BookingTableSearchType.DuringMeal => a.Tables.Where(x => !x.IsEmpty).ToList(),
+                        BookingTableSearchType.Normal => a.Tables.Where(x => x.HasNormal).ToList(),
+                        BookingTableSearchType.Banquet => a.Tables.Where(x => x.HasBanquet).ToList(),
+                        BookingTableSearchType.Arrived => a.Tables.Where(x => x.HasArrived).ToList(),
+                        BookingTableSearchType.NotOrderDish => a.Tables.Where(x => !x.HasOrderDish).ToList(),
+                        BookingTableSearchType.HasOrderDish => a.Tables.Where(x => x.HasOrderDish).ToList(),
                         _ => a.Tables
                     };
                 }

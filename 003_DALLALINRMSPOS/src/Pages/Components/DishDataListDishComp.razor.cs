@@ -498,11 +498,11 @@ namespace DALLALIN.RMS.POS.Pages.Components
                 {
                     if (searchExpression != null)
                     {
-                        searchExpression = searchExpression.Or(obj => obj.Dish.DishName.ToFirstChineseSpell().Contains(keyword, StringComparison.CurrentCultureIgnoreCase));
+                        searchExpression = searchExpression.Or(obj => CommonUtil.ToFirstChineseSpell(obj.Dish.DishName).Contains(keyword, StringComparison.CurrentCultureIgnoreCase));
                     }
                     else
                     {
-                        searchExpression = obj => obj.Dish.DishName.ToFirstChineseSpell().Contains(keyword, StringComparison.CurrentCultureIgnoreCase);
+                        searchExpression = obj => CommonUtil.ToFirstChineseSpell(obj.Dish.DishName).Contains(keyword, StringComparison.CurrentCultureIgnoreCase);
                     }
                 }
 

@@ -354,7 +354,7 @@ namespace DALLALIN.RMS.POS.Pages.Components
                 {
                     // A package category is added only when at least one dish has a package
                     // property.
-                    if (_dishes.Exists(t => t.Dish.DishProperty >= Models.Enums.Dish.DishPropertyEnum.Package11))
+                    if (_dishes.Exists(t => t.Dish.DishProperty >= SetDishProperty.SetDish))
                     {
                         specialDishTypes.Add(new BiDishTypeInfo()
                         {

@@ -92,7 +92,7 @@ namespace DALLALIN.RMS.POS.Pages.Components
                             ShowTypeName = "\u3010\u5957\u9910\u3011"
                         });
                     }
-                    foreach (DishShowTypeVModel labelType in BaseDataCache.DishLabelMatchHelper.GetOrderLabelDishTypes())
+                    foreach (DishShowTypeVModel labelType in Business.BaseDataCache.DishLabelMatchHelper.GetOrderLabelDishTypes())
                     {
                         // Caps the special categories at 20, and the set-meal entry counts toward
                         // that cap. For example, with a set-meal entry present, at most 19 label

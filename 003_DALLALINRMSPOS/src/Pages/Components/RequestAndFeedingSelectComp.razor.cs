@@ -108,7 +108,7 @@ public class RequestAndFeedingSelectComp : BaseComponent
             Name = t.ItemName,
             Price = t.ItemOriginPrice,
             IsAddPrice = t.ItemOriginPrice > 0,
-            PriceType = t.RequestPriceType,
+            PriceType = (RomRequestPriceType)t.RequestPriceType,
             TicketOutId = t.TicketOutId,
             IsTicketOutPrint = t.TicketOutId > 0
         }).ToList();

@@ -15,6 +15,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.Member;
 using System.Threading.Tasks;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using PromoCode = DALLALIN.RMS.BusinessLogicCommon.Enums.PromotionCode;
 
 namespace DALLALIN.RMS.POS.Pages.Components
 {

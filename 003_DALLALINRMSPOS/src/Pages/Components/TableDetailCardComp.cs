@@ -222,7 +222,7 @@ public class TableDetailCardComp : ComponentBase
                 __builder.AddContent(14, "扫码");
                 __builder.CloseElement();
             }
-            if (GetTableCardConfig(OrderTableCardInformationFuncType.ShowBook) && !this.Table.BookOrders.IsNullOrEmpty())
+            if (GetTableCardConfig(OrderTableCardInformationFuncType.BookStatus) && !this.Table.BookOrders.IsNullOrEmpty())
             {
                 OpenScoped(__builder, 20, "span", "dining-table__book-tag");
                 __builder.AddContent(23, this.Table.BookOrders.Count + "单预订");
@@ -290,7 +290,7 @@ public class TableDetailCardComp : ComponentBase
             __builder.CloseElement();
 
             OpenScoped(__builder, 120, "div", "dining-table__tags");
-            if (!this.Table.IsEmpty && this.Table.CurrentOrder.OrderStatus != DiningOrderStatus.Close && GetTableCardConfig(OrderTableCardInformationFuncType.ShowCardInfo))//会员
+            if (!this.Table.IsEmpty && this.Table.CurrentOrder.OrderStatus != DiningOrderStatus.Close && GetTableCardConfig(OrderTableCardInformationFuncType.MemberLevel))//会员
             {
                 // When tables are shared, single-order tags are suppressed. Shared tables instead
                 // show counts across the share orders, as in the branches below.
@@ -301,14 +301,14 @@ public class TableDetailCardComp : ComponentBase
             }
             if (!this.Table.IsEmpty && this.Table.CurrentOrder.OrderStatus != DiningOrderStatus.Close)
             {
-                var showDishNotWeightStatus = GetTableCardConfig(OrderTableCardInformationFuncType.ShowDishNotWeight);//未称
-                var showDepositAmount = GetTableCardConfig(OrderTableCardInformationFuncType.ShowDepositAmount);//押金
-                var showCallUpDish = GetTableCardConfig(OrderTableCardInformationFuncType.ShowCallUpDish);//等叫
-                var showPrePaidOrder = GetTableCardConfig(OrderTableCardInformationFuncType.ShowPrePaidOrder);//已预结
-                var showSettleAmount = GetTableCardConfig(OrderTableCardInformationFuncType.ShowSettleAmount);//人均
-                var showDepositOrderAmount = GetTableCardConfig(OrderTableCardInformationFuncType.ShowDepositOrderAmount);//订金
-                var showReturnTable = GetTableCardConfig(OrderTableCardInformationFuncType.ShowReturnTable);//转台
-                var showUnCheckOut = GetTableCardConfig(OrderTableCardInformationFuncType.ShowUnCheckOut);//反结账
+                var showDishNotWeightStatus = GetTableCardConfig(OrderTableCardInformationFuncType.NotWeigh);//未称
+                var showDepositAmount = GetTableCardConfig(OrderTableCardInformationFuncType.Deposit);//押金
+                var showCallUpDish = GetTableCardConfig(OrderTableCardInformationFuncType.DiningStatus);//等叫
+                var showPrePaidOrder = GetTableCardConfig(OrderTableCardInformationFuncType.PrePaid);//已预结
+                var showSettleAmount = GetTableCardConfig(OrderTableCardInformationFuncType.PerCapitaAmount);//人均
+                var showDepositOrderAmount = GetTableCardConfig(OrderTableCardInformationFuncType.OrderDetail);//订金
+                var showReturnTable = GetTableCardConfig(OrderTableCardInformationFuncType.Turntable);//转台
+                var showUnCheckOut = GetTableCardConfig(OrderTableCardInformationFuncType.Reverse);//反结账
 
                 var serviceFeeList = this.Table.OrderLogic.OrderFees;
 
@@ -527,7 +527,7 @@ public class TableDetailCardComp : ComponentBase
             }
             if (!this.Table.IsEmpty && this.Table.CurrentOrder.OrderStatus != DiningOrderStatus.Close)
             {
-                var showRemark = GetTableCardConfig(OrderTableCardInformationFuncType.ShowTableRemark);//显示备注
+                var showRemark = GetTableCardConfig(OrderTableCardInformationFuncType.TableRemark);//显示备注
                 if (showRemark && !this.Table.CurrentOrder.TableRemark.IsNullOrWhiteSpace() && !hasShareOrder)
                 {
                     OpenScoped(__builder, 270, "div", "dining-table__remark");
@@ -607,7 +607,7 @@ public class TableDetailCardComp : ComponentBase
             __builder.CloseElement();
             if (!this.Table.IsEmpty && this.Table.CurrentOrder.OrderStatus != DiningOrderStatus.Close)
             {
-                var showPay = GetTableCardConfig(OrderTableCardInformationFuncType.ShowPayment);//收齐标识
+                var showPay = GetTableCardConfig(OrderTableCardInformationFuncType.PayStatus);//收齐标识
                 // The payment tag needs both an amount due and an amount paid. Equal means fully
                 // paid, less means partly paid, and more means overpaid.
                 if (showPay && this.Table.OrderLogic.NeedPayAmount > 0 && this.Table.OrderLogic.Consumption.PaidAmount > 0)
@@ -627,7 +627,7 @@ public class TableDetailCardComp : ComponentBase
                 }
             }
 
-            var showBook = GetTableCardConfig(OrderTableCardInformationFuncType.ShowBook);//显示预订
+            var showBook = GetTableCardConfig(OrderTableCardInformationFuncType.BookStatus);//显示预订
             if (showBook && !this.Table.BookOrders.IsNullOrEmpty())
             {
                 AddTag(__builder, 355, "book", "有预订" + (this.Table.BookOrders.Count > 1 ? $"({this.Table.BookOrders.Count})" : ""));

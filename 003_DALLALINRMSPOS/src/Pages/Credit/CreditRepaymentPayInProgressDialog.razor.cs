@@ -104,7 +104,7 @@ public class CreditRepaymentPayInProgressDialog : BaseDialog<CreditRepaymentResp
                         // Polls by the trade number sent with the payment. The token lets
                         // CancelPay end the wait, and the cancellation then lands in the generic
                         // catch below.
-                        result = await new DALLALIN.RMS.Business.Services.Credit.CreditService().CreditRepaymentPaySearchAsync(ParamModel.TradeNo, cancellationToken);
+                        result = await new DALLALIN.RMS.Business.Services.Credit.CreditService().CreditRepaymentPaySearchAsync(ParamModel.TradeNo, cancellationToken.Token);
                         await Close(result);
                         return;
                     }

@@ -74,11 +74,11 @@ namespace DALLALIN.RMS.POS.Pages.Member
             // patterns are offered.
             allPayments = DataCache.Instance.PaymentTypes;
             //只取现金、银行卡、微信支付方式
-            rechargePayments = allPayments.Where(o => o.IsEnable == ActiveState.Enabled && (o.PaymentPatternType == Models.Enums.Pos.PosPaymentType.Wechat ||
-                    o.PaymentPatternType == Models.Enums.Pos.PosPaymentType.Cash || o.PaymentPatternType == Models.Enums.Pos.PosPaymentType.BankCard)).ToList();
+            rechargePayments = allPayments.Where(o => o.IsEnable == (int)Enables.Yes && (o.PaymentPatternType == (int)PaymentPatternType.Wechat ||
+                    o.PaymentPatternType == (int)PaymentPatternType.Cash || o.PaymentPatternType == (int)PaymentPatternType.BankCard)).ToList();
             // Cash is the default payment. If no enabled cash pattern exists, this stays null and
             // OnSubmit refuses to proceed.
-            CurrentPayment = rechargePayments.FirstOrDefault(x => x.PaymentPatternType == Models.Enums.Pos.PosPaymentType.Cash);
+            CurrentPayment = rechargePayments.FirstOrDefault(x => x.PaymentPatternType == (int)PaymentPatternType.Cash);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
                 PaymentPatternId = CurrentPayment.PaymentPatternId,
                 PaymentPatternName = CurrentPayment.PaymentPatternName,
                 PaymentPatternType = CurrentPayment.PaymentPatternType,
-                PaymentAccountType = CurrentPayment.PaymentPatternType == Models.Enums.Pos.PosPaymentType.Other ? CurrentPayment.PaymentPatternId : CurrentPayment.PaymentPatternType,
+                PaymentAccountType = CurrentPayment.PaymentPatternType == (int)PaymentPatternType.Other ? CurrentPayment.PaymentPatternId : CurrentPayment.PaymentPatternType,
                 TradeNo = $"{(int)billingType}{ShopConfig.Instance.ShopCode}{SnowFlakeUtil.GetId()}",
                 TerminalType = ServiceContext.Current.RequestTerminal.TerminalType,
                 TerminalId = ServiceContext.Current.RequestTerminal.DeviceId,

@@ -136,7 +136,7 @@ public partial class MemberCardScoreChangeDialog: BaseDialog<bool>
     /// <returns></returns>
     private async Task<MemberBalanceChangeResponse> OnChange(MemberCardBalanceChangeType changeType)
     {
-        return await Invoke(async () =>
+        return await Invoke<MemberBalanceChangeResponse>(async () =>
         {
             //积分调整权限验证
             if (!await RightVerifyPower(PosOperateType.MemberOperation_积分调整))

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.WinForms.Controls;

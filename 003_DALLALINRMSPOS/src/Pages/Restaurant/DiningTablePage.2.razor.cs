@@ -172,7 +172,7 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                     {
                         await ExecuteOrderFunc(new ExecuteTablePageOrderFuncParam
                         {
-                            FuncType = TableOrderDetailFuncType.OrderItemList,
+                            FuncType = TableOrderDetailFuncType.ToSettlePage,
                             TableFlag = table.SignFlag
                         });
                     }
@@ -180,7 +180,7 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                     {
                         await ExecuteOrderFunc(new ExecuteTablePageOrderFuncParam
                         {
-                            FuncType = TableOrderDetailFuncType.OrderDish,
+                            FuncType = TableOrderDetailFuncType.ToOrderDishPage,
                             TableFlag = table.SignFlag
                         });
                     }
@@ -239,7 +239,7 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
     {
         await ExecuteOrderFunc(new ExecuteTablePageOrderFuncParam
         {
-            FuncType = TableOrderDetailFuncType.OrderDish,
+            FuncType = TableOrderDetailFuncType.ToOrderDishPage,
             TableFlag = table.SignFlag,
             IsFromOpenTable = true,
             Tag = new OpenTableToOrderDishParamVModel
@@ -292,13 +292,13 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
         {
             switch (param.FuncType)
             {
-                case TableOrderDetailFuncType.OrderDish:
-                    // The order is locked by a different staff member. Only a DialogResult.Close
+                case TableOrderDetailFuncType.ToOrderDishPage:
+                    // The order is locked by a different staff member. Only a DialogResult.Yes
                     // answer continues; any other answer leaves the order untouched.
                     if (table.CurrentOrder.LockStatus == 1 && table.CurrentOrder.LastLockStaffId != LocalData.CurrentStaffId)
                     {
                         var verifyStaffName = DataCache.Instance.GetStaffDisplayNameById(table.CurrentOrder.LastLockStaffId);
-                        if (await AlertDialog.ShowConfirm($"桌台已被{verifyStaffName}锁定，确定要解锁吗？", "操作提示", true, true, Size.Small, "确认", "取消") != DialogResult.Close)
+                        if (await AlertDialog.ShowConfirm($"桌台已被{verifyStaffName}锁定，确定要解锁吗？", "操作提示", true, true, Size.Small, "确认", "取消") != DialogResult.Yes)
                         {
                             return;
                         }
@@ -309,11 +309,11 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                     await UIHelper.StandardOrderDish(AlertDialog, table.CurrentOrder, false, orderDishParam?.PreparePay ?? false, orderDishParam?.IsGroupCouponOrderDish ?? false);
                     await TableOrderDataManager.ManaulQuery();
                     break;
-                case TableOrderDetailFuncType.OrderItemList:
+                case TableOrderDetailFuncType.ToSettlePage:
                     if (table.CurrentOrder.LockStatus == 1 && table.CurrentOrder.LastLockStaffId != LocalData.CurrentStaffId)
                     {
                         var verifyStaffName = DataCache.Instance.GetStaffDisplayNameById(table.CurrentOrder.LastLockStaffId);
-                        if (await AlertDialog.ShowConfirm($"桌台已被{verifyStaffName}锁定，确定要解锁吗？", "操作提示", true, true, Size.Small, "确认", "取消") != DialogResult.Close)
+                        if (await AlertDialog.ShowConfirm($"桌台已被{verifyStaffName}锁定，确定要解锁吗？", "操作提示", true, true, Size.Small, "确认", "取消") != DialogResult.Yes)
                         {
                             return;
                         }
@@ -323,46 +323,46 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                     await UIHelper.StandardOrderDish(AlertDialog, table.CurrentOrder, true);
                     await TableOrderDataManager.ManaulQuery();
                     break;
-                case TableOrderDetailFuncType.OrderSwitchTable:
+                case TableOrderDetailFuncType.SwitTable:
                     await OnSwitchTable(table);
                     break;
-                case TableOrderDetailFuncType.OrderTableShare:
+                case TableOrderDetailFuncType.ShareTable:
                     await OnTableShare(table);
                     break;
-                case TableOrderDetailFuncType.OrderPrintBill:
+                case TableOrderDetailFuncType.PrintTableBill:
                     await OnPrintTableBill(table);
                     break;
-                case TableOrderDetailFuncType.OrderPrintPreSettleBill:
+                case TableOrderDetailFuncType.PrintPreSetteBill:
                     await OnPrintPreSettleBill(table);
                     break;
-                case TableOrderDetailFuncType.OrderMergeOrder:
+                case TableOrderDetailFuncType.MergeOrder:
                     await OnMergeOrder(table);
                     break;
-                case TableOrderDetailFuncType.OrderPreSettle:
+                case TableOrderDetailFuncType.PreSetted:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.OrderPreSettle);
                     break;
                 case TableOrderDetailFuncType.MemberLogin:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.MemberLogin);
                     break;
-                case TableOrderDetailFuncType.OrderChangeOrderInfo:
+                case TableOrderDetailFuncType.ChangeTableOrder:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.StandartChangeOrderInfo);
                     break;
-                case TableOrderDetailFuncType.OrderLock:
+                case TableOrderDetailFuncType.LocalTable:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.LockOrder);
                     break;
-                case TableOrderDetailFuncType.OrderCancelOrder:
+                case TableOrderDetailFuncType.Repeal:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.CancelOrder, param.Tag);
                     break;
-                case TableOrderDetailFuncType.OrderItemCall:
+                case TableOrderDetailFuncType.BatchStartCooking:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.BatchItemsCallUp);
                     break;
-                case TableOrderDetailFuncType.OrderItemReminder:
+                case TableOrderDetailFuncType.BatchUrgeDish:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.ReminderBatchItems);
                     break;
-                case TableOrderDetailFuncType.OrderDeposit:
+                case TableOrderDetailFuncType.CollectDeposit:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.Deposit, DepositType.Cash);
                     break;
-                case TableOrderDetailFuncType.OrderLog:
+                case TableOrderDetailFuncType.SystemLog:
                     await ExecuteOrderOpeation(table, OrderOpeationEventType.OrderOperationLog);
                     break;
             }
@@ -390,7 +390,7 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                 {
                     needLock = DataCache.Instance.OnlineConfig.TableLocking == 1 && DataCache.Instance.OnlineConfig.AutoTableLockingSettings == 1;
                 }
-                var oid = await GetOrderDishInteractive(table);
+                var oid = await PrepareOrderDishDialog(table);
                 await oid.ExecuteOpeation(new OrderOpeationEventArg
                 {
                     EventType = eventType,
@@ -400,12 +400,12 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                 // pre-settle. A fresh interactive is fetched for this second operation.
                 if (needLock && table.CurrentOrder.LockStatus == 0)
                 {
-                    await (await GetOrderDishInteractive(table)).ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.LockOrder });
+                    await (await PrepareOrderDishDialog(table)).ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.LockOrder });
                 }
             }
             else
             {
-                var oid = await GetOrderDishInteractive(table);
+                var oid = await PrepareOrderDishDialog(table);
                 await oid.ExecuteOpeation(new OrderOpeationEventArg
                 {
                     EventType = eventType,
@@ -513,14 +513,14 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
             {
                 return;
             }
-            if (!await AlertDialog.ShowConfirm($"确认{table.TableName}在{table.CurrentOrder.StartTime.ToDateTimeString()}的订单已结账吗？", "确认清台", true, true))
+            if (await AlertDialog.ShowConfirm($"确认{table.TableName}在{table.CurrentOrder.CreatedOn.ToDateTimeString()}的订单已结账吗？", "确认清台", true, true) != DialogResult.Yes)
             {
                 return;
             }
-            var sqlutil = new SqlSugarUtil(DallalinSqlSugarHelper.POS, this.SupplyRegisterIdParam);
-            // Clearing only sets OrderLabel to Clean on the order row. The table shows as free
-            // after the query below.
-            await sqlutil.Orm.Updateable<bil_Order>().SetColumns(it => it.OrderLabel == (int)OrderLabel.Clean).Where(it => it.OrderId == table.OrderId).ExecuteCommandAsync();
+            var consumptionService = await ConsumptionService.CreateConsumptionServiceFromShopCart(table.CurrentOrder.ConsumptionId);
+            // Clearing marks the consumption's orders as cleared. The table shows as free after
+            // the query below.
+            await consumptionService.ClearTable();
 
             await TableOrderDataManager.ManaulQuery();
         });
@@ -581,7 +581,7 @@ public partial class DiningTablePage : BasePage, IOrderDishInteractive
                         // so staff must confirm. Declining keeps the dialog open.
                         if(tableOrders[0].OrderLogic.ConsumptionPromos?.Any(t=>t.PromoType!=OrderPromoType.TableLimit)==true)
                         {
-                            if(await AlertDialog.ShowConfirm("若当前订单已生效了\"不可用桌台\"的优惠，换台后可能导致优惠变化，是否继续？","换台优惠提醒",true,true,Size.Small,"继续换台","取消换台")!=DialogResult.Close)
+                            if(await AlertDialog.ShowConfirm("若当前订单已生效了\"不可用桌台\"的优惠，换台后可能导致优惠变化，是否继续？","换台优惠提醒",true,true,Size.Small,"继续换台","取消换台")!=DialogResult.Yes)
                             {
                                 return;
                             }

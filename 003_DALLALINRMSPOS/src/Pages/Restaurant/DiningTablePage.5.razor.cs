@@ -31,7 +31,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
         {
             // The table is cleared first, then the shared data is queried again, and only then are
             // other views notified, so they read the cleared state.
-            var consumptionServicet = await ConsumptionService.CreateConsumptionServiceFromShopCart(table.CurrentOrder.ConsumptionId);
+            var consumptionServicet = await ConsumptionService.CreateConsumptionServiceFromShopCart(clickTable.CurrentOrder.ConsumptionId);
             await consumptionServicet.ClearTable();
 
             await TableOrderDataManager.ManaulQuery();
@@ -162,10 +162,10 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
 
         private async Task CloseTableDetail()
         {
-            // The previous table is kept before the field is reset to a blank model.
-            lastSelectedTable = table;
-            table = new TableOrderVModel();
-            // The blank model is rendered straight away so the detail panel closes.
+            // The selected table is reset to a blank model and the detail panel is hidden.
+            clickTable = new TableOrderVModel();
+            showOrderDetail = false;
+            // Rendered straight away so the detail panel closes.
             this.StateHasChanged();
             await Task.CompletedTask;
         }

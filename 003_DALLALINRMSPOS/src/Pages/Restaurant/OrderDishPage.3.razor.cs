@@ -422,7 +422,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             builder.AddComponentParameter(176, "Direction", DALLALIN.RMS.POS.Components.DirectionType.vertical);
             // The order list is rendered in a child fragment. The promo values computed at the top
             // are passed in so the list uses the same figures as this render pass.
-            builder.AddAttribute(177, "ChildContent", (RenderFragment)(childBuilder => BuildOrderListContent(childBuilder, usedCount, promoActivityPromoAmount, hasCanUsedPromoActivity)));
+            builder.AddAttribute(177, "ChildContent", RenderOrderPanel(usedCount, hasCanUsedPromoActivity, promoActivityPromoAmount));
             builder.CloseComponent();
             builder.CloseElement();
 

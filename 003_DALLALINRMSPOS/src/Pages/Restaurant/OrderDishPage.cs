@@ -55,7 +55,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
 
                 switch (t)
                 {
-                    case RestaurantSettleFuncType.凭证:
+                    case RestaurantSettleFuncType.PrintPrepareAmountBill:
                         {
                             // Enabled only when the order already holds a fee of type 预付款.
                             if (consumptionService.OrderLogic.OrderFees.Any(t => t.FeeType == OrderFeeType.预付款))
@@ -64,7 +64,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.称重:
+                    case RestaurantSettleFuncType.EditWeigh:
                         {
                             if (BusinessHelper.CanEditWeight(selectedItem))
                             {
@@ -72,7 +72,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.退菜:
+                    case RestaurantSettleFuncType.ReminderDish:
                         {
                             if (multipleSelected)
                             {
@@ -84,7 +84,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.转菜:
+                    case RestaurantSettleFuncType.CrossDish:
                         {
                             if (multipleSelected)
                             {
@@ -96,7 +96,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.改单价:
+                    case RestaurantSettleFuncType.BatchReminderDish:
                         {
                             // Ignores the selection apart from blocking multi-select. It is
                             // enabled when the order has at least one non-returned dish that is
@@ -107,7 +107,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.折扣和减免:
+                    case RestaurantSettleFuncType.ItemDiscount:
                         {
                             if (multipleSelected)
                             {
@@ -130,11 +130,11 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                                     // is already tied to this dish's Id, so the button works as an
                                     // undo. The discount check is done first, so a dish with both
                                     // promos shows "取消折扣".
-                                    if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == EnumPromoCode.手动折扣活动编号))
+                                    if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == PromotionCode.ItemManualDiscount))
                                     {
                                         name = "取消折扣";
                                     }
-                                    else if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == EnumPromoCode.减免编号))
+                                    else if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == PromotionCode.ItemManualCoupon))
                                     {
                                         name = "取消减免";
                                     }
@@ -142,7 +142,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.查看做法:
+                    case RestaurantSettleFuncType.ItemKitNotice:
                         {
                             if (multipleSelected) //多菜菜
                             {
@@ -156,7 +156,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
 
                         }
                         break;
-                    case RestaurantSettleFuncType.明细买单:
+                    case RestaurantSettleFuncType.CopyDish:
                         {
                             if (multipleSelected)
                             {
@@ -168,7 +168,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.服务费:
+                    case RestaurantSettleFuncType.ServiceFee:
                         {
                             if (existsServiceFee)
                             {
@@ -176,12 +176,12 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.日志:
+                    case RestaurantSettleFuncType.SystemLog:
                         {
                             enabled = true;
                         }
                         break;
-                    case RestaurantSettleFuncType.订金抵扣:
+                    case RestaurantSettleFuncType.PrepareAmount:
                         {
                             // Needs deposits switched on (DepositSettings == 1) and module 2
                             // listed in DepositApplicationModule. A null list leaves it disabled.
@@ -191,7 +191,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.分单:
+                    case RestaurantSettleFuncType.DismantleDish:
                         {
                             if (multipleSelected)
                             {
@@ -203,7 +203,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.优惠活动:
+                    case RestaurantSettleFuncType.SpliceTable:
                         {
                             // The break leaves the switch early, so group orders keep enabled =
                             // false.
@@ -215,7 +215,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             enabled = true;
                         }
                         break;
-                    case RestaurantSettleFuncType.招呼:
+                    case RestaurantSettleFuncType.StartCookingByType:
                         {
                             if (multipleSelected)
                             {
@@ -227,10 +227,10 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.二般菜:
+                    case RestaurantSettleFuncType.CollectDeposit:
                         enabled = true;
                         break;
-                    case RestaurantSettleFuncType.改时价:
+                    case RestaurantSettleFuncType.EditPrice:
                         {
                             if (multipleSelected)
                             {
@@ -242,7 +242,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.厨打通知:
+                    case RestaurantSettleFuncType.OrderKitNotice:
                         {
                             // An empty order leaves the action disabled, because the break skips
                             // the assignment.
@@ -254,7 +254,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             enabled = true;
                         }
                         break;
-                    case RestaurantSettleFuncType.锁台开台:
+                    case RestaurantSettleFuncType.LocalTable:
                         {
                             // Shown when table locking is on in the online config, or when this
                             // order is already locked, so a locked table can still be unlocked
@@ -270,7 +270,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.起菜:
+                    case RestaurantSettleFuncType.MoveDish:
                         {
                             if (multipleSelected)
                             {
@@ -282,7 +282,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.菜品评分:
+                    case RestaurantSettleFuncType.DishCommissionStaff:
                         {
                             // Without commission staff configured, the action stays disabled
                             // whatever is selected.
@@ -303,7 +303,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.厨打补打:
+                    case RestaurantSettleFuncType.RePrintKitchen:
                         {
                             if (multipleSelected)
                             {
@@ -315,12 +315,12 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.重印账单:
+                    case RestaurantSettleFuncType.RePrintCustomerView:
                         {
                             enabled = true;
                         }
                         break;
-                    case RestaurantSettleFuncType.赠送:
+                    case RestaurantSettleFuncType.Give:
                         {
                             if (multipleSelected)
                             {
@@ -332,14 +332,14 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                                 // When the selected dish already carries a gift promo, the label
                                 // becomes "取消赠送", so the same button also cancels the gift.
                                 // ExecuteSettleFunc sends ItemGiftAndCancelGift in both cases.
-                                if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == EnumPromoCode.赠送编号))
+                                if (consumptionService.OrderLogic.ConsumptionPromos.Any(t => t.ItemGroupUniFlag.Equals(selectedItem.Id) && t.PromoCode == PromotionCode.PresentAmount))
                                 {
                                     name = "取消赠送";
                                 }
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.明细补打:
+                    case RestaurantSettleFuncType.StartCooking:
                         {
                             if (multipleSelected)
                             {
@@ -362,7 +362,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.退菜管理:
+                    case RestaurantSettleFuncType.ReturnDish:
                         {
                             if (multipleSelected)
                             {
@@ -398,7 +398,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                             }
                         }
                         break;
-                    case RestaurantSettleFuncType.取消单:
+                    case RestaurantSettleFuncType.Repeal:
                         {
                             enabled = true;
                         }
@@ -424,97 +424,93 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
     {
         switch (funcType)
         {
-            case RestaurantSettleFuncType.关闭:
+            case RestaurantSettleFuncType.RestaurantSettleCustomFuncClosed:
                 await orderDishInteractive.ClosePageDialog();
                 break;
-            case RestaurantSettleFuncType.取消单:
+            case RestaurantSettleFuncType.Repeal:
                 // The page closes only through AfterExecute, so if the cancel operation never
                 // calls it back, the page stays open.
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.CancelOrder, AfterExecute = async (p) => await Close() });
                 break;
-            case RestaurantSettleFuncType.称重:
+            case RestaurantSettleFuncType.EditWeigh:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.EditItemWeight });
                 break;
-            case RestaurantSettleFuncType.退菜:
-                // 退菜 sends ReminderOrderItem, while the actual return goes through 退菜管理
-                // (ReturnOrderItem).
+            case RestaurantSettleFuncType.ReminderDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ReminderOrderItem });
                 break;
-            case RestaurantSettleFuncType.改单价:
-                // 改单价 sends ReminderBatchItems, not ChangeItemPrice. That price change is used by
-                // 改时价.
+            case RestaurantSettleFuncType.BatchReminderDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ReminderBatchItems });
                 break;
-            case RestaurantSettleFuncType.折扣和减免:
+            case RestaurantSettleFuncType.ItemDiscount:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ItemDiscountOrReduce });
                 break;
-            case RestaurantSettleFuncType.查看做法:
+            case RestaurantSettleFuncType.ItemKitNotice:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ItemKitNotice });
                 break;
-            case RestaurantSettleFuncType.明细买单:
+            case RestaurantSettleFuncType.CopyDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.CopyOrderItems });
                 break;
-            case RestaurantSettleFuncType.凭证:
+            case RestaurantSettleFuncType.PrintPrepareAmountBill:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.PrintPrepareAmountBill });
                 break;
-            case RestaurantSettleFuncType.日志:
+            case RestaurantSettleFuncType.SystemLog:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.OrderOperationLog });
                 break;
-            case RestaurantSettleFuncType.订金抵扣:
+            case RestaurantSettleFuncType.PrepareAmount:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.PrepareAmount });
                 break;
-            case RestaurantSettleFuncType.分单:
+            case RestaurantSettleFuncType.DismantleDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.SplitOrderItem });
                 break;
-            case RestaurantSettleFuncType.优惠活动:
+            case RestaurantSettleFuncType.SpliceTable:
                 // The callback's result is passed back to the caller with Type = 1, so the opener
                 // can tell this close apart from a plain close.
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.TableShareOrder, AfterExecute = async (p) => await Close(new OrderDishPageResult { Type = 1, ResultData = p }) });
                 break;
-            case RestaurantSettleFuncType.招呼:
+            case RestaurantSettleFuncType.StartCookingByType:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.BatchItemsCallUp });
                 break;
-            case RestaurantSettleFuncType.二般菜:
-                // 二般菜 opens a deposit operation of type 定金, and GetSettleFuncDisplay always
+            case RestaurantSettleFuncType.CollectDeposit:
+                // 收订金 opens a deposit operation of type 定金, and GetSettleFuncDisplay always
                 // enables it.
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.Deposit, Arg = DepositType.定金 });
                 break;
-            case RestaurantSettleFuncType.改时价:
+            case RestaurantSettleFuncType.EditPrice:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ChangeItemPrice });
                 break;
-            case RestaurantSettleFuncType.厨打通知:
+            case RestaurantSettleFuncType.OrderKitNotice:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.OrderKitNotice});
                 break;
-            case RestaurantSettleFuncType.服务费:
+            case RestaurantSettleFuncType.ServiceFee:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.OrderServiceFee });
                 break;
-            case RestaurantSettleFuncType.起菜:
+            case RestaurantSettleFuncType.MoveDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ChangeItemOrder });
                 break;
-            case RestaurantSettleFuncType.菜品评分:
+            case RestaurantSettleFuncType.DishCommissionStaff:
                 // The staff list is deep-cloned, so edits made during the operation do not change
                 // this page's commissStaffs.
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.OrderedDishCommissionStaff, Arg = ObjectCopyUtil.DeepCloneByEmit(commissStaffs) });
                 break;
-            case RestaurantSettleFuncType.厨打补打:
+            case RestaurantSettleFuncType.RePrintKitchen:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.RePrintKitBill });
                 break;
-            case RestaurantSettleFuncType.重印账单:
+            case RestaurantSettleFuncType.RePrintCustomerView:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.RePrintTableBill });
                 break;
-            case RestaurantSettleFuncType.赠送:
+            case RestaurantSettleFuncType.Give:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ItemGiftAndCancelGift });
                 break;
-            case RestaurantSettleFuncType.明细补打:
+            case RestaurantSettleFuncType.StartCooking:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ItemCallUp });
                 break;
-            case RestaurantSettleFuncType.退菜管理:
+            case RestaurantSettleFuncType.ReturnDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.ReturnOrderItem });
                 break;
-            case RestaurantSettleFuncType.锁台开台:
+            case RestaurantSettleFuncType.LocalTable:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.LockOrder });
                 break;
-            case RestaurantSettleFuncType.转菜:
+            case RestaurantSettleFuncType.CrossDish:
                 await orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg { EventType = OrderOpeationEventType.CrossItem });
                 break;
         }

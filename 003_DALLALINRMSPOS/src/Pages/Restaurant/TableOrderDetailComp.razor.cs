@@ -115,9 +115,9 @@ public class TableOrderDetailComp : BaseComponent
                 FuncType = funcType,
                 TableFlag = _order.SignFlag
             };
-            if (funcType == TableOrderDetailFuncType.Cheat)
+            if (funcType == TableOrderDetailFuncType.Repeal)
             {
-                // A Cheat invocation carries a DialogCompOption in Tag for the handler to fill in.
+                // A Repeal invocation carries a DialogCompOption in Tag for the handler to fill in.
                 param.Tag = new DialogCompOption();//会在里面初始化
             }
 
@@ -211,7 +211,7 @@ public class TableOrderDetailComp : BaseComponent
         }
 
         var display = item.Name;
-        if (funcType == TableOrderDetailFuncType.PreSettle)
+        if (funcType == TableOrderDetailFuncType.PreSetted)
         {
             if (_order != null && !_order.IsEmpty)
             {
@@ -229,19 +229,19 @@ public class TableOrderDetailComp : BaseComponent
             }
 
         }
-        else if (funcType == TableOrderDetailFuncType.Lock)
+        else if (funcType == TableOrderDetailFuncType.LocalTable)
         {
             // A LockStatus of 1 switches the lock button to its unlock label. The function type
-            // stays Lock either way.
+            // stays LocalTable either way.
             if (_order != null && !_order.IsEmpty
                 && _order.CurrentOrder.LockStatus == 1)
             {
                 display = "解锁桌台";
             }
         }
-        else if (funcType == TableOrderDetailFuncType.Cheat)
+        else if (funcType == TableOrderDetailFuncType.Repeal)
         {
-            // When the order has no items, the Cheat button is relabelled as the void-table
+            // When the order has no items, the Repeal button is relabelled as the void-table
             // action. Its function type is unchanged.
             if (_order != null && !_order.IsEmpty
                 && _order.CurrentOrderItems.IsNullOrEmpty())
@@ -268,13 +268,13 @@ public class TableOrderDetailComp : BaseComponent
         {
             case TableOrderDetailFuncType.MergeOrder:
                 return LocalBusiness.CanMergeOrder(_order);
-            case TableOrderDetailFuncType.PrintBill:
+            case TableOrderDetailFuncType.PrintTableBill:
                 return LocalBusiness.CanPrintTableBill(_order);
-            case TableOrderDetailFuncType.PrintPreSettleBill:
+            case TableOrderDetailFuncType.PrintPreSetteBill:
                 return LocalBusiness.CanPrintPreSettleBill(_order);
-            case TableOrderDetailFuncType.Share:
+            case TableOrderDetailFuncType.ShareTable:
                 return LocalBusiness.CanTableShare(_order);
-            case TableOrderDetailFuncType.SwitchTable:
+            case TableOrderDetailFuncType.SwitTable:
                 return LocalBusiness.CanSwitTable(_order);
             default:
                 return true;
@@ -290,9 +290,9 @@ public class TableOrderDetailComp : BaseComponent
     {
         switch (funcType)
         {
-            case TableOrderDetailFuncType.Order:
+            case TableOrderDetailFuncType.ToOrderDishPage:
                 return "m-btn m-btn--lg grid-btns__btn--brand";
-            case TableOrderDetailFuncType.QuickCashier:
+            case TableOrderDetailFuncType.ToSettlePage:
                 return "m-btn m-btn--lg m-btn--default grid-btns__btn--orange";
             default:
                 //模糊判断名称长度

@@ -5,6 +5,9 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
 using static DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing.StoredValueRewardConfig;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.ResponseModel.Activity;
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 
 namespace DALLALIN.RMS.POS.Pages.SecondScreen
 {
@@ -109,16 +112,8 @@ namespace DALLALIN.RMS.POS.Pages.SecondScreen
                     //这个是最先加载第二屏的页面 所以需要等待 不然有几率充值第一次步是没有数据的 需要在点击一次按钮
                     var response = await this.InvokeInLoadingWithLoadingTimer(async () =>
                      {
-                         var activities = await AppUtil.AppService.ActivityRuleService.StoredValue.LoadStoredValueRule
-                             (new StoredValueRequest()
-                             {
-                                 TenantId = this.CurrentUser.TenantId,
-                                 MerchantId = this.CurrentMerchant.MerchantId,
-                                 StoreId = this.CurrentStoreId,
-                                 CardTypeId = (long)this.lastCardTypeId,
-                                 CardLevelId = (long)this.lastCardLevelId,
-                                 SourceType = (int)StoredValueRuleSourceTypeEunm.SecondScreen
-                             });
+                         var activities = AccountService.GetRechargeTapPosition(0, MemberCardType.MemberCard, null,
+                             await new ActivityApi().GetStoredValueActivityList((long)this.lastCardLevelId, (long)this.lastCardTypeId));
                          // OfType keeps only fixed-position rules and drops nulls. A null response
                          // becomes an empty list.
                          var rules = activities?.OfType<StoredValueRuleFixedTapPosition>().ToList() ?? new List<StoredValueRuleFixedTapPosition>();

@@ -50,7 +50,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
             {
                 // Only output-print ticket outs are offered as kitchen printers; other ticket out
                 // types never appear in the grid.
-                biTicketOutInfos = DataCache.Instance.TicketOuts.Where(t => t.TicketOutType == (int)TicketOutType.出品打印).ToList();
+                biTicketOutInfos = DataCache.Instance.TicketOuts.Where(t => (int)t.TicketOutType == (int)TicketOutType.出品打印).ToList();
                 price = tmpModel.Price.ToStr();
 
                 return Task.CompletedTask;

@@ -87,7 +87,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
             {
                 // Only plans with TicketOutType 2 are offered. The default choice with id 0 is
                 // added separately in RenderTicketOuts.
-                biTicketOutInfos = DataCache.Instance.TicketOuts.Where(t => t.TicketOutType == 2).ToList();
+                biTicketOutInfos = DataCache.Instance.TicketOuts.Where(t => (int)t.TicketOutType == 2).ToList();
 
                 dishName = CurrentDish.ItemName;
                 dishPrice = CurrentDish.ItemOriginPrice.ToStr();

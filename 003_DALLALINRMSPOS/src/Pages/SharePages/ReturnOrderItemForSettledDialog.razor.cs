@@ -41,7 +41,7 @@ public partial class ReturnOrderItemForSettledDialog : BaseDialog<DialogResult>
         await Invoke(() =>
         {
             // Only ordinary dish lines that are not bags and not already returned can be picked.
-            canReturnItems = OrderLogic.OrderItems.Where(t => t.ItemType == OrderDishItemType.Item && t.PackageFlag != OrderDishPackageFlag.Bag && t.IsReturn == OrderDishIsReturnType.No).ToList();
+            canReturnItems = OrderLogic.OrderItems.Where(t => t.ItemType == OrderDishItemType.Item && t.PackageFlag != OrderDishPackageFlag.Bag && t.IsReturn == (int)OrderDishIsReturnType.No).ToList();
             // With exactly one successful payment the refund can be placed on it automatically.
             isAutoCalc = OrderLogic.Pays.Count(t => t.Pay.IsSuccessPay) == 1;
             printKitBill = DataCache.Instance.OnlineConfig.OrderRefundAutoPrint;

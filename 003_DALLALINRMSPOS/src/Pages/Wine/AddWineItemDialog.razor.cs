@@ -22,7 +22,7 @@ namespace DALLALIN.RMS.POS.Pages.Wine
     /// a positive quantity on confirm. WineSaveDishItems must be non-null before the first render,
     /// because the counters and every edit method dereference it without a null check.
     /// </summary>
-    public class AddWineItemDialog : BaseDialog<List<WineSaveDishItemViewModel>>
+    public partial class AddWineItemDialog : BaseDialog<List<WineSaveDishItemViewModel>>
     {
         /// <summary>
         /// Full result of the last search. DishTypeItems and the category filter are both derived

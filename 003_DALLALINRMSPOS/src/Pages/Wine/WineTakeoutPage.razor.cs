@@ -96,7 +96,7 @@ public class WineTakeoutPage : BasePage
         await InvokeInLoadingWithLoadingTimer(async () =>
         {
             var pageList = await new WineService()
-                .GetOrderListByIdAsync(SearchKeyWord, CurrentShop.ShopId, CurrentUser.Id);
+                .GetOrderListByIdAsync(SearchKeyWord, Business.Infrastructure.ShopConfig.Instance.OrgId, Cores.LocalData.CurrentStaffId);
             // A keyword search that matches nothing while no order is selected empties the list
             // and sets SelectOrderId to -1, which greys out the right panel. SelectedOrder is
             // deliberately left as it was, so the 去存酒 button can still pass the last customer's

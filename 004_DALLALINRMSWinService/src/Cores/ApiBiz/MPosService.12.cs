@@ -132,10 +132,10 @@ public partial class MPosService : BaseWebApiServiceFacade
         return new ConsumptionScanPayResult
         {
             PayInfoId = payInfo?.Id ?? 0,
-            PayStatus = payInfo != null && payInfo.PayStatus == (int)ConsumptionPayStatus.Invalid ? 0 : payInfo?.PayStatus ?? -1,
+            PayStatus = payInfo != null && (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Invalid ? 0 : (int?)payInfo?.PayStatus ?? -1,
             PayNo = payInfo?.PayNo,
-            ErrorCode = payInfo != null && payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? (int)ValueResultCode.BarCodeInvalid : (int)ValueResultCode.Ok,
-            ErrorMessage = payInfo != null && payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? payInfo.PayFailMsg ?? "支付失败，请重试" : null,
+            ErrorCode = payInfo != null && (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? (int)ValueResultCode.BarCodeInvalid : (int)ValueResultCode.Ok,
+            ErrorMessage = payInfo != null && (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? payInfo.PayFailMsg ?? "支付失败，请重试" : null,
         };
     }
 
@@ -174,10 +174,10 @@ public partial class MPosService : BaseWebApiServiceFacade
         return new ConsumptionScanPayResult
         {
             PayInfoId = payInfo.Id,
-            PayStatus = payInfo.PayStatus == (int)ConsumptionPayStatus.Invalid ? 0 : payInfo.PayStatus,
+            PayStatus = (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Invalid ? 0 : (int)payInfo.PayStatus,
             PayNo = payInfo.PayNo,
-            ErrorCode = payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? (int)ValueResultCode.BarCodeInvalid : (int)ValueResultCode.Ok,
-            ErrorMessage = payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? payInfo.PayFailMsg ?? "支付失败" : null,
+            ErrorCode = (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? (int)ValueResultCode.BarCodeInvalid : (int)ValueResultCode.Ok,
+            ErrorMessage = (int)payInfo.PayStatus == (int)ConsumptionPayStatus.Fail ? payInfo.PayFailMsg ?? "支付失败" : null,
         };
     }
 

@@ -20,7 +20,7 @@ public class TempCookingVModel
     /// <summary>
     /// 加价
     /// </summary>
-    public decimal Price { get; set; }
+    public decimal? Price { get; set; }
 
     /// <summary>
     /// 加价方式

@@ -197,4 +197,8 @@ public enum PosOperateType
     退款 = 186,
     预结 = 187,
     Mpos沽清 = 188,
+    /// <summary>限时菜品在可售时段外点单</summary>
+    LimitSaleDishConfirm = 189,
+    /// <summary>挂账客户还款</summary>
+    挂账客还款 = 190,
 }

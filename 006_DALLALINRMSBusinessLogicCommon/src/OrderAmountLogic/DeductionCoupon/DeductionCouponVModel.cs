@@ -11,4 +11,10 @@ public class DeductionCouponVModel : MemDeductionCouponInfo
     /// 使用规则说明（取自基础配置）
     /// </summary>
     public string UseRuleDescription { get; set; }
+
+    /// <summary>
+    /// 基础配置（面额、实收金额；券设置表中的 JSON 读入为对象）
+    /// </summary>
+    [SqlSugar.SugarColumn(IsIgnore = true)]
+    public new DeductionCouponBasicConfigVModel BasicConfig { get; set; }
 }

@@ -66,7 +66,7 @@ public class PromoBaseActivityDataVModel : PromoBaseVModel
     /// <summary>
     /// 活动类型名称
     /// </summary>
-    public string GetPromotionTypeName()
+    public override string GetPromotionTypeName()
     {
         return Activity != null && ActivityTypeNames.TryGetValue(Activity.ActivityType, out var name)
             ? name

@@ -26,4 +26,12 @@ public class PromoBaseVModel
     /// 所属权益卡Id（权益卡活动才有）
     /// </summary>
     public long EquitiesCardId { get; set; }
+
+    /// <summary>
+    /// 优惠类型名称（优惠编码的名称）
+    /// </summary>
+    public virtual string GetPromotionTypeName()
+    {
+        return ConsumptionLogic.GetPromoName(PromoCode);
+    }
 }

@@ -16,4 +16,9 @@ public class DishClickEventData
     /// 点菜数量
     /// </summary>
     public decimal Num { get; set; }
+
+    /// <summary>
+    /// 点击来源：点菜或赠菜（默认点菜）
+    /// </summary>
+    public DishClickSourceType SourceType { get; set; } = DishClickSourceType.Dish;
 }

@@ -483,6 +483,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             var maps = await db.Queryable<BiPrinterTicketOutMapInfo>().ToListAsync();
             var ticketOuts = await db.Queryable<BiTicketOutInfo>().Where(x => x.StatusCode == 1).ToListAsync();
             var terminals = await db.Queryable<BiTerminalInfo>().ToListAsync();
+            FillTicketOutDisplayNames(ticketOuts, await db.Queryable<BiTicketOutDetailInfo>().ToListAsync());
 
             var result = new List<PrinterViewModel>();
             foreach (var printer in printers.OrderBy(x => x.CreatedOn))

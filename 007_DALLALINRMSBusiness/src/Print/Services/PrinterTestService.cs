@@ -68,11 +68,11 @@ namespace DALLALIN.RMS.Business.Services.Print
         }
 
         /// <summary>
-        /// 立即检测一次（后台执行）
+        /// 立即检测一次（在后台线程执行，返回检测本身，等待它即等到检测结束）
         /// </summary>
-        public void ManualRunPrinterTest()
+        public Task ManualRunPrinterTest()
         {
-            _ = Task.Run(RunTestSafe);
+            return Task.Run(RunTestSafe);
         }
 
         private async Task RunTestSafe()

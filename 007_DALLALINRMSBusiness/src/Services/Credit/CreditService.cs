@@ -76,11 +76,11 @@ namespace DALLALIN.RMS.Business.Services.Credit
         }
 
         /// <summary>
-        /// 按交易号轮询还款支付结果，直到不再是支付中或超时
+        /// 按交易号轮询还款支付结果，直到不再是支付中、被取消（抛出 OperationCanceledException）或超时
         /// </summary>
-        public async Task<CreditRepaymentResponseModel> CreditRepaymentPaySearchAsync(string tradeNo)
+        public async Task<CreditRepaymentResponseModel> CreditRepaymentPaySearchAsync(string tradeNo, CancellationToken cancellationToken = default)
         {
-            return await SearchAsync(tradeNo, _api.CreditRepaymentPaySearchAsync, "未查询到还款记录");
+            return await SearchAsync(tradeNo, _api.CreditRepaymentPaySearchAsync, "未查询到还款记录", cancellationToken);
         }
 
         /// <summary>
@@ -109,9 +109,9 @@ namespace DALLALIN.RMS.Business.Services.Credit
             return await SearchAsync(tradeNo, _api.CreditRepaymentReverseSearchAsync, "未查询到还款撤销记录");
         }
 
-        private static Task<CreditRepaymentResponseModel> SearchAsync(string tradeNo, Func<string, Task<CreditRepaymentResponseModel>> search, string notFound)
+        private static Task<CreditRepaymentResponseModel> SearchAsync(string tradeNo, Func<string, Task<CreditRepaymentResponseModel>> search, string notFound, CancellationToken cancellationToken = default)
         {
-            return DepositService.PollUntilSettledAsync(tradeNo, search, t => t.PayStatus, notFound);
+            return DepositService.PollUntilSettledAsync(tradeNo, search, t => t.PayStatus, notFound, cancellationToken);
         }
     }
 }

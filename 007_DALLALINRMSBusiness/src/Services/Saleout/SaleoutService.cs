@@ -84,7 +84,7 @@ namespace DALLALIN.RMS.Business.Services.Saleout
         /// <param name="model">沽清数据</param>
         /// <param name="timespans">按餐段沽清的各餐段数量，可为空</param>
         /// <param name="isStopSellToday">是否今日停售（今日剩余数量置 0）</param>
-        public async Task SaveSaleout(SaleOutVModel model, List<SaleOutCycleModeTimespanVModel> timespans, bool isStopSellToday)
+        public async Task SaveSaleout(SaleOutVModel model, List<SaleOutCycleModeTimespanVModel> timespans, bool isStopSellToday = false)
         {
             if (model == null)
             {

@@ -520,7 +520,7 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
             #endregion
             if (paymentResult?.IsPay == true)
             {
-                var response = await Invoke(async () =>
+                var response = await InvokeInLoading(async () =>
                 {
                     var rechargeService = new RechargeService();
                     // These checks throw a message exception, which Invoke handles through the
@@ -559,7 +559,7 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
                 this.isExcuting = false;
                 return null;
             }
-        }, "加载中，请稍候...", 200);
+        }, "加载中，请稍候...", showLoadingTimer: 200);
         //服务端没处理异常，这里统一结果判断
         if (response != null)
         {

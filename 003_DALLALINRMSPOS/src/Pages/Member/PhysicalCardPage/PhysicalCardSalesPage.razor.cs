@@ -166,7 +166,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
         {
 
             // 筛选充值支付方式
-            rechargePayments = allPayments.FindAll(o => o.IsEnable == (int)Enable.Enabled)
+            rechargePayments = allPayments.FindAll(o => o.IsEnable == (int)Enables.Yes)
                 .FindAll(o => (o.PaymentPatternType == (int)PaymentPatternType.Cash ||
                                o.PaymentPatternType == (int)PaymentPatternType.Credit ||
                                o.PaymentPatternType == (int)PaymentPatternType.ScanCode));

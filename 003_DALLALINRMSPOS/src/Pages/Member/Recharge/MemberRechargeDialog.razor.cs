@@ -1,5 +1,6 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
 using Newtonsoft.Json.Linq;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.MarketingActivity.Marketing;

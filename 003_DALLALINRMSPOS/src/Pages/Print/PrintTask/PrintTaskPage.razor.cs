@@ -154,7 +154,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                         orderSourceTypes.Add(OrderSourceType.Group_Delivery);
                         break;
                     case 3:
-                        filterExp = filterExp.And(x => x.OrderType == (int)OrderTypeEnum.Mini_Res_Self_Take);
+                        filterExp = filterExp.And(x => x.OrderType == (int)OrderType.Pickup);
                         break;
                 }
 

@@ -488,7 +488,7 @@ public partial class EditTicketOutDialog : BaseDialog<BootstrapBlazor.Components
 
             if (Style == null)
             {
-                base64Images = new List<string>();
+                this.base64Images = new List<string>();
                 return;
             }
 
