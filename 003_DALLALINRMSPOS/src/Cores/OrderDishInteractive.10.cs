@@ -293,8 +293,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             Amount = ev.PayAmount,
             OperatorId = LocalData.CurrentStaffId,
-            OperatorName = LocalData.CurrentStaffName,
-            CreditCardNo = ev.CreditCardNo
+            OperatorName = LocalData.CurrentStaffName
         }, payment);
         // The dialog closes only after a successful charge. A thrown error leaves it open and
         // isSuccess unchanged.

@@ -1,6 +1,7 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components.Web;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -117,7 +118,7 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
         try
         {
             var orderItems = new List<OrderItemData>();
-            var datas = trayDishData.Select(bs => bs.OriginDishItems.FirstOrDefault(m => m.IsInnerOrderDish))
+            var datas = trayDishData.Select(bs => bs.OriginItems.FirstOrDefault(m => !m.BizExtraVm.IsWeightTrayItem))
                 .ToList();
             for (var i=0; i < datas.Count; i++)
             {
@@ -128,25 +129,21 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
                 // The first tray dish uses its own weigh unit; each later one takes the weigh unit
                 // of the entry before it in trayDishData.
                 var weighUnit=i==0?trayDishData[i].FirstOriginItem.BizExtraVm.WeighUnit:trayDishData[i-1].FirstOriginItem.BizExtraVm.WeighUnit;
-                var trayDishItem = innerItem.CloneNew();
+                var trayDishItem = innerItem.DeepCloneByEmit();
                 trayDishItem.BizExtraVm.WeighUnit = weighUnit;
                 trayDishItem.BizExtraVm.TreeParentItemId = "";
-                trayDishItem.CustomData=trayDishData[i].FirstOriginItem.UId;
                 trayDishItem.RefreshBizExtra(trayDishItem.BizExtraVm);
                 
                 // Each tray dish is ordered as a pair: a copy flagged as the weight tray item,
                 // followed by the dish itself, both linked to the source item's UId through
                 // CustomData.
-                var trayItem = trayDishItem.CloneNew();
+                var trayItem = trayDishItem.DeepCloneByEmit();
                 trayItem.BizExtraVm.IsWeightTrayItem = true;
                 trayItem.RefreshBizExtra(trayItem.BizExtraVm);
                 orderItems.AddRange(new List<OrderItemData> { trayItem ,trayDishItem });
             }
-            var result=await orderDishHelper.OrderDish(orderItems);
-            if(IsModifyNum)
-                await ShowAllDishList(result);
-            else
-                await ShowAllDishList(result);
+            var result=orderItems;
+            await ShowAllDishList(result);
 
             IsExecuteFuncBusinessing = false;
             await AfterOrderDish();
@@ -170,12 +167,12 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
         var tagUid = code?.Split("$")[2];
         
                     
-        var weight=OrderDishHelper.GetWeight(weighUnit, weightStr);
+        var weight=weightStr.ToDecimal();
         OrderItemData? result=null;
         var dish = AllDishList.FirstOrDefault(bs => bs.Dish.DishSerial == code);
         if (dish is not null)
         {
-            var weightDishes = Service.OrderLogic.DishOrderData.OrderDishes
+            var weightDishes = Service.OrderLogic.OrderItems
                 .Where(m => m.IsShopCart && m.BizExtraVm?.ZhiPanTagUid == tagUid)
                 .ToList();
             // With no cart line for this scale tag yet, a new line is created at zero weight in
@@ -185,7 +182,6 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
                 IsExecuteFuncBusinessing = true;
                 result = BusinessLogicBiz.OrderOneDish(dish, dish.Specs.FirstOrDefault(), 1);
                 result.RefreshBizExtra(result.BizExtraVm);
-                result.BizExtraVm.UnitEnum = DishUnitTypeEnumExtend.GetUnitEnum(0);
                 result.ConfirmWeightStatus = OrderDishConfirmWeightType.Confirming;
                 result.BizExtraVm.DeviceWeightUnit = weighUnit;
                 result.Weight = 0;
@@ -199,7 +195,7 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
                 // With several cart lines on the same tag, the one with the highest confirm status
                 // and then the latest update is reused instead of adding a new line.
                 result = weightDishes.OrderByDescending(m => m.ConfirmWeightStatus)
-                    .ThenByDescending(m => m.UpdateTime)
+                    .ThenByDescending(m => m.CreatedOn)
                     .First();
                 result.ConfirmWeightStatus = OrderDishConfirmWeightType.Confirming;
                 result.BizExtraVm.ZhiPanTagUid = tagUid;
@@ -211,7 +207,10 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
             result.BizExtraVm.FromElecScale = true;
             result.Weight = weight;
             result.RefreshBizExtra(result.BizExtraVm);
-            await orderDishHelper.OrderDish(result);
+            if (weightDishes is [])
+                await ShowAllDishList(new List<OrderItemData> { result });
+            else
+                await Service.ChangeSharCartWeight(result.GroupUniFlag, result.ItemNum, result.OrderUnitNum);
         }
 
         IsExecuteFuncBusinessing = false;

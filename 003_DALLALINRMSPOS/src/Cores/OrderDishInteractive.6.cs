@@ -206,7 +206,7 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // The chosen list replaces the current coupon set as a whole rather than being merged,
             // so an empty list leaves the order with no coupons.
-            Service.OrderCouponLogic.CurrentOrderCoupons = coupons;
+            Service.OrderLogic.MemberCoupons = coupons;
 
             await ((BaseComponent)Container).InvokeInLoadingWithLoadingTimer(async () =>
             {

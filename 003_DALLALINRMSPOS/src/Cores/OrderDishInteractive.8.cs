@@ -51,7 +51,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             await LocalBusiness.Print.OpenCashBox();
         }
         //固定操作
-        Close();
+        await AfterSettled();
         // Once Service is cleared, this instance can no longer make order calls, so checkout must
         // be the last action taken through it.
         Service = null;
@@ -119,7 +119,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             // The discount task is discarded rather than awaited. The invoke wrapper returns
             // before the discount is created, and any failure in it never reaches this caller.
-            _ = Service.CreateManualDiscount(ev);
+            _ = Service.SetOrderManualDiscount(ev.Data);
         }, null, null);
     }
 

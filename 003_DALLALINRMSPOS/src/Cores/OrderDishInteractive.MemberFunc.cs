@@ -63,24 +63,6 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         return Service.OrderLogic;
     }
 
-    /// <summary>
-    /// Runs the deposit payment under the loading timer so the screen shows progress until the
-    /// service returns.
-    /// </summary>
-    private async Task<ConsumptionLogic> RechargePay(ConsumptionDepositData deposit)
-    {
-        var result = await Container.InvokeInLoadingWithLoadingTimer<ConsumptionLogic>(() =>
-            Service.MemberDeposit(deposit.AddDeposit, deposit.Card, deposit.PayParam), "支付中...");
-        return result;
-    }
-
-    private async Task<ConsumptionLogic> RechargeReward(DepositOrderListViewModel deposit)
-    {
-        var result = await Container.InvokeInLoadingWithLoadingTimer<ConsumptionLogic>(() =>
-            Service.DepositItemReward(deposit), "支付中...");
-        return result;
-    }
-
     public async Task LockTable()
     {
         await Service.LockOrder(new LockOrderParamVModel

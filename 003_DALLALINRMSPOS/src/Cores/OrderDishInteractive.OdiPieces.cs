@@ -5,7 +5,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 namespace DALLALIN.RMS.POS.Cores;
 
 /// <summary>
-/// 点菜区菜品点击：点菜、加赠菜；加料做法弹窗的显示方式
+/// 选中的已点菜品；点菜区菜品点击：点菜、加赠菜；加料做法弹窗的显示方式
 /// </summary>
 public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {

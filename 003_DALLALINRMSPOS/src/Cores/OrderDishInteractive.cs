@@ -19,6 +19,9 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages;
 using DALLALIN.RMS.POS.Pages.Components;
+using DALLALIN.RMS.POS.Pages.Restaurant;
+using DALLALIN.RMS.POS.Pages.SharePages;
+using DALLALIN.RMS.POS.Pages.Snack;
 using static DALLALIN.RMS.POS.Pages.Components.SettleComp;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
@@ -315,9 +318,9 @@ namespace DALLALIN.RMS.POS.Cores
 
 
         /// <summary>
-        /// Returns true without a dialog unless the selected dish's type is the snack type flagged
-        /// to take counter numbers; throws when no dish is selected, since CheckIsEmptySelectedDish
-        /// throws by default.
+        /// Returns true without a dialog unless the selected dish's type is the snack type and the
+        /// shop hands out pickup numbers; throws when no dish is selected, since
+        /// CheckIsEmptySelectedDish throws by default.
         /// </summary>
         public async Task<bool> CheckSnackTakeNumberInput()
         {
@@ -327,22 +330,15 @@ namespace DALLALIN.RMS.POS.Cores
             long typeId = item.Item.ItemTypeId;
 
             var dbType = DataCache.Instance.DishTypes.FirstOrDefault(x => x.Id == typeId);
-            if (dbType != null && dbType.DishTypeName == "小吃" && dbType.TakeNumberInputCounters == 1)
+            // 取餐号牌模式（MealPickupMode 2）下小吃类菜品先填号牌
+            if (dbType != null && dbType.DishTypeName == "小吃" && DataCache.Instance.OnlineConfig.MealPickupMode == 2)
             {
-                // A counter connection is required before asking for the number, so the dialog is
-                // never shown without somewhere to send it.
-                if (SettingsHelper.Instance.ConnectCounter == null)
+                InputBrandNoDialogResult brandNoResult = await this.ShowDialog<InputBrandNoDialog, InputBrandNoDialogResult>(new DialogCompOption
                 {
-                    throw new MessageException("系统设置-排队终端：未连接排队柜机");
-                }
-
-                OrderDishDiningNoComp comp = new OrderDishDiningNoComp();
-                comp.RowType = TableEditPopRowType.SnackDiningNoRow;
-                comp.DiningNo = OrderItemDataUIProperty.GetTakeNumber(item.Item.BasicOrderDetail);
-                bool asyncResult = await this.ShowDialog<OrderDishDiningNoComp, bool>(new DialogCompOption
-                {
-                    DialogComp = comp,
-                    FormParams = item,
+                    ComponentParamters = new Dictionary<string, object?>
+                    {
+                        ["BrandNo"] = Service.OrderLogic.MainOrder.Order.SnackTakeNumber
+                    },
                     Title = "小吃就餐号"
                 }, async (dialogComp) =>
                 {
@@ -350,8 +346,13 @@ namespace DALLALIN.RMS.POS.Cores
                     // closes with its preset value unless its own OK handling stops that.
                     await dialogComp.Submit();
                 });
-
-                return asyncResult;
+                // Closing the dialog without a number gives null: the caller stops.
+                if (brandNoResult == null)
+                {
+                    return false;
+                }
+                await OnSetConsumptionTakeNoInternal(brandNoResult);
+                return true;
             }
             else
             {
@@ -418,9 +419,12 @@ namespace DALLALIN.RMS.POS.Cores
         {
             try
             {
-                var card = await Service.InvokeByMobileAddMemberCard();
+                var loginResult = await Container.AlertDialog.ShowDialog<MemberLoginDialog, MemberLoginDialogResult>(new DialogCompOption { Title = "会员登录" });
+                var card = loginResult?.CardDetail;
                 if (card != null)
                 {
+                    await Service.MemberLogin(card, loginResult.MemberFrom);
+
                     // Card refresh is fired through Invoke without awaiting; the operation below
                     // can therefore run before the card detail finishes refreshing.
                     this.Container.Invoke(async () =>
@@ -435,12 +439,10 @@ namespace DALLALIN.RMS.POS.Cores
                         EventType = OrderOpeationEventType.CardInfoChange,
 
                     });
-                    // Asks for member details only when birthday entry is required, the member has
-                    // no birth month and the last pay method is not a card-with-balance type;
-                    // otherwise it finishes with the normal after-order refresh.
+                    // Asks for member details only when birthday entry is required and the member has
+                    // no birthday; otherwise it finishes with the normal after-order refresh.
                     if (DataCache.Instance.OnlineConfig?.MemberDetailMustBirthdayInputVerify == 1
-                        && DataCache.Instance.CurrentActivityMember?.BirthMonth == 0
-                        && !PayTypeExtension.ListCardWithBalancePayType.Contains(Service.OrderLogic.LastPayMethod))
+                        && card.Birthday == default(DateTime))
                     {
                         this.Container.Invoke(async () =>
                         {
@@ -592,55 +594,54 @@ namespace DALLALIN.RMS.POS.Cores
                         case OrderOpeationEventType.StandartChangeOrderInfo:
                             {
                                 var payParam = (PayOpeationTagVModel?)opeationEventArg.Tag;
-                                DialogHelper.ShowDialog(new DishPackingDialogComp() { IsChangeOrderInfo = true }, new DialogCompOption
+                                var changeResult = await Container.AlertDialog.ShowDialog<ChangeOrderInfoDialog, DALLALIN.RMS.Models.ViewModels.Consumption.ChangeOrderVModel>(new DialogCompOption
                                 {
-                                    OnClickOk = async (res, comp) =>
+                                    ComponentParamters = new Dictionary<string, object?>
                                     {
-                                        // The follow-up steps only run when
-                                        // CheckShowDialogToStopHandle reports nothing blocking;
-                                        // otherwise the packing dialog stays open.
-                                        if (!await CheckShowDialogToStopHandle())
-                                        {
-                                            await comp.Button_OK_Click();
-
-                                            await RefreshMemberCardDetailInfo();
-                                            await RefreshOrderDishes();
-                                            //付款不需刷新模式
-                                            if (!opeationEventArg.IsPostPay)
-                                            {
-                                                await AfterOrderDish();
-                                            }
-
-                                            // Continues with the event the caller queued in the
-                                            // pay tag, defaulting to checkout, so changing order
-                                            // info can chain into payment.
-                                            await ExecuteOpeation(new OrderOpeationEventArg
-                                            {
-                                                EventType = payParam?.EventType ?? OrderOpeationEventType.ToCheckOutPage,
-                                                Tag = payParam,
-                                            });
-                                        }
+                                        ["Order"] = Service.OrderLogic.SelectedOrder.Order,
+                                        ["OrderLogic"] = Service.OrderLogic
                                     }
                                 });
+                                // The follow-up steps only run when the dialog was confirmed;
+                                // closing it returns no result and changes nothing.
+                                if (changeResult != null)
+                                {
+                                    await ConfirmChangeOrder(changeResult);
+
+                                    await RefreshMemberCardDetailInfo();
+                                    await RefreshOrderDishes();
+                                    await AfterOrderDish();
+
+                                    // Continues with checkout, so changing order info can chain
+                                    // into payment.
+                                    await ExecuteOpeation(new OrderOpeationEventArg
+                                    {
+                                        EventType = OrderOpeationEventType.ToCheckOutPage,
+                                        Tag = payParam,
+                                    });
+                                }
                                 break;
                             }
                         case OrderOpeationEventType.SetGroupSaveOrderDishRange:
                             {
-                                var mutliSelectItems = DALLALIN.RMS.POS.Components.Contexts.OrderDishContext.Instance.UIState.MulptileSelectedItems;
-                                var mutliItems = DALLALIN.RMS.POS.Components.Contexts.OrderDishContext.Instance.UIState.CheckedItems;
-                                var model = new OrderDishSetGroupDialogCompModel()
+                                // 联台下单：选择购物车菜品下到哪些桌台（订单）
+                                var groupTablesResult = await Container.AlertDialog.ShowDialog<SelectGroupOrderDishTables, SelectGroupOrderDishTablesResult>(new DialogCompOption
                                 {
-                                    UniKeys = mutliSelectItems.Count > 0 ? mutliSelectItems.OrderByDescending(s => s.Amount).Select(s => s.Item.UniqueKey).ToArray() :
-                                    mutliItems.OrderByDescending(s => s.Amount).Select(s => s.Item.UniqueKey).ToArray()
-                                };
-                                //设置分组返回功能改到前置：见bug#147586  mantis
-                                await this.ShowDialog<OrderDishSetGroupDialogComp, bool>(new DialogCompOption
-                                {
-                                    FormParams = model,
+                                    Title = "选中桌台",
+                                    Size = BootstrapBlazor.Components.Size.Medium,
+                                    ComponentParamters = new Dictionary<string, object?>
+                                    {
+                                        ["Orders"] = Service.OrderLogic.Orders.Select(o => o.Order).ToList(),
+                                        ["SelectedOrderIds"] = Service.OrderLogic.GroupOrderedIds!
+                                    },
                                 });
+                                //设置分组返回功能改到前置：见bug#147586  mantis
+                                if (groupTablesResult != null)
+                                {
+                                    await OnSetGroupOrderRangeClassInternal(groupTablesResult);
+                                }
 
-                                // Refreshes the list after the group dialog whatever its result; a
-                                // cancel throws here and the catch above turns it into false.
+                                // Refreshes the list after the group dialog whatever its result.
                                 await RefreshOrderDishes();
                                 break;
                             }
@@ -665,88 +666,30 @@ namespace DALLALIN.RMS.POS.Cores
 
 
         /// <summary>
-        /// The pay tag's own activity config takes priority; otherwise the largest usable activity
-        /// for the order is used.
+        /// Opens settlement through the container without waiting for it.
         /// </summary>
         private async Task HandleZhiPanBuiness(PayOpeationTagVModel? payParam)
         {
-            ActivityConfigBaseVModel? activityCfg = null;
-            if (payParam?.ActivityConfigBase != null)
-            {
-                activityCfg = payParam.ActivityConfigBase;
-            }
-            else
-            {
-                activityCfg = Service.OrderLogic.GetMaxCanUsedActivityCfg();
-            }
-
-            // The `is A or B` pattern binds to ConfigCode alone, so the condition reads as the
-            // flag, a non-null config and one of the two codes.
-            if (isHandleZhiPanBuiness && activityCfg != null && activityCfg.ConfigCode is ActivityConfigCodeConst.CODE_CAI_BAO_ZHI_PAN or ActivityConfigCodeConst.CODE_ZHI_PAN)
-            {
-
-                await Container.Invoke<SettlePopModel>(() =>
-               {
-                   var res = new SettlePopModel();
-                   if (activityCfg.ConfigCode is ActivityConfigCodeConst.CODE_ZHI_PAN or ActivityConfigCodeConst.CODE_CAI_BAO_ZHI_PAN)
-                   {
-                       // At least one equity is always set, e.g. 0 or negative from the order
-                       // logic becomes 1; the second assignment can then never change the value.
-                       var v = this.Service.OrderLogic.GetMaxFreePanItemCount();
-                       if (v <= 1)
-                       {
-                           v = 1;
-                       }
-                       res.EquitiesCount = v;
-                       res.EquitiesCount = res.EquitiesCount == 0 ? 1 : res.EquitiesCount;
-                   }
-                   return Task.FromResult(res);
-               });
-            }
-            // For these two activity codes settlement is awaited here; every other case is fired
-            // through Invoke without waiting.
-            if (activityCfg != null && activityCfg.ConfigCode is ActivityConfigCodeConst.CODE_CAI_BAO_ZHI_PAN or ActivityConfigCodeConst.CODE_ZHI_PAN)
-            {
-                await ShowSettleAndPay(payParam, ActivityCheckoutHelper.CheckIsNeedLogon(activityCfg));
-                return;
-            }
-
-
             this.Container.Invoke(async () =>
             {
-                await this.ShowSettleAndPay(payParam, ActivityCheckoutHelper.CheckIsNeedLogon(activityCfg));
+                await this.ShowSettleAndPay(payParam, false);
             });
         }
 
+        /// <summary>
+        /// 结账：点菜页切换到结账界面（页面的 SettleComp 加载支付方式并完成支付）
+        /// </summary>
         private async Task ShowSettleAndPay(PayOpeationTagVModel? payParam, bool forceAutoCheckout)
         {
-            // IsRender stays false while pay ways load and the member info is sent, so the UI does
-            // not draw a half-loaded payment state.
+            // IsRender stays false while the member info is sent, so the UI does not draw a
+            // half-loaded payment state.
             this.IsRender = false;
-            await this.Container.IniPayways();
             this.SendMemberSettleInfoToScreen();
             this.IsRender = true;
-            if (payParam != null && payParam.PayWayGroup != null)
-            {
-                // The caller's pay-way group is replaced by the group with the same key from the
-                // current cache, or null when that key no longer exists.
-                List<IGrouping<string, PaywayModel>> paywaysGroup = DataCache.Instance.Paywasys.GroupBy(s => s.GroupName).ToList();
-                payParam.PayWayGroup = paywaysGroup.FirstOrDefault(s => s.Key == payParam.PayWayGroup.Key);
-            }
-            BootstrapBlazor.Components.DialogResult result = await this.ShowSettleDialog();
-            if (result == BootstrapBlazor.Components.DialogResult.Yes)
-            {
-                // Automatic pay-off runs only when the settle dialog returned OK, the activity
-                // needs logon and the service is still there after dialog use.
-                if (forceAutoCheckout && this.Service != null)
-                {
-                    await Service.OrderLogic.PayOffForPOS(withdrawList: this.snacksDishesWithdrawList);
-                    await this.Container.Invoke(async () =>
-                    {
-                        await AfterSettled();
-                    });
-                }
-            }
+            // 结账界面（OrderDishPageType.SettlePage / SnackOrderDishPageType.Settle 都为 2）
+            this.PageType = OrderDishPageType.SettlePage;
+            DishInteractive.ContainerStateHasChanged();
+            await Task.CompletedTask;
         }
 
         public PrintConfigVModel GetPrintSwitchConfig()
@@ -769,18 +712,8 @@ namespace DALLALIN.RMS.POS.Cores
         {
             if (HasMustRequest(item))
             {
-                var res = await ShowDialog<OrderDeTaSelectItemDialogComp, OrderItemData>(new DialogCompOption
-                {
-                    IsThrowExceptionIfCancel = false,
-                    FormParams = new { Item = item }
-                });
-
-                // 如果返回结果已经由对话框处理了加菜操作，则无需再次调用
-                if (res?.Tag?.Payload.Get(DTKeys.IS_RETURN_RESULT_AFTER_ORDER, false) != true)
-                {
-
-                    await OnAddOrderItem(item);
-                }
+                // 加料做法对话框选中后即由 CookingOrFeedingSelected/ChangeFeedingNum 加到菜品上
+                await AfterSelectCookingWithRequestOrEditOrderItem(item);
             }
         }
 
@@ -792,8 +725,8 @@ namespace DALLALIN.RMS.POS.Cores
 
 
         /// <summary>
-        /// Returns the added item only when the user picks Change; cancel or any other result gives
-        /// null, and errors are logged and rethrown.
+        /// Returns the dish with its changed add-on count, or null when the order engine gives none
+        /// back; errors are logged and rethrown.
         /// </summary>
         public async Task<OrderItemData?> ChangeFeedingNum(OrderItemData item, (OrderItemData AddedItem, int CurrentFedNum) data)
         {
@@ -801,29 +734,21 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 try
                 {
-                    var formModel = new NextFoodChangeNumModel()
-                    {
-                        AddedItem = data.AddedItem,
-                        Item = item,
-                        CurrentFedNum = data.CurrentFedNum,
-                    };
+                    // 修改加料份数（CurrentFedNum：1 增加，2 减少）
+                    var types = OrderDishHelper.GetDishMustRequestTypes(item.ItemId, CookingMappingDishIdList.GetValueOrDefault(item.ItemId));
+                    var changedItems = await Service.ChangeOrderItemFeedingNum(item.GroupUniFlag, data.AddedItem.GroupUniFlag, data.CurrentFedNum, types);
+                    var res = changedItems?.FirstOrDefault();
 
-                    var res = await this.ShowDialog<NextFoodChangeNumComp, NextFoodChangeNumResult>(new DialogCompOption
-                    {
-                        IsThrowExceptionIfCancel = false,
-                        FormParams = formModel
-                    });
-
-                    if (res == NextFoodChangeNumResult.Change)
+                    if (res != null)
                     {
                         this.Container.Invoke(async () =>
                         {
                             // Selection after refresh is the row with the same unique key; if none
                             // matches, null is passed as the default selection.
-                            await this.RefreshOrderDishes(this.ListOrderDishes.Where(s => s.Item.UniqueKey == item.UniqueKey).FirstOrDefault());
+                            await this.RefreshOrderDishes(Service.OrderLogic.GetShowItems().Where(s => s.Item.UniqueKey == item.UniqueKey).FirstOrDefault());
                         });
 
-                        return data.AddedItem;
+                        return res;
                     }
                     return null;
 
@@ -842,184 +767,51 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 LogUtil.Info($"CookingOrFeedingSelected:{JsonConvert.SerializeObject(item)}");
 
-                // Configurable set meals with an empty group list are refused; a null group list
-                // passes this check because Count is not compared.
-                if (item.BiDishInfo.IsConfigurableSetMeals && item.IsBaseOrderItem && item.GroupDishes?.Count == 0)
-                {
-                    throw new MessageException("非组菜");
-                }
-
                 if (data.Count == 0)
                 {
                     throw new MessageException("请设置该菜品做法或喂养");
                 }
 
-                //配置菜
-                foreach (OrderItemData dish in item.BaseOrderDetail.GroupDishes)
-                {
-                    var requestList = data.Select(s => s.Request.Id)?.ToList();
-                    var mapId = DataCache.Instance.CurrentDishRequestMapList?.FirstOrDefault(s => s.DishId == dish.ItemId && requestList.Contains(s.RequestId) && (s.OverrideCategoryId == 0 || (s.OverrideCategoryId == item.OriginalDish.Category.Id)))?.Id;
-                    if (mapId == null)
-                    {
-                        var dbDish = await DataCache.Instance.QuerierInstance.Queryable<BiDishRequestMapInfo>().Where(s => s.DishId == dish.ItemId && requestList.Contains(s.RequestId) && (s.OverrideCategoryId == 0 || (s.OverrideCategoryId == item.OriginalDish.Category.Id))).Select(s => s.Id).FirstAsync();
-                        if (dbDish != null)
-                        {
-                            mapId = dbDish;
-                        }
-                    }
-                    if (mapId == null)
-                    {
-                        throw new MessageException($"菜品[{dish.ItemName}]未设置该" + data.First().MapInfo.RequestTypeName);
-                    }
-                    else
-                    {
-                        var mapInfo = await DataCache.Instance.QuerierInstance.Queryable<BiDishRequestMapInfo>().Where(s => s.Id == mapId).FirstAsync();
-                        // A mapping with IsRequired 2 stops the whole selection with an error.
-                        if (mapInfo?.IsRequired == 2)
-                        {
-                            throw new MessageException($"菜品[{dish.ItemName}]必须做法");
-                        }
-                    }
-                }
-
-
-                bool? autoAddForCheckOut = (bool?)DALLALIN.RMS.POS.Components.Contexts.OrderDishContext.Instance.TagProperty.Get(DTKeys.AUTO_ADD_FOR_CHECK_OUT);
-
-                //找到当时的加菜对像移除掉再添加进去
-                //  使用售出缓存（避免聚合多份送菜相似项所以不用dialog里面的同一个对象）
-                var toCheckOutList = DataCache.Instance.CurSaleOutCaches.Where(s =>
-              s.IsBaseDish?.Index == OrderItemDataUIProperty.GetIsBaseDish(item).Index
-              && OrderItemDataUIProperty.GetMenuName(s) == OrderItemDataUIProperty.GetMenuName(item)
-              && s.CanBePaidWithActivityVouchers
-              && (s.ExtData.Get(DMI_KEYS.BILL_IGNORE_PROMO_OR_RULE, false) == false)).ToList();
-
-                IEnumerable<OrderItemData>? toSetCook = toCheckOutList;
-                //验证推荐规则和推荐菜品统一才能交叉挂
-                if (toSetCook != null)
-                {
-                    // A candidate qualifies only if both it and the item have no recommendation
-                    // rule, or both share the same rule code and menu type.
-                    toSetCook = toSetCook.Where(s =>
-                            ((string.IsNullOrWhiteSpace(OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(s)))
-                            && (string.IsNullOrWhiteSpace(OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(item))))
-
-                            ||
-
-                            ((!string.IsNullOrWhiteSpace(OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(s)))
-                            && (!string.IsNullOrWhiteSpace(OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(item)))
-                            && s.ExtData.Get(DALLALIN.RMS.BusinessLogicCommon.Models.DTKeys.MENU_TYPE_FROM_SITUATION, default(int)) == item.ExtData.Get(DALLALIN.RMS.BusinessLogicCommon.Models.DTKeys.MENU_TYPE_FROM_SITUATION, default(int))
-                             && OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(s) == OrderItemDataUIProperty.GetRelatedRecommendationRuleCode(item))
-                            );
-                }
-
                 var res = item;
 
-                item.RequestsGoSummaryDisplay = string.Join("/", data.Select(s =>
-                {
-                    if (PackingDishCacheQuerier.Instance.IsPackingDish(s.Request.PrintName))
-                    {
-                        return s.Request.PrintName;
-                    }
-                    return PackingDishCacheQuerier.Instance.GetRequestNameWithRootParent(s.Request.Id, DataCache.Instance.CurrentDishRequestMapList);
-                }).DistinctBy(s => s).ToList());
-
+                item.RequestsGoSummaryDisplay = string.Join("/", data.Select(s => s.Request.RequestName).DistinctBy(s => s).ToList());
 
                 //分割详情做法
-                item.RequestsAllDisplay = string.Join("/", data.Select(s =>
-               {
-                   string finalParentName = PackingDishCacheQuerier.Instance.GetRequestNameWithRootParent(s.Request.Id, DataCache.Instance.CurrentDishRequestMapList);
-
-                   // 这里对返回值统一处理，先进行一次 Distinct（此阶段都为数组 List<string>），
-                   // 然后拼接成最终字符串，保证最后的 UI 展示内容没有重复。
-                   return string.Join("/", finalParentName.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)
-                        .Select(x => x.Trim())
-                        .Where(x => !string.IsNullOrWhiteSpace(x))
-                        .Distinct());
-               })
+                item.RequestsAllDisplay = string.Join("/", data.Select(s => s.Request.RequestName)
                     .SelectMany(x => x.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
                     .Select(x => x.Trim())
                     .Where(x => !string.IsNullOrWhiteSpace(x))
                     .Distinct());
 
-                // A map amount of 0 means a fixed cooking method and adds nothing; a non-zero
-                // amount counts only if request amount plus map amount is also non-zero, e.g. 5
-                // and -5 add 0.
-                item.RequestsAmountDisplay = data.Select(s =>
-               {
-                   //排除为0是固定制作方式
-                   if (s.MapInfo.DishCookingAmount != 0)
-                   {
-                       var sumAmount = s.Request.RequestAmount + s.MapInfo.DishCookingAmount;
-                       if (sumAmount != 0)
-                       {
-                           var calcRequestAmount = s.MapInfo.DishCookingAmount;
-                           return calcRequestAmount;
-                       }
-                   }
-                   return 0;
-               }).Sum(s => s);
-
                 item.IsManulSelectedRequestPrices = true;
 
-                var itemAfterOrder = (OrderItemData?)DALLALIN.RMS.POS.Components.Contexts.OrderDishContext.Instance.TagProperty.Get(DTKeys.ITEMS);
-                //加菜返回
-                if (autoAddForCheckOut == true)
+                //加菜返回：选中的做法/加料加到菜品上
+                var requestItems = new List<OrderItemData>();
+                foreach (var (request, mapInfo) in data)
                 {
-                    // With no matching cached items the dish from the context is added once;
-                    // otherwise each matching cached item is added again with its old-dish types
-                    // turned into normal types.
-                    if (toCheckOutList.Count == 0)
+                    BiRequestTypeInfo requestType;
+                    // A RequestTypeId of 0 or less means the request has no type; a positive id
+                    // missing from the cache aborts the selection and returns null.
+                    if (mapInfo.RequestTypeId > 0)
                     {
-                        await this.OnAddOrderItem(itemAfterOrder);
-                        //再次添加选择的做法
-                        ShowOrderItemVModel secondShowItem = new ShowOrderItemVModel(itemAfterOrder);
-                        if (this.CheckMustRequestBeforeOrder(secondShowItem, this.ListOrderDishes.Where(s => s.Item.ItemId == secondShowItem.Item.ItemId && s.Item.UniqueKey != secondShowItem.Item.UniqueKey)))
+                        requestType = DataCache.Instance.RequestTypes.Find(p => p.RequestTypeId == mapInfo.RequestTypeId);
+                        if (requestType == null)
                         {
-                            await this.OnMustRequestSelect(secondShowItem, false);
+                            return null;
                         }
-                        return itemAfterOrder;
                     }
                     else
                     {
-                        await this.Container.Invoke(async () =>
-                        {
-                            foreach (var ss in toSetCook)
-                            {
-                                //菜品类型(原有菜品)(3合一、某店加料原有)
-                                if (ss.ItemType == (int)POSOrderItemType.PosOldDish)
-                                {
-                                    ss.ItemType = (int)POSOrderItemType.PosNormalDish;
-                                }
-                                //加料菜品(原有)
-                                if (ss.ItemType == (int)POSOrderItemType.PosOldExtraMaterialDish)
-                                {
-                                    ss.ItemType = (int)POSOrderItemType.PosExtraMaterialDish;
-                                }
-
-                                await this.OnAddOrderItem(ss);
-                                //再次添加选择的做法
-                                ShowOrderItemVModel secondShowItem = new ShowOrderItemVModel(itemAfterOrder);
-                                if (this.CheckMustRequestBeforeOrder(secondShowItem, this.ListOrderDishes.Where(s => s.Item.ItemId == secondShowItem.Item.ItemId && s.Item.UniqueKey != secondShowItem.Item.UniqueKey)))
-                                {
-                                    await this.OnMustRequestSelect(secondShowItem, false);
-                                }
-                            }
-                        });
-                        return itemAfterOrder;
+                        requestType = new BiRequestTypeInfo();
                     }
+                    requestItems.Add(BusinessLogicBiz.OrderOneRequest(item, request, requestType, ChannelType.Pos));
                 }
-                else
-                {
-                    await this.OnAddOrderItem(itemAfterOrder);
-                    //再次添加选择的做法
-                    ShowOrderItemVModel secondShowItem = new ShowOrderItemVModel(itemAfterOrder);
-                    if (this.CheckMustRequestBeforeOrder(secondShowItem, this.ListOrderDishes.Where(s => s.Item.ItemId == secondShowItem.Item.ItemId && s.Item.UniqueKey != secondShowItem.Item.UniqueKey)))
-                    {
-                        await this.OnMustRequestSelect(secondShowItem, false);
-                    }
-                }
+                var types = OrderDishHelper.GetDishMustRequestTypes(item.ItemId, CookingMappingDishIdList.GetValueOrDefault(item.ItemId));
+                var addedItems = await Service.AddOrderItemCookingOrFeeding(item.GroupUniFlag, requestItems, types);
+                await RefreshOrderDishes();
+                await RefreshDishSaleOutCacheData(false);
 
-                return res;
+                return addedItems?.FirstOrDefault() ?? res;
             };
             return await this.Container.Invoke(handle);
         }

@@ -252,7 +252,6 @@ public partial class Login : BasePage
     protected override async Task OnInitializedAsync()
     {
         await Init();
-        _ = LocalData.Tasks.LoadKdsData();
         await base.OnInitializedAsync();
     }
 
@@ -749,9 +748,6 @@ public partial class Login : BasePage
 
         // 启动客户显示管理器
         CustDisplayManager.Start();
-
-        // 启动获取待语音播报消息的队列
-        await LocalData.Tasks.PendingVoiceBroadcastLoopAsync();
 
         //启动打印任务
         PrintTaskService.Instance.StartPrintTask();

@@ -15,6 +15,11 @@ namespace DALLALIN.RMS.Business.Apis
         private static ShopVModel _shop;
 
         /// <summary>
+        /// 本次运行已从云端获取的门店信息（未获取时为 null）
+        /// </summary>
+        internal static ShopVModel CachedShop => _shop;
+
+        /// <summary>
         /// 门店注册（门店编码 + 管理员账号密码 + 终端标识），云端校验授权后返回门店信息
         /// </summary>
         public async Task<ShopVModel> RegisterShopForDALLALIN(string shopCode, string userName, string userPassword, string clientId)

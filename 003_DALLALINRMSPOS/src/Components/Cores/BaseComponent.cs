@@ -402,7 +402,6 @@ namespace DALLALIN.RMS.POS.Components.Cores
                     if (dialog == null) break;
                     await dialog.Close();
                 }
-                LocalData.CleanReportRedRegion();
 
                 var config = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn());
                 if (LocalData.IsLogin)

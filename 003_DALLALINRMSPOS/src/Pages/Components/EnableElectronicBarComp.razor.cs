@@ -71,7 +71,7 @@ namespace DALLALIN.RMS.POS.Pages.Components
             await Invoke(delegate
             {
                 localConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn());
-                LocalData.Tasks.b();
+                LocalData.Tasks.GetHeldOrderCountAsync();
                 StartTimer();
                 return Task.CompletedTask;
             });

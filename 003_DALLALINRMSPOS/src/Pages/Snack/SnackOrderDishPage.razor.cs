@@ -399,7 +399,7 @@ namespace DALLALIN.RMS.POS.Pages.Snack
         {
             if (isFromRegisterDevice)
             {
-                await orderDishInteractive.ScanOrderDish(scanValue);
+                await orderDishInteractive.HandleScanParse(scanValue);
             }
         }
 
@@ -731,15 +731,8 @@ namespace DALLALIN.RMS.POS.Pages.Snack
         {
             await Invoke(async () =>
             {
-                // If SnackOrderPayment handles payment itself (returns true), the normal checkout
-                // path is skipped.
                 if (orderDishInteractive.PageType != (int)SnackOrderDishPageType.Settle)
                 {
-                    if (await orderDishInteractive.SnackOrderPayment())
-                    {
-                        return;
-                    }
-                    else
                     {
                         // An empty order stops here, before the take-number check.
                         if (consumptionService.OrderLogic.OrderItems.Count == 0)
