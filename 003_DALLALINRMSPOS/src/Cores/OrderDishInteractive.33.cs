@@ -126,7 +126,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 Size = BootstrapBlazor.Components.Size.Medium,
                 ComponentParamters = new Dictionary<string, object?>
                 {
-                    ["Orders"] = Service.OrderLogic.Orders.Select(data => data).ToList(),
+                    ["Orders"] = Service.OrderLogic.Orders.Select(data => data.Order).ToList(),
                     ["SelectedOrderIds"] = Service.OrderLogic.GroupOrderedIds!
                 },
             };

@@ -7,6 +7,8 @@ using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
@@ -583,6 +585,7 @@ namespace DALLALIN.RMS.POS.Cores
 
                             break;
                         case OrderOpeationEventType.ToCheckOutPage:
+                        case OrderOpeationEventType.ToCheckoutPage:
                             {
                                 // The cast needs Tag to be null or a PayOpeationTagVModel;
                                 // any other type throws InvalidCastException, which the catch
@@ -643,6 +646,153 @@ namespace DALLALIN.RMS.POS.Cores
 
                                 // Refreshes the list after the group dialog whatever its result.
                                 await RefreshOrderDishes();
+                                break;
+                            }
+                        case OrderOpeationEventType.OnOrderFeeSelect:
+                            await FeeOperationAsync((OrderFeeData)opeationEventArg.Tag);
+                            break;
+                        case OrderOpeationEventType.MemberLogin:
+                            await MemberLogin();
+                            break;
+                        case OrderOpeationEventType.AddItemNum:
+                            await ChangeOrderNum(item, item.ItemNum + 1);
+                            break;
+                        case OrderOpeationEventType.SubtractItemNum:
+                            await ChangeOrderNum(item, item.ItemNum - 1);
+                            break;
+                        case OrderOpeationEventType.IsUrgent:
+                            await ChangeOrderStateToUrgent();
+                            break;
+                        case OrderOpeationEventType.ItemCallUp:
+                            await ChangeOrderStateToCallUp();
+                            break;
+                        case OrderOpeationEventType.ReminderOrderItem:
+                            await ChangeOrderStateToRemind();
+                            break;
+                        case OrderOpeationEventType.RePrintTableBill:
+                            await Reprint();
+                            break;
+                        case OrderOpeationEventType.PrintPreviewBill:
+                            await PreviewSettlementSheet();
+                            break;
+                        case OrderOpeationEventType.PrintPrepareAmountBill:
+                            await PrintWholeOrderDiscount();
+                            break;
+                        case OrderOpeationEventType.Checkout:
+                            await CheckOut();
+                            break;
+                        case OrderOpeationEventType.LockOrder:
+                            // 已锁台（LockStatus 1）时解锁，否则锁台
+                            await (Service.OrderLogic.MainOrder.Order.LockStatus == 1 ? UnLockTable() : LockTable());
+                            break;
+                        case OrderOpeationEventType.OrderPreSettle:
+                            // 已预结时撤销预结，否则预结
+                            await OrderSettlePreSettleAsync(Service.OrderLogic.Consumption.ConsumptionStatus != DiningOrderStatus.PreSettled);
+                            break;
+                        case OrderOpeationEventType.RevokePromo:
+                            await CancelPromo((ConsumptionPromoData)opeationEventArg.Arg);
+                            break;
+                        case OrderOpeationEventType.DepositRefund:
+                            await RefundDeposit((ConsumptionDepositData)opeationEventArg.Arg);
+                            await RefreshOrderDishes();
+                            break;
+                        case OrderOpeationEventType.UseDeposit:
+                            await PayWithConsumptionDeposit((ConsumptionDepositData)opeationEventArg.Arg);
+                            await RefreshOrderDishes();
+                            break;
+                        case OrderOpeationEventType.OrderedDishCommissionStaff:
+                        case OrderOpeationEventType.ChangeStrandShopCartCommissStaff:
+                            {
+                                // 已点菜品 / 购物车菜品的营销员：Arg 为可选的营销员列表
+                                var staffResult = await Container.AlertDialog.ShowDialog<ChangeItemCommissionStaffDialog, ChangeItemCommissionStaffDialogResult>(new DialogCompOption
+                                {
+                                    ComponentParamters = new Dictionary<string, object?> { ["Staffs"] = opeationEventArg.Arg }
+                                });
+                                if (staffResult != null)
+                                {
+                                    await (opeationEventArg.EventType == OrderOpeationEventType.OrderedDishCommissionStaff
+                                        ? OnPosSubmitOrderDishStaffChangedInternal(staffResult)
+                                        : OnPosShopCartCommissionStaffChangedInternal(staffResult));
+                                }
+                                break;
+                            }
+                        case OrderOpeationEventType.SnackTakeNoInput:
+                            {
+                                var brandNoResult = await Container.AlertDialog.ShowDialog<InputBrandNoDialog, InputBrandNoDialogResult>(new DialogCompOption
+                                {
+                                    ComponentParamters = new Dictionary<string, object?> { ["BrandNo"] = Service.OrderLogic.MainOrder.Order.SnackTakeNumber }
+                                });
+                                if (brandNoResult != null)
+                                {
+                                    await OnSetConsumptionTakeNoInternal(brandNoResult);
+                                }
+                                break;
+                            }
+                        case OrderOpeationEventType.OrderServiceFee:
+                            await Container.AlertDialog.ShowDialog<OrderServiceFeeDialog, DialogResult>(new DialogCompOption
+                            {
+                                ComponentParamters = new Dictionary<string, object?>
+                                {
+                                    ["OrderLogic"] = Service.OrderLogic,
+                                    ["OnCreateOrderFee"] = new Func<long, ServiceFeePlanVModel, Task<ConsumptionLogic?>>(SurchargeAddToOrder),
+                                    ["OnCancelOrderFee"] = new Func<long, Task<ConsumptionLogic?>>(SurchargeRemoveFromOrder),
+                                    ["OnChangeServiceFeeAmount"] = new Func<long, ChangeServiceFeeParamVModel, Task<ConsumptionLogic?>>(ChangeServiceFee),
+                                    ["OnTimeFeeBeginTimeChanged"] = new Func<long, DateTime, Task<ConsumptionLogic?>>(ChangeServiceFeeBeginTime),
+                                    ["OnChangeTimeServiceFeeStatus"] = new Func<long, ServiceFeeTimeStatus, Task<ConsumptionLogic?>>(SurchargeTimeStatusChange),
+                                    ["OnSetStopDuration"] = new Func<long, Task<ConsumptionLogic?>>(EditSurchargeDuration)
+                                }
+                            });
+                            await RefreshOrderDishes();
+                            break;
+                        case OrderOpeationEventType.UseCoupon:
+                            await Container.AlertDialog.ShowDialog<UseCouponDialog, DialogResult>(new DialogCompOption
+                            {
+                                ComponentParamters = new Dictionary<string, object?>
+                                {
+                                    ["Service"] = Service,
+                                    ["SaveCoupons"] = new Func<List<BaseCouponVModel>, Task<ConsumptionLogic>>(CalcuteOrderDiscount),
+                                    ["UseCoupons"] = new Func<UseCouponDialog, List<UseCouponParamVModel>, Task>((sender, coupons) => UseCouponsAsync(coupons, sender))
+                                }
+                            });
+                            break;
+                        case OrderOpeationEventType.ReturnOrderItem:
+                            {
+                                var returnParam = await Container.AlertDialog.ShowDialog<ReturnOrderItemDialog, DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.ReturnOrderItemParamVModel>(new DialogCompOption
+                                {
+                                    ComponentParamters = new Dictionary<string, object?> { ["Dishes"] = items, ["OrderLogic"] = Service.OrderLogic }
+                                });
+                                if (returnParam != null)
+                                {
+                                    await ChangeOrderStateToReturn(returnParam);
+                                }
+                                break;
+                            }
+                        case OrderOpeationEventType.BatchItemsCallUp:
+                        case OrderOpeationEventType.ReminderBatchItems:
+                            {
+                                // 批量起菜 / 催菜：在弹窗中选择菜品
+                                var isCallUp = opeationEventArg.EventType == OrderOpeationEventType.BatchItemsCallUp;
+                                var itemKeys = await Container.AlertDialog.ShowDialog<SelectShopCartItemsDialog, List<string>>(new DialogCompOption
+                                {
+                                    ComponentParamters = new Dictionary<string, object?>
+                                    {
+                                        ["Items"] = Service.OrderLogic.GetShowItems(),
+                                        ["CurrentBusiness"] = isCallUp ? SelectShopCartItemsDialog.BusinessType.CallUp : SelectShopCartItemsDialog.BusinessType.Reminder
+                                    }
+                                });
+                                if (itemKeys != null)
+                                {
+                                    await (isCallUp ? ChangeOrderStateToCallUp(itemKeys) : ChangeOrderStateToRemind(itemKeys));
+                                }
+                                break;
+                            }
+                        case OrderOpeationEventType.SnackTakeNoSelectTable:
+                            {
+                                var tableResult = await Container.AlertDialog.ShowDialog<SelectTableForBrandNoDialog, SelectTableForBrandNoDialogResult>(new DialogCompOption());
+                                if (tableResult != null)
+                                {
+                                    await OnSetConsumptionTakeTableInternal(tableResult);
+                                }
                                 break;
                             }
                     }
