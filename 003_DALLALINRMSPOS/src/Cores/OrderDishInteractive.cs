@@ -786,6 +786,60 @@ namespace DALLALIN.RMS.POS.Cores
                                 }
                                 break;
                             }
+                        case OrderOpeationEventType.ChangeItemPrice:
+                            await OnChangeItemPriceEvent();
+                            break;
+                        case OrderOpeationEventType.ItemRemark:
+                            await OnItemRemarkEvent();
+                            break;
+                        case OrderOpeationEventType.OrderRemark:
+                            await OnOrderRemarkEvent();
+                            break;
+                        case OrderOpeationEventType.SplitOrderItem:
+                            await OnSplitOrderItemEvent();
+                            break;
+                        case OrderOpeationEventType.CancelOrder:
+                            await OnCancelOrderEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.FreeOrder:
+                            await OnFreeOrderEvent();
+                            break;
+                        case OrderOpeationEventType.ItemGiftAndCancelGift:
+                            await OnItemGiftAndCancelGiftEvent();
+                            break;
+                        case OrderOpeationEventType.CopyOrderItems:
+                            await OnCopyOrderItemsEvent();
+                            break;
+                        case OrderOpeationEventType.EditItemWeight:
+                            await OnEditItemWeightEvent();
+                            break;
+                        case OrderOpeationEventType.ManualRoundoff:
+                            await ManualRoundoffAmount((decimal)opeationEventArg.Arg);
+                            break;
+                        case OrderOpeationEventType.ManualRoundoffBySelf:
+                            await OnManualRoundoffBySelfEvent();
+                            break;
+                        case OrderOpeationEventType.ItemDiscountOrReduce:
+                            await OnItemDiscountOrReduceEvent();
+                            break;
+                        case OrderOpeationEventType.ChangeShopCartItemNum:
+                            await OnChangeShopCartItemNumEvent();
+                            break;
+                        case OrderOpeationEventType.DeleteShopCartItem:
+                            await OnDeleteShopCartItemEvent();
+                            break;
+                        case OrderOpeationEventType.ItemWaitCall:
+                            await OnItemWaitCallEvent();
+                            break;
+                        case OrderOpeationEventType.BatchItemsWaitCall:
+                            await OnBatchItemsWaitCallEvent();
+                            break;
+                        case OrderOpeationEventType.CrossItem:
+                            await OnCrossItemEvent();
+                            break;
+                        case OrderOpeationEventType.OrderOperationLog:
+                            await OnOrderOperationLogEvent();
+                            break;
                         case OrderOpeationEventType.SnackTakeNoSelectTable:
                             {
                                 var tableResult = await Container.AlertDialog.ShowDialog<SelectTableForBrandNoDialog, SelectTableForBrandNoDialogResult>(new DialogCompOption());

@@ -648,24 +648,6 @@ public partial class ConsumptionLogic
     }
 
     /// <summary>
-    /// 购物车中的一品多吃（按菜品组标识）换成编辑后的行（主菜与各吃法子菜），规则见 ReplaceShopCartGroup。返回是否找到
-    /// </summary>
-    public bool ChangeShopCartMultilInfo(string groupUniFlag, List<OrderItemData> multiItems)
-    {
-        var main = multiItems?.FirstOrDefault(t => t.MultiFlag != OrderDishMultiFlag.MultiItem);
-        return ReplaceShopCartGroup(groupUniFlag, multiItems, main);
-    }
-
-    /// <summary>
-    /// 购物车中的拼菜（按菜品组标识）换成编辑后的行（拼菜主菜与子菜），规则见 ReplaceShopCartGroup。返回是否找到
-    /// </summary>
-    public bool ChangeShopCartCohereDishInfo(string groupUniFlag, List<OrderItemData> cohereItems)
-    {
-        var main = cohereItems?.FirstOrDefault(t => t.CohereFlag == OrderDishCohereFlag.Cohere);
-        return ReplaceShopCartGroup(groupUniFlag, cohereItems, main);
-    }
-
-    /// <summary>
     /// 菜品部分的优惠汇总（分摊到菜品的优惠，同一优惠合并金额），用于点单界面显示
     /// </summary>
     public List<ConsumptionPromoData> GetOrderDishPromoSummary()
@@ -699,15 +681,6 @@ public partial class ConsumptionLogic
             .Select(t => string.IsNullOrEmpty(t.GroupUniFlag) ? t.Guid : t.GroupUniFlag).ToHashSet();
         return PromoNames((ConsumptionPromos ?? new List<ConsumptionPromoData>())
             .Where(t => flags.Contains(t.ItemGroupUniFlag) && (t.PromoCode == PromotionCode.ItemManualDiscount || t.PromoCode == PromotionCode.ItemManualCoupon)));
-    }
-
-    /// <summary>
-    /// 使用整单手动折扣/减免会失效的优惠：已有的整单手动折扣/减免（会被替换），返回其名称
-    /// </summary>
-    public List<string> CheckManualOrderDiscountPromoConflict(ManualOrderDiscountParamVModel param)
-    {
-        return PromoNames((ConsumptionPromos ?? new List<ConsumptionPromoData>())
-            .Where(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount));
     }
 
     /// <summary>

@@ -59,33 +59,6 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 菜品（按菜品组标识、条目标识或条目Id）的数量改为输入的数量：购物车菜品直接改并保存购物车；
-        /// 已下单的菜品只在 canChangeOrderedNum 为 true 时可改（保存消费单），否则不允许
-        /// </summary>
-        public async Task SetItemNumInputNum(string key, decimal inputNum, bool canChangeOrderedNum)
-        {
-            if (inputNum <= 0) throw new MessageException("数量必须大于0");
-            var item = OrderLogic.OrderItems.FirstOrDefault(t => t.GroupUniFlag == key || t.Guid == key || t.Id.ToString() == key)
-                ?? throw new MessageException("菜品不存在");
-            if (item.IsReturn == 1) throw new MessageException("已退的菜品不能修改数量");
-            if (item.IsShopCart)
-            {
-                OrderLogic.ChangeShopCartItemNum(key, inputNum - item.ItemNum);
-                await SaveShopCartAsync();
-                return;
-            }
-            if (!canChangeOrderedNum) throw new MessageException("已下单的菜品不能修改数量");
-            decimal rate = item.ItemNum == 0 ? 0 : inputNum / item.ItemNum;
-            foreach (var sub in item.AllSubItems())
-            {
-                if (rate > 0) sub.ItemNum = ConsumptionLogic.Round(sub.ItemNum * rate);
-            }
-            item.ItemNum = inputNum;
-            OrderLogic.CalcConsumptionAmount();
-            await SaveChangesAsync(false);
-        }
-
-        /// <summary>
         /// 菜品（按菜品组标识、条目标识或条目Id；购物车或已下单）的备注改为 remarks（逗号分隔的多个备注），保存
         /// </summary>
         public async Task SetItemRemarks(List<string> keys, string remarks)
@@ -96,36 +69,6 @@ namespace DALLALIN.RMS.Business.Services
             if (items.Count == 0) throw new MessageException("菜品不存在");
             OrderLogic.SetItemRemarks(items.Select(t => string.IsNullOrEmpty(t.GroupUniFlag) ? t.Guid : t.GroupUniFlag).Distinct().ToList(), list);
             await SaveChangesAsync(items.All(t => t.IsShopCart));
-        }
-
-        /// <summary>
-        /// 购物车中的套餐（按菜品组标识）换成编辑后的套餐行，保存购物车
-        /// </summary>
-        public async Task ChangeShopCartPackageInfo(string groupUniFlag, List<OrderItemData> packageItems)
-        {
-            if (packageItems == null || packageItems.Count == 0) throw new MessageException("套餐菜品不能为空");
-            if (!OrderLogic.ChangeShopCartPackageInfo(groupUniFlag, packageItems)) throw new MessageException("购物车中没有该菜品");
-            await SaveShopCartAsync();
-        }
-
-        /// <summary>
-        /// 购物车中的一品多吃（按菜品组标识）换成编辑后的行，保存购物车
-        /// </summary>
-        public async Task ChangeShopCartMultilInfo(string groupUniFlag, List<OrderItemData> multiItems)
-        {
-            if (multiItems == null || multiItems.Count == 0) throw new MessageException("菜品不能为空");
-            if (!OrderLogic.ChangeShopCartMultilInfo(groupUniFlag, multiItems)) throw new MessageException("购物车中没有该菜品");
-            await SaveShopCartAsync();
-        }
-
-        /// <summary>
-        /// 购物车中的拼菜（按菜品组标识）换成编辑后的行，保存购物车
-        /// </summary>
-        public async Task ChangeShopCartCohereDishInfo(string groupUniFlag, List<OrderItemData> cohereItems)
-        {
-            if (cohereItems == null || cohereItems.Count == 0) throw new MessageException("拼菜菜品不能为空");
-            if (!OrderLogic.ChangeShopCartCohereDishInfo(groupUniFlag, cohereItems)) throw new MessageException("购物车中没有该菜品");
-            await SaveShopCartAsync();
         }
 
         #endregion
@@ -266,41 +209,6 @@ namespace DALLALIN.RMS.Business.Services
 
         #endregion
             #region 优惠券与预付
-
-        /// <summary>
-        /// 订单上正在使用的优惠券及其使用张数（按券Id合并券优惠，张数取券优惠记录的使用张数）
-        /// </summary>
-        public Task<List<UseCouponParamVModel>> GetUsedCoupons()
-        {
-            var result = OrderLogic.ConsumptionPromos
-                .Where(t => t.PromoType == OrderPromoType.Coupon || t.PromoType == OrderPromoType.MemberCoupon)
-                .GroupBy(t => t.CouponId)
-                .Select(g => new UseCouponParamVModel
-                {
-                    CouponId = g.Key,
-                    UsedNum = g.Max(t => t.CurrentUseNum),
-                    MemberId = OrderLogic.MemberId,
-                    OrderId = OrderLogic.OrderId
-                })
-                .ToList();
-            return Task.FromResult(result);
-        }
-
-        /// <summary>
-        /// 用自定义支付方式收预付款（线下收款，计入消费单预付金额），操作人为当前登录的员工
-        /// </summary>
-        public async Task SetConsumptionPatternCustomPay(BiPaymentPatternInfo payment, decimal amount)
-        {
-            if (payment == null) throw new MessageException("请先选择支付方式");
-            var user = ServiceContext.Current?.User;
-            await CustomPay(new CustomPayParamVModel
-            {
-                Amount = amount,
-                IsForPreparePay = true,
-                OperatorId = user?.StaffId ?? 0,
-                OperatorName = user?.DisplayName
-            }, payment);
-        }
 
         #endregion
     }

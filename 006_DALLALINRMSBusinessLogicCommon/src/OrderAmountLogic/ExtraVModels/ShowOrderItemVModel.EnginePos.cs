@@ -4,10 +4,6 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 
 public partial class ShowOrderItemVModel
 {
-    /// <summary>
-    /// 合并显示的原始菜品行数（未合并时为 1）
-    /// </summary>
-    public int OriginCount => OriginItems.Count;
 
     /// <summary>
     /// 合并显示的各原始菜品行的菜品组标识（按原始行顺序）
