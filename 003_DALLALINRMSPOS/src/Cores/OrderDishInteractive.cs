@@ -840,6 +840,12 @@ namespace DALLALIN.RMS.POS.Cores
                         case OrderOpeationEventType.OrderOperationLog:
                             await OnOrderOperationLogEvent();
                             break;
+                        case OrderOpeationEventType.Pay:
+                            await OnPayEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.RevokePay:
+                            await OnRevokePayEvent(opeationEventArg);
+                            break;
                         case OrderOpeationEventType.SnackTakeNoSelectTable:
                             {
                                 var tableResult = await Container.AlertDialog.ShowDialog<SelectTableForBrandNoDialog, SelectTableForBrandNoDialogResult>(new DialogCompOption());
