@@ -120,19 +120,7 @@ namespace DALLALIN.RMS.Business.Services
             pay.AuthId = param.AuthId;
             pay.AuthName = param.AuthName;
 
-            var change = NewBalanceChange(card.CardId, principal, gift, pay, BusinessType.MemberExpensePayment, "消费");
-            var response = await new BalanceChangeService().BalanceChangeAsync(false, change);
-            pay.PayNo = response.TradeNo ?? change.TradeNo;
-            pay.CardExtra = JsonConvert.SerializeObject(response);
-            try
-            {
-                await SavePayAsync(pay);
-            }
-            catch
-            {
-                await new BalanceChangeService().BalanceChangeAsync(true, NewBalanceChange(card.CardId, principal, gift, pay, BusinessType.Member_Balance_Stored, "消费记账失败退回"));
-                throw;
-            }
+            await DebitBalanceAndSavePayAsync(card.CardId, principal, gift, pay, "消费");
             card.Money -= principal;
             card.PresentMoney -= gift;
             card.TotalMoney -= param.Amount;
@@ -202,7 +190,18 @@ namespace DALLALIN.RMS.Business.Services
             pay.AuthId = param.AuthId;
             pay.AuthName = param.AuthName;
 
-            var change = NewBalanceChange(giftCard.CardId, principal, gift, pay, BusinessType.MemberExpensePayment, "礼品卡消费");
+            await DebitBalanceAndSavePayAsync(giftCard.CardId, principal, gift, pay, "礼品卡消费");
+            giftCard.Money -= principal;
+            giftCard.PresentMoney -= gift;
+            giftCard.ActualMoney -= param.Amount;
+        }
+
+        /// <summary>
+        /// 云端扣减卡余额（本金、赠送）并记下这笔支付；记账失败时退回扣款
+        /// </summary>
+        private async Task DebitBalanceAndSavePayAsync(long cardId, decimal principal, decimal gift, ConsumptionPayData pay, string remark)
+        {
+            var change = NewBalanceChange(cardId, principal, gift, pay, BusinessType.MemberExpensePayment, remark);
             var response = await new BalanceChangeService().BalanceChangeAsync(false, change);
             pay.PayNo = response.TradeNo ?? change.TradeNo;
             pay.CardExtra = JsonConvert.SerializeObject(response);
@@ -212,12 +211,9 @@ namespace DALLALIN.RMS.Business.Services
             }
             catch
             {
-                await new BalanceChangeService().BalanceChangeAsync(true, NewBalanceChange(giftCard.CardId, principal, gift, pay, BusinessType.Member_Balance_Stored, "礼品卡消费记账失败退回"));
+                await new BalanceChangeService().BalanceChangeAsync(true, NewBalanceChange(cardId, principal, gift, pay, BusinessType.Member_Balance_Stored, remark + "记账失败退回"));
                 throw;
             }
-            giftCard.Money -= principal;
-            giftCard.PresentMoney -= gift;
-            giftCard.ActualMoney -= param.Amount;
         }
 
         /// <summary>
