@@ -116,7 +116,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["thirdCoupon/CouponPrepare"] = r => store.All("thirdCoupons").FirstOrDefault(c => c["CouponCode"]?.ToString() == r.S("CouponCode") && Store.Long(c["ThirdPlatformType"]) == r.L("ThirdPlatformType") && !Store.IsConsumed(c)) ?? throw new Refused("券码无效或已核销"),
     ["wct/UploadOrderImportStatus"] = r => store.Upsert("wctImportStatus", "Id", r.Body)["Id"]?.ToString(),
     ["wine/GetOrderDetail"] = r => store.One("wineOrders", "Id", r.L("id")),
-    ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "OperateType", "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "OperateTime"), r.Body, "OperateType", "OperateTypeCountList"),
+    ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "OperateTime"), r.Body, "OperateType", "OperateTypeCountList"),
     ["wine/GetWinLab"] = r => store.Doc("wineLabs"),
     // deposit payments (paid only when the test hook set the pay result), refunds, transfers, binding
     ["deposit/DepositOrderPay"] = r => store.DepositPay(r.Body),
@@ -183,6 +183,10 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["wine/GetOrderList"] = r => store.Page(store.Query("wineOrders", r.Body, eq: new[] { "MemberId", "Status" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" })).OrderByDescending(o => Store.Date(o["CreatedOn"])), r.Body),
     ["wine/SaveLocation"] = r => store.SaveWineLab("LocationItems", r.Body),
     ["wine/SaveExpiredLab"] = r => store.SaveWineLab("ExpiredLabItems", r.Body),
+    // wine: deposit, take-out (remaining quantities, a record per dish) and the dishes that can be deposited
+    ["wine/WineSave"] = r => store.WineSave(r.Body, r.Shop),
+    ["wine/WineTakeOut"] = r => store.WineTakeOut(r.Body, r.Shop),
+    ["wineDishMenu/GetPagedWineSaveDishList"] = r => store.WineDishes(r.Body),
     // test hooks (a test's own call sets the payment outcome / reads the sms code it needs)
     ["test/SetPayResult"] = r => store.SetPayResult(r.S("tradeNo"), (int)r.L("executeStatus")),
     ["test/AddForwardRequest"] = r => store.Add("forwardRequests", r.Body.DeepClone().AsObject()),

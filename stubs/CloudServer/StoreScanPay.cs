@@ -1,4 +1,5 @@
 // Cloud stand-in: the Store's work for consumption scan pay (barcodePay: paying until the test hook sets 2 = paid or 3 = failed, refunds from the recorded pay), third-party coupon consume/revoke on data/thirdCoupons.json, and wine cabinet locations / expiry labels.
+// Also wine deposits / take-outs on data/wineOrders.json (remaining quantities, status 1 saving, 2 all taken out), a record per dish and operation in wineRecords (OperateType 1 deposit, 2 take-out), and the wine dish list of data/wineDishes.json.
 using System.Text.Json.Nodes;
 
 partial class Store
@@ -158,5 +159,103 @@ partial class Store
         item["Name"] = name;
         list.Add(item);
         return item;
+    }
+
+    // ---- wine: deposits and take-outs (data/wineOrders.json), one record per dish and operation in wineRecords ----
+    private const int WineSaving = 1, WineAllTaken = 2, WineOpSave = 1, WineOpTakeOut = 2;
+
+    /// <summary>A deposit order with its dishes (remaining = saved); the same BusinessNo gives back the order it made.</summary>
+    public JsonObject WineSave(JsonObject body, JsonObject shop)
+    {
+        var businessNo = S(body, "BusinessNo");
+        var order = string.IsNullOrWhiteSpace(businessNo) ? null : One("wineOrders", "BusinessNo", businessNo);
+        if (order == null)
+        {
+            var items = (Get(body, "DishItems") as JsonArray)?.OfType<JsonObject>().ToList() ?? new();
+            if (items.Count == 0) throw new Refused("请选择寄存的商品");
+            if (items.Any(i => Dec(Get(i, "SaveQuantity")) <= 0)) throw new Refused("寄存数量必需大于0");
+            var id = NewId();
+            order = new JsonObject
+            {
+                ["Id"] = id, ["SerialNumber"] = $"W{id}", ["BusinessNo"] = businessNo, ["MemberId"] = Long(Get(body, "MemberId")), ["CustomerName"] = S(body, "CustomerName"),
+                ["CustomerPhone"] = S(body, "CustomerPhone"), ["Status"] = WineSaving, ["IsCorss"] = Long(Get(body, "IsCorss")), ["CreatedOn"] = Now(), ["Remark"] = S(body, "Remark"),
+                ["DishItems"] = new JsonArray(), ["RecordItems"] = new JsonArray(),
+            };
+            foreach (var i in items)
+            {
+                var expire = Date(Get(i, "ExpireTime")) is { Year: > 1 } d ? d : DateTime.Now.AddDays(Long(Get(Get(i, "SelectedExpiredLab") as JsonObject, "Day")));
+                var dish = new JsonObject
+                {
+                    ["Id"] = NewId(), ["WineSaveOrderId"] = id, ["DishId"] = Long(Get(i, "DishId")), ["DishName"] = S(i, "DishName"), ["SpecId"] = Long(Get(i, "SpecId")),
+                    ["SpecName"] = S(i, "SpecName"), ["UnitId"] = Long(Get(i, "UnitId")), ["UnitName"] = S(i, "UnitName"), ["IsOpeningBottle"] = Long(Get(i, "IsSaleAsOpeningBottle")),
+                    ["Location"] = S(Get(i, "SelectedLocation") as JsonObject, "Name"), ["SaveQuantity"] = Dec(Get(i, "SaveQuantity")), ["RemainQuantity"] = Dec(Get(i, "SaveQuantity")),
+                    ["ExpireTime"] = expire.ToString("yyyy-MM-dd HH:mm:ss"), ["Status"] = WineSaving, ["IsOutside"] = Long(Get(i, "IsOutSide")),
+                };
+                order["DishItems"].AsArray().Add(dish);
+                WineRecord(order, dish, WineOpSave, Dec(dish["SaveQuantity"]), businessNo, S(body, "Remark"), shop);
+            }
+            WineBaseInfo(order);
+            List("wineOrders").Add(order);
+        }
+        return WineResult(order);
+    }
+
+    /// <summary>Takes quantities out of an order's dishes (none above what remains); a dish with nothing left, and an order with no dish left, become all taken out.</summary>
+    public JsonObject WineTakeOut(JsonObject body, JsonObject shop)
+    {
+        var orderId = Long(Get(body, "WineSaveOrderId"));
+        var order = (orderId > 0 ? One("wineOrders", "Id", orderId) : One("wineOrders", "SerialNumber", S(body, "WineSaveOrderNumber"))) ?? throw new Refused("存酒单不存在");
+        var businessNo = S(body, "BusinessNo");
+        if (!string.IsNullOrWhiteSpace(businessNo) && Where("wineRecords", "BusinessNo", businessNo).Any(x => Long(x["OperateType"]) == WineOpTakeOut)) return WineResult(order);
+        var dishes = order["DishItems"]?.AsArray().OfType<JsonObject>().ToList() ?? new();
+        var takes = (Get(body, "WineTakeOutDishItems") as JsonArray)?.OfType<JsonObject>().Select(t =>
+        {
+            var dish = dishes.FirstOrDefault(d => Long(d["Id"]) == Long(Get(t, "WineSaveOrderDishId"))) ?? throw new Refused($"存酒单中没有该商品：{S(t, "DishName")}");
+            var quantity = Dec(Get(t, "TakeOutQuantity"));
+            if (quantity <= 0 || quantity > Dec(dish["RemainQuantity"])) throw new Refused($"取出数量不正确：{dish["DishName"]}，剩余{Dec(dish["RemainQuantity"]):0.##}");
+            return (Dish: dish, Quantity: quantity);
+        }).ToList() ?? new();
+        if (takes.Count == 0) throw new Refused("请选择取出的商品");
+        foreach (var (dish, quantity) in takes)
+        {
+            dish["RemainQuantity"] = Dec(dish["RemainQuantity"]) - quantity;
+            if (Dec(dish["RemainQuantity"]) <= 0) dish["Status"] = WineAllTaken;
+            WineRecord(order, dish, WineOpTakeOut, quantity, businessNo, S(body, "Remark"), shop);
+        }
+        if (dishes.All(d => Dec(d["RemainQuantity"]) <= 0)) order["Status"] = WineAllTaken;
+        WineBaseInfo(order);
+        return WineResult(order);
+    }
+
+    private void WineRecord(JsonObject order, JsonObject dish, int operateType, decimal quantity, string businessNo, string remark, JsonObject shop)
+    {
+        var record = Add("wineRecords", new JsonObject
+        {
+            ["OperateType"] = operateType, ["WineSaveOrderId"] = Long(order["Id"]), ["WineSaveOrderNumber"] = order["SerialNumber"]?.ToString(), ["BusinessNo"] = businessNo,
+            ["DishId"] = Long(dish["DishId"]), ["DishName"] = dish["DishName"]?.ToString(), ["SpecId"] = Long(dish["SpecId"]), ["SpecName"] = dish["SpecName"]?.ToString(),
+            ["UnitId"] = Long(dish["UnitId"]), ["UnitName"] = dish["UnitName"]?.ToString(), ["OperateQuantity"] = quantity, ["IsOpeningBottle"] = Long(dish["IsOpeningBottle"]),
+            ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["OperOrgName"] = shop?["ShopName"]?.ToString(), ["CustomerName"] = order["CustomerName"]?.ToString(),
+            ["CustomerPhone"] = order["CustomerPhone"]?.ToString(), ["ExpireTime"] = dish["ExpireTime"]?.ToString(), ["Remark"] = remark, ["IsCross"] = Long(order["IsCorss"]),
+        });
+        order["RecordItems"].AsArray().Add(record.DeepClone());
+    }
+
+    private static void WineBaseInfo(JsonObject order) =>
+        order["WineOrderBaseInfo"] = new JsonObject(new[] { "Id", "SerialNumber", "CustomerName", "CustomerPhone", "Status", "IsCorss", "CreatedOn", "Remark" }.Select(f => KeyValuePair.Create(f, order[f]?.DeepClone())));
+
+    private static JsonObject WineResult(JsonObject order) =>
+        new() { ["WineSaveOrderId"] = Long(order["Id"]), ["WineSaveOrderNumber"] = order["SerialNumber"]?.ToString(), ["Status"] = Long(order["Status"]) };
+
+    /// <summary>Wine dishes of data/wineDishes.json for the scene (UseScenario) and keyword (name or spec), page PageIndex of PageSize: { Data, TotalCount }.</summary>
+    public JsonObject WineDishes(JsonObject body)
+    {
+        var rows = Query("wineDishes", body, eq: new[] { "UseScenario" }, keyword: ("KeyWord", new[] { "DishName", "SpecName" })).ToList();
+        var size = Long(Get(body, "PageSize")) is var s && s > 0 ? (int)Math.Min(s, int.MaxValue) : 20;
+        var index = Math.Max(Long(Get(body, "PageIndex")), 1);
+        return new JsonObject
+        {
+            ["Data"] = new JsonArray(rows.Skip((int)Math.Min((index - 1) * size, int.MaxValue)).Take(size).Select(o => (JsonNode)o.DeepClone()).ToArray()),
+            ["TotalCount"] = rows.Count,
+        };
     }
 }
