@@ -840,6 +840,42 @@ namespace DALLALIN.RMS.POS.Cores
                         case OrderOpeationEventType.OrderOperationLog:
                             await OnOrderOperationLogEvent();
                             break;
+                        case OrderOpeationEventType.ChangeShopCartSpec:
+                            await OnChangeShopCartSpecEvent();
+                            break;
+                        case OrderOpeationEventType.SetShopCartItemTakeout:
+                            await OnSetShopCartItemTakeoutEvent();
+                            break;
+                        case OrderOpeationEventType.ClearAllShopCartItem:
+                            await OnClearAllShopCartItemEvent();
+                            break;
+                        case OrderOpeationEventType.SetFeedingAndCooking:
+                            await OnSetFeedingAndCookingEvent();
+                            break;
+                        case OrderOpeationEventType.ChangePackageDish:
+                            await OnChangePackageDishEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.ChangeMultiDish:
+                            await OnChangeMultiDishEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.CohereDish:
+                            await OnCohereDishEvent();
+                            break;
+                        case OrderOpeationEventType.OrderMutilDish:
+                            await OnOrderMutilDishEvent();
+                            break;
+                        case OrderOpeationEventType.AddSameDish:
+                            await OnAddSameDishEvent();
+                            break;
+                        case OrderOpeationEventType.PartOrderDish:
+                            await OnPartOrderDishEvent();
+                            break;
+                        case OrderOpeationEventType.ThirdGroupPayOrderDish:
+                            await OnThirdGroupPayOrderDishEvent();
+                            break;
+                        case OrderOpeationEventType.SaleoutManage:
+                            await OnSaleoutManageEvent();
+                            break;
                         case OrderOpeationEventType.Pay:
                             await OnPayEvent(opeationEventArg);
                             break;
