@@ -45,4 +45,21 @@ public class OrderModelRulesTests
         Assert.Equal(30m, item.TotalActualAmount);
         Assert.False(logic.ChangeOrderItemSpec("missing", new ChangeOrderItemSpecParamVModel()));
     }
+
+    [Fact]
+    public void Whole_order_discount_maximum_leaves_out_no_discount_dishes_unless_forced()
+    {
+        var logic = new ConsumptionLogic();
+        logic.AddToShopCart(new List<OrderItemData>
+        {
+            new OrderItemData { ItemId = 1, SpecId = 1, ItemNum = 2, ItemPrice = 10m, ItemOriginPrice = 10m },
+            new OrderItemData { ItemId = 2, SpecId = 1, ItemNum = 1, ItemPrice = 30m, ItemOriginPrice = 30m, DishExtra = "{\"IsManualDiscount\":false}" }
+        });
+        logic.SetOrderManualDiscount(new ManualOrderDiscountParamVModel { Type = ManualOrderDiscountParamVModel.DiscountType.Amount, DiscountOrAmount = 5m }, false);
+
+        // 已有的整单减免不计入，会被新的整单折扣替换
+        Assert.Equal(20m, logic.GetOrderManualDiscountMaxAmount(false));
+        Assert.Equal(50m, logic.GetOrderManualDiscountMaxAmount(true));
+        Assert.Single(logic.CheckManualOrderDiscountPromoConflict(new ManualOrderDiscountParamVModel()));
+    }
 }

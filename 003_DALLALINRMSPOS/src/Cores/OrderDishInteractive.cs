@@ -786,6 +786,48 @@ namespace DALLALIN.RMS.POS.Cores
                                 }
                                 break;
                             }
+                        case OrderOpeationEventType.DiscountAllBill:
+                            await OnDiscountAllBillEvent();
+                            break;
+                        case OrderOpeationEventType.MemberRegister:
+                            await OnMemberRegisterEvent();
+                            break;
+                        case OrderOpeationEventType.MemberLogout:
+                            await OnMemberLogoutEvent();
+                            break;
+                        case OrderOpeationEventType.MemberDetail:
+                            await OnMemberDetailEvent();
+                            break;
+                        case OrderOpeationEventType.MemberRecharge:
+                            await OnMemberRechargeEvent();
+                            break;
+                        case OrderOpeationEventType.MemberEquitiesCard:
+                            await OnMemberEquitiesCardEvent();
+                            break;
+                        case OrderOpeationEventType.MemberBuyCouponPackage:
+                            await OnMemberBuyCouponPackageEvent();
+                            break;
+                        case OrderOpeationEventType.UseOrCancelMemberPrice:
+                            await OnUseOrCancelMemberPriceEvent();
+                            break;
+                        case OrderOpeationEventType.UseOrCancelMemberDay:
+                            await OnUseOrCancelMemberDayEvent();
+                            break;
+                        case OrderOpeationEventType.CouponPay:
+                            await OnCouponPayEvent();
+                            break;
+                        case OrderOpeationEventType.SelectPromoActivity:
+                            await OnSelectPromoActivityEvent();
+                            break;
+                        case OrderOpeationEventType.PrintSettleBill:
+                            OnPrintSettleBillEvent();
+                            break;
+                        case OrderOpeationEventType.InvoiceAfterSettle:
+                            OnInvoiceAfterSettleEvent();
+                            break;
+                        case OrderOpeationEventType.TryGetScanPayResult:
+                            await OnTryGetScanPayResultEvent(opeationEventArg);
+                            break;
                         case OrderOpeationEventType.ChangeItemPrice:
                             await OnChangeItemPriceEvent();
                             break;

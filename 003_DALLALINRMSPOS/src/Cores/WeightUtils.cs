@@ -167,6 +167,7 @@ namespace DALLALIN.RMS.POS.Cores
                     // rather than only once.
                     timer.Elapsed += WeightUtils_Elapsed; ;
                     timer.AutoReset = true; // 重启定时器
+                    timer.Start();
                 }
                 return response;
             }
