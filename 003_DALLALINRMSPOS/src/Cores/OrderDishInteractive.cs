@@ -924,6 +924,48 @@ namespace DALLALIN.RMS.POS.Cores
                         case OrderOpeationEventType.RevokePay:
                             await OnRevokePayEvent(opeationEventArg);
                             break;
+                        case OrderOpeationEventType.StandSaveOrder:
+                            await OnStandSaveOrderEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.SnackSaveOrder:
+                            await OnSnackSaveOrderEvent();
+                            break;
+                        case OrderOpeationEventType.SnackHangBill:
+                            await OnSnackHangBillEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.OrderTakeOut:
+                            await OnOrderTakeOutEvent();
+                            break;
+                        case OrderOpeationEventType.ChangePrintKitchenBill:
+                            OnChangePrintKitchenBillEvent();
+                            break;
+                        case OrderOpeationEventType.ChangePrintTableBill:
+                            OnChangePrintTableBillEvent();
+                            break;
+                        case OrderOpeationEventType.SnackChangePeopleNum:
+                            await OnSnackChangePeopleNumEvent();
+                            break;
+                        case OrderOpeationEventType.RePrintKitBill:
+                            await OnRePrintKitBillEvent();
+                            break;
+                        case OrderOpeationEventType.ChangeItemOrder:
+                            await OnChangeItemOrderEvent();
+                            break;
+                        case OrderOpeationEventType.ItemKitNotice:
+                            await OnItemKitNoticeEvent();
+                            break;
+                        case OrderOpeationEventType.OrderKitNotice:
+                            await OnOrderKitNoticeEvent();
+                            break;
+                        case OrderOpeationEventType.TableShareOrder:
+                            await OnTableShareOrderEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.Deposit:
+                            await OnDepositEvent(opeationEventArg);
+                            break;
+                        case OrderOpeationEventType.PrepareAmount:
+                            await OnPrepareAmountEvent();
+                            break;
                         case OrderOpeationEventType.SnackTakeNoSelectTable:
                             {
                                 var tableResult = await Container.AlertDialog.ShowDialog<SelectTableForBrandNoDialog, SelectTableForBrandNoDialogResult>(new DialogCompOption());

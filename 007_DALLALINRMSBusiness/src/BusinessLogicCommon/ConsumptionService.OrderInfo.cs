@@ -70,6 +70,7 @@ namespace DALLALIN.RMS.Business.Services
             await Db.Updateable<PosConsumptionInfo>().SetColumns(t => t.PeopleNum == peopleNum).Where(t => t.Id == cid).ExecuteCommandAsync();
             OrderLogic.Consumption.PeopleNum = peopleNum;
             if (OrderLogic.MainOrder?.Order != null) OrderLogic.MainOrder.Order.PeopleNum = peopleNum;
+            await MarkSnackChangedPeopleNumAsync();
         }
 
         /// <summary>
