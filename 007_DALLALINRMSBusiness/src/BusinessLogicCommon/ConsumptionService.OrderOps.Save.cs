@@ -82,6 +82,9 @@ namespace DALLALIN.RMS.Business.Services
             string deviceSn = ShopCart?.DeviceSn;
             long terminalId = ShopCart?.TerminalId ?? 0;
             await WriteOrder(param.OperatorId, param.OperatorName);
+            // 下单打印：厨打单（每个菜品一张）、菜品单（客看单，每张订单一张）
+            if (param.PrintKitBill) await PrintKitchenItemsAsync(selected, true, false, false);
+            if (param.PrintTableBill) await PrintTableBillAsync(selected, false);
             if (kept.Count > 0)
             {
                 foreach (var (item, order) in kept) order.OrderItems.Add(item);

@@ -94,8 +94,17 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task RepairPrintTableBill()
         {
-            var orders = OrderLogic.Orders.Where(t => t.Order != null && t.OrderItems.Any(i => !i.IsShopCart && !i.IsRemoved)).ToList();
-            if (orders.Count == 0) throw new MessageException("订单没有已下单的菜品");
+            var items = OrderLogic.Orders.Where(t => t.Order != null).SelectMany(t => t.OrderItems).Where(i => !i.IsShopCart && !i.IsRemoved).ToList();
+            if (items.Count == 0) throw new MessageException("订单没有已下单的菜品");
+            await PrintTableBillAsync(items, true);
+        }
+
+        /// <summary>
+        /// 打印菜品单：每张订单（联台时每个桌台）各打一张，列出给定菜品中属于该订单的
+        /// </summary>
+        private async Task PrintTableBillAsync(List<OrderItemData> items, bool isRepair)
+        {
+            var orders = OrderLogic.Orders.Where(t => t.Order != null && t.OrderItems.Any(items.Contains)).ToList();
             OrderLogic.CalcConsumptionAmount();
             var printService = new PrintService();
             string operatorName = ServiceContext.Current?.User?.DisplayName;
@@ -107,9 +116,9 @@ namespace DALLALIN.RMS.Business.Services
                     OperatorName = operatorName,
                     Logic = OrderLogic,
                     OrderModel = new OrderModel(order.Order, order.OrderFees.Where(t => t.StatusCode == 0).ToList(),
-                        order.OrderItems.Where(t => !t.IsShopCart && !t.IsRemoved).ToList())
+                        order.OrderItems.Where(items.Contains).ToList())
                 };
-                await printService.AddTicketPrintTask(model, PrintTicketType.GoodTick, true, "补打");
+                await printService.AddTicketPrintTask(model, PrintTicketType.GoodTick, isRepair, isRepair ? "补打" : string.Empty);
             }
             await printService.BatchSaveRecord();
         }
