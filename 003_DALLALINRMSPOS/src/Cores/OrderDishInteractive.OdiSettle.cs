@@ -19,6 +19,7 @@ using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.Member.CouponPackage;
 using DALLALIN.RMS.POS.Pages.Member.EquitiesCard;
 using DALLALIN.RMS.POS.Pages.Member.Recharge;
+using DALLALIN.RMS.POS.Pages.Restaurant;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
@@ -631,6 +632,43 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             PaidAmount = pay.PaidAmount,
             PayAmount = pay.PaidAmount
         });
+    }
+
+    #endregion
+
+    #region 订金换桌
+
+    /// <summary>
+    /// 订金换桌：选择目标桌台（单选，本单桌台不可选），订金转到目标桌台订单所在的消费单，刷新本单与桌台
+    /// </summary>
+    private async Task OnDepositChangeConsumptionEvent(OrderOpeationEventArg opeationEventArg)
+    {
+        var deposit = (ConsumptionDepositData)opeationEventArg.Arg;
+        if (!await Container.RightVerifyPower(Role.PosOperateType.RestaurantOrderDish_ChangeDeposit))
+        {
+            return;
+        }
+        var tables = await Container.AlertDialog.ShowDialog<SelectTableDialog, List<TableOrderVModel>>(new DialogCompOption
+        {
+            Title = "",
+            FullScreen = true,
+            Size = Size.ExtraExtraLarge,
+            ModalClass = "m-bs-fullscreen-modal",
+            ComponentParamters = new Dictionary<string, object?>
+            {
+                [nameof(SelectTableDialog.Title)] = $"订金换桌-{deposit.DepositSerial}",
+                [nameof(SelectTableDialog.Multiple)] = false,
+                [nameof(SelectTableDialog.LockOrderTitle)] = "",
+                [nameof(SelectTableDialog.LockOrderIds)] = Service.OrderLogic.Orders.Select(t => t.Order.Id).ToList()
+            }
+        });
+        var table = tables?.FirstOrDefault();
+        if (table != null)
+        {
+            await Service.ChangeDepositConsumption(deposit.Id, table.OrderId);
+            await RefreshOrderDishes();
+            LocalData.LocalMessage.SendTableRefreshMsg();
+        }
     }
 
     #endregion

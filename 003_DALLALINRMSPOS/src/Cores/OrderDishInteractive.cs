@@ -789,6 +789,9 @@ namespace DALLALIN.RMS.POS.Cores
                         case OrderOpeationEventType.DiscountAllBill:
                             await OnDiscountAllBillEvent();
                             break;
+                        case OrderOpeationEventType.DepositChangeConsumption:
+                            await OnDepositChangeConsumptionEvent(opeationEventArg);
+                            break;
                         case OrderOpeationEventType.MemberRegister:
                             await OnMemberRegisterEvent();
                             break;

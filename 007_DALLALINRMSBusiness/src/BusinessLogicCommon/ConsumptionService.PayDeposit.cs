@@ -96,6 +96,48 @@ namespace DALLALIN.RMS.Business.Services
             deposit.PaidAmount += amount;
         }
 
+        /// <summary>
+        /// 订金换桌：消费单上的一条订金转到目标订单所在的消费单（未结账、未取消），云端订金单改绑到目标消费单
+        /// </summary>
+        public async Task ChangeDepositConsumption(long consumptionDepositId, long aimOrderId)
+        {
+            var db = Db;
+            long consumptionId = OrderLogic.Consumption.Id;
+            var deposit = await db.Queryable<PosConsumptionDepositInfo>().InSingleAsync(consumptionDepositId);
+            if (deposit == null || deposit.StatusCode != 0 || deposit.ConsumptionId != consumptionId)
+                throw new MessageException("押金数据不存在");
+            var aimOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(aimOrderId);
+            if (aimOrder == null || aimOrder.StatusCode != 0)
+                throw new MessageException("目标订单不存在");
+            if (aimOrder.ConsumptionId == consumptionId)
+                throw new MessageException("目标订单与当前订单相同");
+
+            long aimConsumptionId = aimOrder.ConsumptionId;
+            var aimConsumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(aimConsumptionId);
+            if (aimConsumption == null || aimConsumption.StatusCode != 0 || aimConsumption.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid)
+                throw new MessageException("目标订单已结账或已取消，无法转入押金");
+
+            // 云端订金单改绑到目标消费单（使用时关联，不锁定订金单）
+            if (deposit.DepositId > 0)
+            {
+                await new Booking.DepositService().DepositBindConsumption(new DALLALIN.RMS.Models.ViewModels.Deposit.DepositBindConsumptionParamModel
+                {
+                    DepositOrderId = deposit.DepositId,
+                    DepositSerial = deposit.DepositSerial,
+                    ConsumptionId = aimConsumption.Id,
+                    ConsumptionSerialNumber = aimConsumption.SerialNumber,
+                    IsBindConsumption = 0
+                });
+            }
+
+            var aimSerialNumber = aimConsumption.SerialNumber;
+            await db.Updateable<PosConsumptionDepositInfo>()
+                .SetColumns(t => new PosConsumptionDepositInfo { ConsumptionId = aimConsumptionId, ConsumptionSerialNumber = aimSerialNumber })
+                .Where(t => t.Id == consumptionDepositId)
+                .ExecuteCommandAsync();
+            OrderLogic.ConsumptionDeposits.RemoveAll(t => t.Id == consumptionDepositId);
+        }
+
         #endregion
 
         #region 押金（预付款）

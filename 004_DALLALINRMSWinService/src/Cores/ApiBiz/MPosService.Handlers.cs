@@ -474,40 +474,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
             CheckRole(PosOperateType.RestaurantOrderDish_ChangeDeposit);
 
-            var deposit = await GetConsumptionDepositAsync(request.ConsumptionId, request.ConsumptionDepositId);
-
-            var db = new CommonBusiness().GetDb();
-            long aimOrderId = request.AimOrderId;
-            var aimOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(aimOrderId);
-            if (aimOrder == null || aimOrder.StatusCode != 0)
-                throw new MessageException("目标订单不存在");
-            if (aimOrder.ConsumptionId == request.ConsumptionId)
-                throw new MessageException("目标订单与当前订单相同");
-
-            long aimConsumptionId = aimOrder.ConsumptionId;
-            var aimConsumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(aimConsumptionId);
-            if (aimConsumption == null || aimConsumption.StatusCode != 0 || aimConsumption.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid)
-                throw new MessageException("目标订单已结账或已取消，无法转入押金");
-
-            // 云端订金单改绑到目标消费单（使用时关联，不锁定订金单）
-            if (deposit.DepositId > 0)
-            {
-                await new DepositService().DepositBindConsumption(new DepositBindConsumptionParamModel
-                {
-                    DepositOrderId = deposit.DepositId,
-                    DepositSerial = deposit.DepositSerial,
-                    ConsumptionId = aimConsumption.Id,
-                    ConsumptionSerialNumber = aimConsumption.SerialNumber,
-                    IsBindConsumption = 0
-                });
-            }
-
-            long depositRecordId = deposit.Id;
-            var aimSerialNumber = aimConsumption.SerialNumber;
-            await db.Updateable<PosConsumptionDepositInfo>()
-                .SetColumns(t => new PosConsumptionDepositInfo { ConsumptionId = aimConsumptionId, ConsumptionSerialNumber = aimSerialNumber })
-                .Where(t => t.Id == depositRecordId)
-                .ExecuteCommandAsync();
+            await (await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType))
+                .ChangeDepositConsumption(request.ConsumptionDepositId, request.AimOrderId);
 
             var service = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
             return BuildOrderLogicResult(service);
