@@ -164,11 +164,14 @@ public class MPosJobTests
         AssertOk(login);
         headers["Handover-Id"] = ((long)login["data"]!["CurrentHandoverId"]).ToString();
         var consumptionId = await _service.OpenTableAsync(Tables.EMenu, headers, "DALLALIN.EMenu.OpenTable");
+        AssertOk(await _service.CallAsync("DALLALIN.EMenu.UpdateHasCheckMustDishStatus", Json(new { ConsumptionId = consumptionId }), headers: headers));
         var added = await _service.CallAsync("DALLALIN.EMenu.AddToShopCart", Json(new { ConsumptionId = consumptionId, CartContent = Cart(1) }), headers: headers);
         var submitted = await _service.CallAsync("DALLALIN.EMenu.SubmitOrder", Json(new { ConsumptionId = consumptionId }), headers: headers);
 
         AssertOk(added);
         AssertOk(submitted);
+        // the order's extra flags come back with the reloaded bill
+        Assert.True((bool)JsonNode.Parse((string)added["data"]!["OrderLogic"]!["OrderLogicData"])!["Orders"]![0]!["Order"]!["BusinessExtraVm"]!["HasCheckMustDish"]);
         Assert.Equal(1m, Convert.ToDecimal(await ScalarAsync(
             "SELECT SUM(`item_num`) FROM `pos_order_dish` WHERE `consumption_id` = @id", ("@id", consumptionId))));
     }

@@ -63,7 +63,10 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var orderItems = BuildItemTree(dishes.Where(d => d.OrderId == o.Id).ToList());
                 var orderFees = fees.Where(f => f.OrderId == o.Id).Select(Map<OrderFeeData>).ToList();
-                return new OrderModel(Map<OrderData>(o), orderFees, orderItems);
+                var orderData = Map<OrderData>(o);
+                // 订单业务扩展信息（已检查必点菜、快餐已改人数……）从 business_extra 读回
+                orderData.BusinessExtraVm = o.BusinessExtraVm;
+                return new OrderModel(orderData, orderFees, orderItems);
             }).ToList();
             var payModels = pays.Select(p => new ConsumptionPayVModel
             {
