@@ -96,6 +96,28 @@ public class MPosJobTests
     }
 
     [Fact]
+    public async Task Deposit_MovesToAnotherBill_OnlyFromTheBillHoldingIt()
+    {
+        const long depositId = 990000000000141;
+        var headers = await _service.SignInAsync();
+        var from = await _service.OpenTableAsync(Tables.Deposit, headers);
+        var added = await _service.CallAsync("DALLALIN.MPOS.SnackAddToShopCart", Json(new { CartContent = Cart(1) }), headers: headers);
+        var to = (long)JsonNode.Parse((string)added["data"]!["OrderLogic"]!["OrderLogicData"])!["Consumption"]!["Id"];
+        _service.Track(to);
+        await ExecuteAsync("INSERT INTO `pos_consumption_deposit` (`id`, `consumption_id`, `deposit_serial`, `origin_amount`, `balance_amount`, `status_code`) " +
+            "VALUES (@id, @from, 'TD1', 50, 50, 0)", ("@id", depositId), ("@from", from));
+        var aimOrderId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_order` WHERE `consumption_id` = @to", ("@to", to)));
+        var request = Json(new { ConsumptionId = from, ConsumptionDepositId = depositId, AimOrderId = aimOrderId });
+
+        var moved = await _service.CallAsync("DALLALIN.MPOS.DepositChangeConsumption", request, headers: headers);
+        var again = await _service.CallAsync("DALLALIN.MPOS.DepositChangeConsumption", request, headers: headers);
+
+        AssertOk(moved);
+        Assert.Equal(to, Convert.ToInt64(await ScalarAsync("SELECT `consumption_id` FROM `pos_consumption_deposit` WHERE `id` = @id", ("@id", depositId))));
+        Assert.Equal(1, (int)again["status"]);
+    }
+
+    [Fact]
     public async Task CashSettlePay_ThenCheckout_ClosesTheBill()
     {
         var headers = await _service.SignInAsync();

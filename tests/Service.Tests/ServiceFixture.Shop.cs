@@ -23,8 +23,8 @@ public sealed partial class ServiceFixture
     /// <summary>One table for each test that opens one, so the tests run in any order.</summary>
     public static class Tables
     {
-        public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124;
-        public static readonly long[] All = { List, EMenu, Checkout, Member };
+        public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124, Deposit = 990000000000125;
+        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit };
     }
 
     // shifts left open before the run: closed while it runs, opened again afterwards
