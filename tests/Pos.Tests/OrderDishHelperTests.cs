@@ -1,4 +1,8 @@
+using System.Reflection;
+using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Saleout;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Models.ViewModels.Dish;
 using DALLALIN.RMS.POS.Cores;
@@ -41,5 +45,39 @@ public class OrderDishHelperTests
         Assert.Equal(0m, OrderDishHelper.GetDishOrderNums(Lines, new GetDishOrderNumbersArg { Type = 10, DishIds = [] }));
         Assert.Equal(0m, OrderDishHelper.GetDishOrderNums(Lines, new GetDishOrderNumbersArg { Type = 4, ItemId = 1 }));
         Assert.Equal(0m, OrderDishHelper.GetDishOrderNums(null, new GetDishOrderNumbersArg { Type = 1, ItemId = 1 }));
+    }
+
+    /// <summary>
+    /// 点菜前的售罄判断（OrderDish 拒点已售罄的菜）：没有规格算售罄；
+    /// 每个规格都有售罄设置且全部售罄才算售罄，有一个规格没有设置或还有余量就仍可点
+    /// </summary>
+    [Fact]
+    public async Task DishIsSaleout_OnlyWhenEverySpecHasASoldOutRecord()
+    {
+        var isSaleout = typeof(OrderDishHelper).GetMethod("IsDishSaleout", BindingFlags.Static | BindingFlags.NonPublic)!;
+        var dish = new DishPriceModel
+        {
+            Dish = new DishModel { DishId = 7 },
+            Specs = [new DishSpecModel { SpecId = 1 }, new DishSpecModel { SpecId = 2 }],
+        };
+        SaleOutVModel SoldOut(long specId) => new() { DishId = 7, SpecId = specId, SaleOutType = DishSaleOutType.Permanent };
+        async Task<bool> With(params SaleOutVModel[] saleouts)
+        {
+            await SaleoutStateManager.BeginAsync(SaleoutContextScope.All, () => Task.FromResult(saleouts.ToList()));
+            return (bool)isSaleout.Invoke(null, [dish])!;
+        }
+
+        try
+        {
+            Assert.True(await With(SoldOut(1), SoldOut(2)));
+            Assert.False(await With(SoldOut(1)));
+            var left = SoldOut(2); left.SaleOutType = DishSaleOutType.LimitedForTotal; left.TotalSaleNum = 3;
+            Assert.False(await With(SoldOut(1), left));
+            Assert.True((bool)isSaleout.Invoke(null, [new DishPriceModel { Dish = dish.Dish, Specs = [] }])!);
+        }
+        finally
+        {
+            SaleoutStateManager.End();
+        }
     }
 }

@@ -61,6 +61,11 @@ namespace DALLALIN.RMS.POS.Cores
         private int ps1xQueryTimes = 0;
 
         /// <summary>
+        /// 当前秤型号的串口数据解析（启动称重时按型号选定，关闭时移除）
+        /// </summary>
+        private EventHandler<SerialPortEventArgs> receiveHandler;
+
+        /// <summary>
         /// 称重实例
         /// </summary>
         public static WeightUtils Instance
@@ -158,9 +163,19 @@ namespace DALLALIN.RMS.POS.Cores
                 StartingFlag = response;
                 if (response)
                 {
-                    // 设置监听事件
-                    serialPort.DataReceived -= WeightUtils_DataReceived;
-                    serialPort.DataReceived += WeightUtils_DataReceived;
+                    // 设置监听事件：大华、建宇、迪宝各按自己的格式解析，其余（耐克斯ADSP 等）由 WeightUtils_DataReceived 解析
+                    receiveHandler = steelyardParam.Name switch
+                    {
+                        SteelyardBrandEnum.大华ACS => WeightUtils_Receive_DaHuaACS,
+                        SteelyardBrandEnum.大华ACS一A系列 => WeightUtils_Receive_DaHuaACSAOf,
+                        SteelyardBrandEnum.大华ACS一30Ab => WeightUtils_Receive_DaHuaACS30AbOf,
+                        SteelyardBrandEnum.大华TCS一300Ab => WeightUtils_Receive_DaHuaTCS300AbOf,
+                        SteelyardBrandEnum.建宇tcs一15 => WeightUtils_Receive_DaHuaACS15Of,
+                        SteelyardBrandEnum.大华地磅 => WeightUtils_Receive_DaHua_DaBangOf,
+                        SteelyardBrandEnum.迪宝G系列 => WeightUtils_Receive_DiBaoG,
+                        _ => WeightUtils_DataReceived
+                    };
+                    serialPort.DataReceived += receiveHandler;
                     // 创建定时器（间隔1秒）
                     timer = new System.Timers.Timer(1000);
                     // The timer ticks every 1000 ms, and AutoReset keeps it firing repeatedly
@@ -192,7 +207,7 @@ namespace DALLALIN.RMS.POS.Cores
                     timer.Dispose();
                 }
 
-                serialPort.DataReceived -= WeightUtils_DataReceived;
+                serialPort.DataReceived -= receiveHandler;
                 serialPort.Close();
                 serialPort = null;
             }
@@ -779,14 +794,14 @@ namespace DALLALIN.RMS.POS.Cores
             if (receivedBytesBuffer.Length == 0)
                 return;
 
-            // A chunk that holds 0x02 clears the buffer. The whole chunk is then kept, so 0x02 has
-            // to be its first byte for the frame check below to match.
+            // A chunk that holds 0x02 clears the buffer and is kept from its 0x02 onward, so the
+            // tail of an earlier frame in front of it is dropped.
             if (receivedBytesBuffer.Contains((byte)0x02))
             {
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var receivedBytes = receivedBytesBuffer.Skip(Array.FindIndex(receivedBytesBuffer, b => b == 0x02)).ToArray();
-                serialBytes = serialBytes.Concat(receivedBytesBuffer).ToArray();
+                serialBytes = serialBytes.Concat(receivedBytes).ToArray();
             }
             else
             {
@@ -871,7 +886,7 @@ namespace DALLALIN.RMS.POS.Cores
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var receivedBytes = receivedBytesBuffer.Skip(Array.FindIndex(receivedBytesBuffer, b => b == 0x0a)).ToArray();
-                serialBytes = serialBytes.Concat(receivedBytesBuffer).ToArray();
+                serialBytes = serialBytes.Concat(receivedBytes).ToArray();
             }
             else
             {
@@ -995,7 +1010,7 @@ namespace DALLALIN.RMS.POS.Cores
                 serialBytes = null;
                 serialBytes = new byte[] { };
                 var receivedBytes = receivedBytesBuffer.Skip(Array.FindIndex(receivedBytesBuffer, b => b == 0x0a)).ToArray();
-                serialBytes = serialBytes.Concat(receivedBytesBuffer).ToArray();
+                serialBytes = serialBytes.Concat(receivedBytes).ToArray();
             }
             else
             {
