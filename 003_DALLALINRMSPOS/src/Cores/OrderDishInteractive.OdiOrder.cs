@@ -351,6 +351,19 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             throw new MessageException("购物车中的菜品不能转菜");
         }
+        var table = await SelectOtherTable($"菜品转台-{dish.Item.ItemName}");
+        if (table != null)
+        {
+            await ItemSwitchOrder(dish, table.OrderId, table);
+            LocalData.LocalMessage.SendTableRefreshMsg();
+        }
+    }
+
+    /// <summary>
+    /// 选择一个其他桌台（单选，本单的桌台不可选）；取消时为 null
+    /// </summary>
+    private async Task<TableOrderVModel?> SelectOtherTable(string title)
+    {
         var tables = await Container.AlertDialog.ShowDialog<SelectTableDialog, List<TableOrderVModel>>(new DialogCompOption
         {
             Title = "",
@@ -359,18 +372,13 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             ModalClass = "m-bs-fullscreen-modal",
             ComponentParamters = new Dictionary<string, object?>
             {
-                [nameof(SelectTableDialog.Title)] = $"菜品转台-{dish.Item.ItemName}",
+                [nameof(SelectTableDialog.Title)] = title,
                 [nameof(SelectTableDialog.Multiple)] = false,
                 [nameof(SelectTableDialog.LockOrderTitle)] = "",
                 [nameof(SelectTableDialog.LockOrderIds)] = Service.OrderLogic.Orders.Select(t => t.Order.Id).ToList()
             }
         });
-        var table = tables?.FirstOrDefault();
-        if (table != null)
-        {
-            await ItemSwitchOrder(dish, table.OrderId, table);
-            LocalData.LocalMessage.SendTableRefreshMsg();
-        }
+        return tables?.FirstOrDefault();
     }
 
     /// <summary>

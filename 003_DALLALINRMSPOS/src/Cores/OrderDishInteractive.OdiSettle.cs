@@ -19,7 +19,6 @@ using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.Member.CouponPackage;
 using DALLALIN.RMS.POS.Pages.Member.EquitiesCard;
 using DALLALIN.RMS.POS.Pages.Member.Recharge;
-using DALLALIN.RMS.POS.Pages.Restaurant;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
@@ -648,21 +647,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             return;
         }
-        var tables = await Container.AlertDialog.ShowDialog<SelectTableDialog, List<TableOrderVModel>>(new DialogCompOption
-        {
-            Title = "",
-            FullScreen = true,
-            Size = Size.ExtraExtraLarge,
-            ModalClass = "m-bs-fullscreen-modal",
-            ComponentParamters = new Dictionary<string, object?>
-            {
-                [nameof(SelectTableDialog.Title)] = $"订金换桌-{deposit.DepositSerial}",
-                [nameof(SelectTableDialog.Multiple)] = false,
-                [nameof(SelectTableDialog.LockOrderTitle)] = "",
-                [nameof(SelectTableDialog.LockOrderIds)] = Service.OrderLogic.Orders.Select(t => t.Order.Id).ToList()
-            }
-        });
-        var table = tables?.FirstOrDefault();
+        var table = await SelectOtherTable($"订金换桌-{deposit.DepositSerial}");
         if (table != null)
         {
             await Service.ChangeDepositConsumption(deposit.Id, table.OrderId);
