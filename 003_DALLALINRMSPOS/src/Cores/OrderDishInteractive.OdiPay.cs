@@ -1,4 +1,5 @@
 using BootstrapBlazor.Components;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -60,6 +61,27 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                     break;
                 case PaymentPatternType.信用支付:
                     await ShowCreditPayDialog(pay);
+                    break;
+                case PaymentPatternType.折扣券支付:
+                    await ShowDeductionCouponPayDialog(pay);
+                    break;
+                case PaymentPatternType.礼品卡:
+                    await ShowGiftCardPayDialog(pay);
+                    break;
+                case PaymentPatternType.积分支付:
+                    await ShowMemberScorePayDialog(pay);
+                    break;
+                case PaymentPatternType.会员预存:
+                    await ShowDepositPayDialog(pay);
+                    break;
+                case PaymentPatternType.团购券:
+                case PaymentPatternType.MeiTuan:
+                case PaymentPatternType.Douyin:
+                case PaymentPatternType.DaZhongDianPin:
+                case PaymentPatternType.DianZiXiaoPiao:
+                case PaymentPatternType.CouponSelf:
+                case var _ when DataCache.IsGroupPay(pay.PaymentPatternType):
+                    await ShowThirdCouponPayDialog(pay);
                     break;
                 default:
                     throw new MessageException($"暂不支持{pay.PaymentPatternName}支付!");
@@ -357,6 +379,24 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 break;
             case PaymentPatternType.折扣券支付:
                 await Service.RevokeDedecutionCouponPay(param);
+                break;
+            case PaymentPatternType.团购券:
+            case PaymentPatternType.代金券_团购券:
+            case PaymentPatternType.优惠券_团购券:
+            case PaymentPatternType.卡券核销_团购券:
+            case PaymentPatternType.MeiTuan:
+            case PaymentPatternType.Douyin:
+            case PaymentPatternType.DaZhongDianPin:
+            case PaymentPatternType.DianZiXiaoPiao:
+            case PaymentPatternType.CouponSelf:
+            case var _ when DataCache.IsGroupPay(pay.Pay.PaymentPatternType):
+                // 团购券：选择要撤销的券，向平台撤销核销；取消选择时不撤销
+                var revokeCodes = await SelectRevokeGroupCoupons(pay);
+                if (revokeCodes == null)
+                {
+                    return;
+                }
+                await Service.RevokeGroupCouponPay(param, revokeCodes);
                 break;
             default:
                 throw new MessageException($"暂不支持撤销{pay.Pay.PaymentSubName}支付!");

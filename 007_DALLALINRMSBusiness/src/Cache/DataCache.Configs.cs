@@ -355,29 +355,19 @@ namespace DALLALIN.RMS.Business
         #region 团购支付
 
         /// <summary>
-        /// 团购平台（支付方式类型取值与平台类型取值相同）
-        /// </summary>
-        private static readonly ThirdPlatformType[] GroupPlatformTypes =
-        {
-            ThirdPlatformType.ele,
-            ThirdPlatformType.Meituan,
-            ThirdPlatformType.douYin,
-            ThirdPlatformType.TBSG,
-            ThirdPlatformType.JD,
-            ThirdPlatformType.pdd,
-            ThirdPlatformType.ElemeMulCoupon,
-            ThirdPlatformType.MtMultipleCoupon,
-            ThirdPlatformType.DouYinMulCoupon,
-            ThirdPlatformType.DouYinLifeCoupon,
-        };
-
-        /// <summary>
-        /// 支付方式类型对应的团购平台，不是团购支付时为 NoPlatform
+        /// 支付方式类型对应的团购平台（团购券支付方式：美团、抖音、大众点评、电子小票，见结账团购券扫码），
+        /// 不是团购支付时为 NoPlatform
         /// </summary>
         public ThirdPlatformType GetGroupPlatformTypeByPayment(long paymentPatternType)
         {
-            var platform = GroupPlatformTypes.FirstOrDefault(t => (long)t == paymentPatternType);
-            return (long)platform == paymentPatternType ? platform : ThirdPlatformType.NoPlatform;
+            return paymentPatternType switch
+            {
+                (long)BusinessLogicCommon.Enums.PaymentPatternType.MeiTuan => ThirdPlatformType.Meituan,
+                (long)BusinessLogicCommon.Enums.PaymentPatternType.DaZhongDianPin => ThirdPlatformType.Meituan,
+                (long)BusinessLogicCommon.Enums.PaymentPatternType.Douyin => ThirdPlatformType.douYin,
+                (long)BusinessLogicCommon.Enums.PaymentPatternType.DianZiXiaoPiao => ThirdPlatformType.ele,
+                _ => ThirdPlatformType.NoPlatform
+            };
         }
 
         /// <summary>
