@@ -425,7 +425,7 @@ partial class Store
     public object Report(string name, JsonObject body) => Paged(Query("reportRows", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name), body);
 
     public JsonNode Overview(string name, JsonObject body) =>
-        Query("reportOverviews", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name).OrderByDescending(o => Date(Get(o, "Date"))).FirstOrDefault()?["Data"]?.DeepClone();
+        Query("reportOverviews", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name).OrderByDescending(o => Date(Get(o, "Date"))).FirstOrDefault()?["Data"]?.DeepClone() ?? new JsonObject();
 
     // ---- member work ----
     public List<JsonObject> SearchCards(JsonObject body)
@@ -567,6 +567,7 @@ partial class Store
         var order = Pay("couponPackageOrders", body, card, o =>
         {
             o["CouponPackageName"] = package["PackageName"]?.ToString();
+            o["PackageName"] = package["PackageName"]?.ToString();
             o["PayAmount"] = Dec(Get(body, "PayAmount"));
         });
         if (PayResult == 2)
@@ -582,7 +583,8 @@ partial class Store
         {
             o["EquitiesCardName"] = equities["EquitiesName"]?.ToString();
             o["GearPositionName"] = Get(body, "GearPositionName")?.ToString();
-            o["PayAmount"] = Dec(Get(body, "PayActualAmount"));
+            o["ExpireTime"] = DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss");
+            o["PayAmount"] = Dec(Get(body, "PayActualAmount")) > 0 ? Dec(Get(body, "PayActualAmount")) : Dec(Get(body, "OperationAmount"));
         });
         if (PayResult == 2)
             List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss") });
@@ -594,6 +596,7 @@ partial class Store
         {
             ["OrderNo"] = Get(body, "TradeNo")?.ToString(), ["TradeNo"] = Get(body, "TradeNo")?.ToString(), ["CardId"] = Long(card["CardId"]), ["MemberId"] = Long(card["MemberId"]),
             ["Mobile"] = card["Mobile"]?.ToString(), ["Name"] = card["MemberName"]?.ToString(), ["MemberName"] = card["MemberName"]?.ToString(), ["CardFaceNo"] = card["CardFaceNo"]?.ToString(),
+            ["CardFaceNumber"] = card["CardFaceNo"]?.ToString(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(),
             ["BuyDate"] = Now(), ["ExecuteStatus"] = PayResult, ["ExecuteErrorMsg"] = PayResult == 2 ? null : "支付未完成", ["OrderStatus"] = PayResult == 2 ? 1 : 0,
             ["PaymentPatternName"] = Get(body, "PaymentPatternName")?.ToString(),
         }, o => { o["VoucherNo"] = "V" + o["Id"]; fill(o); });
@@ -622,6 +625,7 @@ partial class Store
     {
         var info = Upsert("ticketOuts", "Id", body);
         if (Long(info["TicketOutId"]) == 0) info["TicketOutId"] = info["Id"]?.DeepClone();
+        if (Long(info["StatusCode"]) == 0) info["StatusCode"] = 1;
         var id = Long(info["TicketOutId"]);
         var dishes = (Get(body, "RelatedDishIds") as JsonArray)?.Select(Long).ToList() ?? new();
         Delete("ticketOutDetails", "TicketOutId", id);

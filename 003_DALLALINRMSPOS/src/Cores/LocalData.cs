@@ -671,9 +671,9 @@ public partial class LocalData
     public static async Task InitLocalConfig()
     {
         //未初始化，执行一次
-        var localConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceId());
+        var localConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn());
         // This runs only when a config exists and is explicitly not inited; a null config skips
-        // it. The config is read by device id but saved by device serial number.
+        // it.
         if (localConfig?.IsInited == false)
         {
             //生成初始化值

@@ -1,3 +1,5 @@
+using DALLALIN.RMS.Business.Services.Booking;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ParamModel.Coupon;
 using DALLALIN.RMS.Models.ResponseModel.Coupon;
 
@@ -23,6 +25,8 @@ namespace DALLALIN.RMS.Business.Apis
         /// </summary>
         public async Task<MemberBuyCouponPackageResponse> OrderRefundAsync(RevokeCouponPackageParamModel param)
         {
+            // 退款单与充值退款一样带交易号、终端和营业日（页面只给凭证号和原因）
+            DepositService.FillPaymentParam(param, BusinessType.Member_BuyCouponPackage);
             return await PostAsync<MemberBuyCouponPackageResponse>($"{Area}/OrderRefund", param, 60);
         }
     }

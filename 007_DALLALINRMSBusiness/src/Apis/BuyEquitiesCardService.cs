@@ -1,3 +1,5 @@
+using DALLALIN.RMS.Business.Services.Booking;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ResponseModel.Member;
 
@@ -23,6 +25,8 @@ namespace DALLALIN.RMS.Business.Apis
         /// </summary>
         public async Task<RevokeEquitiesCardResponse> OrderRefundAsync(RevokeEquitiesCardParamModel param)
         {
+            // 退款单与充值退款一样带交易号、终端和营业日（页面只给凭证号和原因）
+            DepositService.FillPaymentParam(param, BusinessType.BuyMemEquitiesCard);
             return await PostAsync<RevokeEquitiesCardResponse>($"{Area}/OrderRefund", param, 60);
         }
     }

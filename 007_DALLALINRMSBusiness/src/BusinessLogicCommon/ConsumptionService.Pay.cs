@@ -86,6 +86,7 @@ namespace DALLALIN.RMS.Business.Services
             var vm = new ConsumptionPayVModel { Pay = pay };
             OrderLogic.Pays.Add(vm);
             OrderLogic.CalcConsumptionAmount();
+            pay.HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync();
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {

@@ -82,6 +82,7 @@ namespace DALLALIN.RMS.Business.Services
             pay.IsForDeposit = param.IsForPreparePay ? 1 : 0;
             pay.AuthId = param.AuthId;
             pay.AuthName = param.AuthName;
+            pay.HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync();
             await Db.Insertable(pay).ExecuteCommandAsync();
             OrderLogic.Pays.Add(new ConsumptionPayVModel { Pay = pay });
 

@@ -304,7 +304,8 @@ namespace DALLALIN.RMS.Business.Services
                 CreatedBy = param.OperatorId,
                 CreatedName = param.OperatorName,
                 CreatedOn = DateTime.Now,
-                ModifiedOn = DateTime.Now
+                ModifiedOn = DateTime.Now,
+                HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
             };
             await Db.Insertable(pay).ExecuteCommandAsync();
             OrderLogic.Pays.Add(new ConsumptionPayVModel { Pay = pay });

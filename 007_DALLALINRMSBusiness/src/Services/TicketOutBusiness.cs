@@ -91,8 +91,9 @@ namespace DALLALIN.RMS.Business
                 return;
             }
 
+            // 云端明细状态码 -1 为删除
             var entities = details
-                .Where(t => t.StatusCode != 0)
+                .Where(t => t.StatusCode != -1)
                 .Select(t => new BiTicketOutDetailInfo
                 {
                     Id = t.Id,

@@ -27,9 +27,9 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         private const int SettledConsumptionStatus = (int)DiningOrderStatus.ClearPaid;
 
         /// <summary>
-        /// 支付记录状态：正常
+        /// 支付记录状态：正常（与下单引擎写入、读回支付记录所用的值一致）
         /// </summary>
-        private const int PayStatusNormal = 1;
+        private const int PayStatusNormal = 0;
 
         /// <summary>
         /// 日结记录状态：正常

@@ -24,9 +24,9 @@ namespace DALLALIN.RMS.Business.Services.Handover
         private const int SettledConsumptionStatus = 99;
 
         /// <summary>
-        /// 支付记录状态：正常（9 为删除）
+        /// 支付记录状态：正常（与下单引擎写入、读回支付记录所用的值一致）
         /// </summary>
-        private const int PayStatusNormal = 1;
+        private const int PayStatusNormal = 0;
 
         /// <summary>
         /// 现金支付方式类型
