@@ -136,6 +136,9 @@ public class MPosJobTests
             "SELECT `consumption_status` FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId))));
         Assert.Equal(25m, Convert.ToDecimal(await ScalarAsync(
             "SELECT SUM(`paid_amount`) FROM `pos_consumption_pay` WHERE `consumption_id` = @id", ("@id", consumptionId))));
+        // the pay belongs to the open shift, whose handover counts it
+        Assert.Equal(await ScalarAsync("SELECT `id` FROM `pos_handover` WHERE `is_close` = 0 AND `open_handover_operator_id` = @staff", ("@staff", StaffId)),
+            await ScalarAsync("SELECT `handover_id` FROM `pos_consumption_pay` WHERE `consumption_id` = @id", ("@id", consumptionId)));
     }
 
     [Fact]
