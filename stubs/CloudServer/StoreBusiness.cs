@@ -748,15 +748,20 @@ partial class Store
         return results;
     }
 
-    // ---- third-party takeout orders: operation 1/2 accept (auto/manual), 3/4 cancel (auto/manual); status 1 new, 2 accepted, 3 cancelled ----
+    // ---- third-party takeout orders: operation = ThirdTakeoutOperationType (1 接单, 2 拒单, 3-7 制作/出餐/配送, 8 完结, 9 同意退单, 10 拒绝退单, 11 作废);
+    //      status = ThirdTakeoutOrderStatus (1 待接单, 2 已接单, 3 已完成, 4 已取消, 5 已拒单, 8 已退款); answers as ThirdOrderOperateResponseModel ----
     public JsonObject OperateTakeoutOrder(long orderId, int operationType)
     {
         var order = One("thirdTakeoutOrders", "ThirdTakeoutOrderId", orderId) ?? throw new Refused("外卖订单不存在");
         var status = Long(order["Status"]);
-        if (status == 3) throw new Refused("外卖订单已取消");
-        if (operationType is 1 or 2 && status == 2) throw new Refused("外卖订单已接单");
-        order["Status"] = operationType switch { 1 or 2 => 2, 3 or 4 => 3, _ => throw new Refused($"不支持的操作：{operationType}") };
+        if (status is 4 or 5 or 8) throw new Refused("外卖订单已取消");
+        if (operationType is 1 or 2 && status != 1) throw new Refused("外卖订单已接单");
+        order["Status"] = operationType switch { 1 => 2, 2 => 5, >= 3 and <= 7 or 10 => status, 8 => 3, 9 => 8, 11 => 4, _ => throw new Refused($"不支持的操作：{operationType}") };
         order["ModifiedOn"] = Now();
-        return order;
+        return new JsonObject
+        {
+            ["IsSuccess"] = true, ["Message"] = "", ["ThirdOrderId"] = order["PlatformOrderNo"]?.ToString() ?? "",
+            ["OperateType"] = operationType, ["OperateTime"] = Now(), ["NewOrderStatus"] = Long(order["Status"]),
+        };
     }
 }

@@ -21,13 +21,18 @@ namespace DALLALIN.RMS.Business.Services
         private const int WctStatusSuccess = 1;
 
         /// <summary>
+        /// 微厨订单状态：手动接单成功（接单页与手持机：1 待处理、2 已接单、3 已拒单）
+        /// </summary>
+        private const int WctStatusAccepted = 2;
+
+        /// <summary>
         /// 自动导入一笔小程序订单（WctService 的导入处理）：解析订单数据并导入，失败时抛出异常
         /// </summary>
         public static async Task ImportWctOrder(PosWctOrderInfo wctOrder)
         {
             var data = wctOrder.OrderData.IsNullOrWhiteSpace() ? null : JsonConvert.DeserializeObject<WctOrderDataModel>(wctOrder.OrderData);
             if (data == null) throw new MessageException("订单数据解析失败");
-            await ImportAsync(wctOrder, data, 0, "小程序");
+            await ImportAsync(wctOrder, data, 0, "小程序", WctStatusSuccess);
         }
 
         /// <summary>
@@ -41,8 +46,8 @@ namespace DALLALIN.RMS.Business.Services
                 long wctOrderId = data.WctOrderId;
                 var wctOrder = await Db.Queryable<PosWctOrderInfo>().Where(t => t.WctOrderId == wctOrderId).FirstAsync();
                 if (wctOrder == null) return "订单不存在";
-                if (wctOrder.Status == WctStatusSuccess && wctOrder.ConsumptionId > 0) return "订单已导入";
-                await ImportAsync(wctOrder, data, staffId, staffName);
+                if ((wctOrder.Status == WctStatusSuccess || wctOrder.Status == WctStatusAccepted) && wctOrder.ConsumptionId > 0) return "订单已导入";
+                await ImportAsync(wctOrder, data, staffId, staffName, WctStatusAccepted);
                 return string.Empty;
             }
             catch (Exception ex)
@@ -54,9 +59,9 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 导入：桌台上已有未结账的订单时菜品加入该订单（加菜），否则新建消费单与订单；
-        /// 菜品、费用、优惠、支付写入后重算，微厨订单记为消费成功并记下本地消费单
+        /// 菜品、费用、优惠、支付写入后重算，微厨订单记为 wctStatus（自动导入为消费成功，手动接单为已接单）并记下本地消费单
         /// </summary>
-        private static async Task ImportAsync(PosWctOrderInfo wctOrder, WctOrderDataModel data, long staffId, string staffName)
+        private static async Task ImportAsync(PosWctOrderInfo wctOrder, WctOrderDataModel data, long staffId, string staffName, int wctStatus)
         {
             var db = Db;
             var now = DateTime.Now;
@@ -155,7 +160,7 @@ namespace DALLALIN.RMS.Business.Services
                 long consumptionId = logic.Consumption.Id;
                 string serial = logic.Consumption.SerialNumber;
                 await db.Updateable<PosWctOrderInfo>()
-                    .SetColumns(t => new PosWctOrderInfo { Status = WctStatusSuccess, LocalOrderId = mainOrderId, ConsumptionId = consumptionId, ConsumptionSerialNumber = serial, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName, IsNewOrder = 0 })
+                    .SetColumns(t => new PosWctOrderInfo { Status = wctStatus, LocalOrderId = mainOrderId, ConsumptionId = consumptionId, ConsumptionSerialNumber = serial, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName, IsNewOrder = 0 })
                     .Where(t => t.Id == id).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("导入订单失败：" + result.ErrorMessage);

@@ -160,7 +160,7 @@ namespace DALLALIN.RMS.Business.Dals
             var released = ReleasedOrderStatus;
             var orders = await db.Queryable<PosOrderInfo>()
                 .Where(t => t.StatusCode == 0 && t.TableId > 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus))
-                .OrderBy(t => t.CreatedOn).ToListAsync();
+                .OrderBy(t => t.CreatedOn).OrderBy(t => t.Id).ToListAsync();
 
             var logics = new Dictionary<long, ConsumptionLogic>();
             if (includeOrderLogic)

@@ -230,7 +230,8 @@ namespace DALLALIN.RMS.Business.Services
             string json = JsonConvert.SerializeObject(records);
             int invoiceType = (int)param.InvoiceType;
             decimal amount = param.InvoiceAmount;
-            long staffId = param.StaffId;
+            // 页面回调传的是开票前的请求（StaffId 为 0），与开票对话框一样按当前登录员工记
+            long staffId = param.StaffId > 0 ? param.StaffId : ServiceContext.Current?.User?.StaffId ?? 0;
             string staffName = staffId > 0 ? DataCache.Instance.GetStaffById(staffId)?.StaffName : null;
             await db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo
             {

@@ -192,7 +192,7 @@ namespace DALLALIN.RMS.Business.Services
         #region 快餐
 
         /// <summary>
-        /// 取本设备（客户端标识 + 机台）当前的快餐单服务（含购物车）：设备购物车所属的未下单快餐单；
+        /// 取本设备（客户端标识 + 机台）当前的快餐单服务（含购物车）：设备购物车所属的未结账快餐单；
         /// 没有时新建一张快餐消费单（待点单）并建立该设备的购物车。
         /// snackTakeNumber 为新单的取餐号；lockCart 为 true 时购物车锁定在本设备
         /// </summary>
@@ -208,7 +208,7 @@ namespace DALLALIN.RMS.Business.Services
                 var current = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
                 if (current == null || current.StatusCode != 0
                     || current.OrderProperty != (int)OrderPropertyType.Snack
-                    || current.ConsumptionStatus >= (int)DiningOrderStatus.SnackOrdered) continue;
+                    || current.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid) continue;
                 if (lockCart && cart.LockStatus != 1)
                 {
                     long cartId = cart.Id;

@@ -349,9 +349,11 @@ public partial class BookingOrderDetailPage: BasePage
             RefundReason = Order.CancelRemark,
         };
 
-        // The slip is only queued as a print task here. The success message follows queuing, not
+        // The slip is saved as a print task here. The success message follows saving, not
         // physical printing.
-        await new PrintService().AddTicketPrintTask(model, PrintTicketType.BookingPrintBill);
+        var printService = new PrintService();
+        await printService.AddTicketPrintTask(model, PrintTicketType.BookingPrintBill);
+        await printService.BatchSaveRecord();
         await AlertDialog.ShowInfoMessage("预订单打印成功");
     }
     
