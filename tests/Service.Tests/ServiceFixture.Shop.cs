@@ -133,7 +133,8 @@ public sealed partial class ServiceFixture
         foreach (var id in _foreignOpenHandovers) await ExecuteAsync("UPDATE `pos_handover` SET `is_close` = 0 WHERE `id` = @id", ("@id", id));
         await ExecuteAsync("DELETE FROM `pos_api_session` WHERE `staff_id` = @staff", ("@staff", StaffId));
         // tickets printed for the test's bills (kitchen tickets of a submitted order ...)
-        await ExecuteAsync("DELETE FROM `pos_print_record` WHERE `print_order_record_id` IN (SELECT `print_order_record_id` FROM `pos_print_order_record` WHERE `created_by` = @staff)", ("@staff", StaffId));
+        foreach (var table in new[] { "pos_print_record", "pos_print_order_dish_record" })
+            await ExecuteAsync($"DELETE FROM `{table}` WHERE `print_order_record_id` IN (SELECT `print_order_record_id` FROM `pos_print_order_record` WHERE `created_by` = @staff)", ("@staff", StaffId));
         await ExecuteAsync("DELETE FROM `pos_print_order_record` WHERE `created_by` = @staff", ("@staff", StaffId));
         await ExecuteAsync("DELETE FROM `bi_terminal` WHERE `unique_code` LIKE @device", ("@device", DevicePrefix + "%"));
         await ExecuteAsync("DELETE FROM `pos_system_business_state` WHERE `state_key` LIKE @device", ("@device", "%:" + DevicePrefix + "%"));

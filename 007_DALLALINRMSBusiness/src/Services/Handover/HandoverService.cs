@@ -431,7 +431,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 }
             }
 
-            result.TotalCashFee = pays.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.ChangeAmount - t.RefundAmount);
+            result.TotalCashFee = pays.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.RefundAmount);
             result.TotalOperatorFee = pays.Sum(t => t.PaidIncomeAmount - t.RefundAmount);
             result.TotalNotOperatorFee = pays.Sum(t => t.PaidPromoAmount);
             result.TotalHandoverFee = result.TotalOperatorFee + result.TotalNotOperatorFee;
@@ -456,7 +456,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                         .ToList();
                     dayData.PayData.TotalPay = new HandoverTotalPayViewModel
                     {
-                        TotalCashFee = dayGroup.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.ChangeAmount - t.RefundAmount),
+                        TotalCashFee = dayGroup.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.RefundAmount),
                         TotalOperatorFee = dayGroup.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
                         TotalNotOperatorFee = dayGroup.Sum(t => t.PaidPromoAmount),
                         BusinessFee = dayGroup.Sum(t => t.PaidAmount - t.RefundAmount)
