@@ -50,12 +50,23 @@ namespace DALLALIN.RMS.Business.Services
         public async Task SavePosConfigAsync(PosGlobalConfigVModel config, params string[] propertyNames)
         {
             if (config == null) return;
-            var db = GetDb();
-            var entity = await db.Queryable<SystemConfigInfo>().Where(t => t.Key == GlobalConfigKey).FirstAsync();
-            var json = MergeJson(entity?.Value, config, propertyNames);
-            ShopConfig.Instance.SetValue(GlobalConfigKey, json, "POS全局配置");
-            DataCache.Instance.RemoveCache<SystemConfigInfo>();
+            // 读取、合并、写回一次只做一个：同时保存不同属性（如启动时的服务IP与端口）时不互相覆盖
+            await GlobalConfigSaveLock.WaitAsync();
+            try
+            {
+                var db = GetDb();
+                var entity = await db.Queryable<SystemConfigInfo>().Where(t => t.Key == GlobalConfigKey).FirstAsync();
+                var json = MergeJson(entity?.Value, config, propertyNames);
+                ShopConfig.Instance.SetValue(GlobalConfigKey, json, "POS全局配置");
+                DataCache.Instance.RemoveCache<SystemConfigInfo>();
+            }
+            finally
+            {
+                GlobalConfigSaveLock.Release();
+            }
         }
+
+        private static readonly SemaphoreSlim GlobalConfigSaveLock = new SemaphoreSlim(1, 1);
 
         #endregion
 
