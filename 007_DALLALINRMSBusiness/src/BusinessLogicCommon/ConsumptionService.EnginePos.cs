@@ -92,16 +92,24 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 标记主订单已检查过必点菜（订单业务扩展信息 HasCheckMustDish），写入订单（保留 business_extra 中的其他信息）
         /// </summary>
-        public async Task UpdateHasCheckMustDishStatus()
+        public Task UpdateHasCheckMustDishStatus()
+        {
+            return SetMainOrderExtraFlagAsync(nameof(BusinessLogicCommon.OrderAmountLogic.ExtraVModels.OrderBusinessExtraVModel.HasCheckMustDish), e => e.HasCheckMustDish = true);
+        }
+
+        /// <summary>
+        /// 主订单业务扩展信息的一个标记置为 true：内存中的订单与数据库 business_extra（保留其中的其他信息）
+        /// </summary>
+        private async Task SetMainOrderExtraFlagAsync(string flagName, Action<BusinessLogicCommon.OrderAmountLogic.ExtraVModels.OrderBusinessExtraVModel> set)
         {
             var order = OrderLogic.MainOrder?.Order ?? throw new MessageException("订单不存在");
             order.BusinessExtraVm ??= new BusinessLogicCommon.OrderAmountLogic.ExtraVModels.OrderBusinessExtraVModel();
-            order.BusinessExtraVm.HasCheckMustDish = true;
+            set(order.BusinessExtraVm);
             long orderId = order.Id;
             var db = Db;
             var current = await db.Queryable<PosOrderInfo>().Where(t => t.Id == orderId).Select(t => t.BusinessExtra).FirstAsync();
             var obj = ParseJObject(current) ?? new JObject();
-            obj[nameof(order.BusinessExtraVm.HasCheckMustDish)] = true;
+            obj[flagName] = true;
             string extra = obj.ToString(Formatting.None);
             await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { BusinessExtra = extra }).Where(t => t.Id == orderId).ExecuteCommandAsync();
         }

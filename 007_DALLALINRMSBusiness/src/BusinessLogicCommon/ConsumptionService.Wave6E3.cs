@@ -7,8 +7,6 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Print;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -43,18 +41,9 @@ namespace DALLALIN.RMS.Business.Services
         /// 标记主订单已选过快餐人数（订单业务扩展信息 SnackChangedPeopleNum，开单先选人数的提示只出现一次），
         /// 写入订单（保留 business_extra 中的其他信息）
         /// </summary>
-        private async Task MarkSnackChangedPeopleNumAsync()
+        private Task MarkSnackChangedPeopleNumAsync()
         {
-            var order = OrderLogic.MainOrder?.Order ?? throw new MessageException("订单不存在");
-            order.BusinessExtraVm ??= new BusinessLogicCommon.OrderAmountLogic.ExtraVModels.OrderBusinessExtraVModel();
-            order.BusinessExtraVm.SnackChangedPeopleNum = true;
-            long orderId = order.Id;
-            var db = Db;
-            var current = await db.Queryable<PosOrderInfo>().Where(t => t.Id == orderId).Select(t => t.BusinessExtra).FirstAsync();
-            var obj = ParseJObject(current) ?? new JObject();
-            obj[nameof(order.BusinessExtraVm.SnackChangedPeopleNum)] = true;
-            string extra = obj.ToString(Formatting.None);
-            await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { BusinessExtra = extra }).Where(t => t.Id == orderId).ExecuteCommandAsync();
+            return SetMainOrderExtraFlagAsync(nameof(BusinessLogicCommon.OrderAmountLogic.ExtraVModels.OrderBusinessExtraVModel.SnackChangedPeopleNum), e => e.SnackChangedPeopleNum = true);
         }
 
         #endregion
