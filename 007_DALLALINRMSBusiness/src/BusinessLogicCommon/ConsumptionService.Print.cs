@@ -133,12 +133,20 @@ namespace DALLALIN.RMS.Business.Services
         {
             if (keys == null || keys.Count == 0) throw new MessageException("请选择要补打的菜品");
             if (!printSingle && !printTotal) throw new MessageException("请选择补打方式");
-            var items = OrderLogic.OrderItems
+            var items = OrderedItemsByKeys(keys);
+            if (items.Count == 0) throw new MessageException("没有可补打的菜品");
+            await PrintKitchenItemsAsync(items, printSingle, printTotal, true);
+        }
+
+        /// <summary>
+        /// 未退的已下单菜品中键（菜品组标识、条目标识或条目Id）在 keys 中的
+        /// </summary>
+        private List<OrderItemData> OrderedItemsByKeys(List<string> keys)
+        {
+            return OrderLogic.OrderItems
                 .Where(t => !t.IsShopCart && t.IsReturn == 0)
                 .Where(t => keys.Contains(t.GroupUniFlag) || keys.Contains(t.Guid) || keys.Contains(t.Id.ToString()))
                 .ToList();
-            if (items.Count == 0) throw new MessageException("没有可补打的菜品");
-            await PrintKitchenItemsAsync(items, printSingle, printTotal, true);
         }
 
         /// <summary>

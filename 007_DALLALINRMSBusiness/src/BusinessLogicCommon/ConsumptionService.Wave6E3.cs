@@ -91,10 +91,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             if (param == null || param.Remark.IsNullOrWhiteSpace()) throw new MessageException("请选择通知内容");
             if (keys == null || keys.Count == 0) throw new MessageException("请选择要通知的菜品");
-            var items = OrderLogic.OrderItems
-                .Where(t => !t.IsShopCart && t.IsReturn == 0)
-                .Where(t => keys.Contains(t.GroupUniFlag) || keys.Contains(t.Guid) || keys.Contains(t.Id.ToString()))
-                .ToList();
+            var items = OrderedItemsByKeys(keys);
             if (items.Count == 0) throw new MessageException("没有可通知的已下单菜品");
             await PrintKitNoticeAsync("单品通知", param.Remark, items);
         }

@@ -198,28 +198,9 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 }
             }
 
-            var cartItems = consumption.OrderLogic.GetShopCartItems();
-            if (cartItems.IsNullOrEmpty())
-                throw new MessageException("购物车没有菜品，无法挂单");
-
-            // 挂单内容为金额逻辑 json，取单时从中取回购物车菜品
+            // 挂单内容为金额逻辑 json（取单时从中取回购物车菜品），挂起后清空购物车
             var user = ServiceContext.Current.User;
-            var hangOrder = new PosHangOrderInfo
-            {
-                Id = ConsumptionLogic.GetSnowFlakeId(),
-                ConsumptionId = consumption.OrderLogic.Consumption.Id,
-                HangContent = ConsumptionLogic.SerializeAmountLogic(consumption.OrderLogic),
-                HangType = SnackHangOrderType,
-                Remark = string.Empty,
-                CreatedOn = DateTime.Now,
-                CreatedBy = user?.StaffId ?? 0,
-                CreatedName = user?.DisplayName ?? string.Empty,
-                StatusCode = 0
-            };
-            await new CommonBusiness().GetDb().Insertable(hangOrder).ExecuteCommandAsync();
-
-            // 挂起后清空购物车，再次压单得到终端的新快餐单
-            await consumption.ClearShopCart();
+            await consumption.SnackHangOrder(SnackHangOrderType, user?.StaffId ?? 0, user?.DisplayName);
             consumption = await OrderService.CreatePOSSnackSettle(clientId, deviceId, null, true);
 
             return new SnackHangOrderResponse
