@@ -117,6 +117,22 @@ public partial class ConsumptionLogic
     #region 整单手动折扣
 
     /// <summary>
+    /// 去掉已有的整单手动折扣与减免并重算，返回整单手动折扣参与的菜品（未退、未赠送且允许手动打折，强制时不限）
+    /// 及其扣除其他优惠（抹零除外）后的应收
+    /// </summary>
+    private List<(OrderItemData item, decimal remain)> RemoveOrderManualDiscountAndGetItems(bool isForce)
+    {
+        ConsumptionPromos ??= new List<ConsumptionPromoData>();
+        ConsumptionPromos.RemoveAll(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount);
+        CalcConsumptionAmount();
+        return OrderItems
+            .Where(t => t.IsReturn == 0 && t.FreeType == 0)
+            .Where(t => isForce || string.IsNullOrWhiteSpace(t.DishExtra) || t.DishConfig.IsManualDiscount)
+            .Select(t => (item: t, remain: ItemRemainAmount(t, PromotionCode.PresentMaling)))
+            .ToList();
+    }
+
+    /// <summary>
     /// 整单手动折扣/减免：替换原有的整单手动折扣与减免。参与的菜品为未退、未赠送且允许手动打折的菜品
     /// （强制时不限）；折扣按折扣率（0 到 10）对各菜品扣除已有优惠后的应收计算，
     /// 减免金额按各菜品应收比例分摊（最后一个菜品取余数），不超过合计应收。
@@ -138,15 +154,7 @@ public partial class ConsumptionLogic
             if (param.AuthId <= 0) throw new MessageException("整单折扣需要授权");
         }
 
-        ConsumptionPromos ??= new List<ConsumptionPromoData>();
-        ConsumptionPromos.RemoveAll(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount);
-        CalcConsumptionAmount();
-        var items = OrderItems
-            .Where(t => t.IsReturn == 0 && t.FreeType == 0)
-            .Where(t => param.IsForce || string.IsNullOrWhiteSpace(t.DishExtra) || t.DishConfig.IsManualDiscount)
-            .Select(t => (item: t, remain: ItemRemainAmount(t, PromotionCode.PresentMaling)))
-            .Where(t => t.remain > 0)
-            .ToList();
+        var items = RemoveOrderManualDiscountAndGetItems(param.IsForce).Where(t => t.remain > 0).ToList();
         decimal total = items.Sum(t => t.remain);
         if (total <= 0) throw new MessageException("没有可以打折的菜品");
         var promoCode = isRate ? PromotionCode.ManualOrderDiscountRate : PromotionCode.ManualOrderDiscountAmount;

@@ -17,14 +17,7 @@ public partial class ConsumptionLogic
     /// <param name="isForce">不打折项是否参与优惠</param>
     public decimal GetOrderManualDiscountMaxAmount(bool isForce)
     {
-        var logic = DeepClone();
-        logic.ConsumptionPromos ??= new List<ConsumptionPromoData>();
-        logic.ConsumptionPromos.RemoveAll(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount);
-        logic.CalcConsumptionAmount();
-        return logic.OrderItems
-            .Where(t => t.IsReturn == 0 && t.FreeType == 0)
-            .Where(t => isForce || string.IsNullOrWhiteSpace(t.DishExtra) || t.DishConfig.IsManualDiscount)
-            .Sum(t => logic.ItemRemainAmount(t, PromotionCode.PresentMaling));
+        return DeepClone().RemoveOrderManualDiscountAndGetItems(isForce).Sum(t => t.remain);
     }
 
     /// <summary>
