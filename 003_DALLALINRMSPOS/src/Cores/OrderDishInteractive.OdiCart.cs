@@ -410,22 +410,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             throw new MessageException("该券使用的菜品未销售，请选择其他券！");
         }
         await OrderGroupPackageDish(dish, result.PayCouponResult.UsedCouponNum, true);
-        await Service.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel
-        {
-            Amount = 0,
-            AuthId = LocalData.AuthStaffId,
-            AuthName = LocalData.AuthStaffName,
-            CouponInfo = result.PayCouponResult,
-            OperatorId = LocalData.CurrentStaffId,
-            OperatorName = LocalData.CurrentStaffName,
-            UsedCouponNum = result.PayCouponResult.UsedCouponNum,
-            CouponCodes = result.PrepareResponseModel.CouponCodes,
-            AvailableNum = result.PrepareResponseModel.AvailableNum,
-            CouponCode = result.CouponCode,
-            PlatformType = result.PlatformType,
-            ThirdCouponItemId = result.PrepareResponseModel.ThirdCouponTemplateVModel.ThirdCouponItemId,
-            VerifyRequestId = result.PrepareResponseModel.VerifyRequestId
-        }, result.Payment);
+        await PayThirdGroupCoupon(result.PrepareResponseModel, result.PayCouponResult, result.CouponCode, result.PlatformType, result.Payment);
         await RefreshOrderDishes();
     }
 

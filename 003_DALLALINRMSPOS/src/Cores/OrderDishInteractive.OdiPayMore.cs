@@ -1,4 +1,5 @@
 using BootstrapBlazor.Components;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
@@ -6,6 +7,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ResponseModel.ThirdPlatform.ThirdCoupon;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.SharePages;
@@ -211,28 +213,36 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// </summary>
     internal async Task GroupPayThirdCoupon(ThirdCouponPayDialogResult result)
     {
-        // Amount is sent as zero. The covered value travels in CouponInfo and UsedCouponNum,
-        // together with the verify request from the prepare step.
-        await Service.ThirdGroupCouponPay(
-            new ThirdGroupCouponPayParamVModel
-            {
-                Amount = decimal.Zero,
-                AuthId = LocalData.AuthStaffId,
-                AuthName = LocalData.AuthStaffName,
-                CouponInfo = result.PayCouponResult,
-                OperatorId = LocalData.CurrentStaffId,
-                OperatorName = LocalData.CurrentStaffName,
-                UsedCouponNum = result.PayCouponResult.UsedCouponNum,
-                CouponCodes = result.PrepareResponseModel.CouponCodes,
-                AvailableNum = result.PrepareResponseModel.AvailableNum,
-                CouponCode = result.CouponCode,
-                PlatformType = result.PlatformType,
-                ThirdCouponItemId = result.PrepareResponseModel.ThirdCouponTemplateVModel.ThirdCouponItemId,
-                VerifyRequestId = result.PrepareResponseModel.VerifyRequestId }, result.Pay);
+        await PayThirdGroupCoupon(result.PrepareResponseModel, result.PayCouponResult, result.CouponCode, result.PlatformType, result.Pay);
         // The refresh runs before the flag is set, so the order screen already shows the
         // coupon payment when a caller checks isSuccess.
         await RefreshOrderDishes();
         isSuccess = true;
+    }
+
+    /// <summary>
+    /// 记一笔团购券支付：验券（prepare）与核销结果、券码、平台
+    /// </summary>
+    private Task PayThirdGroupCoupon(ThirdCouponPrepareResponseModel prepare, ThirdGroupCouponPayExtraVModel payResult, string couponCode, ThirdPlatformType platformType, BiPaymentPatternInfo payment)
+    {
+        // Amount is sent as zero. The covered value travels in CouponInfo and UsedCouponNum,
+        // together with the verify request from the prepare step.
+        return Service.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel
+        {
+            Amount = decimal.Zero,
+            AuthId = LocalData.AuthStaffId,
+            AuthName = LocalData.AuthStaffName,
+            CouponInfo = payResult,
+            OperatorId = LocalData.CurrentStaffId,
+            OperatorName = LocalData.CurrentStaffName,
+            UsedCouponNum = payResult.UsedCouponNum,
+            CouponCodes = prepare.CouponCodes,
+            AvailableNum = prepare.AvailableNum,
+            CouponCode = couponCode,
+            PlatformType = platformType,
+            ThirdCouponItemId = prepare.ThirdCouponTemplateVModel.ThirdCouponItemId,
+            VerifyRequestId = prepare.VerifyRequestId
+        }, payment);
     }
 
     #endregion
