@@ -8,8 +8,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 namespace DALLALIN.RMS.POS.Cores
 {
     /// <summary>
-    /// 界面公共方法（版本、平台、副屏消息、打开网页）；
-    /// 权限校验、会员、开台等调用业务层的成员在业务层接入后补充（见 /work/notes/003-own-pieces.md）
+    /// 界面公共方法（版本、平台、副屏消息、打开网页）
     /// </summary>
     public static partial class UIHelper
     {
