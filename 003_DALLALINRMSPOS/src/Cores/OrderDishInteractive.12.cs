@@ -2,6 +2,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.POS;
 using DALLALIN.RMS.POS.Pages.SharePages;
+using DALLALIN.RMS.POS.PartialPages;
 
 namespace DALLALIN.RMS.POS.Cores;
 

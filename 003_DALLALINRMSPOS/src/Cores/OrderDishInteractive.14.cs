@@ -12,6 +12,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Models.Entity.Sys;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS;
 using DALLALIN.RMS.POS.Components;
@@ -23,7 +24,7 @@ namespace DALLALIN.RMS.POS.Cores;
 /// <summary>
 /// 已下单菜品的交互逻辑
 /// </summary>
-public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
+public sealed class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {
     /// <summary>
     /// Set after a deposit refund and after a manual discount is saved.
@@ -103,7 +104,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // rule; every other type falls to SelectReduceTypeDiscount with the reduce rule.
         var hasPromoRight = ev.Data.Type == ManualOrderDiscountParamVModel.DiscountType.Promotion
             ? await Container.RightVerifyPower(PosOperateType.SelectPromotionTypeDiscount,
-                                               andOtherPower: () =>
+                                               getCalculateTempProductInfo: () =>
                                                {
                                                    // The permission check works on deep copies of the
                                                    // order logic and the discount data, so applying the
@@ -124,10 +125,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
                                                                                                   service1.Consumption.Id,
                                                                                                   service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                  service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                   LocalData.CurrentUser);
                                                },
-                                               checkOtherPower: loginInfo =>
+                                               loginStaffOptionSelectedFunc: loginInfo =>
                                                {
                                                    // This branch runs when another staff member logs in
                                                    // to authorize, so the copy is stamped with that
@@ -143,11 +144,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
                                                                                                   service1.Consumption.Id,
                                                                                                   service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                  service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                   loginInfo);
                                                })
             : await Container.RightVerifyPower(PosOperateType.SelectReduceTypeDiscount,
-                                               andOtherPower: () =>
+                                               getCalculateTempProductInfo: () =>
                                                {
                                                    var service1 = Service.OrderLogic.DeepClone();
                                                    var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
@@ -159,10 +160,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
                                                                                                 service1.Consumption.Id,
                                                                                                 service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                 LocalData.CurrentUser);
                                                },
-                                               checkOtherPower: loginInfo =>
+                                               loginStaffOptionSelectedFunc: loginInfo =>
                                                {
                                                    var service1 = Service.OrderLogic.DeepClone();
                                                    var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
@@ -174,7 +175,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
                                                                                                 service1.Consumption.Id,
                                                                                                 service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                service1.ConsumptionPromos.Where(s => s.Amount > 0).ToList(),
                                                                                                 loginInfo);
                                                });
 

@@ -7,12 +7,18 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
+using DALLALIN.RMS.BusinessLogicCommon.SubrogationLogic;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Models.Enum;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Pages.Common;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
+using DALLALIN.RMS.POS.Service.Models.Vo.Response.Order;
+using DALLALIN.RMS.POS.Service.Models.Vo.Response.PartnerPromo;
+using DALLALIN.RMS.POS.ViewModels;
+using DALLALIN.RMS.Common.Utils.ConvertUtils;
 
 namespace DALLALIN.RMS.POS.Cores;
 
@@ -30,7 +36,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // carries, takes precedence over the already-used entry with the same CouponId, because
         // the Any check below skips that one.
         var coupons = (new List<UseCouponParamVModel>(1) { coupon });
-        var result = await this.Service.GetUsedCoupons();
+        var result = await amwf.Service.GetUsedCoupons();
         if (!result.IsNullOrEmpty())
             foreach (var item in result)
             {
@@ -39,12 +45,12 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 if (!coupons.Any(bs => bs.CouponId == item.CouponId))
                     coupons.Add(new() { CouponId = item.CouponId, UsedNum = item.UsedNum });
             }
-        await this.Service.UseCoupons(coupons);
+        await amwf.Service.UseCoupons(coupons);
         // The order is refreshed before the dialog closes, and the member card is refreshed last.
         // Every coupon handler here keeps this order.
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
         await sender.Close();
-        await this.RefreshMemberCardDetailInfo();
+        await amwf.RefreshMemberCardDetailInfo();
 
         isSuccess = true;
     }
@@ -59,9 +65,9 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     public async Task UseCoupon(BaseCouponVModel coupon, UseCouponDialog sender)
     {
         // Applying a coupon clears the member-upgrade flag on every selected dish.
-        if (this.selectedDishes.Any(bs => bs.IsUpgradeMember.HasValue && bs.IsUpgradeMember.Value))
+        if (amwf.selectedDishes.Any(bs => bs.IsUpgradeMember.HasValue && bs.IsUpgradeMember.Value))
         {
-            this.selectedDishes.ForEach(bs => bs.IsUpgradeMember = false);
+            amwf.selectedDishes.ForEach(bs => bs.IsUpgradeMember = false);
         }
 
         await SelectCoupon(coupon, sender);
@@ -71,20 +77,20 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     {
         // Member info is loaded first so that MemberId on the request reflects the member attached
         // to the order.
-        await this.GetMemberInfoByOrder();
+        await amwf.GetMemberInfoByOrder();
         var selectCoupon = new UseCouponParamVModel()
         {
             CouponId = coupon.CouponId,
             UsedNum = coupon.UseNum,
-            MemberId = this.Service.OrderLogic.MemberId,
-            OrderId = this.Service.OrderLogic.OrderId,
+            MemberId = amwf.Service.OrderLogic.MemberId,
+            OrderId = amwf.Service.OrderLogic.OrderId,
         };
         // Ordinary coupons, and every coupon once the order is flagged IsOverMemberDish, are
         // applied directly; only a random coupon on an order without that flag goes through the
         // subrogation check below.
-        if (coupon is not RandomCouponVModel randomCoupon || this.Service.OrderLogic.IsOverMemberDish)
+        if (coupon is not RandomCouponVModel randomCoupon || amwf.Service.OrderLogic.IsOverMemberDish)
         {
-            await this.Service.UseCoupons([selectCoupon]);
+            await amwf.Service.UseCoupons([selectCoupon]);
         }
         else
         {
@@ -92,7 +98,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             // outright, before any service call is made.
             if (randomCoupon.UseConditions != ECouponCondition.NotGift)
                 throw new MessageException("撞大运优惠券不可叠加");
-            var useConditions = await this.Service.CheckOrderCouponSubrogation([selectCoupon]);
+            var useConditions = await amwf.Service.CheckOrderCouponSubrogation([selectCoupon]);
             if (useConditions.Status == EStatus.Invalid)
                 throw new MessageException("撞大运优惠券不可叠加");
             await ExBeforeRefreshOrderDishes(async () =>
@@ -101,12 +107,12 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 // selectCoupon was built earlier with the original id, so the UseCoupons call
                 // below still sends that id.
                 randomCoupon.CouponId = useConditions.RealCouponId;
-                await this.Service.UseCoupons([selectCoupon]);
+                await amwf.Service.UseCoupons([selectCoupon]);
             });
         }
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
         await sender.Close();
-        await this.RefreshMemberCardDetailInfo();
+        await amwf.RefreshMemberCardDetailInfo();
     }
 
     public async Task ConfirmCouponSelect(List<BaseCouponVModel> coupons, UseCouponDialog sender)
@@ -117,10 +123,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             CouponId = k.CouponId,
             UsedNum = k.UseNum,
-            MemberId = this.Service.OrderLogic.MemberId,
-            OrderId = this.Service.OrderLogic.OrderId,
+            MemberId = amwf.Service.OrderLogic.MemberId,
+            OrderId = amwf.Service.OrderLogic.OrderId,
         });
-        var disableRandoms = await this.Service.GetDisableRandomOrderCoupons();
+        var disableRandoms = await amwf.Service.GetDisableRandomOrderCoupons();
         List<UseCouponParamVModel> u = [];
         if (!disableRandoms.IsNullOrEmpty())
         {
@@ -130,8 +136,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 p = new()
                 {
                     CouponId = randomCoupon.CouponId,
-                    MemberId = this.Service.OrderLogic.MemberId,
-                    OrderId = this.Service.OrderLogic.OrderId,
+                    MemberId = amwf.Service.OrderLogic.MemberId,
+                    OrderId = amwf.Service.OrderLogic.OrderId,
                 };
                 // The disabled list may repeat a coupon; only its first entry produces an
                 // adjustment.
@@ -151,11 +157,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // The disabled-random adjustments are applied before SaveCoupons stores the full
         // selection.
         if (!u.IsNullOrEmpty())
-            await this.Service.UseCoupons(u);
-        await this.Service.SaveCoupons(coupons);
-        await this.RefreshOrderDishes();
+            await amwf.Service.UseCoupons(u);
+        await amwf.Service.SaveCoupons(coupons);
+        await amwf.RefreshOrderDishes();
         await sender.Close();
-        await this.RefreshMemberCardDetailInfo();
+        await amwf.RefreshMemberCardDetailInfo();
     }
 
     /// <summary>
@@ -166,8 +172,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task ChangeDishPrice(ShowOrderItemVModel dish, ChangePriceExtraVModel result)
     {
-        await this.Service.ChangeItemPrice(dish.Id, result);
-        await this.RefreshOrderDishes();
+        await amwf.Service.ChangeItemPrice(dish.Id, result);
+        await amwf.RefreshOrderDishes();
 
         isSuccess = true;
     }
@@ -180,7 +186,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task<(List<OrderItemData> ItemData, OrderItemData InputItemData)?> CheckOrderItemData(List<OrderItemData> oriDishes, OrderItemData checkDish)
     {
-        var result = await this.Service.CheckOrderItemData(oriDishes, checkDish);
+        var result = await amwf.Service.CheckOrderItemData(oriDishes, checkDish);
         if (result.IsIf)
         {
             result.ItemData.ForEach(bs =>
@@ -192,7 +198,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 // example, an input of 2 with MultipleNum 3 checks 6 units against the sale-out
                 // list.
                 dish.ItemNum = checkDish.ItemNum * dish.MultipleNum;
-                if (this.Service.OrderLogic.IsDishSaleOut(dish, this.ListSaleOutDishes))
+                if (amwf.Service.OrderLogic.IsDishSaleOut(dish, amwf.ListSaleOutDishes))
                     throw new MessageException($"商品[{dish.ItemName}]销售数量不足");
             });
         }
@@ -208,10 +214,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task RefreshConsumptionCoupons(List<BaseCouponVModel> coupons, ConfirmSelectCoupons sender)
     {
-        await this.Service.SaveCoupons(coupons);
-        await this.RefreshOrderDishes();
+        await amwf.Service.SaveCoupons(coupons);
+        await amwf.RefreshOrderDishes();
         await sender.Close();
-        await this.RefreshMemberCardDetailInfo();
+        await amwf.RefreshMemberCardDetailInfo();
     }
 
     /// <summary>
@@ -222,11 +228,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task UseCoupons(List<UseCouponParamVModel> coupons, UseCouponDialog sender)
     {
-        await this.Service.UseCoupons(coupons);
+        await amwf.Service.UseCoupons(coupons);
 
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
         await sender.Close();
-        await this.RefreshMemberCardDetailInfo();
+        await amwf.RefreshMemberCardDetailInfo();
     }
 
     /// <summary>
@@ -237,7 +243,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task UseExchangeCoupon(ExchangeCouponVModel coupon, UseCouponDialog sender)
     {
-        var couponInfo = await this.Service.CheckOrderCoupon(new UseCouponParamVModel() { CouponId = coupon.CouponId });
+        var couponInfo = await amwf.Service.CheckOrderCoupon(new UseCouponParamVModel() { CouponId = coupon.CouponId });
         // Only a valid NormalCouponVModel can carry an ExchangeAction; any other result is
         // rejected.
         if (!couponInfo || couponInfo.Coupon == null || couponInfo.Coupon is not NormalCouponVModel normalCoupon)
@@ -252,55 +258,55 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
 
     public async Task<ConsumptionLogic> CheckUnOuprtCoupon(List<BaseCouponVModel> coupons)
     {
-        await this.Service.SaveCoupons(coupons);
-        await this.RefreshOrderDishes();
+        await amwf.Service.SaveCoupons(coupons);
+        await amwf.RefreshOrderDishes();
 
         // A deep copy is returned, so changes made by the caller do not touch the live order
         // logic.
-        return this.Service.OrderLogic.DeepClone();
+        return amwf.Service.OrderLogic.DeepClone();
     }
 
-    public async Task DoCashPay(object sender, CashPayEventArgs args)
+    public async Task DoCashPay(Pages.Order.OrderDetail sender, CashPayEventArgs args)
     {
         var payment = BasicDesktopEnum.CashPay.GetPayPayment();
         // Each payment method may appear only once among the selected payments.
-        var tmpPayInfo = this.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.Id);
+        var tmpPayInfo = amwf.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.Id);
         if (tmpPayInfo != null)
             throw new MessageException("支付方式已在选列表中重复添加，请重新选择！");
 
         // Cash is recorded as a prepare payment using the current staff member as operator.
-        await this.Service.CashPay(new() { Amount = args.PrepareAmount, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName, IsForPreparePay = true }, payment);
-        await this.RefreshOrderDishes();
+        await amwf.Service.CashPay(new() { Amount = args.PrepareAmount, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName, IsForPreparePay = true }, payment);
+        await amwf.RefreshOrderDishes();
         isSuccess = true;
     }
 
-    public async Task DoCustomPay(object sender, CustomPayEventArgs args)
+    public async Task DoCustomPay(Pages.Order.OrderDetail sender, CustomPayEventArgs args)
     {
         var payment = args.SelectPayment;
         if (payment == null)
             throw new MessageException("请先选择营销方式");
-        var tmpPayInfo = this.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.Id);
+        var tmpPayInfo = amwf.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.Id);
         if (tmpPayInfo != null)
             throw new MessageException("支付方式已在选列表中重复添加，请重新选择！");
 
-        await this.Service.SetConsumptionPatternCustomPay(payment, args.PrepareAmount);
-        await this.RefreshOrderDishes();
+        await amwf.Service.SetConsumptionPatternCustomPay(payment, args.PrepareAmount);
+        await amwf.RefreshOrderDishes();
         isSuccess = true;
     }
 
-    public async Task DoCreditPay(object sender, CreditPayDialogEventArgs args)
+    public async Task DoCreditPay(Pages.Order.OrderDetail sender, CreditPayDialogEventArgs args)
     {
         var payment = args.PaymentInfo;
         if (payment == null)
             throw new MessageException("请先选择支付方式");
         // Credit payments are matched on PaymentId, whereas the cash and custom payment checks
         // compare against Id.
-        var tmpPayInfo = this.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.PaymentId);
+        var tmpPayInfo = amwf.selectedPayments.FirstOrDefault(bs => bs.PaymentId == payment.PaymentId);
         if (tmpPayInfo != null)
             throw new MessageException("支付方式已在选列表中重复添加，请重新选择！");
 
-        await this.Service.CreditPay(new() { Amount = args.PrepareAmount, IsGiveChange = args.PayParam.IsGiveChange, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName }, payment);
-        await this.RefreshOrderDishes();
+        await amwf.Service.CreditPay(new() { Amount = args.PrepareAmount, IsGiveChange = args.PayParam.IsGiveChange, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName }, payment);
+        await amwf.RefreshOrderDishes();
         isSuccess = true;
     }
 }

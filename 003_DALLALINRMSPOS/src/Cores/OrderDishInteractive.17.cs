@@ -3,11 +3,13 @@ using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.Common.DataVModels;
+using DALLALIN.RMS.POS.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Shared;
-using BootstrapBlazor.Components;
-using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.POS.Shared.Cores;
+using Web.Common;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -19,7 +21,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// IsForPreparePay marks it as a pre-payment, and unlike a full payment it does not trigger
         /// the cash box count.
         /// </summary>
-        async Task BankPrepayEvent(PrepareAmountParam payParam, BiPaymentPatternInfo payment)
+        async Task BankPrepayEvent(PrepareAmountParam payParam, ConsumptionPaymentData payment)
         {
             await Service.BankPay(new BankPayParamVModel
             {
@@ -38,7 +40,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// <summary>
         /// This mirrors BankPrepayEvent but goes through the custom payment channel.
         /// </summary>
-        async Task CustomPrepayEvent(PrepareAmountParam payParam, BiPaymentPatternInfo payment)
+        async Task CustomPrepayEvent(PrepareAmountParam payParam, ConsumptionPaymentData payment)
         {
             await Service.CustomPay(new CustomPayParamVModel
             {

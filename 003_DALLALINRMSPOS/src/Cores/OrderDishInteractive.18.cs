@@ -2,23 +2,27 @@ using BootstrapBlazor.Components;
 using Newtonsoft.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.BusinessLogicCommon;
+using DALLALIN.RMS.BusinessLogicCommon.Attributes;
+using DALLALIN.RMS.BusinessLogicCommon.Dtos;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
+using DALLALIN.RMS.BusinessLogicCommon.ResultModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.POS.Enums;
 using DALLALIN.RMS.POS.Pages;
 using DALLALIN.RMS.POS.Pages.SharePages;
+using DALLALIN.RMS.POS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Role = DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -29,15 +33,15 @@ namespace DALLALIN.RMS.POS.Cores
     {
         public async Task TryChangeManualReduceItem(ShowOrderItemVModel dish)
         {
-            var hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderMinAmtReduct);
+            var hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualOrderMinAmtReduct);
             if (!hasPower)
             {
                 return;
             }
-            await this.Container.InvokeInLoadingWithLoadingTimer(async () =>
+            await amwf.Container.InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await this.Service.CancelManualItemReduce(dish.Id);
-                await this.RefreshOrderDishes();
+                await amwf.Service.CancelManualItemReduce(dish.Id);
+                await amwf.RefreshOrderDishes();
                 // isSuccess is set only after the cancel and the refresh have both finished
                 // without throwing.
                 this.isSuccess = true;
@@ -49,28 +53,28 @@ namespace DALLALIN.RMS.POS.Cores
             bool hasPower;
             if (ev.Data.Type == ManualItemDiscountParamVModel.DiscountType.Sale)
             {
-                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, andOtherPower: () =>
+                hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualSaleDiscount, accessPwd: () =>
                 {
                     // Works on a deep clone of the order logic and a copy of ev.Data, so this
                     // check never changes the live order or the caller's arguments.
-                    var orderLogic = this.Service.OrderLogic.DeepClone();
+                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     // This callback stamps the locally stored authorizing staff as approver,
-                    // whereas checkOtherPower stamps the staff from the login info it receives.
+                    // whereas accessPwd2 stamps the staff from the login info it receives.
                     data.AuthId = LocalData.AuthStaffId;
                     data.AuthName = DataCache.Instance.GetStaffDisplayNameById(data.AuthId);
                     data.OperatorId = LocalData.CurrentStaffId;
                     data.OperatorName = DataCache.Instance.GetStaffDisplayNameById(data.OperatorId);
                     orderLogic.SetItemManualDiscount(data);
                     //多次折扣
-                    return UIHelper.CheckDiscountSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckDiscountSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
                        orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                        ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                        bs.PromoCode is PromotionCode.UserMultiDiscount).ToList(), LocalData.CurrentUser);
-                }, checkOtherPower: loginInfo =>
+                }, accessPwd2: loginInfo =>
                 {
-                    var orderLogic = this.Service.OrderLogic.DeepClone();
+                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = loginInfo.StaffId;
@@ -79,7 +83,7 @@ namespace DALLALIN.RMS.POS.Cores
                     data.OperatorName = DataCache.Instance.GetStaffDisplayNameById(data.OperatorId);
                     orderLogic.SetItemManualDiscount(data);
                     //多次折扣
-                    return UIHelper.CheckDiscountSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckDiscountSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
                        orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                        ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                        bs.PromoCode is PromotionCode.UserMultiDiscount).ToList(), loginInfo);
@@ -87,9 +91,9 @@ namespace DALLALIN.RMS.POS.Cores
             }
             else
             {
-                hasPower = await this.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, andOtherPower: () =>
+                hasPower = await amwf.Container.RightVerifyPower(Role.PosOperateType.ManualOrderPriceReduct, accessPwd: () =>
                 {
-                    var orderLogic = this.Service.OrderLogic.DeepClone();
+                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = LocalData.AuthStaffId;
@@ -99,13 +103,13 @@ namespace DALLALIN.RMS.POS.Cores
                     orderLogic.SetItemManualDiscount(data);
                     // Price cuts are checked against ItemDiscReducePrice promotions on the same
                     // groups, through the reduction check rather than the discount check.
-                    return UIHelper.CheckReduceSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckReduceSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
                       orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                       ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                       bs.PromoCode is PromotionCode.ItemDiscReducePrice).ToList(), LocalData.CurrentUser);
-                }, checkOtherPower: (loginInfo) =>
+                }, accessPwd2: (loginInfo) =>
                 {
-                    var orderLogic = this.Service.OrderLogic.DeepClone();
+                    var orderLogic = amwf.Service.OrderLogic.DeepClone();
                     //模拟修改操作
                     var data = ObjectCopyUtil.DeepCloneByEmit(ev.Data);
                     data.AuthId = loginInfo.StaffId;
@@ -116,7 +120,7 @@ namespace DALLALIN.RMS.POS.Cores
                     // would result, so the live order is left untouched if the check fails or the
                     // dialog is cancelled.
                     orderLogic.SetItemManualDiscount(data);
-                    return UIHelper.CheckReduceSpecialPermission(this.Container.AlertDialog, orderLogic.Consumption.Id,
+                    return UIHelper.CheckReduceSpecialPermission(amwf.Container.AlertDialog, orderLogic.Consumption.Id,
                       orderLogic.ConsumptionPromos, orderLogic.ConsumptionPromos.Where(bs =>
                       ev.Data.GroupUniFlags.Contains(bs.ItemGroupUniFlag) &&
                       bs.PromoCode is PromotionCode.ItemDiscReducePrice).ToList(), loginInfo);
@@ -137,10 +141,10 @@ namespace DALLALIN.RMS.POS.Cores
             val.OperatorName = DataCache.Instance.GetStaffDisplayNameById(val.OperatorId);
             // The conflict check runs on the live order logic before anything is applied; an empty
             // or null message means there is no clash and no dialog is shown.
-            var conflictMsg = this.Service.OrderLogic.CheckManualItemDiscountPromoConflict(val);
+            var conflictMsg = amwf.Service.OrderLogic.CheckManualItemDiscountPromoConflict(val);
             if (!conflictMsg.IsNullOrEmpty())
             {
-                var msgRs = await this.Container.AlertDialog.ShowDialog<OrderPromoConflictMsgDialog, DialogResult>(
+                var msgRs = await amwf.Container.AlertDialog.ShowDialog<OrderPromoConflictMsgDialog, DialogResult>(
                     new DialogCompOption()
                     {
                         Title = "提醒",
@@ -156,13 +160,13 @@ namespace DALLALIN.RMS.POS.Cores
                     return;
                 }
             }
-            await this.Container.InvokeInLoadingWithLoadingTimer(async () =>
+            await amwf.Container.InvokeInLoadingWithLoadingTimer(async () =>
             {
-                await this.Service.SetItemManualDiscount(val);
+                await amwf.Service.SetItemManualDiscount(val);
                 // The discount dialog is closed only after the service call returns, so if the
                 // call throws, the dialog stays open.
                 await ev.Sender.Close();
-                await this.RefreshOrderDishes();
+                await amwf.RefreshOrderDishes();
                 this.isSuccess = true;
             });
         }
@@ -171,12 +175,12 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // Only the new item number and unit number from the dialog result are sent. The order
             // dishes are not refreshed here, unlike in ChangeOrderNum.
-            await this.Service.ChangeSharCartWeight(dish.Id, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum);
+            await amwf.Service.ChangeSharCartWeight(dish.Id, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum);
         }
 
         public async Task ChangeOrderNum(ShowOrderItemVModel dish, decimal inputNum)
         {
-            var currntLogic = this.Service.OrderLogic;
+            var currntLogic = amwf.Service.OrderLogic;
             // Only an increase is checked; lowering the number or leaving it the same skips the
             // append check.
             var isAddItem = inputNum > dish.ItemNum;
@@ -193,14 +197,14 @@ namespace DALLALIN.RMS.POS.Cores
                     {
                         // A refused append is reported through the Success dialog, and the number
                         // is left as it was.
-                        await this.Container.AlertDialog.Success(verifyMsg);
+                        await amwf.Container.AlertDialog.Success(verifyMsg);
                         return;
                     }
                 }
             }
             //设置要数量需要的数量
-            await this.Service.SetItemNumInputNum(dish.Id, inputNum, this.Service.ZhuhaiCurrent!.CanChangeOrderNum);
-            await this.RefreshOrderDishes();
+            await amwf.Service.SetItemNumInputNum(dish.Id, inputNum, amwf.Service.ZhuhaiCurrent!.CanChangeOrderNum);
+            await amwf.RefreshOrderDishes();
         }
     }
 }

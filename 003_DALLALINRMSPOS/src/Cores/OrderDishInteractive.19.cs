@@ -7,12 +7,15 @@ using Microsoft.Extensions.Logging;
 using NetCoreServer;
 
 using DALLALIN.RMS.BusinessLogicCommon;
+using DALLALIN.RMS.BusinessLogicCommon.Abstractions;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.NonStorage;
 using DALLALIN.RMS.Common;
+using DALLALIN.RMS.Common.Helper;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
@@ -20,10 +23,20 @@ using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
+using DALLALIN.RMS.POS.Helper;
+using DALLALIN.RMS.POS.Pages.CYZF;
+using DALLALIN.RMS.POS.Pages.Expense;
 using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.Snack;
+using DALLALIN.RMS.POS.Pages.Table;
+using DALLALIN.RMS.POS.Pages.Takeway_TakeFood;
+using DALLALIN.RMS.POS.Pages.Weight;
 using DALLALIN.RMS.POS.Shared;
+using DALLALIN.RMS.POS.Shared.Order;
 
+using DALLALIN.RMS.Print.VModels;
+using DALLALIN.RMS.Print.VModels.Printer;
+using DALLALIN.RMS.Print.VModels.Printer.Text;
 
 using System;
 using System.Collections.Generic;
@@ -39,7 +52,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// returns false both when nothing was done and when the dish was turned into a gift
         /// instead. An unknown event type falls through to OtherAblePart, which returns true.
         /// </summary>
-        public async Task<bool> OrderDishEvent(OrderOpeationEventArg opeationEventArg)
+        public async Task<bool> OrderDishEvent(OrderOpeationEventArgs opeationEventArg)
         {
             // Cancels the selected dishes, or every dish when select-all is on. It first filters
             // out items that need no cancel, then turns combos with sent dishes into gifts. After
@@ -539,7 +552,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// Dispatches non-cancel order actions. Unknown event types return true with no effect.
         /// isSuccess tells the caller whether the order state changed.
         /// </summary>
-        public async Task<bool> OrderDishEventNormal(OrderOpeationEventArg opeationEventArg)
+        public async Task<bool> OrderDishEventNormal(OrderOpeationEventArgs opeationEventArg)
         {
             // For table-cost logic with a minimum-consumption item set, the single zero-price gift
             // item is replaced by a gift of the minimum-consumption item. SingleOrDefault throws
@@ -697,7 +710,7 @@ namespace DALLALIN.RMS.POS.Cores
                                     return true;
                                 }));
                                 var dsr = await dlg.ShowAsync();
-                                if (dsr != DialogResult.Yes)
+                                if (dsr != DialogResult.OK)
                                     return true;
                             }
                         }

@@ -1,15 +1,33 @@
 /// 注意。 交互方法 SetXX
 
 using BootstrapBlazor.Components;
+using DALLALIN.RMS.BusinessLogicCommon.Interface;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessResult;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.YcwConsumptions;
+using DALLALIN.RMS.Common.Capability;
 using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Models.ViewModels.AiSearch;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
+using DALLALIN.RMS.POS.Components.Dialogs;
+using DALLALIN.RMS.POS.Components.Dialogs.ChangeDish;
+using DALLALIN.RMS.POS.Components.Dialogs.TableConsumption;
+using DALLALIN.RMS.POS.Cores.FastOperations.OrderOrConsumptAi;
+using DALLALIN.RMS.POS.Models;
+using DALLALIN.RMS.POS.Models.Stock;
+using DALLALIN.RMS.POS.Pages.FrontDesks.MergeOrder;
+using DALLALIN.RMS.POS.Pages.Operate.OrderOpr;
 using DALLALIN.RMS.POS.Pages.SharePages;
+using DALLALIN.RMS.Print.VModels;
+using static DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon.ConsumptionCouponLogic;
+using DALLALIN.RMS.POS.Pages.Customer;
 
+using Place = DALLALIN.RMS.BusinessLogicCommon.Models.Contexts.Place;
+using Consumption = DALLALIN.RMS.Models.Consumption;
 
 namespace DALLALIN.RMS.POS.Cores;
 

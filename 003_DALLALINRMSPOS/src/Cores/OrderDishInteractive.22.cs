@@ -1,20 +1,39 @@
+using DALLALIN.RMS.BusinessLogicCommon.Dtos;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Filters;
+using DALLALIN.RMS.BusinessLogicCommon.GoodsLogic;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
+using DALLALIN.RMS.BusinessLogicCommon.Printer;
+using DALLALIN.RMS.BusinessLogicCommon.Stores;
+using DALLALIN.RMS.BusinessLogicCommon.VModels;
+using DALLALIN.RMS.BusinessLogicCommon.WxPayExt.TradingDtos;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Controllers;
+using DALLALIN.RMS.POS.Infrastructures;
+using DALLALIN.RMS.POS.Pages.OperationalStatistics;
+using DALLALIN.RMS.POS.Pages.POSPages.OrderToReplenish;
+using DALLALIN.RMS.POS.Pages.POSPages.Remind;
+using DALLALIN.RMS.POS.Pages.Shared.Components;
+using DALLALIN.RMS.POS.Pages.SharePages.ConsumptionOption;
+using DALLALIN.RMS.POS.Pages.SharePages.GiftCards;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
-using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.POS.Pages.SharePages.ReturnDishes;
+using DALLALIN.RMS.POS.Pages.SharePages.Tables;
+using DALLALIN.RMS.POS.Printers;
+using DALLALIN.RMS.POS.Printers.PrintTemplate;
+using static DALLALIN.RMS.BusinessLogicCommon.Consts.ConsumptionOptionConsts;
 
 namespace DALLALIN.RMS.POS.Cores
 {
     /// <summary>
     /// 结算点单页交互类
     /// </summary>
-    public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
+    public sealed partial class OrderDishInteractive(AppMainWindowForms amwf) : BaseOrderDishInteractive(amwf), IAsyncDisposable
     {
         #region Pay 现金支付，礼品卡支付
 
@@ -23,24 +42,24 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         /// <param name="payment">支付方式（现金）</param>
         /// <returns></returns>
-        public async Task CashPay(BiPaymentPatternInfo payment)
+        public async Task CashPay(Payment payment)
         {
             // The cash amount is always the whole outstanding obligation; partial cash is not
             // taken here. IsForPreparePay false marks this as a settlement payment, not a
             // prepayment.
             BusinessParams.CashPayParamVModel payPara = new()
             {
-                Amount = this.Service.OrderLogic.TotalObligationAmount,
+                Amount = amwf.Service.OrderLogic.TotalObligationAmount,
                 OperatorId = LocalData.CurrentStaffId,
                 OperatorName = LocalData.CurrentStaffName,
                 IsForPreparePay = false
             };
             // 现金支付
-            await this.Service.CashPay(payPara, payment);
+            await amwf.Service.CashPay(payPara, payment);
 
             // Reload the order before flagging success so that the obligation and item list shown
             // match the server after payment.
-            await this.RefreshOrderDishes();
+            await amwf.RefreshOrderDishes();
             // Set only after the order has been refreshed, so a following automatic checkout sees
             // the post-payment state.
             forceAutoCheckout = true;
@@ -53,7 +72,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         /// <param name="payment">支付方式（礼品卡）</param>
         /// <returns></returns>
-        public async Task GiftCardPay(BiPaymentPatternInfo payment)
+        public async Task GiftCardPay(Payment payment)
         {
             DialogCompOption option = new()
             {
@@ -63,7 +82,7 @@ namespace DALLALIN.RMS.POS.Cores
 
             // A null or empty list means the search dialog was cancelled or nothing was picked, so
             // no payment is attempted.
-            var giftCards = await this.Container.AlertDialog.ShowDialog<SearchGiftCardDialog, List<GiftCardVModel>>(option);
+            var giftCards = await amwf.Container.AlertDialog.ShowDialog<SearchGiftCardDialog, List<GiftCardVModel>>(option);
             if (giftCards.IsNullOrEmpty())
                 return;
 
@@ -77,7 +96,7 @@ namespace DALLALIN.RMS.POS.Cores
         /// <param name="giftCards">礼品卡列表</param>
         /// <param name="memberCard">会员卡</param>
         /// <returns></returns>
-        private async Task GiftCardPayWithLogic(BiPaymentPatternInfo payment, List<GiftCardVModel> giftCards, CardDetailVModel? memberCard = null)
+        private async Task GiftCardPayWithLogic(Payment payment, List<GiftCardVModel> giftCards, CardDetailVModel? memberCard = null)
         {
             // MemberCard is passed even when null; the selection dialog receives the key either
             // way.
@@ -92,7 +111,7 @@ namespace DALLALIN.RMS.POS.Cores
                 }
             };
 
-            var resultType = await this.Container.AlertDialog
+            var resultType = await amwf.Container.AlertDialog
                 .ShowDialog<SelectGiftCardDialog, SelectGiftCardDialogResult>(option);
 
             // A null result means the selection dialog was closed without choosing an action.
@@ -112,7 +131,7 @@ namespace DALLALIN.RMS.POS.Cores
                     ComponentParamters = new Dictionary<string, object>
                         {
                             { "GiftCard", resultType.GiftCard },
-                            { "OrderLogic", this.Service.OrderLogic },
+                            { "OrderLogic", amwf.Service.OrderLogic },
                             { "OnSubmit",new Func<GiftCardPayEventArgs,Task>(GiftCardPayWithLogicOnSubmit) }
                         }
                 };
@@ -120,18 +139,18 @@ namespace DALLALIN.RMS.POS.Cores
                 // The dialog's own result is discarded; success is signalled only through
                 // GiftCardPayWithLogicOnSubmit, which the dialog invokes via the OnSubmit
                 // parameter.
-                await this.Container.AlertDialog.ShowDialog<GiftCardPayDialog, GiftCardPayDialogResult>(paraments);
+                await amwf.Container.AlertDialog.ShowDialog<GiftCardPayDialog, GiftCardPayDialogResult>(paraments);
 
                 // isSuccess is a shared flag that this method never resets, so it reads as
                 // whatever the submit callback or an earlier action left in it after the dialog
                 // closes.
                 if (isSuccess)
                 {
-                    await this.RefreshOrderDishes();
+                    await amwf.RefreshOrderDishes();
                     // Scrolls to the first item of payParam, a field this method never assigns
                     // here; whatever set it before decides the target, and an empty item list
                     // passes null.
-                    await this.DishInteractive.ViewList_ScrollToItemAsync(payParam.OrderItems.FirstOrDefault());
+                    await amwf.DishInteractive.ViewList_ScrollToItemAsync(payParam.OrderItems.FirstOrDefault());
                 }
             }
             else if (resultType.Action == SelectGiftCardDialogAction.Re_Select)
@@ -167,9 +186,9 @@ namespace DALLALIN.RMS.POS.Cores
             };
 
             // A failure here throws before the refresh, leaving isSuccess untouched.
-            await this.Service.ItemSwitchOrder(switchPara);
+            await amwf.Service.ItemSwitchOrder(switchPara);
 
-            await this.RefreshOrderDishes();
+            await amwf.RefreshOrderDishes();
 
             isSuccess = true;
         }
@@ -185,16 +204,16 @@ namespace DALLALIN.RMS.POS.Cores
         {
             // The fee is always attached to the order currently loaded in OrderLogic, not one
             // chosen by the caller.
-            var orderId = this.Service.OrderLogic.OrderId;
+            var orderId = amwf.Service.OrderLogic.OrderId;
 
-            await this.Service.CreateOrderServiceFee(orderId, plan);
+            await amwf.Service.CreateOrderServiceFee(orderId, plan);
 
-            await this.RefreshOrderDishes();
+            await amwf.RefreshOrderDishes();
 
             isSuccess = true;
 
             // Redraw after the refresh so the new fee line appears with the reloaded totals.
-            this.DishInteractive.ContainerStateHasChanged();
+            amwf.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>
@@ -205,12 +224,12 @@ namespace DALLALIN.RMS.POS.Cores
         public async Task RemoveServiceFeeOfToOrder(long feeId)
         {
             // Removal is by fee id alone; the current order is not checked here.
-            await this.Service.RemoveOrderServiceFee(feeId);
-            await this.RefreshOrderDishes();
+            await amwf.Service.RemoveOrderServiceFee(feeId);
+            await amwf.RefreshOrderDishes();
 
             isSuccess = true;
 
-            this.DishInteractive.ContainerStateHasChanged();
+            amwf.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>
@@ -222,15 +241,15 @@ namespace DALLALIN.RMS.POS.Cores
         public async Task ChangeTimeServiceFeeStatusOfToOrder(long feeId, ServiceFeeTimeStatus status)
         {
             //挂起/启用时间费状态
-            await this.Service.ChangeTimeServiceFeeStatus([feeId], status);
+            await amwf.Service.ChangeTimeServiceFeeStatus([feeId], status);
 
             // A paused time fee changes the amount owed, so the order is reloaded before
             // redrawing.
-            await this.RefreshOrderDishes();
+            await amwf.RefreshOrderDishes();
 
             isSuccess = true;
 
-            this.DishInteractive.ContainerStateHasChanged();
+            amwf.DishInteractive.ContainerStateHasChanged();
         }
 
         /// <summary>

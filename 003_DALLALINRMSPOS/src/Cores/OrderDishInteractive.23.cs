@@ -1,18 +1,21 @@
 using DALLALIN.RMS.Models;
+using DALLALIN.RMS.Models.Entity;
+using DALLALIN.RMS.Models.ViewModels.Activitie;
 using SqlSugar;
 using System.Collections;
 using System.Drawing.Printing;
 using System.Security.Cryptography;
+using static LogPower;
 using OrderLogic = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.OrderLogic;
 using PrintReceiptParams = DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.PrintReceiptParams;
-using Microsoft.AspNetCore.Components;
 
 namespace DALLALIN.RMS.POS.Cores
 {
     /// <summary>
     /// 点餐页面交互
     /// </summary>
-    public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
+    /// <param name="configuration">实例化参数</param>
+    public sealed partial class OrderDishInteractive(IConfiguration configuration) : BaseOrderDishInteractive(configuration), IAsyncDisposable
     {
         /// <summary>
         /// 点菜章节（当使用支付宝口碑下单时，需要过检核验时使用）***弃用***
@@ -112,6 +115,10 @@ namespace DALLALIN.RMS.POS.Cores
             }
         }
 
+        public async ValueTask DisposeAsync()
+        {
+
+        }
 
         /// <summary>
         /// 标记餐台开台

@@ -7,6 +7,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Pages.OrderDish.Dialogs;
 using DALLALIN.RMS.POS.Pages.SharePages;
 
 namespace DALLALIN.RMS.POS.Cores;
@@ -131,14 +132,14 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // indicator stays up until the view is rebuilt.
         var result = await Container.InvokeInLoadingWithLoadingTimer(async () =>
         {
-            await Service.ClearPromoByActivityId(activityId);
+            await Service.ManualCancelPromoActivity(activityId);
             await RefreshOrderDishes();
             Container.StateHasChanged();
             return Service.OrderLogic;
         });
         // The success message shows only when the loading wrapper hands back a logic instance.
         if (result is not null)
-            await Container.AlertDialog.ShowInfoMessage("操作成功！");
+            await Container.AlertDialog.ShowSuccessMessage("操作成功！");
         return result;
     }
 }

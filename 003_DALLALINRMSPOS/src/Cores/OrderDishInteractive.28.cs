@@ -1,8 +1,10 @@
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.HttpComparison.Response;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.SimpleExtras;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components;
@@ -206,7 +208,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <returns></returns>
     public async Task<OrderItemData> CancelManualUpdateDishPrice(OrderItemData i)
     {
-        var result = await Container.AlertDialog.ShowConfirm("确认取消当前菜品手动改价！") == DialogResult.Yes;
+        var (result, data) = await Container.AlertDialog.ShowConfirmMessage("确认取消当前菜品手动改价！");
         // Declining the confirmation returns null before any lookup or service call.
         if (!result) return null;
         var (dishes, _) = Service.OrderLogic.GetItemsRange(x => x.GroupUniFlag == i.GroupUniFlag);

@@ -2,16 +2,23 @@ using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DALLALIN.RMS.BusinessLogicCommon;
+using DALLALIN.RMS.BusinessLogicCommon.Database.Models;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Customer;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Tables;
+using DALLALIN.RMS.BusinessLogicCommon.LogicModel;
+using DALLALIN.RMS.BusinessLogicCommon.MenuLogic.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.ViewModels;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using static DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.DAL;
 
 namespace DALLALIN.RMS.POS.Cores
 {
@@ -124,7 +131,7 @@ namespace DALLALIN.RMS.POS.Cores
             // cart untouched.
             var allItems = ObjectCopyUtil.DeepCloneByEmit(Service.OrderLogic.OrderItems);
 
-            foreach (var item in allItems.Where(x => presentItemSubmitCounts.ContainsKey(x.UniqueKey))) { item.FreeType = FreeDishType.NoFree; }
+            foreach (var item in allItems.Where(x => presentItemSubmitCounts.ContainsKey(x.UniKey))) { item.FreeType = FreeDishType.NoFree; }
 
             var consumption = Service.OrderLogic.Consumption;
 

@@ -11,12 +11,14 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
 using Flurl.Http;
+using POS.Cores.OrderOpeationCalculates;
 using DALLALIN.RMS.POS.Cores.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using DALLALIN.RMS.Common.Api;
 
 namespace DALLALIN.RMS.POS.Cores
 {

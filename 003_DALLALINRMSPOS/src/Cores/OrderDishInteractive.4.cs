@@ -1,20 +1,24 @@
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Helpers;
+using DALLALIN.RMS.BusinessLogicCommon.Localization;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Tools;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.Models;
+using DALLALIN.RMS.Models.Models.Promo;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using SqlSugar;
-using DALLALIN.RMS.Common.Helpers;
-using static DALLALIN.RMS.Common.Helpers.MemoryCacheService;
+using DALLALIN.RMS.Payment;
 
 namespace DALLALIN.RMS.POS.Cores;
 

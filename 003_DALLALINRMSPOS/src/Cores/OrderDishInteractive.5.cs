@@ -7,7 +7,9 @@ namespace DALLALIN.RMS.POS.Cores;
 /// <summary>
 /// 用于在 POS Blazor 页面中交互的菜品相关操作类
 /// </summary>
-public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
+/// <param name="deviceTag">设备号</param>
+/// <param name="parent">父级容器组件</param>
+public sealed class OrderDishInteractive(string deviceTag, IComponentWrapParent parent) : BaseOrderDishInteractive(deviceTag, parent), IAsyncDisposable
 {
         /// <summary>
     /// 会员使用储值支付

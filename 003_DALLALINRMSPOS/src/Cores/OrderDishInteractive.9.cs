@@ -1,14 +1,26 @@
 using Microsoft.AspNetCore.Components;
 using DALLALIN.RMS.BusinessLogicCommon;
+using DALLALIN.RMS.BusinessLogicCommon.API;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.BusinessLogicCommon.Models.RequestModel;
+using DALLALIN.RMS.BusinessLogicCommon.Models.ThirdPartyDto;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.VModel;
+using DALLALIN.RMS.BusinessLogicCommon.VModel.POS;
 using DALLALIN.RMS.Common.Tasks;
+using DALLALIN.RMS.POS.Api;
+using DALLALIN.RMS.POS.Models;
 using DALLALIN.RMS.POS.Pages.SharePages;
+using DALLALIN.RMS.POS.Pages.SharePages.Modals;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
+using DALLALIN.RMS.POS.ViewModels;
+using DALLALIN.RMS.POS.ViewModels.Print.AddFoodTicket;
+using DALLALIN.RMS.POS.ViewModels.Print.PosPrinter;
 
+using static DALLALIN.RMS.POS.Helpers.Commons;
 
 namespace DALLALIN.RMS.POS.Cores;
 
@@ -26,11 +38,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         DALLALIN.RMS.BusinessLogicCommon.VModel.POS.ResponseOrderItemParamVModel param = new() { OrderItemIds = [itemId], DiscountRate = discountRate };
         // The single item is wrapped in a one-element id list; the result is not checked, and a
         // failure shows up only as an exception.
-        var actResult = await this.Service.SetItemsDiscount(param);
+        var actResult = await amwf.Service.SetItemsDiscount(param);
 
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
 
-        await this.Container.AlertDialog.ShowInfoMessage("操作成功");
+        await amwf.Container.AlertDialog.ShowInfoMessage("操作成功");
 
         isSuccess = true;
     }
@@ -43,11 +55,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     public async Task SlashDish(ShowOrderItemVModel dish)
     {
         isSuccess = false;
-        await this.Service.SlashItem(new SlashItemParamVModel() { OrderItem = dish.Item, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName });
-        await this.RefreshOrderDishes();
+        await amwf.Service.SlashItem(new SlashItemParamVModel() { OrderItem = dish.Item, OperatorId = LocalData.CurrentStaffId, OperatorName = LocalData.CurrentStaffName });
+        await amwf.RefreshOrderDishes();
 
         // 提示
-        await this.Container.AlertDialog.ShowInfoMessage("划菜成功");
+        await amwf.Container.AlertDialog.ShowInfoMessage("划菜成功");
 
         isSuccess = true;
     }
@@ -71,11 +83,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
 
         // The flags are set on the list entry before it is sent, so the service receives the
         // changed first dish.
-        await this.Service.ChangeShopCartCohereDishInfo(cohereKey, listOrderDishes);
+        await amwf.Service.ChangeShopCartCohereDishInfo(cohereKey, listOrderDishes);
         // 提示
-        await this.Container.AlertDialog.ShowInfoMessage("拼菜成功");
+        await amwf.Container.AlertDialog.ShowInfoMessage("拼菜成功");
 
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
 
         isSuccess = true;
     }
@@ -90,9 +102,9 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // given away, and the check runs before any state changes.
         if (item.Item.ItemType == OrderDishType.套餐菜 && item.Item.ParentItemId == 0)
             throw new RmsOperateInvalidException("证券送菜不允许操作套餐主菜！");
-        await this.Service.SecuritiesFreeDish(item.Item);
-        await this.RefreshOrderDishes();
-        await this.Container.AlertDialog.ShowInfoMessage("操作成功");
+        await amwf.Service.SecuritiesFreeDish(item.Item);
+        await amwf.RefreshOrderDishes();
+        await amwf.Container.AlertDialog.ShowInfoMessage("操作成功");
 
         isSuccess = true;
     }
@@ -111,26 +123,26 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // an empty list and leaves the printer choice to RetryKitchenPrinting.
         if (printType.PrintType == (byte)ShopSettingConfigModel.TitleTypeEnum.Custom)
         {
-            if (this.BindPrinters.CheckoutBindPrinters.OrderToOne != null)
+            if (amwf.BindPrinters.CheckoutBindPrinters.OrderToOne != null)
             {
-                printers.AddRange(this.BindPrinters.CheckoutBindPrinters.OrderToOne.Printers.Select(o => o.Id));
+                printers.AddRange(amwf.BindPrinters.CheckoutBindPrinters.OrderToOne.Printers.Select(o => o.Id));
             }
-            if (this.BindPrinters.CheckoutBindPrinters.OrderToOneKitchenPrintSetWeigh != null)
+            if (amwf.BindPrinters.CheckoutBindPrinters.OrderToOneKitchenPrintSetWeigh != null)
             {
-                printers.AddRange(this.BindPrinters.CheckoutBindPrinters.OrderToOneKitchenPrintSetWeigh.Printers.Select(o => o.Id));
+                printers.AddRange(amwf.BindPrinters.CheckoutBindPrinters.OrderToOneKitchenPrintSetWeigh.Printers.Select(o => o.Id));
             }
             // In Custom mode an empty list means neither binding exists or both have no printers,
             // so the user is told to bind one and nothing is sent.
             if (printers.Count <= 0)
             {
-                await this.Container.AlertDialog.ShowErrorMessage("未找到配菜单的绑定打印机，请在【收银台绑定】处绑定打印机");
+                await amwf.Container.AlertDialog.ShowErrorMessage("未找到配菜单的绑定打印机，请在【收银台绑定】处绑定打印机");
                 return;
             }
         }
-        var result = await this.Service.RetryKitchenPrinting(itemId, printers, true);
+        var result = await amwf.Service.RetryKitchenPrinting(itemId, printers, true);
         // Success is shown only when the service reports UseReprint as 1; any other value ends
         // silently.
-        if (result.UseReprint == 1) await this.Container.AlertDialog.ShowInfoMessage("操作成功");
+        if (result.UseReprint == 1) await amwf.Container.AlertDialog.ShowInfoMessage("操作成功");
     }
     #endregion
 
@@ -167,16 +179,16 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                         ..value.StaffList.Select(o => new OrderServiceFeeRuleStaff { ToId = o.ToId, ToStaffName = o.ToStaffName })
                         ]
                 };
-                await this.Service.AddOrderServiceFee(addParam);
-                await this.RefreshOrderDishes();
+                await amwf.Service.AddOrderServiceFee(addParam);
+                await amwf.RefreshOrderDishes();
 
-                await this.Container.AlertDialog.ShowInfoMessage("操作成功");
+                await amwf.Container.AlertDialog.ShowInfoMessage("操作成功");
                 
                 isSuccess = true;
             })
         };
 
-        await this.Container.Modal.Show<Pages.SharePages.Dialogs.ServiceFeeListDialog>(param);
+        await amwf.Container.Modal.Show<Pages.SharePages.Dialogs.ServiceFeeListDialog>(param);
     }
 
 
@@ -190,7 +202,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // Looks up the applied fee by its AppendId and maps it back to a fee model for the dialog;
         // an unknown id yields an empty fee instead of null. Note that staff and resident ToId are
         // filled from FromId.
-        var _serviceFee = this.Service.Appends.Where(o => o.AppendId == feeId)
+        var _serviceFee = amwf.Service.Appends.Where(o => o.AppendId == feeId)
             .Select(o => new OrderServiceFee
             {
                 FeeName = o.Name,
@@ -216,16 +228,16 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             [nameof(Pages.SharePages.ChangeServiceFeeAmountDialog.CallBackAsync)] = new Func<DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams.ChangeServiceFeeParamVModel, Task>(async param =>
             {
                 isSuccess = false;
-                await this.Service.ChangeServieFeeOriginAmount(feeId, param);
-                await this.RefreshOrderDishes();
+                await amwf.Service.ChangeServieFeeOriginAmount(feeId, param);
+                await amwf.RefreshOrderDishes();
 
                 // 提示
-                await this.Container.AlertDialog.ShowInfoMessage("操作成功");
+                await amwf.Container.AlertDialog.ShowInfoMessage("操作成功");
                 isSuccess = true;
             })
         };
 
-        await this.Container.Modal.Show<Pages.SharePages.Dialogs.ServiceFeeListDialog>(param);
+        await amwf.Container.Modal.Show<Pages.SharePages.Dialogs.ServiceFeeListDialog>(param);
     }
 
 
@@ -236,11 +248,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
 
     public async Task NotifyAndRefreshItems()
     {
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
 
         // Redraws the container after the refresh, for changes pushed from elsewhere that no local
         // action has rendered yet.
-        this.DishInteractive.ContainerStateHasChanged();
+        amwf.DishInteractive.ContainerStateHasChanged();
     }
 
     #endregion
@@ -250,10 +262,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     public async Task RemoveOrderServiceFee(long feeId)
     {
         isSuccess = false;
-        await this.Service.RemoveOrderServiceFee(feeId);
-        await this.RefreshOrderDishes();
+        await amwf.Service.RemoveOrderServiceFee(feeId);
+        await amwf.RefreshOrderDishes();
         // No prompt is shown on removal; the redraw alone reflects the change.
-        this.DishInteractive.ContainerStateHasChanged();
+        amwf.DishInteractive.ContainerStateHasChanged();
         isSuccess = true;
     }
     #endregion
@@ -264,9 +276,9 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         isSuccess = false;
         // Sends the confirmed quantity and unit count from the weighing dialog, and whether a
         // weigh bill is printed.
-        await this.Service.ConfirmItemWeight(result.OrderDish.ItemId, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum, result.PrintWeightBill);
+        await amwf.Service.ConfirmItemWeight(result.OrderDish.ItemId, result.OrderDish.ItemNum, result.OrderDish.OrderUnitNum, result.PrintWeightBill);
         //用于同步在菜下单界面
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
         isSuccess = true;
     }
 
@@ -278,14 +290,14 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // The order state is checked first because a coupon payment on a finished order would
         // charge against items that can no longer change; the message text comes back from the
         // check and is thrown as is.
-        var( isOk,msg) = this.OrderHistory.CheckOrderFinished(this.OrderHistory.OrderStates, this.OrderHistory.OrderState, "当前菜品", LocalData.State);
+        var( isOk,msg) = amwf.OrderHistory.CheckOrderFinished(amwf.OrderHistory.OrderStates, amwf.OrderHistory.OrderState, "当前菜品", LocalData.State);
         if (!isOk)
             throw new RmsOperateInvalidException(msg);
 
         // isSuccess is cleared only after the finished-order check, so a rejected coupon leaves
         // the previous value in place.
         isSuccess = false;
-        await this.Service.ThirdGroupCouponPay(
+        await amwf.Service.ThirdGroupCouponPay(
             new ThirdGroupCouponPayParamVModel()
             {
                 Amount = 0,
@@ -307,7 +319,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // isSuccess is set before the refresh, so a failing refresh still leaves the payment
         // marked as done.
         isSuccess = true;
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
     }
     /// <summary>
     /// 继续使用优惠券和 OrderDishInteractive.ThirdCouponPay(ThirdCouponPayOrderDishDialogResult result 区别的是 PayCouponResult 是根据优惠券返回的
@@ -321,7 +333,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         bool isOk = false;
 
         isSuccess = false;
-        await this.Service.ThirdGroupCouponPay(
+        await amwf.Service.ThirdGroupCouponPay(
             new ThirdGroupCouponPayParamVModel()
             {
                 Amount = 0,
@@ -342,7 +354,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         );
         isOk = true;
         isSuccess = true;
-        await this.RefreshOrderDishes();
+        await amwf.RefreshOrderDishes();
         return isOk;
     }
     #endregion
@@ -351,7 +363,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     public async Task MemberCardPay(DALLALIN.RMS.POS.Pages.SharePages.Pays.MemberCardPayEventArgs ev)
     {
         isSuccess = false;
-        await this.Service.MemberPay(
+        await amwf.Service.MemberPay(
             new MemberCardPayParamVModel
             {
                 Amount = ev.PayAmount,

@@ -1,5 +1,7 @@
+using DALLALIN.RMS.BusinessLogicCommon.Commons;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
+using DALLALIN.RMS.BusinessLogicCommon.Local;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
@@ -8,6 +10,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.Snack;
+using DALLALIN.RMS.POS.Services;
 using SqlSugar;
 
 namespace DALLALIN.RMS.POS.Cores;

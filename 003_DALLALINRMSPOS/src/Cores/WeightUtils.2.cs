@@ -9,7 +9,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using EventsManager = DALLALIN.RMS.Common.EventsManager;
 
 
 namespace DALLALIN.RMS.POS.Cores
@@ -316,6 +315,21 @@ namespace DALLALIN.RMS.POS.Cores
             }
         }
 
+        public async Task<bool> ClearZero()
+        {
+            // Only the two PBX models support zeroing. Every other brand returns false without
+            // touching the port.
+            if (steelyardParam.Name == SteelyardBrandEnum.顶尖PBX)
+            {
+                return ClearZeroPBX();
+            }
+            else if (steelyardParam.Name == SteelyardBrandEnum.顶尖PBX_V)
+            {
+                return await ClearZeroPBX_V();
+            }
+            return false;
+        }
+
         /// <summary>
         /// 顶尖PBX-V系列
         /// 发送清0命令
@@ -385,6 +399,21 @@ namespace DALLALIN.RMS.POS.Cores
             {
                 _clearZeroResult = false;
             }
+        }
+
+        public async Task<bool> PeelSkin()
+        {
+            // Only the two PBX models support taring. Every other brand returns false without
+            // touching the port.
+            if (steelyardParam.Name == SteelyardBrandEnum.顶尖PBX)
+            {
+                return PeelSkinPBX();
+            }
+            else if (steelyardParam.Name == SteelyardBrandEnum.顶尖PBX_V)
+            {
+                return await PeelSkinPBX_V();
+            }
+            return false;
         }
 
         /// <summary>

@@ -1,20 +1,42 @@
 using BootstrapBlazor.Components;
 using Microsoft.AspNetCore.Components;
+using DALLALIN.RMS.BusinessLogicCommon.BizModel;
+using DALLALIN.RMS.BusinessLogicCommon.BizModel.CommonConditions;
+using DALLALIN.RMS.BusinessLogicCommon.BizModel.Menu;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Interfaces.Delivery;
+using DALLALIN.RMS.Business.Interfaces.OrderServiceTable;
+using DALLALIN.RMS.Business.Printers;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.Common;
+using DALLALIN.RMS.Common.Enums;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Common.Global;
+using DALLALIN.RMS.Common.LocalStore;
+using DALLALIN.RMS.Common.Utils;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModelDtos.Restaurant.POSv2.ConOrders;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.Models.ViewModels.Print;
+using DALLALIN.RMS.Utils.SysInfo;
+using DALLALIN.RMS.POS.Common.Apps.OnlineOrders;
+using DALLALIN.RMS.POS.Common.Models;
 using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.POS.Components.ViewModels.RestaurantPosViews;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Cores.Models;
-using EventsManager = DALLALIN.RMS.Common.EventsManager;
+using DALLALIN.RMS.POS.Dialogs;
+using DALLALIN.RMS.POS.Helpers.Pos;
+using DALLALIN.RMS.POS.Helpers.Pos.Orders;
+using DALLALIN.RMS.POS.Models.Device;
+using DALLALIN.RMS.POS.ServerRunners;
+using DALLALIN.RMS.POS.MsgLogic;
+using DALLALIN.RMS.POS.Helpers.PrintLabels;
+using DALLALIN.RMS.POS.Cores.Interactives;
 
 namespace DALLALIN.RMS.POS.Pages.Restaurant
 {
@@ -65,7 +87,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 // A binding already set on the interactive wins; the cache is consulted only when
                 // none is set.
                 if (orderDishInteractive.BindDishTypeIds == null 
-                    && DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, out typeIds))
+                    && DataCache.Instance.FindBinderDishTypeIdsBySerial(SecurityUtil.ClientId, ref typeIds))
                 {
                     orderDishInteractive.BindDishTypeIds = typeIds;
                 }
@@ -159,6 +181,13 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             await RefreshDishSaleOutCacheData();
         }
 
+        private bool IsCurrentOrder(EventsManager.MsgEventArgs e)
+        {
+            var data = e.Data.ToString().DeserializeObject<OrderMsgVO>();
+            // Matches against the shown consolidated order id, so events for other orders are
+            // ignored.
+            return data.DiningOrder.DiningOrderId == groupInfo.ShowConOrderId;
+        }
         async void OnOrderDishPrinted(object sender, EventsManager.MsgEventArgs e)
         {
         }

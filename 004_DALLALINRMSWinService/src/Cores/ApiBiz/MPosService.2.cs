@@ -57,6 +57,21 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         #region 会员相关服务
 
         /// <summary>
+        /// 会员查询（姓名，手机，会员卡，优惠券，二维码<消费码>）
+        /// 搜索会员（多条件搜索，支持卡号、会员ID、手机号等）
+        /// </summary>
+        public async Task<List<CardVModel>> SearchMemberCard(SearchMemberCardRequest requestData)
+        {
+            // 参数验证
+            if (requestData == null)
+                return new List<CardVModel>();
+
+            // ✅ 支持多种搜索条件的任意组合
+            // 直接使用requestData进行搜索，无需强制要求特定字段
+            return await MemberInfoService.SearchMemberCard(requestData);
+        }
+
+        /// <summary>
         /// 获取会员卡详情（会员基本信息）
         /// </summary>
         public async Task<CardDetailVModel> GetMemberCardById(long cardId)
@@ -78,6 +93,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         public async Task SaveMemberTags(long memberId, List<long> tagIds)
         {
             await MemberInfoService.SetMemberTags(memberId, tagIds);
+        }
+
+        /// <summary>
+        /// 获取会员礼品卡列表
+        /// </summary>
+        public async Task<List<GiftCardVModel>> GetMemberGiftCards(QueryMemberGiftCardListParamModel requestData)
+        {
+            return await MemberInfoService.GetMemberGiftCardDetail(requestData);
         }
 
         /// <summary>
@@ -120,11 +143,27 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 发送会员手机验证码
+        /// </summary>
+        public async Task<SendMemberVerifyCodeResult> SendMemberVerifyCode(SendMemberVerifyCodeRequest request)
+        {
+            return await ConsumptionService.OrderChangeService.SendMemberVerifyCode(request);
+        }
+
+        /// <summary>
         /// 验证会员手机验证码
         /// </summary>
         public async Task<VerifyResult> ValidMemberVerifyCode(ValidMemberVerifyCodeRequest request)
         {
             return await ConsumptionService.OrderChangeService.ValidMemberVerifyCode(request);
+        }
+
+        /// <summary>
+        /// 验证卡密码
+        /// </summary>
+        public async Task<VerifyResult> VerifyCardPwd(VerifyCardPwdRequest request)
+        {
+            return await ConsumptionService.OrderChangeService.VerifyCardPwd(request);
         }
 
         #endregion
@@ -137,6 +176,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         public async Task<OrderLogicResult> QueryAndSaveCoupons(MPosQueryAndSaveCouponsRequest request)
         {
             return await ConsumptionService.QueryAndSaveCoupons(request);
+        }
+
+        /// <summary>
+        /// 使用优惠券
+        /// </summary>
+        public async Task UseCoupons(MPosUseCouponsRequest request)
+        {
+            await ConsumptionService.UseCoupons(request);
         }
 
         #endregion
@@ -204,9 +251,34 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return await OrderService.GetPrintRecordImageBase64(request);
         }
 
+        /// <summary>
+        /// 按票据类型批量查询补单（进阶功能）
+        /// </summary>
+        public async Task<RepairPrintByTicketTypeResult> RepairPrintByTicketType(RepairPrintByTicketTypeRequest request)
+        {
+            // The same rule applies here: the log entry is written before the repair, whatever its
+            // outcome.
+            OperateLogManager.InsertOperateLogInstantlyOrInBatch(new OperateLogEntity()
+            {
+                CreateUid = request.OperateUserId,
+                ShopId = SystemParam.RmsShopId,
+                OperateType = AuthCodeEnum.AC_REPAIR_PRINT_BY_TICKET_TYPE,
+                Desc = request.Remark
+            });
+            return await OrderService.RepairPrintByTicketType(request);
+        }
+
         #endregion
 
         #region 订单逻辑服务
+
+        /// <summary>
+        /// 获取单号订单（当前餐台）
+        /// </summary>
+        public async Task<OrderLogicResult> GetOrderLogic(GetOrderLogicRequest request)
+        {
+            return await OrderService.GetOrderLogic(request);
+        }
 
         /// <summary>
         /// 获取订单明细（统一接口）
@@ -405,6 +477,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return await OrderService.DeleteSnackHangOrder(request);
         }
 
+        /// <summary>
+        /// 还原闪吃单菜品到点单车
+        /// </summary>
+        public async Task<RestoreSnackOrderToCartResponse> RestoreSnackOrderToCart(RestoreSnackOrderToCartRequest request)
+        {
+            return await OrderService.RestoreSnackOrderToCart(request);
+        }
+
         #endregion
 
         #region 用户操作服务 - 下单与加菜
@@ -476,6 +556,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 闪吃下单加菜
+        /// </summary>
+        public async Task<AddToShopCartResult> SnackAddToShopCart(SnackAddToShopCartRequest request)
+        {
+            return await OrderService.SnackAddToShopCart(request);
+        }
+
+        /// <summary>
         /// Every free type except UserFree is reset to None, so only free marks the user set
         /// survive. Null entries are skipped, and a null or empty list is a no-op.
         /// </summary>
@@ -490,6 +578,32 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             {
                 item.FreeType = FreeDishType.None;
             }
+        }
+
+        private async Task<string> CheckAddedItemsAsync(ConsumptionService service, List<OrderItemData> addedItems)
+        {
+            if (addedItems.IsNullOrEmpty())
+            {
+                return null;
+            }
+
+            // Only the first item with a positive member id is cleared. Other items keep their
+            // member data.
+            var memberItem = addedItems.FirstOrDefault(static x => x?.BizExtraVm?.MemberId > 0);
+            if (memberItem?.BizExtraVm != null)
+            {
+                memberItem.BizExtraVm.MemberId = 0;
+                memberItem.BizExtraVm.MemberName = string.Empty;
+                memberItem.BizExtraVm.MemberPhone = string.Empty;
+                // The member fields are changed on BizExtraVm, then written back through
+                // RefreshBizExtra so the item reflects the cleared member.
+                memberItem.RefreshBizExtra(memberItem.BizExtraVm);
+            }
+
+            // A non-empty list is always recalculated and returns the notice text, whether or not
+            // a member item was found. A null or empty list returns null.
+            await service.RecalculateAllItemsAsync();
+            return "已清除有效登记会员，转为非会员加菜";
         }
 
         private static void ClearGiftReasons(List<OrderItemData> items)
@@ -578,6 +692,19 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
         #region 闪吃订单操作
 
+        public async Task<OrderLogicResult> ChangeSnackTakeNo(ChangeSnackTakeNoRequest request)
+        {
+            return await OrderService.ChangeSnackTakeNo(request);
+        }
+
+        /// <summary>
+        /// 修改购物车明细的餐台
+        /// </summary>
+        public async Task<OrderLogicResult> ChangeSnackTable(ChangeSnackTableRequest request)
+        {
+            return await OrderService.ChangeSnackTable(request);
+        }
+
         /// <summary>
         /// 根据订单参数 设置闪吃订单堂食外带
         /// </summary>
@@ -586,6 +713,22 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return await OrderService.SnackSetOrderTakeOut(request);
         }
 
+
+        /// <summary>
+        /// 修改购物车明细菜品数量
+        /// </summary>
+        public async Task<OrderLogicResult> ChangeShopCartItemNum(ChangeShopCartItemNumRequest request)
+        {
+            return await OrderService.ChangeShopCartItemNum(request);
+        }
+
+        /// <summary>
+        /// 闪吃单菜品数量变更接口
+        /// </summary>
+        public async Task<OrderLogicResult> SnackChangeShopCartItemNum(SnackChangeShopCartItemNumRequest request)
+        {
+            return await OrderService.SnackChangeShopCartItemNum(request);
+        }
 
         #endregion
     }

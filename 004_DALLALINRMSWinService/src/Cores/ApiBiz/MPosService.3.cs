@@ -64,6 +64,18 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 保存点菜暂存单
+        /// </summary>
+        /// <param name="request">保存请求</param>
+        /// <returns>保存结果</returns>
+        public async Task<SaveTempCookingListResult?> SaveTempCookingList(SaveTempCookingListRequest request)
+        {
+            var consumption = await this.GetDefaultConsumptionServiceAsync();
+            var result = await AddTempCookingListAsync(consumption, request);
+            return result;
+        }
+
+        /// <summary>
         /// 获取消费信息上下文
         /// </summary>
         /// <param name="consumptionId">消费ID</param>
@@ -152,6 +164,22 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 case OrderOperationEventType.设置来吃相关:
                     throw new MessageException("快餐不支持该订单操作");
             }
+        }
+
+        /// <summary>
+        /// 订单菜品操作
+        /// 兼容快餐点餐更新销售中菜品的修改
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        public async Task<OrderLogicResult?> DishOperation(DishOperationRequest request)
+        {
+            if (request is null)
+                return null;
+
+            var os = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+
+            return null;
         }
 
         /// <summary>
@@ -246,6 +274,21 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 return;
 
             throw new AuthorizationException(msg, msg);
+        }
+
+        /// <summary>
+        /// 操作菜品改价
+        /// </summary>
+        /// <param name="service"></param>
+        /// <param name="param"></param>
+        /// <returns></returns>
+        private async Task ApplyManualItemDiscountAsync(ConsumptionService service, ManualItemDiscountParamVModel param)
+        {
+            // The dish key is removed from the no-promotion map before the refresh, so the refresh
+            // sees the new state.
+            service.ChangeOrderItemLogic.CurrentWithoutPromoItemDic.Remove(param.DishKey);
+
+            await service.ThenRefreshConsumptionAsync();
         }
 
         /// <summary>
@@ -368,6 +411,91 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 订单操作
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        public async Task<OrderOperationResult?> OrderOperation(OrderOperationRequest request)
+        {
+            if (request is null)
+                return null;
+
+            switch (request.OperationEventType)
+            {
+                case OrderOperationEventType.手工整单折扣:
+                    ValidateSnackOrderOperation(request.Context.ContextType, request.OperationEventType);
+
+                    var os1 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+
+                    {
+                        var param = ParseOrderOperationParam<ManualOrderDiscountParamVModel>(request);
+                        // A missing or blank discount parameter is rejected before the permission
+                        // check.
+                        if (param is null)
+                            throw new MessageException("折扣参数不能为空");
+
+                        // A non-empty message means the rate exceeds this user's rights. It is
+                        // raised with the super-permission code so the terminal can ask for
+                        // authorisation.
+                        var authMsg = ConsumptionService.IsAllowManualDiscountWithUser(param.DiscountRate);
+                        if (StringExtend.IsNotNullOrWhiteSpace(authMsg))
+                            throw new AuthorizationException(authMsg, MsgCode.有超级权限);
+
+                        await ApplyManualOrderDiscountAsync(os1, param);
+                    }
+
+                    break;
+                case OrderOperationEventType.取消折扣:
+                    ValidateSnackOrderOperation(request.Context.ContextType, request.OperationEventType);
+
+                    {
+                        var os2 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+
+                        os2.CancelOrderDiscount();
+
+                        await os2.ThenRefreshConsumptionAsync();
+                    }
+
+                    break;
+                case OrderOperationEventType.菜品数量是否判断库存:
+                    var os3 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+                    os3.ThenAppSetConfigAsync("IsCheckDishStockForQuantity", request.OperationParam);
+                    break;
+                case OrderOperationEventType.抹零:
+                    ValidateSnackOrderOperation(request.Context.ContextType, request.OperationEventType);
+
+                    var os5 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+
+                    // A parameter that fails to parse as a decimal makes this a silent no-op. No
+                    // error is returned.
+                    if (decimal.TryParse(request.OperationParam, out var roundamt))
+                        await SetRoundOffAmountAsync(os5.ConsumptionData.ConsumptionId, roundamt);
+
+                    break;
+                case OrderOperationEventType.取消抹零:
+                    ValidateSnackOrderOperation(request.Context.ContextType, request.OperationEventType);
+
+                    var os4 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+
+                    // The amount sent here goes through the same round-off path. Zero clears the
+                    // round-off, and a non-zero value sets a new one.
+                    if (decimal.TryParse(request.OperationParam, out var roundamt2))
+                        await SetRoundOffAmountAsync(os4.ConsumptionData.ConsumptionId, roundamt2);
+
+                    break;
+                case OrderOperationEventType.订单服务费手工减免:
+                    ValidateSnackOrderOperation(request.Context.ContextType, request.OperationEventType);
+
+                    var os6 = await GetConsumptionServiceAsync(request.ConsumptionId, request.Context.ContextType);
+                    // An unparsable amount skips the permission check without error.
+                    if (decimal.TryParse(request.OperationParam, out var amt))
+                        EnsureFreeOrderPermission(os6.ConsumptionData.ConsumptionId, amt);
+                    break;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// 更新必点菜检查状态
         /// </summary>
         /// <param name="request"></param>
@@ -380,6 +508,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             var consumption = await GetDefaultConsumptionServiceAsync();
 
             await consumption.ThenRefreshConsumptionAsync();
+        }
+
+        private async Task ApplyManualOrderDiscountAsync(ConsumptionService service, ManualOrderDiscountParamVModel param)
+        {
+            // The discount rate is passed in both rate positions.
+            service.ChangeOrderDiscountLogic.StaffDiscount(param.StaffId, param.StaffSerial, default, param.DiscountRate, param.DiscountRate, false);
+
+            await service.ThenRefreshConsumptionAsync();
         }
 
         /// <summary>
@@ -551,6 +687,93 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             return await LogicParamsService.GetOrderReloadResultAsync(request.ConsumptionId);
         }
         #region 扫码支付
+        /// <summary>
+        /// 扫码支付请求
+        /// 调用企业用户扫码消费接口，等待用户扫码绑定成功并完成支付
+        /// </summary>
+        /// <param name="request">扫码支付请求参数</param>
+        /// <returns>扫码支付结果</returns>
+        public async Task<ConsumptionScanPayResult?> ConsumptionScanPay(ConsumptionScanPayRequest request)
+        {
+            if (request is null)
+            {
+                return null;
+            }
+
+            // 获取消费ID
+            var consumptionId = request.consumptionID;
+
+            // 获取消费服务
+            var consumption = await new ConsumptionService().GetConsumptionAsync(consumptionId, null);
+
+            // 构建扫码绑定URL参数
+            var consumptionPayParam = new
+            {
+#pragma warning disable IDE1006 // 命名样式
+                consumptionID = consumptionId
+#pragma warning restore IDE1006 // 命名样式
+            };
+
+            // The JSON parameter is appended to the query string as serialised, without URL
+            // encoding.
+            var scanPaymentUrl = BarCodeScanPayment.WebAPIBarCodeDir + "?param=" + JsonConvert.SerializeObject(consumptionPayParam);
+            // 构建订单金额参数
+            var consumptionPayAmount = new ConsumptionPayAmount
+            {
+                wxPayment = request.wxPayment,
+                aliPayment = request.aliPayment,
+                unionPay = request.unionPay,
+                consumetion = consumption.ConsumptionData
+            };
+
+            // 调用企业用户扫码消费服务
+            // 注意：这个接口会长时间等待用户扫码
+            try
+            {
+                var resultMessage = await EnterpriseUserScanService.ConsumptionAsync(
+                    scanPaymentUrl,
+                    consumptionPayAmount,
+                    Encoding.GetEncoding("GB2312")).ConfigureAwait(false);
+                // When points payment is supplied, a second call is made after the first one
+                // succeeds. Its response replaces the first result, so only the points-pay outcome
+                // is parsed.
+                if (request.pointsPay != null)
+                {
+                    var pointsPay = new
+                    {
+                        remark = request.pointsPay.remark,
+                        pointPlusQty = request.pointsPay.pointPlusQty,
+                        pointPlusAmt = request.pointsPay.pointPlusAmt,
+                        pointMntType = request.pointsPay.pointMntType,
+                    };
+                    resultMessage = await EnterpriseUserScanService.ConsumptionPointsPayAsync(
+                    scanPaymentUrl,
+                    consumptionPayAmount, pointsPay,
+                    Encoding.GetEncoding("GB2312")).ConfigureAwait(false);
+                }
+
+                // 解析返回结果
+                var responseModel = JsonConvert.DeserializeObject<EnterpriseUserScanConsumptionPayResponseModel>(resultMessage);
+
+                // Success requires IsSuccess to be exactly 1. A null or unparsable-to-null
+                // response yields failure with an empty message.
+                return new ConsumptionScanPayResult
+                {
+                    Success = responseModel?.IsSuccess == 1,
+                    Message = responseModel?.ErrMsg ?? string.Empty
+                };
+            }
+            catch (Exception ex)
+            {
+                // Any exception, including a failure of the long wait for the user to scan, is
+                // turned into a failed result instead of being rethrown.
+                return new ConsumptionScanPayResult
+                {
+                    Success = false,
+                    Message = ex.Message
+                };
+            }
+        }
 
         /// <summary>
         /// 扫码支付查询
@@ -644,6 +867,17 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         /// <param name="request">询价请求参数</param>
         /// <returns>询价结果</returns>
 
+        public async Task<OrderLogicResult?> PrepareAmount(PrepareAmountRequest request)
+        {
+
+            if (request is null)
+                return null;
+            // The estimate is computed with the submitted payments, and the reloaded order is what
+            // is returned to the terminal.
+            var o = await new ConsumptionService().PrepareAmountAsync(request.ConsumptionId, payments: request.PaymentCalcParams);
+            return await LogicParamsService.GetOrderReloadResultAsync(request.ConsumptionId);
+        }
+
 
         #endregion
         #region   退款询价 退款预结账
@@ -717,6 +951,22 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         #region 使用订金
+        /// <summary>
+        /// 使用订金
+        /// </summary>
+        public async Task<OrderLogicResult?> UseDeposit(MPosUseDepositRequest request)
+        {
+            if (request is null)
+                return null;
+            await LogicParamsService.TryExecuteLogicAsync((logic) =>
+            {
+                // The function ID is cast from the request's integer without a range check.
+                return logic.TConsumptionDepositPayPrint(request.UsedDepositAmount,
+                    (WorkStageFunctionID)request.WorkStageFunctionId,
+                    request.IsPrint);
+            }, request.ConsumptionId);
+            return await LogicParamsService.GetOrderReloadResultAsync(request.ConsumptionId);
+        }
         #endregion
 
 

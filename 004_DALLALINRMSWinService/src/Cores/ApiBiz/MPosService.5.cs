@@ -152,6 +152,254 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 执行刷牌（MPOS）。
+        /// </summary>
+        /// <param name="request">请求对象。</param>
+        public async Task<MPosSettlePayResult> SettlePay(MPosSettlePayRequest request)
+        {
+
+            //检验权限
+            VerifyPower(PosOperateType.Settlement);
+
+            // 获取请求者终端信息（既用于操作终端派再，也用于结账者信息）
+            WebApiHelper.GetDeviceId(_request, out string requestClientId, out long requestDeviceId);
+
+            // 获取订单操作信息
+            var @operator = WebApiHelper.GetModifier(_request);
+
+            //参数校验
+            if (requestDeviceId <= 0)
+            {
+                throw new BizException("门店端刷牌失败,终端设备Id不能为空");
+            }
+
+            if (string.IsNullOrWhiteSpace(@operator))
+            {
+                @operator = "";
+            }
+
+            // 防止无意点击
+            if (!request.ConfirmSettlement)
+            {
+                throw new BizException("门店端刷牌失败,结账前请先确认已清点实收并开启结账操作开关");
+            }
+
+            if (request.ReceivedAmount <= 0)
+            {
+                throw new BizException("门店端刷牌失败，实收金额必须大于 0");
+            }
+
+            if (string.IsNullOrWhiteSpace(request.AuthCode))
+            {
+                throw new BizException("门店端刷牌失败,授权码不能为空");
+            }
+
+            // 根据桌台ID加载订单（强约束：TableId 必须传入）
+            ConsumptionService bll = null;
+            if (!string.IsNullOrWhiteSpace(request.TableId))
+            {
+                var tableInfo = await TableService.Instance.GetTableInfoById(request.TableId, false);
+                if (tableInfo != null)
+                {
+                    if (string.IsNullOrWhiteSpace(tableInfo.ConsumptionId))
+                    {
+                        throw new BizException($"门店端刷牌失败,操作失败,订单信息异常,桌台号【{tableInfo.TableNo}】订单ID为空");
+                    }
+
+                    bll = await OrderingService.Instance.Load(tableInfo.ConsumptionId);
+                    // 五、异地会话恢复
+                    if (bll != null && !bll.IsFinish)
+                    {
+                        // 恢复逻辑：根据订单信息和终端信息切换到正确的账套
+                        await SmartRecoverOrderSession(bll, tableInfo);
+                        // 订单加载成功
+                        LogTextHelper.Info("MPOS服务-刷牌,桌台状态是点单中状态强行加载订单成功");
+                    }
+                }
+            }
+
+            if (bll == null)
+            {
+                throw new BizException("门店端刷牌失败,桌台号不能为空");
+            }
+
+            // 兼容订单刷牌场景：未传支付方式时默认会员卡支付
+            var paymentType = request.PaymentType;
+            if (paymentType == 0)
+            {
+                paymentType = PaymentType.Card;
+            }
+
+            // 校验支付方式
+            if (!OrderingService.IsValidPaymentType(paymentType))
+            {
+                throw new BizException($"门店端刷牌失败，不支持的支付方式：{(int)paymentType}");
+            }
+
+            // 检测是否可以结账
+            if (!bll.CanSettlement(out string notSettlementReason))
+            {
+                // 不允许结账返回失败
+                throw new BizException($"门店端刷牌失败,原因：{notSettlementReason}");
+            }
+
+            if ((bll.Order.OrderPreOrderStatus == OrderPreOrderStatus.APreorderPrinted ||
+                 bll.Order.OrderPreOrderStatus == OrderPreOrderStatus.SPreorderPrinted) && bll.IsPrePrint &&
+                _RMSDbContext.PosPreorderMenus.Any(x => x.Status == 2 && x.ConsumptionId == bll.OrderId))
+            {
+                throw new BizException("门店端刷牌失败,预结单已打印不可结账");
+            }
+
+            // 引入支付服务
+            var iPayService = new PayService();
+
+            CardThreeBillResult cardThreeBills = null;
+
+            if (paymentType == PaymentType.Card)
+            {
+                cardThreeBills = await iPayService.QueryCardThreeBill(new CardThreeBillRequest
+                {
+                    CardID = request.AuthCode,
+                    SerialNo = request.TradeNo,
+                    Password = request.CardPassword,
+                    TableID = request.TableId,
+                    DescDetail = bll.GetPayMentText().Join("+"),
+                    PaidBillMin = bll.GetPayMentAmount().ActualAmount.ToString("f2")
+                });
+
+            }
+            var _payAmount = bll.GetTotalOrderMemberCardPayAmount();
+
+            var canPrincipalAmount = bll.GetConsumeAccountRechargeAmount();//指定本金
+
+            var couponTicketBill = bll.GetTotalOrderCouponOrTicketPayAmount();
+
+            // 仅在支付方式为优惠券时设置（避免重复调用）
+            if (paymentType == PaymentType.Coupon)
+            {
+                // 验证传入的优惠券ID
+                var couponId = request.SelectedCouponId;
+                if (string.IsNullOrWhiteSpace(couponId))
+                {
+                    throw new BizException("优惠券支付失败：请选择要使用的优惠券");
+                }
+
+                // 查询订单中可用的优惠券列表
+                var availableCoupons = bll.GetDiscountConsumptionCouponPayedInfo();
+                var selectedCoupon = availableCoupons.FirstOrDefault(c => c.CouponCode == couponId);
+
+                if (selectedCoupon == null)
+                {
+                    throw new BizException($"优惠券支付失败：优惠券【{couponId}】不在当前订单的可用优惠券列表中");
+                }
+
+                // 验证优惠券可用金额
+                if (selectedCoupon.PayAmount <= 0)
+                {
+                    throw new BizException($"优惠券支付失败：优惠券【{selectedCoupon.CouponName}】无可用抵扣金额");
+                }
+
+                // 设置优惠券数据（包含选中的优惠券ID和剩余金额）
+                couponTicketBill = selectedCoupon;
+                LogTextHelper.Info("MPOS服务-优惠券支付,已选择优惠券：券号={0}，名称={1}，剩余金额={2}，支付金额={3}",
+                    selectedCoupon.CouponCode,
+                    selectedCoupon.CouponName,
+                    selectedCoupon.PayAmount,
+                    request.ReceivedAmount);
+            }
+
+            // 将授权码提示给Service层
+            iPayService.AuthCode = request.AuthCode;
+
+            // 尝试结账
+            var setSettlementResult = bll.Settlement(
+                operationUser: @operator,
+                actualAmount: request.ReceivedAmount,
+                paymentType: paymentType,
+                paymentSerialNo: request.TradeNo,
+                cardPassword: request.CardPassword,
+                currentPayAmount: _payAmount,
+                currentCallAmount: canPrincipalAmount,
+                setPayInfo: note =>
+                {
+                    iPayService.PaySettlement(bll, request.AuthCode, request.ReceivedAmount, request.CardPassword,
+                        note, couponTicketBill, cardThreeBills);
+
+                    return true;
+                });
+
+            if (!setSettlementResult.AsSuccess)
+            {
+                throw new BizException($"门店端刷牌失败,刷牌失败{setSettlementResult.Message}");
+
+            }
+
+            #region 收银明细
+            List<PayDetailVModel> payDetails = await GetPayDetails(bll.ConsumptionId);
+            #endregion
+
+            // 将收银明细json保存到订单表吃饭信息中
+            try
+            {
+                if (payDetails != null && payDetails.Any())
+                {
+                    var consumption =
+                        _RMSDbContext.Consumptions.FirstOrDefault(f => f.Id == bll.ConsumptionId);
+                    if (consumption != null)
+                    {
+                        consumption.PayInfo = string.Join("&&", payDetails.Select(x => x.Text)); ;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogTextHelper.Error("MPOS服务-将收银明细json保存到订单表吃饭信息中失败:{0}", ex.Message);
+            }
+
+
+            #region 会员储值明细
+
+            var cardPaymentDetails = bll.GetCardPaymentDetails();
+
+            var cardPaymentDetailsVModel = new CardPaymentDetailsVModel();
+
+            if (cardPaymentDetails != null)
+            {
+                cardPaymentDetailsVModel.CardNo = cardPaymentDetails.CardNo;
+                cardPaymentDetailsVModel.CardName = cardPaymentDetails.CardName;
+                cardPaymentDetailsVModel.BusinessCategory = cardPaymentDetails.BusinessCategory;
+                cardPaymentDetailsVModel.CardPayAmount = cardPaymentDetails.CardPayAmount;
+                cardPaymentDetailsVModel.FormatIntegral = cardPaymentDetails.FormatIntegral;
+                cardPaymentDetailsVModel.UnFormatIntegral = cardPaymentDetails.UnFormatIntegral;
+                cardPaymentDetailsVModel.PayCurrentGiftSumBalance = cardPaymentDetails.PayCurrentGiftSumBalance;
+                cardPaymentDetailsVModel.MemberStoredPrincipal = cardPaymentDetails.MemberStoredPrincipal;
+            }
+
+            #endregion
+
+            return new MPosSettlePayResult
+            {
+                PaymentRequestId = bll?.Consumption?.PaymentRequestId,
+                OutTradeNo = bll?.Consumption?.OutTradeNo,
+                PaymentTraceId = bll?.Consumption?.PaymentTraceId,
+                ConsumptionId = bll?.Consumption?.Id,
+                TableId = request.AssetsNo ?? bll?.RoomNo,
+                TableNo = bll?.RoomNo,
+                OrderStatus = bll?.Consumption?.Status,
+                VoluntarilyWipeOutReasonId = bll?.Consumption?.VoluntarilyWipeOutReasonId,
+                NoChange = false,
+                Taste = request.Taste ?? "", //口味
+                PayDetails = payDetails,
+                TotalConsumption = bll.GetStateConsumption(ReversalStatus.Waiting, _ordering).TotalActualAmount,
+                TotalBillAmount = bll.GetStateConsumption(ReversalStatus.Waiting, _ordering).TotalBillAmount,
+                TotalActualAmount = bll.GetStateConsumption(ReversalStatus.Waiting, _ordering).TotalActualAmount,
+                CardPaymentDetails = cardPaymentDetailsVModel,
+                HangFlag = string.IsNullOrWhiteSpace(bll.HangFlag) ? null : bll.HangFlag,
+                ConsumptionMinStatus = bll.ConsumptionMinStatus
+            };
+        }
+
+        /// <summary>
         /// 生成订单金额逻辑结果（序列化的订单逻辑数据）。
         /// </summary>
         /// <param name="consumption">结算上下文。</param>
@@ -537,6 +785,34 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             };
         }
 
+        /// <summary>
+        /// 获取MQTT配置值
+        /// </summary>
+        /// <returns>MQTT配置对象</returns>
+        /// <exception cref="BizException">当从RedisKey获取配置失败时抛出异常</exception>
+        public async Task<MqttConfigInfoResultVModel> GetMqttConfigInfo()
+        {
+            try
+            {
+                var resultKey = MqttRedisKeys.Connection;
+
+                //先加载一次缓存
+                var refreshCache = await RedisCacheHelper.GetFormRedis(resultKey);
+
+                if (refreshCache.IsNullOrWhiteSpace())
+                {
+                    return new MqttConfigInfoResultVModel("1020", "获取MQTT配置信息失败，请先完成云平台绑定", "");
+                }
+
+                return new MqttConfigInfoResultVModel("0000", "操作成功", refreshCache);
+            }
+            catch (Exception ex)
+            {
+                LogTextHelper.Error($"获取MQTT参数报错;{ex}");
+                throw new BizException($"获取MQTT参数报错.原因:{ex.Message}", ex);
+            }
+        }
+
 
         /// <summary>
         /// 根据Id获取挂单信息
@@ -608,6 +884,17 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         }
 
         /// <summary>
+        /// 拒绝闪餐外卖订单
+        /// </summary>
+        /// <param name="request">拒绝订单请求</param>
+        /// <returns>操作结果</returns>
+        /// <exception cref="BizException">参数错误或调用失败时抛出</exception>
+        public async Task<WctOrderOperationResult> RejectWctOrder(RejectWctOrderRequest request)
+        {
+            return await _wctSslService.RejectWctOrderAsync(request ?? new RejectWctOrderRequest());
+        }
+
+        /// <summary>
         /// 门店端叫号模块：分页查询取号单列表。
         /// API 路径: GET /api/mpos/take-number/list
         /// <para>查询操作，大厅对账可读（Read-Only 放行）</para>
@@ -676,6 +963,15 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             {
                 Items = queryResult.Items
             };
+        }
+
+        /// <summary>
+        /// 取号单叫号。
+        /// </summary>
+        public async Task<MposCallNumberResult> CallNumber(MposCallNumberRequest request)
+        {
+            // 注释：门店端叫号模块：进入叫号响应流程（Handler→Service 链式状态流转）。
+            return await TakeNumberCallService.Instance.CallNumberAsync(request?.Id);
         }
 
         /// <summary>

@@ -615,6 +615,73 @@ public partial class MPosService : BaseWebApiServiceFacade
         return await LoginWithSession(sessionId, result);
     }
 
+    /// <summary>
+    /// 打开交班窗口
+    /// POS/MPOS端【点击交班】时调用
+    /// </summary>
+    /// <param name="requestData"></param>
+    /// <returns></returns>
+    public async Task<MPosOpenHandoverResult> OpenHandover(MPosOpenHandoverRequest requestData)
+    {
+        return await WebApiProxy.MPosOpenHandover(requestData, _request);
+    }
+
+    /// <summary>
+    /// 获取云端表台订单
+    /// </summary>
+    /// <param name="request"></param>
+    /// <returns></returns>
+    public async Task<FindTableOrderListResult> FindTableOrderList(FindTableOrderListRequest request)
+    {
+        var result = await AppTableOrderService.Instance.UpdateTableOrder(request.GlobalVersion, request.FindRelatedOrderMap);
+        PruneTableOrderVersionSnapshots();
+        result ??= new TableOrderResult();
+        var globalVersion = result.GlobalVersion ?? string.Empty;
+        var tableOrders = result.TableOrders ?? [];
+        var currentItemSnapshots = BuildTableOrderVersionMap(tableOrders);
+        var currentVersion = ComputeGlobalVersion(currentItemSnapshots);
+
+        if (tableOrders.Count <= 0)
+        {
+            if (currentVersion == request.GlobalVersion)
+            {
+                return BuildFindTableOrderListResult(false, globalVersion, [], []);
+            }
+
+            return BuildFindTableOrderListResult(true, globalVersion, [], []);
+        }
+
+        if (currentVersion == request.GlobalVersion)
+        {
+            SaveTableOrderVersionSnapshot(currentVersion, currentItemSnapshots);
+            return BuildFindTableOrderListResult(false, globalVersion, [], []);
+        }
+
+        if (request.IsFull || request.FindRelatedOrderMap == 1 ||
+            !TableOrderVersionSnapshots.TryGetValue(request.GlobalVersion, out var snapshot))
+        {
+            SaveTableOrderVersionSnapshot(currentVersion, currentItemSnapshots);
+            return BuildFindTableOrderListResult(true, globalVersion, tableOrders, []);
+        }
+
+        var previousItemSnapshots = snapshot.Versions;
+        var changedItemKeys = currentItemSnapshots
+            .Where(s => !previousItemSnapshots.TryGetValue(s.Key, out var hash) ||
+                        !hash.Equals(s.Value, StringComparison.Ordinal))
+            .Select(s => s.Key)
+            .ToHashSet(StringComparer.Ordinal);
+        var deletedKeys = previousItemSnapshots.Keys
+            .Where(s => !currentItemSnapshots.ContainsKey(s))
+            .ToList();
+        var changedTableOrders = tableOrders
+            .Where(s => changedItemKeys.Contains(BuildTableOrderKey(s)))
+            .ToList();
+
+        SaveTableOrderVersionSnapshot(currentVersion, currentItemSnapshots);
+
+        return BuildFindTableOrderListResult(false, globalVersion, changedTableOrders, deletedKeys);
+    }
+
     private static FindTableOrderListResult BuildFindTableOrderListResult(bool isFull, string globalVersion,
         List<TableOrderVModel> tableOrders, List<string> deletedKeys)
     {
@@ -780,6 +847,47 @@ public partial class MPosService : BaseWebApiServiceFacade
     }
 
 
+    /// <summary>
+    /// 取消订单
+    /// </summary>
+    /// <param name="request"></param>
+    /// <returns></returns>
+    public async Task CancelSaleout(CancelSaleoutRequest request)
+    {
+        await PosOrderService.Instance.CancelOrder(request.ConsumptionId);
+    }
+
+
+    /// <summary>
+    /// 更新子订单商品出品剩余量
+    /// </summary>
+    /// <param name="request"></param>
+    /// <returns></returns>
+    public async Task UpdateSaleoutLeftNum(UpdateSaleoutLeftNumRequest request)
+    {
+        string userId = WebApiHelper.GetClientUID(_request);
+
+        await PosOrderService.Instance.UpdateOrderCartLeftNum(request, userId);
+    }
+
+    /// <summary>
+    /// 清台（缺席/占位处理）
+    /// </summary>
+    /// <param name="request"></param>
+    /// <returns></returns>
+    public async Task ClearTable(ClearTableRequest request)
+    {
+        await PosOrderService.Instance.ClearTable(request);
+    }
+    /// <summary>
+    /// 开台
+    /// </summary>
+    /// <param name="request"></param>
+    /// <returns></returns>
+    public async Task<OpenTableResult> OpenTable(AddOrderVModel request)
+    {
+        return await PosOrderService.Instance.OpenTable(request);
+    }
 
     /// <summary>
     /// 预约订单 -- 已到店
