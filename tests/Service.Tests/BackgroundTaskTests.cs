@@ -36,12 +36,12 @@ public class BackgroundTaskTests
         {
             await ServiceFixture.ExecuteAsync(
                 "INSERT INTO `pos_print_order_record` (`print_order_record_id`, `printer_id`, `print_content`, `print_status`, " +
-                "`print_ticket_type`, `created_on`, `status_code`) VALUES (@id, @printer, @content, 1, 0, @now, 0)",
+                "`print_ticket_type`, `created_on`, `status_code`) VALUES (@id, @printer, @content, 1, 0, @now, 1)",
                 ("@id", orderRecordId), ("@printer", printerId), ("@content", content), ("@now", DateTime.Now));
             // print_status 1 = WaitPrint
             await ServiceFixture.ExecuteAsync(
                 "INSERT INTO `pos_print_record` (`print_record_id`, `print_order_record_id`, `print_status`, `use_printer_id`, " +
-                "`created_on`, `status_code`) VALUES (@id, @order, 1, @printer, @now, 0)",
+                "`created_on`, `status_code`) VALUES (@id, @order, 1, @printer, @now, 1)",
                 ("@id", recordId), ("@order", orderRecordId), ("@printer", printerId), ("@now", DateTime.Now));
 
             // 3 = PrintSuccess, on the record and on its order record
@@ -169,10 +169,10 @@ public class BackgroundTaskTests
     {
         var timespanId = Random.Shared.NextInt64(1L << 60, long.MaxValue);
         var saleoutId = timespanId - 1;
-        // sold out by period (sale_out_type 4 = LimitedForDay, cycle_mode 2 = Timespan, status 9 = enabled): 1 of 5 left
+        // sold out by period (sale_out_type 4 = LimitedForDay, cycle_mode 2 = Timespan, status 1 = enabled): 1 of 5 left
         await ServiceFixture.ExecuteAsync(
             "INSERT INTO `pos_dish_sale_out` (`id`, `dish_id`, `dish_name`, `sale_out_type`, `cycle_mode`, `cycle_sale_num`, `today_sale_num`, " +
-            "`timespan_config`, `status_code`, `sync_status`) VALUES (@id, @id, 'saleout reset test', 4, 2, 5, 1, '', 9, 1)", ("@id", saleoutId));
+            "`timespan_config`, `status_code`, `sync_status`) VALUES (@id, @id, 'saleout reset test', 4, 2, 5, 1, '', 1, 1)", ("@id", saleoutId));
         try
         {
             // a meal period of the whole day begins: the cached periods are cleared (ClearCache = 21)

@@ -105,7 +105,7 @@ public class MPosJobTests
         var to = (long)JsonNode.Parse((string)added["data"]!["OrderLogic"]!["OrderLogicData"])!["Consumption"]!["Id"];
         _service.Track(to);
         await ExecuteAsync("INSERT INTO `pos_consumption_deposit` (`id`, `consumption_id`, `deposit_serial`, `origin_amount`, `balance_amount`, `status_code`) " +
-            "VALUES (@id, @from, 'TD1', 50, 50, 0)", ("@id", depositId), ("@from", from));
+            "VALUES (@id, @from, 'TD1', 50, 50, 1)", ("@id", depositId), ("@from", from));
         var aimOrderId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_order` WHERE `consumption_id` = @to", ("@to", to)));
         var request = Json(new { ConsumptionId = from, ConsumptionDepositId = depositId, AimOrderId = aimOrderId });
 
@@ -122,7 +122,7 @@ public class MPosJobTests
     {
         var headers = await _service.SignInAsync();
         var consumptionId = await _service.OpenTableAsync(Tables.Checkout, headers);
-        AssertOk(await _service.CallAsync("DALLALIN.EMenu.AddToShopCart", Json(new { ConsumptionId = consumptionId, CartContent = Cart(2) }), headers: headers));
+        AssertOk(await _service.CallAsync("DALLALIN.MPOS.AddToShopCart", Json(new { ConsumptionId = consumptionId, CartContent = Cart(2) }), headers: headers));
         AssertOk(await _service.CallAsync("DALLALIN.MPOS.SubmitOrder", Json(new { ConsumptionId = consumptionId }), headers: headers));
 
         var paid = await _service.CallAsync("DALLALIN.MPOS.SettlePay",

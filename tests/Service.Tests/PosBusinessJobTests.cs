@@ -165,7 +165,7 @@ public class PosBusinessJobTests : IAsyncLifetime
         await snack.AddToShopCart(Dish(2));
 
         await snack.SnackHangOrder(0, StaffId, "Service test");
-        var hangId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_hang_order` WHERE `consumption_id` = @id AND `status_code` = 0",
+        var hangId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_hang_order` WHERE `consumption_id` = @id AND `status_code` = 1",
             ("@id", snack.OrderLogic.Consumption.Id)));
         var next = await OrderService.CreatePOSSnackSettle(device, TerminalId);
         Track(next.OrderLogic.Consumption.Id);
@@ -174,7 +174,7 @@ public class PosBusinessJobTests : IAsyncLifetime
 
         Assert.Equal(next.OrderLogic.Consumption.Id, reloaded.OrderLogic.Consumption.Id);
         Assert.Equal(2m, reloaded.OrderLogic.GetShopCartItems().Sum(t => t.ItemNum));
-        Assert.Equal(1, Convert.ToInt32(await ScalarAsync("SELECT `status_code` FROM `pos_hang_order` WHERE `id` = @id", ("@id", hangId))));
+        Assert.Equal(0, Convert.ToInt32(await ScalarAsync("SELECT `status_code` FROM `pos_hang_order` WHERE `id` = @id", ("@id", hangId))));
     }
 
     [Fact]

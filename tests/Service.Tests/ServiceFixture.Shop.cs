@@ -24,7 +24,8 @@ public sealed partial class ServiceFixture
     public static class Tables
     {
         public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124, Deposit = 990000000000125;
-        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit };
+        public const long Booked = 990000000000126, Upload = 990000000000127, Creator = 990000000000128;
+        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator };
     }
 
     // shifts left open before the run: closed while it runs, opened again afterwards
@@ -100,7 +101,7 @@ public sealed partial class ServiceFixture
         await ExecuteAsync("INSERT INTO `bi_payment_pattern` (`id`, `payment_pattern_id`, `payment_pattern_type`, `payment_pattern_name`, `is_enable`, `status_code`) " +
                            "VALUES (@id, @id, 10, 'Test cash', 1, 1)", ("@id", CashPatternId));
         await ExecuteAsync("INSERT INTO `pos_booking_order` (`id`, `serial_number`, `status`, `booking_time`, `expected_arrive_time`, `diner_count`, `customer_name`, `status_code`) " +
-                           "VALUES (@id, 'TB1', 1, @time, @time, 4, 'Test guest', 0)", ("@id", BookingId), ("@time", DateTime.Now.AddHours(2)));
+                           "VALUES (@id, 'TB1', 1, @time, @time, 4, 'Test guest', 1)", ("@id", BookingId), ("@time", DateTime.Now.AddHours(2)));
 
         await using var connection = await OpenDbAsync();
         await using (var command = new MySqlCommand("SELECT `id`, `last_serial` FROM `pos_order_serial_number`", connection))

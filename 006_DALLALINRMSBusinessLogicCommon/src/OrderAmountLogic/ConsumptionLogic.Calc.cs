@@ -75,7 +75,7 @@ public partial class ConsumptionLogic
     /// 全部订单的有效费用
     /// </summary>
     [JsonIgnore]
-    public List<OrderFeeData> OrderFees => (Orders ?? new List<OrderModel>()).SelectMany(t => t.OrderFees ?? new List<OrderFeeData>()).Where(t => t.StatusCode == 0).ToList();
+    public List<OrderFeeData> OrderFees => (Orders ?? new List<OrderModel>()).SelectMany(t => t.OrderFees ?? new List<OrderFeeData>()).Where(t => t.StatusCode == 1).ToList();
 
     /// <summary>
     /// 购物车中（未下单）的菜品

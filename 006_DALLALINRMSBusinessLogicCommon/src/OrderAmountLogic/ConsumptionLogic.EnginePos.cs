@@ -431,6 +431,7 @@ public partial class ConsumptionLogic
         return new ConsumptionPayData
         {
             Id = GetSnowFlakeId(),
+            StatusCode = 1,
             BrandId = consumption.BrandId,
             OrgId = consumption.OrgId,
             ShopCode = consumption.ShopCode,

@@ -98,7 +98,7 @@ public partial class OrderFeeData
     public string PromoExtra { get; set; }
 
     /// <summary>
-    /// 数据状态（1正常，9删除）
+    /// 数据状态（1正常，0删除）
     /// </summary>
     public int StatusCode { get; set; }
 

@@ -50,13 +50,13 @@ namespace DALLALIN.RMS.Business.Services
         public static async Task<ConsumptionLogic> LoadAsync(ISqlSugarClient db, PosConsumptionInfo consumption)
         {
             long cid = consumption.Id;
-            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.CreatedOn).ToListAsync();
-            var dishes = await db.Queryable<PosOrderDishInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
-            var fees = await db.Queryable<PosOrderFeeInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
-            var promos = await db.Queryable<PosConsumptionPromoInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.SortIndex).ToListAsync();
-            var pays = await db.Queryable<ConsumptionPayData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).OrderBy(t => t.CreatedOn).ToListAsync();
-            var refunds = await db.Queryable<ConsumptionPayRefundData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
-            var deposits = await db.Queryable<PosConsumptionDepositInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ToListAsync();
+            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).OrderBy(t => t.CreatedOn).ToListAsync();
+            var dishes = await db.Queryable<PosOrderDishInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).OrderBy(t => t.SortIndex).ToListAsync();
+            var fees = await db.Queryable<PosOrderFeeInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ToListAsync();
+            var promos = await db.Queryable<PosConsumptionPromoInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).OrderBy(t => t.SortIndex).ToListAsync();
+            var pays = await db.Queryable<ConsumptionPayData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).OrderBy(t => t.CreatedOn).ToListAsync();
+            var refunds = await db.Queryable<ConsumptionPayRefundData>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ToListAsync();
+            var deposits = await db.Queryable<PosConsumptionDepositInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ToListAsync();
 
             var consumptionData = Map<ConsumptionData>(consumption);
             var orderModels = orders.Select(o =>
@@ -125,7 +125,7 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 把金额逻辑（不含购物车菜品）写回数据库：消费单金额与状态、订单、菜品、费用、优惠。
-        /// 已不在逻辑中的菜品、费用、优惠标记删除（status_code=1）。调用方负责事务。
+        /// 已不在逻辑中的菜品、费用、优惠标记删除（status_code=0）。调用方负责事务。
         /// </summary>
         public static async Task SaveAsync(ISqlSugarClient db, ConsumptionLogic logic, long operatorId = 0, string operatorName = null)
         {
@@ -133,7 +133,7 @@ namespace DALLALIN.RMS.Business.Services
             var now = DateTime.Now;
             long cid = logic.Consumption.Id;
 
-            var consumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(cid) ?? new PosConsumptionInfo();
+            var consumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(cid) ?? new PosConsumptionInfo { CreatedBy = operatorId, StatusCode = 1 };
             bool isNew = consumption.Id == 0;
             Populate(logic.Consumption, consumption);
             consumption.Id = cid;
@@ -148,7 +148,7 @@ namespace DALLALIN.RMS.Business.Services
             var keepFeeIds = new List<long>();
             foreach (var order in logic.Orders)
             {
-                var orderEntity = await db.Queryable<PosOrderInfo>().InSingleAsync(order.Order.Id) ?? new PosOrderInfo { CreatedOn = now };
+                var orderEntity = await db.Queryable<PosOrderInfo>().InSingleAsync(order.Order.Id) ?? new PosOrderInfo { CreatedOn = now, CreatedBy = operatorId, CreatedName = operatorName, StatusCode = 1 };
                 Populate(order.Order, orderEntity);
                 orderEntity.ConsumptionId = cid;
                 orderEntity.ConsumptionSerialNumber = consumption.SerialNumber;
@@ -156,8 +156,8 @@ namespace DALLALIN.RMS.Business.Services
                 var orderItems = order.OrderItems.Where(t => !t.IsShopCart && !t.IsRemoved).ToList();
                 orderEntity.ItemOriginSaleAmount = orderItems.Where(t => t.IsReturn == 0).Sum(t => t.TotalOriginAmount);
                 orderEntity.ItemActualAmount = orderItems.Where(t => t.IsReturn == 0).Sum(t => t.TotalActualAmount);
-                orderEntity.ServiceOriginAmount = order.OrderFees.Where(t => t.StatusCode == 0).Sum(t => t.OriginAmount);
-                orderEntity.ServiceActualAmount = order.OrderFees.Where(t => t.StatusCode == 0).Sum(t => t.ActualAmount);
+                orderEntity.ServiceOriginAmount = order.OrderFees.Where(t => t.StatusCode == 1).Sum(t => t.OriginAmount);
+                orderEntity.ServiceActualAmount = order.OrderFees.Where(t => t.StatusCode == 1).Sum(t => t.ActualAmount);
                 orderEntity.TotalOriginAmount = orderEntity.ItemOriginSaleAmount + orderEntity.ServiceOriginAmount;
                 orderEntity.TotalActualAmount = orderEntity.ItemActualAmount + orderEntity.ServiceActualAmount;
                 orderEntity.ModifiedOn = now;
@@ -181,17 +181,17 @@ namespace DALLALIN.RMS.Business.Services
                 }
             }
 
-            await db.Updateable<PosOrderDishInfo>().SetColumns(t => t.StatusCode == 1)
-                .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && !keepItemIds.Contains(t.Id)).ExecuteCommandAsync();
-            await db.Updateable<PosOrderFeeInfo>().SetColumns(t => t.StatusCode == 1)
-                .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && !keepFeeIds.Contains(t.Id)).ExecuteCommandAsync();
+            await db.Updateable<PosOrderDishInfo>().SetColumns(t => t.StatusCode == 0)
+                .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && !keepItemIds.Contains(t.Id)).ExecuteCommandAsync();
+            await db.Updateable<PosOrderFeeInfo>().SetColumns(t => t.StatusCode == 0)
+                .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && !keepFeeIds.Contains(t.Id)).ExecuteCommandAsync();
 
             var keepPromoIds = new List<long>();
             int promoSort = 0;
             foreach (var promo in logic.ConsumptionPromos)
             {
                 if (promo.Id == 0) promo.Id = ConsumptionLogic.GetSnowFlakeId();
-                var promoEntity = await db.Queryable<PosConsumptionPromoInfo>().InSingleAsync(promo.Id) ?? new PosConsumptionPromoInfo { CreatedOn = now, CreatedBy = operatorId, CreatedName = operatorName };
+                var promoEntity = await db.Queryable<PosConsumptionPromoInfo>().InSingleAsync(promo.Id) ?? new PosConsumptionPromoInfo { CreatedOn = now, CreatedBy = operatorId, CreatedName = operatorName, StatusCode = 1 };
                 Populate(promo, promoEntity);
                 promoEntity.ConsumptionId = cid;
                 promoEntity.ConsumptionSerialNumber = consumption.SerialNumber;
@@ -204,8 +204,8 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Storageable(promoEntity).ExecuteCommandAsync();
                 keepPromoIds.Add(promo.Id);
             }
-            await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => t.StatusCode == 1)
-                .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && !keepPromoIds.Contains(t.Id)).ExecuteCommandAsync();
+            await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => t.StatusCode == 0)
+                .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && !keepPromoIds.Contains(t.Id)).ExecuteCommandAsync();
         }
 
         private static async Task SaveItemAsync(ISqlSugarClient db, OrderItemData item, PosOrderInfo order, long parentId, List<long> keepIds, Func<int> ref_sort, DateTime now, long operatorId)
@@ -213,7 +213,7 @@ namespace DALLALIN.RMS.Business.Services
             if (item.Id == 0) item.Id = ConsumptionLogic.GetSnowFlakeId();
             var entity = await db.Queryable<PosOrderDishInfo>().InSingleAsync(item.Id);
             bool isNew = entity == null;
-            entity ??= new PosOrderDishInfo { CreatedOn = now, CreatedBy = operatorId, OrderDate = now, OrderStaffId = operatorId };
+            entity ??= new PosOrderDishInfo { CreatedOn = now, CreatedBy = operatorId, OrderDate = now, OrderStaffId = operatorId, StatusCode = 1 };
             Populate(item, entity);
             entity.UId = item.Guid;
             entity.OrderId = order.Id;

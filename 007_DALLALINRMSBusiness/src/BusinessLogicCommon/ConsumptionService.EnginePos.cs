@@ -166,7 +166,7 @@ namespace DALLALIN.RMS.Business.Services
             long staffId = authUser.StaffId;
             int permission = (int)AuthorizerPermissionType.Return;
             var limit = await db.Queryable<PosStaffAuthorizerAmountMapInfo>()
-                .Where(t => t.StaffId == staffId && t.Date == today && t.PremissionType == permission && t.StatusCode == 0).FirstAsync();
+                .Where(t => t.StaffId == staffId && t.Date == today && t.PremissionType == permission && t.StatusCode == 1).FirstAsync();
             if (limit == null) return string.Empty;
             var start = DateTime.Today;
             var end = start.AddDays(1);

@@ -81,7 +81,7 @@ namespace DALLALIN.RMS.Business.Services
                 await AddOperationLogAsync(db, consumption, "ReturnItem", "退菜", $"退菜：{names}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退菜失败：" + result.ErrorMessage);
-            NotifyUpload();
+            NotifyUpload(consumption.Id);
         }
 
         private static void MarkReturn(OrderItemData item)
@@ -107,6 +107,7 @@ namespace DALLALIN.RMS.Business.Services
             await db.Insertable(new PosConsumptionPayRefundInfo
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
+                StatusCode = 1,
                 BrandId = pay.BrandId,
                 OrgId = pay.OrgId,
                 ShopCode = pay.ShopCode,
@@ -188,7 +189,7 @@ namespace DALLALIN.RMS.Business.Services
         public async Task ReStoreFromHangOrder(long hangOrderId, string deviceSn, long terminalId)
         {
             var hang = await Db.Queryable<PosHangOrderInfo>().InSingleAsync(hangOrderId);
-            if (hang == null || hang.StatusCode != 0) throw new MessageException("挂单不存在");
+            if (hang == null || hang.StatusCode != 1) throw new MessageException("挂单不存在");
             var hangLogic = hang.HangContent.IsNullOrWhiteSpace() ? null : ConsumptionLogic.DeserializeAmountLogic(hang.HangContent);
             var items = hangLogic?.OrderItems.Where(t => t.IsShopCart).ToList() ?? new List<OrderItemData>();
             OrderLogic.AddToShopCart(items);

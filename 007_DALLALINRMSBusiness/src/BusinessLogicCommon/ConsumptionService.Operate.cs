@@ -54,12 +54,12 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 await AddOperationLogAsync(db, consumption, "ReturnOrder", "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退单失败：" + result.ErrorMessage);
-            NotifyUpload();
+            NotifyUpload(consumption.Id);
         }
 
         private static void MarkReturn(OrderItemData item, ReturnOrderParamVModel param, DateTime now)
@@ -133,11 +133,11 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = toStatus, IsClearTable = 0, ResettleCount = t.ResettleCount + 1, ModifiedOn = now })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, "ReSettle", "反结账", $"反结账，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("反结账失败：" + result.ErrorMessage);
-            NotifyUpload();
+            NotifyUpload(consumption.Id);
         }
 
         #endregion
@@ -154,12 +154,13 @@ namespace DALLALIN.RMS.Business.Services
             if (consumption == null) throw new MessageException("消费单不存在");
             var result = await db.UseTranAsync(async () =>
             {
-                await db.Updateable<PosHangOrderInfo>().SetColumns(t => t.StatusCode == 1)
-                    .Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 0).ExecuteCommandAsync();
-                var cart = await db.Queryable<PosShopCartInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 0).FirstAsync();
+                await db.Updateable<PosHangOrderInfo>().SetColumns(t => t.StatusCode == 0)
+                    .Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).ExecuteCommandAsync();
+                var cart = await db.Queryable<PosShopCartInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).FirstAsync();
                 cart ??= new PosShopCartInfo
                 {
                     Id = ConsumptionLogic.GetSnowFlakeId(),
+                    StatusCode = 1,
                     ConsumptionId = consumptionId,
                     OrderType = consumption.OrderType == 0 ? 1 : consumption.OrderType,
                     Content = "[]",
@@ -215,7 +216,7 @@ namespace DALLALIN.RMS.Business.Services
 
             var work = async () =>
             {
-                int serial = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == mainCid && t.StatusCode == 0).MaxAsync(t => t.GroupSerial);
+                int serial = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == mainCid && t.StatusCode == 1).MaxAsync(t => t.GroupSerial);
                 if (serial == 0)
                 {
                     serial = 1;
@@ -237,11 +238,11 @@ namespace DALLALIN.RMS.Business.Services
                     await db.Updateable<PosConsumptionPayInfo>().SetColumns(t => t.ConsumptionId == mainCid).Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
                     await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => t.ConsumptionId == mainCid).Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
                     await db.Updateable<PosConsumptionDepositInfo>().SetColumns(t => t.ConsumptionId == mainCid).Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
-                    await db.Updateable<PosShopCartInfo>().SetColumns(t => t.ConsumptionId == mainCid).Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
-                    bool hasOrders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).AnyAsync();
+                    await db.Updateable<PosShopCartInfo>().SetColumns(t => t.ConsumptionId == mainCid).Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
+                    bool hasOrders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).AnyAsync();
                     if (!hasOrders)
                     {
-                        await db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 1, CancelReason = "联台", CancelTime = DateTime.Now })
+                        await db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 0, CancelReason = "联台", CancelTime = DateTime.Now })
                             .Where(t => t.Id == cid).ExecuteCommandAsync();
                     }
                 }
@@ -269,7 +270,7 @@ namespace DALLALIN.RMS.Business.Services
             var consumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
             if (consumption == null) throw new MessageException("消费单不存在");
             if (orderIds.Contains(consumption.MainOrderId)) throw new MessageException("主台订单不能取消联台");
-            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && orderIds.Contains(t.Id) && t.StatusCode == 0).ToListAsync();
+            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && orderIds.Contains(t.Id) && t.StatusCode == 1).ToListAsync();
             var work = async () =>
             {
                 foreach (var order in orders)
@@ -297,7 +298,7 @@ namespace DALLALIN.RMS.Business.Services
                     await db.Updateable<PosOrderFeeInfo>().SetColumns(t => t.ConsumptionId == newCid).Where(t => t.OrderId == oid).ExecuteCommandAsync();
                     if (createConsumption) await RefreshConsumptionTablesAsync(db, newCid, 0, null);
                 }
-                bool stillGroup = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 0).CountAsync() > 1;
+                bool stillGroup = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).CountAsync() > 1;
                 if (!stillGroup)
                 {
                     await db.Updateable<PosOrderInfo>().SetColumns(t => t.GroupSerial == 0).Where(t => t.ConsumptionId == consumptionId).ExecuteCommandAsync();
@@ -318,7 +319,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         private static async Task RefreshConsumptionTablesAsync(ISqlSugarClient db, long consumptionId, long operatorId, string operatorName)
         {
-            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 0).OrderBy(t => t.GroupSerial).ToListAsync();
+            var orders = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).OrderBy(t => t.GroupSerial).ToListAsync();
             var tableIds = string.Join(",", orders.Select(t => t.TableId));
             var tableNames = string.Join(",", orders.Select(t => t.TableName));
             int people = orders.Sum(t => t.PeopleNum);
@@ -456,13 +457,13 @@ namespace DALLALIN.RMS.Business.Services
             long staffId = authUser.StaffId;
             int permission = (int)type;
             var limit = await db.Queryable<PosStaffAuthorizerAmountMapInfo>()
-                .Where(t => t.StaffId == staffId && t.Date == today && t.PremissionType == permission && t.StatusCode == 0).FirstAsync();
+                .Where(t => t.StaffId == staffId && t.Date == today && t.PremissionType == permission && t.StatusCode == 1).FirstAsync();
             if (limit == null) return string.Empty;
             var codes = PermissionPromoCodes[type].Select(t => (int)t).ToList();
             var start = DateTime.Today;
             var end = start.AddDays(1);
             decimal used = await db.Queryable<PosConsumptionPromoInfo>()
-                .Where(t => t.AuthId == staffId && t.StatusCode == 0 && t.ConsumptionId != consumptionId && codes.Contains(t.PromoCode) && t.CreatedOn >= start && t.CreatedOn < end)
+                .Where(t => t.AuthId == staffId && t.StatusCode == 1 && t.ConsumptionId != consumptionId && codes.Contains(t.PromoCode) && t.CreatedOn >= start && t.CreatedOn < end)
                 .SumAsync(t => t.TotalPromoAmount);
             if (used + amount > limit.Amount)
             {
@@ -514,6 +515,7 @@ namespace DALLALIN.RMS.Business.Services
             await db.Insertable(new PosOrderOperationLogInfo
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
+                StatusCode = 1,
                 OrgId = consumption.OrgId,
                 ModuleType = "Order",
                 OperationType = operationType,

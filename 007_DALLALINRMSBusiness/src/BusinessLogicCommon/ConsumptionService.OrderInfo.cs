@@ -42,7 +42,7 @@ namespace DALLALIN.RMS.Business.Services
                     BusinessTimespanId = param.BusinessTimespanId,
                     ModifiedOn = now
                 }).Where(t => t.Id == orderId).ExecuteCommandAsync();
-                int people = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 0).SumAsync(t => t.PeopleNum);
+                int people = await db.Queryable<PosOrderInfo>().Where(t => t.ConsumptionId == cid && t.StatusCode == 1).SumAsync(t => t.PeopleNum);
                 await db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo
                 {
                     PeopleNum = people,
@@ -98,7 +98,7 @@ namespace DALLALIN.RMS.Business.Services
             if (table == null || table.StatusCode != 1) throw new MessageException("目标桌台不存在");
             var released = new List<DiningOrderStatus> { DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered };
             bool occupied = await db.Queryable<PosOrderInfo>()
-                .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus)).AnyAsync();
+                .Where(t => t.TableId == tableId && t.StatusCode == 1 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus)).AnyAsync();
             if (occupied) throw new MessageException($"桌台[{table.TableName}]已被占用");
             var floor = await db.Queryable<BiFloorInfo>().InSingleAsync(table.FloorId);
             long orderId = order.Id;
@@ -149,12 +149,12 @@ namespace DALLALIN.RMS.Business.Services
             if (lockStatus == 1)
             {
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { LockStatus = lockStatus, LastLockStaffId = staffId })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
             }
             else
             {
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => t.LockStatus == lockStatus)
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
             }
         }
     }

@@ -276,7 +276,7 @@ namespace DALLALIN.RMS.Business.Services
             var today = DateTime.Today;
             var db = Db;
             var plans = db.Queryable<BmMustOrderPlanPublishedInfo>()
-                .Where(t => t.StatusCode == 0 && t.IsEnable == MustPlanEnabled && t.PlaceOrderMust == MustPlanPlaceOrderMust)
+                .Where(t => t.StatusCode == 1 && t.IsEnable == MustPlanEnabled && t.PlaceOrderMust == MustPlanPlaceOrderMust)
                 .ToList()
                 .Where(t => t.IsAllDate == 1 || (t.ValidBeginDate.Date <= today && (t.ValidEndDate == DateTime.MinValue || t.ValidEndDate.Date >= today)))
                 .ToList();

@@ -56,7 +56,7 @@ namespace DALLALIN.RMS.Business.Services
                     });
                 }
                 var targetOrder = await Db.Queryable<PosOrderInfo>().InSingleAsync(targetOrderId);
-                if (targetOrder == null || targetOrder.StatusCode != 0) throw new MessageException("目标订单不存在");
+                if (targetOrder == null || targetOrder.StatusCode != 1) throw new MessageException("目标订单不存在");
                 // 仅复制到购物车时读取目标的购物车并保存；直接下单时只下复制的菜品（不带目标购物车中原有的菜品）
                 bool cartOnly = param.CopyType == CopyTypeShopCartOnly;
                 var target = cartOnly
@@ -159,7 +159,7 @@ namespace DALLALIN.RMS.Business.Services
             }
             var db = Db;
             var aimOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(aimOrderId);
-            if (aimOrder == null || aimOrder.StatusCode != 0) throw new MessageException("目标订单不存在");
+            if (aimOrder == null || aimOrder.StatusCode != 1) throw new MessageException("目标订单不存在");
             if (items.All(t => t.OrderId == aimOrderId)) throw new MessageException("目标桌台不能为当前桌台");
             string names = string.Join("、", items.Select(t => $"{t.ItemName}×{t.ItemNum:0.##}"));
             string fromTables = string.Join(",", items.Select(t => OrderLogic.Orders.First(o => o.OrderItems.Contains(t)).Order.TableName).Distinct());
@@ -209,7 +209,7 @@ namespace DALLALIN.RMS.Business.Services
             });
             if (!switchResult.IsSuccess) throw new MessageException("转菜失败：" + switchResult.ErrorMessage);
             await ThenRefreshConsumptionAsync();
-            NotifyUpload();
+            NotifyUpload(OrderLogic.Consumption.Id, aimCid);
         }
 
         #endregion
@@ -230,7 +230,7 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             long toOrderId = param.ToOrderId;
             var toOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(toOrderId);
-            if (toOrder == null || toOrder.StatusCode != 0) throw new MessageException("目标订单不存在");
+            if (toOrder == null || toOrder.StatusCode != 1) throw new MessageException("目标订单不存在");
 
             long fromCid = OrderLogic.Consumption.Id;
             long toCid = toOrder.ConsumptionId;
@@ -275,9 +275,9 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, toLogic, param.OperatorId, param.OperatorName);
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, StatusCode = 1, CancelReason = content, CancelTime = now, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, StatusCode = 0, CancelReason = content, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.Id == fromOrderId).ExecuteCommandAsync();
-                await db.Updateable<PosShopCartInfo>().SetColumns(t => t.ConsumptionId == toCid).Where(t => t.ConsumptionId == fromCid && t.StatusCode == 0).ExecuteCommandAsync();
+                await db.Updateable<PosShopCartInfo>().SetColumns(t => t.ConsumptionId == toCid).Where(t => t.ConsumptionId == fromCid && t.StatusCode == 1).ExecuteCommandAsync();
                 if (!sameConsumption)
                 {
                     if (fromEmpty)
@@ -286,7 +286,7 @@ namespace DALLALIN.RMS.Business.Services
                         await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => t.ConsumptionId == toCid).Where(t => t.ConsumptionId == fromCid).ExecuteCommandAsync();
                         await db.Updateable<PosConsumptionDepositInfo>().SetColumns(t => t.ConsumptionId == toCid).Where(t => t.ConsumptionId == fromCid).ExecuteCommandAsync();
                         await db.Updateable<PosConsumptionInfo>()
-                            .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 1, CancelReason = content, CancelTime = now, ModifiedOn = now })
+                            .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 0, CancelReason = content, CancelTime = now, ModifiedOn = now })
                             .Where(t => t.Id == fromCid).ExecuteCommandAsync();
                     }
                     else
@@ -303,7 +303,7 @@ namespace DALLALIN.RMS.Business.Services
             OrderLogic = await CreateConsumptionLogicByConsumptionId(toCid);
             ShopCart = null;
             if (withCart) await LoadShopCartAsync();
-            NotifyUpload();
+            NotifyUpload(toCid, fromCid);
         }
 
         #endregion

@@ -34,6 +34,7 @@ namespace DALLALIN.RMS.Business.Services
                 ShopCart = new PosShopCartInfo
                 {
                     Id = ConsumptionLogic.GetSnowFlakeId(),
+                    StatusCode = 1,
                     ConsumptionId = OrderLogic.Consumption.Id,
                     OrderType = 1,
                     TerminalId = terminalId,

@@ -114,7 +114,7 @@ namespace DALLALIN.RMS.Business.Services
                 var businessDate = OrderLogic.Consumption.BusinessDate.Date;
                 var finished = new List<DiningOrderStatus> { DiningOrderStatus.ClearPaid, DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered };
                 bool used = await Db.Queryable<PosOrderInfo>()
-                    .Where(t => t.BrandNo == brandNo && t.ConsumptionId != cid && t.StatusCode == 0 && t.BusinessDate == businessDate && !finished.Contains(t.OrderStatus))
+                    .Where(t => t.BrandNo == brandNo && t.ConsumptionId != cid && t.StatusCode == 1 && t.BusinessDate == businessDate && !finished.Contains(t.OrderStatus))
                     .AnyAsync();
                 if (used) throw new MessageException($"号码牌[{brandNo}]已被其他订单使用");
             }
@@ -180,7 +180,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             var db = Db;
             var target = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
-            if (target == null || target.StatusCode != 0) throw new MessageException("消费单不存在");
+            if (target == null || target.StatusCode != 1) throw new MessageException("消费单不存在");
             if (target.ConsumptionStatus == (int)DiningOrderStatus.ClearPaid || target.ConsumptionStatus == (int)DiningOrderStatus.LeftTable
                 || target.ConsumptionStatus == (int)DiningOrderStatus.Cancel || target.ConsumptionStatus == (int)DiningOrderStatus.BackOrdered)
             {
@@ -196,10 +196,10 @@ namespace DALLALIN.RMS.Business.Services
                 {
                     await db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == currentId).ExecuteCommandAsync();
                     await db.Updateable<PosConsumptionInfo>()
-                        .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 1, CancelTime = now, ModifiedOn = now })
+                        .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, StatusCode = 0, CancelTime = now, ModifiedOn = now })
                         .Where(t => t.Id == currentId && t.ConsumptionStatus < (int)DiningOrderStatus.SnackOrdered).ExecuteCommandAsync();
                     await db.Updateable<PosOrderInfo>()
-                        .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, StatusCode = 1, ModifiedOn = now })
+                        .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, StatusCode = 0, ModifiedOn = now })
                         .Where(t => t.ConsumptionId == currentId && t.OrderStatus < DiningOrderStatus.SnackOrdered).ExecuteCommandAsync();
                 });
                 if (!result.IsSuccess) throw new MessageException("恢复订单失败：" + result.ErrorMessage);

@@ -57,13 +57,13 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, "CancelOrder", "作废", $"作废订单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("作废失败：" + result.ErrorMessage);
             ShopCart = null;
-            NotifyUpload();
+            NotifyUpload(OrderLogic.Consumption.Id);
         }
 
         #endregion

@@ -29,6 +29,7 @@ namespace DALLALIN.RMS.Business.Services
             return new ConsumptionPayData
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
+                StatusCode = 1,
                 BrandId = consumption.BrandId,
                 OrgId = consumption.OrgId,
                 ShopCode = consumption.ShopCode,

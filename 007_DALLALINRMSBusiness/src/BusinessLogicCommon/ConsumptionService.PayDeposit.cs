@@ -39,6 +39,7 @@ namespace DALLALIN.RMS.Business.Services
             var entity = new PosConsumptionDepositInfo
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
+                StatusCode = 1,
                 BrandId = consumption.BrandId,
                 OrgId = consumption.OrgId,
                 ShopCode = consumption.ShopCode,
@@ -104,17 +105,17 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             long consumptionId = OrderLogic.Consumption.Id;
             var deposit = await db.Queryable<PosConsumptionDepositInfo>().InSingleAsync(consumptionDepositId);
-            if (deposit == null || deposit.StatusCode != 0 || deposit.ConsumptionId != consumptionId)
+            if (deposit == null || deposit.StatusCode != 1 || deposit.ConsumptionId != consumptionId)
                 throw new MessageException("押金数据不存在");
             var aimOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(aimOrderId);
-            if (aimOrder == null || aimOrder.StatusCode != 0)
+            if (aimOrder == null || aimOrder.StatusCode != 1)
                 throw new MessageException("目标订单不存在");
             if (aimOrder.ConsumptionId == consumptionId)
                 throw new MessageException("目标订单与当前订单相同");
 
             long aimConsumptionId = aimOrder.ConsumptionId;
             var aimConsumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(aimConsumptionId);
-            if (aimConsumption == null || aimConsumption.StatusCode != 0 || aimConsumption.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid)
+            if (aimConsumption == null || aimConsumption.StatusCode != 1 || aimConsumption.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid)
                 throw new MessageException("目标订单已结账或已取消，无法转入押金");
 
             // 云端订金单改绑到目标消费单（使用时关联，不锁定订金单）
@@ -147,7 +148,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         private OrderFeeData GetPrepareAmountFee()
         {
-            return OrderLogic.MainOrder?.OrderFees?.FirstOrDefault(t => t.FeeType == OrderFeeType.PrepareAmount && t.StatusCode == 0 && t.IsPrepareAmountRefund == 0);
+            return OrderLogic.MainOrder?.OrderFees?.FirstOrDefault(t => t.FeeType == OrderFeeType.PrepareAmount && t.StatusCode == 1 && t.IsPrepareAmountRefund == 0);
         }
 
         /// <summary>
@@ -181,6 +182,7 @@ namespace DALLALIN.RMS.Business.Services
                     ConsumptionSerialNumber = consumption.SerialNumber,
                     FeeType = OrderFeeType.PrepareAmount,
                     FeeTypeName = OrderFeeType.PrepareAmount.GetDescription(),
+                    StatusCode = 1,
                     CreatedBy = param?.OperatorId ?? 0,
                     CreatedName = param?.OperatorName,
                     CreatedOn = now

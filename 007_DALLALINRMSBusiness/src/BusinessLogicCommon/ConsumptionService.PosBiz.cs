@@ -48,7 +48,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var today = RMSDateTime.Now.Date;
                 activities = await db.Queryable<MemPromotionActivityInfo>()
-                    .Where(t => t.StatusCode == 0 && t.EndDate >= today)
+                    .Where(t => t.StatusCode == 1 && t.EndDate >= today)
                     .ToListAsync();
                 var activityIds = activities.Select(t => t.ActivityId).Distinct().ToList();
                 dishMaps = activityIds.Count == 0

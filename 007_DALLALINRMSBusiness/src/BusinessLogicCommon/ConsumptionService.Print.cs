@@ -48,12 +48,12 @@ namespace DALLALIN.RMS.Business.Services
                 if (undo)
                 {
                     await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { OrderStatus = status, ModifiedOn = DateTime.Now })
-                        .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && t.OrderStatus == prePay).ExecuteCommandAsync();
+                        .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && t.OrderStatus == prePay).ExecuteCommandAsync();
                 }
                 else
                 {
                     await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { OrderStatus = status, ModifiedOn = DateTime.Now })
-                        .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && t.OrderStatus < clearPaid).ExecuteCommandAsync();
+                        .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && t.OrderStatus < clearPaid).ExecuteCommandAsync();
                 }
                 await AddOperationLogAsync(db, consumption, undo ? "CancelPreSettle" : "PreSettle", undo ? "撤销预结" : "预结",
                     undo ? "撤销预结" : $"预结，应收{consumption.TotalActualAmount:0.##}元", param?.OperatorId ?? 0, param?.OperatorName, param?.AuthId ?? 0, param?.AuthName);
@@ -115,7 +115,7 @@ namespace DALLALIN.RMS.Business.Services
                     OrgName = ShopConfig.Instance.ShopName,
                     OperatorName = operatorName,
                     Logic = OrderLogic,
-                    OrderModel = new OrderModel(order.Order, order.OrderFees.Where(t => t.StatusCode == 0).ToList(),
+                    OrderModel = new OrderModel(order.Order, order.OrderFees.Where(t => t.StatusCode == 1).ToList(),
                         order.OrderItems.Where(items.Contains).ToList())
                 };
                 await printService.AddTicketPrintTask(model, PrintTicketType.GoodTick, isRepair, isRepair ? "补打" : string.Empty);

@@ -28,7 +28,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             if (plan?.ServiceFeePlan == null) throw new MessageException("请选择服务费");
             var order = FindFeeOrder(orderId);
-            if (order.OrderFees.Any(t => t.StatusCode == 0 && t.FeeType == OrderFeeType.ServiceFee && t.FeeConfigId == plan.PlanId))
+            if (order.OrderFees.Any(t => t.StatusCode == 1 && t.FeeType == OrderFeeType.ServiceFee && t.FeeConfigId == plan.PlanId))
             {
                 throw new MessageException("该服务费已添加");
             }
@@ -50,7 +50,7 @@ namespace DALLALIN.RMS.Business.Services
                 FeeType = OrderFeeType.ServiceFee,
                 FeeTypeName = plan.ServiceFeePlan.PlanName.IsNullOrWhiteSpace() ? OrderFeeType.ServiceFee.GetDescription() : plan.ServiceFeePlan.PlanName,
                 ServiceFeeType = plan.ServiceFeePlan.ServiceFeeType,
-                StatusCode = 0,
+                StatusCode = 1,
                 CreatedBy = ServiceContext.Current?.User?.StaffId ?? 0,
                 CreatedName = ServiceContext.Current?.User?.DisplayName,
                 CreatedOn = now,
@@ -91,8 +91,8 @@ namespace DALLALIN.RMS.Business.Services
             fee.ConsumptionSerialNumber = consumption.SerialNumber;
             if (fee.BusinessDate == DateTime.MinValue) fee.BusinessDate = consumption.BusinessDate;
             if (fee.FeeTypeName.IsNullOrWhiteSpace()) fee.FeeTypeName = fee.FeeType.GetDescription();
-            // 金额逻辑只计 status_code 为 0 的费用
-            fee.StatusCode = 0;
+            // 金额逻辑只计 status_code 为 1 的费用
+            fee.StatusCode = 1;
             order.OrderFees.RemoveAll(t => t.Id == fee.Id);
             order.OrderFees.Add(fee);
             await SaveFeeChangeAsync("CreatePrepareFee", "添加" + fee.FeeTypeName, $"添加{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");

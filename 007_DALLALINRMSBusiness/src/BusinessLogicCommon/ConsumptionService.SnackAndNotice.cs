@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.Business.Services
                 CreatedOn = DateTime.Now,
                 CreatedBy = operatorId,
                 CreatedName = operatorName ?? string.Empty,
-                StatusCode = 0
+                StatusCode = 1
             };
             await Db.Insertable(hangOrder).ExecuteCommandAsync();
             await ClearShopCart();

@@ -71,7 +71,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 long tableId = source.TableId;
                 existing = await db.Queryable<PosOrderInfo>()
-                    .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && t.OrderStatus < DiningOrderStatus.ClearPaid)
+                    .Where(t => t.TableId == tableId && t.StatusCode == 1 && t.IsClearTable == 0 && t.OrderStatus < DiningOrderStatus.ClearPaid)
                     .OrderByDescending(t => t.CreatedOn).FirstAsync();
             }
 
@@ -147,6 +147,7 @@ namespace DALLALIN.RMS.Business.Services
                     pay.ConsumptionId = logic.Consumption.Id;
                     pay.ConsumptionSerialNumber = logic.Consumption.SerialNumber;
                     pay.IsFromOnline = 1;
+                    pay.StatusCode = 1;
                     pay.CreatedOn = pay.CreatedOn == default ? now : pay.CreatedOn;
                     pay.ModifiedOn = now;
                     await db.Insertable(pay).ExecuteCommandAsync();
@@ -164,7 +165,7 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == id).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("导入订单失败：" + result.ErrorMessage);
-            NotifyUpload();
+            NotifyUpload(logic.Consumption.Id);
         }
     }
 }

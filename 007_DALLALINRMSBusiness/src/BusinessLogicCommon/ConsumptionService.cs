@@ -1,4 +1,5 @@
 using DALLALIN.RMS.Business.Dals;
+using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
@@ -42,10 +43,26 @@ namespace DALLALIN.RMS.Business.Services
             _uploadConsumptionAction = action;
         }
 
-        private static void NotifyUpload()
+        /// <summary>
+        /// 消费单排队上传（pos_consumption_sync：已有记录时数据版本加 1 并改回待上传，没有时新增），再通知上传
+        /// </summary>
+        private static void NotifyUpload(params long[] consumptionIds)
         {
             try
             {
+                var db = Db;
+                var now = DateTime.Now;
+                int waiting = SyncDataService.UploadStatusWaiting;
+                foreach (long consumptionId in consumptionIds.Distinct())
+                {
+                    int count = db.Updateable<PosConsumptionSyncInfo>()
+                        .SetColumns(t => new PosConsumptionSyncInfo { DataVersion = t.DataVersion + 1, UploadStatus = waiting, ModifiedOn = now })
+                        .Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).ExecuteCommand();
+                    if (count == 0)
+                    {
+                        db.Insertable(new PosConsumptionSyncInfo { Id = ConsumptionLogic.GetSnowFlakeId(), ConsumptionId = consumptionId, DataVersion = 1, UploadStatus = waiting, CreatedOn = now, ModifiedOn = now, StatusCode = 1 }).ExecuteCommand();
+                    }
+                }
                 _uploadConsumptionAction?.Invoke();
             }
             catch (Exception ex)
@@ -122,7 +139,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             long cid = OrderLogic.Consumption.Id;
             ShopCart = await Db.Queryable<PosShopCartInfo>()
-                .Where(t => t.ConsumptionId == cid && t.IsHang == 0 && t.StatusCode == 0)
+                .Where(t => t.ConsumptionId == cid && t.IsHang == 0 && t.StatusCode == 1)
                 .OrderByDescending(t => t.CreatedOn).FirstAsync();
             if (ShopCart == null || ShopCart.Content.IsNullOrWhiteSpace()) return;
             var items = JsonConvert.DeserializeObject<List<OrderItemData>>(ShopCart.Content) ?? new List<OrderItemData>();
@@ -153,6 +170,7 @@ namespace DALLALIN.RMS.Business.Services
                 ShopCart = new PosShopCartInfo
                 {
                     Id = ConsumptionLogic.GetSnowFlakeId(),
+                    StatusCode = 1,
                     ConsumptionId = OrderLogic.Consumption.Id,
                     OrderType = 1,
                     TerminalId = terminalId,
@@ -224,7 +242,7 @@ namespace DALLALIN.RMS.Business.Services
                 await ConsumptionDbMapper.SaveAsync(Db, OrderLogic, operatorId, operatorName);
                 long cid = OrderLogic.Consumption.Id;
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == status)
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0 && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 if (ShopCart != null)
                 {
                     await Db.Deleteable<PosShopCartInfo>().In(ShopCart.Id).ExecuteCommandAsync();
@@ -281,6 +299,7 @@ namespace DALLALIN.RMS.Business.Services
             var pay = new ConsumptionPayData
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
+                StatusCode = 1,
                 BrandId = consumption.BrandId,
                 OrgId = consumption.OrgId,
                 ShopCode = consumption.ShopCode,
@@ -364,10 +383,10 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await Db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.ClearPaid, BillDate = now, CheckoutStaffId = consumption.CheckoutStaffId, CheckoutStaffName = consumption.CheckoutStaffName, ModifiedOn = now })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
-            NotifyUpload();
+            NotifyUpload(consumption.Id);
         }
 
         /// <summary>
@@ -385,7 +404,7 @@ namespace DALLALIN.RMS.Business.Services
             await Db.UseTranAsync(async () =>
             {
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { IsClearTable = 1, OrderStatus = status, ModifiedOn = DateTime.Now })
-                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
+                    .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)status, ModifiedOn = DateTime.Now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await Db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
@@ -403,7 +422,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task DeleteHangOrder(long hangOrderId)
         {
-            await Db.Updateable<PosHangOrderInfo>().SetColumns(t => t.StatusCode == 1).Where(t => t.Id == hangOrderId).ExecuteCommandAsync();
+            await Db.Updateable<PosHangOrderInfo>().SetColumns(t => t.StatusCode == 0).Where(t => t.Id == hangOrderId).ExecuteCommandAsync();
         }
 
         #endregion

@@ -16,7 +16,7 @@ namespace DALLALIN.RMS.Business
         /// <summary>
         /// 售罄状态：启用
         /// </summary>
-        public const int StatusEnabled = 9;
+        public const int StatusEnabled = 1;
 
         /// <summary>
         /// 售罄项类型：菜品

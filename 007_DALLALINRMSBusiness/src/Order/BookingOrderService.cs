@@ -27,7 +27,7 @@ namespace DALLALIN.RMS.Business
         public async Task UpdateIsArrived(long bookingOrderId)
         {
             var order = await GetDb().Queryable<PosBookingOrderInfo>().InSingleAsync(bookingOrderId);
-            if (order == null || order.StatusCode != 0) throw new MessageException("预订单不存在");
+            if (order == null || order.StatusCode != 1) throw new MessageException("预订单不存在");
             if (order.Status != (int)BookingOrderStatus.NotArrive) throw new MessageException("预订单不是未到店状态");
             var now = DateTime.Now;
             await GetDb().Updateable<PosBookingOrderInfo>()
@@ -42,7 +42,7 @@ namespace DALLALIN.RMS.Business
         {
             var today = DateTime.Today;
             var list = await GetDb().Queryable<PosBookingOrderInfo>()
-                .Where(t => t.StatusCode == 0 && t.BookingTime >= today && t.ConsumptionId == 0
+                .Where(t => t.StatusCode == 1 && t.BookingTime >= today && t.ConsumptionId == 0
                     && (t.Status == (int)BookingOrderStatus.NotArrive || t.Status == (int)BookingOrderStatus.HasArrived))
                 .OrderBy(t => t.BookingTime).ToListAsync();
             LogUtil.Debug($"移动点餐查询预订单，员工：{staffId}/{passport}，数量：{list.Count}");
@@ -55,7 +55,7 @@ namespace DALLALIN.RMS.Business
         public async Task<BookOpenTablePrepareResult> OpenTablePrepare(long bookingOrderId, List<long> tableIds)
         {
             var order = await GetDb().Queryable<PosBookingOrderInfo>().InSingleAsync(bookingOrderId);
-            if (order == null || order.StatusCode != 0) throw new MessageException("预订单不存在");
+            if (order == null || order.StatusCode != 1) throw new MessageException("预订单不存在");
             if (order.Status != (int)BookingOrderStatus.NotArrive && order.Status != (int)BookingOrderStatus.HasArrived) throw new MessageException("预订单状态异常");
 
             bool isSelectTable = tableIds != null && tableIds.Count > 0;

@@ -14,7 +14,7 @@ namespace DALLALIN.RMS.Business.Dals
                 return null;
             }
             return GetDb().Queryable<PosConsumptionInfo>()
-                .Where(t => t.SerialNumber == serialNumber && t.StatusCode == 0)
+                .Where(t => t.SerialNumber == serialNumber && t.StatusCode == 1)
                 .OrderByDescending(t => t.CreatedOn)
                 .First();
         }

@@ -21,7 +21,7 @@ namespace DALLALIN.RMS.Business.Dals
             var businessDate = DataCache.Instance.CurrentBusinessDate.Date;
             var nextDate = businessDate.AddDays(1);
             var bookings = await db.Queryable<PosBookingOrderInfo>()
-                .Where(t => t.StatusCode == 0 && t.Status == (int)BookingOrderStatus.NotArrive && t.IsAppointTable == 1
+                .Where(t => t.StatusCode == 1 && t.Status == (int)BookingOrderStatus.NotArrive && t.IsAppointTable == 1
                     && t.BookingTime >= businessDate && t.BookingTime < nextDate)
                 .OrderBy(t => t.BookingTime)
                 .ToListAsync();

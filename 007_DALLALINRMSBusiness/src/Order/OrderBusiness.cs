@@ -54,7 +54,7 @@ namespace DALLALIN.RMS.Business.Dals
         {
             filter ??= new ShopOrderFilterViewModel();
             var db = GetDb();
-            var query = db.Queryable<PosConsumptionInfo>().Where(t => t.StatusCode == 0);
+            var query = db.Queryable<PosConsumptionInfo>().Where(t => t.StatusCode == 1);
 
             var begin = filter.BeginDate;
             var end = filter.EndDate;
@@ -92,14 +92,14 @@ namespace DALLALIN.RMS.Business.Dals
             {
                 var patternIds = filter.PaymentList;
                 var payConsumptionIds = await db.Queryable<PosConsumptionPayInfo>()
-                    .Where(t => patternIds.Contains(t.PaymentPatternId) && t.StatusCode == 0)
+                    .Where(t => patternIds.Contains(t.PaymentPatternId) && t.StatusCode == 1)
                     .Select(t => t.ConsumptionId).Distinct().ToListAsync();
                 query = query.Where(t => payConsumptionIds.Contains(t.Id));
             }
             if (filter.IsDepositType == 1)
             {
                 var depositConsumptionIds = await db.Queryable<PosConsumptionDepositInfo>()
-                    .Where(t => t.StatusCode == 0).Select(t => t.ConsumptionId).Distinct().ToListAsync();
+                    .Where(t => t.StatusCode == 1).Select(t => t.ConsumptionId).Distinct().ToListAsync();
                 query = query.Where(t => depositConsumptionIds.Contains(t.Id));
             }
 
@@ -159,7 +159,7 @@ namespace DALLALIN.RMS.Business.Dals
             var floors = (await db.Queryable<BiFloorInfo>().ToListAsync()).GroupBy(t => t.FloorId).ToDictionary(t => t.Key, t => t.First().FloorName);
             var released = ReleasedOrderStatus;
             var orders = await db.Queryable<PosOrderInfo>()
-                .Where(t => t.StatusCode == 0 && t.TableId > 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus))
+                .Where(t => t.StatusCode == 1 && t.TableId > 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus))
                 .OrderBy(t => t.CreatedOn).OrderBy(t => t.Id).ToListAsync();
 
             var logics = new Dictionary<long, ConsumptionLogic>();
@@ -211,7 +211,7 @@ namespace DALLALIN.RMS.Business.Dals
         /// </summary>
         public PosHangOrderInfo GetSnackHangOrder(long consumptionId)
         {
-            return GetDb().Queryable<PosHangOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 0).OrderByDescending(t => t.CreatedOn).First();
+            return GetDb().Queryable<PosHangOrderInfo>().Where(t => t.ConsumptionId == consumptionId && t.StatusCode == 1).OrderByDescending(t => t.CreatedOn).First();
         }
 
         /// <summary>
@@ -219,15 +219,15 @@ namespace DALLALIN.RMS.Business.Dals
         /// </summary>
         public List<PosHangOrderInfo> GetSnackHangOrders()
         {
-            return GetDb().Queryable<PosHangOrderInfo>().Where(t => t.StatusCode == 0).OrderByDescending(t => t.CreatedOn).ToList();
+            return GetDb().Queryable<PosHangOrderInfo>().Where(t => t.StatusCode == 1).OrderByDescending(t => t.CreatedOn).ToList();
         }
 
         /// <summary>
-        /// 快餐挂单数
+        /// 快餐挂单数（挂单类型为 orderType 的，orderType 为 0 时全部）
         /// </summary>
-        public async Task<int> GetSnackHangOrderCount()
+        public async Task<int> GetSnackHangOrderCount(int orderType = 0)
         {
-            return await GetDb().Queryable<PosHangOrderInfo>().Where(t => t.StatusCode == 0).CountAsync();
+            return await GetDb().Queryable<PosHangOrderInfo>().Where(t => t.StatusCode == 1).WhereIF(orderType > 0, t => t.HangType == orderType).CountAsync();
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace DALLALIN.RMS.Business.Dals
         public async Task<List<SnackHangOrderItemVModel>> GetSnackHangOrderList(int orderType = 0)
         {
             var hangOrders = await GetDb().Queryable<PosHangOrderInfo>()
-                .Where(t => t.StatusCode == 0)
+                .Where(t => t.StatusCode == 1)
                 .WhereIF(orderType > 0, t => t.HangType == orderType)
                 .OrderByDescending(t => t.CreatedOn).ToListAsync();
             var result = new List<SnackHangOrderItemVModel>();

@@ -8,9 +8,9 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 消费单有变动：通知后台上传
         /// </summary>
-        internal static void NotifyConsumptionChanged()
+        internal static void NotifyConsumptionChanged(long consumptionId)
         {
-            NotifyUpload();
+            NotifyUpload(consumptionId);
         }
     }
 }

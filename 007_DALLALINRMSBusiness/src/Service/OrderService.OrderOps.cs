@@ -83,11 +83,12 @@ namespace DALLALIN.RMS.Business.Services
                 foreach (var deposit in deposits ?? new List<DepositOrderListViewModel>())
                 {
                     long depositId = deposit.Id;
-                    bool linked = await db.Queryable<PosConsumptionDepositInfo>().Where(t => t.ConsumptionId == cid && t.DepositId == depositId && t.StatusCode == 0).AnyAsync();
+                    bool linked = await db.Queryable<PosConsumptionDepositInfo>().Where(t => t.ConsumptionId == cid && t.DepositId == depositId && t.StatusCode == 1).AnyAsync();
                     if (linked) continue;
                     await db.Insertable(new PosConsumptionDepositInfo
                     {
                         Id = ConsumptionLogic.GetSnowFlakeId(),
+                        StatusCode = 1,
                         BrandId = consumption.BrandId,
                         OrgId = consumption.OrgId,
                         ShopCode = consumption.ShopCode,
@@ -142,7 +143,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosConsumptionPayInfo>().SetColumns(t => t.IsTest == flag).Where(t => t.ConsumptionId == consumptionId).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException((isTest ? "标记测试单" : "取消测试单") + "失败：" + result.ErrorMessage);
-            ConsumptionService.NotifyConsumptionChanged();
+            ConsumptionService.NotifyConsumptionChanged(consumptionId);
         }
 
         /// <summary>
@@ -161,20 +162,20 @@ namespace DALLALIN.RMS.Business.Services
             if (paymentIds != null && paymentIds.Count > 0)
             {
                 paidIds = (await db.Queryable<PosConsumptionPayInfo>()
-                    .Where(t => paymentIds.Contains(t.PaymentPatternId) && t.StatusCode == 0 && t.BusinessDate >= begin && t.BusinessDate < stop)
+                    .Where(t => paymentIds.Contains(t.PaymentPatternId) && t.StatusCode == 1 && t.BusinessDate >= begin && t.BusinessDate < stop)
                     .ToListAsync()).Where(t => t.IsSuccessPay).Select(t => t.ConsumptionId).Distinct().ToList();
                 if (paidIds.Count == 0) return (new List<TestOrderListViewModel>(), 0);
             }
             bool hasText = !queryText.IsNullOrWhiteSpace();
             var query = db.Queryable<PosConsumptionInfo>()
-                .Where(t => t.StatusCode == 0 && t.IsTest == test && settled.Contains(t.ConsumptionStatus) && t.BusinessDate >= begin && t.BusinessDate < stop)
+                .Where(t => t.StatusCode == 1 && t.IsTest == test && settled.Contains(t.ConsumptionStatus) && t.BusinessDate >= begin && t.BusinessDate < stop)
                 .WhereIF(orderSources != null && orderSources.Count > 0, t => orderSources.Contains(t.OrderSource))
                 .WhereIF(paidIds != null, t => paidIds.Contains(t.Id))
                 .WhereIF(hasText, t => t.SerialNumber.Contains(queryText) || t.TableNames.Contains(queryText) || t.SnackTakeNumber.Contains(queryText));
             int total = await query.CountAsync();
             var list = await query.OrderByDescending(t => t.BillDate).ToPageListAsync(Math.Max(1, pageNum), Math.Max(1, pageSize));
             var ids = list.Select(t => t.Id).ToList();
-            var pays = ids.Count == 0 ? new List<PosConsumptionPayInfo>() : await db.Queryable<PosConsumptionPayInfo>().Where(t => ids.Contains(t.ConsumptionId) && t.StatusCode == 0).ToListAsync();
+            var pays = ids.Count == 0 ? new List<PosConsumptionPayInfo>() : await db.Queryable<PosConsumptionPayInfo>().Where(t => ids.Contains(t.ConsumptionId) && t.StatusCode == 1).ToListAsync();
             var rows = list.Select(t => new TestOrderListViewModel
             {
                 ConsumptionId = t.Id,
@@ -245,7 +246,7 @@ namespace DALLALIN.RMS.Business.Services
                 OpenInvoiceTime = now,
                 ModifiedOn = now
             }).Where(t => t.Id == cid).ExecuteCommandAsync();
-            ConsumptionService.NotifyConsumptionChanged();
+            ConsumptionService.NotifyConsumptionChanged(cid);
         }
 
         /// <summary>
@@ -264,7 +265,7 @@ namespace DALLALIN.RMS.Business.Services
             var now = DateTime.Now;
             await db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { InvoiceStatus = ConsumptionInvoiceFailedOrRed, InvoiceResult = json, ModifiedOn = now })
                 .Where(t => t.Id == consumptionId).ExecuteCommandAsync();
-            ConsumptionService.NotifyConsumptionChanged();
+            ConsumptionService.NotifyConsumptionChanged(consumptionId);
         }
 
         #endregion

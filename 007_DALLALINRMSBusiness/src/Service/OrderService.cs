@@ -39,7 +39,7 @@ namespace DALLALIN.RMS.Business.Services
 
             var released = ReleasedOrderStatus;
             var busy = await db.Queryable<PosOrderInfo>()
-                .Where(t => t.TableId == tableId && t.StatusCode == 0 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus) && t.OrderStatus < DiningOrderStatus.ClearPaid)
+                .Where(t => t.TableId == tableId && t.StatusCode == 1 && t.IsClearTable == 0 && !released.Contains(t.OrderStatus) && t.OrderStatus < DiningOrderStatus.ClearPaid)
                 .AnyAsync();
             if (busy && !param.TableShare) throw new MessageException($"桌台【{table.TableName}】已开台");
 
@@ -145,6 +145,7 @@ namespace DALLALIN.RMS.Business.Services
                     await db.Insertable(new PosShopCartInfo
                     {
                         Id = ConsumptionLogic.GetSnowFlakeId(),
+                        StatusCode = 1,
                         ConsumptionId = cid,
                         OrderType = 1,
                         Content = preOrderMenu.Content,
@@ -153,7 +154,7 @@ namespace DALLALIN.RMS.Business.Services
                 }
             });
             if (!result.IsSuccess) throw new MessageException("开台失败：" + result.ErrorMessage);
-            ConsumptionService.NotifyConsumptionChanged();
+            ConsumptionService.NotifyConsumptionChanged(cid);
             return oid;
         }
 
@@ -200,13 +201,13 @@ namespace DALLALIN.RMS.Business.Services
         {
             var db = DbConnectHelper.Db;
             var carts = await db.Queryable<PosShopCartInfo>()
-                .Where(t => t.DeviceSn == clientId && t.TerminalId == terminalId && t.IsHang == 0 && t.StatusCode == 0)
+                .Where(t => t.DeviceSn == clientId && t.TerminalId == terminalId && t.IsHang == 0 && t.StatusCode == 1)
                 .OrderByDescending(t => t.CreatedOn).ToListAsync();
             foreach (var cart in carts)
             {
                 long consumptionId = cart.ConsumptionId;
                 var current = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
-                if (current == null || current.StatusCode != 0
+                if (current == null || current.StatusCode != 1
                     || current.OrderProperty != (int)OrderPropertyType.Snack
                     || current.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid) continue;
                 if (lockCart && cart.LockStatus != 1)
@@ -265,6 +266,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Insertable(new PosShopCartInfo
                 {
                     Id = ConsumptionLogic.GetSnowFlakeId(),
+                    StatusCode = 1,
                     ConsumptionId = cid,
                     OrderType = 1,
                     TerminalId = terminalId,

@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.Business.Services
                     TerminalMac = terminal?.Code ?? string.Empty,
                     TerminalIp = terminal?.IP ?? string.Empty,
                     ExtraJson = string.Empty,
-                    StatusCode = 0,
+                    StatusCode = 1,
                     CreatedOn = now
                 };
                 await db.Insertable(log).ExecuteCommandAsync();

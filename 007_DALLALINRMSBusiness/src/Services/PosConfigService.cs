@@ -25,7 +25,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 本机配置状态：开启
         /// </summary>
-        private const int LocalConfigEnabled = 9;
+        private const int LocalConfigEnabled = 1;
 
         #region 全局配置
 

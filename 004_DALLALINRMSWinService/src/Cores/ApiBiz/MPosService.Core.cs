@@ -182,13 +182,13 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             var (clientId, deviceId) = GetClientAndDeviceIds();
             var db = new CommonBusiness().GetDb();
             var carts = await db.Queryable<PosShopCartInfo>()
-                .Where(t => t.DeviceSn == clientId && t.TerminalId == deviceId && t.IsHang == 0 && t.StatusCode == 0)
+                .Where(t => t.DeviceSn == clientId && t.TerminalId == deviceId && t.IsHang == 0 && t.StatusCode == 1)
                 .OrderByDescending(t => t.CreatedOn).ToListAsync();
             foreach (var cart in carts)
             {
                 long consumptionId = cart.ConsumptionId;
                 var consumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
-                if (consumption == null || consumption.StatusCode != 0
+                if (consumption == null || consumption.StatusCode != 1
                     || consumption.OrderProperty != (int)OrderPropertyType.Snack
                     || consumption.ConsumptionStatus >= (int)DiningOrderStatus.SnackOrdered) continue;
                 return await ConsumptionService.CreateConsumptionServiceFromShopCart(consumptionId);

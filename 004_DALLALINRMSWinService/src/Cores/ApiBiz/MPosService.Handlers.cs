@@ -237,7 +237,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         public Task<int> GetSnackHangOrderCount(SnackHangOrderCountRequest request)
         {
             var orderBusiness = new OrderBusiness();
-            return orderBusiness.GetSnackHangOrderCount();
+            return orderBusiness.GetSnackHangOrderCount(SnackHangOrderType);
         }
 
         /// <summary>
@@ -468,7 +468,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         private static async Task<PosConsumptionDepositInfo> GetConsumptionDepositAsync(long consumptionId, long consumptionDepositId)
         {
             var deposit = await new CommonBusiness().GetDb().Queryable<PosConsumptionDepositInfo>().InSingleAsync(consumptionDepositId);
-            if (deposit == null || deposit.StatusCode != 0 || deposit.ConsumptionId != consumptionId)
+            if (deposit == null || deposit.StatusCode != 1 || deposit.ConsumptionId != consumptionId)
                 throw new MessageException("押金数据不存在");
             return deposit;
         }

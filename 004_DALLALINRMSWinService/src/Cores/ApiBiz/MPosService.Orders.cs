@@ -1,5 +1,6 @@
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
+using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
@@ -28,6 +29,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             request.OrderSource = OrderSourceType.MPOS开台;
             request.PropertyType = OrderPropertyType.正常单;
             request.OrderType = OrderType.设备下单;
+            request.CreateBy = ServiceContext.Current.User?.StaffId ?? 0;
 
             var orderId = await OrderService.AddOrderBySingle(request);
             var order = await new OrderBusiness().GetByIdAsync<PosOrderInfo>(orderId);

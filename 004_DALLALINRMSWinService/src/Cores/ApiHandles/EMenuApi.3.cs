@@ -15,6 +15,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles;
 public partial class EMenuApi : BaseApi
 {
 	[Api("DALLALIN.EMenu.AddToShopCart")]
+	[Api("DALLALIN.MPOS.AddToShopCart")]
 	public async Task<IActionResult> AddToShopCart(AddToShopCartRequest requestData)
 	{
 		// EMenuService is obtained per call from the current request rather than held by the
@@ -24,6 +25,8 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.MPosApplyInvoice")]
+	[Api("DALLALIN.MPOS.ApplyInvoice")]
+	[Api("DALLALIN.EMenu.ApplyInvoice")]
 	public async Task<IActionResult> MPosApplyInvoice(MPosApplyInvoiceRequest requestData)
 	{
 		MPosApplyInvoiceResult result = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).ApplyInvoice(requestData);
@@ -31,6 +34,8 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.AutoChangeOriginalItemPrice")]
+	[Api("DALLALIN.MPOS.AutoChangeOriginalItemPrice")]
+	[Api("DALLALIN.EMenu.AutoChangeOriginalItemPrice")]
 	public async Task<IActionResult> AutoChangeOriginalItemPrice(AutoChangeOriginalItemPriceRequest requestData)
 	{
 		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).AutoChangeOriginalItemPrice(requestData);
@@ -38,6 +43,8 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.BatchDeleteCartItems")]
+	[Api("DALLALIN.MPOS.BatchDeleteCartItems")]
+	[Api("DALLALIN.EMenu.BatchDeleteCartItems")]
 	public async Task<IActionResult> BatchDeleteCartItems(BatchDeleteCartItemsRequest requestData)
 	{
 		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).DeleteItemCart(requestData);
@@ -45,6 +52,7 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("MPos.BuyCouponPackage")]
+	[Api("DALLALIN.EMenu.BuyCouponPackage")]
 	public async Task<IActionResult> BuyCouponPackage(MPosBuyCouponPackageRequest request)
 	{
 		MemberBuyCouponPackageResponse ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).BuyCouponPackage(request);
@@ -52,6 +60,7 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.CancelSaleout")]
+	[Api("DALLALIN.EMenu.CancelSaleout")]
 	public async Task<IActionResult> CancelSaleout(CancelSaleoutRequest requestData)
 	{
 		// The cancel returns no payload, so success is reported with the message only.
@@ -60,6 +69,7 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.ChangeCommissionStaff")]
+	[Api("DALLALIN.EMenu.ChangeCommissionStaff")]
 	public async Task<IActionResult> ChangeCommissionStaff(ChangeCommissionStaffRequest requestData)
 	{
 		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).ChangeCommissionStaff(requestData);
@@ -67,6 +77,7 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.ChangeOrderInfo")]
+	[Api("DALLALIN.EMenu.ChangeOrderInfo")]
 	public async Task<IActionResult> ChangeOrderInfo(ChangeOrderInfoRequest requestData)
 	{
 		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).ChangeOrderInfo(requestData);
@@ -74,6 +85,7 @@ public partial class EMenuApi : BaseApi
 	}
 
 	[Api("DALLALIN.Pos.ChangeShopCartItemNum")]
+	[Api("DALLALIN.EMenu.ChangeShopCartItemNum")]
 	public async Task<IActionResult> ChangeShopCartItemNum(ChangeShopCartItemNumRequest requestData)
 	{
 		OrderLogicResult ret = await DALLALIN.RMS.WinService.Cores.ApiBiz.EMenuService.Instance(base.Request).ChangeShopCartItemNum(requestData);

@@ -25,6 +25,15 @@ public partial class MPosApi: BaseApi
         return Success("ok",result);
     }
     /// <summary>
+    /// 预订开台
+    /// </summary>
+    [Api("DALLALIN.MPOS.BookOpenTable")]
+    public async Task<IActionResult> BookOpenTable(BookOpenTableRequest requestData)
+    {
+        var result = await MPosService.Instance(Request).BookArriveOpenTableAsync(requestData);
+        return Success("ok",result);
+    }
+    /// <summary>
     /// This action and CancelSaleout return Success with no data. A client can only learn that the
     /// service call finished without throwing.
     /// </summary>

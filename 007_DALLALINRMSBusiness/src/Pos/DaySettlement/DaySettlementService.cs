@@ -29,7 +29,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         /// <summary>
         /// 支付记录状态：正常（与下单引擎写入、读回支付记录所用的值一致）
         /// </summary>
-        private const int PayStatusNormal = 0;
+        private const int PayStatusNormal = 1;
 
         /// <summary>
         /// 日结记录状态：正常
@@ -114,7 +114,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             var db = GetDb();
             // 营业日内的账单；手动时间段时按开单时间再取时间段内的
             var consumptions = await db.Queryable<PosConsumptionInfo>()
-                .Where(t => t.StatusCode == 0 && t.IsTest == 0 && t.BusinessDate == businessDate)
+                .Where(t => t.StatusCode == 1 && t.IsTest == 0 && t.BusinessDate == businessDate)
                 .ToListAsync();
             if (timeRange != null)
             {

@@ -21,14 +21,14 @@ namespace DALLALIN.RMS.Business.Services.Print
             if (orderIds == null || orderIds.Count == 0) return result;
             var db = Db;
             var orderRecords = await db.Queryable<PosPrintOrderRecordInfo>()
-                .Where(x => orderIds.Contains(x.OrderId) && x.StatusCode == 0)
+                .Where(x => orderIds.Contains(x.OrderId) && x.StatusCode == 1)
                 .OrderBy(x => x.CreatedOn, SqlSugar.OrderByType.Desc)
                 .ToListAsync();
             if (orderRecords.Count == 0) return result;
 
             var ids = orderRecords.Select(x => x.PrintOrderRecordId).ToList();
-            var dishRecords = await db.Queryable<PosPrintOrderDishRecordInfo>().Where(x => ids.Contains(x.PrintOrderRecordId) && x.StatusCode == 0).ToListAsync();
-            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => ids.Contains(x.PrintOrderRecordId) && x.StatusCode == 0).ToListAsync();
+            var dishRecords = await db.Queryable<PosPrintOrderDishRecordInfo>().Where(x => ids.Contains(x.PrintOrderRecordId) && x.StatusCode == 1).ToListAsync();
+            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => ids.Contains(x.PrintOrderRecordId) && x.StatusCode == 1).ToListAsync();
             var staffNames = await GetStaffNames(orderRecords.Select(x => x.OperationBy));
 
             foreach (var item in orderRecords)
@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             if (orderIds == null || orderIds.Count == 0) return result;
             var db = Db;
             var dishRecords = await db.Queryable<PosPrintOrderDishRecordInfo>()
-                .Where(x => orderIds.Contains(x.OrderId) && x.StatusCode == 0)
+                .Where(x => orderIds.Contains(x.OrderId) && x.StatusCode == 1)
                 .OrderBy(x => x.CreatedOn)
                 .ToListAsync();
             if (dishRecords.Count == 0) return result;
@@ -139,7 +139,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             param ??= new PrintRecordViewModelListParam();
             var db = Db;
             var orderQuery = db.Queryable<PosPrintOrderRecordInfo>()
-                .Where(x => x.StatusCode == 0 && x.CreatedOn >= param.BeginTime && x.CreatedOn <= param.EndTime)
+                .Where(x => x.StatusCode == 1 && x.CreatedOn >= param.BeginTime && x.CreatedOn <= param.EndTime)
                 .WhereIF(param.PrintTicketType > 0, x => x.PrintTicketType == param.PrintTicketType)
                 .WhereIF(param.OperatorId > 0, x => x.OperationBy == param.OperatorId);
             if (!string.IsNullOrWhiteSpace(param.DishName))
@@ -158,7 +158,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             var pageSize = param.PageSize > 0 ? param.PageSize : 20;
             SqlSugar.RefAsync<int> totalCount = 0;
             var records = await db.Queryable<PosPrintRecordInfo>()
-                .Where(x => x.StatusCode == 0 && orderRecordIds.Contains(x.PrintOrderRecordId))
+                .Where(x => x.StatusCode == 1 && orderRecordIds.Contains(x.PrintOrderRecordId))
                 .WhereIF(param.PrinterId > 0, x => x.UsePrinterId == param.PrinterId)
                 .WhereIF(param.PrintStatus > 0, x => x.PrintStatus == param.PrintStatus)
                 .OrderBy(x => x.CreatedOn, SqlSugar.OrderByType.Desc)
@@ -239,7 +239,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             var db = Db;
             var orderRecord = await db.Queryable<PosPrintOrderRecordInfo>().FirstAsync(x => x.PrintOrderRecordId == printOrderRecordId);
             if (orderRecord == null) return new List<long>();
-            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 0).ToListAsync();
+            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 1).ToListAsync();
             var now = DateTime.Now;
             var wait = (int)PrintStatusEnum.WaitPrint;
             var printerIds = new List<long>();
@@ -260,7 +260,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                 {
                     await db.Updateable<PosPrintRecordInfo>()
                         .SetColumns(x => new PosPrintRecordInfo { PrintStatus = wait, PrintErrorMsg = "", IsManualRepair = 1, ModifiedOn = now })
-                        .Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 0)
+                        .Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 1)
                         .ExecuteCommandAsync();
                     printerIds.AddRange(records.Select(x => x.UsePrinterId).Distinct());
                 }

@@ -103,7 +103,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                     CreatedOn = now,
                     ModifiedBy = user?.StaffId ?? 0,
                     ModifiedOn = now,
-                    StatusCode = 0,
+                    StatusCode = 1,
                 };
                 var item = new PrintTaskItem { OrderRecord = orderRecord };
                 if (printer != null)
@@ -130,7 +130,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                             CreatedOn = now,
                             ModifiedBy = orderRecord.ModifiedBy,
                             ModifiedOn = now,
-                            StatusCode = 0,
+                            StatusCode = 1,
                         });
                     }
                 }
@@ -161,7 +161,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                 CreatedOn = now,
                 ModifiedBy = orderRecord.ModifiedBy,
                 ModifiedOn = now,
-                StatusCode = 0,
+                StatusCode = 1,
             };
         }
 
@@ -220,7 +220,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             var cancel = (int)PrintStatusEnum.PrintCancel;
             var type = (int)ticketType;
             var orderRecordIds = await db.Queryable<PosPrintOrderRecordInfo>()
-                .Where(x => x.PrintTicketType == type && x.PrintStatus == wait && x.StatusCode == 0)
+                .Where(x => x.PrintTicketType == type && x.PrintStatus == wait && x.StatusCode == 1)
                 .Select(x => x.PrintOrderRecordId)
                 .ToListAsync();
             if (orderRecordIds.Count == 0) return;

@@ -137,7 +137,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                 var db = Db;
                 var wait = (int)PrintStatusEnum.WaitPrint;
                 var records = await db.Queryable<PosPrintRecordInfo>()
-                    .Where(x => x.PrintStatus == wait && x.StatusCode == 0)
+                    .Where(x => x.PrintStatus == wait && x.StatusCode == 1)
                     .OrderBy(x => x.CreatedOn)
                     .ToListAsync();
                 if (records.Count == 0) return 0;
@@ -308,7 +308,7 @@ namespace DALLALIN.RMS.Business.Services.Print
         internal static async Task UpdateOrderRecordStatus(long printOrderRecordId)
         {
             var db = Db;
-            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 0).ToListAsync();
+            var records = await db.Queryable<PosPrintRecordInfo>().Where(x => x.PrintOrderRecordId == printOrderRecordId && x.StatusCode == 1).ToListAsync();
             if (records.Count == 0) return;
             PrintStatusEnum status;
             string message = string.Empty;

@@ -233,7 +233,7 @@ namespace DALLALIN.RMS.Business.Services.Booking
                 CreatedOn = o.CreatedOn == default ? DateTime.Now : o.CreatedOn,
                 ModifiedBy = o.CreatedBy,
                 ModifiedOn = DateTime.Now,
-                StatusCode = 0,
+                StatusCode = 1,
             };
         }
     }

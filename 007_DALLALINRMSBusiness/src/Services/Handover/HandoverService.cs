@@ -26,7 +26,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
         /// <summary>
         /// 支付记录状态：正常（与下单引擎写入、读回支付记录所用的值一致）
         /// </summary>
-        private const int PayStatusNormal = 0;
+        private const int PayStatusNormal = 1;
 
         /// <summary>
         /// 现金支付方式类型
@@ -395,7 +395,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
 
             // 班次期间结账、未结账的账单
             var consumptions = await db.Queryable<PosConsumptionInfo>()
-                .Where(t => t.StatusCode == 0 && t.IsTest == 0 && t.BusinessDate >= handoverInfo.BusinessDate)
+                .Where(t => t.StatusCode == 1 && t.IsTest == 0 && t.BusinessDate >= handoverInfo.BusinessDate)
                 .Where(t => t.CreatedOn <= endTime)
                 .ToListAsync();
             var paidConsumptionIds = pays.Select(t => t.ConsumptionId).Where(t => t > 0).ToHashSet();

@@ -19,7 +19,7 @@ namespace DALLALIN.RMS.Business.Services.Saleout
         /// <summary>
         /// 沽清状态：启用
         /// </summary>
-        private const int StatusEnabled = 9;
+        private const int StatusEnabled = 1;
 
         /// <summary>
         /// 沽清状态：停用
