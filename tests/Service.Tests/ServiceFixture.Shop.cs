@@ -24,8 +24,8 @@ public sealed partial class ServiceFixture
     public static class Tables
     {
         public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124, Deposit = 990000000000125;
-        public const long Booked = 990000000000126, Upload = 990000000000127, Creator = 990000000000128;
-        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator };
+        public const long Booked = 990000000000126, Upload = 990000000000127, Creator = 990000000000128, Search = 990000000000129;
+        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator, Search };
     }
 
     // shifts left open before the run: closed while it runs, opened again afterwards

@@ -52,10 +52,11 @@ public class ServiceGapTests
     }
 
     [Fact]
-    public async Task Saleout_ShowsInTheHandheldsList_UntilCancelled()
+    public async Task LiveRowsAreOne_TheBillAsThePosReadsIt_TheSaleoutUntilCancelled()
     {
         const long dishId = 990000000000135;
         var headers = await _service.SignInAsync();
+        var billId = await _service.OpenTableAsync(Tables.Search, headers);
         var save = Json(new { SaleOutModel = new { DishId = dishId, DishName = "Gap soup", ItemType = 1, SaleOutType = 1 } });
         AssertOk(await _service.CallAsync("DALLALIN.MPOS.SaveSaleout", Json(new { data = CompressUtil.CompressByZstdEncoding(save) }), headers: headers));
         var saleoutId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_dish_sale_out` WHERE `dish_id` = @dish", ("@dish", dishId)));
@@ -68,6 +69,8 @@ public class ServiceGapTests
         await ExecuteAsync("DELETE FROM `pos_dish_sale_out` WHERE `dish_id` = @dish", ("@dish", dishId));
         await ExecuteAsync("DELETE FROM `pos_dish_sale_out_log` WHERE `dish_id` = @dish", ("@dish", dishId));
 
+        // the order search and the print-task page read bills with StatusCode 1
+        Assert.Equal(1L, Convert.ToInt64(await ScalarAsync("SELECT COUNT(*) FROM `pos_consumption` WHERE `id` = @id AND `status_code` = 1", ("@id", billId))));
         Assert.True(listed);
         Assert.False(listedAfterCancel);
     }
