@@ -1,3 +1,7 @@
+using System.Threading.Channels;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Models.ViewModels;
+
 namespace DALLALIN.RMS.POS.Cores;
 
 public partial class LocalData
@@ -26,6 +30,28 @@ public partial class LocalData
             }
             _isStartInterval = true;
             MsgClientTask();
+        }
+
+        /// <summary>
+        /// 待语音播报的消息（本地服务转来的桌台呼叫、叫号等），登录后依次播报
+        /// </summary>
+        internal static readonly Channel<PlayVoicePayload> PendingVoiceBroadcasts = Channel.CreateUnbounded<PlayVoicePayload>();
+
+        private static readonly Lazy<Task> _pendingVoiceBroadcastLoop = new(() => Task.Run(async () =>
+        {
+            await foreach (var voice in PendingVoiceBroadcasts.Reader.ReadAllAsync())
+            {
+                PlayVoiceService.Play(voice.Text, voice.RepeatCount, voice.IsVip);
+            }
+        }));
+
+        /// <summary>
+        /// 启动获取待语音播报消息的队列（登录后调用），重复调用只启动一次
+        /// </summary>
+        public static Task PendingVoiceBroadcastLoopAsync()
+        {
+            _ = _pendingVoiceBroadcastLoop.Value;
+            return Task.CompletedTask;
         }
     }
 }

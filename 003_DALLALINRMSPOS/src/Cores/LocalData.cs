@@ -955,8 +955,7 @@ public partial class LocalData
                         var playVoicePayload = JsonConvert.DeserializeObject<PlayVoicePayload>(message.Data.Data);
                         if (playVoicePayload != null)
                         {
-                            PlayVoiceService.Play(playVoicePayload.Text, playVoicePayload.RepeatCount,
-                                playVoicePayload.IsVip);
+                            Tasks.PendingVoiceBroadcasts.Writer.TryWrite(playVoicePayload);
                         }
                     }
                 }

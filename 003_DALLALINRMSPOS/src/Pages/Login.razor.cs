@@ -749,6 +749,9 @@ public partial class Login : BasePage
         // 启动客户显示管理器
         CustDisplayManager.Start();
 
+        // 启动获取待语音播报消息的队列
+        await LocalData.Tasks.PendingVoiceBroadcastLoopAsync();
+
         //启动打印任务
         PrintTaskService.Instance.StartPrintTask();
 

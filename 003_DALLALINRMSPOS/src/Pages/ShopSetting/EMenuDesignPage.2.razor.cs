@@ -13,6 +13,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DALLALIN.RMS.Common;
+using DALLALIN.RMS.Common.Platforms;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace DALLALIN.RMS.POS.Pages.ShopSetting;
 
@@ -186,16 +188,22 @@ public partial class EMenuDesignPage : BaseDialog<string>
     {
         await Invoke(async () =>
         {
-            var filePath = await InvokeAsync<string>("selectImageFile");
-            // A cancelled picker returns an empty path and nothing happens.
-            if (string.IsNullOrEmpty(filePath)) return;
-
-            var base64 = await InvokeAsync<string>("convertFileToBase64", filePath);
-            // The base64 result only gates success. The callers upload from the file path.
-            if (!string.IsNullOrEmpty(base64))
+            // Page script can't reach local files: the file dialog is shown on the WinForms main window's thread.
+            WindowsHelper.ServiceProvider.GetRequiredService<MainApp>().BeginInvoke(async () =>
             {
-                await onSuccess(filePath, base64);
-            }
+                using var selectImgDialog = new System.Windows.Forms.OpenFileDialog { Title = "请选择图片", Filter = "图片(*.jpg,*.bmp,*.png)|*.jpg;*.bmp;*.png" };
+                // A cancelled picker returns an empty path and nothing happens.
+                if (selectImgDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK || string.IsNullOrEmpty(selectImgDialog.FileName)) return;
+
+                var filePath = selectImgDialog.FileName;
+                var base64 = Convert.ToBase64String(await File.ReadAllBytesAsync(filePath));
+                // The base64 result only gates success. The callers upload from the file path.
+                if (!string.IsNullOrEmpty(base64))
+                {
+                    await InvokeAsync(() => onSuccess(filePath, base64));
+                }
+            });
+            await Task.CompletedTask;
         });
     }
 
