@@ -76,6 +76,11 @@ public partial class EMenuDesignPage:BaseDialog<string>
             // A missing cached config becomes an empty one, so Close can still read the design
             // JSON from it.
             config = DataCache.Instance.CurrentSecondScreenConfig ?? new SecondScreenConfig();
+            // An empty no-order config parses to null: it starts as an empty one, which the design is read from and written to.
+            if (config.WhitoutOrderConfigObj == null)
+            {
+                config.WhitoutOrderConfig = "{}";
+            }
 
             if (config != null && !string.IsNullOrEmpty(config.WhitoutOrderConfigObj.EMenuDesignJson))
             {
