@@ -9,6 +9,12 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Models;
+using DALLALIN.RMS.Models.Enums.Invoice;
+using DALLALIN.RMS.Models.ViewModels.Consumption;
+using DALLALIN.RMS.Models.ViewModels.Invoice;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Pages.Order;
 using DALLALIN.RMS.POS.Pages.SharePages;
 using DALLALIN.RMS.POS.Pages.SharePages.Pays;
 using DALLALIN.RMS.POS.Components.Cores;
@@ -29,11 +35,21 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     }
 
     /// <summary>
-    /// 结账
+    /// 结账：先按结算面板选中的支付退回超收金额；按“打印结账单”开关打印结账单，“结账后开发票”打开时结账后开发票
     /// </summary>
     /// <returns></returns>
-    public async Task CheckOut()
+    public async Task CheckOut(ConsumptionSettleArgVModel? settleArg = null)
     {
+        foreach (var (payId, refundAmount) in settleArg?.OverflowRefundAmounts ?? new Dictionary<long, decimal>())
+        {
+            await Service.RefundPayAmount(new RefundPayAmountParam
+            {
+                OperatorId = LocalData.CurrentStaffId,
+                OperatorName = LocalData.CurrentStaffName,
+                PayId = payId,
+                RefundAmount = refundAmount
+            });
+        }
         await Service.SnackCheckOut(new CheckoutParamVModel()
         {
             OperatorId = LocalData.CurrentStaffId,
@@ -50,6 +66,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             await LocalBusiness.Print.OpenCashBox();
         }
+        if (InvoiceAfterSettle)
+        {
+            await OpenInvoiceAfterSettle();
+        }
         //固定操作
         await AfterSettled();
         // Once Service is cleared, this instance can no longer make order calls, so checkout must
@@ -57,6 +77,33 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         Service = null;
         IsExecuteFuncBusinessing = false;
         isSuccess = true;
+    }
+
+    /// <summary>
+    /// 结账后开发票：按已结账的消费单打开开票对话框
+    /// </summary>
+    private async Task OpenInvoiceAfterSettle()
+    {
+        var logic = Service.OrderLogic;
+        var consumption = logic.Consumption;
+        await Container.AlertDialog.ShowDialog<OpenInvoiceDialog, ApplyInvoiceResultVModel>(new DialogCompOption()
+        {
+            Title = "开发票",
+            ComponentParamters = new Dictionary<string, object?>
+            {
+                ["InvoiceParam"] = new ApplyInvoiceRequestVModel()
+                {
+                    OrderType = InvoiceOrderType.PosOrder,
+                    OrderId = consumption.Id,
+                    OrderAmount = consumption.TotalActualAmount,
+                    InvoiceAmount = logic.GetInvoiceAmount(PaymentPatternType.Cash),
+                    WithOutCradInvoiceAmount = logic.GetInvoiceAmount(PaymentPatternType.YiCarte, true),
+                    OrderSerial = consumption.SerialNumber,
+                    CardId = consumption.CardId
+                },
+                ["OpenInvoiceCallBack"] = new Func<ApplyInvoiceRequestVModel, ApplyInvoiceResultVModel, Task>(OrderService.OpenInvoice),
+            },
+        });
     }
 
     /// <summary>

@@ -63,7 +63,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 mustItems = mustResult.SelectItems;
             }
         }
-        await Container.InvokeInLoadingWithLoadingTimer(async () =>
+        // A failed save has shown its error already: the page stays as it is
+        var saved = await Container.InvokeInLoadingWithLoadingTimer(async () =>
         {
             await Service.StandartSaveOrder(new OrderDishParam
             {
@@ -76,7 +77,12 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 IsOrderDish = true
             }, mustItems);
             LocalData.LocalMessage.SendTableRefreshMsg();
+            return true;
         }, "下单中..");
+        if (!saved)
+        {
+            return;
+        }
         await RefreshDishSaleOutCacheData(true);
         isSuccess = true;
         if (opeationEventArg.AfterExecute != null)

@@ -371,23 +371,14 @@ namespace DALLALIN.RMS.POS.Cores
 
         public async Task<bool> ClosePageDialog()
         {
-            // The null check only detects a disposed instance; an empty but live queue still
-            // reaches the close call below, and the close delegate throws ArgumentNullException
-            // when no dialog is queued.
-            if (this._queueDialog != null)
+            // Closes the last page dialog that ShowDialog registered, if one is open; the closed
+            // dialog's own ShowDialog call puts its dialog host back in the pool and out of the
+            // z-index map.
+            if (this._queueDialog != null && this.CloseLastDialogFunc != null)
             {
                 //close dialog
                 await this.CloseLastDialogFunc();
-                // Dequeue takes the oldest entry while the close delegate cancelled the newest
-                // one, so with more than one queued dialog the removed entry and the closed dialog
-                // differ.
-                _queueDialog.TryDequeue(out var comp);
-                lock (dialogIndexMapLocker)
-                {
-                    // The map is guarded by its own lock because ConcurrentQueue does not protect
-                    // it; if the queue was empty, comp is null and Remove with a null key throws.
-                    dialogIndexMap.Remove(comp);
-                }
+                this.CloseLastDialogFunc = null;
                 return true;
             }
             return true;
@@ -582,7 +573,9 @@ namespace DALLALIN.RMS.POS.Cores
                             break;
                         case OrderOpeationEventType.ChangePage:
                         case OrderOpeationEventType.ToOrderDishPage:
-
+                            // 加菜：结账界面切回点菜界面（SnackOrderDishPageType.OrderDish 也为 1）
+                            this.PageType = OrderDishPageType.OrderDishPage;
+                            DishInteractive.ContainerStateHasChanged();
                             break;
                         case OrderOpeationEventType.ToCheckOutPage:
                         case OrderOpeationEventType.ToCheckoutPage:
@@ -679,7 +672,7 @@ namespace DALLALIN.RMS.POS.Cores
                             await PrintWholeOrderDiscount();
                             break;
                         case OrderOpeationEventType.Checkout:
-                            await CheckOut();
+                            await CheckOut((DALLALIN.RMS.Models.ViewModels.Consumption.ConsumptionSettleArgVModel?)opeationEventArg.Arg);
                             break;
                         case OrderOpeationEventType.LockOrder:
                             // 已锁台（LockStatus 1）时解锁，否则锁台

@@ -93,7 +93,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon
         #region 属性复制
 
         /// <summary>
-        /// 新建 TTo，把 source 中同名、可读写且类型可赋值的公共属性复制过去（浅复制）；source 为 null 得 null
+        /// 新建 TTo，把 source 中同名、可读写且类型可赋值的公共属性复制过去（浅复制），整数属性复制到同名的枚举属性；source 为 null 得 null
         /// </summary>
         public static TTo CopyFrom<TFrom, TTo>(TFrom source) where TTo : new()
         {
@@ -106,6 +106,12 @@ namespace DALLALIN.RMS.BusinessLogicCommon
             {
                 if (!sp.CanRead || sp.GetIndexParameters().Length > 0) continue;
                 if (!targetProps.TryGetValue(sp.Name, out var tp)) continue;
+                var enumType = Nullable.GetUnderlyingType(tp.PropertyType) ?? tp.PropertyType;
+                if (enumType.IsEnum && sp.PropertyType.IsPrimitive)
+                {
+                    tp.SetValue(target, Enum.ToObject(enumType, sp.GetValue(source)));
+                    continue;
+                }
                 if (!tp.PropertyType.IsAssignableFrom(sp.PropertyType)) continue;
                 tp.SetValue(target, sp.GetValue(source));
             }

@@ -21,28 +21,28 @@ public enum DiningOrderStatus
     TakeOrder = 1,
 
     /// <summary>
-    /// 待下单
+    /// 同 PrePay（已预结，可撤销预结）
     /// </summary>
-    [Description("待下单")]
-    Pending = 2,
+    [Description("预结")]
+    Pending = PrePay,
 
     /// <summary>
-    /// 已下单
+    /// 就餐中（开台即为此状态，可点单、下单、预结）
     /// </summary>
-    [Description("已下单")]
+    [Description("就餐中")]
     Ordered = 3,
 
     /// <summary>
-    /// 就餐中
+    /// 同 Ordered
     /// </summary>
     [Description("就餐中")]
-    Dining = 4,
+    Dining = Ordered,
 
     /// <summary>
-    /// 已上齐
+    /// 同 Ordered
     /// </summary>
-    [Description("已上齐")]
-    AlreadyEat = 5,
+    [Description("就餐中")]
+    AlreadyEat = Ordered,
 
     /// <summary>
     /// 快餐已下单

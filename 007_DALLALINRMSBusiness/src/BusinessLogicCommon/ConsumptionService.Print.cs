@@ -77,6 +77,16 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
+        /// 打印结账单：结账后按开关打印已结账的消费单与金额
+        /// </summary>
+        private async Task PrintSettleBill(string operatorName)
+        {
+            var printService = new PrintService();
+            await printService.AddTicketPrintTask(CreateConsumptionPrintModel(null, operatorName), PrintTicketType.Checkout);
+            await printService.BatchSaveRecord();
+        }
+
+        /// <summary>
         /// 打印预览结算单：按结账单打印当前金额，标题注明预览（不结账）
         /// </summary>
         public async Task PrintPreviewBill(PrintPreviewBillParamVModel param)

@@ -367,6 +367,7 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 0).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
+            if (param?.PrintSettleBill == true) await PrintSettleBill(param.OperatorName);
             NotifyUpload();
         }
 

@@ -26,7 +26,7 @@ namespace DALLALIN.RMS.Business.Services
         #region 开台
 
         /// <summary>
-        /// 单桌开台：新建消费单与主订单（待点单），桌台已有未结订单且不拼桌时拒绝；
+        /// 单桌开台：新建消费单与主订单（就餐中），桌台已有未结订单且不拼桌时拒绝；
         /// 带预点菜时把预点菜的菜品放入新单的购物车。返回订单ID
         /// </summary>
         public static async Task<long> AddOrderBySingle(AddOrderVModel param)
@@ -96,7 +96,7 @@ namespace DALLALIN.RMS.Business.Services
                 SerialNumber = await NewSerialNumberAsync(businessDate),
                 BusinessDate = businessDate,
                 BillDate = now,
-                ConsumptionStatus = DiningOrderStatus.TakeOrder,
+                ConsumptionStatus = DiningOrderStatus.Dining,
                 OrderProperty = param.PropertyType,
                 OrderSource = param.OrderSource,
                 OrderType = param.OrderType,
@@ -131,7 +131,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo
                     {
-                        OrderStatus = DiningOrderStatus.TakeOrder,
+                        OrderStatus = DiningOrderStatus.Dining,
                         OrderType = (int)param.OrderType,
                         OrderProperty = (int)param.PropertyType,
                         TableRemark = param.TableRemark,

@@ -11,7 +11,7 @@ namespace DALLALIN.RMS.POS.Pages.Components;
 
 public class OrderDishDialogComp : BootstrapComponentBase, IDisposable
 {
-    private Modal? container;
+    private OrderDishModal? container;
 
     private bool dialogIsVisible;
 
@@ -136,7 +136,7 @@ public class OrderDishDialogComp : BootstrapComponentBase, IDisposable
     {
         if (parameter is not null)
         {
-            builder.OpenComponent<ModalDialog>(100);
+            builder.OpenComponent<OrderDishModalDialog>(100);
             builder.AddMultipleAttributes(101, parameter);
 
             // Keyed on the dictionary instance, so each Show() call creates a new dialog component
@@ -162,7 +162,7 @@ public class OrderDishDialogComp : BootstrapComponentBase, IDisposable
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
-        __builder.OpenComponent<Modal>(0);
+        __builder.OpenComponent<OrderDishModal>(0);
         var __value = ModalClass;
         __builder.AddComponentParameter(1, "class", __value);
         var __value1 = Style;
@@ -183,7 +183,7 @@ public class OrderDishDialogComp : BootstrapComponentBase, IDisposable
         }));
         __builder.AddComponentReferenceCapture(10, (object __value7) =>
         {
-            this.container = (Modal?)__value7;
+            this.container = (OrderDishModal?)__value7;
         });
         __builder.CloseComponent();
     }

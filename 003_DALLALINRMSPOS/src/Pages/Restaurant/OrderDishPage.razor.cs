@@ -666,6 +666,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
             // The service is rebuilt first, so settle, menu and order lists all render from the
             // same fresh data.
             await InitSettleData();
+            await LoadDatas();
 
             await (settleComp?.Refresh() ?? Task.CompletedTask);
             await (compDishList?.Refresh() ?? Task.CompletedTask);
