@@ -166,6 +166,8 @@ namespace DALLALIN.RMS.Business.Services
                 int sort = 0;
                 foreach (var item in orderItems)
                 {
+                    // 下单人：菜品首次保存时记为操作人（已下单列表按它显示）
+                    item.CreatedName ??= operatorName;
                     await SaveItemAsync(db, item, orderEntity, 0, keepItemIds, ref_sort: () => ++sort, now, operatorId);
                 }
                 foreach (var fee in order.OrderFees)
