@@ -23,7 +23,7 @@ namespace Service.Tests;
 /// process on the fixture's database and shop (the POS window itself runs on Windows only).
 /// </summary>
 [Collection(ServiceCollection.Name)]
-public class PosBusinessJobTests : IAsyncLifetime
+public partial class PosBusinessJobTests : IAsyncLifetime
 {
     // the POS's client id and device serials: the fixture removes their snowflake rows at the end
     private const string ClientId = DevicePrefix + "pos";
