@@ -386,6 +386,7 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
+            if (param?.PrintSettleBill == true) await PrintSettleBill(param.OperatorName);
             NotifyUpload(consumption.Id);
         }
 
