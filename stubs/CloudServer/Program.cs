@@ -104,11 +104,11 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["ticketOut/DeleteTicketOut"] = r => store.Delete("ticketOuts", "Id", r.L("id")),
     ["ticketOut/RelatedDish"] = r => store.RelateDishes(r.Body),
     // reports
-    ["report/DayBusinessDetailData"] = r => store.Overview("DayBusinessDetailData", r.Body),
-    ["report/BusinessOverviewSummaryData"] = r => store.Overview("BusinessOverviewSummaryData", r.Body),
-    ["report/BusinessOverviewDishSaleData"] = r => store.Overview("BusinessOverviewDishSaleData", r.Body),
-    ["report/BusinessOverviewPaymentData"] = r => store.Overview("BusinessOverviewPaymentData", r.Body),
-    ["report/BusinessOverviewMemberData"] = r => store.Overview("BusinessOverviewMemberData", r.Body),
+    ["report/DayBusinessDetailData"] = r => store.DayBusinessDetail(r.Body),
+    ["report/BusinessOverviewSummaryData"] = r => store.OverviewSummary(r.Body),
+    ["report/BusinessOverviewDishSaleData"] = r => store.OverviewDishSale(r.Body),
+    ["report/BusinessOverviewPaymentData"] = r => store.OverviewPayment(r.Body),
+    ["report/BusinessOverviewMemberData"] = r => store.OverviewMember(r.Body),
     // sms
     ["sms/SendMemberVerifyCode"] = r => store.SendCode(r.S("mobile")),
     ["sms/ValidMemberVerifyCode"] = r => store.CheckCode(r.S("mobile"), r.S("code")),
@@ -423,9 +423,6 @@ partial class Store
         }).ToList();
 
     public object Report(string name, JsonObject body) => Paged(Query("reportRows", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name), body);
-
-    public JsonNode Overview(string name, JsonObject body) =>
-        Query("reportOverviews", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name).OrderByDescending(o => Date(Get(o, "Date"))).FirstOrDefault()?["Data"]?.DeepClone() ?? new JsonObject();
 
     // ---- member work ----
     public List<JsonObject> SearchCards(JsonObject body)

@@ -1,0 +1,160 @@
+// Cloud stand-in: the Store's 营业概况 (report/BusinessOverview*Data) and 每日营业明细 (report/DayBusinessDetailData), computed from the bills uploaded by sync/UploadConsumption:
+// totals, dishes, payments and members over the asked business days, in the shapes the POS's report pages read.
+using System.Text.Json.Nodes;
+
+partial class Store
+{
+    /// <summary>One checked-out bill: the consumption, its business day, its live dish rows and its paid pay rows.</summary>
+    private record Bill(JsonObject C, DateTime Day, List<JsonObject> Dishes, List<JsonObject> Pays);
+
+    /// <summary>Whether a date lies on the business days BeginTime..EndTime (both days counted; the pages send midnights).</summary>
+    private static bool InDays(JsonNode date, JsonObject body) =>
+        Date(date)?.Date is { } d && d >= (Date(Get(body, "BeginTime"))?.Date ?? DateTime.MinValue) && d <= (Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue);
+
+    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days and order sources; rows count while they carry
+    /// the bill's own status code (a removed row carries the other one), pays when paid (PayStatus 3).</summary>
+    private List<Bill> Bills(JsonObject body)
+    {
+        var sources = (Get(body, "OrderSourceList") as JsonArray)?.Select(Long).ToHashSet();
+        var bills = new List<Bill>();
+        foreach (var upload in All("uploadedConsumptions"))
+        {
+            var c = Get(upload, "consumption") as JsonObject;
+            if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100)) continue;
+            if (sources?.Count > 0 && !sources.Contains(Long(Get(c, "OrderSource")))) continue;
+            List<JsonObject> Rows(string name) => (Get(upload, name) as JsonArray)?.OfType<JsonObject>().Where(r => Long(Get(r, "StatusCode")) == Long(Get(c, "StatusCode"))).ToList() ?? new();
+            bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Rows("orderDishes"), Rows("pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList()));
+        }
+        return bills;
+    }
+
+    private static decimal Total(IEnumerable<JsonObject> rows, string field) => Math.Round(rows.Sum(r => Dec(Get(r, field))), 2);
+    private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount")) - Dec(Get(pay, "RefundAmount"));
+    private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
+
+    /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period and per floor.</summary>
+    public JsonObject OverviewSummary(JsonObject body)
+    {
+        var bills = Bills(body).Select(b => b.C).ToList();
+        var origin = Total(bills, "TotalOriginAmount");
+        var promo = Total(bills, "TotalPromoAmount");
+        JsonArray By(string field) => new(bills.Where(c => !string.IsNullOrEmpty(Get(c, field)?.ToString())).GroupBy(c => Get(c, field).ToString()).Select(g => (JsonNode)new JsonObject
+        {
+            ["TypeName"] = g.Key, ["IncomeAmount"] = Total(g, "TotalIncomeAmount"), ["OrderCount"] = g.Count(), ["PeopleNum"] = (int)Total(g, "PeopleNum"),
+        }).ToArray());
+        return new JsonObject
+        {
+            ["BusinessSummary"] = new JsonObject { ["IncomeAmount"] = Total(bills, "TotalIncomeAmount"), ["OrginAmount"] = origin, ["PromoAmount"] = promo, ["PromoRatio"] = Ratio(promo, origin), ["OrderCount"] = bills.Count },
+            ["BusinessPromo"] = new JsonObject { ["BusinessPromoAmount"] = promo },
+            ["TimeSpanStatistics"] = By("BusinessTimespanName"),
+            ["FloorStatistics"] = By("FloorNames"),
+        };
+    }
+
+    /// <summary>营业概况-菜品销售: the dish rows (ItemType 1) summed, and one ranking row per dish; returned rows (IsReturn) and gifts (FreeType) apart.</summary>
+    public JsonObject OverviewDishSale(JsonObject body)
+    {
+        var dishes = Bills(body).SelectMany(b => b.Dishes).Where(d => Long(Get(d, "ItemType")) == 1).ToList();
+        (decimal Count, decimal Origin, decimal Income, decimal Promo, decimal ReturnCount, decimal ReturnAmount, decimal GiftCount, decimal GiftAmount) Figures(IEnumerable<JsonObject> rows)
+        {
+            var sold = rows.Where(d => Long(Get(d, "IsReturn")) == 0).ToList();
+            var back = rows.Where(d => Long(Get(d, "IsReturn")) != 0).ToList();
+            var gift = sold.Where(d => Long(Get(d, "FreeType")) != 0).ToList();
+            return (Total(sold, "ItemNum"), Total(sold, "ItemOriginAmount"), Total(sold, "ItemActualAmount") - Total(sold, "ItemPayPromoAmount"), Total(sold, "ItemTotalPromoAmount"),
+                Total(back, "ItemNum"), Total(back, "ItemOriginAmount"), Total(gift, "ItemNum"), Total(gift, "ItemOriginAmount"));
+        }
+        var all = Figures(dishes);
+        var ranking = dishes.GroupBy(d => (Long(Get(d, "ItemId")), Long(Get(d, "PackageFlag")))).Select(g =>
+        {
+            var f = Figures(g);
+            var first = g.First();
+            return (JsonNode)new JsonObject
+            {
+                ["DishName"] = Get(first, "ItemName")?.ToString(), ["PackageFlag"] = g.Key.Item2,
+                ["CategoryName"] = Get(first, "BigItemTypeName")?.ToString() ?? Get(first, "ItemTypeName")?.ToString() ?? "", ["SubCategoryName"] = Get(first, "ItemTypeName")?.ToString() ?? "",
+                ["SaleCount"] = f.Count, ["SaleOriginAmount"] = f.Origin, ["SaleIncomeAmount"] = f.Income, ["SalePromoAmount"] = f.Promo,
+                ["ReturnCount"] = f.ReturnCount, ["ReturnOriginAmount"] = f.ReturnAmount, ["ReturnRatio"] = Ratio(f.ReturnCount, f.Count + f.ReturnCount),
+                ["GiftCount"] = f.GiftCount, ["GiftOriginAmount"] = f.GiftAmount, ["GiftRatio"] = Ratio(f.GiftCount, f.Count),
+            };
+        }).OrderByDescending(r => Dec(r["SaleCount"])).ToArray();
+        return new JsonObject
+        {
+            ["DishSummary"] = new JsonObject
+            {
+                ["SaleCount"] = all.Count, ["SaleIncomeAmount"] = all.Income, ["PromoAmount"] = all.Promo, ["OriginAmount"] = all.Origin,
+                ["ReturnCount"] = all.ReturnCount, ["ReturnAmount"] = all.ReturnAmount, ["GiftCount"] = all.GiftCount, ["GiftAmount"] = all.GiftAmount,
+            },
+            ["DishRankingList"] = new JsonArray(ranking),
+        };
+    }
+
+    /// <summary>营业概况-收款方式: the paid amounts (less refunds) per payment; every one is business income.</summary>
+    public JsonObject OverviewPayment(JsonObject body)
+    {
+        var rows = Bills(body).SelectMany(b => b.Pays).GroupBy(p => Long(Get(p, "PaymentPatternId"))).Select((g, i) => new JsonObject
+        {
+            ["RowNum"] = (i + 1).ToString(), ["PaymentPatternId"] = g.Key, ["PaymentPatternName"] = Get(g.First(), "PaymentName")?.ToString(),
+            ["TotalIncomeAmount"] = g.Sum(PayAmount), ["BusinessIncomeAmount"] = g.Sum(PayAmount),
+        }).ToList();
+        var total = Total(rows, "TotalIncomeAmount");
+        return new JsonObject { ["TotalIncomeAmount"] = total, ["BusinessIncomeAmount"] = total, ["SummaryDataList"] = new JsonArray(rows.ToArray<JsonNode>()) };
+    }
+
+    /// <summary>营业概况-会员: members' bills and stored-value pays (PaymentPatternType 2) of the days; members, balances and paid recharges from the member cards.</summary>
+    public JsonObject OverviewMember(JsonObject body)
+    {
+        var bills = Bills(body);
+        var stored = bills.SelectMany(b => b.Pays).Where(p => Long(Get(p, "PaymentPatternType")) == 2).ToList();
+        var end = Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue;
+        var cards = All("cards").Where(c => Date(c["OpenCardTime"])?.Date <= end).ToList();
+        var recharges = All("rechargeOrders").Where(o => Long(o["OrderStatus"]) == 1 && InDays(o["CreatedOn"], body)).ToList();
+        int Members(IEnumerable<JsonObject> list) => list.Select(c => Long(c["MemberId"])).Distinct().Count();
+        JsonObject Amounts(decimal total, decimal self, decimal give) => new() { ["RechargeAmount"] = total, ["SelfAmount"] = self, ["GiveAmount"] = give };
+        return new JsonObject
+        {
+            ["MemberSummary"] = new JsonObject
+            {
+                ["MemberCount"] = Members(cards), ["RechargeBalance"] = Total(cards, "TotalMoney"), ["RechargeAmount"] = Total(recharges, "TotalRechargeAmount"),
+                ["ConsumptionAmount"] = Total(bills.Where(b => Long(Get(b.C, "MemberId")) > 0).Select(b => b.C), "TotalIncomeAmount"),
+            },
+            ["MemberCount"] = new JsonObject
+            {
+                ["TotalMemberCount"] = Members(cards), ["NewTotalMemberCount"] = Members(cards.Where(c => InDays(c["OpenCardTime"], body))),
+                ["RechargeMemberCount"] = Members(cards.Where(c => Bool(c["IsStored"]))), ["NewRechargeMemberCount"] = Members(cards.Where(c => Bool(c["IsStored"]) && InDays(c["OpenCardTime"], body))),
+            },
+            ["MemberBalance"] = Amounts(Total(cards, "TotalMoney"), Total(cards, "Money"), Total(cards, "PresentMoney")),
+            ["MemberRecharge"] = Amounts(Total(recharges, "TotalRechargeAmount"), Total(recharges, "RechargeAmount"), Total(recharges, "GiftAmount")),
+            ["MemberConsumption"] = Amounts(Total(stored, "PaidAmount"), Total(stored, "PrincipalPaidAmount"), Total(stored, "GiftPaidAmount")),
+        };
+    }
+
+    /// <summary>每日营业明细: one row per business day (SumType 0), month (1) or for the whole range (2), a page of them, and the totals row;
+    /// the cells are texts under the columns' keys.</summary>
+    public JsonObject DayBusinessDetail(JsonObject body)
+    {
+        var bills = Bills(body);
+        var payNames = bills.SelectMany(b => b.Pays).GroupBy(p => Long(Get(p, "PaymentPatternId"))).ToDictionary(g => g.Key, g => Get(g.First(), "PaymentName")?.ToString());
+        var columns = new List<(string Title, string Key)> { ("营业日期", "Day"), ("账单数", "BillCount"), ("就餐人数", "PeopleNum"), ("营业额", "OriginAmount"), ("优惠金额", "PromoAmount"), ("营业收入", "IncomeAmount") };
+        columns.AddRange(payNames.Select(p => (p.Value, "Pay" + p.Key)));
+        JsonObject Row(string day, List<Bill> group)
+        {
+            var c = group.Select(b => b.C).ToList();
+            var row = new JsonObject
+            {
+                ["Day"] = day, ["BillCount"] = group.Count.ToString(), ["PeopleNum"] = Total(c, "PeopleNum").ToString("0"), ["OriginAmount"] = Total(c, "TotalOriginAmount").ToString("0.00"),
+                ["PromoAmount"] = Total(c, "TotalPromoAmount").ToString("0.00"), ["IncomeAmount"] = Total(c, "TotalIncomeAmount").ToString("0.00"),
+            };
+            foreach (var id in payNames.Keys) row["Pay" + id] = group.SelectMany(b => b.Pays).Where(p => Long(Get(p, "PaymentPatternId")) == id).Sum(PayAmount).ToString("0.00");
+            return row;
+        }
+        var rows = bills.GroupBy(b => Long(Get(body, "SumType")) switch { 1 => b.Day.ToString("yyyy-MM"), 2 => "汇总", _ => b.Day.ToString("yyyy-MM-dd") })
+            .OrderBy(g => g.Key).Select(g => Row(g.Key, g.ToList())).ToList();
+        return new JsonObject
+        {
+            ["TotalCount"] = rows.Count,
+            ["Columns"] = new JsonArray(columns.Select(c => (JsonNode)new JsonObject { ["Title"] = c.Title, ["Key"] = c.Key }).ToArray()),
+            ["RowDatas"] = new JsonArray(Slice(rows, body).ToArray<JsonNode>()),
+            ["SumDatas"] = Row("合计", bills),
+        };
+    }
+}

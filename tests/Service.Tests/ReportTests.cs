@@ -1,0 +1,46 @@
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Business.Dals;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Models.ParamModel.Report;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// The POS's 营业概况 and 每日营业明细, asked in this process of the cloud stand-in, over a bill the service's upload worker sent it.
+/// </summary>
+[Collection(ServiceCollection.Name)]
+public class ReportTests
+{
+    private readonly ServiceFixture _service;
+
+    public ReportTests(ServiceFixture service) => _service = service;
+
+    [Fact]
+    public async Task BillUploadedByTheService_CountsInBusinessOverviewAndDayDetail()
+    {
+        // a business day of its own, far back, so that no other bill counts
+        var day = new DateTime(2001, 1, 1).AddDays(Random.Shared.Next(3650));
+        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
+        _service.Track(id);
+        // a bill checked out (99) with 42.00 paid (pay status 3) in cash, queued for upload as the worker reads it
+        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`) " +
+                           "VALUES (@id, 99, @day, 42, 42, 2)", ("@id", id), ("@day", day));
+        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`) " +
+                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3)", ("@id", id), ("@cash", CashPatternId));
+        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
+        Assert.True(await _service.EventuallyAsync(async () =>
+            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+
+        // the POS's database and cloud settings, as its start page and settings/appconfig.json give them
+        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath));
+        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\"}");
+        await DbConnectHelper.SaveSettingConnectionString(ConnectionString);
+        await DbConnectHelper.Init();
+        var summary = await new ReportApi().BusinessOverviewSummaryData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
+        var detail = await new ReportApi().DayBusinessDetailData(new DayBusinessDetailReportParamModel { BeginTime = day, EndTime = day.AddDays(1), PageSize = 20 });
+
+        Assert.Equal((42m, 1), (summary.BusinessSummary.IncomeAmount, summary.BusinessSummary.OrderCount));
+        Assert.Equal(("1", "42.00", "42.00"), (detail.RowDatas.Single()["BillCount"], detail.RowDatas.Single()["IncomeAmount"], detail.RowDatas.Single()["Pay" + CashPatternId]));
+    }
+}
