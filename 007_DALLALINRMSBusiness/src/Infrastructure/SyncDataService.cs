@@ -62,7 +62,7 @@ namespace DALLALIN.RMS.Business.Infrastructure
             {
                 new SyncDataTypePackage(1, "组织与员工", "bi_organization", "bi_department", "bi_staff", "bi_terminal", "bi_business_timespan", "bi_handover_shift", "bi_holidays", "bi_income_subject"),
                 new SyncDataTypePackage(2, "区域与桌台", "bi_floor", "bi_dining_table"),
-                new SyncDataTypePackage(3, "菜品", "bi_unit", "bi_dish_type", "bi_dish", "bi_dish_spec_map", "bi_dish_multi_map", "bi_dish_label", "bi_dish_label_map",
+                new SyncDataTypePackage(3, "菜品", "bi_unit", "bi_dish_type", "bi_dish", "bi_spec", "bi_dish_spec_map", "bi_dish_multi_map", "bi_dish_label", "bi_dish_label_map",
                     "bi_dish_package", "bi_dish_package_group", "bi_dish_package_replace", "bi_request", "bi_request_type", "bi_dish_request_map", "bi_dish_request_type_map"),
                 new SyncDataTypePackage(4, "菜谱与方案", "bm_dish_show_plan", "bm_dish_show_plan_detail", "bm_dish_show_plan_detail_map", "bm_dish_time_menu_published",
                     "bm_dish_time_menu_detail_published", "bm_must_order_plan_published", "bm_must_order_plan_detail_published", "bm_service_fee_plan_published",
