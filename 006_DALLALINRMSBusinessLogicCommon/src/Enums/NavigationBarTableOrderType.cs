@@ -8,16 +8,16 @@ namespace DALLALIN.RMS.BusinessLogicCommon.Enums;
 public enum NavigationBarTableOrderType
 {
     /// <summary>
-    /// 桌台点餐
+    /// 桌台点餐（同 MenuDiningTable：桌台页显示为“快餐”）
     /// </summary>
     [Description("桌台点餐")]
-    RestaurantPage = 1,
+    RestaurantPage = MenuDiningTable,
 
     /// <summary>
-    /// 快速点餐
+    /// 快速点餐（同 MenuDiningTable：快速点餐页显示为“正餐”）
     /// </summary>
     [Description("快速点餐")]
-    FastOrder = 2,
+    FastOrder = MenuDiningTable,
 
     /// <summary>
     /// 封签
@@ -74,10 +74,10 @@ public enum NavigationBarTableOrderType
     MenuPrintCode = 11,
 
     /// <summary>
-    /// 点餐
+    /// 点餐（桌台页与快速点餐页互相切换；最小值，排在默认列表最前）
     /// </summary>
     [Description("点餐")]
-    MenuDiningTable = 12,
+    MenuDiningTable = 1,
 
     /// <summary>
     /// 挂账

@@ -18,7 +18,6 @@ public static class NavigationBarTableOrderTypeExtend
         {
             Id = (int)type,
             Name = name,
-            Text = name,
             IsShow = true,
             SortIndex = (int)type
         };

@@ -84,7 +84,7 @@ public static partial class BusinessHelper
         }
 
         var list = tables.ToList();
-        var statuses = Enum.GetValues(typeof(DiningTableStatusType)).Cast<DiningTableStatusType>().Where(s => s != DiningTableStatusType.None).ToList();
+        var statuses = Enum.GetValues(typeof(DiningTableStatusType)).Cast<DiningTableStatusType>().ToList();
         foreach (var status in statuses)
         {
             tableStatusCountMaps[status] = list.Count(t => IsTableInStatus(t, status));
@@ -106,6 +106,7 @@ public static partial class BusinessHelper
         var hasOrderedItem = table.OrderLogic != null && table.OrderLogic.OrderItems.Any(i => !i.IsShopCart);
         switch (status)
         {
+            case DiningTableStatusType.None:
             case DiningTableStatusType.All:
                 return true;
             case DiningTableStatusType.Free:

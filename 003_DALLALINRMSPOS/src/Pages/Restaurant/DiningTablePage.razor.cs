@@ -581,8 +581,8 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 }
 
                 // The filter is re-run after the totals, so the displayed list and the status
-                // counts follow the new data.
-                await DoSearchTable();
+                // counts follow the new data, on the page's dispatcher (the event comes off it).
+                await InvokeAsync(DoSearchTable);
 
                 await InvokeAsync(StateHasChanged);
             }

@@ -31,9 +31,9 @@ public class DragDropItemVModel
     public int SortIndex { get; set; }
 
     /// <summary>
-    /// 显示文本
+    /// 显示文本（即名称）
     /// </summary>
-    public string Text { get; set; }
+    public string Text => Name;
 
     /// <summary>
     /// 图标

@@ -126,10 +126,4 @@ public enum SnackOrderDishFuncType
     /// </summary>
     [Description("自定义关闭")]
     SnackOrderFuncCustomClosed = 19,
-
-    /// <summary>
-    /// 同 HangBill
-    /// </summary>
-    [Description("挂单")]
-    挂单 = HangBill,
 }

@@ -291,7 +291,7 @@ public class SnackOrderDishFuncComp : BaseComponent, IDisposable
             builder.AddContent(4, funcDisplay.Name);
             // Only the hold-order button shows the count, and it shows it even when the count is
             // 0.
-            if (funcItem == SnackOrderDishFuncType.挂单)
+            if (funcItem == SnackOrderDishFuncType.HangBill)
             {
                 builder.OpenElement(5, "span");
                 builder.AddContent(6, HangOrderCount);
