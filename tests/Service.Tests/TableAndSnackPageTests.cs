@@ -34,6 +34,9 @@ public class TableAndSnackPageTests : IAsyncLifetime
     {
         await DbConnectHelper.SaveSettingConnectionString(ConnectionString);
         await DbConnectHelper.Init();
+        // a new device: no local config saved under its serial yet
+        await ExecuteAsync("DELETE FROM `pos_local_config` WHERE `device_sn` = @sn", ("@sn", WindowsHelper.GetDeviceSn()));
+        await DataCache.Instance.HotReLoad();
         _orderingMode = DataCache.Instance.OnlineConfig.OrderingMode;
         DataCache.Instance.OnlineConfig.OrderingMode = 3;
         LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
@@ -73,6 +76,16 @@ public class TableAndSnackPageTests : IAsyncLifetime
         var page = context.Render<DiningTablePage>();
 
         page.WaitForAssertion(() => Assert.Contains("Table page", page.Markup), TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task NewDevice_BarButtonsShowTheirNames()
+    {
+        await using var context = PosContext();
+        var page = context.Render<DiningTablePage>();
+
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button.m-navbar__action-btn").Count), TimeSpan.FromSeconds(20));
+        Assert.All(page.FindAll("button.m-navbar__action-btn"), b => Assert.NotEmpty(b.TextContent.Trim()));
     }
 
     [Fact]
