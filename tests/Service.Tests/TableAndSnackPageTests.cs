@@ -24,7 +24,7 @@ namespace Service.Tests;
 public class TableAndSnackPageTests : IAsyncLifetime
 {
     // this class's own table, opened on the handheld
-    private const long TableId = 990000000000164;
+    private const long TableId = 990000000000176;
     private readonly ServiceFixture _service;
     private int _orderingMode;
 
