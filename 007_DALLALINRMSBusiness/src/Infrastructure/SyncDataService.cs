@@ -166,6 +166,8 @@ namespace DALLALIN.RMS.Business.Infrastructure
                 ModifiedOn = now,
                 StatusCode = 1
             }).ExecuteCommandAsync();
+            // 下载的数据替换了缓存的基础数据
+            DataCache.Instance.AddClearCacheTimes();
         }
 
         /// <summary>
