@@ -1,15 +1,33 @@
+using AngleSharp.Dom;
+using Bunit;
+using Bunit.Rendering;
+using BootstrapBlazor.Components;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.Common.Platforms;
+using DALLALIN.RMS.Models.ViewModels.Consumption;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Components.Cores;
+using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Pages.Components;
+using DALLALIN.RMS.POS.Pages.PreOrderMenu;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
 
 /// <summary>
-/// The order page's jobs through the business layer: a table opened as the table page does is one the order page edits.
+/// The order page's jobs: through the business layer, and on the page itself as the table page opens it
+/// (UIHelper.StandardOrderDish), under bUnit with the services MainApp registers and Main's dialog hosts.
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long OrderPageTable = 990000000000164;
+    private const long OrderPageTable = 990000000000164, ListPageTable = 990000000000165, SavePageTable = 990000000000166,
+        AddDishPageTable = 990000000000167, OverflowTable = 990000000000168, SettleBillTable = 990000000000169, DishTypeId = 990000000000133, RiceDishId = 990000000000134;
 
     [Fact]
     public async Task OpenedTable_HasAStatusTheOrderPageEdits()
@@ -20,5 +38,152 @@ public partial class PosBusinessJobTests
         Assert.Equal(DiningOrderStatus.AlreadyEat, bill.OrderLogic.MainOrder.Order.OrderStatus);
         Assert.Equal((int)DiningOrderStatus.AlreadyEat, Convert.ToInt32(await ScalarAsync(
             "SELECT `order_status` FROM `pos_order` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))));
+    }
+
+    [Fact]
+    public async Task CheckoutWithThePrintSettleBillSwitch_WritesTheSettlementTicket()
+    {
+        var bill = await OpenTableWithDishAsync(SettleBillTable);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CashPay(new CashPayParamVModel { Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test", PrintSettleBill = true });
+
+        Assert.Equal(1L, Convert.ToInt64(await ScalarAsync("SELECT COUNT(*) FROM `pos_print_order_record` WHERE `serial_number` = @serial AND `print_ticket_type` = @type",
+            ("@serial", bill.OrderLogic.Consumption.SerialNumber), ("@type", (int)PrintTicketType.Checkout))));
+    }
+
+    /// <summary>
+    /// Shows a POS dialog beside Main's seven dialog hosts, under bUnit with the services MainApp registers; returns the
+    /// context, the rendered root and the dialog's task, done when it closes. The first render runs inside the show call:
+    /// an endless render loop never returns from it (the context is then left undisposed, its renderer still busy).
+    /// </summary>
+    private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowAsync(Func<AlertDialog, Task> show)
+    {
+        var context = new BunitContext();
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.Services.AddSingleton<IConfiguration>(new ConfigurationManager());
+        context.Services.AddBootstrapBlazor().AddSingleton<KeyService>().AddSingleton<AlertDialog>()
+            .AddSingleton<SecondaryDisplayManager>().AddSingleton<IErrorBoundaryLogger, ErrorBoundaryLogger>();
+        WindowsHelper.SetIServiceProvider(context.Services);
+        var root = context.Render(b =>
+        {
+            b.OpenComponent<BootstrapBlazorRoot>(0);
+            b.CloseComponent();
+            for (var i = 0; i < 7; i++)
+            {
+                b.OpenComponent<DialogComp>(1);
+                b.CloseComponent();
+            }
+        });
+        Task closed = null;
+        await Task.Run(() => root.InvokeAsync(() => { closed = show(context.Services.GetRequiredService<AlertDialog>()); })).WaitAsync(TimeSpan.FromSeconds(30));
+        return (context, root, closed);
+    }
+
+    /// <summary>The bill on the order page, or its settle view, as the table page opens it; loaded when the title names the table.</summary>
+    private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowOrderPageAsync(ConsumptionService bill, bool settle)
+    {
+        var page = await ShowAsync(alert => UIHelper.StandardOrderDish(alert, bill.OrderLogic.MainOrder.Order, settle));
+        page.Root.WaitForAssertion(() => Assert.Contains(bill.OrderLogic.MainOrder.Order.DisplayTableName, page.Root.Find(".m-navbar__title").TextContent), TimeSpan.FromSeconds(30));
+        return page;
+    }
+
+    /// <summary>Runs <paramref name="test"/> with two dishes in the database: Test noodles (code TN1) and Test rice (TR1).</summary>
+    private static async Task WithDishesAsync(Func<Task> test)
+    {
+        await ExecuteAsync("INSERT INTO `bi_dish_type` (`id`, `dish_type_id`, `dish_type_name`, `status_code`) VALUES (@type, @type, 'Test dishes', 1)", ("@type", DishTypeId));
+        foreach (var (id, name, code) in new[] { (Noodles.Dish.DishId, "Test noodles", "TN1"), (RiceDishId, "Test rice", "TR1") })
+            await ExecuteAsync("INSERT INTO `bi_dish` (`id`, `dish_id`, `dish_type_id`, `dish_name`, `dish_serial`, `mnemonic_code`, `dish_alias`, `is_enable`, `dish_property`, `is_all_sale_channels`, `extra_config_json`, `status_code`) " +
+                               "VALUES (@dish, @dish, @type, @name, @code, '', '', 1, 1, 1, '{\"IsAllowAloneSale\":1}', 1)", ("@dish", id), ("@type", DishTypeId), ("@name", name), ("@code", code));
+        DataCache.Instance.ClearAll();
+        try
+        {
+            await test();
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `bi_dish` WHERE `dish_type_id` = @type", ("@type", DishTypeId));
+            await ExecuteAsync("DELETE FROM `bi_dish_type` WHERE `dish_type_id` = @type", ("@type", DishTypeId));
+            DataCache.Instance.ClearAll();
+        }
+    }
+
+    private static IElement Button(IRenderedComponent<ContainerFragment> root, string text) =>
+        root.FindAll("button, .pay-btns__item").FirstOrDefault(b => b.TextContent.Trim() == text);
+
+    private static Task ClickAsync(IRenderedComponent<ContainerFragment> root, string text)
+    {
+        root.WaitForAssertion(() => Assert.NotNull(Button(root, text)));
+        return root.InvokeAsync(() => Button(root, text).ClickAsync(new MouseEventArgs())).WaitAsync(TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public Task OrderPage_OpensWithTheDishesOfTheDatabase() => WithDishesAsync(async () =>
+    {
+        var bill = await OpenTableWithDishAsync(ListPageTable);
+
+        var (context, root, closed) = await ShowOrderPageAsync(bill, false);
+        await using var _ = context;
+
+        Assert.False(closed.IsCompleted);
+        root.WaitForAssertion(() => Assert.Contains("Test rice", root.FindComponent<DishDataListComp>().Markup));
+    });
+
+    [Fact]
+    public Task PreOrderMenu_SearchFindsADish() => WithDishesAsync(async () =>
+    {
+        var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<EditPreOrderMenuDialog, EditPreOrderMenuDialogResult>(new DialogCompOption { FullScreen = true }));
+        await using var __ = context;
+        root.WaitForAssertion(() => Assert.Contains("Test rice", root.FindComponent<DishDataListComp>().Markup), TimeSpan.FromSeconds(30));
+
+        root.Find(".m-navbar-search .dallalin-input__input").Input("noodles");
+
+        root.WaitForAssertion(() => Assert.DoesNotContain("Test rice", root.FindComponent<DishDataListComp>().Markup));
+        Assert.Contains("Test noodles", root.FindComponent<DishDataListComp>().Markup);
+    });
+
+    [Fact]
+    public async Task SavingWithNothingToOrder_IsRefused_AndThePageStays()
+    {
+        var bill = await OpenTableWithDishAsync(SavePageTable);
+        // the dish taken out of the cart again
+        await bill.ReturnOrderItem(new ReturnOrderItemParamVModel { ItemIdNumMaps = { [bill.OrderLogic.GetShopCartItems()[0].Id] = 1 } });
+        var (context, root, closed) = await ShowOrderPageAsync(bill, false);
+        await using var _ = context;
+
+        await ClickAsync(root, "下单");
+
+        Assert.False(closed.IsCompleted);
+    }
+
+    [Fact]
+    public async Task AddingDishesOnTheSettleView_ReturnsToOrdering()
+    {
+        var bill = await OpenTableWithDishAsync(AddDishPageTable);
+        var (context, root, _) = await ShowOrderPageAsync(bill, true);
+        await using var __ = context;
+
+        await ClickAsync(root, "加菜");
+
+        root.WaitForAssertion(() => Assert.Single(root.FindComponents<DishDataListComp>()));
+    }
+
+    [Fact]
+    public async Task CheckoutOfAnOverpaidBill_RefundsTheOverflow()
+    {
+        var bill = await OpenTableWithDishAsync(OverflowTable);
+        await bill.AddToShopCart(Dish(1));
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CashPay(new CashPayParamVModel { Amount = 25m, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+        // one of the two bowls goes back after paying: 12.50 paid too much
+        await bill.ReturnOrderItem(new ReturnOrderItemParamVModel { ItemIdNumMaps = { [bill.OrderLogic.OrderItems.First(t => !t.IsShopCart).Id] = 1 }, OperatorId = StaffId, OperatorName = "Service test" });
+        var (context, root, _) = await ShowOrderPageAsync(bill, true);
+        await using var __ = context;
+
+        await ClickAsync(root, "退回溢收，确定结账");
+
+        Assert.Equal(12.5m, Convert.ToDecimal(await ScalarAsync("SELECT IFNULL(SUM(`refund_amount`), 0) FROM `pos_consumption_pay_refund` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))));
+        Assert.Equal((int)DiningOrderStatus.ClearPaid, await StatusAsync(bill.OrderLogic.Consumption.Id));
     }
 }

@@ -36,7 +36,7 @@ public partial class PosBusinessJobTests : IAsyncLifetime
     // what the POS's login sets: the signed-in staff member and this terminal
     private static readonly ServiceContext PosContext = new()
     {
-        User = new LoginInfo { StaffId = StaffId, DisplayName = "Service test", UserName = StaffSerial, LoginName = StaffSerial },
+        User = new LoginInfo { StaffId = StaffId, DisplayName = "Service test", UserName = StaffSerial, LoginName = StaffSerial, IsSupperAdmin = true },
         RequestTerminal = new DefaultRequestTerminal { Code = ClientId, DeviceId = TerminalId, Name = "Test POS", TerminalType = TerminalType.POS }
     };
     private static readonly DishPriceModel Noodles = new()
