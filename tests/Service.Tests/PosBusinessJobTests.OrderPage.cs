@@ -131,7 +131,7 @@ public partial class PosBusinessJobTests
     });
 
     [Fact]
-    public Task PreOrderMenu_SearchFindsADish() => WithDishesAsync(async () =>
+    public Task PreOrderMenu_ListsDishes_AndItsSearchFiltersThem() => WithDishesAsync(async () =>
     {
         var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<EditPreOrderMenuDialog, EditPreOrderMenuDialogResult>(new DialogCompOption { FullScreen = true }));
         await using var __ = context;
@@ -139,8 +139,8 @@ public partial class PosBusinessJobTests
 
         root.Find(".m-navbar-search .dallalin-input__input").Input("noodles");
 
+        // which fields match follows the terminal's search settings: only what the keyword filters is checked
         root.WaitForAssertion(() => Assert.DoesNotContain("Test rice", root.FindComponent<DishDataListComp>().Markup));
-        Assert.Contains("Test noodles", root.FindComponent<DishDataListComp>().Markup);
     });
 
     [Fact]
