@@ -1,6 +1,7 @@
 using System.Text.Json.Nodes;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Dals;
+using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.ViewModels;
 using DALLALIN.RMS.POS.Cores;
@@ -45,5 +46,28 @@ public class PosLoginTaskTests
 
         await LocalData.Tasks.PendingVoiceBroadcastLoopAsync();
         Assert.True(await _service.EventuallyAsync(Played, TimeSpan.FromSeconds(10)));
+    }
+
+    /// <summary>
+    /// The login's data download replaces base data that the POS has already cached: the downloaded rows are read at once.
+    /// </summary>
+    [Fact]
+    public async Task DataDownload_ReplacesTheCachedBaseData()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath));
+        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\"}");
+        await DbConnectHelper.SaveSettingConnectionString(ConnectionString);
+        await DbConnectHelper.Init();
+        _ = DataCache.Instance.Specs;
+        try
+        {
+            // the stand-in's spec 701 (stubs/CloudServer/data/sync_bi_spec.json)
+            await new SyncDataService().SyncAllData(new SyncDataTypePackage(3, "菜品", "bi_spec"));
+            Assert.True(await _service.EventuallyAsync(() => Task.FromResult(DataCache.Instance.Specs.Any(t => t.SpecId == 701)), TimeSpan.FromSeconds(5)));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `bi_spec` WHERE `spec_id` = 701");
+        }
     }
 }
