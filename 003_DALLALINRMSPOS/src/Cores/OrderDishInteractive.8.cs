@@ -71,12 +71,12 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             await OpenInvoiceAfterSettle();
         }
         //固定操作
-        await AfterSettled();
         // Once Service is cleared, this instance can no longer make order calls, so checkout must
         // be the last action taken through it.
         Service = null;
         IsExecuteFuncBusinessing = false;
         isSuccess = true;
+        await AfterSettled();
     }
 
     /// <summary>

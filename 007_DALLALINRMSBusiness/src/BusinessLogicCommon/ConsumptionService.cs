@@ -229,6 +229,8 @@ namespace DALLALIN.RMS.Business.Services
             void MarkOrdered(OrderItemData item)
             {
                 item.IsShopCart = false;
+                // 下单人：保存期间页面已按它显示已下单菜品
+                item.CreatedName ??= operatorName;
                 foreach (var sub in item.AllSubItems()) MarkOrdered(sub);
             }
             cartItems.ForEach(MarkOrdered);
