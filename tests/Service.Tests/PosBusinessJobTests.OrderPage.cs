@@ -6,6 +6,7 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
 using DALLALIN.RMS.POS.Components;
@@ -13,8 +14,12 @@ using DALLALIN.RMS.POS.Components.Cores;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Components;
 using DALLALIN.RMS.POS.Pages.PreOrderMenu;
+using DALLALIN.RMS.POS.Pages.Snack;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
+using Microsoft.JSInterop;
+using Microsoft.JSInterop.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using static Service.Tests.ServiceFixture;
 
@@ -27,7 +32,8 @@ namespace Service.Tests;
 public partial class PosBusinessJobTests
 {
     private const long OrderPageTable = 990000000000164, ListPageTable = 990000000000165, SavePageTable = 990000000000166,
-        AddDishPageTable = 990000000000167, OverflowTable = 990000000000168, SettleBillTable = 990000000000169, DishTypeId = 990000000000133, RiceDishId = 990000000000134;
+        AddDishPageTable = 990000000000167, OverflowTable = 990000000000168, SettleBillTable = 990000000000169, DishTypeId = 990000000000133, RiceDishId = 990000000000134,
+        SpecId = 990000000000132;
 
     [Fact]
     public async Task OpenedTable_HasAStatusTheOrderPageEdits()
@@ -57,18 +63,21 @@ public partial class PosBusinessJobTests
     /// Shows a POS dialog beside Main's seven dialog hosts, under bUnit with the services MainApp registers; returns the
     /// context, the rendered root and the dialog's task, done when it closes. The first render runs inside the show call:
     /// an endless render loop never returns from it (the context is then left undisposed, its renderer still busy).
+    /// A <paramref name="page"/> renders inside the root as Main's router does, and its modals' script answers as the browser's.
     /// </summary>
-    private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowAsync(Func<AlertDialog, Task> show)
+    private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowAsync(Func<AlertDialog, Task> show, RenderFragment page = null)
     {
         var context = new BunitContext();
         context.JSInterop.Mode = JSRuntimeMode.Loose;
         context.Services.AddSingleton<IConfiguration>(new ConfigurationManager());
         context.Services.AddBootstrapBlazor().AddSingleton<KeyService>().AddSingleton<AlertDialog>()
             .AddSingleton<SecondaryDisplayManager>().AddSingleton<IErrorBoundaryLogger, ErrorBoundaryLogger>();
+        if (page != null) context.JSInterop.AddInvocationHandler(new ModalScript(context.Renderer.Dispatcher));
         WindowsHelper.SetIServiceProvider(context.Services);
         var root = context.Render(b =>
         {
             b.OpenComponent<BootstrapBlazorRoot>(0);
+            b.AddAttribute(1, nameof(BootstrapBlazorRoot.ChildContent), page);
             b.CloseComponent();
             for (var i = 0; i < 7; i++)
             {
@@ -81,6 +90,28 @@ public partial class PosBusinessJobTests
         return (context, root, closed);
     }
 
+    /// <summary>What the browser does for BootstrapBlazor's modal script: a modal shown or hidden calls back its ShownCallback or CloseCallback.</summary>
+    private sealed class ModalScript : JSRuntimeInvocationHandler
+    {
+        private readonly Dictionary<string, Modal> _modals = new();
+        private readonly Dispatcher _dispatcher;
+
+        public ModalScript(Dispatcher dispatcher) : base(i => i.Identifier is "init" or "execute" && i.Arguments.Count > 1, false)
+        {
+            _dispatcher = dispatcher;
+            SetVoidResult();
+        }
+
+        protected override Task<IJSVoidResult> HandleAsync(JSRuntimeInvocation invocation)
+        {
+            var id = (string)invocation.Arguments[0];
+            if (invocation.Arguments[1] is DotNetObjectReference<BootstrapModuleComponentBase> { Value: Modal modal }) _modals[id] = modal;
+            else if (_modals.TryGetValue(id, out var shown))
+                _ = Task.Run(() => _dispatcher.InvokeAsync(Equals(invocation.Arguments[1], "show") ? shown.ShownCallback : shown.CloseCallback));
+            return base.HandleAsync(invocation);
+        }
+    }
+
     /// <summary>The bill on the order page, or its settle view, as the table page opens it; loaded when the title names the table.</summary>
     private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowOrderPageAsync(ConsumptionService bill, bool settle)
     {
@@ -89,13 +120,18 @@ public partial class PosBusinessJobTests
         return page;
     }
 
-    /// <summary>Runs <paramref name="test"/> with two dishes in the database: Test noodles (code TN1) and Test rice (TR1).</summary>
+    /// <summary>Runs <paramref name="test"/> with two dishes in the database: Test noodles (code TN1) and Test rice (TR1), a bowl of each at 12.50.</summary>
     private static async Task WithDishesAsync(Func<Task> test)
     {
         await ExecuteAsync("INSERT INTO `bi_dish_type` (`id`, `dish_type_id`, `dish_type_name`, `status_code`) VALUES (@type, @type, 'Test dishes', 1)", ("@type", DishTypeId));
+        await ExecuteAsync("INSERT INTO `bi_spec` (`id`, `spec_id`, `spec_name`, `status_code`) VALUES (@spec, @spec, 'Bowl', 1)", ("@spec", SpecId));
         foreach (var (id, name, code) in new[] { (Noodles.Dish.DishId, "Test noodles", "TN1"), (RiceDishId, "Test rice", "TR1") })
+        {
             await ExecuteAsync("INSERT INTO `bi_dish` (`id`, `dish_id`, `dish_type_id`, `dish_name`, `dish_serial`, `mnemonic_code`, `dish_alias`, `is_enable`, `dish_property`, `is_all_sale_channels`, `extra_config_json`, `status_code`) " +
                                "VALUES (@dish, @dish, @type, @name, @code, '', '', 1, 1, 1, '{\"IsAllowAloneSale\":1}', 1)", ("@dish", id), ("@type", DishTypeId), ("@name", name), ("@code", code));
+            await ExecuteAsync("INSERT INTO `bi_dish_spec_map` (`id`, `spec_id`, `dish_id`, `dish_spec_id`, `is_default`, `dish_price`, `status_code`) VALUES (@map, @spec, @dish, @map, 1, 12.5, 1)",
+                ("@map", id + 100000), ("@spec", SpecId), ("@dish", id));
+        }
         DataCache.Instance.ClearAll();
         try
         {
@@ -103,6 +139,8 @@ public partial class PosBusinessJobTests
         }
         finally
         {
+            await ExecuteAsync("DELETE FROM `bi_dish_spec_map` WHERE `spec_id` = @spec", ("@spec", SpecId));
+            await ExecuteAsync("DELETE FROM `bi_spec` WHERE `spec_id` = @spec", ("@spec", SpecId));
             await ExecuteAsync("DELETE FROM `bi_dish` WHERE `dish_type_id` = @type", ("@type", DishTypeId));
             await ExecuteAsync("DELETE FROM `bi_dish_type` WHERE `dish_type_id` = @type", ("@type", DishTypeId));
             DataCache.Instance.ClearAll();
@@ -110,7 +148,7 @@ public partial class PosBusinessJobTests
     }
 
     private static IElement Button(IRenderedComponent<ContainerFragment> root, string text) =>
-        root.FindAll("button, .pay-btns__item").FirstOrDefault(b => b.TextContent.Trim() == text);
+        root.FindAll("button, .pay-btns__item, .payment__method-item").FirstOrDefault(b => b.TextContent.Trim() == text);
 
     private static Task ClickAsync(IRenderedComponent<ContainerFragment> root, string text)
     {
@@ -186,4 +224,39 @@ public partial class PosBusinessJobTests
         Assert.Equal(12.5m, Convert.ToDecimal(await ScalarAsync("SELECT IFNULL(SUM(`refund_amount`), 0) FROM `pos_consumption_pay_refund` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))));
         Assert.Equal((int)DiningOrderStatus.ClearPaid, await StatusAsync(bill.OrderLogic.Consumption.Id));
     }
+
+    [Fact]
+    public Task SnackCheckoutInCash_SettlesTheBill_AndThePageStartsANewOne() => WithDishesAsync(async () =>
+    {
+        await _service.SignInAsync(); // the shift is open
+        DataCache.Instance.OnlineConfig.OrderingMode = 3;
+        LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
+        // what ErrorBoundaryLogger logged so far
+        var log = LogUtil.GetLogFileName("Error", DateTime.Now);
+        int BoundaryErrors() => File.Exists(log) ? File.ReadAllText(log).Split("] ErrorBoundary").Length : 0;
+        var boundaryErrors = BoundaryErrors();
+        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<SnackOrderDishPage>(0); b.CloseComponent(); });
+        await using var __ = context;
+        long Bill() => root.FindComponent<OrderDishDialogComp>().Instance.ParentContainer.Service?.OrderLogic.Consumption.Id ?? 0;
+        // loaded: the page holds a bill and its loading dialog has closed
+        root.WaitForAssertion(() => Assert.False(Bill() == 0 || root.Markup.Contains("订单加载中")), TimeSpan.FromSeconds(30));
+        var settled = Bill();
+        Track(settled);
+
+        // a user's tap in the page's first 100 ms is ignored (OrderDishHelper)
+        await Task.Delay(100);
+        await root.InvokeAsync(() => root.FindAll(".product").First(d => d.TextContent.Contains("Test noodles")).ClickAsync(new MouseEventArgs()));
+        await ClickAsync(root, "去结账");
+        // the cash dialog's click returns when the dialog closes
+        root.WaitForAssertion(() => Assert.NotNull(Button(root, "Test cash")));
+        _ = root.InvokeAsync(() => Button(root, "Test cash").ClickAsync(new MouseEventArgs()));
+        await ClickAsync(root, "收款");
+        await ClickAsync(root, "结账");
+
+        root.WaitForAssertion(() => Assert.DoesNotContain(Bill(), new[] { 0, settled }), TimeSpan.FromSeconds(30));
+        Track(Bill());
+        Assert.Equal((int)DiningOrderStatus.ClearPaid, await StatusAsync(settled));
+        root.WaitForAssertion(() => Assert.Contains("当前购物车为空", root.Markup));
+        Assert.Equal(boundaryErrors, BoundaryErrors());
+    });
 }

@@ -9,6 +9,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.System;
 using DALLALIN.RMS.Models.ResponseModel.Wct;
@@ -73,6 +74,8 @@ public partial class PosBusinessJobTests : IAsyncLifetime
     public async Task DisposeAsync()
     {
         foreach (var id in _tables) await ExecuteAsync("DELETE FROM `bi_dining_table` WHERE `dining_table_id` = @id", ("@id", id));
+        // the snack page saves the run mode under this device's serial
+        await ExecuteAsync("DELETE FROM `pos_local_config` WHERE `device_sn` = @sn", ("@sn", WindowsHelper.GetDeviceSn()));
     }
 
     private void Track(long consumptionId) => _service.Track(consumptionId);
