@@ -11,8 +11,8 @@ partial class Store
     private static bool InDays(JsonNode date, JsonObject body) =>
         Date(date)?.Date is { } d && d >= (Date(Get(body, "BeginTime"))?.Date ?? DateTime.MinValue) && d <= (Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue);
 
-    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days and order sources; rows count while they carry
-    /// the bill's own status code (a removed row carries the other one), pays when paid (PayStatus 3).</summary>
+    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days and order sources; rows count while live
+    /// (StatusCode 1), pays when paid (PayStatus 3).</summary>
     private List<Bill> Bills(JsonObject body)
     {
         var sources = (Get(body, "OrderSourceList") as JsonArray)?.Select(Long).ToHashSet();
@@ -22,7 +22,7 @@ partial class Store
             var c = Get(upload, "consumption") as JsonObject;
             if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100)) continue;
             if (sources?.Count > 0 && !sources.Contains(Long(Get(c, "OrderSource")))) continue;
-            List<JsonObject> Rows(string name) => (Get(upload, name) as JsonArray)?.OfType<JsonObject>().Where(r => Long(Get(r, "StatusCode")) == Long(Get(c, "StatusCode"))).ToList() ?? new();
+            List<JsonObject> Rows(string name) => (Get(upload, name) as JsonArray)?.OfType<JsonObject>().Where(r => Long(Get(r, "StatusCode")) == 1).ToList() ?? new();
             bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Rows("orderDishes"), Rows("pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList()));
         }
         return bills;

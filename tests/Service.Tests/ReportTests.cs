@@ -24,10 +24,10 @@ public class ReportTests
         var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
         _service.Track(id);
         // a bill checked out (99) with 42.00 paid (pay status 3) in cash, queued for upload as the worker reads it
-        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`) " +
-                           "VALUES (@id, 99, @day, 42, 42, 2)", ("@id", id), ("@day", day));
-        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`) " +
-                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3)", ("@id", id), ("@cash", CashPatternId));
+        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
+                           "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
+        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
+                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
         await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
         Assert.True(await _service.EventuallyAsync(async () =>
             Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
