@@ -98,9 +98,9 @@ public sealed partial class ServiceFixture
                                "VALUES (@id, @floor, @serial, @name, 4, @sort, 1, 1)",
                 ("@id", Tables.All[i]), ("@floor", FloorId), ("@serial", "TT" + i), ("@name", "Test table " + i), ("@sort", 9000 + i));
         }
-        // offered on the POS's settle view: restaurant scene (1), settle terminal (0)
+        // offered on the POS's settle view, recharge, repayment and deposits: scenes 100-130, settle terminal (100)
         await ExecuteAsync("INSERT INTO `bi_payment_pattern` (`id`, `payment_pattern_id`, `payment_pattern_type`, `payment_pattern_name`, `is_enable`, `pay_scene`, `pay_terminal`, `extra_config_json`, `status_code`) " +
-                           "VALUES (@id, @id, 10, 'Test cash', 1, '1', '0', '{}', 1)", ("@id", CashPatternId));
+                           "VALUES (@id, @id, 10, 'Test cash', 1, '100,110,120,130', '100', '{}', 1)", ("@id", CashPatternId));
         await ExecuteAsync("INSERT INTO `pos_booking_order` (`id`, `serial_number`, `status`, `booking_time`, `expected_arrive_time`, `diner_count`, `customer_name`, `status_code`) " +
                            "VALUES (@id, 'TB1', 1, @time, @time, 4, 'Test guest', 1)", ("@id", BookingId), ("@time", DateTime.Now.AddHours(2)));
 

@@ -81,10 +81,10 @@ public enum DiningOrderStatus
     AwaitPay = 11,
 
     /// <summary>
-    /// 结账中
+    /// 同 PrePay（已预结即结账中，可打预结单）
     /// </summary>
-    [Description("结账中")]
-    Settling = 12,
+    [Description("预结")]
+    Settling = PrePay,
 
     /// <summary>
     /// 已部分支付

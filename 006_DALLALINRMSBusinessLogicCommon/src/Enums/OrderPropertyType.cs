@@ -3,16 +3,10 @@ using System.ComponentModel;
 namespace DALLALIN.RMS.BusinessLogicCommon.Enums;
 
 /// <summary>
-/// 订单属性（正餐、快餐、外卖等）
+/// 订单属性（正餐、快餐、外卖等）：桌台单（POS 开台、手持机开台、预订开台）都是正餐 1，快餐单都是快餐 2
 /// </summary>
 public enum OrderPropertyType
 {
-    /// <summary>
-    /// 普通（默认）
-    /// </summary>
-    [Description("普通")]
-    Normal = 0,
-
     /// <summary>
     /// 正餐
     /// </summary>
@@ -50,24 +44,6 @@ public enum OrderPropertyType
     SnackFree = 6,
 
     /// <summary>
-    /// 快餐点单
-    /// </summary>
-    [Description("快餐点单")]
-    SnackOrder = 7,
-
-    /// <summary>
-    /// 吧台
-    /// </summary>
-    [Description("吧台")]
-    Bar = 8,
-
-    /// <summary>
-    /// 堂吃
-    /// </summary>
-    [Description("堂吃")]
-    Eat = 9,
-
-    /// <summary>
     /// 切后
     /// </summary>
     [Description("切后")]
@@ -92,12 +68,6 @@ public enum OrderPropertyType
     自提 = 13,
 
     /// <summary>
-    /// 点菜订单
-    /// </summary>
-    [Description("点菜订单")]
-    点菜订单 = 14,
-
-    /// <summary>
     /// 同 Standard
     /// </summary>
     [Description("正餐")]
@@ -110,10 +80,22 @@ public enum OrderPropertyType
     Dinner = Standard,
 
     /// <summary>
-    /// 同 Normal
+    /// 同 Standard（普通单：手持机开台）
     /// </summary>
-    [Description("普通")]
-    正常单 = Normal,
+    [Description("正餐")]
+    Normal = Standard,
+
+    /// <summary>
+    /// 同 Standard
+    /// </summary>
+    [Description("正餐")]
+    正常单 = Standard,
+
+    /// <summary>
+    /// 同 Standard（预订开台的点菜订单）
+    /// </summary>
+    [Description("正餐")]
+    点菜订单 = Standard,
 
     /// <summary>
     /// 同 Snack
@@ -128,14 +110,32 @@ public enum OrderPropertyType
     FastFood = Snack,
 
     /// <summary>
-    /// 同 Eat
+    /// 同 Snack（快餐点单）
     /// </summary>
-    [Description("堂吃")]
-    堂吃 = Eat,
+    [Description("快餐")]
+    SnackOrder = Snack,
 
     /// <summary>
-    /// 同 Eat
+    /// 同 Snack（吧台单按快餐单反结账）
     /// </summary>
-    [Description("堂吃")]
-    堂食 = Eat,
+    [Description("快餐")]
+    Bar = Snack,
+
+    /// <summary>
+    /// 同 Standard（堂吃：桌台开台）
+    /// </summary>
+    [Description("正餐")]
+    Eat = Standard,
+
+    /// <summary>
+    /// 同 Standard
+    /// </summary>
+    [Description("正餐")]
+    堂吃 = Standard,
+
+    /// <summary>
+    /// 同 Standard
+    /// </summary>
+    [Description("正餐")]
+    堂食 = Standard,
 }

@@ -11,23 +11,5 @@ public enum PayTerminal
     /// 餐厅（POS 结账）
     /// </summary>
     [Description("餐厅")]
-    PosSettle = 0,
-
-    /// <summary>
-    /// 外卖
-    /// </summary>
-    [Description("外卖")]
-    Takeout = 1,
-
-    /// <summary>
-    /// 充值
-    /// </summary>
-    [Description("充值")]
-    Recharge = 2,
-
-    /// <summary>
-    /// 其他
-    /// </summary>
-    [Description("其他")]
-    Other = 3,
+    PosSettle = 100,
 }

@@ -16,7 +16,7 @@ public static partial class BusinessHelper
     private const int TableSearchByTable = 1;
 
     /// <summary>
-    /// 餐台的账单状态：无订单为空闲；已结账为待清台；已打单/预结/待支付/结账中/部分支付为已预结；其余为未结账
+    /// 餐台的账单状态：无订单为空闲；已结账为待清台；已打单/预结（结账中）/待支付/部分支付为已预结；其余为未结账
     /// </summary>
     public static BillTableStatusType GetTableStatus(TableOrderVModel temp)
     {
@@ -31,7 +31,6 @@ public static partial class BusinessHelper
             case DiningOrderStatus.CheckBill:
             case DiningOrderStatus.PrePay:
             case DiningOrderStatus.AwaitPay:
-            case DiningOrderStatus.Settling:
             case DiningOrderStatus.已部分支付:
                 return BillTableStatusType.PrePaid;
             case DiningOrderStatus.LeftTable:
