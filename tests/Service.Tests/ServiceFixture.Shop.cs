@@ -41,13 +41,14 @@ public sealed partial class ServiceFixture
 
     /// <summary>
     /// Headers of the handheld signed in as the seeded staff member (DALLALIN.MPOS.Login), with the
-    /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false.
+    /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false;
+    /// <paramref name="device"/> names a handheld of its own (its own snack bill).
     /// </summary>
-    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true)
+    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true, string device = "mpos")
     {
         var headers = new Dictionary<string, string>
         {
-            ["SessionID"] = DevicePrefix + "mpos-session", ["DeviceId"] = DevicePrefix + "mpos",
+            ["SessionID"] = DevicePrefix + device + "-session", ["DeviceId"] = DevicePrefix + device,
             ["Terminal-Type"] = "6", ["Operator-Id"] = StaffId.ToString()
         };
         var login = await CallAsync("DALLALIN.MPOS.Login", Json(new { UserName = StaffSerial, Password = StaffPassword }), headers: headers);

@@ -481,10 +481,16 @@ public partial class ConsumptionLogic
     public string ShopCartCommissStaffName => GetShopCartItems().FirstOrDefault(t => t.WaiterId > 0)?.WaiterName;
 
     /// <summary>
-    /// 可退的预付金额：已收金额超出应收的部分
+    /// 可退的押金金额：未退的押金（押金、预付款费用）金额，不超过已收金额
     /// </summary>
     [JsonIgnore]
-    public decimal AllowRefundDepositAmount => Math.Max(0, ReceivedAmount - NeedPayAmount);
+    public decimal AllowRefundDepositAmount => Math.Max(0, Math.Min(RefundableDepositFees.Sum(t => t.ActualAmount), ReceivedAmount));
+
+    /// <summary>
+    /// 未退的押金费用（押金、预付款）
+    /// </summary>
+    [JsonIgnore]
+    public List<OrderFeeData> RefundableDepositFees => OrderFees.Where(t => (t.FeeType == OrderFeeType.Deposit || t.FeeType == OrderFeeType.PrepareAmount) && t.IsPrepareAmountRefund == 0).ToList();
 
     /// <summary>
     /// 是否可以结账：消费单未结束（未结账、未离台、未取消），且有已下单（未退）的菜品

@@ -143,17 +143,20 @@ namespace DALLALIN.RMS.Business.Services
         #region 退预付
 
         /// <summary>
-        /// 快餐退预付（押金）：各支付按金额退款（线上支付拒绝），退款合计须等于各支付退款之和，
-        /// 消费单的预付金额与已付金额相应减少
+        /// 快餐退预付（押金）：退款不超过未退的押金（AllowRefundDepositAmount），各支付按金额退款（没有指定时按已付金额从大到小分摊；
+        /// 线上支付拒绝），押金费用相应减少（退完的标记为已退），消费单的预付、已付金额随之重算并保存，排队上传
         /// </summary>
         public static async Task SnackRefundPrepareAmount(SnackRefundPrepareAmountParam param)
         {
             if (param == null || param.RefundAmount <= 0) throw new MessageException("退款金额必须大于0");
-            var maps = param.RefundPayMaps ?? new Dictionary<long, decimal>();
-            if (maps.Values.Sum() != param.RefundAmount) throw new MessageException("退款金额错误，与应退支付金额不匹配");
             var logic = await CreateConsumptionLogicByConsumptionId(param.ConsumptionId);
             var consumption = logic.Consumption;
+            decimal allowAmount = logic.AllowRefundDepositAmount;
+            if (allowAmount <= 0) throw new MessageException("没有可退的押金");
+            if (param.RefundAmount > allowAmount) throw new MessageException($"退款金额不能大于{allowAmount:0.##}元");
             var pays = logic.Pays.Select(t => t.Pay).ToList();
+            var maps = param.RefundPayMaps.IsNullOrEmpty() ? SplitRefundAmount(pays, param.RefundAmount) : param.RefundPayMaps;
+            if (maps.Values.Sum() != param.RefundAmount) throw new MessageException("退款金额错误，与应退支付金额不匹配");
             foreach (var (payId, amount) in maps)
             {
                 var pay = pays.FirstOrDefault(t => t.Id == payId);
@@ -162,9 +165,20 @@ namespace DALLALIN.RMS.Business.Services
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
             var now = DateTime.Now;
+            decimal left = param.RefundAmount;
+            foreach (var fee in logic.RefundableDepositFees)
+            {
+                decimal amount = Math.Min(left, fee.ActualAmount);
+                fee.OriginAmount -= amount;
+                fee.ActualAmount -= amount;
+                if (fee.ActualAmount <= 0) fee.IsPrepareAmountRefund = 1;
+                fee.ModifiedOn = now;
+                left -= amount;
+            }
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 foreach (var (payId, amount) in maps)
                 {
                     await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
@@ -172,11 +186,28 @@ namespace DALLALIN.RMS.Business.Services
                 long cid = consumption.Id;
                 decimal refund = param.RefundAmount;
                 await db.Updateable<PosConsumptionInfo>()
-                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount - refund, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
+                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount > refund ? t.PrepareAmount - refund : 0, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, "RefundPrepare", "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退预付失败：" + result.ErrorMessage);
+            NotifyUpload(consumption.Id);
+        }
+
+        /// <summary>
+        /// 退款金额按可退的支付（不含零钞、找零、优惠券、发票）已付金额从大到小分摊
+        /// </summary>
+        private static Dictionary<long, decimal> SplitRefundAmount(List<ConsumptionPayData> pays, decimal refundAmount)
+        {
+            var maps = new Dictionary<long, decimal>();
+            foreach (var pay in pays.Where(t => t.IsSuccessPay && t.PaymentPatternType != PaymentPatternType.零钞 && t.PaymentPatternType != PaymentPatternType.找零
+                && t.PaymentPatternType != PaymentPatternType.优惠券 && t.PaymentPatternType != PaymentPatternType.发票打印).OrderByDescending(t => t.PaidAmount))
+            {
+                decimal amount = Math.Min(refundAmount, pay.PaidAmount - pay.RefundAmount);
+                if (amount > 0) maps[pay.Id] = amount;
+                refundAmount -= amount;
+            }
+            return maps;
         }
 
         #endregion

@@ -108,6 +108,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             if (consumption == null)
                 throw new MessageException("当前终端未找到快餐订单");
 
+            await consumption.SnackSetOrderTakeOut(request.IsTakeOut);
             if (request.IsTakeOut)
             {
                 // Empty packing entries are left out, so only real dishes give rise to packing
