@@ -38,10 +38,10 @@ public enum OrderFeeType
     备用金 = 5,
 
     /// <summary>
-    /// 同 ServiceFee
+    /// 同 DepositType（订单中心按它判断快餐单有无可退押金）
     /// </summary>
-    [Description("服务费")]
-    ServiceCharge = ServiceFee,
+    [Description("押金")]
+    ServiceCharge = DepositType,
 
     /// <summary>
     /// 同 ServiceFee
