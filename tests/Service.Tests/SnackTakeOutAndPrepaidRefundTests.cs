@@ -64,6 +64,19 @@ public class SnackTakeOutAndPrepaidRefundTests
     }
 
     [Fact]
+    public async Task RefundPrepareAmount_ReturnsADepositTakenInCash()
+    {
+        var headers = await _service.SignInAsync(device: "cash-deposit");
+        var consumptionId = await SnackBillAsync(headers);
+        AssertOk(await _service.CallAsync("DALLALIN.MPOS.PrepareAmount",
+            Json(new { ConsumptionId = consumptionId, Amount = 10m, PaymentPatternId = CashPatternId, OrderContextType = 1 }), headers: headers));
+
+        // the deposit refund takes the pays recorded as deposit: a cash one among them
+        AssertOk(await _service.CallAsync("DALLALIN.MPOS.RefundPrepareAmount", Json(new { ConsumptionId = consumptionId, RefundAmount = 10m, OrderContextType = 1 }), headers: headers));
+        Assert.Equal(10m, Convert.ToDecimal(await ScalarAsync("SELECT SUM(`refund_amount`) FROM `pos_consumption_pay` WHERE `consumption_id` = @id", ("@id", consumptionId))));
+    }
+
+    [Fact]
     public async Task SnackRefundPrepareAmount_RefusesAClosedBillWithoutPrepaidAmount()
     {
         var headers = await _service.SignInAsync(device: "snack-closed");

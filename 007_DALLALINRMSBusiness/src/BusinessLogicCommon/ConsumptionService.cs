@@ -321,6 +321,7 @@ namespace DALLALIN.RMS.Business.Services
                 PrincipalPaidAmount = param.Amount,
                 Remark = param.Remark,
                 PayStatus = PayStatus.Success,
+                IsForDeposit = param.IsForPreparePay ? 1 : 0,
                 SuccessTime = DateTime.Now,
                 CreatedBy = param.OperatorId,
                 CreatedName = param.OperatorName,
