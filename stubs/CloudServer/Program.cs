@@ -192,10 +192,10 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["test/AddForwardRequest"] = r => store.Add("forwardRequests", r.Body.DeepClone().AsObject()),
     ["test/SmsCode"] = r => store.Codes.TryGetValue(r.S("mobile") ?? "", out var c) ? c.Code : null,
 };
-// every paged report: rows of data/reportRows.json whose Report is the action name
+// every paged report, computed by the Store from the uploaded bills and its own data (StoreReportLists.cs)
 foreach (var name in new[] { "FloorTableStatisticsData", "TimeSpanBusinessStatisticsData", "ThirdCouponReconciliationData", "ThirdCouponReconciliationDetailData", "GetConsumptionExceptionData", "GetDishExceptionData", "GetDepartmentSaleStatisticsData", "GetDishComprehensiveStatisticsData", "GetDishSaleOutStatisticsData", "GetFeedingSaleStatisticsData", "GetGiftDishStatisticsData", "GetPackageStatisticsData", "GetPromoStatisticsData", "GetPromoStatisticsDetailData", "GetRechargeBalanceData", "GetRechargeDetailData", "GetReturnDishStatisticsData", "GetSpecSaleStatisticsData" })
 {
-    routes[$"report/{name}"] = r => store.Report(name, r.Body);
+    routes[$"report/{name}"] = r => store.Report(name, r.Body, r.Shop);
 }
 
 // routes the program calls directly (raw JSON, no envelope): scan registration (authorisation: the ticket never gets authorised, it ends cancelled) and the cloud-forward pull/response
@@ -421,8 +421,6 @@ partial class Store
             if (withItems) day["Items"] = new JsonArray(g.Select(o => (JsonNode)o.DeepClone()).ToArray());
             return day;
         }).ToList();
-
-    public object Report(string name, JsonObject body) => Paged(Query("reportRows", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name), body);
 
     // ---- member work ----
     public List<JsonObject> SearchCards(JsonObject body)

@@ -1,29 +1,29 @@
 // Cloud stand-in: the Store's 营业概况 (report/BusinessOverview*Data) and 每日营业明细 (report/DayBusinessDetailData), computed from the bills uploaded by sync/UploadConsumption:
-// totals, dishes, payments and members over the asked business days, in the shapes the POS's report pages read.
+// totals, dishes, payments and members over the asked business days, in the shapes the POS's report pages read; the paged reports are in StoreReportLists.cs.
 using System.Text.Json.Nodes;
 
 partial class Store
 {
-    /// <summary>One checked-out bill: the consumption, its business day, its live dish rows and its paid pay rows.</summary>
-    private record Bill(JsonObject C, DateTime Day, List<JsonObject> Dishes, List<JsonObject> Pays);
+    /// <summary>One checked-out bill: the consumption, its business day, its live dish rows, its paid pay rows and the whole upload.</summary>
+    private record Bill(JsonObject C, DateTime Day, List<JsonObject> Dishes, List<JsonObject> Pays, JsonObject Upload);
 
     /// <summary>Whether a date lies on the business days BeginTime..EndTime (both days counted; the pages send midnights).</summary>
     private static bool InDays(JsonNode date, JsonObject body) =>
         Date(date)?.Date is { } d && d >= (Date(Get(body, "BeginTime"))?.Date ?? DateTime.MinValue) && d <= (Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue);
 
-    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days and order sources; rows count while live
+    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days, order sources and order types; rows count while live
     /// (StatusCode 1), pays when paid (PayStatus 3).</summary>
     private List<Bill> Bills(JsonObject body)
     {
-        var sources = (Get(body, "OrderSourceList") as JsonArray)?.Select(Long).ToHashSet();
+        var sources = IdSet(body, "OrderSourceList", "OrderSourceTypes", "OrderSourceItems");
+        var types = IdSet(body, "OrderTypes", "OrderTypeList");
         var bills = new List<Bill>();
         foreach (var upload in All("uploadedConsumptions"))
         {
             var c = Get(upload, "consumption") as JsonObject;
             if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100)) continue;
-            if (sources?.Count > 0 && !sources.Contains(Long(Get(c, "OrderSource")))) continue;
-            List<JsonObject> Rows(string name) => (Get(upload, name) as JsonArray)?.OfType<JsonObject>().Where(r => Long(Get(r, "StatusCode")) == 1).ToList() ?? new();
-            bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Rows("orderDishes"), Rows("pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList()));
+            if (sources?.Contains(Long(Get(c, "OrderSource"))) == false || types?.Contains(Long(Get(c, "OrderType"))) == false) continue;
+            bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Part(upload, "orderDishes"), Part(upload, "pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList(), upload));
         }
         return bills;
     }

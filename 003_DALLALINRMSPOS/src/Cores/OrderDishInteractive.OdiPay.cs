@@ -22,7 +22,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
 
     /// <summary>
     /// 结账界面选择支付方式：按支付方式类型打开对应的支付窗口，提交后完成支付并刷新订单；
-    /// 押金模式（IsPrepareAmountPay）不弹窗，直接按押金金额预付
+    /// 押金模式（IsPrepareAmountPay）不弹窗，直接按押金金额预付；
+    /// 快捷支付（IsQuicklyPay，快餐页左下角的支付方式）付清后自动结账，开启现金闪付（CashFlashPayment）时现金不弹窗，直接收待付金额
     /// </summary>
     private async Task OnPayEvent(OrderOpeationEventArg opeationEventArg)
     {
@@ -39,6 +40,11 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         if (payParam != null && payParam.IsPrepareAmountPay)
         {
             await PrepareAmountPay(patternType, payParam.PrepareAmount, pay);
+        }
+        else if (payParam?.IsQuicklyPay == true && patternType == PaymentPatternType.现金支付 && DataCache.Instance.OnlineConfig.CashFlashPayment == 1)
+        {
+            var obligation = Service.OrderLogic.TotalObligationAmount;
+            await CashPay(new CashPayDialogEventArgs { PayAmount = obligation, PaidAmount = obligation });
         }
         else
         {
@@ -88,6 +94,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             }
         }
 
+        if (isSuccess && payParam?.IsQuicklyPay == true && Service.OrderLogic.TotalObligationAmount == 0)
+        {
+            await CheckOut();
+        }
         if (isSuccess && opeationEventArg.AfterExecute != null)
         {
             await opeationEventArg.AfterExecute("");

@@ -163,6 +163,11 @@ public partial class OrderData
     public string SnackTakeNumber { get; set; }
 
     /// <summary>
+    /// 流水号
+    /// </summary>
+    public string FlowNo { get; set; }
+
+    /// <summary>
     /// 号码牌（快餐取餐号码牌，多号码以逗号分隔）
     /// </summary>
     public string BrandNo { get; set; }

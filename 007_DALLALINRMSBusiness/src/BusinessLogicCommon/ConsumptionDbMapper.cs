@@ -90,6 +90,12 @@ namespace DALLALIN.RMS.Business.Services
             return logic;
         }
 
+        /// <summary>
+        /// 市别名称（未选市别时为空）
+        /// </summary>
+        private static string TimespanName(long businessTimespanId) =>
+            DataCache.Instance.BusinessTimespans.FirstOrDefault(t => t.BusinessTimespanId == businessTimespanId)?.BusinessTimespanName ?? string.Empty;
+
         private static List<OrderItemData> BuildItemTree(List<PosOrderDishInfo> dishes)
         {
             var datas = dishes.Select(d =>
@@ -140,6 +146,12 @@ namespace DALLALIN.RMS.Business.Services
             consumption.OrderNum = logic.Orders.Count;
             consumption.OrderIds = string.Join(",", logic.Orders.Select(t => t.Order.Id));
             consumption.MainOrderId = logic.MainOrder?.Order?.Id ?? 0;
+            // 区域与市别按订单写（报表的区域分布、餐段分布按它们统计）
+            var floorOrders = logic.Orders.Where(t => t.Order.FloorId > 0).ToList();
+            consumption.FloorIds = string.Join(",", floorOrders.Select(t => t.Order.FloorId).Distinct());
+            consumption.FloorNames = string.Join(",", floorOrders.Select(t => t.Order.FloorName).Distinct());
+            consumption.BusinessTimespanId = logic.MainOrder?.Order?.BusinessTimespanId ?? 0;
+            consumption.BusinessTimespanName = TimespanName(consumption.BusinessTimespanId);
             consumption.ModifiedOn = now;
             if (isNew) consumption.CreatedOn = now;
             await db.Storageable(consumption).ExecuteCommandAsync();
@@ -151,6 +163,7 @@ namespace DALLALIN.RMS.Business.Services
                 var orderEntity = await db.Queryable<PosOrderInfo>().InSingleAsync(order.Order.Id) ?? new PosOrderInfo { CreatedOn = now, CreatedBy = operatorId, CreatedName = operatorName, StatusCode = 1 };
                 Populate(order.Order, orderEntity);
                 orderEntity.ConsumptionId = cid;
+                orderEntity.BusinessTimespanName = TimespanName(orderEntity.BusinessTimespanId);
                 orderEntity.ConsumptionSerialNumber = consumption.SerialNumber;
                 orderEntity.IsGroupMain = order == logic.MainOrder ? 1 : 0;
                 var orderItems = order.OrderItems.Where(t => !t.IsShopCart && !t.IsRemoved).ToList();

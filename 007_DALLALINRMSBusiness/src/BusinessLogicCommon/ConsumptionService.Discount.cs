@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos;
 using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -28,7 +29,7 @@ namespace DALLALIN.RMS.Business.Services
             string content = isReduce
                 ? $"单品减免：{names}，每份减{param.DiscountOrAmount:0.##}元，原因：{param.ReasonName}"
                 : $"单品折扣：{names}，{param.DiscountOrAmount:0.##}折，原因：{param.ReasonName}";
-            await SavePromoChangeAsync(items.All(t => t.IsShopCart), isReduce ? "ItemManualReduce" : "ItemManualDiscount", isReduce ? "单品减免" : "单品折扣", content, param);
+            await SavePromoChangeAsync(items.All(t => t.IsShopCart), isReduce ? LogOperationType.SingleItemReduce : LogOperationType.SingleItemDiscount, isReduce ? "单品减免" : "单品折扣", content, param);
         }
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace DALLALIN.RMS.Business.Services
             var items = OrderLogic.GetManualDiscountItems(keys);
             int removed = OrderLogic.CancelItemManualPromo(keys, promoCode);
             if (removed == 0) throw new MessageException($"菜品没有{ConsumptionLogic.GetPromoName(promoCode)}");
-            await SavePromoChangeAsync(items.Count > 0 && items.All(t => t.IsShopCart), promoCode.ToString(), operationName,
+            await SavePromoChangeAsync(items.Count > 0 && items.All(t => t.IsShopCart), promoCode == PromotionCode.ItemManualDiscount ? LogOperationType.CancelSingleItemDiscount : LogOperationType.CancelSingleItemReduce, operationName,
                 $"{operationName}：{string.Join("、", items.Select(t => t.ItemName))}", null);
         }
 
@@ -92,7 +93,7 @@ namespace DALLALIN.RMS.Business.Services
             string content = isRate
                 ? $"整单折扣：{param.DiscountOrAmount:0.##}折，原因：{param.ReasonName}"
                 : $"整单减免：{param.DiscountOrAmount:0.##}元，原因：{param.ReasonName}";
-            await SavePromoChangeAsync(false, isRate ? "OrderManualDiscount" : "OrderManualReduce", isRate ? "整单折扣" : "整单减免", content, param);
+            await SavePromoChangeAsync(false, isRate ? LogOperationType.WholeOrderDiscount : LogOperationType.WholeOrderReduce, isRate ? "整单折扣" : "整单减免", content, param);
         }
 
         /// <summary>
@@ -103,7 +104,7 @@ namespace DALLALIN.RMS.Business.Services
             int removed = OrderLogic.ConsumptionPromos.RemoveAll(t => t.PromoCode == PromotionCode.ManualOrderDiscountRate || t.PromoCode == PromotionCode.ManualOrderDiscountAmount);
             if (removed == 0) throw new MessageException("订单没有整单折扣");
             OrderLogic.CalcConsumptionAmount();
-            await SavePromoChangeAsync(false, "CancelOrderManualDiscount", "取消整单折扣", "取消整单折扣", null);
+            await SavePromoChangeAsync(false, LogOperationType.CancelWholeOrderDiscount, "取消整单折扣", "取消整单折扣", null);
         }
 
         #endregion
@@ -115,7 +116,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task ClearAutoRoundOffPromo()
         {
-            await ClearPromoByCodeAsync(PromotionCode.PresentMaling, "ClearRoundOff", "取消抹零");
+            await ClearPromoByCodeAsync(PromotionCode.PresentMaling, LogOperationType.ManualRoundOff, "取消抹零");
         }
 
         /// <summary>
@@ -123,7 +124,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task ClearMemberDayActivity()
         {
-            await ClearPromoByCodeAsync(PromotionCode.MemberDay, "ClearMemberDay", "取消会员日");
+            await ClearPromoByCodeAsync(PromotionCode.MemberDay, LogOperationType.ClearMemberActivity, "取消会员日");
         }
 
         /// <summary>
@@ -131,10 +132,10 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task ClearMemberPriceActivity()
         {
-            await ClearPromoByCodeAsync(PromotionCode.MemberPrice, "ClearMemberPrice", "取消会员价");
+            await ClearPromoByCodeAsync(PromotionCode.MemberPrice, LogOperationType.ClearMemberActivity, "取消会员价");
         }
 
-        private async Task ClearPromoByCodeAsync(PromotionCode promoCode, string operationType, string operationName)
+        private async Task ClearPromoByCodeAsync(PromotionCode promoCode, LogOperationType operationType, string operationName)
         {
             int removed = OrderLogic.ConsumptionPromos.RemoveAll(t => t.PromoCode == promoCode);
             if (removed == 0) return;
@@ -156,7 +157,7 @@ namespace DALLALIN.RMS.Business.Services
             if (activity.EquitiesCardId > 0 && equitiesCard == null && OrderLogic.CardInfo == null) throw new MessageException("请先登录会员");
             decimal amount = OrderLogic.ApplyManualPromoActivity(activity, equitiesCard?.EquitiesCardId ?? 0);
             string content = $"使用活动：{activity.Name}，优惠{amount:0.##}元" + (equitiesCard == null ? string.Empty : $"，权益卡：{equitiesCard.EquitiesName}");
-            await SavePromoChangeAsync(false, "UsePromoActivity", "使用活动", content, null);
+            await SavePromoChangeAsync(false, LogOperationType.AddPromotionActivity, "使用活动", content, null);
         }
 
         /// <summary>
@@ -186,7 +187,7 @@ namespace DALLALIN.RMS.Business.Services
             var activity = activities.FirstOrDefault(t => ConsumptionLogic.CheckCanUseActivityPromo(OrderLogic, t, out _)) ?? activities.FirstOrDefault();
             if (activity == null) throw new MessageException($"没有{name}活动");
             decimal amount = OrderLogic.ApplyManualPromoActivity(activity);
-            await SavePromoChangeAsync(false, "Use" + promoCode, "使用" + name, $"使用{name}：{activity.Name}，优惠{amount:0.##}元", null);
+            await SavePromoChangeAsync(false, LogOperationType.AddPromotionActivity, "使用" + name, $"使用{name}：{activity.Name}，优惠{amount:0.##}元", null);
         }
 
         #endregion
@@ -196,7 +197,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 保存优惠的修改：只涉及购物车菜品时只保存购物车；否则保存消费单并记录操作日志（操作人、授权人取自参数，没有时操作人为当前登录人）
         /// </summary>
-        private async Task SavePromoChangeAsync(bool onlyShopCart, string operationType, string operationName, string content, OrderOperateParamVModel param)
+        private async Task SavePromoChangeAsync(bool onlyShopCart, LogOperationType operationType, string operationName, string content, OrderOperateParamVModel param)
         {
             await SaveShopCartAsync();
             if (onlyShopCart) return;

@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
 
@@ -78,7 +79,7 @@ namespace DALLALIN.RMS.Business.Services
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 var names = string.Join("、", param.ItemIdNumMaps.Select(t => logic.GetOrderItemById(t.Key)?.ItemName + "×" + t.Value.ToString("0.##")));
-                await AddOperationLogAsync(db, consumption, "ReturnItem", "退菜", $"退菜：{names}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.ReturnDishes, "退菜", $"退菜：{names}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退菜失败：" + result.ErrorMessage);
             NotifyUpload(consumption.Id);
@@ -174,7 +175,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosConsumptionInfo>()
                     .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount - refund, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, consumption, "RefundPrepare", "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退预付失败：" + result.ErrorMessage);
         }

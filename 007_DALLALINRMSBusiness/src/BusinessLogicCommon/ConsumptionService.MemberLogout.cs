@@ -3,6 +3,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.Promos.Coupon;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -73,7 +74,7 @@ namespace DALLALIN.RMS.Business.Services
                         ModifiedOn = now
                     })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, consumption, "MemberLogout", "会员退出",
+                await AddOperationLogAsync(db, consumption, LogOperationType.MemberLogout, "会员退出",
                     $"会员{memberName}（{cardNo}）退出登录", user?.StaffId ?? 0, user?.DisplayName, 0, null);
             });
             if (!result.IsSuccess) throw new MessageException("会员退出失败：" + result.ErrorMessage);

@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
 
@@ -56,7 +57,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
-                await AddOperationLogAsync(db, consumption, "ReturnOrder", "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.ReturnOrder, "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退单失败：" + result.ErrorMessage);
             NotifyUpload(consumption.Id);
@@ -134,7 +135,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = toStatus, IsClearTable = 0, ResettleCount = t.ResettleCount + 1, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, consumption, "ReSettle", "反结账", $"反结账，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.ReSettle, "反结账", $"反结账，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("反结账失败：" + result.ErrorMessage);
             NotifyUpload(consumption.Id);
@@ -248,7 +249,7 @@ namespace DALLALIN.RMS.Business.Services
                 }
                 await RefreshConsumptionTablesAsync(db, mainCid, param.OperatorId, param.OperatorName);
                 var main = await db.Queryable<PosConsumptionInfo>().InSingleAsync(mainCid);
-                await AddOperationLogAsync(db, Map(main), "GroupOrder", "联台", "联台：" + string.Join(",", addOrders.Select(t => t.TableName)), param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, Map(main), LogOperationType.CombineTable, "联台", "联台：" + string.Join(",", addOrders.Select(t => t.TableName)), param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             };
             if (db.Ado.IsAnyTran())
             {
@@ -509,7 +510,10 @@ namespace DALLALIN.RMS.Business.Services
             return id;
         }
 
-        private static async Task AddOperationLogAsync(ISqlSugarClient db, ConsumptionData consumption, string operationType, string operationTypeName, string content,
+        /// <summary>
+        /// 记录订单操作日志（pos_order_operation_log）：操作类型存 LogOperationType 的名称（操作日志页按名称解析、按功能筛选）
+        /// </summary>
+        internal static async Task AddOperationLogAsync(ISqlSugarClient db, ConsumptionData consumption, LogOperationType operationType, string operationTypeName, string content,
             long operatorId, string operatorName, long authId, string authName)
         {
             await db.Insertable(new PosOrderOperationLogInfo
@@ -518,7 +522,7 @@ namespace DALLALIN.RMS.Business.Services
                 StatusCode = 1,
                 OrgId = consumption.OrgId,
                 ModuleType = "Order",
-                OperationType = operationType,
+                OperationType = operationType.ToString(),
                 OperationTypeName = operationTypeName,
                 OperationTime = DateTime.Now,
                 OperatorId = operatorId,

@@ -3,6 +3,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -119,7 +120,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { WaiterId = staffId, WaiterName = staffName, ModifiedOn = now })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "ChangeCommissionStaff", "修改营销员",
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ModifyTableHead, "修改营销员",
                     $"{string.Join("、", items.Select(t => t.ItemName))}的营销员改为{(staffName ?? "无")}", 0, null, 0, null);
             });
             if (!result.IsSuccess) throw new MessageException("修改营销员失败：" + result.ErrorMessage);

@@ -4,6 +4,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -74,7 +75,7 @@ namespace DALLALIN.RMS.Business.Services
                     await target.WriteOrder(param.OperatorId, param.OperatorName);
                 }
                 var db = Db;
-                await AddOperationLogAsync(db, target.OrderLogic.Consumption, "CopyItem", "复制菜品",
+                await AddOperationLogAsync(db, target.OrderLogic.Consumption, LogOperationType.OrderDishes, "复制菜品",
                     $"从{OrderLogic.MainOrder?.Order?.TableName}复制：{string.Join("、", sources.Select(t => $"{t.ItemName}×{t.ItemNum:0.##}"))}", param.OperatorId, param.OperatorName, 0, null);
             }
             return true;
@@ -170,7 +171,7 @@ namespace DALLALIN.RMS.Business.Services
                 var result = await db.UseTranAsync(async () =>
                 {
                     await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
-                    await AddOperationLogAsync(db, OrderLogic.Consumption, "SwitchItem", "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                    await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ItemSwitchOrder, "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 });
                 if (!result.IsSuccess) throw new MessageException("转菜失败：" + result.ErrorMessage);
                 await ThenRefreshConsumptionAsync();
@@ -204,8 +205,8 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == DiningOrderStatus.Ordered)
                     .Where(t => t.Id == aimOrderId && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "SwitchItem", "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
-                await AddOperationLogAsync(db, aimLogic.Consumption, "SwitchItem", "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ItemSwitchOrder, "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, aimLogic.Consumption, LogOperationType.ItemSwitchOrder, "转菜", $"{fromTables}转菜到{aimOrder.TableName}：{names}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!switchResult.IsSuccess) throw new MessageException("转菜失败：" + switchResult.ErrorMessage);
             await ThenRefreshConsumptionAsync();
@@ -296,7 +297,7 @@ namespace DALLALIN.RMS.Business.Services
                     }
                 }
                 await RefreshConsumptionTablesAsync(db, toCid, param.OperatorId, param.OperatorName);
-                await AddOperationLogAsync(db, toLogic.Consumption, "MergeOrder", "并台", content, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, toLogic.Consumption, LogOperationType.MergeOrder, "并台", content, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("并台失败：" + result.ErrorMessage);
             bool withCart = ShopCart != null;

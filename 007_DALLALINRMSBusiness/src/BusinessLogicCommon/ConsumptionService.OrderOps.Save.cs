@@ -3,6 +3,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -94,7 +95,7 @@ namespace DALLALIN.RMS.Business.Services
             }
             var db = Db;
             var names = string.Join("、", selected.Select(t => $"{t.ItemName}×{t.ItemNum:0.##}"));
-            await AddOperationLogAsync(db, OrderLogic.Consumption, "SaveOrder", "下单", "下单：" + names, param.OperatorId, param.OperatorName, 0, null);
+            await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.OrderDishes, "下单", "下单：" + names, param.OperatorId, param.OperatorName, 0, null);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -76,7 +77,7 @@ namespace DALLALIN.RMS.Business.Services
             long promoId = promo.Id;
             await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => new PosConsumptionPromoInfo { ReasonId = param.ReasonId, Reason = param.ReasonName })
                 .Where(t => t.Id == promoId).ExecuteCommandAsync();
-            await AddOperationLogAsync(db, consumption, "FreeOrder", "免单", $"免单{amount:0.##}元，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+            await AddOperationLogAsync(db, consumption, LogOperationType.FreeOrder, "免单", $"免单{amount:0.##}元，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
         }
 
         #endregion

@@ -4,6 +4,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -59,7 +60,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, consumption, "CancelOrder", "作废", $"作废订单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.CancelOrder, "作废", $"作废订单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("作废失败：" + result.ErrorMessage);
             ShopCart = null;
@@ -111,7 +112,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
                 await SaveReturnInfoAsync(db, returnedIds, param.ReturnType, param.ReasonId, param.ReasonName, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName, now);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "ReturnItem", "退菜", $"退菜：{string.Join("、", names)}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ReturnDishes, "退菜", $"退菜：{string.Join("、", names)}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退菜失败：" + result.ErrorMessage);
         }
@@ -144,7 +145,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderDishInfo>()
                     .SetColumns(t => new PosOrderDishInfo { IsReturn = 0, ReturnType = 0, ReturnReasonId = 0, ReturnReason = null, ReturnStaffId = 0, ReturnStaffName = null, ReturnAuthId = 0, ReturnAuthName = null })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "CancelReturnItem", "取消退菜", "取消退菜：" + string.Join("、", items.Select(t => t.ItemName)), 0, null, 0, null);
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.CancelReturnDishes, "取消退菜", "取消退菜：" + string.Join("、", items.Select(t => t.ItemName)), 0, null, 0, null);
             });
             if (!result.IsSuccess) throw new MessageException("取消退菜失败：" + result.ErrorMessage);
         }
@@ -259,7 +260,6 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderDishInfo>()
                     .SetColumns(t => new PosOrderDishInfo { IsCrossed = 1, CrossStatus = 1, CrossedStaffId = param.OperatorId, CrossedStaffName = param.OperatorName, CrossedTime = now, ModifiedOn = now })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "CrossItem", "划菜", "划菜：" + string.Join("、", items.Select(t => t.ItemName)), param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("划菜失败：" + result.ErrorMessage);
             foreach (var item in items.SelectMany(t => new[] { t }.Concat(t.AllSubItems()))) item.IsCrossed = 1;
@@ -306,7 +306,7 @@ namespace DALLALIN.RMS.Business.Services
             var result = await db.UseTranAsync(async () =>
             {
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "ConfirmWeight", "称重确认", $"{item.ItemName}：{before:0.###}→{itemNum:0.###}", 0, null, 0, null);
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.DishWeight, "称重确认", $"{item.ItemName}：{before:0.###}→{itemNum:0.###}", 0, null, 0, null);
             });
             if (!result.IsSuccess) throw new MessageException("确认重量失败：" + result.ErrorMessage);
         }

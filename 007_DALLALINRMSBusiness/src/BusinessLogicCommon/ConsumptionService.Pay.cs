@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
 
@@ -92,6 +93,7 @@ namespace DALLALIN.RMS.Business.Services
             var result = await db.UseTranAsync(async () =>
             {
                 await db.Insertable(pay).ExecuteCommandAsync();
+                await AddPayLogAsync(db, pay);
                 if (extra != null) await extra(db);
                 if (isForPreparePay)
                 {
@@ -107,6 +109,14 @@ namespace DALLALIN.RMS.Business.Services
                 OrderLogic.CalcConsumptionAmount();
                 throw new MessageException($"{pay.PaymentName}支付失败：" + result.ErrorMessage);
             }
+        }
+
+        /// <summary>
+        /// 记录一笔成功支付的操作日志（付款）
+        /// </summary>
+        private async Task AddPayLogAsync(ISqlSugarClient db, PosConsumptionPayInfo pay)
+        {
+            await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.Pay, "付款", $"{pay.PaymentName}支付{pay.PaidAmount:0.##}元", pay.CreatedBy, pay.CreatedName, 0, null);
         }
 
         /// <summary>

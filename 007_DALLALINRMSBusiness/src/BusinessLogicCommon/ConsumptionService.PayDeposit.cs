@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
 
@@ -200,7 +201,7 @@ namespace DALLALIN.RMS.Business.Services
             var result = await db.UseTranAsync(async () =>
             {
                 await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param?.OperatorId ?? 0, param?.OperatorName);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "PrepareAmount", "收取押金", $"押金{amount:0.##}元",
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ChangeDepositOriginAmount, "收取押金", $"押金{amount:0.##}元",
                     param?.OperatorId ?? 0, param?.OperatorName, param?.AuthId ?? 0, param?.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("保存押金失败：" + result.ErrorMessage);
@@ -258,7 +259,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount - refund, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await UpdatePaidAmountAsync(db);
-                await AddOperationLogAsync(db, consumption, "RefundPrepare", "退押金", $"退押金{refundAmount:0.##}元", operatorId, operatorName, operatorId, operatorName);
+                await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "退押金", $"退押金{refundAmount:0.##}元", operatorId, operatorName, operatorId, operatorName);
             });
             if (!result.IsSuccess)
             {

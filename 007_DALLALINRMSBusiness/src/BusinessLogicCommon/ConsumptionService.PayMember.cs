@@ -9,6 +9,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -87,7 +88,7 @@ namespace DALLALIN.RMS.Business.Services
                     })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 var user = Infrastructure.ServiceContext.Current?.User;
-                await AddOperationLogAsync(db, consumption, "MemberLogin", "会员登录",
+                await AddOperationLogAsync(db, consumption, LogOperationType.MemberLogin, "会员登录",
                     $"会员{memberName}（{cardNo}）登录，方式：{loginType.GetDescription()}", user?.StaffId ?? 0, user?.DisplayName, 0, null);
             });
             if (!result.IsSuccess) throw new MessageException("会员登录失败：" + result.ErrorMessage);

@@ -8,6 +8,7 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
 
@@ -60,7 +61,7 @@ namespace DALLALIN.RMS.Business.Services
                     await db.Updateable<PosConsumptionInfo>().SetColumns(t => t.PrepareAmount == t.PrepareAmount - prepare).Where(t => t.Id == cid).ExecuteCommandAsync();
                 }
                 await UpdatePaidAmountAsync(db);
-                await AddOperationLogAsync(db, consumption, "RevokePay", "撤销支付", $"撤销{pay.PaymentName}支付{pay.PaidAmount:0.##}元",
+                await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "撤销支付", $"撤销{pay.PaymentName}支付{pay.PaidAmount:0.##}元",
                     param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess)
@@ -251,7 +252,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await db.Updateable(pay).ExecuteCommandAsync();
                 await UpdatePaidAmountAsync(db);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, "RevokePay", "撤销支付", $"撤销{pay.PaymentName}{selected.Count}张券{paidBack:0.##}元",
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.RefundAmount, "撤销支付", $"撤销{pay.PaymentName}{selected.Count}张券{paidBack:0.##}元",
                     param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess)
@@ -311,7 +312,7 @@ namespace DALLALIN.RMS.Business.Services
                 }
                 OrderLogic.CalcConsumptionAmount();
                 await UpdatePaidAmountAsync(db);
-                await AddOperationLogAsync(db, consumption, "RefundPay", "支付退款", $"{pay.PaymentName}退款{amount:0.##}元",
+                await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "支付退款", $"{pay.PaymentName}退款{amount:0.##}元",
                     param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess)

@@ -217,6 +217,7 @@ namespace DALLALIN.RMS.Business.Services
                     decimal prepare = pay.PaidAmount;
                     await db.Updateable<PosConsumptionInfo>().SetColumns(t => t.PrepareAmount == t.PrepareAmount + prepare).Where(t => t.Id == cid).ExecuteCommandAsync();
                 }
+                if (status == PayStatus.Success) await AddPayLogAsync(db, pay);
                 await UpdatePaidAmountAsync(db);
             });
             if (!result.IsSuccess)

@@ -1,6 +1,7 @@
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -57,7 +58,7 @@ namespace DALLALIN.RMS.Business.Services
                 var result = await db.UseTranAsync(async () =>
                 {
                     await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
-                    await AddOperationLogAsync(db, OrderLogic.Consumption, "Present", "赠菜", $"赠菜：{string.Join("、", names)}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                    await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.GiveDishes, "赠菜", $"赠菜：{string.Join("、", names)}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 });
                 if (!result.IsSuccess) throw new MessageException("赠菜失败：" + result.ErrorMessage);
             }

@@ -8,6 +8,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 namespace DALLALIN.RMS.Business.Services
 {
@@ -55,7 +56,7 @@ namespace DALLALIN.RMS.Business.Services
                     await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { OrderStatus = status, ModifiedOn = DateTime.Now })
                         .Where(t => t.ConsumptionId == cid && t.StatusCode == 1 && t.OrderStatus < clearPaid).ExecuteCommandAsync();
                 }
-                await AddOperationLogAsync(db, consumption, undo ? "CancelPreSettle" : "PreSettle", undo ? "撤销预结" : "预结",
+                await AddOperationLogAsync(db, consumption, undo ? LogOperationType.CanacelPrepay : LogOperationType.Prepay, undo ? "撤销预结" : "预结",
                     undo ? "撤销预结" : $"预结，应收{consumption.TotalActualAmount:0.##}元", param?.OperatorId ?? 0, param?.OperatorName, param?.AuthId ?? 0, param?.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException((undo ? "撤销预结" : "预结") + "失败：" + result.ErrorMessage);

@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -73,7 +74,7 @@ namespace DALLALIN.RMS.Business.Services
                 fee.OriginAmount = fee.ActualAmount = OrderLogic.CalcServiceFee(order.Order.Id, plan);
             }
             order.OrderFees.Add(fee);
-            await SaveFeeChangeAsync("CreateServiceFee", "添加服务费", $"添加服务费：{fee.FeeTypeName}，金额{fee.ActualAmount:0.##}元");
+            await SaveFeeChangeAsync(LogOperationType.AddServieFee, "添加服务费", $"添加服务费：{fee.FeeTypeName}，金额{fee.ActualAmount:0.##}元");
         }
 
         /// <summary>
@@ -95,7 +96,7 @@ namespace DALLALIN.RMS.Business.Services
             fee.StatusCode = 1;
             order.OrderFees.RemoveAll(t => t.Id == fee.Id);
             order.OrderFees.Add(fee);
-            await SaveFeeChangeAsync("CreatePrepareFee", "添加" + fee.FeeTypeName, $"添加{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
+            await SaveFeeChangeAsync(LogOperationType.AddServieFee, "添加" + fee.FeeTypeName, $"添加{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
         }
 
         /// <summary>
@@ -108,7 +109,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 order.OrderFees.Remove(fee);
             }
-            await SaveFeeChangeAsync("RemoveServiceFee", "删除服务费", $"删除{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
+            await SaveFeeChangeAsync(LogOperationType.RemoveOrderServiceFee, "删除服务费", $"删除{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
         }
 
         /// <summary>
@@ -128,7 +129,7 @@ namespace DALLALIN.RMS.Business.Services
                 fee.RefreshServiceTimeRecord(new ServiceTimeRecordVModel());
             }
             fee.ModifiedOn = DateTime.Now;
-            await SaveFeeChangeAsync("ChangeServiceFee", "修改服务费", $"修改{fee.FeeTypeName}金额：{old:0.##}元改为{param.Amount:0.##}元，原因：{param.Reason}", param);
+            await SaveFeeChangeAsync(LogOperationType.ChangeServieFeeOriginAmount, "修改服务费", $"修改{fee.FeeTypeName}金额：{old:0.##}元改为{param.Amount:0.##}元，原因：{param.Reason}", param);
         }
 
         #endregion
@@ -182,7 +183,7 @@ namespace DALLALIN.RMS.Business.Services
                 fee.OriginAmount = fee.ActualAmount = ConsumptionLogic.CalcTimeServiceFee(fee, now);
                 fee.ModifiedOn = now;
             }
-            await SaveFeeChangeAsync("ChangeTimeFeeStatus", "计时状态", $"{string.Join("、", fees.Select(t => t.FeeTypeName))}：{status.GetDescription()}");
+            await SaveFeeChangeAsync(LogOperationType.ChangeTimeServiceFeeStatus, "计时状态", $"{string.Join("、", fees.Select(t => t.FeeTypeName))}：{status.GetDescription()}");
         }
 
         /// <summary>
@@ -204,7 +205,7 @@ namespace DALLALIN.RMS.Business.Services
             fee.RefreshServiceTimeRecord(record);
             fee.OriginAmount = fee.ActualAmount = ConsumptionLogic.CalcTimeServiceFee(fee, now);
             fee.ModifiedOn = now;
-            await SaveFeeChangeAsync("TimeFeeStopDuration", "计时暂停", $"{fee.FeeTypeName}暂停{stopDuration}分钟");
+            await SaveFeeChangeAsync(LogOperationType.ChangeTimeServiceFeeStatus, "计时暂停", $"{fee.FeeTypeName}暂停{stopDuration}分钟");
         }
 
         /// <summary>
@@ -225,7 +226,7 @@ namespace DALLALIN.RMS.Business.Services
             fee.RefreshServiceTimeRecord(record);
             fee.OriginAmount = fee.ActualAmount = ConsumptionLogic.CalcTimeServiceFee(fee, now);
             fee.ModifiedOn = now;
-            await SaveFeeChangeAsync("TimeFeeBeginTime", "修改计时开始时间", $"{fee.FeeTypeName}开始时间：{old:yyyy-MM-dd HH:mm:ss}改为{beginTime:yyyy-MM-dd HH:mm:ss}");
+            await SaveFeeChangeAsync(LogOperationType.ChangeTimeServiceFeeStatus, "修改计时开始时间", $"{fee.FeeTypeName}开始时间：{old:yyyy-MM-dd HH:mm:ss}改为{beginTime:yyyy-MM-dd HH:mm:ss}");
         }
 
         /// <summary>
@@ -268,7 +269,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 重算并保存消费单，记录操作日志
         /// </summary>
-        private async Task SaveFeeChangeAsync(string operationType, string operationName, string content, OrderOperateParamVModel param = null)
+        private async Task SaveFeeChangeAsync(LogOperationType operationType, string operationName, string content, OrderOperateParamVModel param = null)
         {
             OrderLogic.CalcConsumptionAmount();
             long operatorId = param?.OperatorId > 0 ? param.OperatorId : ServiceContext.Current?.User?.StaffId ?? 0;

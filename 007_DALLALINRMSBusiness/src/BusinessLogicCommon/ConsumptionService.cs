@@ -7,6 +7,7 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -329,6 +330,7 @@ namespace DALLALIN.RMS.Business.Services
                 HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
             };
             await Db.Insertable(pay).ExecuteCommandAsync();
+            await AddPayLogAsync(Db, pay);
             OrderLogic.Pays.Add(new ConsumptionPayVModel { Pay = pay });
             OrderLogic.CalcConsumptionAmount();
             if (param.IsForPreparePay)
@@ -386,6 +388,7 @@ namespace DALLALIN.RMS.Business.Services
                 await Db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.ClearPaid, BillDate = now, CheckoutStaffId = consumption.CheckoutStaffId, CheckoutStaffName = consumption.CheckoutStaffName, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
+                await AddOperationLogAsync(Db, consumption, LogOperationType.Settle, "结账", $"结账，实收{consumption.TotalIncomeAmount:0.##}元", consumption.CheckoutStaffId, consumption.CheckoutStaffName, param?.AuthId ?? 0, param?.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
             if (param?.PrintSettleBill == true) await PrintSettleBill(param.OperatorName);

@@ -6,6 +6,7 @@ using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Consumption;
+using DALLALIN.RMS.Models.ViewModels;
 using Newtonsoft.Json;
 
 namespace DALLALIN.RMS.Business.Services
@@ -72,6 +73,7 @@ namespace DALLALIN.RMS.Business.Services
                 FloorId = table.FloorId,
                 FloorName = floorName,
                 TableCardNo = param.TableCardNo,
+                FlowNo = await NewFlowNoAsync(businessDate),
                 TableRemarkExtra = param.TableRemarkExtra,
                 PeopleNum = param.PeopleNum,
                 WaiterId = param.WaiterId,
@@ -94,6 +96,7 @@ namespace DALLALIN.RMS.Business.Services
                 ShopCode = orderData.ShopCode,
                 ShopName = orderData.ShopName,
                 SerialNumber = await NewSerialNumberAsync(businessDate),
+                FlowNo = orderData.FlowNo,
                 BusinessDate = businessDate,
                 BillDate = now,
                 ConsumptionStatus = DiningOrderStatus.Dining,
@@ -128,6 +131,7 @@ namespace DALLALIN.RMS.Business.Services
             var result = await db.UseTranAsync(async () =>
             {
                 await ConsumptionDbMapper.SaveAsync(db, logic, param.CreateBy, createdName);
+                await ConsumptionService.AddOperationLogAsync(db, consumption, LogOperationType.OpenTable, "开台", $"开台：{table.TableName}，{param.PeopleNum}人", param.CreateBy, createdName, param.AuthId, null);
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo
                     {
@@ -169,23 +173,43 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         private static async Task<string> NewSerialNumberAsync(DateTime businessDate)
         {
+            var serial = await NextSerialAsync(SerialNumberTypeConsumption, businessDate, last => last + 1, 1);
+            return serial.SerialNumberPrefix + serial.LastSerial.ToString("0000");
+        }
+
+        /// <summary>
+        /// 新单的流水号（今日第几个流水，SerialNumberType.DayFlowNo）：按流水号设置的范围（未设时 1-9999）取号，位数为范围上限的位数；
+        /// 固定（SerialNumberType 1）每个营业日从范围下限起，随机（0）每个营业日从范围内的随机号起；之后逐个递增，超过上限回到下限
+        /// </summary>
+        private static async Task<string> NewFlowNoAsync(DateTime businessDate)
+        {
+            var config = DataCache.Instance.OnlineConfig;
+            int min = Math.Max(config.SerialNumberRangeMin, 1);
+            int max = config.SerialNumberRangeMax >= min ? config.SerialNumberRangeMax : 9999;
+            long first = config.SerialNumberType == 1 ? min : Random.Shared.Next(min, max + 1);
+            var serial = await NextSerialAsync((int)DALLALIN.RMS.Models.Enums.SerialNumberType.DayFlowNo, businessDate,
+                last => last < min || last >= max ? min : last + 1, first);
+            return serial.LastSerial.ToString().PadLeft(max.ToString().Length, '0');
+        }
+
+        /// <summary>
+        /// 取一类流水（pos_order_serial_number）的下一个号并保存：营业日期变了从 first 重新开始，否则按 next 由上一个号得出
+        /// </summary>
+        private static async Task<PosOrderSerialNumberInfo> NextSerialAsync(int serialNumberType, DateTime businessDate, Func<long, long> next, long first)
+        {
             var db = DbConnectHelper.Db;
             var day = businessDate.Date;
-            var serial = await db.Queryable<PosOrderSerialNumberInfo>().Where(t => t.SerialNumberType == SerialNumberTypeConsumption).FirstAsync();
+            var serial = await db.Queryable<PosOrderSerialNumberInfo>().Where(t => t.SerialNumberType == serialNumberType).FirstAsync();
             bool isNew = serial == null;
-            serial ??= new PosOrderSerialNumberInfo { Id = ConsumptionLogic.GetSnowFlakeId(), SerialNumberType = SerialNumberTypeConsumption };
-            if (serial.SerialDate.Date != day)
-            {
-                serial.LastSerial = 0;
-                serial.SerialDate = day;
-            }
-            serial.LastSerial++;
+            serial ??= new PosOrderSerialNumberInfo { Id = ConsumptionLogic.GetSnowFlakeId(), SerialNumberType = serialNumberType };
+            serial.LastSerial = serial.SerialDate.Date != day ? first : next(serial.LastSerial);
+            serial.SerialDate = day;
             serial.SerialNumberPrefix = day.ToString("yyyyMMdd");
             if (isNew)
                 await db.Insertable(serial).ExecuteCommandAsync();
             else
                 await db.Updateable(serial).ExecuteCommandAsync();
-            return serial.SerialNumberPrefix + serial.LastSerial.ToString("0000");
+            return serial;
         }
 
         #endregion
@@ -234,6 +258,8 @@ namespace DALLALIN.RMS.Business.Services
                 PeopleNum = 1,
                 OrderSource = OrderSourceType.POS,
                 SnackTakeNumber = snackTakeNumber,
+                FlowNo = await NewFlowNoAsync(businessDate),
+                BusinessTimespanId = DataCache.Instance.GetCurrentBusinessTimespan()?.BusinessTimespanId ?? 0,
                 CreatedOn = now
             };
             var consumption = new ConsumptionData
@@ -244,6 +270,7 @@ namespace DALLALIN.RMS.Business.Services
                 ShopCode = orderData.ShopCode,
                 ShopName = orderData.ShopName,
                 SerialNumber = await NewSerialNumberAsync(businessDate),
+                FlowNo = orderData.FlowNo,
                 BusinessDate = businessDate,
                 BillDate = now,
                 ConsumptionStatus = DiningOrderStatus.TakeOrder,

@@ -6,7 +6,8 @@ using SqlSugar;
 namespace DALLALIN.RMS.Business
 {
     /// <summary>
-    /// 操作日志查询：订单操作日志（pos_order_operation_log）与系统操作日志（pos_system_operation_log）合并
+    /// 操作日志查询：订单操作日志（pos_order_operation_log）与系统操作日志（pos_system_operation_log）合并；
+    /// 操作类型在订单日志中存 LogOperationType 的名称，在系统日志中存编码，两种都按操作类型识别
     /// </summary>
     public class OperationLogBusiness : CommonBusiness
     {
@@ -43,13 +44,14 @@ namespace DALLALIN.RMS.Business
 
             if (!operationSerial.IsNullOrWhiteSpace())
             {
-                where.Add("operation_type = @OperationType");
+                where.Add("operation_type IN (@OperationType, @OperationName)");
                 pars.Add(new SugarParameter("@OperationType", GetOperationCode(operationSerial)));
+                pars.Add(new SugarParameter("@OperationName", operationSerial));
             }
             else if (!functionSerial.IsNullOrWhiteSpace())
             {
                 var function = OperationLogHelper.ListPosFunctions.FirstOrDefault(t => t.Serial == functionSerial);
-                var codes = function?.Operations?.Select(t => t.ID.ToString()).Distinct().ToList() ?? new List<string>();
+                var codes = function?.Operations?.SelectMany(t => new[] { t.ID.ToString(), t.Serial }).Distinct().ToList() ?? new List<string>();
                 if (codes.Count == 0)
                 {
                     return (new List<OrderOperationLogVModel>(), 0);
@@ -120,11 +122,11 @@ namespace DALLALIN.RMS.Business
         }
 
         /// <summary>
-        /// 操作编码 → 所属功能（LogFunctionType 名称），不属于任何功能时为 Other
+        /// 操作编码或名称 → 所属功能（LogFunctionType 名称），不属于任何功能时为 Other
         /// </summary>
         private static string GetFunctionSerial(string operationType)
         {
-            var code = operationType.ToInt();
+            var code = Enum.TryParse<LogOperationType>(operationType, out var type) ? (int)type : 0;
             var operation = OperationLogHelper.ListPosOperations.FirstOrDefault(t => t.ID == code);
             return operation != null ? ((LogFunctionType)operation.ParentFunctionId).ToString() : LogFunctionType.Other.ToString();
         }

@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig.SecondScreen;
 
 /// <summary>
-/// 副屏无订单时显示方式（副屏方案 whitout_order_show_type；无处用到数值，按设置页的顺序编号）
+/// 副屏无订单时显示方式（副屏方案 whitout_order_show_type；按设置页的顺序编号，电子菜单设计页保存的 Carousel 即电子菜单）
 /// </summary>
 public enum SecondScreenWithoutOrderShowType
 {
@@ -20,10 +20,10 @@ public enum SecondScreenWithoutOrderShowType
     EMenu = 2,
 
     /// <summary>
-    /// 同 CarouselImage
+    /// 同 EMenu（保存电子菜单设计时设为此值，副屏按电子菜单显示）
     /// </summary>
-    [Description("轮播图片")]
-    Carousel = CarouselImage,
+    [Description("电子菜单")]
+    Carousel = EMenu,
 
     /// <summary>
     /// 同 CarouselImage

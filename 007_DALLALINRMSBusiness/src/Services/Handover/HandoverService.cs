@@ -8,6 +8,7 @@ using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Handover;
+using DALLALIN.RMS.Models.ViewModels;
 using Newtonsoft.Json;
 using SqlSugar;
 
@@ -354,6 +355,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
             handoverInfo.TotalNotOperatorFee = resultView.TotalNotOperatorFee;
             handoverInfo.CashFee = resultView.TotalCashFee;
             handoverInfo.HandoverResult = resultJson;
+            await BaseService.AddSystemOperationLog(LogOperationType.Handover, "交班：" + operatorName);
         }
 
         #endregion
