@@ -5,16 +5,18 @@ using System.Text.Json.Nodes;
 
 partial class Store
 {
-    /// <summary>A paged report by its action name: its rows numbered (RowNum), a page of them, and the numeric sums.</summary>
+    /// <summary>A paged report by its action name: its rows numbered (RowNum), a page of them, and its totals row (the report's own where
+    /// averages and rates are in it, else the numeric sums).</summary>
     public object Report(string name, JsonObject body, JsonObject shop)
     {
+        JsonObject totals = null;
         var rows = name switch
         {
-            "TimeSpanBusinessStatisticsData" => TimeSpanBusiness(body),
-            "FloorTableStatisticsData" => FloorTable(body),
-            "GetDishComprehensiveStatisticsData" => DishComprehensive(body),
-            "GetReturnDishStatisticsData" => DishKind(body, d => Long(Get(d, "IsReturn")) != 0 && InList(body, "ReturnDishType", Get(d, "ReturnType")), "Return"),
-            "GetGiftDishStatisticsData" => DishKind(body, d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0, "Gift"),
+            "TimeSpanBusinessStatisticsData" => TimeSpanBusiness(body, out totals),
+            "FloorTableStatisticsData" => FloorTable(body, out totals),
+            "GetDishComprehensiveStatisticsData" => DishComprehensive(body, out totals),
+            "GetReturnDishStatisticsData" => DishKind(body, d => Long(Get(d, "IsReturn")) != 0 && InList(body, "ReturnDishType", Get(d, "ReturnType")), "Return", out totals),
+            "GetGiftDishStatisticsData" => DishKind(body, d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0, "Gift", out totals),
             "GetSpecSaleStatisticsData" => SpecSale(body),
             "GetDepartmentSaleStatisticsData" => DepartmentSale(body),
             "GetFeedingSaleStatisticsData" => FeedingSale(body),
@@ -31,7 +33,7 @@ partial class Store
             _ => new List<JsonObject>(),
         };
         for (var i = 0; i < rows.Count; i++) rows[i]["RowNum"] = (i + 1).ToString();
-        return Paged(rows, body);
+        return totals == null ? Paged(rows, body) : new { Items = Slice(rows, body), TotalCount = rows.Count, SummaryData = new[] { totals } };
     }
 
     // ---- shared steps ----
@@ -73,6 +75,9 @@ partial class Store
     private record DishSums(decimal OrderNum, decimal Num, decimal Amount, decimal SaleOrderNum, decimal SaleNum, decimal SaleAmount, decimal ReturnOrderNum, decimal ReturnNum,
         decimal ReturnAmount, decimal GiftOrderNum, decimal GiftNum, decimal GiftAmount, decimal Promo, decimal Income, decimal ServiceIncome, decimal Feeding, decimal Cook, decimal Box);
 
+    /// <summary>A dish row's origin amount; a returned row keeps its price and number only (its amounts are zero).</summary>
+    private static decimal Origin(JsonObject d) => Long(Get(d, "IsReturn")) != 0 ? Dec(Get(d, "ItemOriginPrice")) * Dec(Get(d, "ItemNum")) : Dec(Get(d, "ItemOriginAmount"));
+
     private static DishSums Sums(IEnumerable<JsonObject> rows)
     {
         var all = rows.ToList();
@@ -80,8 +85,8 @@ partial class Store
         var back = all.Where(d => Long(Get(d, "IsReturn")) != 0).ToList();
         var gift = sold.Where(d => Long(Get(d, "FreeType")) != 0).ToList();
         decimal OrderNum(IEnumerable<JsonObject> r) => r.Sum(d => Dec(Get(d, "OrderUnitNum")) is var n && n > 0 ? n : Dec(Get(d, "ItemNum")));
-        return new DishSums(OrderNum(all), Total(all, "ItemNum"), Total(all, "ItemOriginAmount"), OrderNum(sold), Total(sold, "ItemNum"), Total(sold, "ItemOriginAmount"),
-            OrderNum(back), Total(back, "ItemNum"), Total(back, "ItemOriginAmount"), OrderNum(gift), Total(gift, "ItemNum"), Total(gift, "ItemOriginAmount"),
+        return new DishSums(OrderNum(all), Total(all, "ItemNum"), all.Sum(Origin), OrderNum(sold), Total(sold, "ItemNum"), sold.Sum(Origin),
+            OrderNum(back), Total(back, "ItemNum"), back.Sum(Origin), OrderNum(gift), Total(gift, "ItemNum"), gift.Sum(Origin),
             Total(sold, "ItemTotalPromoAmount"), Total(sold, "ItemActualAmount") - Total(sold, "ItemPayPromoAmount"), Total(sold, "ServiceIncomeAmount"),
             Total(sold, "FeedingOriginAmount"), Total(sold, "CookOriginAmount"), Total(sold, "BoxOriginAmount"));
     }
@@ -99,7 +104,7 @@ partial class Store
     /// <summary>Bills by business day (StatisticsType 0) or for the range (1), optionally by floor, and by time slot: the service period (TimeDimension 1)
     /// or the hour, half or quarter hour (TimeParticle 1-3) or the given ranges (4) of the order or checkout time (OrderTimeType 0/1).
     /// 堂食 figures are the table bills', 外带 the others'; the open-table and turnover rates are against the shop's tables.</summary>
-    private List<JsonObject> TimeSpanBusiness(JsonObject body)
+    private List<JsonObject> TimeSpanBusiness(JsonObject body, out JsonObject totals)
     {
         var tables = All("sync_bi_dining_table").Count;
         var ranges = (Get(body, "TimeRangeList") as JsonArray)?.OfType<JsonObject>()
@@ -116,26 +121,34 @@ partial class Store
             return ($"{Hm(start)}-{Hm(start + size)}", start / 60);
         }
         var byFloor = Long(Get(body, "IsGroupByFloor")) == 1;
-        return Bills(body).GroupBy(b => (Day: DayKey(b.Day, Long(Get(body, "StatisticsType")) == 1 ? 2 : 0), Floor: byFloor ? S(Get(b.C, "FloorNames")) : "", Slot: SlotOf(b)))
-            .Where(g => g.Key.Slot.Slot != "").OrderBy(g => g.Key.Day).ThenBy(g => g.Key.Floor).ThenBy(g => g.Key.Slot.Slot).Select(g =>
+        JsonObject Figures(IEnumerable<Bill> bills)
+        {
+            var all = bills.Select(b => b.C).ToList();
+            var room = all.Where(c => !string.IsNullOrEmpty(S(Get(c, "TableIds")))).ToList();
+            var take = all.Except(room).ToList();
+            var roomTables = room.SelectMany(c => S(Get(c, "TableIds")).Split(',', StringSplitOptions.RemoveEmptyEntries)).ToList();
+            var (origin, income, roomPeople, takePeople) = (Total(all, "TotalOriginAmount"), Total(all, "TotalIncomeAmount"), Total(room, "PeopleNum"), Total(take, "PeopleNum"));
+            return new JsonObject
             {
-                var all = g.Select(b => b.C).ToList();
-                var room = all.Where(c => !string.IsNullOrEmpty(S(Get(c, "TableIds")))).ToList();
-                var take = all.Except(room).ToList();
-                var roomTables = room.SelectMany(c => S(Get(c, "TableIds")).Split(',', StringSplitOptions.RemoveEmptyEntries)).ToList();
-                var (origin, income, roomPeople, takePeople) = (Total(all, "TotalOriginAmount"), Total(all, "TotalIncomeAmount"), Total(room, "PeopleNum"), Total(take, "PeopleNum"));
-                return new JsonObject
-                {
-                    ["BusinessDateStr"] = g.Key.Day, ["FloorId"] = byFloor ? Long(S(Get(g.First().C, "FloorIds")).Split(',')[0]) : 0, ["FloorName"] = g.Key.Floor,
-                    ["TimeSpan"] = g.Key.Slot.Slot, ["PointTime"] = g.Key.Slot.Point, ["BusinessTimespanId"] = Long(Get(g.First().C, "BusinessTimespanId")), ["BusinessTimespanName"] = S(Get(g.First().C, "BusinessTimespanName")),
-                    ["OriginAmount"] = origin, ["IncomeAmount"] = income, ["PromoAmount"] = Total(all, "TotalPromoAmount"), ["OrderCount"] = all.Count,
-                    ["BeforeDiscountOrderAvgPrice"] = Avg(origin, all.Count), ["AfterDiscountOrderAvgPrice"] = Avg(income, all.Count),
-                    ["RoomOpenTableCount"] = roomTables.Count, ["OpenTableRateStr"] = Ratio(roomTables.Distinct().Count(), tables), ["TurnoverRateStr"] = Ratio(roomTables.Count, tables),
-                    ["RoomOriginAmount"] = Total(room, "TotalOriginAmount"), ["RoomIncomeAmount"] = Total(room, "TotalIncomeAmount"), ["RoomPeopleNum"] = (int)roomPeople,
-                    ["RoomBeforeDiscountPeopleAvgPrice"] = Avg(Total(room, "TotalOriginAmount"), roomPeople), ["RoomAfterDiscountPeopleAvgPrice"] = Avg(Total(room, "TotalIncomeAmount"), roomPeople),
-                    ["CustomerTakeOriginAmount"] = Total(take, "TotalOriginAmount"), ["CustomerTakeIncomeAmount"] = Total(take, "TotalIncomeAmount"), ["CustomerTakePeopleNum"] = (int)takePeople,
-                    ["CustomerTakeBeforeDiscountPeopleAvgPrice"] = Avg(Total(take, "TotalOriginAmount"), takePeople), ["CustomerTakeAfterDiscountPeopleAvgPrice"] = Avg(Total(take, "TotalIncomeAmount"), takePeople),
-                };
+                ["OriginAmount"] = origin, ["IncomeAmount"] = income, ["PromoAmount"] = Total(all, "TotalPromoAmount"), ["OrderCount"] = all.Count,
+                ["BeforeDiscountOrderAvgPrice"] = Avg(origin, all.Count), ["AfterDiscountOrderAvgPrice"] = Avg(income, all.Count),
+                ["RoomOpenTableCount"] = roomTables.Count, ["OpenTableRateStr"] = Ratio(roomTables.Distinct().Count(), tables), ["TurnoverRateStr"] = Ratio(roomTables.Count, tables),
+                ["RoomOriginAmount"] = Total(room, "TotalOriginAmount"), ["RoomIncomeAmount"] = Total(room, "TotalIncomeAmount"), ["RoomPeopleNum"] = (int)roomPeople,
+                ["RoomBeforeDiscountPeopleAvgPrice"] = Avg(Total(room, "TotalOriginAmount"), roomPeople), ["RoomAfterDiscountPeopleAvgPrice"] = Avg(Total(room, "TotalIncomeAmount"), roomPeople),
+                ["CustomerTakeOriginAmount"] = Total(take, "TotalOriginAmount"), ["CustomerTakeIncomeAmount"] = Total(take, "TotalIncomeAmount"), ["CustomerTakePeopleNum"] = (int)takePeople,
+                ["CustomerTakeBeforeDiscountPeopleAvgPrice"] = Avg(Total(take, "TotalOriginAmount"), takePeople), ["CustomerTakeAfterDiscountPeopleAvgPrice"] = Avg(Total(take, "TotalIncomeAmount"), takePeople),
+            };
+        }
+        var bills = Bills(body).Select(b => (Bill: b, Slot: SlotOf(b))).Where(t => t.Slot.Slot != "").ToList();
+        totals = Figures(bills.Select(t => t.Bill));
+        return bills.GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "StatisticsType")) == 1 ? 2 : 0), Floor: byFloor ? S(Get(t.Bill.C, "FloorNames")) : "", t.Slot))
+            .OrderBy(g => g.Key.Day).ThenBy(g => g.Key.Floor).ThenBy(g => g.Key.Slot.Slot).Select(g =>
+            {
+                var row = Figures(g.Select(t => t.Bill));
+                var c = g.First().Bill.C;
+                row["BusinessDateStr"] = g.Key.Day; row["FloorId"] = byFloor ? Long(S(Get(c, "FloorIds")).Split(',')[0]) : 0; row["FloorName"] = g.Key.Floor;
+                row["TimeSpan"] = g.Key.Slot.Slot; row["PointTime"] = g.Key.Slot.Point; row["BusinessTimespanId"] = Long(Get(c, "BusinessTimespanId")); row["BusinessTimespanName"] = S(Get(c, "BusinessTimespanName"));
+                return row;
             }).ToList();
     }
 
@@ -143,7 +156,7 @@ partial class Store
 
     /// <summary>The table bills' orders by business day, month or range (StatisticsType 0/1/2) and by table (SelectType 0) or floor (1); a bill's amounts
     /// are shared among its orders by their origin amounts. Open-table rate: tables used of the row's tables; turnover: orders per table.</summary>
-    private List<JsonObject> FloorTable(JsonObject body)
+    private List<JsonObject> FloorTable(JsonObject body, out JsonObject totals)
     {
         var tables = All("sync_bi_dining_table");
         var byFloor = Long(Get(body, "SelectType")) == 1;
@@ -153,22 +166,29 @@ partial class Store
             var origin = Total(list, "TotalOriginAmount");
             return list.Select(o => (Bill: b, O: o, Share: origin == 0 ? 1m / list.Count : Dec(Get(o, "TotalOriginAmount")) / origin));
         }).Where(t => InList(body, "TableIdList", Get(t.O, "TableId")) && InList(body, "FloorIdList", Get(t.O, "FloorId"))).ToList();
+        JsonObject Figures(IEnumerable<(Bill Bill, JsonObject O, decimal Share)> group, List<JsonObject> own)
+        {
+            var g = group.ToList();
+            decimal Share(string field) => Math.Round(g.Sum(t => Dec(Get(t.Bill.C, field)) * t.Share), 2);
+            var (count, origin, income, people) = (g.Count(), Share("TotalOriginAmount"), Share("TotalIncomeAmount"), (decimal)g.Sum(t => Long(Get(t.O, "PeopleNum"))));
+            var minutes = g.Count == 0 ? 0 : g.Select(t => (Date(Get(t.Bill.C, "BillDate")) - Date(Get(t.Bill.C, "CreatedOn")))?.TotalMinutes ?? 0).Average();
+            return new JsonObject
+            {
+                ["TablePeopleNum"] = (int)own.Sum(t => Long(t["TablePeopleNum"])), ["OrderCount"] = count, ["OriginAmount"] = origin, ["IncomeAmount"] = income, ["PromoAmount"] = Share("TotalPromoAmount"),
+                ["PeopleNum"] = (int)people, ["AvgMinutesStr"] = $"{minutes:0}分钟",
+                ["BeforeDiscountTableAvgPrice"] = Avg(origin, count), ["AfterDiscountTableAvgPrice"] = Avg(income, count),
+                ["BeforeDiscountPeopleAvgPrice"] = Avg(origin, people), ["AfterDiscountPeopleAvgPrice"] = Avg(income, people),
+                ["OpenTableRateStr"] = Ratio(g.Select(t => Long(Get(t.O, "TableId"))).Distinct().Count(), Math.Max(own.Count, 1)), ["TurnoverRateStr"] = Ratio(count, Math.Max(own.Count, 1)),
+            };
+        }
+        totals = Figures(orders, tables.Where(t => InList(body, "TableIdList", t["DiningTableId"]) && InList(body, "FloorIdList", t["FloorId"])).ToList());
         return orders.GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "StatisticsType"))), Floor: Long(Get(t.O, "FloorId")), Table: byFloor ? 0 : Long(Get(t.O, "TableId"))))
             .OrderBy(g => g.Key.Day).ThenBy(g => g.Key.Floor).ThenBy(g => g.Key.Table).Select(g =>
             {
-                var own = tables.Where(t => Long(t["FloorId"]) == g.Key.Floor && (byFloor || Long(t["DiningTableId"]) == g.Key.Table)).ToList();
-                decimal Share(string field) => Math.Round(g.Sum(t => Dec(Get(t.Bill.C, field)) * t.Share), 2);
-                var (count, origin, income, people) = (g.Count(), Share("TotalOriginAmount"), Share("TotalIncomeAmount"), (decimal)g.Sum(t => Long(Get(t.O, "PeopleNum"))));
-                var minutes = g.Select(t => (Date(Get(t.Bill.C, "BillDate")) - Date(Get(t.Bill.C, "CreatedOn")))?.TotalMinutes ?? 0).Average();
-                return new JsonObject
-                {
-                    ["BusinessDateStr"] = g.Key.Day, ["FloorId"] = g.Key.Floor, ["FloorName"] = S(Get(g.First().O, "FloorName")), ["TableId"] = g.Key.Table, ["TableName"] = byFloor ? "" : S(Get(g.First().O, "TableName")),
-                    ["TablePeopleNum"] = (int)own.Sum(t => Long(t["TablePeopleNum"])), ["OrderCount"] = count, ["OriginAmount"] = origin, ["IncomeAmount"] = income, ["PromoAmount"] = Share("TotalPromoAmount"),
-                    ["PeopleNum"] = (int)people, ["AvgMinutesStr"] = $"{minutes:0}分钟",
-                    ["BeforeDiscountTableAvgPrice"] = Avg(origin, count), ["AfterDiscountTableAvgPrice"] = Avg(income, count),
-                    ["BeforeDiscountPeopleAvgPrice"] = Avg(origin, people), ["AfterDiscountPeopleAvgPrice"] = Avg(income, people),
-                    ["OpenTableRateStr"] = Ratio(g.Select(t => Long(Get(t.O, "TableId"))).Distinct().Count(), Math.Max(own.Count, 1)), ["TurnoverRateStr"] = Ratio(count, Math.Max(own.Count, 1)),
-                };
+                var row = Figures(g, tables.Where(t => Long(t["FloorId"]) == g.Key.Floor && (byFloor || Long(t["DiningTableId"]) == g.Key.Table)).ToList());
+                row["BusinessDateStr"] = g.Key.Day; row["FloorId"] = g.Key.Floor; row["FloorName"] = S(Get(g.First().O, "FloorName"));
+                row["TableId"] = g.Key.Table; row["TableName"] = byFloor ? "" : S(Get(g.First().O, "TableName"));
+                return row;
             }).ToList();
     }
 
@@ -176,7 +196,7 @@ partial class Store
 
     /// <summary>菜品综合统计: dish rows by business day, month or range (BusinessStatisticsType) and by dish (StatisticsType 0; by name when
     /// GroupBySameDishName is 1), big category (1), category (2) or dish and spec (3).</summary>
-    private List<JsonObject> DishComprehensive(JsonObject body)
+    private List<JsonObject> DishComprehensive(JsonObject body, out JsonObject totals)
     {
         var rows = DishRows(body);
         var type = Long(Get(body, "StatisticsType"));
@@ -188,42 +208,58 @@ partial class Store
             3 => (Long(Get(d, "ItemId")), Long(Get(d, "SpecId")), Long(Get(d, "PackageFlag"))),
             _ => Long(Get(body, "GroupBySameDishName")) == 1 ? (S(Get(d, "ItemName")), Long(Get(d, "PackageFlag"))) : (Long(Get(d, "ItemId")), Long(Get(d, "PackageFlag"))),
         };
-        return rows.GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "BusinessStatisticsType"))), Key: Key(t.D))).OrderBy(g => g.Key.Day).Select(g =>
+        JsonObject Figures(IEnumerable<JsonObject> group)
         {
-            var s = Sums(g.Select(t => t.D));
-            var d = g.First().D;
+            var s = Sums(group);
             return new JsonObject
             {
-                ["BusinessDate"] = g.First().Bill.Day.ToString("yyyy-MM-dd"), ["BusinessDateStr"] = g.Key.Day, ["PackageFlag"] = Long(Get(d, "PackageFlag")),
-                ["DishName"] = type is 1 or 2 ? "" : S(Get(d, "ItemName")), ["DishBigTypeName"] = S(Get(d, "BigItemTypeName")), ["DishTypeName"] = S(Get(d, "ItemTypeName")), ["SpecName"] = type == 3 ? S(Get(d, "SpecName")) : "",
                 ["SaleOrderUnitNum"] = s.SaleOrderNum, ["SaleUnitNum"] = s.SaleNum, ["SaleAmount"] = s.SaleAmount, ["DishAvgPrice"] = Avg(s.SaleAmount, s.SaleNum),
                 ["DishOrderUnitNum"] = s.OrderNum, ["DishUnitNum"] = s.Num, ["DishOrderAmount"] = s.Amount, ["PromoAmount"] = s.Promo, ["IncomeAmount"] = s.Income, ["IncomeRatio"] = Ratio(s.Income, totalIncome),
                 ["ServiceIncomeAmount"] = s.ServiceIncome, ["SaleDishAmount"] = s.SaleAmount, ["SaleFeedingAmount"] = s.Feeding, ["SaleCookAmount"] = s.Cook, ["SaleBoxAmount"] = s.Box,
                 ["GiftOrderUnitNum"] = s.GiftOrderNum, ["GiftUnitNum"] = s.GiftNum, ["GiftAmount"] = s.GiftAmount,
                 ["ReturnOrderUnitNum"] = s.ReturnOrderNum, ["ReturnUnitNum"] = s.ReturnNum, ["ReturnAmount"] = s.ReturnAmount, ["ReturnRatio"] = Ratio(s.ReturnNum, s.Num),
             };
+        }
+        totals = Figures(rows.Select(t => t.D));
+        return rows.GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "BusinessStatisticsType"))), Key: Key(t.D))).OrderBy(g => g.Key.Day).Select(g =>
+        {
+            var row = Figures(g.Select(t => t.D));
+            var d = g.First().D;
+            row["BusinessDate"] = g.First().Bill.Day.ToString("yyyy-MM-dd"); row["BusinessDateStr"] = g.Key.Day; row["PackageFlag"] = Long(Get(d, "PackageFlag"));
+            row["DishName"] = type is 1 or 2 ? "" : S(Get(d, "ItemName")); row["DishBigTypeName"] = S(Get(d, "BigItemTypeName")); row["DishTypeName"] = S(Get(d, "ItemTypeName"));
+            row["SpecName"] = type == 3 ? S(Get(d, "SpecName")) : "";
+            return row;
         }).ToList();
     }
 
     /// <summary>退菜统计 (kind Return) and 赠菜统计 (kind Gift): per business day, month or range and dish, spec and package flag, the dishes with such rows:
     /// all ordered, the returned or given, and the sold numbers, the origin and the returned or given amounts, and their shares.</summary>
-    private List<JsonObject> DishKind(JsonObject body, Func<JsonObject, bool> isKind, string kind)
+    private List<JsonObject> DishKind(JsonObject body, Func<JsonObject, bool> isKind, string kind, out JsonObject totals)
     {
-        return DishRows(body).GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "BusinessStatisticsType"))), Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")), Flag: Long(Get(t.D, "PackageFlag"))))
-            .Where(g => g.Any(t => isKind(t.D))).OrderBy(g => g.Key.Day).Select(g =>
-            {
-                var s = Sums(g.Select(t => t.D));
-                var kindRows = g.Select(t => t.D).Where(isKind).ToList();
-                var k = Sums(kindRows);
-                var (num, orderNum, amount) = (Total(kindRows, "ItemNum"), kind == "Return" ? k.ReturnOrderNum : k.GiftOrderNum, Total(kindRows, "ItemOriginAmount"));
-                var row = DishNames(g.First().D);
-                row["BusinessDate"] = g.First().Bill.Day.ToString("yyyy-MM-dd");
-                row["BusinessDateStr"] = g.Key.Day;
-                row["DishOrderUnitNum"] = s.OrderNum; row["DishUnitNum"] = s.Num; row["SaleOrderUnitNum"] = s.SaleOrderNum; row["SaleUnitNum"] = s.SaleNum; row["OriginAmount"] = s.Amount;
-                row[kind + "OrderUnitNum"] = orderNum; row[kind + "UnitNum"] = num; row[kind + "Amount"] = amount;
-                row[kind + "NumRatio"] = Ratio(num, s.Num); row[kind + "AmountRatio"] = Ratio(amount, s.Amount); row[kind + "Ratio"] = Ratio(num, s.Num);
-                return row;
-            }).ToList();
+        JsonObject Figures(IEnumerable<JsonObject> group)
+        {
+            var rows = group.ToList();
+            var s = Sums(rows);
+            var kindRows = rows.Where(isKind).ToList();
+            var k = Sums(kindRows);
+            var (num, orderNum, amount) = (Total(kindRows, "ItemNum"), kind == "Return" ? k.ReturnOrderNum : k.GiftOrderNum, kindRows.Sum(Origin));
+            var row = new JsonObject();
+            row["DishOrderUnitNum"] = s.OrderNum; row["DishUnitNum"] = s.Num; row["SaleOrderUnitNum"] = s.SaleOrderNum; row["SaleUnitNum"] = s.SaleNum; row["OriginAmount"] = s.Amount;
+            row[kind + "OrderUnitNum"] = orderNum; row[kind + "UnitNum"] = num; row[kind + "Amount"] = amount;
+            row[kind + "NumRatio"] = Ratio(num, s.Num); row[kind + "AmountRatio"] = Ratio(amount, s.Amount); row[kind + "Ratio"] = Ratio(num, s.Num);
+            return row;
+        }
+        var groups = DishRows(body).GroupBy(t => (Day: DayKey(t.Bill.Day, Long(Get(body, "BusinessStatisticsType"))), Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")), Flag: Long(Get(t.D, "PackageFlag"))))
+            .Where(g => g.Any(t => isKind(t.D))).OrderBy(g => g.Key.Day).ToList();
+        totals = Figures(groups.SelectMany(g => g.Select(t => t.D)));
+        return groups.Select(g =>
+        {
+            var row = DishNames(g.First().D);
+            foreach (var (key, value) in Figures(g.Select(t => t.D))) row[key] = value?.DeepClone();
+            row["BusinessDate"] = g.First().Bill.Day.ToString("yyyy-MM-dd");
+            row["BusinessDateStr"] = g.Key.Day;
+            return row;
+        }).ToList();
     }
 
     /// <summary>规格销售统计: sold, returned, promo and income per dish and spec; SaleNumRatio is the spec's share of the dish's sold number.</summary>
@@ -342,8 +378,9 @@ partial class Store
             ["PromoAmount"] = Total(g.Select(t => t.P), "TotalPromoAmount"),
         }).ToList();
 
-    private static readonly Dictionary<long, string> OrderSources = new() { [0] = "未知", [1] = "POS", [2] = "收银台", [3] = "移动POS", [4] = "扫码点餐", [10] = "电子菜谱", [11] = "自助点餐机", [12] = "预订" };
-    private static readonly Dictionary<long, string> OrderTypes = new() { [1] = "堂食", [2] = "外卖", [3] = "自提", [7] = "外带", [19] = "店内外卖", [20] = "店内点餐", [25] = "快餐订单" };
+    /// <summary>The names (descriptions) of the order sources and order types the programs write.</summary>
+    private static readonly Dictionary<long, string> OrderSources = new() { [0] = "未知", [1] = "POS", [2] = "收银台", [3] = "移动POS", [4] = "扫码点餐", [10] = "电子菜谱", [11] = "自助点餐机", [12] = "预订", [34] = "开台", [35] = "MPOS开台" };
+    private static readonly Dictionary<long, string> OrderTypes = new() { [0] = "未知", [1] = "堂食", [2] = "外卖", [3] = "自提", [7] = "外带", [19] = "店内外卖", [20] = "店内点餐", [25] = "快餐订单" };
 
     /// <summary>优惠统计明细: the bills with such promos (and the asked bill number), their origin and these promos' amounts.</summary>
     private List<JsonObject> PromoDetail(JsonObject body) =>
@@ -514,13 +551,13 @@ partial class Store
             {
                 ["BusinessDate"] = Date(Get(c, "BusinessDate"))?.ToString("yyyy-MM-dd"), ["BusinessDateStr"] = Date(Get(c, "BusinessDate"))?.ToString("yyyy-MM-dd"),
                 ["ExceptionType"] = type, ["ExceptionTypeStr"] = names.GetValueOrDefault(type, ""), ["DishName"] = S(Get(d, "ItemName")), ["DishNum"] = Dec(Get(d, "ItemNum")),
-                ["DishOriginAmount"] = Dec(Get(d, "ItemOriginAmount")), ["ExceptionAmount"] = amount, ["Reason"] = reason, ["Authorizer"] = auth, ["OperatorName"] = op,
+                ["DishOriginAmount"] = Origin(d), ["ExceptionAmount"] = amount, ["Reason"] = reason, ["Authorizer"] = auth, ["OperatorName"] = op,
                 ["OperatorTime"] = Date(when)?.ToString("yyyy-MM-dd HH:mm:ss"), ["OperatorTimeStr"] = Date(when)?.ToString("yyyy-MM-dd HH:mm:ss"), ["OrderNo"] = S(Get(c, "SerialNumber")),
                 ["BillDate"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"), ["BillDateStr"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"),
             };
             if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0).Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), "", "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
             if (type == 8) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) != 0)
-                .Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), S(Get(d, "ReturnReason")), S(Get(d, "ReturnAuthName")), S(Get(d, "ReturnStaffName")), Get(d, "ReturnTime"))));
+                .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")), S(Get(d, "ReturnAuthName")), S(Get(d, "ReturnStaffName")), Get(d, "ReturnTime"))));
             if (type == 9) rows.AddRange(dishes.Where(d => Long(Get(d, "IsChangePrice")) == 1).Select(d => (D: d, X: JsonNode.Parse(S(Get(d, "ChangePriceExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject))
                 .Select(t => Row(t.D, (Dec(Get(t.X, "OriginalPrice")) - Dec(Get(t.X, "LastPrice"))) * Dec(Get(t.D, "ItemNum")), S(Get(t.X, "Reason")), "", S(Get(t.X, "OperatorName")), Get(t.X, "LastChangeTime"))));
             if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11 && InList(body, "DishIds", Get(p, "ItemId")))

@@ -32,13 +32,13 @@ partial class Store
     private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount")) - Dec(Get(pay, "RefundAmount"));
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
 
-    /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period and per floor.</summary>
+    /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source.</summary>
     public JsonObject OverviewSummary(JsonObject body)
     {
         var bills = Bills(body).Select(b => b.C).ToList();
         var origin = Total(bills, "TotalOriginAmount");
         var promo = Total(bills, "TotalPromoAmount");
-        JsonArray By(string field) => new(bills.Where(c => !string.IsNullOrEmpty(Get(c, field)?.ToString())).GroupBy(c => Get(c, field).ToString()).Select(g => (JsonNode)new JsonObject
+        JsonArray By(Func<JsonObject, string> name) => new(bills.Where(c => !string.IsNullOrEmpty(name(c))).GroupBy(name).Select(g => (JsonNode)new JsonObject
         {
             ["TypeName"] = g.Key, ["IncomeAmount"] = Total(g, "TotalIncomeAmount"), ["OrderCount"] = g.Count(), ["PeopleNum"] = (int)Total(g, "PeopleNum"),
         }).ToArray());
@@ -46,8 +46,10 @@ partial class Store
         {
             ["BusinessSummary"] = new JsonObject { ["IncomeAmount"] = Total(bills, "TotalIncomeAmount"), ["OrginAmount"] = origin, ["PromoAmount"] = promo, ["PromoRatio"] = Ratio(promo, origin), ["OrderCount"] = bills.Count },
             ["BusinessPromo"] = new JsonObject { ["BusinessPromoAmount"] = promo },
-            ["TimeSpanStatistics"] = By("BusinessTimespanName"),
-            ["FloorStatistics"] = By("FloorNames"),
+            ["TimeSpanStatistics"] = By(c => Get(c, "BusinessTimespanName")?.ToString()),
+            ["FloorStatistics"] = By(c => Get(c, "FloorNames")?.ToString()),
+            ["OrderTypeStatistics"] = By(c => OrderTypes.GetValueOrDefault(Long(Get(c, "OrderType")), "")),
+            ["OrderSourceStatistics"] = By(c => OrderSources.GetValueOrDefault(Long(Get(c, "OrderSource")), "")),
         };
     }
 
@@ -61,7 +63,7 @@ partial class Store
             var back = rows.Where(d => Long(Get(d, "IsReturn")) != 0).ToList();
             var gift = sold.Where(d => Long(Get(d, "FreeType")) != 0).ToList();
             return (Total(sold, "ItemNum"), Total(sold, "ItemOriginAmount"), Total(sold, "ItemActualAmount") - Total(sold, "ItemPayPromoAmount"), Total(sold, "ItemTotalPromoAmount"),
-                Total(back, "ItemNum"), Total(back, "ItemOriginAmount"), Total(gift, "ItemNum"), Total(gift, "ItemOriginAmount"));
+                Total(back, "ItemNum"), back.Sum(Origin), Total(gift, "ItemNum"), Total(gift, "ItemOriginAmount"));
         }
         var all = Figures(dishes);
         var ranking = dishes.GroupBy(d => (Long(Get(d, "ItemId")), Long(Get(d, "PackageFlag")))).Select(g =>
