@@ -1,6 +1,4 @@
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Models.ParamModel.Report;
 using static Service.Tests.ServiceFixture;
 
@@ -39,15 +37,8 @@ public class ReportListTests
                                "VALUES (@dish, @id, @order, 1, 990000000000131, 'Test noodles', 1, 12.5, @amount, @amount, @return, 1)",
                 ("@dish", dish), ("@id", id), ("@order", id + 1), ("@amount", amount), ("@return", isReturn));
         }
-        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
-        Assert.True(await _service.EventuallyAsync(async () =>
-            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+        await _service.UploadForReportsAsync(id);
 
-        // the POS's database and cloud settings, as its start page and settings/appconfig.json give them
-        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath));
-        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\"}");
-        await DbConnectHelper.SaveSettingConnectionString(ConnectionString);
-        await DbConnectHelper.Init();
         var api = new ReportApi();
         var periods = await api.TimeSpanBusinessStatisticsData(new TimeSpanBusinessStatisticsReportParamModel { BeginTime = day, EndTime = day, TimeDimension = 1, PageSize = 20 });
         var tables = await api.FloorTableStatisticsData(new FloorTableStatisticsReportParamModel { BeginTime = day, EndTime = day, PageSize = 20 });

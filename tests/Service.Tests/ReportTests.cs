@@ -1,6 +1,4 @@
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Models.ParamModel.Report;
 using static Service.Tests.ServiceFixture;
 
@@ -28,15 +26,8 @@ public class ReportTests
                            "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
         await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
                            "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
-        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
-        Assert.True(await _service.EventuallyAsync(async () =>
-            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+        await _service.UploadForReportsAsync(id);
 
-        // the POS's database and cloud settings, as its start page and settings/appconfig.json give them
-        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath));
-        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\"}");
-        await DbConnectHelper.SaveSettingConnectionString(ConnectionString);
-        await DbConnectHelper.Init();
         var summary = await new ReportApi().BusinessOverviewSummaryData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
         var detail = await new ReportApi().DayBusinessDetailData(new DayBusinessDetailReportParamModel { BeginTime = day, EndTime = day.AddDays(1), PageSize = 20 });
 

@@ -60,6 +60,21 @@ public sealed partial class ServiceFixture : IAsyncLifetime
         return await done();
     }
 
+    /// <summary>
+    /// Queues a bill for the service's upload worker and waits until the cloud stand-in has it; then points this process's POS settings at the
+    /// test database and the stand-in, as the POS's start page and settings/appconfig.json give them, for the POS's reports to ask.
+    /// </summary>
+    public async Task UploadForReportsAsync(long consumptionId)
+    {
+        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", consumptionId));
+        Assert.True(await EventuallyAsync(async () =>
+            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", consumptionId))) == 1, TimeSpan.FromSeconds(20)));
+        Directory.CreateDirectory(Path.GetDirectoryName(DALLALIN.RMS.Business.Infrastructure.ShopConfig.AppConfigFilePath));
+        await File.WriteAllTextAsync(DALLALIN.RMS.Business.Infrastructure.ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\"}");
+        await DALLALIN.RMS.Business.Dals.DbConnectHelper.SaveSettingConnectionString(ConnectionString);
+        await DALLALIN.RMS.Business.Dals.DbConnectHelper.Init();
+    }
+
     public async Task InitializeAsync()
     {
         AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
