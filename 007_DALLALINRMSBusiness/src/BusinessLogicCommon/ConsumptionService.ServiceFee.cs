@@ -96,7 +96,7 @@ namespace DALLALIN.RMS.Business.Services
             fee.StatusCode = 1;
             order.OrderFees.RemoveAll(t => t.Id == fee.Id);
             order.OrderFees.Add(fee);
-            await SaveFeeChangeAsync(LogOperationType.AddServieFee, "添加" + fee.FeeTypeName, $"添加{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
+            await SaveFeeChangeAsync(LogOperationType.ChangeDepositOriginAmount, "添加" + fee.FeeTypeName, $"添加{fee.FeeTypeName}：{fee.ActualAmount:0.##}元");
         }
 
         /// <summary>

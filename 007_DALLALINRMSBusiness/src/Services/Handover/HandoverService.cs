@@ -7,8 +7,8 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.ViewModels.Handover;
 using DALLALIN.RMS.Models.ViewModels;
+using DALLALIN.RMS.Models.ViewModels.Handover;
 using Newtonsoft.Json;
 using SqlSugar;
 
