@@ -6,8 +6,8 @@ namespace DALLALIN.RMS.Common
     public static class EnumUtil
     {
         /// <summary>
-        /// 枚举的全部值，按声明顺序
+        /// 枚举的全部值，按数值顺序，别名只列一次
         /// </summary>
-        public static List<T> GetEnumList<T>() where T : struct, Enum => Enum.GetValues<T>().ToList();
+        public static List<T> GetEnumList<T>() where T : struct, Enum => Enum.GetValues<T>().Distinct().ToList();
     }
 }

@@ -78,7 +78,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["coupon/QueryCouponList"] = r => store.MemberCoupons(r.L("memberId"), r.Body["usedCouponIds"]?.AsArray().Select(Store.Long).ToHashSet() ?? new()),
     // booking
     ["booking/GetBookingOrderDetail"] = r => store.One("bookings", "Id", r.L("id")),
-    ["booking/GetBookingOrderList"] = r => store.Summary(store.Query("bookings", r.Body, eq: new[] { "IsOrderDish", "BusinessTimespanId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BookingTime"), r.Body, "Status", "StatusCountList"),
+    ["booking/GetBookingOrderList"] = r => store.BookingOrderList(r.Body),
     ["booking/GetBookingOrderMonthSimpleList"] = r => store.ByDay(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), withItems: true),
     ["booking/GetBookingOrderWeekSimpleList"] = r => store.ByDay(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), withItems: false),
     ["booking/GetMonthStatusCountSummary"] = r => Store.CountBy(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), "Status"),

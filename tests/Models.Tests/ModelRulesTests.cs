@@ -364,7 +364,7 @@ public class ModelRulesTests
         Assert.Equal("网口", new PrinterViewModel { ConnectType = PrinterConnectType.Net }.PrinterConnectName);
         Assert.Equal("USB", new PrinterViewModel { ConnectType = PrinterConnectType.Usb }.PrinterConnectName);
         Assert.Equal("驱动", new PrinterViewModel { ConnectType = PrinterConnectType.Driver }.PrinterConnectName);
-        Assert.Equal(string.Empty, new PrinterViewModel { ConnectType = PrinterConnectType.Any }.PrinterConnectName);
+        Assert.Equal(string.Empty, new PrinterViewModel { ConnectType = default }.PrinterConnectName);
 
         var printer = new PrinterViewModel { IsReversePrint = 2 };
         Assert.False(printer.IsReversePrintValue);

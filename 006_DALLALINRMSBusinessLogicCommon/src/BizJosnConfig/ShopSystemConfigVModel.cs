@@ -41,19 +41,19 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig
         /// <summary>整单折扣规则 1..3</summary>
         public int EntireOrderDiscount { get; set; }
         /// <summary>整单常用折扣</summary>
-        public List<decimal> EntireOrderDiscountFixedValue { get; set; }
+        public List<decimal> EntireOrderDiscountFixedValue { get; set; } = new List<decimal>();
         /// <summary>整单减免规则 1..3</summary>
         public int EntireOrderReduction { get; set; }
         /// <summary>整单常用减免</summary>
-        public List<decimal> EntireOrderReductionFixedValue { get; set; }
+        public List<decimal> EntireOrderReductionFixedValue { get; set; } = new List<decimal>();
         /// <summary>单品折扣规则 1..3</summary>
         public int SingleItemDiscount { get; set; }
         /// <summary>单品常用折扣</summary>
-        public List<decimal> SingleItemDiscountFixedValue { get; set; }
+        public List<decimal> SingleItemDiscountFixedValue { get; set; } = new List<decimal>();
         /// <summary>单品减免规则 1..3</summary>
         public int SingleItemReduction { get; set; }
         /// <summary>单品常用减免</summary>
-        public List<decimal> SingleItemReductionFixedValue { get; set; }
+        public List<decimal> SingleItemReductionFixedValue { get; set; } = new List<decimal>();
         /// <summary>用餐时长限制（分钟）</summary>
         public int MealTimeLimitDuration { get; set; }
         /// <summary>会员资料生日必填校验 1是</summary>
@@ -107,7 +107,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig
         /// <summary>押金设置 1开启</summary>
         public int DepositSettings { get; set; }
         /// <summary>押金应用模块（多选，2 点菜页）</summary>
-        public List<int> DepositApplicationModule { get; set; }
+        public List<int> DepositApplicationModule { get; set; } = new List<int>();
         /// <summary>押金收取方式</summary>
         public int DepositCollectionMethod { get; set; }
         /// <summary>押金收取金额</summary>
@@ -141,7 +141,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig
         /// <summary>叫号播报次数（0 按1次）</summary>
         public int CallNumberBroadcastCount { get; set; }
         /// <summary>语音叫号内容格式（{0} 为取餐号）</summary>
-        public string VoiceCallContentFormat { get; set; }
+        public string VoiceCallContentFormat { get; set; } = "请{0}号取餐";
         /// <summary>叫号屏订单排序（2 升序）</summary>
         public int OrderDisplaySorting { get; set; }
         /// <summary>叫号屏份数单位（DishDisplayUnitEnum）</summary>
@@ -167,7 +167,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig
         /// <summary>预订默认时间方式</summary>
         public BookingTimeType DefaultReservationTimeMode { get; set; }
         /// <summary>预订必填项（1 姓名 2 电话）</summary>
-        public List<int> AutoFillTableRemarksWithReservationName { get; set; }
+        public List<int> AutoFillTableRemarksWithReservationName { get; set; } = new List<int>();
         /// <summary>预订桌台卡片显示跟进人</summary>
         public BookingFollowerShowType ShowReservationTableCardFollower { get; set; }
         /// <summary>售罄菜品自动排到最后 1是</summary>

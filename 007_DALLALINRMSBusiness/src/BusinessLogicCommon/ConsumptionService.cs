@@ -1,12 +1,14 @@
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ParamModel.TakeNumber;
 
 using Newtonsoft.Json;
 
@@ -343,11 +345,34 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 快餐结账：先下单，待付为 0 时结账
+        /// 快餐结账：先下单，待付为 0 时结账；取餐方式为叫号取餐（MealPickupMode 1）时结账的快餐单取一个取餐号，进入叫号列表
         /// </summary>
         public async Task SnackCheckOut(CheckoutParamVModel param)
         {
+            var consumption = OrderLogic.Consumption;
+            var takeNumberService = new DALLALIN.RMS.Business.Services.TakeNumber.TakeNumberService();
+            bool isCallNumber = DataCache.Instance.OnlineConfig.MealPickupMode == 1 && consumption.OrderProperty == OrderPropertyType.Snack && consumption.SnackTakeNumber.IsNullOrWhiteSpace();
+            if (isCallNumber)
+            {
+                consumption.SnackTakeNumber = OrderLogic.MainOrder.Order.SnackTakeNumber = await takeNumberService.NewSnackTakeNumberAsync(consumption.BusinessDate);
+            }
             await CheckOutAsync(param);
+            if (isCallNumber)
+            {
+                await takeNumberService.SaveTakeNumber(new TakeNumberSaveParamModel
+                {
+                    ConsumptionId = consumption.Id,
+                    ConsumptionSerialNumber = consumption.SerialNumber,
+                    OrderType = OrderLogic.MainOrder.Order.OrderType,
+                    SnackTakeNumber = consumption.SnackTakeNumber,
+                    OrderCreateTime = consumption.BillDate,
+                    BillDate = consumption.BillDate,
+                    DishQuantity = (int)OrderLogic.OrderItems.Where(t => t.ParentItemId <= 0).Sum(t => t.Quantity),
+                    Source = TakeNumberSource.DineIn,
+                    BusinessDate = consumption.BusinessDate,
+                    HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
+                });
+            }
         }
 
         /// <summary>

@@ -711,7 +711,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             builder.AddComponentParameter(14, "class", "m-search-bar__bs-datetime-range");
             builder.AddComponentParameter(15, "ShowSidebar", true);
             builder.AddComponentParameter(16, "AutoCloseClickSideBar", true);
-            builder.AddComponentParameter(17, "ViewMode", DatePickerViewMode.DateTime);
+            builder.AddComponentParameter(17, "ViewMode", DatePickerViewMode.Date);
             builder.AddComponentParameter(18, "DateFormat", "yyyy-MM-dd");
             builder.AddComponentParameter(19, "RenderMode", DateTimeRangeRenderMode.Double);
             builder.AddComponentParameter(20, "ShowClearButton", false);

@@ -312,7 +312,7 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
             builder.AddComponentParameter(21, "Class", "m-search-bar__bs-datetime-range");
             builder.AddComponentParameter(22, "ShowSidebar", true);
             builder.AddComponentParameter(23, "AutoCloseClickSideBar", true);
-            builder.AddComponentParameter(24, "ViewMode", DatePickerViewMode.DateTime);
+            builder.AddComponentParameter(24, "ViewMode", DatePickerViewMode.Date);
             builder.AddComponentParameter(25, "DateFormat", "yyyy-MM-dd");
             builder.AddComponentParameter(26, "MaxValue", MaxDate);
             // The picker limits selection to the 30 days up to the business date. MaxDate is read

@@ -219,7 +219,7 @@ namespace DALLALIN.RMS.POS.Pages.Handover
                 __builder.AddComponentParameter(32, "Class", "m-search-bar__bs-datetime-range");
                 __builder.AddComponentParameter(33, "ShowSidebar", true);
                 __builder.AddComponentParameter(34, "AutoCloseClickSideBar", true);
-                __builder.AddComponentParameter(35, "ViewMode", DatePickerViewMode.DateTime);
+                __builder.AddComponentParameter(35, "ViewMode", DatePickerViewMode.Date);
                 __builder.AddComponentParameter(36, "DateFormat", "yyyy-MM-dd");
                 __builder.AddComponentParameter(37, "MaxValue", MaxDate);
                 // The selectable window is 30 days back from the business date captured at

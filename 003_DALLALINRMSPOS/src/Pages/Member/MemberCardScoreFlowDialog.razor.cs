@@ -251,7 +251,7 @@ public class MemberCardScoreFlowDialog : BaseDialog<bool>
 		builder.AddComponentParameter(20, "Class", "m-search-bar__bs-datetime-range");
 		builder.AddComponentParameter(21, "ShowSidebar", true);
 		builder.AddComponentParameter(22, "AutoCloseClickSideBar", true);
-		builder.AddComponentParameter(23, "ViewMode", DatePickerViewMode.DateTime);
+		builder.AddComponentParameter(23, "ViewMode", DatePickerViewMode.Date);
 		builder.AddComponentParameter(24, "DateFormat", "yyyy-MM-dd");
 		// Dates after the current business date cannot be picked.
 		builder.AddComponentParameter(25, "MaxValue", MaxDate);

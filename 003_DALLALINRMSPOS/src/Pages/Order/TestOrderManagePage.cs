@@ -302,7 +302,7 @@ public class TestOrderManagePage : BasePage
         builder.AddComponentParameter(45, "Class", "m-search-bar__bs-datetime-range");
         builder.AddComponentParameter(46, "ShowSidebar", true);
         builder.AddComponentParameter(47, "AutoCloseClickSideBar", true);
-        builder.AddComponentParameter(48, "ViewMode", DatePickerViewMode.DateTime);
+        builder.AddComponentParameter(48, "ViewMode", DatePickerViewMode.Date);
         builder.AddComponentParameter(49, "DateFormat", "yyyy-MM-dd");
         builder.AddComponentParameter(50, "MaxValue", MaxDate);
         // The picker only allows the 30 days up to the current business date, which can be

@@ -190,7 +190,7 @@ public class WineOrderRecordPage : BasePage
         builder.AddComponentParameter(23, "Class", "m-search-bar__bs-datetime-range");
         builder.AddComponentParameter(24, "ShowSidebar", true);
         builder.AddComponentParameter(25, "AutoCloseClickSideBar", true);
-        builder.AddComponentParameter(26, "ViewMode", DatePickerViewMode.DateTime);
+        builder.AddComponentParameter(26, "ViewMode", DatePickerViewMode.Date);
         builder.AddComponentParameter(27, "DateFormat", "yyyy-MM-dd");
         builder.AddComponentParameter(28, "MaxValue", MaxDate);
         // The picker allows only the 30 days up to the current business date.

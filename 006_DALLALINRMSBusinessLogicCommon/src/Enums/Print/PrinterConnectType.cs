@@ -7,11 +7,6 @@ namespace DALLALIN.RMS.BusinessLogicCommon.Enums.Print;
 /// </summary>
 public enum PrinterConnectType
 {
-    /// <summary>
-    /// 全部
-    /// </summary>
-    [Description("全部")]
-    Any = 0,
 
     /// <summary>
     /// 网口

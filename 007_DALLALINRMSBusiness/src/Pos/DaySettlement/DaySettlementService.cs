@@ -1,7 +1,9 @@
+using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
@@ -11,6 +13,7 @@ using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.DaySettlement;
 using DALLALIN.RMS.Models.ViewModels.DaySettlement;
+using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Print;
 using Newtonsoft.Json;
 
@@ -125,6 +128,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus != SettledConsumptionStatus
                 && t.ConsumptionStatus > 0
                 && t.ConsumptionStatus < (int)DiningOrderStatus.LeftTable
+                && !(t.OrderProperty == (int)OrderPropertyType.Snack && t.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder)
                 && t.CancelTime == default);
 
             var pays = await db.Queryable<PosConsumptionPayInfo>()
@@ -152,6 +156,12 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
 
+            // 订金收款在云端：联网时取时间段内收取的订金单（按订金单计一笔）
+            if (!result.IsOffline)
+            {
+                result.DataRecord.OnlineRecord.DepositPays = await LoadDepositPaysAsync(beginTime, endTime);
+            }
+
             // 已结账单：按订单类型与来源汇总
             result.DataRecord.OrderRecords = settled
                 .GroupBy(t => new { t.OrderType, t.OrderSource })
@@ -173,11 +183,39 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         }
 
         /// <summary>
-        /// 收款数据（由收款流水汇总）：按支付方式汇总、收款合计（营业收款与订金分开）
+        /// 云端时间段内收取的订金单（未支付的除外），转为订金收款流水
+        /// </summary>
+        private static async Task<List<DaySettlementPayRecord>> LoadDepositPaysAsync(DateTime beginTime, DateTime endTime)
+        {
+            try
+            {
+                var deposits = await new DepositApi().GetDepositOrderListAsync(new DepositOrderListParamModel { BeginTime = beginTime, EndTime = endTime, PageSize = int.MaxValue });
+                return (deposits?.PagedList?.Items ?? new List<DepositOrderListViewModel>())
+                    .Where(t => t.Status != DepositOrderStatus.全部)
+                    .Select(t => new DaySettlementPayRecord
+                    {
+                        BusinessType = BusinessType.Deposit,
+                        OriginAmount = t.ReceiveAmount,
+                        IncomeAmount = t.ReceiveAmount,
+                        PaymentAccountTypeName = t.PaymentPatternName,
+                        OrderCount = 1
+                    })
+                    .ToList();
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error("日结读取订金收款失败", ex);
+                return new List<DaySettlementPayRecord>();
+            }
+        }
+
+        /// <summary>
+        /// 收款数据（由收款流水与订金收款汇总）：按支付方式汇总、收款合计（营业收款与订金分开）
         /// </summary>
         private static void FillPayData(DaySettlementResultViewModel result)
         {
-            var records = result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>();
+            var records = (result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>())
+                .Concat(result.DataRecord.OnlineRecord?.DepositPays ?? new List<DaySettlementPayRecord>()).ToList();
             result.PayData.PayRecordSummarys = records
                 .GroupBy(t => new { t.PaymentAccountType, t.PaymentAccountTypeName })
                 .Select(g => new DaySettlementPayRecordSummaryViewModel

@@ -63,7 +63,7 @@ namespace DALLALIN.RMS.Print.Tool
         #region 纸张
 
         /// <summary>
-        /// 按打印纸规格设置画布：80mm 纸 576 点、76mm 纸 512 点、100~199 为 58mm 纸 384 点、200~299 为 40×30mm 标签
+        /// 按打印纸规格设置画布：76mm 纸 512 点、其余小票纸（100~199）576 点、标签纸（200~299）40×30mm
         /// </summary>
         public virtual void SetPaperType(PrinterPaperType paperType)
         {
@@ -74,18 +74,7 @@ namespace DALLALIN.RMS.Print.Tool
                 return;
             }
             BitmapHeight = 0;
-            if (paperType == PrinterPaperType.Paper76)
-            {
-                BitmapWidth = 512;
-            }
-            else if (value >= 100 && value < 200)
-            {
-                BitmapWidth = 384;
-            }
-            else
-            {
-                BitmapWidth = 576;
-            }
+            BitmapWidth = paperType == PrinterPaperType.Paper76 ? 512 : 576;
         }
 
         /// <summary>

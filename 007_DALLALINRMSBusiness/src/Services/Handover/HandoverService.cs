@@ -403,6 +403,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
             result.SettledOrderNum = settled.Count;
             result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus != SettledConsumptionStatus
                 && t.ConsumptionStatus > 0
+                && !(t.OrderProperty == (int)OrderPropertyType.Snack && t.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder)
                 && t.CancelTime == default);
 
             foreach (var pay in pays)

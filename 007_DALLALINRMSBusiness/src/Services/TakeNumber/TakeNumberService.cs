@@ -6,7 +6,9 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.Common.SnowFlake;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ParamModel.TakeNumber;
 using DALLALIN.RMS.Models.ViewModels.TakeNumber;
 using Newtonsoft.Json;
@@ -48,6 +50,72 @@ namespace DALLALIN.RMS.Business.Services.TakeNumber
             NullValueHandling = NullValueHandling.Ignore,
             Error = (s, e) => e.ErrorContext.Handled = true
         });
+
+        #region 取餐号
+
+        /// <summary>
+        /// 新取餐号：取小吃取号流水（pos_order_serial_number，流水类型 SnackWordTakeNumber）的下一个号，营业日期变了从 1 重新开始；4 位序号
+        /// </summary>
+        public async Task<string> NewSnackTakeNumberAsync(DateTime businessDate)
+        {
+            var db = GetDb();
+            var day = businessDate.Date;
+            var type = (int)SerialNumberType.SnackWordTakeNumber;
+            var serial = await db.Queryable<PosOrderSerialNumberInfo>().Where(t => t.SerialNumberType == type).FirstAsync();
+            bool isNew = serial == null;
+            serial ??= new PosOrderSerialNumberInfo { Id = SnowFlakeUtil.GetId(), SerialNumberType = type };
+            if (serial.SerialDate.Date != day)
+            {
+                serial.LastSerial = 0;
+                serial.SerialDate = day;
+            }
+            serial.LastSerial++;
+            serial.LastSerialChar = serial.LastSerial.ToString("0000");
+            if (isNew)
+                await db.Insertable(serial).ExecuteCommandAsync();
+            else
+                await db.Updateable(serial).ExecuteCommandAsync();
+            return serial.LastSerialChar;
+        }
+
+        /// <summary>
+        /// 保存取餐号：写一条未叫号、未取餐的叫号取餐单据，进入叫号列表和取餐屏
+        /// </summary>
+        /// <returns>叫号单据Id</returns>
+        public async Task<long> SaveTakeNumber(TakeNumberSaveParamModel param)
+        {
+            var now = DateTime.Now;
+            var userId = ServiceContext.Current?.User?.StaffId ?? 0;
+            var info = new PosTakeNumberInfo
+            {
+                Id = SnowFlakeUtil.GetId(),
+                OrgId = ShopConfig.Instance.OrgId,
+                BrandId = ShopConfig.Instance.BrandId,
+                ShopCode = ShopConfig.Instance.ShopCode,
+                ShopName = ShopConfig.Instance.ShopName,
+                ConsumptionId = param.ConsumptionId,
+                ConsumptionSerialNumber = param.ConsumptionSerialNumber,
+                OrderType = (int)param.OrderType,
+                SnackTakeNumber = param.SnackTakeNumber,
+                BillDate = param.BillDate,
+                OrderCreateTime = param.OrderCreateTime,
+                Source = (int)param.Source,
+                DishQuantity = param.DishQuantity,
+                OnlineOrderIds = param.OnlineOrderIds,
+                BusinessDate = param.BusinessDate.Date,
+                HandoverId = param.HandoverId,
+                CreatedOrg = ShopConfig.Instance.OrgId,
+                CreatedBy = userId,
+                CreatedOn = now,
+                ModifiedBy = userId,
+                ModifiedOn = now,
+                StatusCode = StatusNormal
+            };
+            await GetDb().Insertable(info).ExecuteCommandAsync();
+            return info.Id;
+        }
+
+        #endregion
 
         #region 叫号、取餐
 

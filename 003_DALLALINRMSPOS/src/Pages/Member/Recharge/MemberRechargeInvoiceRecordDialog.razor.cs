@@ -426,7 +426,7 @@ public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
         builder.AddComponentParameter(104, "class", "m-search-bar__bs-datetime-range");
         builder.AddComponentParameter(105, "ShowSidebar", true);
         builder.AddComponentParameter(106, "AutoCloseClickSideBar", true);
-        builder.AddComponentParameter(107, "ViewMode", DatePickerViewMode.DateTime);
+        builder.AddComponentParameter(107, "ViewMode", DatePickerViewMode.Date);
         builder.AddComponentParameter(108, "DateFormat", "yyyy-MM-dd");
         builder.AddComponentParameter(109, "RenderMode", DateTimeRangeRenderMode.Double);
         builder.AddComponentParameter(110, "ShowClearButton", false);
