@@ -363,7 +363,7 @@ namespace DALLALIN.RMS.Business.Services
                 {
                     ConsumptionId = consumption.Id,
                     ConsumptionSerialNumber = consumption.SerialNumber,
-                    OrderType = OrderLogic.MainOrder.Order.OrderType,
+                    OrderType = OrderLogic.MainOrder.Order.OrderType == OrderType.TAKE_OUT ? OrderType.TAKE_OUT : OrderType.堂食,
                     SnackTakeNumber = consumption.SnackTakeNumber,
                     OrderCreateTime = consumption.BillDate,
                     BillDate = consumption.BillDate,

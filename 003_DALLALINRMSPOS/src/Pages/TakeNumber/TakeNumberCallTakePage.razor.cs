@@ -107,6 +107,9 @@ public partial class TakeNumberCallTakePage : BasePage
     {
         await base.InvokeInLoadingWithLoadingTimer(async () =>
         {
+            // 当前营业日未取餐的单据，先下单的在前
+            WaitingOrders = await new TakeNumberService().GetTakeNumberOrderList(new TakeNumberListParamModel { TakeMeelStatusItems = new List<int> { 1 }, IsAsc = true });
+            await FilterTakeNumberList();
         });
     }
 
