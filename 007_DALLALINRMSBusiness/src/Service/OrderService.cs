@@ -210,6 +210,13 @@ namespace DALLALIN.RMS.Business.Services
                 if (current == null || current.StatusCode != 1
                     || current.OrderProperty != (int)OrderPropertyType.Snack
                     || current.ConsumptionStatus >= (int)DiningOrderStatus.ClearPaid) continue;
+                var today = DataCache.Instance.CurrentBusinessDate.Date;
+                if (current.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder && current.BusinessDate.Date < today)
+                {
+                    // 日结后仍未点单的快餐单归入当前营业日
+                    await db.Updateable<PosConsumptionInfo>().SetColumns(t => t.BusinessDate == today).Where(t => t.Id == consumptionId).ExecuteCommandAsync();
+                    await db.Updateable<PosOrderInfo>().SetColumns(t => t.BusinessDate == today).Where(t => t.ConsumptionId == consumptionId).ExecuteCommandAsync();
+                }
                 if (lockCart && cart.LockStatus != 1)
                 {
                     long cartId = cart.Id;

@@ -14,16 +14,16 @@ public enum PrinterType
     Ticket = 1,
 
     /// <summary>
-    /// A4标签打印机
-    /// </summary>
-    [Description("A4标签打印机")]
-    LableA4Printer = 2,
-
-    /// <summary>
     /// 标签打印机
     /// </summary>
     [Description("标签打印机")]
     Label = 3,
+
+    /// <summary>
+    /// 同 Label（编辑打印机时取标签纸、反向打印与偏移；标签打印各处按 3 取打印机）
+    /// </summary>
+    [Description("标签打印机")]
+    LableA4Printer = Label,
 
     /// <summary>
     /// 针式打印机
