@@ -1,0 +1,81 @@
+using System.Net.Http.Json;
+using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Business.Services.Booking;
+using DALLALIN.RMS.Business.Services.DaySettlement;
+using DALLALIN.RMS.Business.Services.Handover;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
+using DALLALIN.RMS.Models.ViewModels.Deposit;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// 日结 and 交班 counts: a deposit taken in the cloud counts as 订金收款; the empty bill the snack page keeps open
+/// for its next customer is no unsettled bill.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    private static Task<DALLALIN.RMS.Models.ViewModels.DaySettlement.DaySettlementResultViewModel> DaySettlementAsync() =>
+        DaySettlementService.CreateService().GetResultByBusinessDateAsync(DataCache.Instance.CurrentBusinessDate, null, true);
+
+    [Fact]
+    public async Task DepositTakenInCash_CountsAsDepositIncomeInTheDaySettlement()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath)!);
+        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
+        var before = await DaySettlementAsync();
+        var deposit = new DepositOrderCreateModel
+        {
+            Type = DepositType.Book, CustomerName = "Test guest",
+            OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash"
+        };
+        // the cashier's payment succeeds (the stand-in's deposits take the result set for every payment), then payments stay unpaid again
+        (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 2 })).EnsureSuccessStatusCode();
+        try
+        {
+            await new DepositService().DepositOrderPayAsync(deposit);
+        }
+        finally
+        {
+            (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 0 })).EnsureSuccessStatusCode();
+        }
+        var after = await DaySettlementAsync();
+
+        Assert.Equal(100m, after.PayData.TotalPay.DepositAmount - before.PayData.TotalPay.DepositAmount);
+    }
+
+    [Fact]
+    public async Task EmptySnackBillAwaitingTheNextCustomer_IsNoUnsettledBillForDaySettlementOrHandover()
+    {
+        await _service.SignInAsync(); // the shift is open
+        var handover = await HandoverService.GetCurrentHandoverAsync();
+        var daysBefore = await DaySettlementAsync();
+        var shiftBefore = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
+
+        var snack = await OrderService.CreatePOSSnackSettle(DevicePrefix + "pos-empty", TerminalId);
+        Track(snack.OrderLogic.Consumption.Id);
+        var daysAfter = await DaySettlementAsync();
+        var shiftAfter = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
+
+        Assert.Equal(daysBefore.NotSettledOrderNum, daysAfter.NotSettledOrderNum);
+        Assert.Equal(shiftBefore.NotSettledOrderNum, shiftAfter.NotSettledOrderNum);
+    }
+
+    [Fact]
+    public async Task EmptySnackBillLeftOverADaySettlement_MovesToTheCurrentBusinessDay()
+    {
+        const string device = DevicePrefix + "pos-overnight";
+        var snack = await OrderService.CreatePOSSnackSettle(device, TerminalId);
+        var consumptionId = snack.OrderLogic.Consumption.Id;
+        Track(consumptionId);
+        // the business day it was opened on has been settled since
+        await ExecuteAsync("UPDATE `pos_consumption` SET `business_date` = DATE_SUB(`business_date`, INTERVAL 1 DAY) WHERE `id` = @id", ("@id", consumptionId));
+
+        var next = await OrderService.CreatePOSSnackSettle(device, TerminalId);
+
+        Assert.Equal(consumptionId, next.OrderLogic.Consumption.Id);
+        Assert.Equal(DataCache.Instance.CurrentBusinessDate.Date, Convert.ToDateTime(await ScalarAsync("SELECT `business_date` FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId))).Date);
+    }
+}
