@@ -16,15 +16,7 @@ public partial class PosBusinessJobTests
     {
         // a business day of its own, far back, with one bill checked out and paid 42.00 in cash, uploaded by the service
         var day = new DateTime(2001, 1, 1).AddDays(Random.Shared.Next(3650));
-        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
-        Track(id);
-        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
-                           "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
-        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
-                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
-        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
-        Assert.True(await _service.EventuallyAsync(async () =>
-            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+        await _service.UploadedCashBillAsync(day);
         Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath)!);
         await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
 

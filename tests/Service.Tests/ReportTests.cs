@@ -21,16 +21,8 @@ public class ReportTests
     {
         // a business day of its own, far back, so that no other bill counts
         var day = new DateTime(2001, 1, 1).AddDays(Random.Shared.Next(3650));
-        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
-        _service.Track(id);
-        // a bill checked out (99) with 42.00 paid (pay status 3) in cash, queued for upload as the worker reads it
-        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
-                           "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
-        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
-                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
-        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
-        Assert.True(await _service.EventuallyAsync(async () =>
-            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+        // a bill checked out with 42.00 paid in cash, uploaded by the service
+        await _service.UploadedCashBillAsync(day);
 
         // the POS's database and cloud settings, as its start page and settings/appconfig.json give them
         Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath));

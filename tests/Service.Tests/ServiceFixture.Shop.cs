@@ -39,6 +39,22 @@ public sealed partial class ServiceFixture
 
     public static string Json(object value) => JsonSerializer.Serialize(value);
 
+    /// <summary>A bill checked out (99) on <paramref name="day"/> with 42.00 paid (pay status 3) in cash, queued for upload as the
+    /// service's worker reads it, and uploaded by it; tracked, its id.</summary>
+    public async Task<long> UploadedCashBillAsync(DateTime day)
+    {
+        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
+        Track(id);
+        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
+                           "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
+        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
+                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
+        await ExecuteAsync("INSERT INTO `pos_consumption_sync` (`id`, `consumption_id`, `upload_status`, `status_code`) VALUES (@id, @id, 0, 1)", ("@id", id));
+        Assert.True(await EventuallyAsync(async () =>
+            Convert.ToInt32(await ScalarAsync("SELECT `upload_status` FROM `pos_consumption_sync` WHERE `id` = @id", ("@id", id))) == 1, TimeSpan.FromSeconds(20)));
+        return id;
+    }
+
     /// <summary>
     /// Headers of the handheld signed in as the seeded staff member (DALLALIN.MPOS.Login), with the
     /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false.
