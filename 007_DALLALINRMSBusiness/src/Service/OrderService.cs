@@ -195,7 +195,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 取一类流水（pos_order_serial_number）的下一个号并保存：营业日期变了从 first 重新开始，否则按 next 由上一个号得出
         /// </summary>
-        private static async Task<PosOrderSerialNumberInfo> NextSerialAsync(int serialNumberType, DateTime businessDate, Func<long, long> next, long first)
+        internal static async Task<PosOrderSerialNumberInfo> NextSerialAsync(int serialNumberType, DateTime businessDate, Func<long, long> next, long first)
         {
             var db = DbConnectHelper.Db;
             var day = businessDate.Date;

@@ -58,24 +58,8 @@ namespace DALLALIN.RMS.Business.Services.TakeNumber
         /// </summary>
         public async Task<string> NewSnackTakeNumberAsync(DateTime businessDate)
         {
-            var db = GetDb();
-            var day = businessDate.Date;
-            var type = (int)SerialNumberType.SnackWordTakeNumber;
-            var serial = await db.Queryable<PosOrderSerialNumberInfo>().Where(t => t.SerialNumberType == type).FirstAsync();
-            bool isNew = serial == null;
-            serial ??= new PosOrderSerialNumberInfo { Id = SnowFlakeUtil.GetId(), SerialNumberType = type };
-            if (serial.SerialDate.Date != day)
-            {
-                serial.LastSerial = 0;
-                serial.SerialDate = day;
-            }
-            serial.LastSerial++;
-            serial.LastSerialChar = serial.LastSerial.ToString("0000");
-            if (isNew)
-                await db.Insertable(serial).ExecuteCommandAsync();
-            else
-                await db.Updateable(serial).ExecuteCommandAsync();
-            return serial.LastSerialChar;
+            var serial = await OrderService.NextSerialAsync((int)SerialNumberType.SnackWordTakeNumber, businessDate, last => last + 1, 1);
+            return serial.LastSerial.ToString("0000");
         }
 
         /// <summary>
