@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
+using DALLALIN.RMS.BusinessLogicCommon.POSBiz;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
@@ -26,12 +27,12 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     #region 改价
 
     /// <summary>
-    /// 修改所选菜品的单价：菜品允许改价、操作员有改价权限、非套餐子菜时弹出改价窗口，保存后刷新
+    /// 修改所选菜品的单价：菜品可改价（与点单页改价按钮相同：未退、未赠送、非套餐子菜）、操作员有改价权限时弹出改价窗口，保存后刷新
     /// </summary>
     private async Task OnChangeItemPriceEvent()
     {
         var dish = CheckIsEmptySelectedDish();
-        if (!dish.Item.DishConfig.IsAllowModifyPrice)
+        if (!BusinessHelper.CanChangePriceDish(dish))
         {
             throw new MessageException("不允许修改价单!");
         }
@@ -180,7 +181,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     #region 免单
 
     /// <summary>
-    /// 免单：弹窗输入免单原因，提交后按免单结账（FreeOrderCheckOut）并关闭弹窗
+    /// 免单：弹窗输入免单原因，提交后按免单结账（FreeOrderCheckOut）并关闭弹窗；已结账时与结账相同，离开已结账的订单
     /// </summary>
     private async Task OnFreeOrderEvent()
     {
@@ -197,6 +198,14 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 })
             }
         });
+        if (Service.OrderLogic.Consumption.ConsumptionStatus == DiningOrderStatus.ClearPaid)
+        {
+            Service = null;
+            IsExecuteFuncBusinessing = false;
+            isSuccess = true;
+            await AfterSettled();
+            return;
+        }
         await RefreshOrderDishes();
     }
 
@@ -458,7 +467,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         {
             return;
         }
-        if (dish.Item.ConfirmWeightStatus != OrderDishConfirmWeightType.Confirmed)
+        if (dish.Item.ConfirmWeightStatus == OrderDishConfirmWeightType.WaitConfirm)
         {
             await OnEditItemWeightEvent();
             return;

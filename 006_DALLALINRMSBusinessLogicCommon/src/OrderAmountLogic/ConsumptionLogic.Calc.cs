@@ -172,9 +172,16 @@ public partial class ConsumptionLogic
     {
         Consumption ??= new ConsumptionData();
         var items = OrderItems;
+        var promos = ConsumptionPromos ?? new List<ConsumptionPromoData>();
         foreach (var item in items)
         {
             item.RefreshAmount();
+            // 单品手动折扣与减免落在菜品上：从菜品实收中扣除
+            if (item.IsReturn != 0) continue;
+            string flag = ItemPromoFlag(item);
+            item.ItemPromoAmount = promos.Where(t => t.ItemGroupUniFlag == flag && IsItemManualPromo(t.PromoCode)).Sum(t => t.TotalPromoAmount);
+            item.ItemActualAmount -= item.ItemPromoAmount;
+            item.TotalActualAmount -= item.ItemPromoAmount;
         }
 
         var fees = OrderFees;
@@ -182,9 +189,8 @@ public partial class ConsumptionLogic
         decimal itemActual = items.Where(t => t.IsReturn == 0).Sum(t => t.TotalActualAmount);
         decimal serviceOrigin = fees.Sum(t => t.OriginAmount);
         decimal serviceActual = fees.Sum(t => t.ActualAmount);
-        var promos = ConsumptionPromos ?? new List<ConsumptionPromoData>();
         decimal roundOff = promos.Where(t => t.PromoCode == PromotionCode.PresentMaling).Sum(t => t.TotalPromoAmount);
-        decimal promo = promos.Where(t => t.PromoCode != PromotionCode.PresentMaling).Sum(t => t.TotalPromoAmount);
+        decimal promo = promos.Where(t => t.PromoCode != PromotionCode.PresentMaling && !IsItemManualPromo(t.PromoCode)).Sum(t => t.TotalPromoAmount);
 
         Consumption.ItemOriginSaleAmount = itemOrigin;
         Consumption.ItemActualAmount = itemActual;
@@ -195,7 +201,8 @@ public partial class ConsumptionLogic
         Consumption.AutoRoundoffAmount = roundOff;
         Consumption.TotalOriginAmount = itemOrigin + serviceOrigin;
         Consumption.TotalActualAmount = Math.Max(0, itemActual + serviceActual - promo - roundOff);
-        Consumption.TotalPromoAmountExcludeOther = Consumption.TotalOriginAmount - Consumption.TotalActualAmount - roundOff;
+        // 账单总优惠（含抹零，不含其它金额）
+        Consumption.TotalPromoAmountExcludeOther = Consumption.TotalOriginAmount - Consumption.TotalActualAmount;
         Consumption.TotalPromoAmount = Consumption.TotalOriginAmount - Consumption.TotalActualAmount;
 
         var successPays = (Pays ?? new List<ConsumptionPayVModel>()).Where(t => t.Pay != null && t.Pay.IsSuccessPay).ToList();

@@ -51,7 +51,12 @@ public partial class ConsumptionLogic
     private static string ItemPromoFlag(OrderItemData item) => string.IsNullOrEmpty(item.GroupUniFlag) ? item.Guid : item.GroupUniFlag;
 
     /// <summary>
-    /// 菜品扣除已有优惠（不含指定编码）后的应收
+    /// 是否落在菜品上的优惠（单品手动折扣、单品手动减免）
+    /// </summary>
+    public static bool IsItemManualPromo(PromotionCode promoCode) => promoCode == PromotionCode.ItemManualDiscount || promoCode == PromotionCode.ItemManualCoupon;
+
+    /// <summary>
+    /// 菜品扣除已有优惠（不含指定编码）后的应收（实收加回已扣的菜品优惠再扣各优惠）
     /// </summary>
     private decimal ItemRemainAmount(OrderItemData item, params PromotionCode[] excludeCodes)
     {
@@ -59,7 +64,7 @@ public partial class ConsumptionLogic
         decimal promo = (ConsumptionPromos ?? new List<ConsumptionPromoData>())
             .Where(t => t.ItemGroupUniFlag == flag && !excludeCodes.Contains(t.PromoCode))
             .Sum(t => t.TotalPromoAmount);
-        return Math.Max(0, item.TotalActualAmount - promo);
+        return Math.Max(0, item.TotalActualAmount + item.ItemPromoAmount - promo);
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public partial class ConsumptionLogic
             {
                 string flag = string.IsNullOrEmpty(t.GroupUniFlag) ? t.Guid : t.GroupUniFlag;
                 decimal promo = promos.Where(p => p.ItemGroupUniFlag == flag).Sum(p => p.TotalPromoAmount);
-                return (item: t, remain: Math.Max(0, t.TotalActualAmount - promo));
+                return (item: t, remain: Math.Max(0, t.TotalActualAmount + t.ItemPromoAmount - promo));
             })
             .Where(t => t.remain > 0)
             .ToList();

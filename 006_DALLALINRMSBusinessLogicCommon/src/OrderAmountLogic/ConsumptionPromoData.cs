@@ -33,9 +33,9 @@ public partial class ConsumptionPromoData
     public decimal TotalPromoAmount { get; set; }
 
     /// <summary>
-    /// 菜品分组唯一标识
+    /// 菜品分组唯一标识（整单优惠如抹零、免单为空字符串）
     /// </summary>
-    public string ItemGroupUniFlag { get; set; }
+    public string ItemGroupUniFlag { get; set; } = string.Empty;
 
     /// <summary>
     /// 分组标签

@@ -203,6 +203,7 @@ public partial class OrderItemData
         if (ItemOriginPrice == 0 && ItemPrice != 0) ItemOriginPrice = ItemPrice;
         if (ItemPrice == 0 && ItemOriginPrice != 0 && !IsManualUpdateDishPrice) ItemPrice = ItemOriginPrice;
         Quantity = ItemNum;
+        ItemPromoAmount = 0;
 
         decimal subOrigin = 0, subActual = 0;
         foreach (var sub in AllSubItems())

@@ -209,6 +209,11 @@ public partial class OrderItemData
     public decimal TotalActualAmount { get; set; }
 
     /// <summary>
+    /// 菜品优惠（单品手动折扣与减免，已从实收中扣除）
+    /// </summary>
+    public decimal ItemPromoAmount { get; set; }
+
+    /// <summary>
     /// 折扣
     /// </summary>
     public decimal Discount { get; set; }

@@ -182,18 +182,16 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         #endregion
-            #region 押金单
+            #region 消费单
 
         /// <summary>
-        /// 打印押金单：消费单有押金（预付款）费用时，按消费单（已下单菜品、费用与金额）打印押金单；没有押金时不能打印
+        /// 打印消费单（结算清单）：按消费单（已下单菜品与金额）打印，点单页的打印消费单与结账页的打印押金单都用它
         /// </summary>
         public async Task PrintPrepareAmountBill()
         {
-            var fee = GetPrepareAmountFee();
-            if (fee == null || fee.OriginAmount <= 0) throw new MessageException("订单没有押金，不能打印押金单");
             OrderLogic.CalcConsumptionAmount();
             var printService = new Print.PrintService();
-            await printService.AddTicketPrintTask(CreateConsumptionPrintModel(PrintTicketType.Deposit.GetDescription(), ServiceContext.Current?.User?.DisplayName), PrintTicketType.Deposit);
+            await printService.AddTicketPrintTask(CreateConsumptionPrintModel(null, ServiceContext.Current?.User?.DisplayName), PrintTicketType.Consume);
             await printService.BatchSaveRecord();
         }
 

@@ -52,12 +52,14 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 设置或取消加急；设置时加急次数加 1 并记录时间
         /// </summary>
-        public async Task SetItemIsUrgent(List<string> keys, bool isUrgent)
+        /// <param name="keys">菜品键</param>
+        /// <param name="isCancel">菜品已加急（调用方传菜品当前的加急状态）：为 true 时取消加急，否则加急</param>
+        public async Task SetItemIsUrgent(List<string> keys, bool isCancel)
         {
             var ids = GetOrderedItemIds(keys);
             if (ids.Count == 0) throw new MessageException("没有可加急的菜品");
             var now = DateTime.Now;
-            if (isUrgent)
+            if (!isCancel)
             {
                 await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsUrgent = 1, UrgentRemindCount = t.UrgentRemindCount + 1, LastUrgentRemindTime = now, ModifiedOn = now })
                     .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();

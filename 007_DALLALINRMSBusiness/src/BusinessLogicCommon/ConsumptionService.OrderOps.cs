@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 未结账订单退菜：按条目退指定数量（退完整条标记退菜，否则拆出退菜条目）；购物车菜品直接移出购物车。
-        /// 已下单菜品记录退菜类型、原因、操作人与授权人，重算并保存消费单，记录操作日志
+        /// 已下单菜品记录退菜类型、原因、操作人与授权人，重算并保存消费单，记录操作日志；打印后厨单时每个退菜各打一张退菜单
         /// </summary>
         public async Task ReturnOrderItem(ReturnOrderItemParamVModel param)
         {
@@ -83,6 +83,7 @@ namespace DALLALIN.RMS.Business.Services
                 throw new MessageException("订单已结束，不能退菜");
             }
             var returnedIds = new List<long>();
+            var returnedItems = new List<OrderItemData>();
             var names = new List<string>();
             bool cartChanged = false;
             foreach (var (itemId, num) in param.ItemIdNumMaps)
@@ -101,6 +102,7 @@ namespace DALLALIN.RMS.Business.Services
                 }
                 var target = num == item.ItemNum ? item : SplitOffItemForOps(item, num);
                 MarkReturnForOps(target, returnedIds);
+                returnedItems.Add(target);
             }
             OrderLogic.CalcConsumptionAmount();
             if (cartChanged) await SaveShopCartAsync();
@@ -114,6 +116,7 @@ namespace DALLALIN.RMS.Business.Services
                 await AddOperationLogAsync(db, OrderLogic.Consumption, "ReturnItem", "退菜", $"退菜：{string.Join("、", names)}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退菜失败：" + result.ErrorMessage);
+            if (param.PrintKitBill) await PrintKitchenItemsAsync(returnedItems, true, false, false, PrintTicketType.DishBack1);
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             string flag = string.IsNullOrEmpty(item.GroupUniFlag) ? item.Guid : item.GroupUniFlag;
             decimal promo = OrderLogic.ConsumptionPromos.Where(t => t.ItemGroupUniFlag == flag).Sum(t => t.TotalPromoAmount);
-            return Math.Max(0, item.TotalActualAmount - promo);
+            return Math.Max(0, item.TotalActualAmount + item.ItemPromoAmount - promo);
         }
 
         /// <summary>

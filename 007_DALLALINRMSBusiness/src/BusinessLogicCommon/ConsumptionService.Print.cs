@@ -20,7 +20,7 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 预结与撤销预结：消费单为预结时撤销（消费单与预结的订单回到已下单），
-        /// 否则消费单与订单改为预结（已结账、已取消、已退单的消费单不能预结）；保存并记录操作日志
+        /// 否则消费单与订单改为预结（已结账、已取消、已退单的消费单不能预结）并打印预结单；保存并记录操作日志
         /// </summary>
         public async Task OrderPreSettle(OrderPreSettleParam param)
         {
@@ -59,6 +59,7 @@ namespace DALLALIN.RMS.Business.Services
                     undo ? "撤销预结" : $"预结，应收{consumption.TotalActualAmount:0.##}元", param?.OperatorId ?? 0, param?.OperatorName, param?.AuthId ?? 0, param?.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException((undo ? "撤销预结" : "预结") + "失败：" + result.ErrorMessage);
+            if (!undo) await PrintPreSettleBill();
         }
 
         #endregion
@@ -66,14 +67,22 @@ namespace DALLALIN.RMS.Business.Services
         #region 账单打印
 
         /// <summary>
-        /// 打印预结单：整个消费单（各订单已下单的菜品）与金额
+        /// 打印预结单：整个消费单（各订单已下单的菜品）与金额；消费单与各订单的打印预结单次数加 1，记下打印人员与时间
         /// </summary>
         public async Task PrintPreSettleBill()
         {
             OrderLogic.CalcConsumptionAmount();
+            var user = ServiceContext.Current?.User;
             var printService = new PrintService();
-            await printService.AddTicketPrintTask(CreateConsumptionPrintModel(null, ServiceContext.Current?.User?.DisplayName), PrintTicketType.PreCheckout);
+            await printService.AddTicketPrintTask(CreateConsumptionPrintModel(null, user?.DisplayName), PrintTicketType.PreCheckout);
             await printService.BatchSaveRecord();
+            long cid = OrderLogic.Consumption.Id, staffId = user?.StaffId ?? 0;
+            string staffName = user?.DisplayName ?? string.Empty;
+            var now = DateTime.Now;
+            await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { PreBillCount = t.PreBillCount + 1, LastPreBillStaffId = staffId, LastPreBillStaff = staffName, LastPreBillTime = now })
+                .Where(t => t.Id == cid).ExecuteCommandAsync();
+            await Db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { PreBillCount = t.PreBillCount + 1, LastPreBillStaffId = staffId, LastPreBillStaff = staffName, LastPreBillTime = now })
+                .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
         }
 
         /// <summary>
@@ -160,9 +169,9 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 打印厨打单（按订单分组）：printSingle 时每个菜品一张，printTotal 时每张订单的菜品合打一张
+        /// 打印厨打单（按订单分组）：printSingle 时每个菜品一张，printTotal 时每张订单的菜品合打一张；ticketType 为小票类型（退菜时为退菜单）
         /// </summary>
-        internal async Task PrintKitchenItemsAsync(List<OrderItemData> items, bool printSingle, bool printTotal, bool isRepair)
+        internal async Task PrintKitchenItemsAsync(List<OrderItemData> items, bool printSingle, bool printTotal, bool isRepair, PrintTicketType ticketType = PrintTicketType.KitchenPrint)
         {
             var printService = new PrintService();
             string operatorName = ServiceContext.Current?.User?.DisplayName;
@@ -178,7 +187,7 @@ namespace DALLALIN.RMS.Business.Services
                         OrgName = ShopConfig.Instance.ShopName,
                         OperatorName = operatorName,
                         OrderModel = new OrderModel(order.Order, new List<OrderFeeData>(), group.ToList())
-                    }, PrintTicketType.KitchenPrint, isRepair, repairTitle);
+                    }, ticketType, isRepair, repairTitle);
                 }
                 if (printSingle)
                 {
@@ -189,7 +198,7 @@ namespace DALLALIN.RMS.Business.Services
                             OrgName = ShopConfig.Instance.ShopName,
                             OperatorName = operatorName,
                             OrderModel = new OrderModel(order.Order, new List<OrderFeeData>(), new List<OrderItemData> { item })
-                        }, PrintTicketType.KitchenPrint, isRepair, repairTitle);
+                        }, ticketType, isRepair, repairTitle);
                     }
                 }
             }

@@ -10,7 +10,7 @@ namespace DALLALIN.RMS.Business
     public static class OrderPromoSummaryHelper
     {
         /// <summary>
-        /// 按菜品维度汇总订单的优惠：各菜品的赠送（原价合计）与折扣（售价金额-应收），
+        /// 按菜品维度汇总订单的优惠：各菜品的赠送（原价合计）与折扣（售价金额-应收-菜品优惠），
         /// 再加消费单优惠（按优惠编码与活动名称合并）；金额为 0 的不列出
         /// </summary>
         public static List<OrderPromoSummaryVModel> BuildOrderDishPromoSummary(ConsumptionLogic orderLogic)
@@ -24,9 +24,9 @@ namespace DALLALIN.RMS.Business
                 {
                     result.Add(new OrderPromoSummaryVModel { TagName = "赠送", DisplayName = item.ItemName, TotalPromoAmount = item.TotalOriginAmount });
                 }
-                else if (item.ItemAmount > item.ItemActualAmount)
+                else if (item.ItemAmount > item.ItemActualAmount + item.ItemPromoAmount)
                 {
-                    result.Add(new OrderPromoSummaryVModel { TagName = "折扣", DisplayName = item.ItemName, TotalPromoAmount = item.ItemAmount - item.ItemActualAmount });
+                    result.Add(new OrderPromoSummaryVModel { TagName = "折扣", DisplayName = item.ItemName, TotalPromoAmount = item.ItemAmount - item.ItemActualAmount - item.ItemPromoAmount });
                 }
             }
             foreach (var group in orderLogic.ConsumptionPromos.GroupBy(t => new { t.PromoCode, t.ActivityName }))

@@ -85,7 +85,7 @@ namespace DALLALIN.RMS.Business
         }
 
         /// <summary>
-        /// 点一个菜：按菜品、规格与数量生成订单菜品（售价取规格的售卖价，金额 = 售价 × 数量，保留两位）
+        /// 点一个菜：按菜品、规格与数量生成订单菜品（售价取规格的售卖价，金额 = 售价 × 数量，保留两位；记下菜品的大类与小类）
         /// </summary>
         /// <param name="dish">点菜用菜品</param>
         /// <param name="spec">规格</param>
@@ -103,7 +103,9 @@ namespace DALLALIN.RMS.Business
             var unitId = baseDish?.UnitId ?? 0;
             var unitName = unitId > 0 ? DataCache.Instance.Units.Find(t => t.UnitId == unitId)?.UnitName : null;
             var guid = Guid.NewGuid().ToString("N");
-            return new OrderItemData
+            // 小类为菜品所在类别，大类为其上级类别（没有上级时即为本类别）
+            var bigType = dish.DishType?.ParentId > 0 ? DataCache.Instance.DishTypes.Find(t => t.DishTypeId == dish.DishType.ParentId) : null;
+            var item = new OrderItemData
             {
                 Id = ConsumptionLogic.GetSnowFlakeId(),
                 Guid = guid,
@@ -139,6 +141,14 @@ namespace DALLALIN.RMS.Business
                 ItemType = OrderDishItemType.Dish,
                 IsShopCart = true,
             };
+            item.RefreshItemTypeExtra(new ItemTypeExtraVModel
+            {
+                BigDishTypeId = bigType?.DishTypeId ?? dish.Dish.DishTypeId,
+                BigDishTypeName = bigType?.DishTypeName ?? dish.DishType?.DishTypeName,
+                SmallDishTypeId = dish.Dish.DishTypeId,
+                SmallDishTypeName = dish.DishType?.DishTypeName,
+            });
+            return item;
         }
 
         /// <summary>

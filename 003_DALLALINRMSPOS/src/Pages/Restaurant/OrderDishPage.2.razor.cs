@@ -627,13 +627,13 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
                 case RestaurantOrderDishFuncType.ReminderOrder:
                     await this.orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg()
                     {
-                        EventType = DALLALIN.RMS.POS.Cores.Models.OrderOpeationEventType.ReminderOrderItem
+                        EventType = DALLALIN.RMS.POS.Cores.Models.OrderOpeationEventType.ReminderBatchItems
                     });
                     break;
                 case RestaurantOrderDishFuncType.ReminderDishItem:
                     await this.orderDishInteractive.ExecuteOpeation(new OrderOpeationEventArg()
                     {
-                        EventType = DALLALIN.RMS.POS.Cores.Models.OrderOpeationEventType.ReminderBatchItems
+                        EventType = DALLALIN.RMS.POS.Cores.Models.OrderOpeationEventType.ReminderOrderItem
                     });
                     break;
                 case RestaurantOrderDishFuncType.ReturnDish:

@@ -111,7 +111,8 @@ namespace DALLALIN.RMS.Print
                 {
                     doc.AddColumns(new List<string> { "已付", consumption.PaidAmount.ToFixedStr() }, new List<int> { 3, 1 });
                 }
-                foreach (var pay in model.Logic.Pays.Where(x => x?.Pay != null))
+                // 只列出有效的支付（撤销的支付不列）
+                foreach (var pay in model.Logic.Pays.Where(x => x?.Pay != null && x.Pay.IsSuccessPay))
                 {
                     doc.AddColumns(new List<string> { pay.Pay.PaymentName, pay.Pay.PaidAmount.ToFixedStr() }, new List<int> { 3, 1 });
                 }
