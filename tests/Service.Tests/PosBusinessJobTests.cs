@@ -88,8 +88,8 @@ public partial class PosBusinessJobTests : IAsyncLifetime
 
     private static List<OrderItemData> Dish(decimal count) => new() { BusinessLogicBiz.OrderOneDish(Noodles, null, count) };
 
-    /// <summary>A new table on the fixture's floor opened as the table page does, with one dish in the cart.</summary>
-    private async Task<ConsumptionService> OpenTableWithDishAsync(long tableId)
+    /// <summary>A new table on the fixture's floor opened as the table page does, with one dish (or the given dishes) in the cart.</summary>
+    private async Task<ConsumptionService> OpenTableWithDishAsync(long tableId, List<OrderItemData> dishes = null)
     {
         await ExecuteAsync("INSERT INTO `bi_dining_table` (`dining_table_id`, `floor_id`, `table_serial`, `table_name`, `table_people_num`, `sort_index`, `table_status`, `status_code`) " +
                            "VALUES (@id, @floor, @serial, @serial, 4, 9100, 1, 1)", ("@id", tableId), ("@floor", FloorId), ("@serial", "TP" + tableId % 1000));
@@ -102,7 +102,7 @@ public partial class PosBusinessJobTests : IAsyncLifetime
         var consumptionId = Convert.ToInt64(await ScalarAsync("SELECT `consumption_id` FROM `pos_order` WHERE `id` = @id", ("@id", orderId)));
         Track(consumptionId);
         var service = await ConsumptionService.CreateConsumptionServiceFromShopCart(consumptionId);
-        await service.AddToShopCart(Dish(1));
+        await service.AddToShopCart(dishes ?? Dish(1));
         return service;
     }
 
