@@ -141,6 +141,8 @@ public static partial class BusinessHelper
             case SnackOrderDishFuncType.PrepareAmount:
             case SnackOrderDishFuncType.OrderMutilDish:
             case SnackOrderDishFuncType.SnackOrderFuncCustomClosed:
+            // 挂单：购物车有菜品时挂单，购物车为空时取单（没有挂单时提示无法挂单）
+            case SnackOrderDishFuncType.HangBill:
                 display.Enabled = true;
                 break;
             case SnackOrderDishFuncType.Delete:
@@ -172,9 +174,6 @@ public static partial class BusinessHelper
                 break;
             case SnackOrderDishFuncType.SplitOrderItem:
                 display.Enabled = single != null && CanSplitDish(logic, single);
-                break;
-            case SnackOrderDishFuncType.HangBill:
-                display.Enabled = all.Any(t => t?.Item != null && t.Item.IsShopCart);
                 break;
             case SnackOrderDishFuncType.CommissionStaff:
                 display.Enabled = context.HasCommissionStaff && selected.Count > 0 && selected.All(CanCommission);

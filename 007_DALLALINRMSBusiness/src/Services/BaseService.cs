@@ -15,11 +15,6 @@ namespace DALLALIN.RMS.Business.Services
     /// </summary>
     public class BaseService
     {
-        /// <summary>
-        /// 押金收取方式：按人数收取
-        /// </summary>
-        private const int DepositCollectionByPeople = 1;
-
         #region 系统操作日志
 
         /// <summary>
@@ -140,33 +135,10 @@ namespace DALLALIN.RMS.Business.Services
         /// <param name="depositCollectionAmount">押金金额（按人数时为每人金额）</param>
         public static OrderFeeData CreateDepositFee(int peopleNum, OrderData order, ConsumptionData consumption, int depositCollectionMethod, decimal depositCollectionAmount)
         {
-            var amount = depositCollectionMethod == DepositCollectionByPeople
-                ? depositCollectionAmount * Math.Max(peopleNum, 0)
-                : depositCollectionAmount;
+            // 押金规则（收取方式与金额）随费用保存：押金框按它显示按人数或按桌
             var user = ServiceContext.Current?.User;
-            var now = DateTime.Now;
-            return new OrderFeeData
-            {
-                Id = SnowFlakeUtil.GetId(),
-                BrandId = consumption?.BrandId ?? order?.BrandId ?? 0,
-                OrgId = consumption?.OrgId ?? order?.OrgId ?? 0,
-                ShopCode = consumption?.ShopCode ?? order?.ShopCode,
-                ShopName = consumption?.ShopName ?? order?.ShopName,
-                BusinessDate = consumption?.BusinessDate ?? order?.BusinessDate ?? now.Date,
-                OrderId = order?.Id ?? 0,
-                ConsumptionId = consumption?.Id ?? order?.ConsumptionId ?? 0,
-                ConsumptionSerialNumber = consumption?.SerialNumber,
-                FeeType = OrderFeeType.DepositType,
-                FeeTypeName = OrderFeeType.DepositType.GetDescription(),
-                OriginAmount = amount,
-                ActualAmount = amount,
-                IsChangedAmount = 0,
-                StatusCode = 1,
-                CreatedBy = user?.StaffId ?? 0,
-                CreatedName = user?.DisplayName,
-                CreatedOn = now,
-                ModifiedOn = now
-            };
+            return ModelHelper.CreateDepositFee(peopleNum, order, consumption, depositCollectionMethod, depositCollectionAmount,
+                SnowFlakeUtil.GetId(), user?.StaffId ?? 0, user?.DisplayName, DateTime.Now);
         }
 
         #endregion

@@ -685,8 +685,9 @@ namespace DALLALIN.RMS.Models.ViewModels.Configs
             }
 
             // Set last, so it is only true when every step above has completed without an
-            // exception.
-            IsInited = true;
+            // exception. A config made before the payment types were downloaded has no checkout
+            // keys yet: it stays uninitialised, and LocalData.InitLocalConfig makes it again at login.
+            IsInited = PaymentTypes != null && PaymentTypes.Any();
         }
 
         /// <summary>

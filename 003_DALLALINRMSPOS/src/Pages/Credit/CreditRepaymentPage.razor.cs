@@ -131,7 +131,6 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                 RepaymentType = RepaymentType.回收总额,
                 TerminalType = TerminalType.POS,
                 TerminalId = ServiceContext.Current.RequestTerminal.DeviceId,
-                HandoverId = await HandoverService.GetCurrentHandoverIdAsync(),
             };
             UppaidListParamModel = new CustomerUnpaidCreditListParamModel
             {
@@ -145,6 +144,8 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             .Where(t => paymentTypes.Contains((PaymentPatternType)t.PaymentPatternType) && t.StatusCode == 1 && t.IsEnable == 1)
             .Where(x => x.PayScene.Contains(((int)PayScene.挂账还款).ToStr())).ToList();
             PaymentPatternInfos = PaymentPatternInfos.OrderBy(t => t.SortIndex).ToList();
+            // Awaited last: the page renders while the shift is read, from the model and payment list set above.
+            ParamModel.HandoverId = await HandoverService.GetCurrentHandoverIdAsync();
         }
 
         /// <summary>

@@ -399,9 +399,11 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 .Where(t => t.CreatedOn <= endTime)
                 .ToListAsync();
             var paidConsumptionIds = pays.Select(t => t.ConsumptionId).Where(t => t > 0).ToHashSet();
-            var settled = consumptions.Where(t => t.ConsumptionStatus == SettledConsumptionStatus && paidConsumptionIds.Contains(t.Id)).ToList();
+            // 已结账的账单清台后为已离台（100）；取消（101）、退单（102）也已完结，都不算未结账
+            var settled = consumptions.Where(t => (t.ConsumptionStatus == SettledConsumptionStatus || t.ConsumptionStatus == (int)DiningOrderStatus.LeftTable)
+                && paidConsumptionIds.Contains(t.Id)).ToList();
             result.SettledOrderNum = settled.Count;
-            result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus != SettledConsumptionStatus
+            result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus < SettledConsumptionStatus
                 && t.ConsumptionStatus > 0
                 && t.CancelTime == default);
 

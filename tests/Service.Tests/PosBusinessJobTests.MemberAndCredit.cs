@@ -1,0 +1,97 @@
+using System.Text.RegularExpressions;
+using Bunit;
+using BootstrapBlazor.Components;
+using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Common.Platforms;
+using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ViewModels.Configs;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Pages.Credit;
+using DALLALIN.RMS.POS.Pages.Member;
+using DALLALIN.RMS.POS.Pages.ShopSetting;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// Pages backed by the cloud stand-in and the device's config: 挂账还款's repayment page, a member's coupons after the
+/// login's download, and 设置's 快捷键 page on a device set up before the download.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    /// <summary>The POS finds the cloud stand-in through settings/appconfig.json beside it.</summary>
+    private static async Task UseCloudAsync()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath)!);
+        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
+    }
+
+    [Fact]
+    public async Task RepaymentPage_OpensWithTheAmountOwed_AndOffersCash()
+    {
+        await UseCloudAsync();
+
+        // 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json)
+        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
+        {
+            b.OpenComponent<CreditRepaymentPage>(0);
+            b.AddAttribute(1, nameof(CreditRepaymentPage.CustomerIdStr), "4001");
+            b.CloseComponent();
+        });
+        await using var __ = context;
+
+        root.WaitForAssertion(() => Assert.Contains("1280.00", root.Markup), TimeSpan.FromSeconds(30));
+        Assert.Contains(root.FindAll(".method-options__title"), t => t.TextContent == "Test cash");
+    }
+
+    [Fact]
+    public async Task MemberCoupons_AfterTheLoginDownload_ListBothCoupons()
+    {
+        await UseCloudAsync();
+        try
+        {
+            // the login's download of the coupon templates (SyncDataService's 会员与营销 package)
+            await new SyncDataService().SyncAllData(new SyncDataTypePackage(7, "会员与营销", "mem_coupon_template_record"));
+            Assert.True(await _service.EventuallyAsync(() => Task.FromResult(DataCache.Instance.CouponTemplateRecord.Count == 2), TimeSpan.FromSeconds(5)));
+            // 张三 of the stand-in, with a voucher and a discount coupon (stubs/CloudServer/data/memberCoupons.json)
+            var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<MemberCouponListDialog, bool>(new DialogCompOption
+            {
+                ComponentParamters = new() { [nameof(MemberCouponListDialog.MemberId)] = 7001L }
+            }), _ => { }); // an empty page: its modals' script answers, for the dialog's loading modal
+            await using var __ = context;
+
+            // usable or not by the time of day, each is counted on its tab
+            root.WaitForAssertion(() => Assert.Equal(2, root.FindAll(".status-tabs__item").Sum(t => int.Parse(Regex.Match(t.TextContent, @"\((\d+)\)").Groups[1].Value))),
+                TimeSpan.FromSeconds(30));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `mem_coupon_template_record`");
+            DataCache.Instance.ClearAll();
+        }
+    }
+
+    [Fact]
+    public async Task ShortcutKeyPage_OnADeviceSetUpBeforeTheDownload_ListsThePaymentKeys()
+    {
+        var deviceSn = WindowsHelper.GetDeviceSn();
+        // the device's config made before the login's download brought the payment methods
+        await new PosConfigService().SavePosConfigAsync(deviceSn, new PosLocalConfigVModel(new List<BiPaymentPatternInfo>()));
+        try
+        {
+            // the login's step after registering the terminal (Login.DoLogin)
+            await LocalData.InitLocalConfig();
+            var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<LocalShortcutKeyPage>(0); b.CloseComponent(); });
+            await using var __ = context;
+
+            root.WaitForAssertion(() => Assert.Contains(root.FindAll(".hotkeys__label"), t => t.TextContent == "Test cash"), TimeSpan.FromSeconds(10));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `pos_local_config` WHERE `device_sn` = @sn", ("@sn", deviceSn));
+        }
+    }
+}

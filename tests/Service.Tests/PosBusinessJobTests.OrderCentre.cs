@@ -1,0 +1,79 @@
+using Bunit;
+using Bunit.Rendering;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.POS.Pages.Order;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// The order centre (订单, ShopOrderPage) on one bill, as its route /order-shop-order/{SerialNumber} opens it: a table bill
+/// from the POS or the handheld is a 正餐 bill, whose settled detail offers 反结账.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    private const long OrderCentreTable = 990000000000185, HandheldCentreTable = 990000000000186, InvoiceTable = 990000000000187;
+
+    /// <summary>The order centre opened on the bill with this serial number; loaded when its detail panel names the bill's table.</summary>
+    private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root)> ShowOrderCentreAsync(string serialNumber)
+    {
+        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
+        {
+            b.OpenComponent<ShopOrderPage>(0);
+            b.AddAttribute(1, nameof(ShopOrderPage.SerialNumber), serialNumber);
+            b.CloseComponent();
+        });
+        root.WaitForAssertion(() => Assert.NotEmpty(root.Find(".detail-panel__title").TextContent.Trim()), TimeSpan.FromSeconds(30));
+        return (context, root);
+    }
+
+    /// <summary>A table bill opened, paid in cash and checked out on the POS.</summary>
+    private async Task<ConsumptionService> CheckedOutTableBillAsync(long tableId)
+    {
+        var bill = await OpenTableWithDishAsync(tableId);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CashPay(new CashPayParamVModel { Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        return bill;
+    }
+
+    [Fact]
+    public async Task TableBillCheckedOutOnThePos_ShowsAsATableBill_WithReSettle()
+    {
+        var bill = await CheckedOutTableBillAsync(OrderCentreTable);
+
+        var (context, root) = await ShowOrderCentreAsync(bill.OrderLogic.Consumption.SerialNumber);
+        await using var _ = context;
+
+        Assert.StartsWith("正餐", root.Find(".order-info-tag").TextContent.Trim());
+        Assert.Contains(root.FindAll("button"), b => b.TextContent.Trim() == "反结账");
+    }
+
+    [Fact]
+    public async Task TableBillOpenedOnTheHandheld_ShowsAsATableBill()
+    {
+        await ExecuteAsync("INSERT INTO `bi_dining_table` (`dining_table_id`, `floor_id`, `table_serial`, `table_name`, `table_people_num`, `sort_index`, `table_status`, `status_code`) " +
+                           "VALUES (@id, @floor, 'TPH', 'TPH', 4, 9100, 1, 1)", ("@id", HandheldCentreTable), ("@floor", FloorId));
+        _tables.Add(HandheldCentreTable);
+        var consumptionId = await _service.OpenTableAsync(HandheldCentreTable, await _service.SignInAsync());
+        var serialNumber = (string)await ScalarAsync("SELECT `serial_number` FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId));
+
+        var (context, root) = await ShowOrderCentreAsync(serialNumber);
+        await using var _ = context;
+
+        Assert.StartsWith("正餐", root.Find(".order-info-tag").TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task SettledBillDetail_ShowsItsInvoiceStatus()
+    {
+        var bill = await CheckedOutTableBillAsync(InvoiceTable);
+
+        var (context, root) = await ShowOrderCentreAsync(bill.OrderLogic.Consumption.SerialNumber);
+        await using var _ = context;
+
+        var status = root.FindAll(".pay-info__detail-item").Single(t => t.QuerySelector(".pay-info__label")?.TextContent == "开票状态");
+        Assert.Equal("未开票", status.QuerySelector(".pay-info__value")!.TextContent.Trim());
+    }
+}
