@@ -102,6 +102,8 @@ public class ServiceGapTests
 
         var count = await _service.CallAsync("DALLALIN.MPOS.GetSnackHangOrderCount", "{}", headers: headers);
         var list = await _service.CallAsync("DALLALIN.MPOS.GetSnackHangOrderList", "{}", headers: headers);
+        // the row has no hang content: gone before the POS's 取单 list of a later test reads every hang
+        await ExecuteAsync("DELETE FROM `pos_hang_order` WHERE `id` = @id", ("@id", posBillId));
 
         Assert.True((int)list["data"]!["HangOrderCount"] > 0);
         Assert.Equal((int)list["data"]!["HangOrderCount"], (int)count["data"]!);
