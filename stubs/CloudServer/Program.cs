@@ -78,7 +78,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["coupon/QueryCouponList"] = r => store.MemberCoupons(r.L("memberId"), r.Body["usedCouponIds"]?.AsArray().Select(Store.Long).ToHashSet() ?? new()),
     // booking
     ["booking/GetBookingOrderDetail"] = r => store.One("bookings", "Id", r.L("id")),
-    ["booking/GetBookingOrderList"] = r => store.Summary(store.Query("bookings", r.Body, eq: new[] { "IsOrderDish", "BusinessTimespanId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BookingTime"), r.Body, "Status", "StatusCountList"),
+    ["booking/GetBookingOrderList"] = r => store.BookingOrderList(r.Body),
     ["booking/GetBookingOrderMonthSimpleList"] = r => store.ByDay(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), withItems: true),
     ["booking/GetBookingOrderWeekSimpleList"] = r => store.ByDay(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), withItems: false),
     ["booking/GetMonthStatusCountSummary"] = r => Store.CountBy(store.Query("bookings", r.Body, eq: Array.Empty<string>(), range: "BookingTime"), "Status"),
@@ -90,7 +90,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["credit/GetCreditUnpaidList"] = r => store.Paged(store.Query("creditUnpaid", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, range: "CreatedOn").Where(o => Store.Dec(o["PendingRepaymentAmount"]) > 0), r.Body),
     ["credit/GetRepaymentDetail"] = r => store.One("creditRepayments", "Id", r.L("id")),
     // deposit
-    ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type:DepositType", "CreateBy:CreatedBy", "ConsumptionId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "CreatedOn", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
+    ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type", "CreateBy:CreatedBy", "ConsumptionId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "CreatedOn", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
     ["deposit/GetDepositOrderDetail"] = r => store.One("deposits", "Id", r.L("id")),
     ["deposit/QueryDeposit"] = r => store.One("deposits", "Id", r.L("id")),
     ["deposit/DepositPaySearch"] = r => store.One("deposits", "TradeNo", r.S("tradeNo")),
@@ -192,10 +192,10 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["test/AddForwardRequest"] = r => store.Add("forwardRequests", r.Body.DeepClone().AsObject()),
     ["test/SmsCode"] = r => store.Codes.TryGetValue(r.S("mobile") ?? "", out var c) ? c.Code : null,
 };
-// every paged report: rows of data/reportRows.json whose Report is the action name
+// every paged report, computed by the Store from the uploaded bills and its own data (StoreReportLists.cs)
 foreach (var name in new[] { "FloorTableStatisticsData", "TimeSpanBusinessStatisticsData", "ThirdCouponReconciliationData", "ThirdCouponReconciliationDetailData", "GetConsumptionExceptionData", "GetDishExceptionData", "GetDepartmentSaleStatisticsData", "GetDishComprehensiveStatisticsData", "GetDishSaleOutStatisticsData", "GetFeedingSaleStatisticsData", "GetGiftDishStatisticsData", "GetPackageStatisticsData", "GetPromoStatisticsData", "GetPromoStatisticsDetailData", "GetRechargeBalanceData", "GetRechargeDetailData", "GetReturnDishStatisticsData", "GetSpecSaleStatisticsData" })
 {
-    routes[$"report/{name}"] = r => store.Report(name, r.Body);
+    routes[$"report/{name}"] = r => store.Report(name, r.Body, r.Shop);
 }
 
 // routes the program calls directly (raw JSON, no envelope): scan registration (authorisation: the ticket never gets authorised, it ends cancelled) and the cloud-forward pull/response
@@ -421,8 +421,6 @@ partial class Store
             if (withItems) day["Items"] = new JsonArray(g.Select(o => (JsonNode)o.DeepClone()).ToArray());
             return day;
         }).ToList();
-
-    public object Report(string name, JsonObject body) => Paged(Query("reportRows", body, eq: Array.Empty<string>(), range: "Date").Where(o => Get(o, "Report")?.ToString() == name), body);
 
     // ---- member work ----
     public List<JsonObject> SearchCards(JsonObject body)

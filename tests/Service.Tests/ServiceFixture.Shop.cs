@@ -39,15 +39,30 @@ public sealed partial class ServiceFixture
 
     public static string Json(object value) => JsonSerializer.Serialize(value);
 
+    /// <summary>A bill checked out (99) on <paramref name="day"/> with 42.00 paid (pay status 3) in cash, queued for upload as the
+    /// service's worker reads it, and uploaded by it; tracked, its id.</summary>
+    public async Task<long> UploadedCashBillAsync(DateTime day)
+    {
+        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
+        Track(id);
+        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
+                           "VALUES (@id, 99, @day, 42, 42, 2, 1)", ("@id", id), ("@day", day));
+        await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `paid_amount`, `pay_status`, `status_code`) " +
+                           "VALUES (@id, @id, @cash, 'Test cash', 42, 3, 1)", ("@id", id), ("@cash", CashPatternId));
+        await UploadForReportsAsync(id);
+        return id;
+    }
+
     /// <summary>
     /// Headers of the handheld signed in as the seeded staff member (DALLALIN.MPOS.Login), with the
-    /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false.
+    /// shift opened through DALLALIN.MPOS.OpenHandover unless <paramref name="openHandover"/> is false;
+    /// <paramref name="device"/> names a handheld of its own (its own snack bill).
     /// </summary>
-    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true)
+    public async Task<Dictionary<string, string>> SignInAsync(bool openHandover = true, string device = "mpos")
     {
         var headers = new Dictionary<string, string>
         {
-            ["SessionID"] = DevicePrefix + "mpos-session", ["DeviceId"] = DevicePrefix + "mpos",
+            ["SessionID"] = DevicePrefix + device + "-session", ["DeviceId"] = DevicePrefix + device,
             ["Terminal-Type"] = "6", ["Operator-Id"] = StaffId.ToString()
         };
         var login = await CallAsync("DALLALIN.MPOS.Login", Json(new { UserName = StaffSerial, Password = StaffPassword }), headers: headers);

@@ -1,12 +1,15 @@
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.TakeNumber;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ParamModel.TakeNumber;
+using DALLALIN.RMS.Models.ViewModels;
 
 using Newtonsoft.Json;
 
@@ -321,6 +324,7 @@ namespace DALLALIN.RMS.Business.Services
                 PrincipalPaidAmount = param.Amount,
                 Remark = param.Remark,
                 PayStatus = PayStatus.Success,
+                IsForDeposit = param.IsForPreparePay ? 1 : 0,
                 SuccessTime = DateTime.Now,
                 CreatedBy = param.OperatorId,
                 CreatedName = param.OperatorName,
@@ -329,6 +333,7 @@ namespace DALLALIN.RMS.Business.Services
                 HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
             };
             await Db.Insertable(pay).ExecuteCommandAsync();
+            await AddPayLogAsync(Db, pay);
             OrderLogic.Pays.Add(new ConsumptionPayVModel { Pay = pay });
             OrderLogic.CalcConsumptionAmount();
             if (param.IsForPreparePay)
@@ -343,11 +348,34 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 快餐结账：先下单，待付为 0 时结账
+        /// 快餐结账：先下单，待付为 0 时结账；取餐方式为叫号取餐（MealPickupMode 1）时结账的快餐单取一个取餐号，进入叫号列表
         /// </summary>
         public async Task SnackCheckOut(CheckoutParamVModel param)
         {
+            var consumption = OrderLogic.Consumption;
+            var takeNumberService = new DALLALIN.RMS.Business.Services.TakeNumber.TakeNumberService();
+            bool isCallNumber = DataCache.Instance.OnlineConfig.MealPickupMode == 1 && consumption.OrderProperty == OrderPropertyType.Snack && consumption.SnackTakeNumber.IsNullOrWhiteSpace();
+            if (isCallNumber)
+            {
+                consumption.SnackTakeNumber = OrderLogic.MainOrder.Order.SnackTakeNumber = await takeNumberService.NewSnackTakeNumberAsync(consumption.BusinessDate);
+            }
             await CheckOutAsync(param);
+            if (isCallNumber)
+            {
+                await takeNumberService.SaveTakeNumber(new TakeNumberSaveParamModel
+                {
+                    ConsumptionId = consumption.Id,
+                    ConsumptionSerialNumber = consumption.SerialNumber,
+                    OrderType = OrderLogic.MainOrder.Order.OrderType == OrderType.TAKE_OUT ? OrderType.TAKE_OUT : OrderType.堂食,
+                    SnackTakeNumber = consumption.SnackTakeNumber,
+                    OrderCreateTime = consumption.BillDate,
+                    BillDate = consumption.BillDate,
+                    DishQuantity = (int)OrderLogic.OrderItems.Where(t => t.ParentItemId <= 0).Sum(t => t.Quantity),
+                    Source = TakeNumberSource.DineIn,
+                    BusinessDate = consumption.BusinessDate,
+                    HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
+                });
+            }
         }
 
         /// <summary>
@@ -386,6 +414,7 @@ namespace DALLALIN.RMS.Business.Services
                 await Db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.ClearPaid, BillDate = now, CheckoutStaffId = consumption.CheckoutStaffId, CheckoutStaffName = consumption.CheckoutStaffName, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
+                await AddOperationLogAsync(Db, consumption, LogOperationType.Settle, "结账", $"结账，实收{consumption.TotalIncomeAmount:0.##}元", consumption.CheckoutStaffId, consumption.CheckoutStaffName, param?.AuthId ?? 0, param?.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("结账失败：" + result.ErrorMessage);
             if (param?.PrintSettleBill == true) await PrintSettleBill(param.OperatorName);
