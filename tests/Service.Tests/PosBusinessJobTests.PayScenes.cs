@@ -10,7 +10,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long SceneTable = 990000000000190, RechargeOnlyPatternId = 990000000000142;
+    private const long SceneTable = 990000000000236, RechargeOnlyPatternId = 990000000000237;
 
     [Fact]
     public async Task SettleView_OffersTheRestaurantScenesMethods_NotARechargeOnlyOne()

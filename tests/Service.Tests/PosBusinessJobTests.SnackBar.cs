@@ -20,20 +20,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long DepositFeeTable = 990000000000189;
-
-    /// <summary>The snack page of the signed-in staff member, with table and snack ordering on; loaded when it holds a bill and its loading dialog has closed.</summary>
-    private async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root, Func<long> Bill)> ShowSnackPageAsync()
-    {
-        await _service.SignInAsync(); // the shift is open
-        DataCache.Instance.OnlineConfig.OrderingMode = 3;
-        LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
-        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<SnackOrderDishPage>(0); b.CloseComponent(); });
-        long Bill() => root.FindComponent<OrderDishDialogComp>().Instance.ParentContainer.Service?.OrderLogic.Consumption.Id ?? 0;
-        root.WaitForAssertion(() => Assert.False(Bill() == 0 || root.Markup.Contains("订单加载中")), TimeSpan.FromSeconds(30));
-        Track(Bill());
-        return (context, root, Bill);
-    }
+    private const long DepositFeeTable = 990000000000235;
 
     /// <summary>The function bar's 挂单 button (in its 更多 popover when the row is full), which shows the count of hung bills.</summary>
     private static IElement HangButton(IRenderedComponent<ContainerFragment> root)
@@ -58,8 +45,6 @@ public partial class PosBusinessJobTests
     {
         var (context, root, bill) = await ShowSnackPageAsync();
         await using var __ = context;
-        // a user's tap in the page's first 100 ms is ignored (OrderDishHelper)
-        await Task.Delay(100);
         await root.InvokeAsync(() => root.FindAll(".product").First(d => d.TextContent.Contains("Test noodles")).ClickAsync(new MouseEventArgs())).WaitAsync(TimeSpan.FromSeconds(30));
         root.WaitForAssertion(() => Assert.DoesNotContain("当前购物车为空", root.Markup));
 
@@ -72,7 +57,10 @@ public partial class PosBusinessJobTests
         await root.InvokeAsync(() => root.FindAll("button").First(b => b.TextContent.Trim() == "取单").ClickAsync(new MouseEventArgs())).WaitAsync(TimeSpan.FromSeconds(30));
 
         root.WaitForAssertion(() => Assert.DoesNotContain("当前购物车为空", root.Markup), TimeSpan.FromSeconds(10));
-        Assert.Contains(root.FindComponent<OrderDishDialogComp>().Instance.ParentContainer.Service.OrderLogic.GetShopCartItems(), t => t.ItemName == "Test noodles");
+        var service = root.FindComponent<OrderDishDialogComp>().Instance.ParentContainer.Service;
+        Assert.Contains(service.OrderLogic.GetShopCartItems(), t => t.ItemName == "Test noodles");
+        // the device's snack bill is left with an empty cart, as the next snack test takes it
+        await service.ClearShopCart();
     });
 
     [Fact]
