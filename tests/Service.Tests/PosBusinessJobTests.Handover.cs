@@ -17,7 +17,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long HandoverClearedTable = 990000000000234;
+    private const long HandoverClearedTable = 990000000000264;
 
     [Fact]
     public async Task BillCheckedOutAndCleared_CountsAsSettledInTheHandover()

@@ -13,7 +13,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long OrderCentreTable = 990000000000231, HandheldCentreTable = 990000000000232, InvoiceTable = 990000000000233;
+    private const long OrderCentreTable = 990000000000261, HandheldCentreTable = 990000000000262, InvoiceTable = 990000000000263;
 
     /// <summary>The order centre opened on the bill with this serial number; loaded when its detail panel names the bill's table.</summary>
     private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root)> ShowOrderCentreAsync(string serialNumber)

@@ -10,7 +10,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long SceneTable = 990000000000236, RechargeOnlyPatternId = 990000000000237;
+    private const long SceneTable = 990000000000266, RechargeOnlyPatternId = 990000000000267;
 
     [Fact]
     public async Task SettleView_OffersTheRestaurantScenesMethods_NotARechargeOnlyOne()

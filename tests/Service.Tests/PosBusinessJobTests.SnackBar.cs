@@ -20,7 +20,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long DepositFeeTable = 990000000000235;
+    private const long DepositFeeTable = 990000000000265;
 
     /// <summary>The function bar's 挂单 button (in its 更多 popover when the row is full), which shows the count of hung bills.</summary>
     private static IElement HangButton(IRenderedComponent<ContainerFragment> root)
