@@ -90,9 +90,10 @@ public class MPosJobTests
             "SELECT SUM(`item_num`) FROM `pos_order_dish` WHERE `consumption_id` = @id", ("@id", consumptionId))));
         Assert.Equal(0L, Convert.ToInt64(await ScalarAsync(
             "SELECT COUNT(*) FROM `pos_shop_cart` WHERE `consumption_id` = @id AND `content` <> '[]'", ("@id", consumptionId))));
-        // 厨打单：一个菜品一张（类型 9），挂在该单的订单上
+        // 厨打单：一个菜品一张，挂在该单的订单上
         Assert.Equal(1L, Convert.ToInt64(await ScalarAsync(
-            "SELECT COUNT(*) FROM `pos_print_order_record` r JOIN `pos_order` o ON o.`id` = r.`order_id` WHERE o.`consumption_id` = @id AND r.`print_ticket_type` = 9", ("@id", consumptionId))));
+            "SELECT COUNT(*) FROM `pos_print_order_record` r JOIN `pos_order` o ON o.`id` = r.`order_id` WHERE o.`consumption_id` = @id AND r.`print_ticket_type` = @type",
+            ("@id", consumptionId), ("@type", (int)DALLALIN.RMS.BusinessLogicCommon.Enums.PrintTicketType.KitchenPrint))));
     }
 
     [Fact]

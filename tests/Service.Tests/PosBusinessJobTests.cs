@@ -154,9 +154,9 @@ public partial class PosBusinessJobTests : IAsyncLifetime
 
         await bill.StandartSaveOrder(SaveParam(printKitBill: true, printTableBill: true), null);
 
-        // 菜品单（类型 11）每张订单一张；厨打单由 MPosJobTests.SnackCart_SubmitOrder_WritesTheDishes 查
+        // 菜品单每张订单一张；厨打单由 MPosJobTests.SnackCart_SubmitOrder_WritesTheDishes 查
         Assert.Equal(1L, Convert.ToInt64(await ScalarAsync(
-            "SELECT COUNT(*) FROM `pos_print_order_record` WHERE `order_id` = @id AND `print_ticket_type` = 11", ("@id", orderId))));
+            "SELECT COUNT(*) FROM `pos_print_order_record` WHERE `order_id` = @id AND `print_ticket_type` = @type", ("@id", orderId), ("@type", (int)PrintTicketType.GoodTick))));
     }
 
     [Fact]

@@ -26,10 +26,10 @@ public enum RomTicketOutType
     SingleTicket = 3,
 
     /// <summary>
-    /// 收银
+    /// 同 FrontTicket：编辑打印方案时列出收银、报表、会员单据（楼面方案的小票）
     /// </summary>
-    [Description("收银")]
-    POS = 4,
+    [Description("楼面打印")]
+    POS = FrontTicket,
 
     /// <summary>
     /// 厨务工位单
@@ -68,10 +68,10 @@ public enum RomTicketOutType
     后厨打印 = KitchenTicket,
 
     /// <summary>
-    /// 同 KitchenTicket
+    /// 同 FrontTicket：打印菜品管理不列出的方案（它只标出后厨方案的总单/分单与标签方案，配置时也只选后厨、标签方案）
     /// </summary>
-    [Description("后厨打印")]
-    Kitchen = KitchenTicket,
+    [Description("楼面打印")]
+    Kitchen = FrontTicket,
 
     /// <summary>
     /// 同 KitchenTicket

@@ -112,11 +112,12 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                 await AlertDialog.ShowErrorMessage("打印机名称不能为空");
                 return;
             }
-            // TerminalId is set only for new records. An edited printer keeps the terminal it was
-            // saved under.
+            // TerminalId is set, and the printer enabled, only for new records. An edited printer
+            // keeps the terminal it was saved under and its enabled state.
             if (PrinterVModel.PrinterId <= 0)
             {
                 PrinterVModel.TerminalId = ServiceContext.CurrentRunTerminalInfo.TerminalId;
+                PrinterVModel.IsEnable = 1;
             }
             if (PrinterVModel.ConnectType == PrinterConnectType.LAN)
             {
