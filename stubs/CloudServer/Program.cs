@@ -32,7 +32,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["member/GetCardLevels"] = r => store.One("cardTypes", "CardTypeId", r.L("cardTypeId"))?["Levels"]?.DeepClone() ?? new JsonArray(),
     ["member/GetMemberTags"] = r => store.All("memberTags"),
     ["member/SaveMemberTags"] = r => store.SaveTags(r.L("memberId"), r.Body["tagIds"]?.AsArray().Select(Store.Long).ToList() ?? new()),
-    ["member/GetMemberCardOrgSettlement"] = r => store.One("orgSettlements", "CardId", r.L("cardId")),
+    ["member/GetMemberCardOrgSettlement"] = r => store.OrgSettlement(r.L("cardId")),
     ["member/GetCanUseBalanceForConsume"] = r => store.CanUseBalance(r.Body),
     ["member/MemberOpenCard"] = r => store.OpenCard(r.Body, existingMember: true),
     ["member/NewMemberOpenCard"] = r => store.OpenCard(r.Body, existingMember: false),
@@ -580,11 +580,11 @@ partial class Store
         {
             o["EquitiesCardName"] = equities["EquitiesName"]?.ToString();
             o["GearPositionName"] = Get(body, "GearPositionName")?.ToString();
-            o["ExpireTime"] = DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss");
+            o["ExpireTime"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss");
             o["PayAmount"] = Dec(Get(body, "PayActualAmount")) > 0 ? Dec(Get(body, "PayActualAmount")) : Dec(Get(body, "OperationAmount"));
         });
         if (PayResult == 2)
-            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss") });
+            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss") });
         return order;
     }
 

@@ -226,6 +226,9 @@ partial class Store
         card["Integral"] = score;
     }
 
+    /// <summary>A recharge order's type (BusinessType.MemberRecharge, 会员充值); the POS's trade type (储值充值, 售卡并储值 ...) is its RechargeType.</summary>
+    private const int MemberRecharge = 1;
+
     public JsonObject Recharge(JsonObject body, bool saleCard)
     {
         var tradeNo = TradeNo(body);
@@ -238,7 +241,7 @@ partial class Store
         if (holder["IsStored"] is { } stored && !Bool(stored)) throw new Refused("该卡不支持储值");
         if (Long(holder["CardStatus"]) == Revoked) throw new Refused("会员卡已退卡");
         var amount = Dec(Get(body, "Amount"));
-        if (amount <= 0) throw new Refused("充值金额必需大于0");
+        if (amount < 0 || (amount == 0 && !saleCard)) throw new Refused("充值金额必需大于0");
         var gift = Dec(Get(body, "GiftAmount"));
         var giftScore = Dec(Get(body, "GiftScore"));
         var preSelf = card != null ? Dec(card["Money"]) : Dec(physical["SelfBalance"]);
@@ -247,7 +250,7 @@ partial class Store
         var paid = IsPaid;
         var order = Add("rechargeOrders", new JsonObject
         {
-            ["OrderNo"] = tradeNo, ["TradeNo"] = tradeNo, ["BusinessType"] = Long(Get(body, "BusinessType")), ["RechargeType"] = Long(Get(body, "BusinessType")),
+            ["OrderNo"] = tradeNo, ["TradeNo"] = tradeNo, ["BusinessType"] = MemberRecharge, ["RechargeType"] = Long(Get(body, "BusinessType")),
             ["CardId"] = cardId, ["MemberId"] = Long(holder["MemberId"]), ["Mobile"] = holder["Mobile"]?.ToString(), ["Name"] = holder["MemberName"]?.ToString(), ["MemberName"] = holder["MemberName"]?.ToString(),
             ["CardFaceNo"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(), ["CardNumber"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(),
             ["CardTypeName"] = card?["CardTypeName"]?.ToString() ?? physical?["CardName"]?.ToString(), ["LevelName"] = card?["LevelName"]?.ToString(),
@@ -281,7 +284,11 @@ partial class Store
                 if (saleCard)
                 {
                     physical["SalesStatus"] = 2;
-                    physical["SaleTime"] = Now();
+                    physical["SalesDate"] = Now();
+                    physical["OperateTime"] = Now();
+                    physical["SalesChannel"] = Long(Get(body, "TerminalType"));
+                    physical["SourceType"] = Long(Get(body, "TerminalType"));
+                    physical["OrderNo"] = tradeNo;
                 }
             }
         }
@@ -333,6 +340,17 @@ partial class Store
         ["PreBalance"] = preBalance, ["SelfBalance"] = self, ["GiftBalance"] = gift, ["AfterBalance"] = Dec(card["TotalMoney"]),
         ["PreScore"] = preScore, ["Score"] = score, ["AfterScore"] = Dec(card["Score"]), ["ChangeDate"] = Now(),
     };
+
+    /// <summary>Days an equities card runs: those of the bought price tier (SaleConfig's Positions, by GearPositionId), a year without one.</summary>
+    private static int TierDays(JsonObject equities, JsonObject body) =>
+        (JsonNode.Parse(equities["SaleConfig"]?.ToString() ?? "{}")?["Positions"] as JsonArray)?.FirstOrDefault(p => Long(p?["GearPositionId"]) == Long(Get(body, "GearPositionId")))?["Days"] is { } days ? (int)Long(days) : 365;
+
+    /// <summary>The card's balances this shop may settle (and so deduct): its principal and gift balances.</summary>
+    public JsonObject OrgSettlement(long cardId)
+    {
+        var card = Card(cardId);
+        return new JsonObject { ["CardId"] = cardId, ["SelfBalance"] = Dec(card["Money"]), ["GiveBalance"] = Dec(card["PresentMoney"]) };
+    }
 
     public JsonObject BalanceChange(bool isStored, JsonObject param)
     {

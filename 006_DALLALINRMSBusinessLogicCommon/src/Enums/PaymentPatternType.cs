@@ -258,6 +258,12 @@ public enum PaymentPatternType
     [Description("抹零优惠")]
     抹零优惠 = 1022,
 
+    /// <summary>
+    /// 会员储值（结账界面不开通：会员卡余额由储值卡 2 支付，打开会员卡支付窗口）
+    /// </summary>
+    [Description("会员储值")]
+    Stored = 1023,
+
     #endregion
 
     #region 别名（与主名同值）
@@ -344,8 +350,6 @@ public enum PaymentPatternType
     MemberBalance = MemberStoreValue,
     /// <summary>储值卡</summary>
     MembershipBalance = MemberStoreValue,
-    /// <summary>储值卡</summary>
-    Stored = MemberStoreValue,
     /// <summary>储值卡</summary>
     储值支付 = MemberStoreValue,
     /// <summary>储值卡</summary>

@@ -32,7 +32,7 @@ namespace DALLALIN.RMS.Business.Services.MemberCard
         /// </summary>
         public async Task<MemberCardRechargeResponse> PhysicalCardSaleAndRecahrgeAsync(MemberRechargeParamModel param)
         {
-            CheckRechargeParam(param);
+            CheckRechargeParam(param, true);
             if (param.NominalFee < 0)
             {
                 throw new MessageException("工本费不能小于0");
@@ -72,13 +72,16 @@ namespace DALLALIN.RMS.Business.Services.MemberCard
             return await _api.RechargeOrderRefund(param) ?? throw new MessageException("充值退款失败：云端无应答");
         }
 
-        private static void CheckRechargeParam(MemberRechargeParamModel param)
+        /// <summary>
+        /// 校验并补全充值参数；售卡（isSaleCard）可以只售卡不充值，充值金额为 0
+        /// </summary>
+        private static void CheckRechargeParam(MemberRechargeParamModel param, bool isSaleCard = false)
         {
             if (param == null || param.CardId <= 0)
             {
                 throw new MessageException("参数错误");
             }
-            if (param.Amount <= 0 && param.OperationAmount <= 0)
+            if (param.Amount <= 0 && param.OperationAmount <= 0 && !isSaleCard)
             {
                 throw new MessageException("充值金额必需大于0");
             }

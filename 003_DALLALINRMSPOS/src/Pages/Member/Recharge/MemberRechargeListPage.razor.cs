@@ -68,8 +68,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.Recharge
 
         private async Task SelectedItemInit()
         {
-            // In the status and source lists, the value "0" stands for no filter. The
-            // business-type list has no such entry.
+            // In each list, the value "0" stands for no filter.
             OrderStatusItems = new List<SelectedItem>()
             {
                 new SelectedItem
@@ -98,6 +97,11 @@ namespace DALLALIN.RMS.POS.Pages.Member.Recharge
             // type.
             BusinessTypeItems = new List<SelectedItem>()
             {
+                new SelectedItem
+                {
+                    Text = "全部",
+                    Value = "0"
+                },
                 new SelectedItem
                 {
                     Text = DALLALIN.RMS.BusinessLogicCommon.Enums.BusinessType.MemberExpensePayment.GetDescription(),
