@@ -286,6 +286,7 @@ partial class Store
     {
         foreach (var f in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json") : Array.Empty<string>())
             _data[Path.GetFileNameWithoutExtension(f)] = JsonNode.Parse(System.IO.File.ReadAllText(f));
+        StampPlacedOrders();
     }
 
     // ---- value helpers ----

@@ -766,20 +766,53 @@ partial class Store
         return results;
     }
 
-    // ---- third-party takeout orders: operation = ThirdTakeoutOperationType (1 接单, 2 拒单, 3-7 制作/出餐/配送, 8 完结, 9 同意退单, 10 拒绝退单, 11 作废);
-    //      status = ThirdTakeoutOrderStatus (1 待接单, 2 已接单, 3 已完成, 4 已取消, 5 已拒单, 8 已退款); answers as ThirdOrderOperateResponseModel ----
+    // ---- orders pushed to the shop: third-party takeout orders (data/sync_tp_third_takeout_order.json) and 扫码点餐 orders (data/sync_pos_wct_order.json),
+    //      downloaded by sync/DownloadData; an order without a time was placed when the stand-in started ----
+    private void StampPlacedOrders()
+    {
+        foreach (var o in All("sync_tp_third_takeout_order"))
+        {
+            o["CreatedOn"] ??= Now();
+            o["ExpectTime"] ??= Now(45);
+            o["ModifiedOn"] ??= Now();
+        }
+        foreach (var o in All("sync_pos_wct_order"))
+        {
+            o["OrderTime"] ??= Now();
+            o["BusinessDate"] ??= DateTime.Today.ToString("yyyy-MM-dd");
+            o["CreatedOn"] ??= Now();
+            o["ModifiedOn"] ??= Now();
+        }
+    }
+
+    // ---- third-party takeout operations: operation = ThirdTakeoutOperationType (1 接单, 2 拒单, 3 下单制作, 4 制作完成, 5 出餐, 6 开始配送, 7 配送完成, 8 完结, 9 同意退单, 10 拒绝退单, 11 作废);
+    //      OrderStatus = ThirdTakeoutOrderStatus (1 待接单, 2 已接单, 3 已完成, 4 已取消, 5 已拒单, 8 已退款); answers as ThirdOrderOperateResponseModel with the changed order ----
     public JsonObject OperateTakeoutOrder(long orderId, int operationType)
     {
-        var order = One("thirdTakeoutOrders", "ThirdTakeoutOrderId", orderId) ?? throw new Refused("外卖订单不存在");
-        var status = Long(order["Status"]);
+        var order = One("sync_tp_third_takeout_order", "Id", orderId) ?? throw new Refused("外卖订单不存在");
+        var status = Long(order["OrderStatus"]);
         if (status is 4 or 5 or 8) throw new Refused("外卖订单已取消");
         if (operationType is 1 or 2 && status != 1) throw new Refused("外卖订单已接单");
-        order["Status"] = operationType switch { 1 => 2, 2 => 5, >= 3 and <= 7 or 10 => status, 8 => 3, 9 => 8, 11 => 4, _ => throw new Refused($"不支持的操作：{operationType}") };
+        switch (operationType)
+        {
+            case 1: order["OrderStatus"] = 2; order["AcceptStatus"] = 1; order["AcceptTime"] = Now(); break;
+            case 2: order["OrderStatus"] = 5; break;
+            case 3: order["CookStatus"] = 1; break;
+            case 4: order["CookStatus"] = 2; break;
+            case 5: order["MealStatus"] = 1; break;
+            case 6: order["DeliveryStatus"] = 1; order["DeliveryTime"] = Now(); break;
+            case 7: order["DeliveryStatus"] = 2; break;
+            case 8: order["OrderStatus"] = 3; order["FinishTime"] = Now(); break;
+            case 9: order["OrderStatus"] = 8; order["RefundStatus"] = 1; order["RefundTime"] = Now(); break;
+            case 10: break;
+            case 11: order["OrderStatus"] = 4; break;
+            default: throw new Refused($"不支持的操作：{operationType}");
+        }
         order["ModifiedOn"] = Now();
         return new JsonObject
         {
-            ["IsSuccess"] = true, ["Message"] = "", ["ThirdOrderId"] = order["PlatformOrderNo"]?.ToString() ?? "",
-            ["OperateType"] = operationType, ["OperateTime"] = Now(), ["NewOrderStatus"] = Long(order["Status"]),
+            ["IsSuccess"] = true, ["Message"] = "", ["ThirdOrderId"] = order["ThirdOrderId"]?.ToString() ?? "", ["ThirdTakeoutOrder"] = order.DeepClone(),
+            ["OperateType"] = operationType, ["OperateTime"] = Now(), ["NewOrderStatus"] = Long(order["OrderStatus"]),
         };
     }
 }

@@ -201,7 +201,8 @@ public partial class ConsumptionLogic
         var successPays = (Pays ?? new List<ConsumptionPayVModel>()).Where(t => t.Pay != null && t.Pay.IsSuccessPay).ToList();
         Consumption.PaidAmount = successPays.Sum(t => t.Pay.PaidAmount - t.Pay.RefundAmount);
         Consumption.PaidPromoAmount = successPays.Sum(t => t.Pay.PaidPromoAmount);
-        Consumption.TotalIncomeAmount = successPays.Sum(t => t.Pay.PaidIncomeAmount);
+        // 退款的支付按未退部分计收入（全额退款的支付不计收入）
+        Consumption.TotalIncomeAmount = successPays.Sum(t => t.Pay.PaidAmount == 0 ? t.Pay.PaidIncomeAmount : Round(t.Pay.PaidIncomeAmount * (t.Pay.PaidAmount - t.Pay.RefundAmount) / t.Pay.PaidAmount));
     }
 
     /// <summary>

@@ -43,11 +43,12 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
-                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
+                // 先退款，消费单按退款后的已付与收入保存
                 foreach (var pay in successPays.Select(t => t.Pay))
                 {
                     await RefundPayAsync(db, pay, pay.PaidAmount - pay.RefundAmount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
                 await db.Updateable<PosConsumptionInfo>()
                     .SetColumns(t => new PosConsumptionInfo { ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now })

@@ -4,7 +4,7 @@ using DALLALIN.RMS.Models.Entitys;
 namespace DALLALIN.RMS.Business.Infrastructure
 {
     /// <summary>
-    /// 数据同步：沽清单据与其它门店单据（交班、日结）的上传
+    /// 数据同步：三方外卖与扫码点餐订单的下载，沽清单据与其它门店单据（交班、日结）的上传
     /// 云端接口：
     ///   sync/UploadDishSaleout 请求 { saleouts, saleoutLogs }
     ///   sync/UploadOtherData   请求 { handovers, daySettlements }
@@ -31,7 +31,18 @@ namespace DALLALIN.RMS.Business.Infrastructure
         private static readonly SyncDataTypePackage ThirdTakeoutPackage = new SyncDataTypePackage(8, "三方外卖", "tp_third_takeout_order", "tp_third_takeout_order_event");
 
         /// <summary>
-        /// 增量同步三方外卖订单：下载上次同步后变化的外卖订单与订单事件，按主键新增或更新
+        /// 扫码点餐（微点餐）订单数据包（云端推送给门店的订单，待自动导入或在接单管理中接单）
+        /// </summary>
+        private static readonly SyncDataTypePackage WctOrderPackage = new SyncDataTypePackage(9, "扫码点餐订单", "pos_wct_order");
+
+        /// <summary>
+        /// 微点餐订单状态：待处理（接单管理中等待接单）
+        /// </summary>
+        private const int WctOrderStatusPending = 1;
+
+        /// <summary>
+        /// 增量同步三方外卖订单与扫码点餐订单：下载上次同步后变化的外卖订单、订单事件与扫码点餐订单，按主键新增或更新；
+        /// 有待接单的新扫码点餐订单时通知终端
         /// </summary>
         public async Task SyncThirdTakeoutData()
         {
@@ -39,10 +50,15 @@ namespace DALLALIN.RMS.Business.Infrastructure
             try
             {
                 await SyncPackage(ThirdTakeoutPackage, false);
+                await SyncPackage(WctOrderPackage, false);
             }
             finally
             {
                 _syncLocker.Release();
+            }
+            if (await DbConnectHelper.Db.Queryable<PosWctOrderInfo>().AnyAsync(t => t.Status == WctOrderStatusPending && t.IsNewOrder == 1 && t.StatusCode == 1))
+            {
+                ClientBusinessDelegate.SendNeedImportWctOrderRefreshMsg?.Invoke();
             }
         }
 
