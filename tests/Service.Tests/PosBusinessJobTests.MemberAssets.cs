@@ -1,0 +1,186 @@
+using System.Net.Http.Json;
+using AngleSharp.Dom;
+using Bunit;
+using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Business.Services.MemberCard;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
+using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Pages.Member;
+using DALLALIN.RMS.POS.Pages.Member.EquitiesCard;
+using DALLALIN.RMS.POS.Pages.Member.Recharge;
+using Microsoft.AspNetCore.Components.Web;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// A member's assets on the POS, against the cloud stand-in's member 赵六 (card 5017, 储值卡, 200 on the card) and its unsold
+/// physical card PC0017: balance adjustment, the recharge list, a card sold without a top-up, an equities card bought in cash,
+/// and a table bill paid from the balance. The stand-in's payments are paid only while a test has set its pay result.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    private const long MemberCardId = 5017, PhysicalCardId = 6017, StoredPatternId = 990000000000317, MemberPayTable = 990000000000318;
+    private const string MemberMobile = "13600004321";
+
+    /// <summary>The POS finds the cloud in settings/appconfig.json beside it.</summary>
+    private static async Task CloudAsync()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath)!);
+        await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
+    }
+
+    /// <summary>The stand-in's card 5017, the signed-in staff member working the pages.</summary>
+    private static async Task<CardDetailVModel> MemberAsync()
+    {
+        await CloudAsync();
+        LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
+        return await new MemberApi().GetMemberCardById(MemberCardId);
+    }
+
+    /// <summary>Runs <paramref name="test"/> while the stand-in answers its payments as paid (2), then sets them back to unpaid.</summary>
+    private static async Task WhilePaidAsync(Func<Task> test)
+    {
+        using var http = new HttpClient();
+        (await http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 2 })).EnsureSuccessStatusCode();
+        try
+        {
+            await test();
+        }
+        finally
+        {
+            (await http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 0 })).EnsureSuccessStatusCode();
+        }
+    }
+
+    /// <summary>Types into a DallalinInput as the keyboard does (its value binds on change or on input).</summary>
+    private static void Type(IElement input, string text)
+    {
+        try
+        {
+            input.Change(text);
+        }
+        catch (MissingEventHandlerException)
+        {
+            input.Input(text);
+        }
+    }
+
+    [Fact]
+    public async Task BalanceAdjustment_AddsToTheCardsBalance()
+    {
+        var card = await MemberAsync();
+        var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<MemberCardBalanceChangeDialog, bool>(new DialogCompOption
+        {
+            ComponentParamters = new() { [nameof(MemberCardBalanceChangeDialog.CardInfo)] = card }
+        }));
+        await using var __ = context;
+
+        await root.InvokeAsync(() => root.FindAll(".tab-label__item").First(t => t.TextContent.Trim() == "余额增加").ClickAsync(new MouseEventArgs()));
+        await root.InvokeAsync(() => Type(root.Find(".dallalin-stepper__input"), "20"));
+        await ClickAsync(root, "确认调整");
+
+        Assert.Equal(card.TotalMoney + 20, (await new MemberApi().GetMemberCardById(MemberCardId)).TotalMoney);
+    }
+
+    [Fact]
+    public Task RechargeList_ShowsThePosTopUp_AsARefundableMemberRecharge() => WhilePaidAsync(async () =>
+    {
+        await MemberAsync();
+        // the recharge dialog's top-up (储值充值), its order numbered by the trade
+        var tradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}";
+        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
+        {
+            CardId = MemberCardId, Amount = 50, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = tradeNo
+        });
+        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
+        {
+            b.OpenComponent<MemberRechargeListPage>(0);
+            b.AddAttribute(1, nameof(MemberRechargeListPage.QueryRequest), new QueryRechargePageListParamModel { Mobile = MemberMobile, PageSize = 20 });
+            b.CloseComponent();
+        });
+        await using var __ = context;
+
+        // the top-up's row: 会员充值, with 退款 offered while its principal is unrefunded
+        root.WaitForAssertion(() => Assert.Contains(root.FindAll("tbody tr"), r => r.TextContent.Contains(tradeNo) && r.TextContent.Contains("会员充值") && r.TextContent.Contains("退款")),
+            TimeSpan.FromSeconds(20));
+    });
+
+    [Fact]
+    public Task PhysicalCardSoldWithoutATopUp_ShowsItsSaleTimeAndChannel() => WhilePaidAsync(async () =>
+    {
+        await MemberAsync();
+
+        // the sales dialog's card-only sale: no principal, the card's nominal fee collected
+        await new RechargeService().PhysicalCardSaleAndRecahrgeAsync(new MemberRechargeParamModel
+        {
+            CardId = PhysicalCardId, BusinessType = BusinessType.CombineBuyCard, NominalFee = 10, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TerminalType = TerminalType.POS, TradeNo = $"{(int)BusinessType.CombineBuyCard}{ShopCode}{DateTime.Now.Ticks}"
+        });
+        var sold = await new MemberApi().GetPhysicalCardByCardFaceNum("PC0017");
+
+        Assert.Equal((CardSalesStatus.Sold, DateTime.Today, TerminalType.POS), (sold.SalesStatus, sold.OperateTime.Date, sold.SourceType));
+    });
+
+    [Fact]
+    public Task EquitiesCard_IsBoughtInCashAtItsTierPrice() => WhilePaidAsync(async () =>
+    {
+        var card = await MemberAsync();
+        var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<MemberBuyEquitiesCardDialog, BootstrapBlazor.Components.DialogResult>(new DialogCompOption
+        {
+            ComponentParamters = new() { [nameof(MemberBuyEquitiesCardDialog.CurrentMemberCard)] = card }
+        }), _ => { }); // the loading dialog of the purchase answers as in the browser
+        await using var __ = context;
+
+        root.WaitForAssertion(() => Assert.NotEmpty(root.FindAll(".card-type-tab__item")), TimeSpan.FromSeconds(20));
+        await root.InvokeAsync(() => root.FindAll(".card-type-tab__item").First(t => t.TextContent.Contains("月享卡")).ClickAsync(new MouseEventArgs()));
+        root.WaitForAssertion(() => Assert.Equal("30.00", root.Find(".equity-card-modal-footer__left-text--light").TextContent.Trim()));
+        _ = root.InvokeAsync(() => Button(root, "购买").ClickAsync(new MouseEventArgs()));
+        await ClickAsync(root, "收款");
+
+        Assert.True(await _service.EventuallyAsync(async () => (await new MemberApi().GetMemberEquitiesCards(new QueryMemberEquitiesCardListParamModel { CardId = MemberCardId }))
+            .Any(c => c.EquitiesCardId == 61), TimeSpan.FromSeconds(20)));
+    });
+
+    [Fact]
+    public async Task TableBill_IsPaidFromTheMembersBalance()
+    {
+        var card = await MemberAsync();
+        // the shop's stored-value method (会员储值), offered for restaurant bills at the settle terminal
+        await ExecuteAsync("INSERT INTO `bi_payment_pattern` (`id`, `payment_pattern_id`, `payment_pattern_type`, `payment_pattern_name`, `is_enable`, `pay_scene`, `pay_terminal`, `extra_config_json`, `status_code`) " +
+                           "VALUES (@id, @id, 2, '会员储值', 1, '100', '100', '{}', 1)", ("@id", StoredPatternId));
+        DataCache.Instance.ClearAll();
+        try
+        {
+            var bill = await OpenTableWithDishAsync(MemberPayTable);
+            await bill.StandartSaveOrder(SaveParam(), null);
+            await bill.MemberLogin(card);
+            var (context, root, _) = await ShowOrderPageAsync(bill, true);
+            await using var __ = context;
+
+            // the method's click returns when the member card pay dialog closes
+            root.WaitForAssertion(() => Assert.NotNull(Button(root, "会员储值")));
+            _ = root.InvokeAsync(() => Button(root, "会员储值").ClickAsync(new MouseEventArgs()));
+            // loaded: the amount the card can pay filled in
+            root.WaitForAssertion(() => Assert.Contains(root.FindAll(".dallalin-stepper__input"), i => i.GetAttribute("value") == "12.5"), TimeSpan.FromSeconds(20));
+            await ClickAsync(root, "支付");
+
+            Assert.Equal(12.5m, Convert.ToDecimal(await ScalarAsync("SELECT IFNULL(SUM(`paid_amount`), 0) FROM `pos_consumption_pay` WHERE `consumption_id` = @id AND `payment_pattern_type` = 2",
+                ("@id", bill.OrderLogic.Consumption.Id))));
+            Assert.Equal(card.TotalMoney - 12.5m, (await new MemberApi().GetMemberCardById(MemberCardId)).TotalMoney);
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `bi_payment_pattern` WHERE `id` = @id", ("@id", StoredPatternId));
+            DataCache.Instance.ClearAll();
+        }
+    }
+}
