@@ -83,6 +83,9 @@ public partial class PosBusinessJobTests
         }));
         await using var __ = context;
 
+        // the dialog opens on 余额减少, whose limits are the card's balances that the shop settles: loaded from the cloud
+        await Task.Delay(2000);
+        Assert.False(context.Renderer.UnhandledException.IsCompleted);
         await root.InvokeAsync(() => root.FindAll(".tab-label__item").First(t => t.TextContent.Trim() == "余额增加").ClickAsync(new MouseEventArgs()));
         await root.InvokeAsync(() => Type(root.Find(".dallalin-stepper__input"), "20"));
         await ClickAsync(root, "确认调整");
