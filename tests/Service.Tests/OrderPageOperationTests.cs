@@ -136,6 +136,8 @@ public partial class PosBusinessJobTests
 
         await root.InvokeAsync(() => root.Find(".dish").ClickAsync(new MouseEventArgs()));
         root.WaitForAssertion(() => Assert.DoesNotContain("disabled", root.Find(".b-shortcut-stepper__num").ClassName));
+        // a plain dish steps by its + and - as well
+        Assert.DoesNotContain("disabled", root.Find(".b-shortcut-stepper__plus").ClassName + root.Find(".b-shortcut-stepper__minus").ClassName);
         _ = root.InvokeAsync(() => root.Find(".b-shortcut-stepper__num").ClickAsync(new MouseEventArgs()));
 
         root.WaitForAssertion(() => Assert.Contains("修改数量", root.Markup));

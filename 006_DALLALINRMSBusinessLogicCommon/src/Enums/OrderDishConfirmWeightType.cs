@@ -56,10 +56,10 @@ public enum OrderDishConfirmWeightType
     WeightDish = WaitConfirm,
 
     /// <summary>
-    /// 同 WaitConfirm
+    /// 同 NoNeed（无需称重的菜品行，购物车里可直接加减数量）
     /// </summary>
-    [Description("待称重")]
-    Yes = WaitConfirm,
+    [Description("无需称重")]
+    Yes = NoNeed,
 
     /// <summary>
     /// 同 Confirmed

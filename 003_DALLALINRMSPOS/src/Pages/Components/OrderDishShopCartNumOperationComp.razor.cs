@@ -37,7 +37,7 @@ public class OrderDishShopCartNumOperationComp : BaseComponent
         this.item = item;
         if (item != null && item.Item.IsShopCart)
         {
-            // A line whose weight is confirmed may be stepped freely, except for package children
+            // A line that needs no weighing may be stepped freely, except for package children
             // and non-default item types, which stay fully locked.
             if (item.Item.ConfirmWeightStatus == OrderDishConfirmWeightType.Yes)
             {
@@ -51,7 +51,7 @@ public class OrderDishShopCartNumOperationComp : BaseComponent
             }
             else
             {
-                // With weight unconfirmed, only the quantity box stays clickable, so the number
+                // A weighed line keeps only the quantity box clickable, so the number
                 // can be typed in but not stepped.
                 canChangeItemNum = true;
                 canAddItemNum = canSubtractItemNum = false;
