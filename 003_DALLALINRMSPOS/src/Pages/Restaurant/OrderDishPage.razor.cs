@@ -248,6 +248,7 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
                     await Close();
                     return;
                 }
+                await RefreshOrderDishes();
                 //查询是否有服务费方案
                 foreach (var order in consumptionService.OrderLogic.Orders)
                 {
@@ -752,7 +753,8 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
         totalDishNum = shopCartItems.Sum(t => t.ItemNum);
         totalDishCount = shopCartItems.Count();
 
-        await compOrderDishList.ResetAllOrderData(consumptionService.OrderLogic, defaultSelected);
+        // Before the first render the list does not exist yet; the first render fills it.
+        await (compOrderDishList?.ResetAllOrderData(consumptionService.OrderLogic, defaultSelected) ?? Task.CompletedTask);
     }
 
     /// <summary>
