@@ -208,7 +208,8 @@ partial class Store
         Add(name, new JsonObject
         {
             ["CardId"] = Long(card["CardId"]), ["MemberId"] = Long(card["MemberId"]), ["BalanceAccountType"] = accountType, ["BusinessType"] = businessType, ["BusinessNo"] = businessNo,
-            ["IsAdd"] = isAdd ? 1 : 0, ["PreBalance"] = pre, ["ChangeMoney"] = change, ["AfterBalance"] = after, ["CreatedOn"] = Now(),
+            ["IsAdd"] = isAdd ? 1 : 0, [name == "scoreFlows" ? "PreScore" : "PreBalance"] = pre, [name == "scoreFlows" ? "ChangeScore" : "ChangeMoney"] = change,
+            [name == "scoreFlows" ? "AfterScore" : "AfterBalance"] = after, ["CreatedOn"] = Now(),
         });
 
     private static void SetMoney(JsonObject card, decimal self, decimal gift)

@@ -94,6 +94,18 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
+    public async Task ScoreFlow_ListsAScoreAdjustment_UnderAllTypes()
+    {
+        await MemberAsync();
+        await new BalanceChangeService().ScoreChangeAsync(true, new MemberCardScoreChangeParamModel { CardId = MemberCardId, Score = 7, TradeNo = $"9{ShopCode}{DateTime.Now.Ticks}" });
+
+        // the score flow dialog's query as it opens (and after 重置): every type, page 1
+        var flows = await new MemberApi().GetScoreFlowPageList(new QueryAccountFlowPageListParamModel { CardId = MemberCardId, PageNum = 1, PageSize = 10, BusinessType = BusinessType.AllMethod });
+
+        Assert.Contains(flows.Items, f => f.BusinessType == BusinessType.MemberScoreChange && f.IsAdd == 1 && f.ChangeScore == 7);
+    }
+
+    [Fact]
     public Task RechargeList_ShowsThePosTopUp_AsARefundableMemberRecharge() => WhilePaidAsync(async () =>
     {
         await MemberAsync();

@@ -177,10 +177,10 @@ public enum BusinessType
     POSPhysicalCardRecharge = 28,
 
     /// <summary>
-    /// 全部
+    /// 全部（流水查询不按交易类型筛选）
     /// </summary>
     [Description("全部")]
-    AllMethod = 29,
+    AllMethod = 0,
 
     /// <summary>
     /// 订金
