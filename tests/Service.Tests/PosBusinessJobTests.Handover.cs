@@ -13,18 +13,19 @@ using static Service.Tests.ServiceFixture;
 namespace Service.Tests;
 
 /// <summary>
-/// Shifts: what 交班 counts of the shift's bills, and the 开班 dialog on a shop whose shifts came with the login's download.
+/// Shifts: what 交班 (and 日结) count of the bills, and the 开班 dialog on a shop whose shifts came with the login's download.
 /// </summary>
 public partial class PosBusinessJobTests
 {
     private const long HandoverClearedTable = 990000000000264;
 
     [Fact]
-    public async Task BillCheckedOutAndCleared_CountsAsSettledInTheHandover()
+    public async Task BillCheckedOutAndCleared_CountsAsSettledInTheHandoverAndDaySettlement()
     {
         await _service.SignInAsync(); // the shift is open
         var handover = await HandoverService.GetCurrentHandoverAsync();
         var before = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
+        var daysBefore = await DaySettlementAsync();
         var bill = await OpenTableWithDishAsync(HandoverClearedTable);
         await bill.StandartSaveOrder(SaveParam(), null);
         await bill.CashPay(new CashPayParamVModel { Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
@@ -32,8 +33,10 @@ public partial class PosBusinessJobTests
         await (await ConsumptionService.CreateConsumptionServiceFromShopCart(bill.OrderLogic.Consumption.Id)).ClearTable();
 
         var after = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
+        var daysAfter = await DaySettlementAsync();
 
         Assert.Equal((before.SettledOrderNum + 1, before.NotSettledOrderNum), (after.SettledOrderNum, after.NotSettledOrderNum));
+        Assert.Equal((daysBefore.SettledOrderNum + 1, daysBefore.NotSettledOrderNum), (daysAfter.SettledOrderNum, daysAfter.NotSettledOrderNum));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
@@ -123,13 +124,9 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             {
                 consumptions = consumptions.Where(t => t.CreatedOn >= beginTime && t.CreatedOn <= endTime).ToList();
             }
-            var settled = consumptions.Where(t => t.ConsumptionStatus == SettledConsumptionStatus).ToList();
+            var settled = consumptions.Where(HandoverService.IsSettledBill).ToList();
             result.SettledOrderNum = settled.Count;
-            result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus != SettledConsumptionStatus
-                && t.ConsumptionStatus > 0
-                && t.ConsumptionStatus < (int)DiningOrderStatus.LeftTable
-                && !(t.OrderProperty == (int)OrderPropertyType.Snack && t.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder)
-                && t.CancelTime == default);
+            result.NotSettledOrderNum = consumptions.Count(HandoverService.IsNotSettledBill);
 
             var pays = await db.Queryable<PosConsumptionPayInfo>()
                 .Where(t => t.StatusCode == PayStatusNormal && t.IsTest == 0 && t.BusinessDate == businessDate)

@@ -25,6 +25,21 @@ namespace DALLALIN.RMS.Business.Services.Handover
         private const int SettledConsumptionStatus = 99;
 
         /// <summary>
+        /// 已结账单（交班与日结共用）：已结账（99），及结账后清台的已离台（100）
+        /// </summary>
+        internal static bool IsSettledBill(PosConsumptionInfo t) =>
+            t.ConsumptionStatus == SettledConsumptionStatus || t.ConsumptionStatus == (int)DiningOrderStatus.LeftTable;
+
+        /// <summary>
+        /// 未结账单（交班与日结共用）：未到已结账、未取消；取消（101）、退单（102）已完结，等待下一位顾客的空快餐单（待点单）也不算
+        /// </summary>
+        internal static bool IsNotSettledBill(PosConsumptionInfo t) =>
+            t.ConsumptionStatus < SettledConsumptionStatus
+            && t.ConsumptionStatus > 0
+            && !(t.OrderProperty == (int)OrderPropertyType.Snack && t.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder)
+            && t.CancelTime == default;
+
+        /// <summary>
         /// 支付记录状态：正常（与下单引擎写入、读回支付记录所用的值一致）
         /// </summary>
         private const int PayStatusNormal = 1;
@@ -401,14 +416,9 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 .Where(t => t.CreatedOn <= endTime)
                 .ToListAsync();
             var paidConsumptionIds = pays.Select(t => t.ConsumptionId).Where(t => t > 0).ToHashSet();
-            // 已结账的账单清台后为已离台（100）；取消（101）、退单（102）也已完结，都不算未结账
-            var settled = consumptions.Where(t => (t.ConsumptionStatus == SettledConsumptionStatus || t.ConsumptionStatus == (int)DiningOrderStatus.LeftTable)
-                && paidConsumptionIds.Contains(t.Id)).ToList();
+            var settled = consumptions.Where(t => IsSettledBill(t) && paidConsumptionIds.Contains(t.Id)).ToList();
             result.SettledOrderNum = settled.Count;
-            result.NotSettledOrderNum = consumptions.Count(t => t.ConsumptionStatus < SettledConsumptionStatus
-                && t.ConsumptionStatus > 0
-                && !(t.OrderProperty == (int)OrderPropertyType.Snack && t.ConsumptionStatus == (int)DiningOrderStatus.TakeOrder)
-                && t.CancelTime == default);
+            result.NotSettledOrderNum = consumptions.Count(IsNotSettledBill);
 
             foreach (var pay in pays)
             {
