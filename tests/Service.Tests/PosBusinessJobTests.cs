@@ -195,7 +195,7 @@ public partial class PosBusinessJobTests : IAsyncLifetime
         await (await ConsumptionService.CreateConsumptionServiceFromShopCart(consumptionId)).ClearTable();
 
         Assert.Equal("订单未结账，不能清台", refused.Message);
-        Assert.Equal((int)DiningOrderStatus.LeftTable, await StatusAsync(consumptionId));
+        Assert.Equal((int)DiningOrderStatus.ClearPaid, await StatusAsync(consumptionId));
         Assert.Equal(1, Convert.ToInt32(await ScalarAsync(
             "SELECT MIN(`is_clear_table`) FROM `pos_order` WHERE `consumption_id` = @id AND `order_status` = 100", ("@id", consumptionId))));
     }

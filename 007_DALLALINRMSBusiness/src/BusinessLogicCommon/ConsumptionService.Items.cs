@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
@@ -77,7 +78,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosConsumptionInfo>()
                     .SetColumns(t => new PosConsumptionInfo { PaidAmount = t.PaidAmount - refundTotal, PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
-                await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
+                await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReturnDish, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 var names = string.Join("、", param.ItemIdNumMaps.Select(t => logic.GetOrderItemById(t.Key)?.ItemName + "×" + t.Value.ToString("0.##")));
                 await AddOperationLogAsync(db, consumption, LogOperationType.ReturnDishes, "退菜", $"退菜：{names}，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });

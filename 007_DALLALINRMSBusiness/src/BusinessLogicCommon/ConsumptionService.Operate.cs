@@ -5,6 +5,7 @@ using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Common.Exceptions;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
 
 using SqlSugar;
@@ -19,7 +20,7 @@ namespace DALLALIN.RMS.Business.Services
         #region 退单
 
         /// <summary>
-        /// 整单退单：全部菜品标记退菜，现金等线下支付全额退款（存在线上支付时拒绝），
+        /// 整单退单：全部菜品标记退菜，现金等线下支付全额退款（存在线上支付时拒绝），会员卡储值支付的余额退回卡上，
         /// 消费单与订单改为已退单，记录快照与操作日志
         /// </summary>
         public static async Task ReturnOrder(ReturnOrderParamVModel param)
@@ -32,6 +33,12 @@ namespace DALLALIN.RMS.Business.Services
             if (successPays.Any(t => t.Pay.IsFromOnline == 1 || !t.Pay.ThirdTradeNo.IsNullOrWhiteSpace()))
             {
                 throw new MessageException("订单存在线上支付，请先撤销线上支付再退单");
+            }
+            var service = new ConsumptionService { OrderLogic = logic };
+            foreach (var pay in successPays.Select(t => t.Pay).Where(t => t.CardId > 0 && (t.PrincipalPaidAmount > 0 || t.GiftPaidAmount > 0) && !t.PayNo.IsNullOrWhiteSpace()))
+            {
+                decimal refund = pay.PaidAmount - pay.RefundAmount, principal = Math.Min(refund, Math.Max(0, pay.PrincipalPaidAmount - pay.RefundPrincipalAmount));
+                await new BalanceChangeService().BalanceChangeAsync(true, service.NewBalanceChange(pay.CardId, principal, refund - principal, pay, BusinessType.Member_Balance_Stored, "退单"));
             }
 
             var now = DateTime.Now;
@@ -57,7 +64,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderInfo>()
                     .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
-                await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
+                await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 await AddOperationLogAsync(db, consumption, LogOperationType.ReturnOrder, "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("退单失败：" + result.ErrorMessage);
@@ -108,7 +115,7 @@ namespace DALLALIN.RMS.Business.Services
             var result = await db.UseTranAsync(async () =>
             {
                 long cid = consumption.Id;
-                long snapshotId = await AddSnapshotAsync(db, consumption, snapshot, SnapshotBizType.ReSettle, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, param.TerminalId);
+                long snapshotId = await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReSettlement, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, param.TerminalId);
                 await db.Insertable(new PosResettleConsumptionInfo
                 {
                     Id = ConsumptionLogic.GetSnowFlakeId(),
@@ -478,16 +485,7 @@ namespace DALLALIN.RMS.Business.Services
 
         #region 快照与日志
 
-        /// <summary>
-        /// 快照业务类型（pos_consumption_biz_snapshot.biz_type）
-        /// </summary>
-        private enum SnapshotBizType
-        {
-            ReSettle = 1,
-            ReturnOrder = 2,
-        }
-
-        private static async Task<long> AddSnapshotAsync(ISqlSugarClient db, ConsumptionData consumption, string content, SnapshotBizType bizType, long reasonId, string reasonName,
+        private static async Task<long> AddSnapshotAsync(ISqlSugarClient db, ConsumptionData consumption, string content, ConsumptionSnapshotType bizType, long reasonId, string reasonName,
             long authId, string authName, long operatorId, string operatorName, long terminalId)
         {
             long id = ConsumptionLogic.GetSnowFlakeId();

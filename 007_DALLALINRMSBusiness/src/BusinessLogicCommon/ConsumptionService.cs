@@ -422,7 +422,7 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 清台：已结账的消费单的订单标记为已清台、已离台；桌台空出
+        /// 清台：已结账的消费单的订单标记为已清台、已离台，消费单仍为已结账；桌台空出
         /// </summary>
         public async Task ClearTable()
         {
@@ -433,15 +433,16 @@ namespace DALLALIN.RMS.Business.Services
             }
             long cid = consumption.Id;
             var status = consumption.ConsumptionStatus == DiningOrderStatus.ClearPaid ? DiningOrderStatus.LeftTable : DiningOrderStatus.Cancel;
+            var consumptionStatus = status == DiningOrderStatus.LeftTable ? DiningOrderStatus.ClearPaid : status;
             await Db.UseTranAsync(async () =>
             {
                 await Db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { IsClearTable = 1, OrderStatus = status, ModifiedOn = DateTime.Now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
-                await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)status, ModifiedOn = DateTime.Now })
+                await Db.Updateable<PosConsumptionInfo>().SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)consumptionStatus, ModifiedOn = DateTime.Now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await Db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
             });
-            consumption.ConsumptionStatus = (DiningOrderStatus)status;
+            consumption.ConsumptionStatus = consumptionStatus;
             ShopCart = null;
         }
 
