@@ -35,6 +35,7 @@ partial class Store
             ["ConsumptionId"] = Long(Get(body, "ConsumptionId")), ["ConsumptionNumber"] = S(body, "ConsumptionNumber"),
             ["TableName"] = S(body, "TableNames"), ["Remark"] = S(body, "Remark"), ["HandoverId"] = Long(Get(body, "HandoverId")),
             ["CreatedOn"] = Now(), ["DepositCreateTime"] = Now(), ["PaymentTime"] = paid ? Now() : null,
+            ["BusinessDate"] = Date(Get(body, "BusinessDate"))?.ToString("yyyy-MM-dd"),
         }, o =>
         {
             o["SerialNumber"] = "D" + o["Id"];

@@ -100,7 +100,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 throw new MessageException("订单状态非结账状态，无法操作");
             }
-            bool crossDay = consumption.BusinessDate.Date != DateTime.Today;
+            bool crossDay = consumption.BusinessDate.Date != DataCache.Instance.CurrentBusinessDate.Date;
             if (crossDay && !param.IsCrossDayReSettle) throw new MessageException("订单不是当前营业日的订单，需要跨日反结账");
             var now = DateTime.Now;
             string snapshot = ConsumptionLogic.SerializeAmountLogic(logic);
@@ -497,7 +497,7 @@ namespace DALLALIN.RMS.Business.Services
                 ConsumptionId = consumption.Id,
                 ConsumptionData = content,
                 ConsumptionBusinessDate = consumption.BusinessDate,
-                CurrentBusinessDate = DateTime.Today,
+                CurrentBusinessDate = DataCache.Instance.CurrentBusinessDate,
                 BizType = (int)bizType,
                 ReasonId = reasonId,
                 ReasonName = reasonName,

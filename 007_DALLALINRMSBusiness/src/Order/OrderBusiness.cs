@@ -47,7 +47,7 @@ namespace DALLALIN.RMS.Business.Dals
         }
 
         /// <summary>
-        /// 订单列表：按日期类型与日期范围、订单类型、来源、支付方式、发票类型、是否预约、关键字（维度：0 综合、1 订单号、2 桌台号、3 会员手机号）、
+        /// 订单列表：按日期类型与日期范围、订单类别（OrderPropertyType）、来源、支付方式、发票类型、是否预约、关键字（维度：0 综合、1 订单号、2 桌台号、3 会员手机号）、
         /// 状态（FilterConsumpotionOrderStatus）分页查询消费单，新的在前。返回当前页与总数
         /// </summary>
         public async Task<(List<PosConsumptionInfo>, int)> QueryOrders(ShopOrderFilterViewModel filter, string queryText, int dimension, int orderStatus, int pageIndex, int pageSize)
@@ -76,7 +76,7 @@ namespace DALLALIN.RMS.Business.Dals
             if (!filter.OrderTypeList.IsNullOrEmpty())
             {
                 var types = filter.OrderTypeList;
-                query = query.Where(t => types.Contains(t.OrderType));
+                query = query.Where(t => types.Contains(t.OrderProperty));
             }
             if (!filter.OrderSourceList.IsNullOrEmpty())
             {

@@ -153,10 +153,10 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
 
-            // 订金收款在云端：联网时取时间段内收取的订金单（按订金单计一笔）
+            // 订金收款在云端：联网时取营业日收取的订金单（按订金单计一笔）
             if (!result.IsOffline)
             {
-                result.DataRecord.OnlineRecord.DepositPays = await LoadDepositPaysAsync(beginTime, endTime);
+                result.DataRecord.OnlineRecord.DepositPays = await LoadDepositPaysAsync(businessDate, businessDate.AddDays(1).AddSeconds(-1));
             }
 
             // 已结账单：按订单类型与来源汇总

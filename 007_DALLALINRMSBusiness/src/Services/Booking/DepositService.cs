@@ -173,7 +173,7 @@ namespace DALLALIN.RMS.Business.Services.Booking
             }
             if (param.BusinessDate == default)
             {
-                param.BusinessDate = DateTime.Now;
+                param.BusinessDate = DataCache.Instance.CurrentBusinessDate;
             }
         }
 

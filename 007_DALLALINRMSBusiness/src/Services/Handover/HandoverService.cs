@@ -118,10 +118,10 @@ namespace DALLALIN.RMS.Business.Services.Handover
         /// <summary>
         /// 查询交班记录
         /// </summary>
-        /// <param name="isClosed">true 已交班（按交班人、交班时间查询）；false 未交班（按开班人查询）</param>
+        /// <param name="isClosed">true 已交班（按交班人查询）；false 未交班（按开班人查询）</param>
         /// <param name="staffId">员工Id，小于等于 0 为全部</param>
-        /// <param name="beginDate">开始日期</param>
-        /// <param name="endDate">结束日期（含当天）</param>
+        /// <param name="beginDate">开始营业日期</param>
+        /// <param name="endDate">结束营业日期（含当天）</param>
         public static async Task<List<PosHandoverInfo>> FindHandoverLogAsync(bool isClosed, long staffId, DateTime beginDate, DateTime endDate)
         {
             var begin = beginDate.Date;
@@ -131,14 +131,14 @@ namespace DALLALIN.RMS.Business.Services.Handover
             {
                 return await db.Queryable<PosHandoverInfo>()
                     .Where(t => t.IsClose == 1 && t.StatusCode == 1)
-                    .Where(t => t.CloseHandoverTime >= begin && t.CloseHandoverTime < end)
+                    .Where(t => t.BusinessDate >= begin && t.BusinessDate < end)
                     .WhereIF(staffId > 0, t => t.CloseHandoverOperatorId == staffId)
                     .OrderBy(t => t.CloseHandoverTime, OrderByType.Desc)
                     .ToListAsync();
             }
             return await db.Queryable<PosHandoverInfo>()
                 .Where(t => t.IsClose == 0 && t.StatusCode == 1)
-                .Where(t => t.OpenHandoverTime >= begin && t.OpenHandoverTime < end)
+                .Where(t => t.BusinessDate >= begin && t.BusinessDate < end)
                 .WhereIF(staffId > 0, t => t.OpenHandoverOperatorId == staffId)
                 .OrderBy(t => t.OpenHandoverTime, OrderByType.Desc)
                 .ToListAsync();
