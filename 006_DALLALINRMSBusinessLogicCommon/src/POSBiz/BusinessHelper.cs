@@ -83,5 +83,5 @@ public static partial class BusinessHelper
     /// <summary>
     /// 起菜：已下单、未退、未起菜的菜品
     /// </summary>
-    public static bool CanCallUpDish(ShowOrderItemVModel item) => IsValid(item) && IsOrdered(item) && item.Item.IsCallUp != 1;
+    public static bool CanCallUpDish(ShowOrderItemVModel item) => IsValid(item) && IsOrdered(item) && item.Item.IsCallUp != 2;
 }

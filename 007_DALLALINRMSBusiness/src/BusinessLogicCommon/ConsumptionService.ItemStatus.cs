@@ -24,16 +24,16 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 起菜：菜品记为已起菜（起菜时间为现在）
+        /// 起菜：菜品记为已起菜（is_call_up 2，起菜时间为现在）
         /// </summary>
         public async Task SetItemCallUp(List<string> keys)
         {
             var ids = GetOrderedItemIds(keys);
             if (ids.Count == 0) throw new MessageException("没有可起菜的菜品");
             var now = DateTime.Now;
-            await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsCallUp = 1, CallUpTime = now, ModifiedOn = now })
+            await Db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { IsCallUp = 2, CallUpTime = now, ModifiedOn = now })
                 .Where(t => ids.Contains(t.Id)).ExecuteCommandAsync();
-            foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) { item.IsCallUp = 1; item.CallUpTime = now; }
+            foreach (var item in OrderLogic.OrderItems.Where(t => ids.Contains(t.Id))) { item.IsCallUp = 2; item.CallUpTime = now; }
         }
 
         /// <summary>

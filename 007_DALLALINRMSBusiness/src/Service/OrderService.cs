@@ -80,7 +80,7 @@ namespace DALLALIN.RMS.Business.Services
                 IsBanquet = param.IsBanquet ? 1 : 0,
                 BanquetType = param.BanquetTypeId,
                 TableBanquetNum = param.BanquetNum,
-                BusinessTimespanId = param.BusinessTimespanId,
+                BusinessTimespanId = param.BusinessTimespanId > 0 ? param.BusinessTimespanId : DataCache.Instance.GetCurrentBusinessTimespan()?.BusinessTimespanId ?? 0,
                 OrderSource = param.OrderSource,
                 OrderRemark = param.OrderRemark,
                 MemberId = param.MemberCard?.MemberId ?? 0,
@@ -158,6 +158,9 @@ namespace DALLALIN.RMS.Business.Services
                 }
             });
             if (!result.IsSuccess) throw new MessageException("开台失败：" + result.ErrorMessage);
+            // 开台登录的会员卡与点单页登录一样写入（卡种、等级与卡信息 json）
+            if (param.MemberCard != null)
+                await (await ConsumptionService.CreateConsumptionServiceByConsumptionId(cid)).MemberLogin(param.MemberCard, param.LoginType, false);
             ConsumptionService.NotifyConsumptionChanged(cid);
             return oid;
         }

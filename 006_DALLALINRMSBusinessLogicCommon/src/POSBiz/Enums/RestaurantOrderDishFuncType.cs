@@ -98,9 +98,9 @@ public enum RestaurantOrderDishFuncType
     SetDishOrderGroup = 14,
 
     /// <summary>
-    /// 批量起菜
+    /// 批量等叫
     /// </summary>
-    [Description("批量起菜")]
+    [Description("批量等叫")]
     BatchCallUp = 15,
 
     /// <summary>
