@@ -45,6 +45,7 @@ partial class Store
         {
             booking["DepositAmount"] = Dec(booking["DepositAmount"]) + amount;
             booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) + amount;
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
         }
         return deposit;
     }

@@ -452,7 +452,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     #region 订金、押金
 
     /// <summary>
-    /// 收取订金：Arg 为订金类型，收款页带入当前消费单（单号、桌台），收取后刷新
+    /// 收取订金：Arg 为订金类型，收款页带入当前消费单（单号、桌台），收取的订金记到当前消费单（结账时可用订金支付）后刷新
     /// </summary>
     private async Task OnDepositEvent(OrderOpeationEventArg opeationEventArg)
     {
@@ -482,6 +482,20 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         });
         if (result != null)
         {
+            await Service.CreateConsumptionDeposit(new CreateConsumptionDepositParamVModel
+            {
+                CustomerName = result.CustomerName,
+                CustomerPhone = result.CustomerPhone,
+                DepositOrderId = result.BusinessId,
+                DepositType = result.DepositType,
+                OperatorId = LocalData.CurrentStaffId,
+                OperatorName = LocalData.CurrentStaffName,
+                PaymentName = result.PaymentName,
+                RemainAmount = result.RemainAmount,
+                SerialNumber = result.BusinessNumber,
+                TotalAmount = result.TotalAmount,
+                DepositCreateTime = result.DepositCreateTime
+            });
             await RefreshConsumptionService();
             await RefreshOrderDishes();
         }

@@ -52,7 +52,7 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 快餐挂单：当前消费单（金额逻辑 json）记为挂单（取单时从中取回购物车菜品，见 ReStoreFromHangOrder），
-        /// 然后清空购物车
+        /// 然后清空并删除购物车（本设备不再占用该单，下次取新的快餐单）
         /// </summary>
         /// <param name="hangType">挂单类型</param>
         /// <param name="operatorId">操作员Id</param>
@@ -75,7 +75,9 @@ namespace DALLALIN.RMS.Business.Services
                 StatusCode = 1
             };
             await Db.Insertable(hangOrder).ExecuteCommandAsync();
-            await ClearShopCart();
+            OrderLogic.ClearShopCart();
+            if (ShopCart != null) await Db.Deleteable<PosShopCartInfo>().In(ShopCart.Id).ExecuteCommandAsync();
+            ShopCart = null;
         }
 
         #endregion

@@ -154,12 +154,13 @@ namespace DALLALIN.RMS.Business.Services
         #region 购物车与下单
 
         /// <summary>
-        /// 保存购物车：购物车菜品写入 pos_shop_cart（没有时新建），购物车为空时删除记录
+        /// 保存购物车：购物车菜品写入 pos_shop_cart（没有时新建），购物车为空时删除记录；
+        /// 设备的购物车（快餐机台）为空时保留，设备仍用它找到自己的快餐单
         /// </summary>
         public async Task SaveShopCartAsync(long terminalId = 0, string deviceSn = null)
         {
             var items = OrderLogic.GetShopCartItems();
-            if (items.Count == 0)
+            if (items.Count == 0 && (ShopCart == null || ShopCart.DeviceSn.IsNullOrWhiteSpace()))
             {
                 if (ShopCart != null)
                 {

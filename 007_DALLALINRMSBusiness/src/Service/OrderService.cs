@@ -218,7 +218,7 @@ namespace DALLALIN.RMS.Business.Services
 
         /// <summary>
         /// 取本设备（客户端标识 + 机台）当前的快餐单服务（含购物车）：设备购物车所属的未结账快餐单；
-        /// 没有时新建一张快餐消费单（待点单）并建立该设备的购物车。
+        /// 没有时新建一张快餐消费单（待点单）并建立该设备的购物车；新单为堂食，该设备设置了快餐整单外带默认选择（IsEntireOrderPack）时为外带。
         /// snackTakeNumber 为新单的取餐号；lockCart 为 true 时购物车锁定在本设备
         /// </summary>
         public static async Task<ConsumptionService> CreatePOSSnackSettle(string clientId, long terminalId, string snackTakeNumber = null, bool lockCart = false)
@@ -253,6 +253,7 @@ namespace DALLALIN.RMS.Business.Services
             var businessDate = DataCache.Instance.CurrentBusinessDate.Date;
             long cid = ConsumptionLogic.GetSnowFlakeId();
             long oid = ConsumptionLogic.GetSnowFlakeId();
+            var orderType = DataCache.Instance.GetLocalConfig(clientId).IsEntireOrderPack ? OrderType.TakeAway : OrderType.堂食;
             var orderData = new OrderData
             {
                 Id = oid,
@@ -282,6 +283,7 @@ namespace DALLALIN.RMS.Business.Services
                 BillDate = now,
                 ConsumptionStatus = DiningOrderStatus.TakeOrder,
                 OrderProperty = OrderPropertyType.Snack,
+                OrderType = orderType,
                 OrderSource = OrderSourceType.POS,
                 PeopleNum = 1,
                 SnackTakeNumber = snackTakeNumber,
@@ -295,7 +297,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 await ConsumptionDbMapper.SaveAsync(db, logic);
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.TakeOrder, OrderProperty = (int)OrderPropertyType.Snack, BillDate = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.TakeOrder, OrderType = (int)orderType, OrderProperty = (int)OrderPropertyType.Snack, BillDate = now })
                     .Where(t => t.Id == oid).ExecuteCommandAsync();
                 await db.Insertable(new PosShopCartInfo
                 {
