@@ -46,6 +46,7 @@ partial class Store
         {
             booking["DepositAmount"] = Dec(booking["DepositAmount"]) + amount;
             booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) + amount;
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
         }
         return deposit;
     }
