@@ -725,6 +725,10 @@ partial class Store
         if (localId <= 0) throw new Refused("消费单Id为空");
         var old = One("uploadedConsumptions", "LocalConsumptionId", localId);
         var cloudId = old != null ? Long(old["CloudConsumptionId"]) : NewId();
+        // a coupon the checked-out bill used is used up (once per bill, however often the bill comes again): coupon/QueryByNo and QueryCouponList tell it
+        var usedBefore = old != null ? UsedCoupons(old) : new();
+        foreach (var (couponNo, num) in UsedCoupons(body).Where(c => !usedBefore.ContainsKey(c.Key)))
+            if (One("coupons", "CouponNo", couponNo) is { } coupon) coupon["UseNum"] = Long(coupon["UseNum"]) + num;
         if (old != null) List("uploadedConsumptions").Remove(old);
         var saved = body.DeepClone().AsObject();
         saved["LocalConsumptionId"] = localId;
@@ -733,6 +737,11 @@ partial class Store
         List("uploadedConsumptions").Add(saved);
         return new JsonObject { ["CloudConsumptionId"] = cloudId };
     }
+    /// <summary>The coupons a checked-out (99, 100) uploaded bill used: the codes on its live promo rows with an amount, and the number used of each.</summary>
+    private static Dictionary<string, long> UsedCoupons(JsonObject upload) =>
+        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        Part(upload, "promos").Where(p => !string.IsNullOrEmpty(S(p, "CouponNo")) && Dec(Get(p, "TotalPromoAmount")) > 0)
+            .GroupBy(p => S(p, "CouponNo")).ToDictionary(g => g.Key, g => Math.Max(1, g.Max(p => Long(Get(p, "CurrentUseNum")))));
     /// <summary>Keeps uploaded rows by their Id (a row uploaded again replaces the old one); returns how many were kept.</summary>
     public int KeepById(string name, JsonArray rows)
     {

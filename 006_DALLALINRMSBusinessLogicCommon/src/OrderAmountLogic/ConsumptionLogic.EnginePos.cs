@@ -319,6 +319,7 @@ public partial class ConsumptionLogic
             ActivityName = string.IsNullOrWhiteSpace(coupon.CouponName) ? GetPromoName(promoCode) : coupon.CouponName,
             PromoId = coupon.Id,
             CouponId = coupon.CouponId,
+            CouponNo = coupon.CouponNo,
             CouponType = (int)coupon.CouponType,
             CurrentUseNum = num,
             ItemGroupUniFlag = flag,

@@ -68,6 +68,11 @@ public partial class ConsumptionPromoData
     public long CouponId { get; set; }
 
     /// <summary>
+    /// 券码
+    /// </summary>
+    public string CouponNo { get; set; }
+
+    /// <summary>
     /// 本次使用数量
     /// </summary>
     public int CurrentUseNum { get; set; }

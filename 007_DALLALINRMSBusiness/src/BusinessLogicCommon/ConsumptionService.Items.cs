@@ -265,7 +265,7 @@ namespace DALLALIN.RMS.Business.Services
         {
             var now = DateTime.Now;
             Db.Updateable<PosWctOrderInfo>()
-                .SetColumns(t => new PosWctOrderInfo { Status = status, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName, IsNewOrder = 0 })
+                .SetColumns(t => new PosWctOrderInfo { Status = status, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName })
                 .Where(t => t.Id == wctOrderId).ExecuteCommand();
         }
 

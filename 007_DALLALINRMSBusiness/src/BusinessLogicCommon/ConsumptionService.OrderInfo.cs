@@ -121,7 +121,7 @@ namespace DALLALIN.RMS.Business.Services
                 await db.Updateable<PosOrderDishInfo>().SetColumns(t => new PosOrderDishInfo { TableId = table.DiningTableId, TableName = table.TableName })
                     .Where(t => t.OrderId == orderId).ExecuteCommandAsync();
                 await RefreshConsumptionTablesAsync(db, OrderLogic.Consumption.Id, param.OperatorId, param.OperatorName);
-                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ChangeTable, "换台", "换台：" + changeExtra, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.ChangeTable, "换台", $"{order.TableName}换台到{table.TableName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
             if (!result.IsSuccess) throw new MessageException("换台失败：" + result.ErrorMessage);
             await ThenRefreshConsumptionAsync();

@@ -85,6 +85,8 @@ namespace DALLALIN.RMS.Business.Services
         private async Task SavePayAsync(ConsumptionPayData pay, bool isForPreparePay = false, Func<ISqlSugarClient, Task> extra = null)
         {
             if (isForPreparePay) pay.IsForDeposit = 1;
+            // 支付子方式：已收明细、退单按它显示支付名称
+            ModelHelper.SetPaymentAccountTypeName(pay);
             var vm = new ConsumptionPayVModel { Pay = pay };
             OrderLogic.Pays.Add(vm);
             OrderLogic.CalcConsumptionAmount();

@@ -191,6 +191,7 @@ namespace DALLALIN.RMS.Business.Services
                 ActivityName = ConsumptionLogic.GetPromoName(promoCode),
                 PromoId = coupon.Id,
                 CouponId = coupon.CouponId,
+                CouponNo = coupon.CouponNo,
                 CouponType = (int)coupon.CouponType,
                 CurrentUseNum = num,
                 ItemGroupUniFlag = flag,

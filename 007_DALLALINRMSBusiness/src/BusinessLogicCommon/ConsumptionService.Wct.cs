@@ -161,7 +161,7 @@ namespace DALLALIN.RMS.Business.Services
                 long consumptionId = logic.Consumption.Id;
                 string serial = logic.Consumption.SerialNumber;
                 await db.Updateable<PosWctOrderInfo>()
-                    .SetColumns(t => new PosWctOrderInfo { Status = wctStatus, LocalOrderId = mainOrderId, ConsumptionId = consumptionId, ConsumptionSerialNumber = serial, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName, IsNewOrder = 0 })
+                    .SetColumns(t => new PosWctOrderInfo { Status = wctStatus, LocalOrderId = mainOrderId, ConsumptionId = consumptionId, ConsumptionSerialNumber = serial, HandleTime = now, HandleStaffId = staffId, HandleStaffName = staffName })
                     .Where(t => t.Id == id).ExecuteCommandAsync();
             });
             if (!result.IsSuccess) throw new MessageException("导入订单失败：" + result.ErrorMessage);

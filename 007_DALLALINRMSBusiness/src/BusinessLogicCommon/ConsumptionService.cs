@@ -332,6 +332,7 @@ namespace DALLALIN.RMS.Business.Services
                 ModifiedOn = DateTime.Now,
                 HandoverId = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverIdAsync()
             };
+            ModelHelper.SetPaymentAccountTypeName(pay);
             await Db.Insertable(pay).ExecuteCommandAsync();
             await AddPayLogAsync(Db, pay);
             OrderLogic.Pays.Add(new ConsumptionPayVModel { Pay = pay });

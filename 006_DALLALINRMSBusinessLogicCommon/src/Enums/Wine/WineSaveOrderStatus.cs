@@ -12,4 +12,10 @@ public enum WineSaveOrderStatus
     /// </summary>
     [Description("寄存中")]
     Saving = 1,
+
+    /// <summary>
+    /// 已取完
+    /// </summary>
+    [Description("已取完")]
+    AllTakenOut = 2,
 }
