@@ -71,7 +71,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["equitiesCard/OrderPay"] = r => store.BuyEquitiesCard(r.Body),
     ["equitiesCard/OrderRefund"] = r => store.Refund("equitiesCardOrders", r.Body),
     ["memberCardType/GetAllList"] = r => store.All("cardTypes").Select(t => Store.Without(t, "Levels")).ToList(),
-    ["coupon/GetAllCouponPackage"] = r => store.All("couponPackages").Where(p => Store.Date(p["EndTime"]) >= DateTime.Now).ToList(),
+    ["coupon/GetAllCouponPackage"] = r => store.All("couponPackages").Where(p => Store.Date(p["EndTime"]) >= DateTime.Now).Select(store.WithGiftConfig).ToList(),
     ["coupon/GetCouponTemplate"] = r => store.Query("couponTemplates", r.Body, eq: new[] { "couponType:CouponType" }, keyword: ("name", new[] { "CouponTemplateName" })).ToList(),
     ["coupon/GetCouponTemplateByPackageId"] = r => (store.One("couponPackages", "Id", r.L("packageId"))?["CouponTemplateIds"]?.AsArray().Select(Store.Long) ?? Enumerable.Empty<long>()).Select(id => store.One("couponTemplates", "CouponTemplateId", id)).Where(t => t != null).ToList(),
     ["coupon/QueryByNo"] = r => store.One("coupons", "CouponNo", r.S("couponNo")),
@@ -560,15 +560,38 @@ partial class Store
     {
         var card = One("cards", "CardId", Long(Get(body, "CardId"))) ?? throw new Refused("会员卡不存在");
         var package = One("couponPackages", "Id", Long(Get(body, "CouponPackageId"))) ?? throw new Refused("券包不存在");
+        var gives = PackageCoupons(package);
+        var given = PayResult == 2 ? gives.Sum(g => g.Count) : 0;
         var order = Pay("couponPackageOrders", body, card, o =>
         {
             o["CouponPackageName"] = package["PackageName"]?.ToString();
             o["PackageName"] = package["PackageName"]?.ToString();
             o["PayAmount"] = Dec(Get(body, "PayAmount"));
+            o["GiftCoupon"] = new JsonObject(gives.Select(g => KeyValuePair.Create(g.TemplateId.ToString(), (JsonNode)g.Count))).ToJsonString();
+            o["TotalCouponCount"] = given; o["UsedCouponCount"] = 0; o["UnusedNumCouponCount"] = given;
         });
         if (PayResult == 2)
-            PushCoupons(Long(card["MemberId"]), package["CouponTemplateIds"]?.AsArray().Select(i => (Long(i), 1)).ToList(), order["TradeNo"]?.ToString());
+            PushCoupons(Long(card["MemberId"]), gives, order["TradeNo"]?.ToString());
         return order;
+    }
+
+    /// <summary>A coupon package's coupons: one of each template it holds (CouponTemplateIds), as a purchase gives them.</summary>
+    private static List<(long TemplateId, int Count)> PackageCoupons(JsonObject package) =>
+        package["CouponTemplateIds"]?.AsArray().Select(i => (Long(i), 1)).ToList() ?? new();
+
+    /// <summary>The package as the POS lists it: its coupons as the GiftConfig json (GiveCoupons with the templates' names, types and counts).</summary>
+    public JsonObject WithGiftConfig(JsonObject package)
+    {
+        var copy = package.DeepClone().AsObject();
+        copy["GiftConfig"] = new JsonObject
+        {
+            ["GiveCoupons"] = new JsonArray(PackageCoupons(package).Select(g => (JsonNode)new JsonObject
+            {
+                ["CouponTemplateId"] = g.TemplateId, ["CouponTemplateName"] = One("couponTemplates", "CouponTemplateId", g.TemplateId)?["CouponTemplateName"]?.ToString(),
+                ["CouponType"] = Long(One("couponTemplates", "CouponTemplateId", g.TemplateId)?["CouponType"]), ["GiveCount"] = g.Count,
+            }).ToArray()),
+        }.ToJsonString();
+        return copy;
     }
 
     public JsonObject BuyEquitiesCard(JsonObject body)
@@ -594,7 +617,7 @@ partial class Store
             ["Mobile"] = card["Mobile"]?.ToString(), ["Name"] = card["MemberName"]?.ToString(), ["MemberName"] = card["MemberName"]?.ToString(), ["CardFaceNo"] = card["CardFaceNo"]?.ToString(),
             ["CardFaceNumber"] = card["CardFaceNo"]?.ToString(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(),
             ["BuyDate"] = Now(), ["ExecuteStatus"] = PayResult, ["ExecuteErrorMsg"] = PayResult == 2 ? null : "支付未完成", ["OrderStatus"] = PayResult == 2 ? 1 : 0,
-            ["PaymentPatternName"] = Get(body, "PaymentPatternName")?.ToString(),
+            ["PaymentPatternName"] = Get(body, "PaymentPatternName")?.ToString(), ["SourceType"] = Long(Get(body, "TerminalType")),
         }, o => { o["VoucherNo"] = "V" + o["Id"]; fill(o); });
 
     public JsonObject Refund(string name, JsonObject body)

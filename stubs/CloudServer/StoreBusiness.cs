@@ -254,8 +254,9 @@ partial class Store
             ["OrderNo"] = tradeNo, ["TradeNo"] = tradeNo, ["BusinessType"] = MemberRecharge, ["RechargeType"] = Long(Get(body, "BusinessType")),
             ["CardId"] = cardId, ["MemberId"] = Long(holder["MemberId"]), ["Mobile"] = holder["Mobile"]?.ToString(), ["Name"] = holder["MemberName"]?.ToString(), ["MemberName"] = holder["MemberName"]?.ToString(),
             ["CardFaceNo"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(), ["CardNumber"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(),
+            ["CardFaceNumber"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(),
             ["CardTypeName"] = card?["CardTypeName"]?.ToString() ?? physical?["CardName"]?.ToString(), ["LevelName"] = card?["LevelName"]?.ToString(),
-            ["RechargeDate"] = Now(), ["CreatedOn"] = Now(), ["RechargeAmount"] = amount, ["RechargeSelfAmount"] = amount, ["SelfAmount"] = amount, ["RechargeGiftAmount"] = gift, ["GiftAmount"] = gift,
+            ["RechargeDate"] = Now(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["RechargeAmount"] = amount, ["RechargeSelfAmount"] = amount, ["SelfAmount"] = amount, ["RechargeGiftAmount"] = gift, ["GiftAmount"] = gift,
             ["RechargeTotalAmount"] = amount + gift, ["TotalRechargeAmount"] = amount + gift, ["GiftScore"] = giftScore, ["NominalFee"] = saleCard ? Dec(Get(body, "NominalFee")) : 0,
             ["PreAmount"] = preSelf + preGift, ["PreSeftAmount"] = preSelf, ["PreGiftAmount"] = preGift, ["PreScore"] = preScore,
             ["ExecuteStatus"] = PayResult, ["ExecuteErrorMsg"] = paid ? null : "支付未完成", ["OrderStatus"] = paid ? 1 : 0, ["SourceType"] = Long(Get(body, "TerminalType")),
@@ -776,6 +777,12 @@ partial class Store
             o["CreatedOn"] ??= Now();
             o["ExpectTime"] ??= Now(45);
             o["ModifiedOn"] ??= Now();
+            // paid on the platform when it was placed (OrderInfoJson's Payment.SuccessTime)
+            if (JsonNode.Parse(o["OrderInfoJson"]?.ToString() ?? "{}") is JsonObject info && info["Payment"] is JsonObject pay && pay["SuccessTime"] == null)
+            {
+                pay["SuccessTime"] = o["CreatedOn"]?.DeepClone();
+                o["OrderInfoJson"] = info.ToJsonString();
+            }
         }
         foreach (var o in All("sync_pos_wct_order"))
         {

@@ -230,6 +230,9 @@ namespace DALLALIN.RMS.Business.Services
             bool isNew = entity == null;
             entity ??= new PosOrderDishInfo { CreatedOn = now, CreatedBy = operatorId, OrderDate = now, OrderStaffId = operatorId, StatusCode = 1 };
             Populate(item, entity);
+            // 大类按点菜时记下的菜品类别（报表的大类按它统计）
+            entity.BigItemTypeId = item.ItemTypeExtraVm?.BigDishTypeId ?? entity.BigItemTypeId;
+            entity.BigItemTypeName = item.ItemTypeExtraVm?.BigDishTypeName ?? entity.BigItemTypeName;
             entity.UId = item.Guid;
             entity.OrderId = order.Id;
             entity.ConsumptionId = order.ConsumptionId;

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.BusinessLogicCommon;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Models.Entitys;
@@ -344,6 +345,7 @@ namespace DALLALIN.RMS.Business
                         DishDescription = dish.DishDescription,
                         IsConfirmWeight = dish.IsConfirmWeight,
                         ShelfLife = dish.ShelfLife,
+                        DishProperty = (DishPropertyType)dish.DishProperty,
                     },
                     Specs = specs.TryGetValue(dish.DishId, out var dishSpecs)
                         ? dishSpecs.Select(s => new DishSpecViewModel { Id = s.Id, SpecId = s.SpecId, DishPrice = s.DishPrice, Barcode = s.Barcode }).ToList()

@@ -88,7 +88,7 @@ namespace DALLALIN.RMS.Business.Services.Print
         }
 
         /// <summary>
-        /// 检测本进程负责的、开启检测的启用网口打印机，返回检测为异常的打印机
+        /// 检测本进程负责的启用网口打印机，返回检测为异常的打印机
         /// </summary>
         public async Task<List<BiPrinterInfo>> TestPrintersAsync()
         {
@@ -96,7 +96,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             try
             {
                 var printers = (await GetValidPrintersAsync())
-                    .Where(x => x.IsEnable == 1 && x.IsDetection == 1 && x.ConnectType == (int)PrinterConnectType.Net && IsHandledPrinter(x))
+                    .Where(x => x.IsEnable == 1 && x.ConnectType == (int)PrinterConnectType.Net && IsHandledPrinter(x))
                     .ToList();
                 var failed = new List<BiPrinterInfo>();
                 var changed = false;
