@@ -1,4 +1,6 @@
 using System.Text.Json.Nodes;
+using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Common;
 
 namespace Service.Tests;
@@ -39,10 +41,13 @@ public class MealPickupScreenTests
     {
         var id = Random.Shared.NextInt64(1L << 60, long.MaxValue);
         var number = "T" + Random.Shared.Next(100000, 999999);
+        // the screen lists the shop's business day, which changes at the shop's own hour
+        await DbConnectHelper.SaveSettingConnectionString(ServiceFixture.ConnectionString);
+        await DbConnectHelper.Init();
         await ServiceFixture.ExecuteAsync(
             "INSERT INTO `pos_take_number` (`id`, `shop_code`, `snack_take_number`, `order_create_time`, `business_date`, " +
             "`call_number_status`, `take_meel_status`, `status_code`) VALUES (@id, @shop, @number, @now, @today, 0, 0, 1)",
-            ("@id", id), ("@shop", ServiceFixture.ShopCode), ("@number", number), ("@now", DateTime.Now), ("@today", DateTime.Today));
+            ("@id", id), ("@shop", ServiceFixture.ShopCode), ("@number", number), ("@now", DateTime.Now), ("@today", DataCache.Instance.CurrentBusinessDate));
         try
         {
             var result = await _service.CallAsync("DALLALIN.MPOS.MealPickupScreen.GetMealPickupData");

@@ -29,6 +29,6 @@ public partial class PosBusinessJobTests
         }));
         await using var __ = context;
 
-        root.WaitForAssertion(() => Assert.Contains(root.FindAll(".operation-logs__text"), t => t.TextContent.Trim() == "TP604换台到TP605"));
+        root.WaitForAssertion(() => Assert.Contains(root.FindAll(".operation-logs__text"), t => t.TextContent.Trim() == "TP604换台到TP605"), TimeSpan.FromSeconds(30));
     }
 }

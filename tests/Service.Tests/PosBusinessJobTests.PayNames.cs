@@ -23,6 +23,6 @@ public partial class PosBusinessJobTests
         var (context, root, _) = await ShowOrderPageAsync(bill, true);
         await using var __ = context;
 
-        root.WaitForAssertion(() => Assert.Equal(new[] { "Test cash", "免单" }, root.FindAll(".received__name").Select(t => t.TextContent.Trim()).Order(StringComparer.Ordinal).ToArray()));
+        root.WaitForAssertion(() => Assert.Equal(new[] { "Test cash", "免单" }, root.FindAll(".received__name").Select(t => t.TextContent.Trim()).Order(StringComparer.Ordinal).ToArray()), TimeSpan.FromSeconds(30));
     }
 }

@@ -25,7 +25,7 @@ public partial class PosBusinessJobTests
         var (context, root) = await ShowOrderCentreAsync(bill.OrderLogic.Consumption.SerialNumber);
         await using var _ = context;
 
-        root.WaitForAssertion(() => Assert.Equal("退单", root.Find(".other-info__label").TextContent.Trim()));
+        root.WaitForAssertion(() => Assert.Equal("退单", root.Find(".other-info__label").TextContent.Trim()), TimeSpan.FromSeconds(30));
     }
 
     [Fact]

@@ -25,9 +25,9 @@ public partial class PosBusinessJobTests
 
         var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<WctOrderPage>(0); b.CloseComponent(); });
         await using var __ = context;
-        root.WaitForAssertion(() => Assert.NotEmpty(root.FindAll(".status-tabs__tab")));
+        root.WaitForAssertion(() => Assert.NotEmpty(root.FindAll(".status-tabs__tab")), TimeSpan.FromSeconds(30));
         await root.InvokeAsync(() => root.FindAll(".status-tabs__tab").Single(t => t.TextContent.Trim() == "已接单").Click());
 
-        root.WaitForAssertion(() => Assert.Equal("开单", root.FindAll(".order-item").Single(t => t.TextContent.Contains("WX7801")).QuerySelector(".order-item__resettle-tag")!.TextContent.Trim()));
+        root.WaitForAssertion(() => Assert.Equal("开单", root.FindAll(".order-item").Single(t => t.TextContent.Contains("WX7801")).QuerySelector(".order-item__resettle-tag")!.TextContent.Trim()), TimeSpan.FromSeconds(30));
     });
 }

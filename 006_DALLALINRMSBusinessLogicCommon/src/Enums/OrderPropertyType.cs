@@ -3,7 +3,8 @@ using System.ComponentModel;
 namespace DALLALIN.RMS.BusinessLogicCommon.Enums;
 
 /// <summary>
-/// 订单属性（正餐、快餐、外卖等）：桌台单（POS 开台、手持机开台、预订开台）都是正餐 1，快餐单都是快餐 2
+/// 订单属性（正餐、快餐、外卖等）：桌台单（POS 开台、手持机开台、预订开台）都是正餐 1，快餐单都是快餐 3，外卖 4
+/// （订单中心的订单类别筛选与列表按 1、3、4 区分，没有 2）
 /// </summary>
 public enum OrderPropertyType
 {
@@ -17,19 +18,19 @@ public enum OrderPropertyType
     /// 快餐
     /// </summary>
     [Description("快餐")]
-    Snack = 2,
+    Snack = 3,
 
     /// <summary>
     /// 外卖
     /// </summary>
     [Description("外卖")]
-    WaiMai = 3,
+    WaiMai = 4,
 
     /// <summary>
     /// 快餐自助
     /// </summary>
     [Description("快餐自助")]
-    QuickSelfService = 4,
+    QuickSelfService = 7,
 
     /// <summary>
     /// 单点

@@ -76,9 +76,8 @@ namespace DALLALIN.RMS.POS.Pages.Order
                 }
             ];
             ChooseDateType = DateTypeItemList.FirstOrDefault(t =>t.Value=="3");
-            // Order type codes are OrderPropertyType's (1 正餐, 2 快餐, 3 外卖), as the order page reads
-            // them. They must match the values stored in FilterParam.OrderTypeList, because selection
-            // is tested by parsing Value back to int.
+            // Order type codes are 1, 3 and 4 with no 2. They must match the values stored in
+            // FilterParam.OrderTypeList, because selection is tested by parsing Value back to int.
             OrderTypeItemList =
             [
                 new()
@@ -87,11 +86,11 @@ namespace DALLALIN.RMS.POS.Pages.Order
                 },
                 new()
                 {
-                    Text = "快餐", Value = 2.ToStr()
+                    Text = "快餐", Value = 3.ToStr()
                 },
                 new()
                 {
-                    Text = "外卖", Value = 3.ToStr()
+                    Text = "外卖", Value = 4.ToStr()
                 }
             ];
 
