@@ -92,10 +92,10 @@ public enum PayStatus
     Credit = 14,
 
     /// <summary>
-    /// 同 Success
+    /// 支付成功待入账（订单中心的支付明细只列出已入账的支付，不列出此状态）
     /// </summary>
     [Description("支付成功")]
-    PaySuccess = Success,
+    PaySuccess = 8,
 
     /// <summary>
     /// 同 Success

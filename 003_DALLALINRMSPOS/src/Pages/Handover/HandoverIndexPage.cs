@@ -92,9 +92,9 @@ namespace DALLALIN.RMS.POS.Pages.Handover
             __builder.OpenElement(45, "span");
             __builder.AddAttribute(46, "class", "business-date__value");
             __builder.AddAttribute(47, "b-v07syg7gzs");
-            // Reads the date on every render, so the header shows the current date at the time of
-            // the last re-render, not a value fixed at page load.
-            __builder.AddContent(48, RMSDateTime.Now.ToString("yyyy-MM-dd"));
+            // Reads the business date on every render, so the header shows the current business date at
+            // the time of the last re-render, not a value fixed at page load.
+            __builder.AddContent(48, DALLALIN.RMS.Business.DataCache.Instance.CurrentBusinessDate.ToString("yyyy-MM-dd"));
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.AddMarkupContent(49, "\r\n\r\n                ");
