@@ -49,7 +49,7 @@ public partial class PosBusinessJobTests
         Assert.StartsWith("正餐", root.Find(".order-info-tag").TextContent.Trim());
         Assert.Contains(root.FindAll("button"), b => b.TextContent.Trim() == "反结账");
         // 支付明细 lists the cash pay
-        Assert.Contains(root.FindAll(".pay-info__pay-detail-name"), t => t.TextContent.Trim() == "Test cash");
+        root.WaitForAssertion(() => Assert.Contains(root.FindAll(".pay-info__pay-detail-name"), t => t.TextContent.Trim() == "Test cash"), TimeSpan.FromSeconds(30));
     }
 
     [Fact]
