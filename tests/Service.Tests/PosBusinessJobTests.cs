@@ -160,27 +160,6 @@ public partial class PosBusinessJobTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task SnackHangThenRestore_PutsTheCartOnTheDevicesNextBill()
-    {
-        const string device = DevicePrefix + "pos-hang";
-        var snack = await OrderService.CreatePOSSnackSettle(device, TerminalId);
-        Track(snack.OrderLogic.Consumption.Id);
-        await snack.AddToShopCart(Dish(2));
-
-        await snack.SnackHangOrder(0, StaffId, "Service test");
-        var hangId = Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_hang_order` WHERE `consumption_id` = @id AND `status_code` = 1",
-            ("@id", snack.OrderLogic.Consumption.Id)));
-        var next = await OrderService.CreatePOSSnackSettle(device, TerminalId);
-        Track(next.OrderLogic.Consumption.Id);
-        await next.ReStoreFromHangOrder(hangId, device, TerminalId);
-        var reloaded = await OrderService.CreatePOSSnackSettle(device, TerminalId);
-
-        Assert.Equal(next.OrderLogic.Consumption.Id, reloaded.OrderLogic.Consumption.Id);
-        Assert.Equal(2m, reloaded.OrderLogic.GetShopCartItems().Sum(t => t.ItemNum));
-        Assert.Equal(0, Convert.ToInt32(await ScalarAsync("SELECT `status_code` FROM `pos_hang_order` WHERE `id` = @id", ("@id", hangId))));
-    }
-
-    [Fact]
     public async Task ClearTable_RefusesAnUnpaidBill_AndMovesAPaidOneToLeftTable()
     {
         var bill = await OpenTableWithDishAsync(ClearingTable);

@@ -177,7 +177,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     }
 
     /// <summary>
-    /// 取单：挂单的购物车菜品并入当前快餐单，挂单删除，关闭取单框
+    /// 取单：挂单的快餐单连同购物车菜品恢复为本设备的快餐单（当前的空快餐单取消），关闭取单框
     /// </summary>
     private async Task OnFetchSnackHangOrder(TakeSnakHangOrderDialog dialog, PosHangOrderInfo hangOrder)
     {

@@ -217,7 +217,8 @@ namespace DALLALIN.RMS.Business.Services
         #region 挂单恢复
 
         /// <summary>
-        /// 从挂单恢复：挂单内容（金额逻辑 json）中的购物车菜品并入本消费单的购物车并保存（记录设备与机台），挂单记录删除
+        /// 从挂单恢复：挂单的快餐单恢复到本设备（本设备当前的空快餐单取消，挂单记录清除，见 RestoreSnackOrder），
+        /// 挂单内容（金额逻辑 json）中的购物车菜品放回它的购物车并保存（记录设备与机台）
         /// </summary>
         public async Task ReStoreFromHangOrder(long hangOrderId, string deviceSn, long terminalId)
         {
@@ -225,9 +226,9 @@ namespace DALLALIN.RMS.Business.Services
             if (hang == null || hang.StatusCode != 1) throw new MessageException("挂单不存在");
             var hangLogic = hang.HangContent.IsNullOrWhiteSpace() ? null : ConsumptionLogic.DeserializeAmountLogic(hang.HangContent);
             var items = hangLogic?.OrderItems.Where(t => t.IsShopCart).ToList() ?? new List<OrderItemData>();
+            await RestoreSnackOrder(hang.ConsumptionId, deviceSn, terminalId);
             OrderLogic.AddToShopCart(items);
             await SaveShopCartAsync(terminalId, deviceSn);
-            await DeleteHangOrder(hangOrderId);
         }
 
         #endregion
