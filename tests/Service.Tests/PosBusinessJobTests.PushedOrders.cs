@@ -1,3 +1,4 @@
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
@@ -27,6 +28,9 @@ public partial class PosBusinessJobTests
         try
         {
             await new ThirdTakeoutService().SyncThirdTakeout();
+            // the sync has DataCache's monitor clear the cached base data within its interval: here, not in the next test's settings
+            var config = DataCache.Instance.OnlineConfig;
+            for (var i = 0; i < 30 && ReferenceEquals(config, DataCache.Instance.OnlineConfig); i++) await Task.Delay(100);
             await test();
         }
         finally

@@ -26,9 +26,10 @@ namespace DALLALIN.RMS.Business.Infrastructure
         private static readonly SemaphoreSlim _otherUploadLocker = new SemaphoreSlim(1, 1);
 
         /// <summary>
-        /// 三方外卖订单数据包（订单与订单事件，由云端接收外卖平台推送后下发）
+        /// 三方外卖订单数据包（订单与订单事件，由云端接收外卖平台推送后下发；外卖的消费单（ConsumptionId）由云端生成，其账单、订单、菜品与支付一并下发）
         /// </summary>
-        private static readonly SyncDataTypePackage ThirdTakeoutPackage = new SyncDataTypePackage(8, "三方外卖", "tp_third_takeout_order", "tp_third_takeout_order_event");
+        private static readonly SyncDataTypePackage ThirdTakeoutPackage = new SyncDataTypePackage(8, "三方外卖", "tp_third_takeout_order", "tp_third_takeout_order_event",
+            "pos_consumption", "pos_order", "pos_order_dish", "pos_consumption_pay");
 
         /// <summary>
         /// 扫码点餐（微点餐）订单数据包（云端推送给门店的订单，待自动导入或在接单管理中接单）
