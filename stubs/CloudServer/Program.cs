@@ -585,10 +585,10 @@ partial class Store
         var copy = package.DeepClone().AsObject();
         copy["GiftConfig"] = new JsonObject
         {
-            ["GiveCoupons"] = new JsonArray(PackageCoupons(package).Select(g => (JsonNode)new JsonObject
+            ["GiveCoupons"] = new JsonArray(PackageCoupons(package).Select(g => (g, Template: One("couponTemplates", "CouponTemplateId", g.TemplateId))).Select(t => (JsonNode)new JsonObject
             {
-                ["CouponTemplateId"] = g.TemplateId, ["CouponTemplateName"] = One("couponTemplates", "CouponTemplateId", g.TemplateId)?["CouponTemplateName"]?.ToString(),
-                ["CouponType"] = Long(One("couponTemplates", "CouponTemplateId", g.TemplateId)?["CouponType"]), ["GiveCount"] = g.Count,
+                ["CouponTemplateId"] = t.g.TemplateId, ["CouponTemplateName"] = t.Template?["CouponTemplateName"]?.ToString(),
+                ["CouponType"] = Long(t.Template?["CouponType"]), ["GiveCount"] = t.g.Count,
             }).ToArray()),
         }.ToJsonString();
         return copy;

@@ -251,12 +251,12 @@ partial class Store
         var preGift = card != null ? Dec(card["PresentMoney"]) : Dec(physical["GiveBalance"]);
         var preScore = Dec(card?["Score"]);
         var paid = IsPaid;
+        var faceNo = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString();
         var order = Add("rechargeOrders", new JsonObject
         {
             ["OrderNo"] = tradeNo, ["TradeNo"] = tradeNo, ["BusinessType"] = MemberRecharge, ["RechargeType"] = Long(Get(body, "BusinessType")),
             ["CardId"] = cardId, ["MemberId"] = Long(holder["MemberId"]), ["Mobile"] = holder["Mobile"]?.ToString(), ["Name"] = holder["MemberName"]?.ToString(), ["MemberName"] = holder["MemberName"]?.ToString(),
-            ["CardFaceNo"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(), ["CardNumber"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(),
-            ["CardFaceNumber"] = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString(),
+            ["CardFaceNo"] = faceNo, ["CardNumber"] = faceNo, ["CardFaceNumber"] = faceNo,
             ["CardTypeName"] = card?["CardTypeName"]?.ToString() ?? physical?["CardName"]?.ToString(), ["LevelName"] = card?["LevelName"]?.ToString(),
             ["RechargeDate"] = Now(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["RechargeAmount"] = amount, ["RechargeSelfAmount"] = amount, ["SelfAmount"] = amount, ["RechargeGiftAmount"] = gift, ["GiftAmount"] = gift,
             ["RechargeTotalAmount"] = amount + gift, ["TotalRechargeAmount"] = amount + gift, ["GiftScore"] = giftScore, ["NominalFee"] = saleCard ? Dec(Get(body, "NominalFee")) : 0,

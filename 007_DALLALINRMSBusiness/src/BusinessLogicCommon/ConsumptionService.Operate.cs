@@ -35,10 +35,9 @@ namespace DALLALIN.RMS.Business.Services
                 throw new MessageException("订单存在线上支付，请先撤销线上支付再退单");
             }
             var service = new ConsumptionService { OrderLogic = logic };
-            foreach (var pay in successPays.Select(t => t.Pay).Where(t => t.CardId > 0 && (t.PrincipalPaidAmount > 0 || t.GiftPaidAmount > 0) && !t.PayNo.IsNullOrWhiteSpace()))
+            foreach (var pay in successPays.Select(t => t.Pay))
             {
-                decimal refund = pay.PaidAmount - pay.RefundAmount, principal = Math.Min(refund, Math.Max(0, pay.PrincipalPaidAmount - pay.RefundPrincipalAmount));
-                await new BalanceChangeService().BalanceChangeAsync(true, service.NewBalanceChange(pay.CardId, principal, refund - principal, pay, BusinessType.Member_Balance_Stored, "退单"));
+                await service.RefundCardBalanceAsync(pay, pay.PaidAmount - pay.RefundAmount, "退单");
             }
 
             var now = DateTime.Now;

@@ -268,6 +268,16 @@ namespace DALLALIN.RMS.Business.Services
         #region 支付退款
 
         /// <summary>
+        /// 会员卡、礼品卡余额支付的退款退回卡上：先退未退的本金，其余退赠送余额；不是卡余额支付时不处理
+        /// </summary>
+        private async Task RefundCardBalanceAsync(ConsumptionPayData pay, decimal amount, string remark)
+        {
+            if (pay.CardId <= 0 || (pay.PrincipalPaidAmount <= 0 && pay.GiftPaidAmount <= 0) || pay.PayNo.IsNullOrWhiteSpace()) return;
+            decimal principal = Math.Min(amount, Math.Max(0, pay.PrincipalPaidAmount - pay.RefundPrincipalAmount));
+            await new BalanceChangeService().BalanceChangeAsync(true, NewBalanceChange(pay.CardId, principal, amount - principal, pay, BusinessType.Member_Balance_Stored, remark));
+        }
+
+        /// <summary>
         /// 支付退款（超收退款）：退款金额不超过支付未退金额；会员卡、礼品卡退回余额，扫码支付原路退回，订金退回订金余额，
         /// 积分抵扣与团购券只能撤销；记退款记录并更新消费单已付金额
         /// </summary>
@@ -291,10 +301,9 @@ namespace DALLALIN.RMS.Business.Services
             {
                 throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
-            else if (pay.CardId > 0 && (pay.PrincipalPaidAmount > 0 || pay.GiftPaidAmount > 0) && !pay.PayNo.IsNullOrWhiteSpace())
+            else
             {
-                decimal principal = Math.Min(amount, Math.Max(0, pay.PrincipalPaidAmount - pay.RefundPrincipalAmount));
-                await new BalanceChangeService().BalanceChangeAsync(true, NewBalanceChange(pay.CardId, principal, amount - principal, pay, BusinessType.Member_Balance_Stored, "超收退款"));
+                await RefundCardBalanceAsync(pay, amount, "超收退款");
             }
 
             var consumption = OrderLogic.Consumption;
