@@ -805,6 +805,25 @@ partial class Store
             o["ModifiedOn"] ??= Now();
             foreach (var name in new[] { "BillDate", "SuccessTime" }.Where(o.ContainsKey)) o[name] ??= Now();
         }
+        // the bill and its order are in the service period their time falls in (one that passes midnight runs on into the next day); the cloud counts the bill
+        // among the shop's bills as an upload of it would (a later upload of the bill replaces it)
+        foreach (var o in All("sync_pos_consumption").Concat(All("sync_pos_order")))
+        {
+            var time = Date(o["CreatedOn"])?.TimeOfDay ?? TimeSpan.Zero;
+            var period = All("sync_bi_business_timespan").FirstOrDefault(t => TimeSpan.TryParse(S(t, "StartTime"), out var start) && TimeSpan.TryParse(S(t, "EndTime"), out var end)
+                && (start <= end ? time >= start && time < end : time >= start || time < end));
+            o["BusinessTimespanId"] ??= Long(period?["BusinessTimespanId"]);
+            o["BusinessTimespanName"] ??= S(period, "BusinessTimespanName") ?? "";
+        }
+        foreach (var c in All("sync_pos_consumption"))
+        {
+            JsonArray Rows(string table) => new(Where(table, "ConsumptionId", Long(c["Id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+            List("uploadedConsumptions").Add(new JsonObject
+            {
+                ["consumption"] = c.DeepClone(), ["orders"] = Rows("sync_pos_order"), ["orderDishes"] = Rows("sync_pos_order_dish"), ["pays"] = Rows("sync_pos_consumption_pay"),
+                ["LocalConsumptionId"] = Long(c["Id"]), ["CloudConsumptionId"] = Long(c["Id"]), ["UploadTime"] = Now(),
+            });
+        }
         foreach (var o in All("sync_pos_wct_order"))
         {
             o["OrderTime"] ??= Now();

@@ -378,9 +378,19 @@ partial class Store
             ["PromoAmount"] = Total(g.Select(t => t.P), "TotalPromoAmount"),
         }).ToList();
 
-    /// <summary>The names (descriptions) of the order sources and order types the programs write.</summary>
-    private static readonly Dictionary<long, string> OrderSources = new() { [0] = "未知", [1] = "POS", [2] = "收银台", [3] = "移动POS", [4] = "扫码点餐", [10] = "电子菜谱", [11] = "自助点餐机", [12] = "预订", [34] = "开台", [35] = "MPOS开台" };
-    private static readonly Dictionary<long, string> OrderTypes = new() { [0] = "未知", [1] = "堂食", [2] = "外卖", [3] = "自提", [7] = "外带", [19] = "店内外卖", [20] = "店内点餐", [25] = "快餐订单" };
+    /// <summary>The names of the order sources and order types: the descriptions of OrderSourceType and OrderType.</summary>
+    private static readonly Dictionary<long, string> OrderSources = new()
+    {
+        [0] = "未知", [1] = "POS", [2] = "收银台", [3] = "移动POS", [4] = "扫码点餐", [5] = "小程序扫码点餐", [6] = "H5扫码点餐", [7] = "微信扫码点餐", [8] = "支付宝扫码点餐", [9] = "云闪付扫码点餐",
+        [10] = "电子菜谱", [11] = "自助点餐机", [12] = "预订", [13] = "自助预订", [14] = "门店预约", [15] = "小程序预约", [16] = "小程序预订", [17] = "小程序收银", [18] = "小程序自提",
+        [19] = "小程序桌边点餐", [20] = "小程序外卖", [21] = "POS点菜", [22] = "PC点菜", [23] = "排队", [24] = "美团", [25] = "饿了么", [26] = "京东", [27] = "淘宝闪购", [28] = "抖音",
+        [29] = "抖音团购", [30] = "美团团购", [31] = "团餐配送", [32] = "自配送", [33] = "其他自配送", [34] = "开台", [35] = "MPOS开台",
+    };
+    private static readonly Dictionary<long, string> OrderTypes = new()
+    {
+        [0] = "未知", [1] = "堂食", [2] = "外卖", [3] = "自提", [4] = "预约送达", [7] = "外带", [8] = "团餐", [9] = "ERP订单", [10] = "会议餐", [11] = "草稿", [12] = "待处理", [13] = "已结账",
+        [14] = "预付", [15] = "出售单", [16] = "员工餐", [17] = "宾客", [18] = "小程序", [19] = "店内外卖", [20] = "店内点餐", [21] = "扫码点单", [22] = "营销订单", [23] = "设备下单", [24] = "预点菜", [25] = "快餐订单",
+    };
 
     /// <summary>优惠统计明细: the bills with such promos (and the asked bill number), their origin and these promos' amounts.</summary>
     private List<JsonObject> PromoDetail(JsonObject body) =>

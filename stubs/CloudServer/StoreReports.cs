@@ -23,9 +23,26 @@ partial class Store
             var c = Get(upload, "consumption") as JsonObject;
             if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100)) continue;
             if (sources?.Contains(Long(Get(c, "OrderSource"))) == false || types?.Contains(Long(Get(c, "OrderType"))) == false) continue;
-            bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Part(upload, "orderDishes"), Part(upload, "pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList(), upload));
+            bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Dishes(upload), Part(upload, "pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList(), upload));
         }
         return bills;
+    }
+
+    /// <summary>A bill's live dish rows, each ordered dish (ParentItemId 0; its package dishes, feedings and cooking ways share its flag) with its share of the
+    /// bill's promos: the promo rows whose ItemGroupUniFlag is its group flag (else its UId, else its Id); ItemTotalPromoAmount all of them, ItemPayPromoAmount
+    /// those its ItemActualAmount still holds (all but the item discount and reduction, 10 and 11).</summary>
+    private static List<JsonObject> Dishes(JsonObject upload)
+    {
+        var promos = Part(upload, "promos");
+        return Part(upload, "orderDishes").Select(d =>
+        {
+            var flag = new[] { "GroupUniFlag", "UId", "Id" }.Select(f => S(Get(d, f))).FirstOrDefault(f => f != "");
+            var own = promos.Where(p => flag != null && Long(Get(d, "ParentItemId")) == 0 && S(Get(p, "ItemGroupUniFlag")) == flag).ToList();
+            var copy = d.DeepClone().AsObject();
+            copy["ItemTotalPromoAmount"] = Total(own, "TotalPromoAmount");
+            copy["ItemPayPromoAmount"] = Total(own.Where(p => Long(Get(p, "PromoCode")) is not (10 or 11)), "TotalPromoAmount");
+            return copy;
+        }).ToList();
     }
 
     private static decimal Total(IEnumerable<JsonObject> rows, string field) => Math.Round(rows.Sum(r => Dec(Get(r, field))), 2);
