@@ -21,10 +21,10 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["shop/UploadFile"] = r => store.SaveFile(r),
     ["upgrade/GetVersionDownloadUrl"] = r => store.All("upgrades").Where(u => Store.Long(u["VersionNo"]) > r.L("hostVersion")).OrderByDescending(u => Store.Long(u["VersionNo"])).Select(u => u["DownloadUrl"]?.ToString()).FirstOrDefault() ?? "",
     // member cards
-    ["member/GetMemberCardById"] = r => store.One("cards", "CardId", r.L("cardId")),
-    ["member/GetMemberCardByMemberId"] = r => store.Where("cards", "MemberId", r.L("memberId")),
+    ["member/GetMemberCardById"] = r => store.WithAssets(store.One("cards", "CardId", r.L("cardId"))),
+    ["member/GetMemberCardByMemberId"] = r => store.Where("cards", "MemberId", r.L("memberId")).Select(store.WithAssets).ToList(),
     ["member/GetMemberCardByPayAuthCode"] = r => store.One("payAuthCodes", "AuthCode", r.S("authCode")) is { } a ? new JsonObject { ["Status"] = 2, ["Card"] = store.One("cards", "CardId", Store.Long(a["CardId"])) } : new JsonObject { ["Status"] = 0 },
-    ["member/SearchMembers"] = r => store.SearchCards(r.Body),
+    ["member/SearchMembers"] = r => store.SearchCards(r.Body).Select(store.WithAssets).ToList(),
     ["member/SearchMemberByMobile"] = r => store.MemberOf(store.Where("cards", "Mobile", r.S("mobile")).ToList()),
     ["member/UpdateMember"] = r => store.UpdateMember(r.Body),
     ["member/UpdateMemberCardPwd"] = r => store.UpdatePwd(r.Body),
@@ -442,6 +442,18 @@ partial class Store
         ["MemberName"] = cards[0]["MemberName"]?.ToString(),
         ["CardTypes"] = new JsonArray(cards.Select(c => (JsonNode)new JsonObject { ["Value"] = Long(c["CardTypeId"]), ["Text"] = c["CardTypeName"]?.ToString() }).ToArray()),
     };
+
+    /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, and its recharges (the
+    /// paid recharge orders' amounts less what was refunded of them).</summary>
+    public JsonObject WithAssets(JsonObject card)
+    {
+        if (card == null) return null;
+        var copy = card.DeepClone().AsObject();
+        copy["CouponCount"] = MemberCoupons(Long(card["MemberId"]), new()).Sum(c => Long(c["TotalNum"]) - Long(c["UseNum"]));
+        copy["EquitiesCardCount"] = Where("memberEquitiesCards", "CardId", Long(card["CardId"])).Count();
+        copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
+        return copy;
+    }
 
     public JsonObject UpdateMember(JsonObject body)
     {
