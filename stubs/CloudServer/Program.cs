@@ -1,4 +1,4 @@
-// Cloud stand-in: answers the cloud routes the Business.Apis classes call (POST /{area}/{action}, reply {status,msg,data}) from data/*.json and what clients post (kept in memory); payments answer unpaid unless POST /test/SetPayResult sets it, shop registration (authorisation) is always refused.
+// Cloud stand-in: answers the cloud routes the Business.Apis classes call (POST /{area}/{action}, reply {status,msg,data}) from data/*.json and what clients post (kept in memory); cash and bank-card payments (PaymentPatternType 10, 40) are paid at once, other payments answer unpaid unless POST /test/SetPayResult sets it, shop registration (authorisation) is always refused.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
@@ -52,7 +52,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["member/GetScoreFlowPageList"] = r => store.Page(store.Query("scoreFlows", r.Body, eq: new[] { "CardId", "BusinessType" }, range: "CreatedOn"), r.Body),
     ["member/QueryConsumeFlowList"] = r => store.Page(store.Query("consumeFlows", r.Body, eq: new[] { "MemberId" }, range: "EndTime"), r.Body),
     ["member/GetConsumptionDetail"] = r => store.All("consumptions").FirstOrDefault(c => Store.Long(c["ConsumptionId"]) == r.L("consumptionId") && (r.L("orgId") == 0 || Store.Long(c["OrgId"]) == r.L("orgId")))?["Detail"] is { } detail ? (detail is JsonValue ? detail.ToString() : detail.ToJsonString()) : null,
-    ["member/RechargeQueryPageList"] = r => store.Page(store.Query("rechargeOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "BusinessType", "SourceType" }, range: "CreatedOn"), r.Body),
+    ["member/RechargeQueryPageList"] = r => store.Page(store.Query("rechargeOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "BusinessType", "SourceType", "HandoverId" }, range: "CreatedOn"), r.Body),
     ["member/RechargeDetail"] = r => store.One("rechargeOrders", "OrderNo", r.S("orderNo")),
     // coupons, packages, equities cards
     ["member/GetMemberCoupons"] = r => store.Where("memberCoupons", "MemberId", r.L("memberId")),
@@ -60,11 +60,11 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["member/BuyCouponPackage"] = r => store.BuyCouponPackage(r.Body),
     ["couponPackage/OrderPay"] = r => store.BuyCouponPackage(r.Body),
     ["couponPackage/OrderRefund"] = r => store.Refund("couponPackageOrders", r.Body),
-    ["member/CouponPackageBuyQueryPageList"] = r => store.Page(store.Query("couponPackageOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "SourceType" }, keyword: ("PackageName", new[] { "CouponPackageName" }), range: "BuyDate"), r.Body),
+    ["member/CouponPackageBuyQueryPageList"] = r => store.Page(store.Query("couponPackageOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "SourceType", "HandoverId" }, keyword: ("PackageName", new[] { "CouponPackageName" }), range: "BuyDate"), r.Body),
     ["member/QueryBuyCouponPackageDetail"] = r => store.One("couponPackageOrders", "OrderNo", r.S("orderNo")),
     ["member/GetEquitiesCards"] = r => store.Query("equitiesCards", r.Body, eq: Array.Empty<string>()).ToList(),
     ["member/GetMemberEquitiesCards"] = r => store.Where("memberEquitiesCards", "CardId", r.L("CardId")),
-    ["member/EquitiesCardBuyQueryPageList"] = r => store.Page(store.Query("equitiesCardOrders", r.Body, eq: new[] { "OrderNo", "Mobile", "OrderStatus", "SourceType" }, keyword: ("EquitiesCardName", new[] { "EquitiesCardName" }), range: "BuyDate"), r.Body),
+    ["member/EquitiesCardBuyQueryPageList"] = r => store.Page(store.Query("equitiesCardOrders", r.Body, eq: new[] { "OrderNo", "Mobile", "OrderStatus", "SourceType", "HandoverId" }, keyword: ("EquitiesCardName", new[] { "EquitiesCardName" }), range: "BuyDate"), r.Body),
     ["member/QueryBuyEquitiesCard"] = r => store.One("equitiesCardOrders", "OrderNo", r.S("orderNo")),
     ["member/QueryBuyEquitiesCardDetail"] = r => store.One("equitiesCardOrders", "OrderNo", r.S("orderNo")),
     ["equitiesCard/QueryById"] = r => store.One("equitiesCards", "EquitiesCardId", r.L("equitiesCardId")),
@@ -86,11 +86,11 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["credit/GetCreditCustomerDetail"] = r => store.One("creditCustomers", "Id", r.L("id")),
     ["credit/GetCreditCustomerSaveInfo"] = r => store.One("creditCustomers", "Id", r.L("id")),
     ["credit/GetCreditCustomerList"] = r => store.Summary(store.Query("creditCustomers", r.Body, eq: new[] { "SourceType", "Type" }, keyword: ("SearchKeyWord", new[] { "Name", "Phone" })), r.Body, "CustomerUseType", "StatusCountList"),
-    ["credit/GetCreditTransactionList"] = r => store.Summary(store.Query("creditTransactions", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, keyword: ("SearchKeyWord", new[] { "CreditCustomerName", "CreditCustomerPhone", "TransactionNumber" }), range: "CreatedOn"), r.Body, "TransactionType", "TypeCountList"),
+    ["credit/GetCreditTransactionList"] = r => store.Summary(store.Query("creditTransactions", r.Body, eq: new[] { "CustomerId:CreditCustomerId", "HandoverId" }, keyword: ("SearchKeyWord", new[] { "CreditCustomerName", "CreditCustomerPhone", "TransactionNumber" }), range: "CreatedOn"), r.Body, "TransactionType", "TypeCountList"),
     ["credit/GetCreditUnpaidList"] = r => store.Paged(store.Query("creditUnpaid", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, range: "CreatedOn").Where(o => Store.Dec(o["PendingRepaymentAmount"]) > 0), r.Body),
     ["credit/GetRepaymentDetail"] = r => store.One("creditRepayments", "Id", r.L("id")),
     // deposit
-    ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type", "CreateBy:CreatedBy", "ConsumptionId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BusinessDate", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
+    ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type", "CreateBy:CreatedBy", "ConsumptionId", "HandoverId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BusinessDate", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
     ["deposit/GetDepositOrderDetail"] = r => store.One("deposits", "Id", r.L("id")),
     ["deposit/QueryDeposit"] = r => store.One("deposits", "Id", r.L("id")),
     ["deposit/DepositPaySearch"] = r => store.One("deposits", "TradeNo", r.S("tradeNo")),
@@ -118,18 +118,18 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["wine/GetOrderDetail"] = r => store.One("wineOrders", "Id", r.L("id")),
     ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "OperateTime"), r.Body, "OperateType", "OperateTypeCountList"),
     ["wine/GetWinLab"] = r => store.Doc("wineLabs"),
-    // deposit payments (paid only when the test hook set the pay result), refunds, transfers, binding
+    // deposit payments (cash and bank card paid at once, others only when the test hook set the pay result), refunds, transfers, binding
     ["deposit/DepositOrderPay"] = r => store.DepositPay(r.Body),
     ["deposit/DepositOrderRefund"] = r => store.DepositRefund(r.Body),
     ["deposit/DepositOrderTransfer"] = r => store.DepositTransfer(r.Body),
     ["deposit/DepositBindConsumption"] = r => store.DepositBind(r.Body),
-    // credit customers, repayments (paid only when set) and their reversal
+    // credit customers, repayments (cash and bank card paid at once, others only when set) and their reversal
     ["credit/CreditCustomerSave"] = r => store.CreditCustomerSave(r.Body),
     ["credit/CreditRepaymentPay"] = r => store.CreditRepay(r.Body),
     ["credit/CreditRepaymentPaySearch"] = r => store.One("creditRepayments", "TradeNo", r.S("tradeNo")),
     ["credit/CreditRepaymentReverse"] = r => store.CreditReverse(r.Body),
     ["credit/CreditRepaymentReverseSearch"] = r => store.One("creditReversals", "TradeNo", r.S("tradeNo")),
-    // member recharge (paid only when set), recharge refund, balance and score adjustments
+    // member recharge (cash and bank card paid at once, others only when set), recharge refund, balance and score adjustments
     ["member/RechargeOrderPay"] = r => store.Recharge(r.Body, saleCard: false),
     ["member/PhysicalCardSaleAndRecharge"] = r => store.Recharge(r.Body, saleCard: true),
     ["member/RechargeOrderRefund"] = r => store.RechargeRefund(r.Body),
@@ -555,13 +555,13 @@ partial class Store
         return new JsonObject { ["RecordId"] = NewId(), ["TradeNo"] = tradeNo, ["Mobile"] = card["Mobile"]?.ToString(), ["Name"] = card["MemberName"]?.ToString(), ["PushDate"] = Now() };
     }
 
-    /// <summary>Payment: the order is recorded with ExecuteStatus = the test-set pay result (0 = unpaid); coupons are given only when paid (2).</summary>
+    /// <summary>Payment: the order is recorded with ExecuteStatus = the payment's result (PayResultOf: cash and bank card paid, others as the test set them); coupons are given only when paid (2).</summary>
     public JsonObject BuyCouponPackage(JsonObject body)
     {
         var card = One("cards", "CardId", Long(Get(body, "CardId"))) ?? throw new Refused("会员卡不存在");
         var package = One("couponPackages", "Id", Long(Get(body, "CouponPackageId"))) ?? throw new Refused("券包不存在");
         var gives = PackageCoupons(package);
-        var given = PayResult == 2 ? gives.Sum(g => g.Count) : 0;
+        var given = IsPaid(body) ? gives.Sum(g => g.Count) : 0;
         var order = Pay("couponPackageOrders", body, card, o =>
         {
             o["CouponPackageName"] = package["PackageName"]?.ToString();
@@ -570,7 +570,7 @@ partial class Store
             o["GiftCoupon"] = new JsonObject(gives.Select(g => KeyValuePair.Create(g.TemplateId.ToString(), (JsonNode)g.Count))).ToJsonString();
             o["TotalCouponCount"] = given; o["UsedCouponCount"] = 0; o["UnusedNumCouponCount"] = given;
         });
-        if (PayResult == 2)
+        if (IsPaid(body))
             PushCoupons(Long(card["MemberId"]), gives, order["TradeNo"]?.ToString());
         return order;
     }
@@ -605,7 +605,7 @@ partial class Store
             o["ExpireTime"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss");
             o["PayAmount"] = Dec(Get(body, "PayActualAmount")) > 0 ? Dec(Get(body, "PayActualAmount")) : Dec(Get(body, "OperationAmount"));
         });
-        if (PayResult == 2)
+        if (IsPaid(body))
             List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss") });
         return order;
     }
@@ -616,8 +616,9 @@ partial class Store
             ["OrderNo"] = Get(body, "TradeNo")?.ToString(), ["TradeNo"] = Get(body, "TradeNo")?.ToString(), ["CardId"] = Long(card["CardId"]), ["MemberId"] = Long(card["MemberId"]),
             ["Mobile"] = card["Mobile"]?.ToString(), ["Name"] = card["MemberName"]?.ToString(), ["MemberName"] = card["MemberName"]?.ToString(), ["CardFaceNo"] = card["CardFaceNo"]?.ToString(),
             ["CardFaceNumber"] = card["CardFaceNo"]?.ToString(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(),
-            ["BuyDate"] = Now(), ["ExecuteStatus"] = PayResult, ["ExecuteErrorMsg"] = PayResult == 2 ? null : "支付未完成", ["OrderStatus"] = PayResult == 2 ? 1 : 0,
+            ["BuyDate"] = Now(), ["ExecuteStatus"] = PayResultOf(body), ["ExecuteErrorMsg"] = IsPaid(body) ? null : "支付未完成", ["OrderStatus"] = IsPaid(body) ? 1 : 0,
             ["PaymentPatternName"] = Get(body, "PaymentPatternName")?.ToString(), ["SourceType"] = Long(Get(body, "TerminalType")),
+            ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")),
         }, o => { o["VoucherNo"] = "V" + o["Id"]; fill(o); });
 
     public JsonObject Refund(string name, JsonObject body)

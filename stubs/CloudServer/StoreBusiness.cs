@@ -3,8 +3,12 @@ using System.Text.Json.Nodes;
 
 partial class Store
 {
-    /// <summary>Pay result the test hook sets: 2 = paid; anything else leaves a payment unpaid.</summary>
-    private bool IsPaid => PayResult == 2;
+    /// <summary>A payment's result: cash and bank card (PaymentPatternType 10, 40) are taken at the counter, paid (2) at once; other payments go through a payment
+    /// service and take the result the test hook set for the trade, else for every payment (2 = paid; anything else leaves them unpaid).</summary>
+    private int PayResultOf(JsonObject body) =>
+        Long(Get(body, "PaymentPatternType")) is 10 or 40 ? 2 : TradePayResults.TryGetValue(S(body, "TradeNo") ?? "", out var r) ? r : PayResult;
+
+    private bool IsPaid(JsonObject body) => PayResultOf(body) == 2;
 
     private static string S(JsonObject o, string name) => Get(o, name)?.ToString();
     private static JsonNode Copy(JsonObject o, string name) => Get(o, name)?.DeepClone();
@@ -23,7 +27,7 @@ partial class Store
         if (One("deposits", "TradeNo", tradeNo) is { } old) return old;
         var amount = Dec(Get(body, "OperationAmount")) is var a && a > 0 ? a : Dec(Get(body, "ReceiveAmount"));
         if (amount <= 0) throw new Refused("收款金额必需大于0");
-        var paid = IsPaid;
+        var paid = IsPaid(body);
         var deposit = Add("deposits", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["Type"] = Long(Get(body, "Type")), ["DepositType"] = Long(Get(body, "Type")),
@@ -31,6 +35,7 @@ partial class Store
             ["CustomerName"] = S(body, "CustomerName"), ["CustomerPhone"] = S(body, "CustomerPhone"),
             ["ReceiveAmount"] = amount, ["TotalAmount"] = amount, ["RemainAmount"] = paid ? amount : 0,
             ["PaymentPatternId"] = Long(Get(body, "PaymentPatternId")), ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentName"] = S(body, "PaymentPatternName"),
+            ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")),
             ["BookingOrderId"] = Long(Get(body, "BookingOrderId")), ["BookingOrderNumber"] = S(body, "BookingOrderNumber"),
             ["ConsumptionId"] = Long(Get(body, "ConsumptionId")), ["ConsumptionNumber"] = S(body, "ConsumptionNumber"),
             ["TableName"] = S(body, "TableNames"), ["Remark"] = S(body, "Remark"), ["HandoverId"] = Long(Get(body, "HandoverId")),
@@ -129,12 +134,12 @@ partial class Store
         var pending = Dec(customer["PendingRepaymentAmount"]);
         if (amount > pending) throw new Refused($"还款金额不能大于待还金额{pending:0.##}");
         var orderIds = (Get(body, "CreditOrderIds") as JsonArray)?.Select(Long).ToHashSet() ?? new();
-        var paid = IsPaid;
+        var paid = IsPaid(body);
         var repayment = Add("creditRepayments", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(), ["CreditCustomerPhone"] = customer["Phone"]?.ToString(),
             ["RepaymentType"] = Long(Get(body, "RepaymentType")), ["CreditRepaymentAmount"] = amount, ["CouponAmount"] = Dec(Get(body, "DiscountAmount")), ["ActualAmount"] = Dec(Get(body, "ActualAmount")),
-            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["Status"] = paid ? 1 : 0, ["PayStatus"] = paid ? 3 : 0, ["ErrMsg"] = paid ? null : "支付未完成",
+            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["Status"] = paid ? 1 : 0, ["PayStatus"] = paid ? 3 : 0, ["ErrMsg"] = paid ? null : "支付未完成",
             ["TransactionType"] = 2, ["TransactionAmount"] = amount, ["Remark"] = S(body, "Remark"), ["CreatedOn"] = Now(), ["Details"] = new JsonArray(),
         }, o =>
         {
@@ -162,6 +167,8 @@ partial class Store
             {
                 ["TransactionId"] = Long(repayment["Id"]), ["TransactionType"] = 2, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(),
                 ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = repayment["SerialNumber"]?.ToString(), ["TransactionAmount"] = amount, ["CreatedOn"] = Now(),
+                ["CouponAmount"] = repayment["CouponAmount"]?.DeepClone(), ["PaymentPatternName"] = repayment["PaymentPatternName"]?.DeepClone(),
+                ["PaymentPatternType"] = repayment["PaymentPatternType"]?.DeepClone(), ["HandoverId"] = repayment["HandoverId"]?.DeepClone(),
             });
         }
         repayment["CustomerPendingRepaymentAmount"] = pending;
@@ -250,7 +257,7 @@ partial class Store
         var preSelf = card != null ? Dec(card["Money"]) : Dec(physical["SelfBalance"]);
         var preGift = card != null ? Dec(card["PresentMoney"]) : Dec(physical["GiveBalance"]);
         var preScore = Dec(card?["Score"]);
-        var paid = IsPaid;
+        var paid = IsPaid(body);
         var faceNo = card?["CardFaceNo"]?.ToString() ?? physical?["CardFaceNum"]?.ToString();
         var order = Add("rechargeOrders", new JsonObject
         {
@@ -261,8 +268,8 @@ partial class Store
             ["RechargeDate"] = Now(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["RechargeAmount"] = amount, ["RechargeSelfAmount"] = amount, ["SelfAmount"] = amount, ["RechargeGiftAmount"] = gift, ["GiftAmount"] = gift,
             ["RechargeTotalAmount"] = amount + gift, ["TotalRechargeAmount"] = amount + gift, ["GiftScore"] = giftScore, ["NominalFee"] = saleCard ? Dec(Get(body, "NominalFee")) : 0,
             ["PreAmount"] = preSelf + preGift, ["PreSeftAmount"] = preSelf, ["PreGiftAmount"] = preGift, ["PreScore"] = preScore,
-            ["ExecuteStatus"] = PayResult, ["ExecuteErrorMsg"] = paid ? null : "支付未完成", ["OrderStatus"] = paid ? 1 : 0, ["SourceType"] = Long(Get(body, "TerminalType")),
-            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["ActivityId"] = Long(Get(body, "ActivityId")), ["TapPositionId"] = Long(Get(body, "TapPositionId")), ["Remark"] = S(body, "Remark"),
+            ["ExecuteStatus"] = PayResultOf(body), ["ExecuteErrorMsg"] = paid ? null : "支付未完成", ["OrderStatus"] = paid ? 1 : 0, ["SourceType"] = Long(Get(body, "TerminalType")),
+            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["ActivityId"] = Long(Get(body, "ActivityId")), ["TapPositionId"] = Long(Get(body, "TapPositionId")), ["Remark"] = S(body, "Remark"),
             ["SettlementSelfAmount"] = paid ? amount : 0, ["SettlementGiveAmount"] = paid ? gift : 0,
         }, o =>
         {

@@ -1,9 +1,9 @@
-using System.Net.Http.Json;
 using Bunit;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
@@ -20,20 +20,12 @@ public partial class PosBusinessJobTests
 {
     private const long DepositTable = 990000000000520, BookedTable = 990000000000521;
 
-    /// <summary>Runs <paramref name="pay"/> with the cloud stand-in's payments paid, as the cashier's payment succeeds.</summary>
-    private async Task PaidAsync(Func<Task> pay)
+    /// <summary>Runs <paramref name="pay"/> against the cloud stand-in, which takes a cash payment at once.</summary>
+    private static async Task PaidAsync(Func<Task> pay)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(ShopConfig.AppConfigFilePath)!);
         await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
-        (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 2 })).EnsureSuccessStatusCode();
-        try
-        {
-            await pay();
-        }
-        finally
-        {
-            (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 0 })).EnsureSuccessStatusCode();
-        }
+        await pay();
     }
 
     private static async Task<decimal> BillDepositAsync(long consumptionId) => Convert.ToDecimal(await ScalarAsync(
@@ -78,7 +70,7 @@ public partial class PosBusinessJobTests
             await PaidAsync(() => new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
             {
                 Type = DepositType.Booking, BookingOrderId = booking.Id, CustomerName = "Test guest", CustomerPhone = "13800001234",
-                OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash"
+                OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash", PaymentPatternType = (int)PaymentPatternType.Cash
             }));
 
             long orderId = 0;

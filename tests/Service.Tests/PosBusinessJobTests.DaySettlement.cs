@@ -1,10 +1,10 @@
-using System.Net.Http.Json;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.DaySettlement;
 using DALLALIN.RMS.Business.Services.Handover;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using static Service.Tests.ServiceFixture;
@@ -29,18 +29,10 @@ public partial class PosBusinessJobTests
         var deposit = new DepositOrderCreateModel
         {
             Type = DepositType.Book, CustomerName = "Test guest",
-            OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash"
+            OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash", PaymentPatternType = (int)PaymentPatternType.Cash
         };
-        // the cashier's payment succeeds (the stand-in's deposits take the result set for every payment), then payments stay unpaid again
-        (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 2 })).EnsureSuccessStatusCode();
-        try
-        {
-            await new DepositService().DepositOrderPayAsync(deposit);
-        }
-        finally
-        {
-            (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 0 })).EnsureSuccessStatusCode();
-        }
+        // taken in cash: the stand-in records it paid at once
+        await new DepositService().DepositOrderPayAsync(deposit);
         var after = await DaySettlementAsync();
 
         Assert.Equal(100m, after.PayData.TotalPay.DepositAmount - before.PayData.TotalPay.DepositAmount);

@@ -1,4 +1,3 @@
-using System.Net.Http.Json;
 using AngleSharp.Dom;
 using Bunit;
 using DALLALIN.RMS.Business;
@@ -23,7 +22,7 @@ namespace Service.Tests;
 /// <summary>
 /// A member's assets on the POS, against the cloud stand-in's member 赵六 (card 5017, 储值卡, 200 on the card) and its unsold
 /// physical card PC0017: balance adjustment, the recharge list, a card sold without a top-up, an equities card bought in cash,
-/// and a table bill paid from the balance. The stand-in's payments are paid only while a test has set its pay result.
+/// and a table bill paid from the balance. The stand-in takes the cash payments at once.
 /// </summary>
 public partial class PosBusinessJobTests
 {
@@ -43,21 +42,6 @@ public partial class PosBusinessJobTests
         await CloudAsync();
         LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
         return await new MemberApi().GetMemberCardById(MemberCardId);
-    }
-
-    /// <summary>Runs <paramref name="test"/> while the stand-in answers its payments as paid (2), then sets them back to unpaid.</summary>
-    private static async Task WhilePaidAsync(Func<Task> test)
-    {
-        using var http = new HttpClient();
-        (await http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 2 })).EnsureSuccessStatusCode();
-        try
-        {
-            await test();
-        }
-        finally
-        {
-            (await http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { executeStatus = 0 })).EnsureSuccessStatusCode();
-        }
     }
 
     /// <summary>Types into a DallalinInput as the keyboard does (its value binds on change or on input).</summary>
@@ -106,7 +90,7 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
-    public Task RechargeList_ShowsThePosTopUp_AsARefundableMemberRecharge() => WhilePaidAsync(async () =>
+    public async Task RechargeList_ShowsThePosTopUp_AsARefundableMemberRecharge()
     {
         await MemberAsync();
         // the recharge dialog's top-up (储值充值), its order numbered by the trade
@@ -127,10 +111,10 @@ public partial class PosBusinessJobTests
         // the top-up's row: 会员充值, with 退款 offered while its principal is unrefunded
         root.WaitForAssertion(() => Assert.Contains(root.FindAll("tbody tr"), r => r.TextContent.Contains(tradeNo) && r.TextContent.Contains("会员充值") && r.TextContent.Contains("退款")),
             TimeSpan.FromSeconds(20));
-    });
+    }
 
     [Fact]
-    public Task PhysicalCardSoldWithoutATopUp_ShowsItsSaleTimeAndChannel() => WhilePaidAsync(async () =>
+    public async Task PhysicalCardSoldWithoutATopUp_ShowsItsSaleTimeAndChannel()
     {
         await MemberAsync();
 
@@ -143,10 +127,10 @@ public partial class PosBusinessJobTests
         var sold = await new MemberApi().GetPhysicalCardByCardFaceNum("PC0017");
 
         Assert.Equal((CardSalesStatus.Sold, DateTime.Today, TerminalType.POS), (sold.SalesStatus, sold.OperateTime.Date, sold.SourceType));
-    });
+    }
 
     [Fact]
-    public Task EquitiesCard_IsBoughtInCashAtItsTierPrice() => WhilePaidAsync(async () =>
+    public async Task EquitiesCard_IsBoughtInCashAtItsTierPrice()
     {
         var card = await MemberAsync();
         var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<MemberBuyEquitiesCardDialog, BootstrapBlazor.Components.DialogResult>(new DialogCompOption
@@ -163,7 +147,7 @@ public partial class PosBusinessJobTests
 
         Assert.True(await _service.EventuallyAsync(async () => (await new MemberApi().GetMemberEquitiesCards(new QueryMemberEquitiesCardListParamModel { CardId = MemberCardId }))
             .Any(c => c.EquitiesCardId == 61), TimeSpan.FromSeconds(20)));
-    });
+    }
 
     [Fact]
     public async Task TableBill_IsPaidFromTheMembersBalance()

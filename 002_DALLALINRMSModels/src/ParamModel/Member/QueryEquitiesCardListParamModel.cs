@@ -73,6 +73,10 @@ namespace DALLALIN.RMS.Models.ParamModel.Member
         /// 会员来源渠道
         /// </summary>
         public int SourceType { get; set; }
+        /// <summary>
+        /// 收款班次（0 为不限）
+        /// </summary>
+        public long HandoverId { get; set; }
     }
 
     /// <summary>

@@ -53,5 +53,9 @@ namespace DALLALIN.RMS.Models.ParamModel.Member
         /// 开单结束时间
         /// </summary>
         public DateTime? EndTime { get; set; } = DateTime.MinValue;
+        /// <summary>
+        /// 收款班次（0 为不限）
+        /// </summary>
+        public long HandoverId { get; set; }
     }
 }

@@ -72,5 +72,15 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
         /// 创保单时间
         /// </summary>
         public DateTime CreatedOn { get; set; }
+
+        /// <summary>
+        /// 支付方式名称
+        /// </summary>
+        public string PaymentPatternName { get; set; }
+
+        /// <summary>
+        /// 支付方式类型（PaymentPatternType）
+        /// </summary>
+        public int PaymentPatternType { get; set; }
     }
 }

@@ -111,5 +111,20 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
         /// 领卡时间
         /// </summary>
         public DateTime CreatedOn { get; set; }
+
+        /// <summary>
+        /// 充值方式（POS 的交易类型：储值充值、售礼品卡、礼品卡充值 ...）
+        /// </summary>
+        public BusinessType RechargeType { get; set; }
+
+        /// <summary>
+        /// 支付方式名称
+        /// </summary>
+        public string PaymentPatternName { get; set; }
+
+        /// <summary>
+        /// 支付方式类型（PaymentPatternType）
+        /// </summary>
+        public int PaymentPatternType { get; set; }
     }
 }

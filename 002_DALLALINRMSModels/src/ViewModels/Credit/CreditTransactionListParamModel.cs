@@ -37,4 +37,9 @@ public class CreditTransactionListParamModel : BaseListParamModel
     /// 备注
     /// </summary>
     public string? Remark { get; set; }
+
+    /// <summary>
+    /// 收款班次（0 为不限）
+    /// </summary>
+    public long HandoverId { get; set; }
 }

@@ -70,6 +70,11 @@ public class CreditTransactionListViewModel
     public string PaymentPatternName { get; set; }
 
     /// <summary>
+    /// 支付方式类型（PaymentPatternType）
+    /// </summary>
+    public int PaymentPatternType { get; set; }
+
+    /// <summary>
     /// 交易创建时间
     /// </summary>
     public DateTime CreatedOn { get; set; }

@@ -173,6 +173,11 @@ namespace DALLALIN.RMS.Models.ViewModels.Deposit
         /// 付款方式名称
         /// </summary>
         public string PaymentPatternName { get; set; }
+
+        /// <summary>
+        /// 付款方式类型（PaymentPatternType）
+        /// </summary>
+        public int PaymentPatternType { get; set; }
     }
 
 
@@ -273,5 +278,9 @@ namespace DALLALIN.RMS.Models.ViewModels.Deposit
         /// 查询结束时间
         /// </summary>
         public DateTime EndTime { get; set; }
+        /// <summary>
+        /// 收款班次（0 为不限）
+        /// </summary>
+        public long HandoverId { get; set; }
     }
 }

@@ -492,6 +492,13 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 }
             }
 
+            // 本班次在云端收取的款项（订金、充值、挂账还款等）
+            if (isNetOk)
+            {
+                result.OnlineDataRecords = await LoadOnlineDataAsync(handoverId);
+            }
+            AddOnlinePays(result, handoverInfo.BusinessDate, isCalcDetail);
+
             return result;
         }
 
