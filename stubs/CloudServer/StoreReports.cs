@@ -29,7 +29,7 @@ partial class Store
     }
 
     private static decimal Total(IEnumerable<JsonObject> rows, string field) => Math.Round(rows.Sum(r => Dec(Get(r, field))), 2);
-    private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount")) - Dec(Get(pay, "RefundAmount"));
+    private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount"));
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
 
     /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source.</summary>
@@ -126,7 +126,7 @@ partial class Store
             },
             ["MemberBalance"] = Amounts(Total(cards, "TotalMoney"), Total(cards, "Money"), Total(cards, "PresentMoney")),
             ["MemberRecharge"] = Amounts(Total(recharges, "TotalRechargeAmount"), Total(recharges, "RechargeAmount"), Total(recharges, "GiftAmount")),
-            ["MemberConsumption"] = Amounts(Total(stored, "PaidAmount"), Total(stored, "PrincipalPaidAmount"), Total(stored, "GiftPaidAmount")),
+            ["MemberConsumption"] = Amounts(Total(stored, "PaidAmount") + Total(stored, "RefundAmount"), Total(stored, "PrincipalPaidAmount"), Total(stored, "GiftPaidAmount")),
         };
     }
 

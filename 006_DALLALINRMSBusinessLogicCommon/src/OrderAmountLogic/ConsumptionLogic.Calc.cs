@@ -141,10 +141,10 @@ public partial class ConsumptionLogic
     public bool ExistsPay => (Pays ?? new List<ConsumptionPayVModel>()).Any(t => t.Pay != null && t.Pay.IsSuccessPay);
 
     /// <summary>
-    /// 已收金额：成功支付的金额减去已退金额
+    /// 已收金额：成功支付的金额（支付金额为退款后余下的金额）
     /// </summary>
     [JsonIgnore]
-    public decimal ReceivedAmount => (Pays ?? new List<ConsumptionPayVModel>()).Where(t => t.Pay != null && t.Pay.IsSuccessPay).Sum(t => t.Pay.PaidAmount - t.Pay.RefundAmount);
+    public decimal ReceivedAmount => (Pays ?? new List<ConsumptionPayVModel>()).Where(t => t.Pay != null && t.Pay.IsSuccessPay).Sum(t => t.Pay.PaidAmount);
 
     /// <summary>
     /// 应付金额（应收合计）
@@ -206,10 +206,10 @@ public partial class ConsumptionLogic
         Consumption.TotalPromoAmount = Consumption.TotalOriginAmount - Consumption.TotalActualAmount;
 
         var successPays = (Pays ?? new List<ConsumptionPayVModel>()).Where(t => t.Pay != null && t.Pay.IsSuccessPay).ToList();
-        Consumption.PaidAmount = successPays.Sum(t => t.Pay.PaidAmount - t.Pay.RefundAmount);
+        Consumption.PaidAmount = successPays.Sum(t => t.Pay.PaidAmount);
         Consumption.PaidPromoAmount = successPays.Sum(t => t.Pay.PaidPromoAmount);
         // 退款的支付按未退部分计收入（全额退款的支付不计收入）
-        Consumption.TotalIncomeAmount = successPays.Sum(t => t.Pay.PaidAmount == 0 ? t.Pay.PaidIncomeAmount : Round(t.Pay.PaidIncomeAmount * (t.Pay.PaidAmount - t.Pay.RefundAmount) / t.Pay.PaidAmount));
+        Consumption.TotalIncomeAmount = successPays.Sum(t => t.Pay.PaidAmount + t.Pay.RefundAmount == 0 ? t.Pay.PaidIncomeAmount : Round(t.Pay.PaidIncomeAmount * t.Pay.PaidAmount / (t.Pay.PaidAmount + t.Pay.RefundAmount)));
     }
 
     /// <summary>

@@ -61,7 +61,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var pay = pays.FirstOrDefault(t => t.Id == payId);
                 if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
-                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (amount <= 0 || amount > pay.PaidAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
 
@@ -101,7 +101,7 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 记一笔支付退款（退款记录与支付的已退金额、次数）
+        /// 记一笔支付退款（退款记录与支付的已退金额、次数；支付金额为退款后余下的金额）
         /// </summary>
         private static async Task RefundPayAsync(ISqlSugarClient db, PosConsumptionPayInfo pay, decimal refund, DateTime businessDate, DateTime now,
             long operatorId, string operatorName, long authId, string authName)
@@ -135,8 +135,9 @@ namespace DALLALIN.RMS.Business.Services
             }).ExecuteCommandAsync();
             long payId = pay.Id;
             await db.Updateable<PosConsumptionPayInfo>()
-                .SetColumns(t => new PosConsumptionPayInfo { RefundAmount = t.RefundAmount + refund, RefundPrincipalAmount = t.RefundPrincipalAmount + refund, RefundTimes = t.RefundTimes + 1, LastRefundTime = now, ModifiedOn = now })
+                .SetColumns(t => new PosConsumptionPayInfo { PaidAmount = t.PaidAmount - refund, RefundAmount = t.RefundAmount + refund, RefundPrincipalAmount = t.RefundPrincipalAmount + refund, RefundTimes = t.RefundTimes + 1, LastRefundTime = now, ModifiedOn = now })
                 .Where(t => t.Id == payId).ExecuteCommandAsync();
+            pay.PaidAmount -= refund;
             pay.RefundAmount += refund;
         }
 
@@ -163,7 +164,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var pay = pays.FirstOrDefault(t => t.Id == payId);
                 if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
-                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (amount <= 0 || amount > pay.PaidAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
             var now = DateTime.Now;
@@ -205,7 +206,7 @@ namespace DALLALIN.RMS.Business.Services
             foreach (var pay in pays.Where(t => t.IsSuccessPay && t.PaymentPatternType != PaymentPatternType.零钞 && t.PaymentPatternType != PaymentPatternType.找零
                 && t.PaymentPatternType != PaymentPatternType.优惠券 && t.PaymentPatternType != PaymentPatternType.发票打印).OrderByDescending(t => t.PaidAmount))
             {
-                decimal amount = Math.Min(refundAmount, pay.PaidAmount - pay.RefundAmount);
+                decimal amount = Math.Min(refundAmount, pay.PaidAmount);
                 if (amount > 0) maps[pay.Id] = amount;
                 refundAmount -= amount;
             }

@@ -29,7 +29,7 @@ namespace DALLALIN.RMS.Business.Services
             var consumption = logic.Consumption;
             if (consumption.ConsumptionStatus == DiningOrderStatus.BackOrdered) throw new MessageException("订单已退单");
             if (consumption.ConsumptionStatus == DiningOrderStatus.Cancel) throw new MessageException("订单已取消");
-            var successPays = logic.Pays.Where(t => t.Pay.IsSuccessPay && t.Pay.PaidAmount - t.Pay.RefundAmount > 0).ToList();
+            var successPays = logic.Pays.Where(t => t.Pay.IsSuccessPay && t.Pay.PaidAmount > 0).ToList();
             if (successPays.Any(t => t.Pay.IsFromOnline == 1 || !t.Pay.ThirdTradeNo.IsNullOrWhiteSpace()))
             {
                 throw new MessageException("订单存在线上支付，请先撤销线上支付再退单");
@@ -37,7 +37,7 @@ namespace DALLALIN.RMS.Business.Services
             var service = new ConsumptionService { OrderLogic = logic };
             foreach (var pay in successPays.Select(t => t.Pay))
             {
-                await service.RefundCardBalanceAsync(pay, pay.PaidAmount - pay.RefundAmount, "退单");
+                await service.RefundCardBalanceAsync(pay, pay.PaidAmount, "退单");
             }
 
             var now = DateTime.Now;
@@ -47,13 +47,15 @@ namespace DALLALIN.RMS.Business.Services
                 MarkReturn(item, param, now);
             }
             consumption.ConsumptionStatus = DiningOrderStatus.BackOrdered;
+            // 退单的账单时间为退单时间
+            consumption.BillDate = now;
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
                 // 先退款，消费单按退款后的已付与收入保存
                 foreach (var pay in successPays.Select(t => t.Pay))
                 {
-                    await RefundPayAsync(db, pay, pay.PaidAmount - pay.RefundAmount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                    await RefundPayAsync(db, pay, pay.PaidAmount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
                 await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
@@ -61,7 +63,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.BackOrdered, BillDate = now, ReturnStatus = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReturnOrder, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 await AddOperationLogAsync(db, consumption, LogOperationType.ReturnOrder, "退单", $"退单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);

@@ -36,7 +36,7 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             if (param.RefundChangeMoney)
             {
-                var pays = OrderLogic.Pays.Where(t => t.Pay != null && t.Pay.IsSuccessPay && t.Pay.PaidAmount - t.Pay.RefundAmount > 0).Select(t => t.Pay).ToList();
+                var pays = OrderLogic.Pays.Where(t => t.Pay != null && t.Pay.IsSuccessPay && t.Pay.PaidAmount > 0).Select(t => t.Pay).ToList();
                 if (pays.Any(t => t.IsFromOnline == 1 || !t.ThirdTradeNo.IsNullOrWhiteSpace())) throw new MessageException("订单存在线上支付，请先撤销线上支付再免单");
                 if (pays.Count > 0)
                 {
@@ -44,7 +44,7 @@ namespace DALLALIN.RMS.Business.Services
                     {
                         foreach (var pay in pays)
                         {
-                            await RefundPayAsync(db, pay, pay.PaidAmount - pay.RefundAmount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
+                            await RefundPayAsync(db, pay, pay.PaidAmount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                         }
                     });
                     if (!refundResult.IsSuccess) throw new MessageException("免单退款失败：" + refundResult.ErrorMessage);

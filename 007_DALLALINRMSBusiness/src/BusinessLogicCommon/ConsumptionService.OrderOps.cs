@@ -31,7 +31,7 @@ namespace DALLALIN.RMS.Business.Services
                 throw new MessageException("订单已结账，不能作废，请使用退单");
             }
             if (consumption.ConsumptionStatus == DiningOrderStatus.BackOrdered) throw new MessageException("订单已退单");
-            if (OrderLogic.Pays.Any(t => t.Pay != null && t.Pay.IsSuccessPay && t.Pay.PaidAmount - t.Pay.RefundAmount > 0))
+            if (OrderLogic.Pays.Any(t => t.Pay != null && t.Pay.IsSuccessPay && t.Pay.PaidAmount > 0))
             {
                 throw new MessageException("订单存在支付，请先撤销支付再作废");
             }

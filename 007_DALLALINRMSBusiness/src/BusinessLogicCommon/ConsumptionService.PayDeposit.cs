@@ -164,7 +164,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 return;
             }
-            decimal received = OrderLogic.Pays.Where(t => t.Pay.IsSuccessPay && t.Pay.IsForDeposit == 1).Sum(t => t.Pay.PaidAmount - t.Pay.RefundAmount);
+            decimal received = OrderLogic.Pays.Where(t => t.Pay.IsSuccessPay && t.Pay.IsForDeposit == 1).Sum(t => t.Pay.PaidAmount);
             if (amount < received) throw new MessageException($"押金金额不能小于已收押金{received:0.##}元");
             var now = DateTime.Now;
             if (fee == null)
@@ -215,9 +215,9 @@ namespace DALLALIN.RMS.Business.Services
             if (refundAmount <= 0) throw new MessageException("退款金额必须大于0");
             var fee = GetPrepareAmountFee() ?? throw new MessageException("订单没有押金");
             var pays = OrderLogic.Pays.Select(t => t.Pay)
-                .Where(t => t.IsSuccessPay && t.IsForDeposit == 1 && t.PaidAmount - t.RefundAmount > 0)
+                .Where(t => t.IsSuccessPay && t.IsForDeposit == 1 && t.PaidAmount > 0)
                 .ToList();
-            decimal refundable = pays.Sum(t => t.PaidAmount - t.RefundAmount);
+            decimal refundable = pays.Sum(t => t.PaidAmount);
             if (refundAmount > refundable) throw new MessageException($"退款金额不能大于已收押金{refundable:0.##}元");
 
             var plan = new List<(ConsumptionPayData pay, decimal amount)>();
@@ -225,7 +225,7 @@ namespace DALLALIN.RMS.Business.Services
             foreach (var pay in pays)
             {
                 if (left <= 0) break;
-                decimal amount = Math.Min(left, pay.PaidAmount - pay.RefundAmount);
+                decimal amount = Math.Min(left, pay.PaidAmount);
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
                 plan.Add((pay, amount));
                 left -= amount;

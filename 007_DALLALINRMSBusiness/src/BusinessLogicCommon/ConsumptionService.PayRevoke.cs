@@ -286,7 +286,7 @@ namespace DALLALIN.RMS.Business.Services
             if (param == null || param.RefundAmount <= 0) throw new MessageException("退款金额必须大于0");
             var pay = GetPayById(param.PayId).Pay;
             if (!pay.IsSuccessPay) throw new MessageException("支付未成功，不能退款");
-            decimal left = pay.PaidAmount - pay.RefundAmount;
+            decimal left = pay.PaidAmount;
             if (param.RefundAmount > left) throw new MessageException($"{pay.PaymentName}最多可退{left:0.##}元");
             var type = (PaymentPatternType)pay.PaymentPatternType;
             if (type == PaymentPatternType.MemberScore || pay.UsedScore > 0) throw new MessageException("积分抵扣不能退款，请撤销支付");

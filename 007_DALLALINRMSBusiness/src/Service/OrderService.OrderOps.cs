@@ -185,7 +185,7 @@ namespace DALLALIN.RMS.Business.Services
                 TakeNumber = t.SnackTakeNumber,
                 OrderSource = t.OrderSource,
                 PaidDesc = !t.PaidDesc.IsNullOrWhiteSpace() ? t.PaidDesc : JsonConvert.SerializeObject(pays.Where(p => p.ConsumptionId == t.Id && p.IsSuccessPay)
-                    .Select(p => new ConsumptionPaidDescVModel { Name = p.PaymentName, Amount = p.PaidAmount - p.RefundAmount }).ToList())
+                    .Select(p => new ConsumptionPaidDescVModel { Name = p.PaymentName, Amount = p.PaidAmount }).ToList())
             }).ToList();
             return (rows, total);
         }

@@ -144,7 +144,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 {
                     BusinessType = g.Key.IsForDeposit == 1 ? BusinessType.Deposit : BusinessType.Cost,
                     IsRefund = g.Key.IsRefund,
-                    OriginAmount = g.Sum(t => t.PaidAmount),
+                    OriginAmount = g.Sum(t => t.PaidAmount + t.RefundAmount),
                     IncomeAmount = g.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
                     PromoAmount = g.Sum(t => t.PaidPromoAmount),
                     PaymentAccountType = g.Key.PaymentAccountType,
@@ -207,11 +207,13 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         }
 
         /// <summary>
-        /// 收款数据（由收款流水与订金收款汇总）：按支付方式汇总、收款合计（营业收款与订金分开）
+        /// 收款数据（由收款流水与订金收款汇总）：按支付方式汇总、收款合计（营业收款与订金分开）。
+        /// 账单的订金支付用的是收订金时已收的钱（计在订金收款里），不再计收款
         /// </summary>
         private static void FillPayData(DaySettlementResultViewModel result)
         {
             var records = (result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>())
+                .Where(t => t.PaymentAccountType != (long)OnlinePaymentAccountType.BUSINESSDEPOSITPayPatternBalancePay)
                 .Concat(result.DataRecord.OnlineRecord?.DepositPays ?? new List<DaySettlementPayRecord>()).ToList();
             result.PayData.PayRecordSummarys = records
                 .GroupBy(t => new { t.PaymentAccountType, t.PaymentAccountTypeName })

@@ -422,14 +422,14 @@ namespace DALLALIN.RMS.Business.Services.Handover
 
             foreach (var pay in pays)
             {
-                var incomeAmount = pay.PaidAmount - pay.RefundAmount;
+                var incomeAmount = pay.PaidAmount;
                 result.LocalPayDatas.Add(new HandoverPayRecordViewModel
                 {
                     BusinessType = pay.IsForDeposit == 1 ? BusinessType.Deposit : BusinessType.Cost,
                     OperatorId = pay.CreatedBy,
                     CreatedDate = pay.CreatedOn,
                     IsRefund = pay.RefundAmount > 0,
-                    OriginAmount = pay.PaidAmount,
+                    OriginAmount = pay.PaidAmount + pay.RefundAmount,
                     IncomeAmount = incomeAmount,
                     PromoAmount = pay.PaidPromoAmount,
                     PaymentAccountType = pay.PaymentAccountType,
@@ -446,7 +446,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 }
             }
 
-            result.TotalCashFee = pays.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.RefundAmount);
+            result.TotalCashFee = pays.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount);
             result.TotalOperatorFee = pays.Sum(t => t.PaidIncomeAmount - t.RefundAmount);
             result.TotalNotOperatorFee = pays.Sum(t => t.PaidPromoAmount);
             result.TotalHandoverFee = result.TotalOperatorFee + result.TotalNotOperatorFee;
@@ -463,7 +463,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                         {
                             PaymentAccountType = g.Key.PaymentAccountType,
                             PaymentAccountTypeName = g.Key.PaymentName,
-                            OriginAmount = g.Sum(t => t.PaidAmount),
+                            OriginAmount = g.Sum(t => t.PaidAmount + t.RefundAmount),
                             IncomeAmount = g.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
                             PromoAmount = g.Sum(t => t.PaidPromoAmount),
                             OrderCount = g.Select(t => t.ConsumptionId).Distinct().Count()
@@ -471,10 +471,10 @@ namespace DALLALIN.RMS.Business.Services.Handover
                         .ToList();
                     dayData.PayData.TotalPay = new HandoverTotalPayViewModel
                     {
-                        TotalCashFee = dayGroup.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount - t.RefundAmount),
+                        TotalCashFee = dayGroup.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount),
                         TotalOperatorFee = dayGroup.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
                         TotalNotOperatorFee = dayGroup.Sum(t => t.PaidPromoAmount),
-                        BusinessFee = dayGroup.Sum(t => t.PaidAmount - t.RefundAmount)
+                        BusinessFee = dayGroup.Sum(t => t.PaidAmount)
                     };
                     var dayConsumptions = dayGroup.Select(t => t.ConsumptionId).Distinct()
                         .Where(settledById.ContainsKey)
