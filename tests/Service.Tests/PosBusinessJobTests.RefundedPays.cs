@@ -102,7 +102,8 @@ public partial class PosBusinessJobTests
         var shiftAfter = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
         var dayAfter = await DaySettlementAsync();
 
-        Assert.Equal((12.5m, 12.5m, 12.5m), (shiftAfter.TotalCashFee - shiftBefore.TotalCashFee, shiftAfter.TotalOperatorFee - shiftBefore.TotalOperatorFee,
-            dayAfter.PayData.TotalPay.TotalAmount - dayBefore.PayData.TotalPay.TotalAmount));
+        // taken, and the income of the settled bills (营业收入)
+        Assert.Equal((12.5m, 12.5m, 12.5m, 12.5m), (shiftAfter.TotalCashFee - shiftBefore.TotalCashFee, shiftAfter.TotalOperatorFee - shiftBefore.TotalOperatorFee,
+            dayAfter.PayData.TotalPay.TotalAmount - dayBefore.PayData.TotalPay.TotalAmount, dayAfter.BusinessData.Summary.IncomeAmount - dayBefore.BusinessData.Summary.IncomeAmount));
     }
 }

@@ -68,15 +68,16 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
-                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
+                // 先退款，消费单按退款后的已付与收入保存
                 foreach (var (payId, amount) in param.RefundPayMaps ?? new Dictionary<long, decimal>())
                 {
                     await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
                 decimal refundTotal = (param.RefundPayMaps ?? new Dictionary<long, decimal>()).Values.Sum();
                 await db.Updateable<PosConsumptionInfo>()
-                    .SetColumns(t => new PosConsumptionInfo { PaidAmount = t.PaidAmount - refundTotal, PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
+                    .SetColumns(t => new PosConsumptionInfo { PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReturnDish, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 var names = string.Join("、", param.ItemIdNumMaps.Select(t => logic.GetOrderItemById(t.Key)?.ItemName + "×" + t.Value.ToString("0.##")));
@@ -181,15 +182,15 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
-                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 foreach (var (payId, amount) in maps)
                 {
                     await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
                 decimal refund = param.RefundAmount;
                 await db.Updateable<PosConsumptionInfo>()
-                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount > refund ? t.PrepareAmount - refund : 0, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
+                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount > refund ? t.PrepareAmount - refund : 0, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
