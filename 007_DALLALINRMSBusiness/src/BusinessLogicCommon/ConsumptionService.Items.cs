@@ -61,22 +61,23 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var pay = pays.FirstOrDefault(t => t.Id == payId);
                 if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
-                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (amount <= 0 || amount > pay.PaidAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
 
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
-                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
+                // 先退款，消费单按退款后的已付与收入保存
                 foreach (var (payId, amount) in param.RefundPayMaps ?? new Dictionary<long, decimal>())
                 {
                     await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
                 decimal refundTotal = (param.RefundPayMaps ?? new Dictionary<long, decimal>()).Values.Sum();
                 await db.Updateable<PosConsumptionInfo>()
-                    .SetColumns(t => new PosConsumptionInfo { PaidAmount = t.PaidAmount - refundTotal, PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
+                    .SetColumns(t => new PosConsumptionInfo { PaidIncomeAmount = t.PaidIncomeAmount - refundTotal, ReturnStatus = 2, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddSnapshotAsync(db, consumption, snapshot, ConsumptionSnapshotType.ReturnDish, param.ReasonId, param.ReasonName, param.AuthId, param.AuthName, param.OperatorId, param.OperatorName, 0);
                 var names = string.Join("、", param.ItemIdNumMaps.Select(t => logic.GetOrderItemById(t.Key)?.ItemName + "×" + t.Value.ToString("0.##")));
@@ -101,7 +102,7 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 记一笔支付退款（退款记录与支付的已退金额、次数）
+        /// 记一笔支付退款（退款记录与支付的已退金额、次数；支付金额为退款后余下的金额）
         /// </summary>
         private static async Task RefundPayAsync(ISqlSugarClient db, PosConsumptionPayInfo pay, decimal refund, DateTime businessDate, DateTime now,
             long operatorId, string operatorName, long authId, string authName)
@@ -135,8 +136,9 @@ namespace DALLALIN.RMS.Business.Services
             }).ExecuteCommandAsync();
             long payId = pay.Id;
             await db.Updateable<PosConsumptionPayInfo>()
-                .SetColumns(t => new PosConsumptionPayInfo { RefundAmount = t.RefundAmount + refund, RefundPrincipalAmount = t.RefundPrincipalAmount + refund, RefundTimes = t.RefundTimes + 1, LastRefundTime = now, ModifiedOn = now })
+                .SetColumns(t => new PosConsumptionPayInfo { PaidAmount = t.PaidAmount - refund, RefundAmount = t.RefundAmount + refund, RefundPrincipalAmount = t.RefundPrincipalAmount + refund, RefundTimes = t.RefundTimes + 1, LastRefundTime = now, ModifiedOn = now })
                 .Where(t => t.Id == payId).ExecuteCommandAsync();
+            pay.PaidAmount -= refund;
             pay.RefundAmount += refund;
         }
 
@@ -163,7 +165,7 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var pay = pays.FirstOrDefault(t => t.Id == payId);
                 if (pay == null || !pay.IsSuccessPay) throw new MessageException("退款的支付不存在");
-                if (amount <= 0 || amount > pay.PaidAmount - pay.RefundAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
+                if (amount <= 0 || amount > pay.PaidAmount) throw new MessageException($"{pay.PaymentName}的退款金额不正确");
                 if (pay.IsFromOnline == 1 || !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException($"{pay.PaymentName}是线上支付，请先撤销线上支付");
             }
             var now = DateTime.Now;
@@ -180,15 +182,15 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
-                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 foreach (var (payId, amount) in maps)
                 {
                     await RefundPayAsync(db, pays.First(t => t.Id == payId), amount, consumption.BusinessDate, now, param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
                 }
+                await ConsumptionDbMapper.SaveAsync(db, logic, param.OperatorId, param.OperatorName);
                 long cid = consumption.Id;
                 decimal refund = param.RefundAmount;
                 await db.Updateable<PosConsumptionInfo>()
-                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount > refund ? t.PrepareAmount - refund : 0, PaidAmount = t.PaidAmount - refund, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
+                    .SetColumns(t => new PosConsumptionInfo { PrepareAmount = t.PrepareAmount > refund ? t.PrepareAmount - refund : 0, PaidIncomeAmount = t.PaidIncomeAmount - refund, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, LogOperationType.RefundAmount, "退预付", $"退预付{refund:0.##}元", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
             });
@@ -205,7 +207,7 @@ namespace DALLALIN.RMS.Business.Services
             foreach (var pay in pays.Where(t => t.IsSuccessPay && t.PaymentPatternType != PaymentPatternType.零钞 && t.PaymentPatternType != PaymentPatternType.找零
                 && t.PaymentPatternType != PaymentPatternType.优惠券 && t.PaymentPatternType != PaymentPatternType.发票打印).OrderByDescending(t => t.PaidAmount))
             {
-                decimal amount = Math.Min(refundAmount, pay.PaidAmount - pay.RefundAmount);
+                decimal amount = Math.Min(refundAmount, pay.PaidAmount);
                 if (amount > 0) maps[pay.Id] = amount;
                 refundAmount -= amount;
             }
