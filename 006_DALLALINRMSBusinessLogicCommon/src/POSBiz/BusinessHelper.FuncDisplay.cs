@@ -78,6 +78,8 @@ public static partial class BusinessHelper
                 display.Enabled = selected.Count > 0 && selected.All(IsValid);
                 break;
             case RestaurantOrderDishFuncType.BatchCallUp:
+                display.Enabled = all.Any(CanWaitCallDish);
+                break;
             case RestaurantOrderDishFuncType.BatchCallUpDishItem:
                 display.Enabled = all.Any(CanCallUpDish);
                 break;

@@ -84,4 +84,9 @@ public static partial class BusinessHelper
     /// 起菜：已下单、未退、未起菜的菜品
     /// </summary>
     public static bool CanCallUpDish(ShowOrderItemVModel item) => IsValid(item) && IsOrdered(item) && item.Item.IsCallUp != 2;
+
+    /// <summary>
+    /// 等叫：未退、未起菜的菜品（购物车中或已下单）
+    /// </summary>
+    public static bool CanWaitCallDish(ShowOrderItemVModel item) => IsValid(item) && item.Item.IsCallUp != 2;
 }
