@@ -4,7 +4,7 @@ namespace DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 
 /// <summary>
 /// 订单表中只读取、不随金额逻辑回写的字段：状态、类型、桌台备注与联台名称由各自的更新语句修改，
-/// 因此不参与序列化（保存消费单时按同名属性复制到订单表的，只有序列化的属性）
+/// 保存消费单时不复制到订单表（见 ConsumptionDbMapper）；金额逻辑的 json（挂单、快照……）带着它们
 /// </summary>
 public partial class OrderData
 {
@@ -32,14 +32,4 @@ public partial class OrderData
     /// 联台名称（pos_order.group_name）
     /// </summary>
     public string GroupName { get; set; }
-
-    public bool ShouldSerializeOrderStatus() => false;
-
-    public bool ShouldSerializeOrderType() => false;
-
-    public bool ShouldSerializeOrderProperty() => false;
-
-    public bool ShouldSerializeTableRemark() => false;
-
-    public bool ShouldSerializeGroupName() => false;
 }

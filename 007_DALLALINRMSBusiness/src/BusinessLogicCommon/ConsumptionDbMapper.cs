@@ -4,6 +4,7 @@ using DALLALIN.RMS.Models.Entitys;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 using SqlSugar;
 
@@ -20,8 +21,24 @@ namespace DALLALIN.RMS.Business.Services
         {
             NullValueHandling = NullValueHandling.Ignore,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            Error = (s, e) => e.ErrorContext.Handled = true
+            Error = (s, e) => e.ErrorContext.Handled = true,
+            ContractResolver = new OrderReadOnlyFieldsResolver()
         });
+
+        /// <summary>
+        /// 订单的状态、类型、性质、桌台备注与联台名称由各自的更新语句修改：从金额逻辑复制时略过（订单表读取时照常复制）
+        /// </summary>
+        private sealed class OrderReadOnlyFieldsResolver : DefaultContractResolver
+        {
+            private static readonly string[] ReadOnlyFields = { nameof(OrderData.OrderStatus), nameof(OrderData.OrderType), nameof(OrderData.OrderProperty), nameof(OrderData.TableRemark), nameof(OrderData.GroupName) };
+
+            protected override JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (property.DeclaringType == typeof(OrderData) && ReadOnlyFields.Contains(property.UnderlyingName)) property.ShouldSerialize = _ => false;
+                return property;
+            }
+        }
 
         /// <summary>
         /// 同名属性复制为新对象
