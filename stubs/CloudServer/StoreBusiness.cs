@@ -808,7 +808,7 @@ partial class Store
         foreach (var o in All("sync_pos_wct_order"))
         {
             o["OrderTime"] ??= Now();
-            o["BusinessDate"] ??= DateTime.Today.ToString("yyyy-MM-dd");
+            o["BusinessDate"] ??= (DateTime.Now - dayStart).ToString("yyyy-MM-dd");
             o["CreatedOn"] ??= Now();
             o["ModifiedOn"] ??= Now();
         }

@@ -234,11 +234,15 @@ partial class Store
             ["OperateType"] = operateType, ["WineSaveOrderId"] = Long(order["Id"]), ["WineSaveOrderNumber"] = order["SerialNumber"]?.ToString(), ["BusinessNo"] = businessNo,
             ["DishId"] = Long(dish["DishId"]), ["DishName"] = dish["DishName"]?.ToString(), ["SpecId"] = Long(dish["SpecId"]), ["SpecName"] = dish["SpecName"]?.ToString(),
             ["UnitId"] = Long(dish["UnitId"]), ["UnitName"] = dish["UnitName"]?.ToString(), ["OperateQuantity"] = quantity, ["IsOpeningBottle"] = Long(dish["IsOpeningBottle"]),
-            ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["OperOrgName"] = shop?["ShopName"]?.ToString(), ["CustomerName"] = order["CustomerName"]?.ToString(),
+            ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["BusinessDate"] = BusinessDay(), ["OperOrgName"] = shop?["ShopName"]?.ToString(), ["CustomerName"] = order["CustomerName"]?.ToString(),
             ["CustomerPhone"] = order["CustomerPhone"]?.ToString(), ["ExpireTime"] = dish["ExpireTime"]?.ToString(), ["Remark"] = remark, ["IsCross"] = Long(order["IsCorss"]),
         });
         order["RecordItems"].AsArray().Add(record.DeepClone());
     }
+
+    /// <summary>The shop's business day now: it starts with the earliest service period (data/sync_bi_business_timespan.json).</summary>
+    private string BusinessDay() =>
+        (DateTime.Now - All("sync_bi_business_timespan").Select(t => TimeSpan.TryParse(S(t, "StartTime"), out var start) ? start : TimeSpan.Zero).DefaultIfEmpty().Min()).ToString("yyyy-MM-dd");
 
     private static void WineBaseInfo(JsonObject order) =>
         order["WineOrderBaseInfo"] = new JsonObject(new[] { "Id", "SerialNumber", "CustomerName", "CustomerPhone", "Status", "IsCorss", "CreatedOn", "Remark" }.Select(f => KeyValuePair.Create(f, order[f]?.DeepClone())));

@@ -28,7 +28,7 @@ public partial class PosBusinessJobTests
 
         // the 操作日志 page's query, by function, for this bill
         async Task<string[]> Logged(LogFunctionType function) =>
-            (await new OperationLogBusiness().FindUnionOperation(DateTime.Today, DateTime.Today, function.ToString(), null, 0, 0, bill.OrderLogic.Consumption.SerialNumber, null, 1, 50))
+            (await new OperationLogBusiness().FindUnionOperation(DataCache.Instance.CurrentBusinessDate, DataCache.Instance.CurrentBusinessDate, function.ToString(), null, 0, 0, bill.OrderLogic.Consumption.SerialNumber, null, 1, 50))
             .Item1.Select(t => t.OperationType).OrderBy(t => t).ToArray();
         Assert.Equal(new[] { "ChangeTable", "OpenTable" }, await Logged(LogFunctionType.Table));
         Assert.Equal(new[] { "OrderDishes", "ReturnDishes" }, await Logged(LogFunctionType.OrderDish));

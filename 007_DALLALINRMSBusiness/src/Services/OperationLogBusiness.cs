@@ -21,8 +21,8 @@ namespace DALLALIN.RMS.Business
         /// <summary>
         /// 分页查询操作日志（两张表合并，按操作时间倒序）
         /// </summary>
-        /// <param name="beginDate">开始日期（含）</param>
-        /// <param name="endDate">结束日期（含当天）</param>
+        /// <param name="beginDate">开始营业日期（含）</param>
+        /// <param name="endDate">结束营业日期（含当天）</param>
         /// <param name="functionSerial">功能（LogFunctionType 名称），空为全部</param>
         /// <param name="operationSerial">操作（LogOperationType 名称），空为全部</param>
         /// <param name="operatorId">操作人，0为全部</param>
@@ -35,11 +35,11 @@ namespace DALLALIN.RMS.Business
         public async Task<(List<OrderOperationLogVModel>, int)> FindUnionOperation(DateTime beginDate, DateTime endDate, string functionSerial, string operationSerial,
             long operatorId, int deviceType, string serialNumber, string content, int pageIndex, int pageSize)
         {
-            var where = new List<string> { "operation_time >= @BeginTime", "operation_time < @EndTime" };
+            var where = new List<string> { "business_date >= @BeginDate", "business_date < @EndDate" };
             var pars = new List<SugarParameter>
             {
-                new SugarParameter("@BeginTime", beginDate.Date),
-                new SugarParameter("@EndTime", endDate.Date.AddDays(1))
+                new SugarParameter("@BeginDate", beginDate.Date),
+                new SugarParameter("@EndDate", endDate.Date.AddDays(1))
             };
 
             if (!operationSerial.IsNullOrWhiteSpace())
