@@ -396,13 +396,24 @@ namespace DALLALIN.RMS.Business.Services.Print
             .Add("手机号", response.Mobile)
             .Add("卡号", response.CardFaceNo)
             .Add("券包", response.CouponPackageName)
-            .Add("券", response.GiftCoupon)
+            .Add("券", GiftCouponNames(response.GiftCoupon))
             .Add("券数量", response.TotalCouponCount > 0 ? response.TotalCouponCount.ToString() : string.Empty)
             .Add("支付金额", response.PayAmount.ToFixedStr())
             .Add("支付方式", response.PaymentPatternName)
             .Add("购买时间", response.BuyDate.ToString("yyyy-MM-dd HH:mm:ss"));
             await AddTicketPrintTask(model, PrintTicketType.VoucherBill);
             await BatchSaveRecord();
+        }
+
+        /// <summary>
+        /// 赠送的券（{"券模板Id":张数}）按券名与张数列出，如“满100减20代金券×1、全场9折券×1”；没有的券模板以其Id列出
+        /// </summary>
+        private static string GiftCouponNames(string giftCoupon)
+        {
+            if (giftCoupon.IsNullOrWhiteSpace()) return string.Empty;
+            var templates = DataCache.Instance.CouponTemplateRecord;
+            return string.Join("、", JsonConvert.DeserializeObject<Dictionary<long, int>>(giftCoupon)
+                .Select(t => $"{templates.FirstOrDefault(x => x.CouponTemplateId == t.Key)?.CouponTemplateName ?? t.Key.ToString()}×{t.Value}"));
         }
 
         /// <summary>
