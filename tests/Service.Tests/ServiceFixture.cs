@@ -25,7 +25,9 @@ public sealed partial class ServiceFixture : IAsyncLifetime
     // the service's settings/appconfig.json points at this address
     private const string CloudUrl = "http://127.0.0.1:5080";
     private static readonly TimeSpan StartTimeout = TimeSpan.FromSeconds(60);
-    private static readonly string[] SeededKeys = { "ShopCode", "ShopKey", "PosGlobalConfig", "ShopSystemConfig" };
+    // the shop as registration writes it (SystemService.SaveRegisterShopInfo), from data/shops.json
+    private static readonly (string Key, string Value)[] ShopKeys = { ("ShopCode", ShopCode), ("ShopKey", ShopKey), ("ShopName", "测试门店"), ("OrgId", "1001"), ("BrandId", "10") };
+    private static readonly string[] SeededKeys = ShopKeys.Select(t => t.Key).Concat(new[] { "PosGlobalConfig", "ShopSystemConfig" }).ToArray();
 
     private readonly Dictionary<string, string> _savedValues = new();
     private readonly List<Process> _processes = new();
@@ -182,7 +184,7 @@ public sealed partial class ServiceFixture : IAsyncLifetime
         await ExecuteAsync("CREATE TABLE IF NOT EXISTS `system_config` (`key` varchar(255) NOT NULL, `value` longtext DEFAULT NULL, " +
                            "`remark` longtext DEFAULT NULL, PRIMARY KEY (`key`)) DEFAULT CHARSET=utf8mb4");
         await using (var connection = await OpenDbAsync())
-        await using (var command = new MySqlCommand("SELECT `key`, `value` FROM `system_config` WHERE `key` IN (@k0, @k1, @k2, @k3)", connection))
+        await using (var command = new MySqlCommand($"SELECT `key`, `value` FROM `system_config` WHERE `key` IN ({string.Join(", ", SeededKeys.Select((_, i) => "@k" + i))})", connection))
         {
             for (var i = 0; i < SeededKeys.Length; i++) command.Parameters.AddWithValue("@k" + i, SeededKeys[i]);
             await using var reader = await command.ExecuteReaderAsync();
@@ -191,8 +193,7 @@ public sealed partial class ServiceFixture : IAsyncLifetime
 
         _seeded = true;
         var hostConfig = new JsonObject { ["ApiRunFlag"] = SecurityUtil.ClientId, ["WebAPIPort"] = Port.ToString() };
-        await UpsertConfigAsync("ShopCode", ShopCode);
-        await UpsertConfigAsync("ShopKey", ShopKey);
+        foreach (var (key, value) in ShopKeys) await UpsertConfigAsync(key, value);
         await UpsertConfigAsync("PosGlobalConfig", hostConfig.ToJsonString());
         // shifts on: every job but login and opening a shift needs the open shift
         await UpsertConfigAsync("ShopSystemConfig", new JsonObject { ["IsOpenHandover"] = 1 }.ToJsonString());
