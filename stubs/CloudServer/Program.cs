@@ -116,7 +116,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["thirdCoupon/CouponPrepare"] = r => store.All("thirdCoupons").FirstOrDefault(c => c["CouponCode"]?.ToString() == r.S("CouponCode") && Store.Long(c["ThirdPlatformType"]) == r.L("ThirdPlatformType") && !Store.IsConsumed(c)) ?? throw new Refused("券码无效或已核销"),
     ["wct/UploadOrderImportStatus"] = r => store.Upsert("wctImportStatus", "Id", r.Body)["Id"]?.ToString(),
     ["wine/GetOrderDetail"] = r => store.One("wineOrders", "Id", r.L("id")),
-    ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: new[] { "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "BusinessDate"), r.Body, "OperateType", "OperateTypeCountList"),
+    ["wine/GetOrderRecords"] = r => store.Summary(store.Query("wineRecords", r.Body, eq: r.L("IsCross") < 0 ? Array.Empty<string>() : new[] { "IsCross" }, keyword: ("CustomerName", new[] { "CustomerName" }), range: "BusinessDate"), r.Body, "OperateType", "OperateTypeCountList"),
     ["wine/GetWinLab"] = r => store.Doc("wineLabs"),
     // deposit payments (paid only when the test hook set the pay result), refunds, transfers, binding
     ["deposit/DepositOrderPay"] = r => store.DepositPay(r.Body),
