@@ -15,7 +15,7 @@ public partial class PosBusinessJobTests
     private const long CouponMemberCardId = 5002;
 
     [Fact]
-    public Task MembersCard_ShowsItsEquitiesCardsRechargesAndUnusedCoupons() => WhilePaidAsync(async () =>
+    public async Task MembersCard_ShowsItsEquitiesCardsRechargesAndUnusedCoupons()
     {
         var before = await MemberAsync();
         await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
@@ -41,5 +41,5 @@ public partial class PosBusinessJobTests
         var after = await new MemberApi().GetMemberCardById(MemberCardId);
         Assert.Equal((before.EquitiesCardCount + 1, before.RechargeAmount + 100), (after.EquitiesCardCount, after.RechargeAmount));
         Assert.Equal((1, 0), (unused, (await new MemberApi().GetMemberCardById(CouponMemberCardId)).CouponCount));
-    });
+    }
 }
