@@ -3,6 +3,7 @@ using System.Globalization;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Handover;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
@@ -54,7 +55,8 @@ public partial class PosBusinessJobTests
         DepositOrderResponseModel deposit = null;
         await PaidAsync(async () => deposit = await new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
         {
-            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash"
+            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash
         }));
         var bill = await OpenTableWithDishAsync(DepositUsedTable);
         await bill.StandartSaveOrder(SaveParam(), null);
