@@ -19,7 +19,7 @@ namespace Service.Tests;
 public partial class PosBusinessJobTests
 {
     private const long RefundedPayTable = 990000000000801, ReturnTimeTable = 990000000000802, DepositUsedTable = 990000000000803,
-        KeptReturnedTable = 990000000000804, KeptPartReturnTable = 990000000000805;
+        KeptReturnedTable = 990000000000804, KeptPartReturnTable = 990000000000805, CancelTimeTable = 990000000000806;
 
     [Fact]
     public async Task ReturnedCashBill_PayDetailShowsThePayOnceAndItsRefund()
@@ -46,6 +46,20 @@ public partial class PosBusinessJobTests
         await ReturnOrderAsync(consumptionId);
 
         Assert.True(Convert.ToDateTime(await ScalarAsync("SELECT `bill_date` FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId))) >= returnedAt);
+    }
+
+    [Fact]
+    public async Task CancelledBill_BillTimeIsTheTimeOfTheCancel()
+    {
+        var bill = await OpenTableWithDishAsync(CancelTimeTable);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        // ordered an hour ago
+        bill.OrderLogic.Consumption.BillDate = DateTime.Now.AddHours(-1);
+        var cancelledAt = DateTime.Now.AddSeconds(-1);
+
+        await bill.CancelOrder(new CancelOrderParamVModel { ReasonName = "Test cancel", OperatorId = StaffId, OperatorName = "Service test" });
+
+        Assert.True(Convert.ToDateTime(await ScalarAsync("SELECT `bill_date` FROM `pos_consumption` WHERE `id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) >= cancelledAt);
     }
 
     [Fact]

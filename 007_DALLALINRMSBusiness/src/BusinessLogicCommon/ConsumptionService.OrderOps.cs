@@ -47,6 +47,8 @@ namespace DALLALIN.RMS.Business.Services
                 MarkReturnForOps(item, returnedIds);
             }
             consumption.ConsumptionStatus = DiningOrderStatus.Cancel;
+            // 作废的账单时间为作废时间
+            consumption.BillDate = now;
             var db = Db;
             var result = await db.UseTranAsync(async () =>
             {
@@ -57,7 +59,7 @@ namespace DALLALIN.RMS.Business.Services
                     .SetColumns(t => new PosConsumptionInfo { ConsumptionStatus = (int)DiningOrderStatus.Cancel, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.Id == cid).ExecuteCommandAsync();
                 await db.Updateable<PosOrderInfo>()
-                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, IsClearTable = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
+                    .SetColumns(t => new PosOrderInfo { OrderStatus = DiningOrderStatus.Cancel, BillDate = now, IsClearTable = 1, CancelReason = param.ReasonName, CancelReasonId = param.ReasonId, CancelTime = now, ModifiedOn = now })
                     .Where(t => t.ConsumptionId == cid && t.StatusCode == 1).ExecuteCommandAsync();
                 await db.Deleteable<PosShopCartInfo>().Where(t => t.ConsumptionId == cid).ExecuteCommandAsync();
                 await AddOperationLogAsync(db, consumption, LogOperationType.CancelOrder, "作废", $"作废订单，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
