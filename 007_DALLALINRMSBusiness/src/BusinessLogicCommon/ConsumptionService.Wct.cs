@@ -87,7 +87,7 @@ namespace DALLALIN.RMS.Business.Services
                 var orderData = ConsumptionDbMapper.Map<OrderData>(source);
                 orderData.Id = oid;
                 orderData.ConsumptionId = cid;
-                if (orderData.BusinessDate == default) orderData.BusinessDate = wctOrder.BusinessDate == default ? DateTime.Today : wctOrder.BusinessDate;
+                if (orderData.BusinessDate == default) orderData.BusinessDate = wctOrder.BusinessDate == default ? DataCache.Instance.CurrentBusinessDate : wctOrder.BusinessDate;
                 orderData.CreatedOn = now;
                 var consumption = new ConsumptionData
                 {
