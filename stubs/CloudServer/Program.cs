@@ -55,7 +55,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["member/RechargeQueryPageList"] = r => store.Page(store.Query("rechargeOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "BusinessType", "SourceType", "HandoverId" }, range: "CreatedOn"), r.Body),
     ["member/RechargeDetail"] = r => store.One("rechargeOrders", "OrderNo", r.S("orderNo")),
     // coupons, packages, equities cards
-    ["member/GetMemberCoupons"] = r => store.Where("memberCoupons", "MemberId", r.L("memberId")),
+    ["member/GetMemberCoupons"] = r => store.MemberCoupons(r.L("memberId"), new()).Select(Store.CouponListItem).ToList(),
     ["member/PushMemberCoupon"] = r => store.PushCoupons(r.L("MemberId"), r.Body["GiveCoupons"]?.AsArray().Select(g => (Store.Long(g?["CouponTemplateId"]), (int)Store.Long(g?["Count"] ?? g?["GiveCount"] ?? 1))).ToList(), r.S("TradeNo")),
     ["member/BuyCouponPackage"] = r => store.BuyCouponPackage(r.Body),
     ["couponPackage/OrderPay"] = r => store.BuyCouponPackage(r.Body),
@@ -549,6 +549,14 @@ partial class Store
         return Add("cardChanges", new JsonObject { ["CardId"] = Long(card["CardId"]), ["ChangeTradeNo"] = Get(body, "TradeNo")?.ToString(), ["NewCardFaceNo"] = face }, x => x["VoucherNo"] = "V" + x["Id"]);
     }
 
+    /// <summary>A member coupon as the member's coupon list shows it (one row per coupon).</summary>
+    public static JsonObject CouponListItem(JsonObject c) => new()
+    {
+        ["MemberId"] = Long(c["MemberId"]), ["CouponName"] = S(c, "CouponName"), ["CouponStatus"] = 1, ["ExpireTime"] = S(c, "EndTime"), ["CouponTemplateId"] = Long(c["TemplateRecordId"]),
+        ["CouponTemplateRecordId"] = Long(c["TemplateRecordId"]), ["GroupId"] = Long(c["GroupId"]), ["CouponType"] = Long(c["CouponType"]),
+        ["TotalNum"] = Long(c["TotalNum"]), ["UsedNum"] = Long(c["UseNum"]), ["UnusedNum"] = Long(c["TotalNum"]) - Long(c["UseNum"]), ["Count"] = Long(c["TotalNum"]) - Long(c["UseNum"]),
+    };
+
     public List<JsonObject> MemberCoupons(long memberId, HashSet<long> used) =>
         Where("coupons", "MemberId", memberId).Where(c => used.Contains(Long(c["Id"])) || (Long(c["UseNum"]) < Long(c["TotalNum"]) && Date(c["EndTime"]) > DateTime.Now)).ToList();
 
@@ -558,11 +566,12 @@ partial class Store
         foreach (var (templateId, count) in gives ?? new())
         {
             var t = One("couponTemplates", "CouponTemplateId", templateId) ?? throw new Refused($"券模板不存在：{templateId}");
-            Add("memberCoupons", new JsonObject
-            {
-                ["MemberId"] = memberId, ["CouponTemplateId"] = templateId, ["CouponName"] = t["CouponTemplateName"]?.ToString(), ["CouponType"] = Long(t["CouponType"]),
-                ["TotalNum"] = count, ["UsedNum"] = 0, ["UnusedNum"] = count, ["Count"] = count, ["BeginTime"] = Now(), ["ExpireTime"] = DateTime.Now.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"),
-            });
+            for (var i = 0; i < count; i++)
+                Add("coupons", new JsonObject
+                {
+                    ["VType"] = S(t, "VType"), ["CouponName"] = S(t, "CouponTemplateName"), ["TemplateRecordId"] = templateId, ["GroupId"] = templateId, ["MemberId"] = memberId,
+                    ["CouponType"] = Long(t["CouponType"]), ["EndTime"] = DateTime.Now.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), ["TotalNum"] = 1, ["UseNum"] = 0, ["PromoRuleVm"] = t["PromoRuleVm"]?.DeepClone(),
+                }, c => { c["CouponId"] = Long(c["Id"]); c["CouponNo"] = $"{DateTime.Now.Year}{Long(c["Id"]):D14}"; });
         }
         return new JsonObject { ["RecordId"] = NewId(), ["TradeNo"] = tradeNo, ["Mobile"] = card["Mobile"]?.ToString(), ["Name"] = card["MemberName"]?.ToString(), ["PushDate"] = Now() };
     }

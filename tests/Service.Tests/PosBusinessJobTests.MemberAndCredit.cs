@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using Bunit;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Common.Platforms;
@@ -56,7 +57,8 @@ public partial class PosBusinessJobTests
             // the login's download of the coupon templates (SyncDataService's 会员与营销 package)
             await new SyncDataService().SyncAllData(new SyncDataTypePackage(7, "会员与营销", "mem_coupon_template_record"));
             Assert.True(await _service.EventuallyAsync(() => Task.FromResult(DataCache.Instance.CouponTemplateRecord.Count == 2), TimeSpan.FromSeconds(5)));
-            // 张三 of the stand-in, with a voucher and a discount coupon (stubs/CloudServer/data/memberCoupons.json)
+            // 张三 of the stand-in, with a voucher and a discount coupon (stubs/CloudServer/data/coupons.json), unless a test used one up
+            var unused = (await new MemberApi().GetMemberCardById(5001)).CouponCount;
             var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<MemberCouponListDialog, bool>(new DialogCompOption
             {
                 ComponentParamters = new() { [nameof(MemberCouponListDialog.MemberId)] = 7001L }
@@ -64,7 +66,7 @@ public partial class PosBusinessJobTests
             await using var __ = context;
 
             // usable or not by the time of day, each is counted on its tab
-            root.WaitForAssertion(() => Assert.Equal(2, root.FindAll(".status-tabs__item").Sum(t => int.Parse(Regex.Match(t.TextContent, @"\((\d+)\)").Groups[1].Value))),
+            root.WaitForAssertion(() => Assert.Equal(unused, root.FindAll(".status-tabs__item").Sum(t => int.Parse(Regex.Match(t.TextContent, @"\((\d+)\)").Groups[1].Value))),
                 TimeSpan.FromSeconds(30));
         }
         finally
