@@ -105,6 +105,8 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 await LoadDataRecordAsync(result, businessDate, timeRange, beginTime, endTime);
             }
 
+            // 不计入营业收款的支付方式：已日结的按日结时的设置
+            result.PayData.ExcludeBusinessPayPaymentRules = settledResult?.PayData?.ExcludeBusinessPayPaymentRules ?? HandoverService.GetExcludePayAccountTypes();
             FillPayData(result);
             FillBusinessData(result);
             return result;
@@ -208,12 +210,15 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
 
         /// <summary>
         /// 收款数据（由收款流水与订金收款汇总）：按支付方式汇总、收款合计（营业收款与订金分开）。
-        /// 账单的订金支付用的是收订金时已收的钱（计在订金收款里），不再计收款
+        /// 账单的储值、挂账、订金、礼品卡支付用的是别处收的钱（如订金计在订金收款里），未设置计入营业收款的不计收款
         /// </summary>
         private static void FillPayData(DaySettlementResultViewModel result)
         {
-            var records = (result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>())
-                .Where(t => t.PaymentAccountType != (long)OnlinePaymentAccountType.BUSINESSDEPOSITPayPatternBalancePay)
+            var localRecords = result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>();
+            var excludeRules = result.PayData.ExcludeBusinessPayPaymentRules;
+            HandoverService.FillExcludePays(localRecords.Select(t => (t.PaymentAccountType, t.OrderCount, t.IncomeAmount)), excludeRules,
+                result.PayData.ExcludeBusinessPayPaymentAmounts, result.PayData.ExcludePayRecordSummarys);
+            var records = localRecords.Where(t => !excludeRules.Contains(t.PaymentAccountType))
                 .Concat(result.DataRecord.OnlineRecord?.DepositPays ?? new List<DaySettlementPayRecord>()).ToList();
             result.PayData.PayRecordSummarys = records
                 .GroupBy(t => new { t.PaymentAccountType, t.PaymentAccountTypeName })

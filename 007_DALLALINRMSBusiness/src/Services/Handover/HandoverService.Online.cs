@@ -81,7 +81,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
         };
 
         /// <summary>
-        /// 计入线上收款：交班总额、收银员收款、现金；统计明细时按营业日计入收款汇总、收款场景统计（营业收款取账单收款）与会员收款组成
+        /// 计入线上收款：交班总额、收银员收款、现金；统计明细时按营业日计入收款汇总、收款场景统计（营业收款取计入营业收款的账单收款）与会员收款组成
         /// </summary>
         private static void AddOnlinePays(HandoverResultViewModel result, DateTime handoverBusinessDate, bool isCalcDetail)
         {
@@ -106,7 +106,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
 
             foreach (var day in result.BusinessDayPayDatas)
             {
-                foreach (var summary in day.PayData.PayRecordSummarys)
+                foreach (var summary in day.PayData.PayRecordSummarys.Where(t => !result.ExcludePayAccountType.Contains(t.PaymentAccountType)))
                 {
                     Count(SceneRow(day.PayData, summary.PaymentAccountType, summary.PaymentAccountTypeName).BusinessPay, summary.OrderCount, summary.IncomeAmount);
                 }

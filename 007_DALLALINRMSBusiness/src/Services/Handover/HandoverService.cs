@@ -1,5 +1,6 @@
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
+using DALLALIN.RMS.BusinessLogicCommon.BizJosnConfig;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common;
 using DALLALIN.RMS.Common.Exceptions;
@@ -409,6 +410,11 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 .Where(t => t.HandoverId == handoverId && t.StatusCode == PayStatusNormal && t.IsTest == 0)
                 .ToListAsync();
             pays = pays.Where(t => t.IsSuccessPay).ToList();
+            // 用别处收的钱支付的（储值、挂账、订金、礼品卡支付）按设置不计收款；已交班的按交班时的设置
+            result.ExcludePayAccountType = handoverInfo.IsClose == 1 && !handoverInfo.HandoverResult.IsNullOrWhiteSpace()
+                ? JsonConvert.DeserializeObject<HandoverResultViewModel>(handoverInfo.HandoverResult).ExcludePayAccountType
+                : GetExcludePayAccountTypes();
+            var businessPays = pays.Where(t => !result.ExcludePayAccountType.Contains(t.PaymentAccountType)).ToList();
 
             // 班次期间结账、未结账的账单
             var consumptions = await db.Queryable<PosConsumptionInfo>()
@@ -447,8 +453,8 @@ namespace DALLALIN.RMS.Business.Services.Handover
             }
 
             result.TotalCashFee = pays.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount);
-            result.TotalOperatorFee = pays.Sum(t => t.PaidIncomeAmount - t.RefundAmount);
-            result.TotalNotOperatorFee = pays.Sum(t => t.PaidPromoAmount);
+            result.TotalOperatorFee = businessPays.Sum(t => t.PaidIncomeAmount - t.RefundAmount);
+            result.TotalNotOperatorFee = businessPays.Sum(t => t.PaidPromoAmount);
             result.TotalHandoverFee = result.TotalOperatorFee + result.TotalNotOperatorFee;
 
             if (isCalcDetail)
@@ -469,13 +475,16 @@ namespace DALLALIN.RMS.Business.Services.Handover
                             OrderCount = g.Select(t => t.ConsumptionId).Distinct().Count()
                         })
                         .ToList();
+                    var dayBusinessPays = dayGroup.Where(t => !result.ExcludePayAccountType.Contains(t.PaymentAccountType)).ToList();
                     dayData.PayData.TotalPay = new HandoverTotalPayViewModel
                     {
                         TotalCashFee = dayGroup.Where(t => (int)t.PaymentPatternType == CashPaymentPatternType).Sum(t => t.PaidAmount),
-                        TotalOperatorFee = dayGroup.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
-                        TotalNotOperatorFee = dayGroup.Sum(t => t.PaidPromoAmount),
-                        BusinessFee = dayGroup.Sum(t => t.PaidAmount)
+                        TotalOperatorFee = dayBusinessPays.Sum(t => t.PaidIncomeAmount - t.RefundAmount),
+                        TotalNotOperatorFee = dayBusinessPays.Sum(t => t.PaidPromoAmount),
+                        BusinessFee = dayBusinessPays.Sum(t => t.PaidAmount)
                     };
+                    FillExcludePays(dayGroup.Select(t => (t.PaymentAccountType, 1, t.PaidAmount)), result.ExcludePayAccountType,
+                        dayData.PayData.ExcludeBusinessPayPaymentAmounts, dayData.PayData.ExcludePayRecordSummarys);
                     var dayConsumptions = dayGroup.Select(t => t.ConsumptionId).Distinct()
                         .Where(settledById.ContainsKey)
                         .Select(t => settledById[t])
@@ -500,6 +509,56 @@ namespace DALLALIN.RMS.Business.Services.Handover
             AddOnlinePays(result, handoverInfo.BusinessDate, isCalcDetail);
 
             return result;
+        }
+
+        /// <summary>
+        /// 账单中用别处收的钱支付的方式（储值、挂账、订金、礼品卡支付），及门店是否将其计入营业收款（1 是）；交班、日结详情中可切换
+        /// </summary>
+        private static readonly (OnlinePaymentAccountType PaymentAccountType, Func<ShopSystemConfigVModel, int> IsIncluded)[] ExcludablePays =
+        {
+            (OnlinePaymentAccountType.储值支付, t => t.IsHandoverCardPayInCludeBusinessPay),
+            (OnlinePaymentAccountType.挂账消费, t => t.IsHandoverCreditPayInCludeBusinessPay),
+            (OnlinePaymentAccountType.订金支付, t => t.IsHandoverDepositPayInCludeBusinessPay),
+            (OnlinePaymentAccountType.礼品卡支付, t => t.IsHandoverGiftCardPayInCludeBusinessPay)
+        };
+
+        /// <summary>
+        /// 不计入营业收款的支付方式（交班与日结共用）
+        /// </summary>
+        internal static List<long> GetExcludePayAccountTypes()
+        {
+            var config = DataCache.Instance.OnlineConfig;
+            return ExcludablePays.Where(t => t.IsIncluded(config) != 1).Select(t => (long)t.PaymentAccountType).ToList();
+        }
+
+        /// <summary>
+        /// 账单支付中储值、挂账、订金、礼品卡支付的金额（按支付方式），及其中未计入营业收款的统计（交班与日结共用）
+        /// </summary>
+        internal static void FillExcludePays(IEnumerable<(long PaymentAccountType, int OrderCount, decimal Amount)> pays, List<long> excludePayAccountTypes,
+            Dictionary<OnlinePaymentAccountType, decimal> amounts, List<HandoverExcludePayRecordSummarys> summarys)
+        {
+            var excludable = pays.Where(t => ExcludablePays.Any(e => (long)e.PaymentAccountType == t.PaymentAccountType)).ToList();
+            foreach (var group in excludable.GroupBy(t => t.PaymentAccountType))
+            {
+                amounts[(OnlinePaymentAccountType)group.Key] = group.Sum(t => t.Amount);
+            }
+            var excluded = excludable.Where(t => excludePayAccountTypes.Contains(t.PaymentAccountType)).ToList();
+            if (excluded.Count == 0)
+            {
+                return;
+            }
+            var summary = new HandoverExcludePayRecordSummarys();
+            foreach (var pay in excluded)
+            {
+                Count((OnlinePaymentAccountType)pay.PaymentAccountType switch
+                {
+                    OnlinePaymentAccountType.储值支付 => summary.MemberPay,
+                    OnlinePaymentAccountType.挂账消费 => summary.CreditPay,
+                    OnlinePaymentAccountType.订金支付 => summary.DepositPay,
+                    _ => summary.GiftCardPay
+                }, pay.OrderCount, pay.Amount);
+            }
+            summarys.Add(summary);
         }
 
         /// <summary>
