@@ -105,8 +105,6 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 await LoadDataRecordAsync(result, businessDate, timeRange, beginTime, endTime);
             }
 
-            // 不计入营业收款的支付方式：已日结的按日结时的设置
-            result.PayData.ExcludeBusinessPayPaymentRules = settledResult?.PayData?.ExcludeBusinessPayPaymentRules ?? HandoverService.GetExcludePayAccountTypes();
             FillPayData(result);
             FillBusinessData(result);
             return result;
@@ -215,7 +213,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         private static void FillPayData(DaySettlementResultViewModel result)
         {
             var localRecords = result.DataRecord.LocalPayDataRecords ?? new List<DaySettlementPayRecord>();
-            var excludeRules = result.PayData.ExcludeBusinessPayPaymentRules;
+            var excludeRules = result.PayData.ExcludeBusinessPayPaymentRules = HandoverService.GetExcludePayAccountTypes();
             HandoverService.FillExcludePays(localRecords.Select(t => (t.PaymentAccountType, t.OrderCount, t.IncomeAmount)), excludeRules,
                 result.PayData.ExcludeBusinessPayPaymentAmounts, result.PayData.ExcludePayRecordSummarys);
             var records = localRecords.Where(t => !excludeRules.Contains(t.PaymentAccountType))
