@@ -17,11 +17,7 @@ public partial class PosBusinessJobTests
         var (context, root, _) = await ShowOrderPageAsync(bill, false);
         await using var __ = context;
 
-        var waited = DishOperationAsync(root, null, "批量等叫");
-        root.WaitForAssertion(() => Assert.Contains("Test dishes", root.Find("[data-flag=SelectWaitCallItemsDialog]").TextContent), TimeSpan.FromSeconds(30));
-        await root.InvokeAsync(() => root.Find("[data-flag=SelectWaitCallItemsDialog] input[type=checkbox]").Click());
-        await root.InvokeAsync(() => root.FindAll("[data-flag=SelectWaitCallItemsDialog] button").First(b => b.TextContent.Trim() == "确定").Click());
-        await waited.WaitAsync(TimeSpan.FromSeconds(30));
+        await BatchWaitCallAllAsync(root);
         await ClickAsync(root, "下单");
 
         Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(

@@ -1,13 +1,9 @@
 using Bunit;
 using System.Globalization;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Handover;
-using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
-using DALLALIN.RMS.Models.ViewModels.Deposit;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
@@ -66,31 +62,12 @@ public partial class PosBusinessJobTests
     public async Task DepositUsedOnABill_CountsOnceInTheDaySettlement()
     {
         var before = await DaySettlementAsync();
-        DepositOrderResponseModel deposit = null;
-        await PaidAsync(async () => deposit = await new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
-        {
-            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 100m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash
-        }));
-        var bill = await OpenTableWithDishAsync(DepositUsedTable);
-        await bill.StandartSaveOrder(SaveParam(), null);
-        // the settle view's deposit: put on the bill, then paying the bill
-        await bill.CreateConsumptionDeposit(new CreateConsumptionDepositParamVModel
-        {
-            DepositOrderId = deposit.BusinessId, SerialNumber = deposit.BusinessNumber, DepositType = DepositType.Book, PaymentName = "Test cash",
-            TotalAmount = 100m, RemainAmount = 100m, CustomerName = "Test guest", OperatorId = StaffId, OperatorName = "Service test"
-        });
-        await bill.DepositPay(new DepositPayParamVModel
-        {
-            ConsumptionDepositId = bill.OrderLogic.ConsumptionDeposits.Single().Id, DepositOrderId = deposit.BusinessId, DepositSerial = deposit.BusinessNumber,
-            Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test"
-        });
-        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        await DepositPaidBillAsync(DepositUsedTable, 0);
 
         var after = await DaySettlementAsync();
 
-        // the 100 taken as the deposit, and nothing more for the bill it paid
-        Assert.Equal(100m, after.PayData.TotalPay.TotalAmount - before.PayData.TotalPay.TotalAmount);
+        // the 60 taken as the deposit, and nothing more for the bill it paid
+        Assert.Equal(60m, after.PayData.TotalPay.TotalAmount - before.PayData.TotalPay.TotalAmount);
     }
 
     [Fact]
