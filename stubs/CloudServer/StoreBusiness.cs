@@ -803,11 +803,10 @@ partial class Store
             }
         }
         // the takeout's bill (its ConsumptionId; data/sync_pos_consumption.json, sync_pos_order.json, sync_pos_order_dish.json, sync_pos_consumption_pay.json):
-        // made, paid online and checked out (BillDate, SuccessTime) when it was placed, on the shop's business day, which starts with its earliest service period
-        var dayStart = All("sync_bi_business_timespan").Select(t => TimeSpan.TryParse(S(t, "StartTime"), out var start) ? start : TimeSpan.Zero).DefaultIfEmpty().Min();
+        // made, paid online and checked out (BillDate, SuccessTime) when it was placed, on the shop's business day (BusinessDay)
         foreach (var o in new[] { "sync_pos_consumption", "sync_pos_order", "sync_pos_order_dish", "sync_pos_consumption_pay" }.SelectMany(All))
         {
-            o["BusinessDate"] ??= (DateTime.Now - dayStart).ToString("yyyy-MM-dd");
+            o["BusinessDate"] ??= BusinessDay();
             o["CreatedOn"] ??= Now();
             o["ModifiedOn"] ??= Now();
             foreach (var name in new[] { "BillDate", "SuccessTime" }.Where(o.ContainsKey)) o[name] ??= Now();
@@ -834,7 +833,7 @@ partial class Store
         foreach (var o in All("sync_pos_wct_order"))
         {
             o["OrderTime"] ??= Now();
-            o["BusinessDate"] ??= (DateTime.Now - dayStart).ToString("yyyy-MM-dd");
+            o["BusinessDate"] ??= BusinessDay();
             o["CreatedOn"] ??= Now();
             o["ModifiedOn"] ??= Now();
         }
