@@ -93,7 +93,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type", "CreateBy:CreatedBy", "ConsumptionId", "HandoverId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BusinessDate", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
     ["deposit/GetDepositOrderDetail"] = r => store.One("deposits", "Id", r.L("id")),
     ["deposit/QueryDeposit"] = r => store.One("deposits", "Id", r.L("id")),
-    ["deposit/DepositPaySearch"] = r => store.One("deposits", "TradeNo", r.S("tradeNo")),
+    ["deposit/DepositPaySearch"] = r => store.One("deposits", "TradeNo", r.S("tradeNo")) is { } d ? store.SettleDeposit(d) : null,
     ["deposit/DepositRefundSearch"] = r => store.One("depositRefunds", "TradeNo", r.S("tradeNo")),
     // printers and ticket-outs
     ["printer/SavePrinter"] = r => store.Upsert("printers", "PrinterId", r.Body),

@@ -24,22 +24,21 @@ partial class Store
     public JsonObject DepositPay(JsonObject body)
     {
         var tradeNo = TradeNo(body);
-        if (One("deposits", "TradeNo", tradeNo) is { } old) return old;
+        if (One("deposits", "TradeNo", tradeNo) is { } old) return SettleDeposit(old);
         var amount = Dec(Get(body, "OperationAmount")) is var a && a > 0 ? a : Dec(Get(body, "ReceiveAmount"));
         if (amount <= 0) throw new Refused("收款金额必需大于0");
-        var paid = IsPaid(body);
         var deposit = Add("deposits", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["Type"] = Long(Get(body, "Type")), ["DepositType"] = Long(Get(body, "Type")),
-            ["Status"] = paid ? 1 : 0, ["PayStatus"] = paid ? 3 : 0, ["ErrMsg"] = paid ? null : "支付未完成",
+            ["Status"] = 0, ["PayStatus"] = 2, ["ErrMsg"] = "支付未完成",
             ["CustomerName"] = S(body, "CustomerName"), ["CustomerPhone"] = S(body, "CustomerPhone"),
-            ["ReceiveAmount"] = amount, ["TotalAmount"] = amount, ["RemainAmount"] = paid ? amount : 0,
+            ["ReceiveAmount"] = amount, ["TotalAmount"] = amount, ["RemainAmount"] = 0,
             ["PaymentPatternId"] = Long(Get(body, "PaymentPatternId")), ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentName"] = S(body, "PaymentPatternName"),
             ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")),
             ["BookingOrderId"] = Long(Get(body, "BookingOrderId")), ["BookingOrderNumber"] = S(body, "BookingOrderNumber"),
             ["ConsumptionId"] = Long(Get(body, "ConsumptionId")), ["ConsumptionNumber"] = S(body, "ConsumptionNumber"),
             ["TableName"] = S(body, "TableNames"), ["Remark"] = S(body, "Remark"), ["HandoverId"] = Long(Get(body, "HandoverId")),
-            ["CreatedOn"] = Now(), ["DepositCreateTime"] = Now(), ["PaymentTime"] = paid ? Now() : null,
+            ["CreatedOn"] = Now(), ["DepositCreateTime"] = Now(), ["PaymentTime"] = null,
             ["BusinessDate"] = Date(Get(body, "BusinessDate"))?.ToString("yyyy-MM-dd"),
         }, o =>
         {
@@ -47,7 +46,16 @@ partial class Store
             o["BusinessId"] = o["Id"]?.DeepClone();
             o["BusinessNumber"] = o["SerialNumber"]?.DeepClone();
         });
-        if (paid && Long(deposit["BookingOrderId"]) is var bookingId && bookingId > 0 && One("bookings", "Id", bookingId) is { } booking)
+        return SettleDeposit(deposit);
+    }
+
+    /// <summary>A deposit paying (PayStatus 2) takes its payment's result: once paid it is usable and added to its booking.</summary>
+    public JsonObject SettleDeposit(JsonObject deposit)
+    {
+        if (Long(deposit["PayStatus"]) != 2 || !IsPaid(deposit)) return deposit;
+        (deposit["Status"], deposit["PayStatus"], deposit["ErrMsg"], deposit["RemainAmount"], deposit["PaymentTime"]) = (1, 3, null, Dec(deposit["ReceiveAmount"]), Now());
+        var amount = Dec(deposit["ReceiveAmount"]);
+        if (Long(deposit["BookingOrderId"]) is var bookingId && bookingId > 0 && One("bookings", "Id", bookingId) is { } booking)
         {
             booking["DepositAmount"] = Dec(booking["DepositAmount"]) + amount;
             booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) + amount;
