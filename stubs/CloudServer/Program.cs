@@ -126,7 +126,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     // credit customers, repayments (cash and bank card paid at once, others only when set) and their reversal
     ["credit/CreditCustomerSave"] = r => store.CreditCustomerSave(r.Body),
     ["credit/CreditRepaymentPay"] = r => store.CreditRepay(r.Body),
-    ["credit/CreditRepaymentPaySearch"] = r => store.One("creditRepayments", "TradeNo", r.S("tradeNo")),
+    ["credit/CreditRepaymentPaySearch"] = r => store.One("creditRepayments", "TradeNo", r.S("tradeNo")) is { } p ? store.SettleRepayment(p) : null,
     ["credit/CreditRepaymentReverse"] = r => store.CreditReverse(r.Body),
     ["credit/CreditRepaymentReverseSearch"] = r => store.One("creditReversals", "TradeNo", r.S("tradeNo")),
     // member recharge (cash and bank card paid at once, others only when set), recharge refund, balance and score adjustments

@@ -135,20 +135,18 @@ partial class Store
     public JsonObject CreditRepay(JsonObject body)
     {
         var tradeNo = TradeNo(body);
-        if (One("creditRepayments", "TradeNo", tradeNo) is { } old) return old;
+        if (One("creditRepayments", "TradeNo", tradeNo) is { } old) return SettleRepayment(old);
         var customer = One("creditCustomers", "Id", Long(Get(body, "CreditCustomerId"))) ?? throw new Refused("挂账客户不存在");
         var amount = Dec(Get(body, "RepaymentAmount"));
         if (amount <= 0) throw new Refused("还款金额必需大于0");
         var pending = Dec(customer["PendingRepaymentAmount"]);
         if (amount > pending) throw new Refused($"还款金额不能大于待还金额{pending:0.##}");
-        var orderIds = (Get(body, "CreditOrderIds") as JsonArray)?.Select(Long).ToHashSet() ?? new();
-        var paid = IsPaid(body);
         var repayment = Add("creditRepayments", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(), ["CreditCustomerPhone"] = customer["Phone"]?.ToString(),
             ["RepaymentType"] = Long(Get(body, "RepaymentType")), ["CreditRepaymentAmount"] = amount, ["CouponAmount"] = Dec(Get(body, "DiscountAmount")), ["ActualAmount"] = Dec(Get(body, "ActualAmount")),
-            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["Status"] = paid ? 1 : 0, ["PayStatus"] = paid ? 3 : 0, ["ErrMsg"] = paid ? null : "支付未完成",
-            ["TransactionType"] = 2, ["TransactionAmount"] = amount, ["Remark"] = S(body, "Remark"), ["CreatedOn"] = Now(), ["Details"] = new JsonArray(),
+            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["Status"] = 0, ["PayStatus"] = 2, ["ErrMsg"] = "支付未完成",
+            ["TransactionType"] = 2, ["TransactionAmount"] = amount, ["Remark"] = S(body, "Remark"), ["CreatedOn"] = Now(), ["Details"] = new JsonArray(), ["CreditOrderIds"] = Copy(body, "CreditOrderIds"),
         }, o =>
         {
             o["SerialNumber"] = "HK" + o["Id"];
@@ -156,29 +154,39 @@ partial class Store
             o["BusinessId"] = o["Id"]?.DeepClone();
             o["BusinessNumber"] = o["SerialNumber"]?.DeepClone();
         });
-        if (paid)
+        repayment["CustomerPendingRepaymentAmount"] = pending;
+        repayment["RemainAmount"] = pending;
+        return SettleRepayment(repayment);
+    }
+
+    /// <summary>A repayment paying (PayStatus 2) takes its payment's result: once paid it lowers the customer's debt and its credit orders'.</summary>
+    public JsonObject SettleRepayment(JsonObject repayment)
+    {
+        if (Long(repayment["PayStatus"]) != 2 || !IsPaid(repayment)) return repayment;
+        (repayment["Status"], repayment["PayStatus"], repayment["ErrMsg"]) = (1, 3, null);
+        var customer = One("creditCustomers", "Id", Long(repayment["CreditCustomerId"]));
+        var amount = Dec(repayment["CreditRepaymentAmount"]);
+        var orderIds = (repayment["CreditOrderIds"] as JsonArray)?.Select(Long).ToHashSet() ?? new();
+        var pending = Dec(customer["PendingRepaymentAmount"]) - amount;
+        customer["PendingRepaymentAmount"] = pending;
+        var left = amount;
+        var details = repayment["Details"].AsArray();
+        foreach (var order in Where("creditUnpaid", "CreditCustomerId", Long(customer["Id"])).Where(u => Dec(u["PendingRepaymentAmount"]) > 0 && (orderIds.Count == 0 || orderIds.Contains(Long(u["Id"])))).OrderBy(u => Date(u["CreatedOn"])))
         {
-            pending -= amount;
-            customer["PendingRepaymentAmount"] = pending;
-            var left = amount;
-            var details = repayment["Details"].AsArray();
-            foreach (var order in Where("creditUnpaid", "CreditCustomerId", Long(customer["Id"])).Where(u => Dec(u["PendingRepaymentAmount"]) > 0 && (orderIds.Count == 0 || orderIds.Contains(Long(u["Id"])))).OrderBy(u => Date(u["CreatedOn"])))
-            {
-                if (left <= 0) break;
-                var pay = Math.Min(Dec(order["PendingRepaymentAmount"]), left);
-                order["PendingRepaymentAmount"] = Dec(order["PendingRepaymentAmount"]) - pay;
-                order["CreditRepaymentAmount"] = Dec(order["CreditRepaymentAmount"]) + pay;
-                left -= pay;
-                details.Add(new JsonObject { ["CreditOrderId"] = Long(order["Id"]), ["CreditOrderNumber"] = order["SerialNumber"]?.ToString(), ["CreditAmount"] = Dec(order["CreditAmount"]), ["ActualAmount"] = pay, ["CreditTime"] = order["CreatedOn"]?.DeepClone() });
-            }
-            Add("creditTransactions", new JsonObject
-            {
-                ["TransactionId"] = Long(repayment["Id"]), ["TransactionType"] = 2, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(),
-                ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = repayment["SerialNumber"]?.ToString(), ["TransactionAmount"] = amount, ["CreatedOn"] = Now(),
-                ["CouponAmount"] = repayment["CouponAmount"]?.DeepClone(), ["PaymentPatternName"] = repayment["PaymentPatternName"]?.DeepClone(),
-                ["PaymentPatternType"] = repayment["PaymentPatternType"]?.DeepClone(), ["HandoverId"] = repayment["HandoverId"]?.DeepClone(),
-            });
+            if (left <= 0) break;
+            var pay = Math.Min(Dec(order["PendingRepaymentAmount"]), left);
+            order["PendingRepaymentAmount"] = Dec(order["PendingRepaymentAmount"]) - pay;
+            order["CreditRepaymentAmount"] = Dec(order["CreditRepaymentAmount"]) + pay;
+            left -= pay;
+            details.Add(new JsonObject { ["CreditOrderId"] = Long(order["Id"]), ["CreditOrderNumber"] = order["SerialNumber"]?.ToString(), ["CreditAmount"] = Dec(order["CreditAmount"]), ["ActualAmount"] = pay, ["CreditTime"] = order["CreatedOn"]?.DeepClone() });
         }
+        Add("creditTransactions", new JsonObject
+        {
+            ["TransactionId"] = Long(repayment["Id"]), ["TransactionType"] = 2, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(),
+            ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = repayment["SerialNumber"]?.ToString(), ["TransactionAmount"] = amount, ["CreatedOn"] = Now(),
+            ["CouponAmount"] = repayment["CouponAmount"]?.DeepClone(), ["PaymentPatternName"] = repayment["PaymentPatternName"]?.DeepClone(),
+            ["PaymentPatternType"] = repayment["PaymentPatternType"]?.DeepClone(), ["HandoverId"] = repayment["HandoverId"]?.DeepClone(),
+        });
         repayment["CustomerPendingRepaymentAmount"] = pending;
         repayment["RemainAmount"] = pending;
         return repayment;

@@ -98,6 +98,7 @@ public class CreditRepaymentPayInProgressDialog : BaseDialog<CreditRepaymentResp
                     }
                     // The cancel button is shown only once polling starts, because before that
                     // there is no pending trade to cancel.
+                    cancellationToken = new CancellationTokenSource();
                     SetShowCancel();
                     try
                     {

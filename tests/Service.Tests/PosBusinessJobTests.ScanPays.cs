@@ -1,0 +1,76 @@
+using System.Net.Http.Json;
+using Bunit;
+using BootstrapBlazor.Components;
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Business.Services.Booking;
+using DALLALIN.RMS.Business.Services.Credit;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
+using DALLALIN.RMS.Models.ViewModels.Credit;
+using DALLALIN.RMS.Models.ViewModels.Deposit;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Pages.Credit;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// Deposits and repayments taken by scan pay wait, as the POS's pay-in-progress dialogs poll them, until the payment service has them paid.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    /// <summary>The customer pays: the test's own call to the payment stand-in.</summary>
+    private async Task SetPaidAsync(string tradeNo) =>
+        (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { tradeNo, executeStatus = 2 })).EnsureSuccessStatusCode();
+
+    [Fact]
+    public async Task ScanPaidDeposit_WaitsUntilPaid_ThenCompletes()
+    {
+        var deposit = new DepositOrderCreateModel
+        {
+            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 20m, PaymentPatternName = "Test scan",
+            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", BusinessDate = new DateTime(2000, 1, 1)
+        };
+        DepositOrderResponseModel taken = null!;
+        await PaidAsync(async () => taken = await new DepositService().DepositOrderPayAsync(deposit));
+        Assert.Equal(PayStatus.Paying, taken.PayStatus);
+
+        await SetPaidAsync(deposit.TradeNo);
+        var done = await new DepositService().DepositOrderPaySearchAsync(deposit.TradeNo);
+        Assert.Equal((PayStatus.Success, 20m), (done.PayStatus, done.RemainAmount));
+    }
+
+    [Fact]
+    public async Task ScanPaidRepayment_WaitsInItsDialogUntilPaid_ThenLowersTheDebt()
+    {
+        await UseCloudAsync();
+        // 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json) repays 1, as CreditRepaymentScanPayDialog hands it on
+        var owed = (await new CreditApi().GetCreditCustomerDetailAsync(4001)).PendingRepaymentAmount;
+        var repayment = new CreditRepaymentPayParamModel
+        {
+            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, OperationAmount = 1m, PaymentPatternName = "Test scan",
+            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
+        };
+        CreditRepaymentResponseModel paid = null;
+        var (context, root, closed) = await ShowAsync(async alert => paid = await alert.ShowDialog<CreditRepaymentPayInProgressDialog, CreditRepaymentResponseModel>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { [nameof(CreditRepaymentPayInProgressDialog.ParamModel)] = repayment }
+        }));
+        await using var __ = context;
+        try
+        {
+            root.WaitForAssertion(() => Assert.Contains("撤销支付", root.Markup), TimeSpan.FromSeconds(30));
+            await SetPaidAsync(repayment.TradeNo);
+            await closed.WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Equal((PayStatus.Success, owed - 1m), (paid.PayStatus, paid.CustomerPendingRepaymentAmount));
+        }
+        finally
+        {
+            if (paid?.PayStatus == PayStatus.Success)
+            {
+                await new CreditService().CreditRepaymentReserveAsync(new RepaymentReverseParamModel { CreditRepaymentOrderId = paid.BusinessId });
+            }
+        }
+    }
+}
