@@ -87,6 +87,8 @@ namespace DALLALIN.RMS.Business.Services
                 var orderData = ConsumptionDbMapper.Map<OrderData>(source);
                 orderData.Id = oid;
                 orderData.ConsumptionId = cid;
+                orderData.OrderType = source.OrderType;
+                orderData.OrderProperty = (OrderPropertyType)wctOrder.OrderProperty;
                 if (orderData.BusinessDate == default) orderData.BusinessDate = wctOrder.BusinessDate == default ? DataCache.Instance.CurrentBusinessDate : wctOrder.BusinessDate;
                 orderData.CreatedOn = now;
                 var consumption = new ConsumptionData
@@ -100,6 +102,7 @@ namespace DALLALIN.RMS.Business.Services
                     BusinessDate = orderData.BusinessDate,
                     OrderSource = data.OrderSource,
                     OrderProperty = (OrderPropertyType)wctOrder.OrderProperty,
+                    OrderType = source.OrderType,
                     PeopleNum = source.PeopleNum,
                     TableNames = source.TableName,
                     TableIds = source.TableId > 0 ? source.TableId.ToString() : null,
@@ -155,7 +158,8 @@ namespace DALLALIN.RMS.Business.Services
                 }
                 await ConsumptionDbMapper.SaveAsync(db, logic, staffId, staffName);
                 long mainOrderId = main.Order.Id;
-                await db.Updateable<PosOrderInfo>().SetColumns(t => t.OrderStatus == status)
+                int orderType = (int)main.Order.OrderType, orderProperty = (int)main.Order.OrderProperty;
+                await db.Updateable<PosOrderInfo>().SetColumns(t => new PosOrderInfo { OrderStatus = status, OrderType = orderType, OrderProperty = orderProperty })
                     .Where(t => t.Id == mainOrderId && t.OrderStatus < DiningOrderStatus.Ordered).ExecuteCommandAsync();
                 long id = wctOrder.Id;
                 long consumptionId = logic.Consumption.Id;
