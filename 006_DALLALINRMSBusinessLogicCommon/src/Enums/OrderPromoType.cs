@@ -38,10 +38,10 @@ public enum OrderPromoType
     优惠券 = Coupon,
 
     /// <summary>
-    /// 会员券
+    /// 会员券（同 Coupon：会员的券在选券与扫券中都按优惠券读取）
     /// </summary>
     [Description("会员券")]
-    MemberCoupon = 3,
+    MemberCoupon = Coupon,
 
     /// <summary>
     /// 手动优惠（手动折扣、减价、赠送、免单、抹零）
