@@ -15,6 +15,7 @@ using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums.DaySettlement;
 using DALLALIN.RMS.Models.ViewModels.DaySettlement;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
+using DALLALIN.RMS.Models.ViewModels.Handover;
 using DALLALIN.RMS.Print;
 using Newtonsoft.Json;
 
@@ -157,6 +158,13 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             if (!result.IsOffline)
             {
                 result.DataRecord.OnlineRecord.DepositPays = await LoadDepositPaysAsync(businessDate, businessDate.AddDays(1).AddSeconds(-1));
+                // 会员充值、礼品卡、挂账还款、付费权益卡、付费券包也在云端收取：取时间段内的
+                var online = await HandoverService.LoadOnlineDataAsync(0, beginTime, endTime);
+                result.DataRecord.OnlineRecord.RechargePays = DayPays(online.RechargePays);
+                result.DataRecord.OnlineRecord.GiftCardPays = DayPays(online.GiftCardPays);
+                result.DataRecord.OnlineRecord.CreditRepaymentPays = DayPays(online.CreditRepaymentPays);
+                result.DataRecord.OnlineRecord.EquitiesCardPays = DayPays(online.EquitiesCardPays);
+                result.DataRecord.OnlineRecord.CouponPackagePays = DayPays(online.CouponPackagePays);
             }
 
             // 已结账单：按订单类型与来源汇总
@@ -178,6 +186,19 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
         }
+
+        /// <summary>
+        /// 云端收款单据转为日结收款流水（如订金收款流水，按支付方式名称与账单收款合为一行）
+        /// </summary>
+        private static List<DaySettlementPayRecord> DayPays(List<HandoverPayRecordViewModel> pays) => pays.Select(t => new DaySettlementPayRecord
+        {
+            BusinessType = t.BusinessType,
+            OriginAmount = t.OriginAmount,
+            IncomeAmount = t.IncomeAmount,
+            PromoAmount = t.PromoAmount,
+            PaymentAccountTypeName = t.PaymentAccountTypeName,
+            OrderCount = t.OrderCount
+        }).ToList();
 
         /// <summary>
         /// 云端时间段内收取的订金单（未支付的除外），转为订金收款流水
@@ -207,7 +228,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         }
 
         /// <summary>
-        /// 收款数据（由收款流水与订金收款汇总）：按支付方式汇总、收款合计（营业收款与订金分开）。
+        /// 收款数据（由收款流水与云端收款汇总）：按支付方式汇总、收款合计（营业收款、订金、会员、挂账还款、礼品卡分开）。
         /// 账单的储值、挂账、订金、礼品卡支付用的是别处收的钱（如订金计在订金收款里），未设置计入营业收款的不计收款
         /// </summary>
         private static void FillPayData(DaySettlementResultViewModel result)
@@ -216,8 +237,10 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             var excludeRules = result.PayData.ExcludeBusinessPayPaymentRules = HandoverService.GetExcludePayAccountTypes();
             HandoverService.FillExcludePays(localRecords.Select(t => (t.PaymentAccountType, t.OrderCount, t.IncomeAmount)), excludeRules,
                 result.PayData.ExcludeBusinessPayPaymentAmounts, result.PayData.ExcludePayRecordSummarys);
+            var online = result.DataRecord.OnlineRecord ?? new DaySettlementOnlineRecord();
+            var memberPays = online.RechargePays.Concat(online.EquitiesCardPays).Concat(online.CouponPackagePays).ToList();
             var records = localRecords.Where(t => !excludeRules.Contains(t.PaymentAccountType))
-                .Concat(result.DataRecord.OnlineRecord?.DepositPays ?? new List<DaySettlementPayRecord>()).ToList();
+                .Concat(online.DepositPays).Concat(memberPays).Concat(online.CreditRepaymentPays).Concat(online.GiftCardPays).ToList();
             result.PayData.PayRecordSummarys = records
                 .GroupBy(t => new { t.PaymentAccountType, t.PaymentAccountTypeName })
                 .Select(g => new DaySettlementPayRecordSummaryViewModel
@@ -234,10 +257,13 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
 
             result.PayData.TotalPay = new DaySettlementTotalPayViewModel
             {
-                BusinessAmount = records.Where(t => t.BusinessType != BusinessType.Deposit).Sum(t => t.IncomeAmount),
+                BusinessAmount = records.Where(t => t.BusinessType == BusinessType.Cost).Sum(t => t.IncomeAmount),
                 DepositAmount = records.Where(t => t.BusinessType == BusinessType.Deposit).Sum(t => t.IncomeAmount),
+                MemberAmount = memberPays.Sum(t => t.IncomeAmount),
+                CreditRepaymentAmount = online.CreditRepaymentPays.Sum(t => t.IncomeAmount),
+                GiftCardAmount = online.GiftCardPays.Sum(t => t.IncomeAmount),
+                TotalAmount = records.Sum(t => t.IncomeAmount)
             };
-            result.PayData.TotalPay.TotalAmount = result.PayData.TotalPay.BusinessAmount + result.PayData.TotalPay.DepositAmount;
         }
 
         /// <summary>
@@ -431,6 +457,9 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             .Add("营业实收", result.BusinessData.Summary.IncomeAmount.ToFixedStr())
             .Add("营业收款", result.PayData.TotalPay.BusinessAmount.ToFixedStr())
             .Add("订金收款", result.PayData.TotalPay.DepositAmount.ToFixedStr())
+            .Add("会员收款", result.PayData.TotalPay.MemberAmount.ToFixedStr())
+            .Add("挂账还款收款", result.PayData.TotalPay.CreditRepaymentAmount.ToFixedStr())
+            .Add("礼品卡收款", result.PayData.TotalPay.GiftCardAmount.ToFixedStr())
             .Add("收款合计", result.PayData.TotalPay.TotalAmount.ToFixedStr());
             foreach (var pay in result.PayData.PayRecordSummarys)
             {

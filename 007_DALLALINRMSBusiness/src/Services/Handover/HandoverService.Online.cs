@@ -25,9 +25,10 @@ namespace DALLALIN.RMS.Business.Services.Handover
 
         /// <summary>
         /// 本班次在云端收取的款项（POS 收款时带上本班次的 HandoverId）：订金、会员充值、礼品卡、挂账还款、付费权益卡、付费券包，
-        /// 各取已收款的单据（其后的退款不在此扣除）；PaymentAccountType 为单据的支付方式类型
+        /// 各取已收款的单据（其后的退款不在此扣除）；PaymentAccountType 为单据的支付方式类型。
+        /// 日结不按班次（handoverId 为 0），取 beginTime-endTime 内的充值、礼品卡、挂账还款、权益卡与券包单据
         /// </summary>
-        private static async Task<HandoverOnlineDataViewModel> LoadOnlineDataAsync(long handoverId)
+        internal static async Task<HandoverOnlineDataViewModel> LoadOnlineDataAsync(long handoverId, DateTime? beginTime = null, DateTime? endTime = null)
         {
             var online = new HandoverOnlineDataViewModel();
             try
@@ -37,22 +38,22 @@ namespace DALLALIN.RMS.Business.Services.Handover
                     .Where(t => t.Status != DepositOrderStatus.全部)
                     .Select(t => OnlinePay(BusinessType.Deposit, t.CreatedOn, t.ReceiveAmount, t.ReceiveAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
 
-                var credits = await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { HandoverId = handoverId, TransactionType = CreditTransactionType.Repayment, PageSize = int.MaxValue });
+                var credits = await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { HandoverId = handoverId, BeginTime = beginTime ?? default, EndTime = endTime ?? default, TransactionType = CreditTransactionType.Repayment, PageSize = int.MaxValue });
                 online.CreditRepaymentPays = (credits?.PagedList?.Items ?? new List<CreditTransactionListViewModel>())
                     .Select(t => OnlinePay(BusinessType.挂账还款, t.CreatedOn, t.TransactionAmount, t.TransactionAmount - t.CouponAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
 
                 var memberApi = new MemberApi();
-                var recharges = (await memberApi.RechargeQueryPageList(new QueryRechargePageListParamModel { HandoverId = handoverId, PageSize = int.MaxValue }))?.Items ?? new();
+                var recharges = (await memberApi.RechargeQueryPageList(new QueryRechargePageListParamModel { HandoverId = handoverId, BeginTime = beginTime ?? DateTime.MinValue, EndTime = endTime ?? DateTime.MinValue, PageSize = int.MaxValue }))?.Items ?? new();
                 var rechargePays = recharges.Where(t => IsPaidOrder(t.OrderStatus))
                     .Select(t => OnlinePay(t.RechargeType, t.CreatedOn, t.SelfAmount, t.SelfAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
                 online.RechargePays = rechargePays.Where(t => !GiftCardRechargeTypes.Contains(t.BusinessType)).ToList();
                 online.GiftCardPays = rechargePays.Where(t => GiftCardRechargeTypes.Contains(t.BusinessType)).ToList();
 
-                var equitiesCards = (await memberApi.EquitiesCardBuyQueryPageList(new QueryEquitiesCardPageListParamModel { HandoverId = handoverId, PageSize = int.MaxValue }))?.Items ?? new();
+                var equitiesCards = (await memberApi.EquitiesCardBuyQueryPageList(new QueryEquitiesCardPageListParamModel { HandoverId = handoverId, BeginTime = beginTime, EndTime = endTime, PageSize = int.MaxValue }))?.Items ?? new();
                 online.EquitiesCardPays = equitiesCards.Where(t => IsPaidOrder(t.OrderStatus))
                     .Select(t => OnlinePay(BusinessType.BuyMemEquitiesCard, t.CreatedOn, t.PayAmount, t.PayAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
 
-                var couponPackages = (await memberApi.CouponPackageBuyQueryPageList(new QueryCouponPackageBuyPageListParamModel { HandoverId = handoverId, PageSize = int.MaxValue }))?.Items ?? new();
+                var couponPackages = (await memberApi.CouponPackageBuyQueryPageList(new QueryCouponPackageBuyPageListParamModel { HandoverId = handoverId, BeginTime = beginTime, EndTime = endTime, PageSize = int.MaxValue }))?.Items ?? new();
                 online.CouponPackagePays = couponPackages.Where(t => IsPaidOrder(t.OrderStatus))
                     .Select(t => OnlinePay(BusinessType.Member_BuyCouponPackage, t.CreatedOn, t.PayAmount, t.PayAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
             }

@@ -1,0 +1,27 @@
+using DALLALIN.RMS.Business.Services.MemberCard;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.Models.ParamModel.Member;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>
+/// 日结 counts what the day took at the cloud beside the deposits: a member's top-up taken in cash is 会员收入 and in 收款合计.
+/// </summary>
+public partial class PosBusinessJobTests
+{
+    [Fact]
+    public async Task TopUpTakenInCash_CountsAsMemberIncomeInTheDaySettlement()
+    {
+        await MemberAsync();
+        var before = await DaySettlementAsync();
+        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
+        {
+            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}"
+        });
+        var after = await DaySettlementAsync();
+
+        Assert.Equal((100m, 100m), (after.PayData.TotalPay.MemberAmount - before.PayData.TotalPay.MemberAmount, after.PayData.TotalPay.TotalAmount - before.PayData.TotalPay.TotalAmount));
+    }
+}
