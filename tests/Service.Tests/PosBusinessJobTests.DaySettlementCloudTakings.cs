@@ -1,6 +1,7 @@
 using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ViewModels.DaySettlement;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
@@ -23,5 +24,9 @@ public partial class PosBusinessJobTests
         var after = await DaySettlementAsync();
 
         Assert.Equal((100m, 100m), (after.PayData.TotalPay.MemberAmount - before.PayData.TotalPay.MemberAmount, after.PayData.TotalPay.TotalAmount - before.PayData.TotalPay.TotalAmount));
+        // 收款场景统计's 会员收款 and 会员收款组成's 充值收款 of the cash row
+        decimal Scene(DaySettlementResultViewModel settlement) => settlement.PayData.PaySceneStatistics.Where(t => t.PaymentAccountTypeName == "Test cash").Sum(t => t.MemberPay.IncomeAmount);
+        decimal Compose(DaySettlementResultViewModel settlement) => settlement.PayData.MemberPayComposes.Where(t => t.PaymentAccountTypeName == "Test cash").Sum(t => t.MemberRecharge.IncomeAmount);
+        Assert.Equal((100m, 100m), (Scene(after) - Scene(before), Compose(after) - Compose(before)));
     }
 }

@@ -264,6 +264,47 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 GiftCardAmount = online.GiftCardPays.Sum(t => t.IncomeAmount),
                 TotalAmount = records.Sum(t => t.IncomeAmount)
             };
+
+            // 收款场景统计（营业收款为计入营业收款的账单收款）与会员收款组成：每个结算方式名称一行
+            var scenes = new (IEnumerable<DaySettlementPayRecord> Pays, Func<DaySettlementPaySceneStatisticsViewModel, DaySettlementOrderCountAndAmountViewModel> Scene, Func<DaySettlementMemberPayComposeViewModel, DaySettlementOrderCountAndAmountViewModel> Compose)[]
+            {
+                (records.Where(t => t.BusinessType == BusinessType.Cost), t => t.BusinessPay, null),
+                (online.DepositPays, t => t.DepositPay, null),
+                (online.CreditRepaymentPays, t => t.CreditRepayment, null),
+                (online.GiftCardPays, t => t.GiftCardPay, null),
+                (online.RechargePays, t => t.MemberPay, t => t.MemberRecharge),
+                (online.EquitiesCardPays, t => t.MemberPay, t => t.EquitiesCard),
+                (online.CouponPackagePays, t => t.MemberPay, t => t.CouponPackage)
+            };
+            foreach (var (pays, scene, compose) in scenes)
+            {
+                foreach (var pay in pays)
+                {
+                    var row = result.PayData.PaySceneStatistics.FirstOrDefault(t => t.PaymentAccountTypeName == pay.PaymentAccountTypeName);
+                    if (row == null)
+                    {
+                        row = new DaySettlementPaySceneStatisticsViewModel { PaymentAccountType = pay.PaymentAccountType, PaymentAccountTypeName = pay.PaymentAccountTypeName };
+                        result.PayData.PaySceneStatistics.Add(row);
+                    }
+                    Count(scene(row), pay);
+                    if (compose != null)
+                    {
+                        var composeRow = result.PayData.MemberPayComposes.FirstOrDefault(t => t.PaymentAccountTypeName == pay.PaymentAccountTypeName);
+                        if (composeRow == null)
+                        {
+                            composeRow = new DaySettlementMemberPayComposeViewModel { PaymentAccountType = pay.PaymentAccountType, PaymentAccountTypeName = pay.PaymentAccountTypeName, MemberRecharge = new(), EquitiesCard = new(), CouponPackage = new() };
+                            result.PayData.MemberPayComposes.Add(composeRow);
+                        }
+                        Count(compose(composeRow), pay);
+                    }
+                }
+            }
+        }
+
+        private static void Count(DaySettlementOrderCountAndAmountViewModel item, DaySettlementPayRecord pay)
+        {
+            item.OrderCount += pay.OrderCount;
+            item.IncomeAmount += pay.IncomeAmount;
         }
 
         /// <summary>
