@@ -49,9 +49,12 @@ partial class Store
     private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount"));
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
 
-    /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source.</summary>
+    /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source;
+    /// 其它业务收入: the paid recharges (their own money) and the credit repayments of the days, the cards' balances and the customers' debts.</summary>
     public JsonObject OverviewSummary(JsonObject body)
     {
+        var recharges = All("rechargeOrders").Where(o => Long(o["OrderStatus"]) == 1 && InDays(o["CreatedOn"], body)).ToList();
+        var repayments = All("creditTransactions").Where(t => Long(t["TransactionType"]) == 2 && InDays(t["CreatedOn"], body)).ToList();
         var bills = Bills(body).Select(b => b.C).ToList();
         var origin = Total(bills, "TotalOriginAmount");
         var promo = Total(bills, "TotalPromoAmount");
@@ -67,6 +70,12 @@ partial class Store
             ["FloorStatistics"] = By(c => Get(c, "FloorNames")?.ToString()),
             ["OrderTypeStatistics"] = By(c => OrderTypes.GetValueOrDefault(Long(Get(c, "OrderType")), "")),
             ["OrderSourceStatistics"] = By(c => OrderSources.GetValueOrDefault(Long(Get(c, "OrderSource")), "")),
+            ["MemberRecharge"] = new JsonObject { ["PayAmount"] = Total(recharges, "SelfAmount"), ["IncomeAmount"] = Total(recharges, "SelfAmount"), ["BillCount"] = recharges.Count, ["Blance"] = Total(All("cards"), "TotalMoney") },
+            ["BusinessCredit"] = new JsonObject
+            {
+                ["TransactionAmount"] = Total(repayments, "TransactionAmount"), ["CouponAmount"] = Total(repayments, "CouponAmount"),
+                ["IncomeAmount"] = Total(repayments, "TransactionAmount") - Total(repayments, "CouponAmount"), ["PendingRepaymentAmount"] = Total(All("creditCustomers"), "PendingRepaymentAmount"),
+            },
         };
     }
 
