@@ -80,6 +80,8 @@ public partial class PosBusinessJobTests
             static decimal Money(AngleSharp.Dom.IElement element) => decimal.Parse(element.TextContent.Trim(), CultureInfo.InvariantCulture);
             AngleSharp.Dom.IElement Row() => root.FindAll(".warning-info__row").Single(t => t.TextContent.Contains("订金消费"));
             root.WaitForAssertion(() => Assert.Contains("未计入", Row().TextContent), TimeSpan.FromSeconds(30));
+            // the open shift is handed over now: its 交班时间
+            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), root.FindAll(".basic-info__item").Single(t => t.QuerySelector(".basic-info__label")!.TextContent == "交班时间").QuerySelector(".basic-info__value")!.TextContent.Trim());
             var total = Money(root.Find(".summary__amount"));
             var deposits = Money(Row().QuerySelector(".b-cn-money")!);
 

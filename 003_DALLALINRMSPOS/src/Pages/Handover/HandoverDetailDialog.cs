@@ -142,18 +142,15 @@ namespace DALLALIN.RMS.POS.Pages.Handover
         {
             await InvokeInLoadingWithLoadingTimer(async () =>
             {
-                // This check runs on handoverInfo before it is replaced below. On first load that
-                // is the freshly created default object, and the assignment is then overwritten by
-                // the fetched record.
-                if (handoverInfo.IsClose == 0)
-                {
-                    handoverInfo.CloseHandoverTime = RMSDateTime.Now;
-                }
-
                 // The display name starts as the logged-in user. If someone else opened the shift,
                 // it records that this user is handing over on the opener's behalf.
                 staffName = ServiceContext.Current.User.UserName;
                 handoverInfo = await service.FindHandoverByIdAsync(HandoverId.ToLong());
+                // A shift still open is handed over now: its 交班时间
+                if (handoverInfo.IsClose == 0)
+                {
+                    handoverInfo.CloseHandoverTime = RMSDateTime.Now;
+                }
 
                 if (ServiceContext.Current.User.StaffId != handoverInfo.OpenHandoverOperatorId)
                 {
