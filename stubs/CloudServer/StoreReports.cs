@@ -45,6 +45,9 @@ partial class Store
         }).ToList();
     }
 
+    /// <summary>The recharge orders paid (OrderStatus 1) on the asked days.</summary>
+    private List<JsonObject> PaidRecharges(JsonObject body) => All("rechargeOrders").Where(o => Long(o["OrderStatus"]) == 1 && InDays(o["CreatedOn"], body)).ToList();
+
     private static decimal Total(IEnumerable<JsonObject> rows, string field) => Math.Round(rows.Sum(r => Dec(Get(r, field))), 2);
     private static decimal PayAmount(JsonObject pay) => Dec(Get(pay, "PaidAmount"));
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
@@ -53,7 +56,7 @@ partial class Store
     /// 其它业务收入: the paid recharges (their own money) and the credit repayments of the days, the cards' balances and the customers' debts.</summary>
     public JsonObject OverviewSummary(JsonObject body)
     {
-        var recharges = All("rechargeOrders").Where(o => Long(o["OrderStatus"]) == 1 && InDays(o["CreatedOn"], body)).ToList();
+        var recharges = PaidRecharges(body);
         var repayments = All("creditTransactions").Where(t => Long(t["TransactionType"]) == 2 && InDays(t["CreatedOn"], body)).ToList();
         var bills = Bills(body).Select(b => b.C).ToList();
         var origin = Total(bills, "TotalOriginAmount");
@@ -135,7 +138,7 @@ partial class Store
         var stored = bills.SelectMany(b => b.Pays).Where(p => Long(Get(p, "PaymentPatternType")) == 2).ToList();
         var end = Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue;
         var cards = All("cards").Where(c => Date(c["OpenCardTime"])?.Date <= end).ToList();
-        var recharges = All("rechargeOrders").Where(o => Long(o["OrderStatus"]) == 1 && InDays(o["CreatedOn"], body)).ToList();
+        var recharges = PaidRecharges(body);
         int Members(IEnumerable<JsonObject> list) => list.Select(c => Long(c["MemberId"])).Distinct().Count();
         JsonObject Amounts(decimal total, decimal self, decimal give) => new() { ["RechargeAmount"] = total, ["SelfAmount"] = self, ["GiveAmount"] = give };
         return new JsonObject

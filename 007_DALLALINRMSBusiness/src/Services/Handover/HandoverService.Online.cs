@@ -26,17 +26,21 @@ namespace DALLALIN.RMS.Business.Services.Handover
         /// <summary>
         /// 本班次在云端收取的款项（POS 收款时带上本班次的 HandoverId）：订金、会员充值、礼品卡、挂账还款、付费权益卡、付费券包，
         /// 各取已收款的单据（其后的退款不在此扣除）；PaymentAccountType 为单据的支付方式类型。
-        /// 日结不按班次（handoverId 为 0），取 beginTime-endTime 内的充值、礼品卡、挂账还款、权益卡与券包单据
+        /// 日结不按班次（handoverId 为 0），取 beginTime-endTime 内的充值、礼品卡、挂账还款、权益卡与券包单据（订金不取）
         /// </summary>
         internal static async Task<HandoverOnlineDataViewModel> LoadOnlineDataAsync(long handoverId, DateTime? beginTime = null, DateTime? endTime = null)
         {
             var online = new HandoverOnlineDataViewModel();
             try
             {
-                var deposits = await new DepositApi().GetDepositOrderListAsync(new DepositOrderListParamModel { HandoverId = handoverId, PageSize = int.MaxValue });
-                online.DepositPays = (deposits?.PagedList?.Items ?? new List<DepositOrderListViewModel>())
-                    .Where(t => t.Status != DepositOrderStatus.全部)
-                    .Select(t => OnlinePay(BusinessType.Deposit, t.CreatedOn, t.ReceiveAmount, t.ReceiveAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
+                // 日结按订金单的营业日另取订金（DaySettlementService.LoadDepositPaysAsync）
+                if (handoverId > 0)
+                {
+                    var deposits = await new DepositApi().GetDepositOrderListAsync(new DepositOrderListParamModel { HandoverId = handoverId, PageSize = int.MaxValue });
+                    online.DepositPays = (deposits?.PagedList?.Items ?? new List<DepositOrderListViewModel>())
+                        .Where(t => t.Status != DepositOrderStatus.全部)
+                        .Select(t => OnlinePay(BusinessType.Deposit, t.CreatedOn, t.ReceiveAmount, t.ReceiveAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
+                }
 
                 var credits = await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { HandoverId = handoverId, BeginTime = beginTime ?? default, EndTime = endTime ?? default, TransactionType = CreditTransactionType.Repayment, PageSize = int.MaxValue });
                 online.CreditRepaymentPays = (credits?.PagedList?.Items ?? new List<CreditTransactionListViewModel>())
