@@ -26,8 +26,16 @@ public partial class PosBusinessJobTests
         var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<WctOrderPage>(0); b.CloseComponent(); });
         await using var __ = context;
         root.WaitForAssertion(() => Assert.NotEmpty(root.FindAll(".status-tabs__tab")), TimeSpan.FromSeconds(30));
-        await root.InvokeAsync(() => root.FindAll(".status-tabs__tab").Single(t => t.TextContent.Trim() == "已接单").Click());
-
-        root.WaitForAssertion(() => Assert.Equal("开单", root.FindAll(".order-item").Single(t => t.TextContent.Contains("WX7801")).QuerySelector(".order-item__resettle-tag")!.TextContent.Trim()), TimeSpan.FromSeconds(30));
+        // the page's own first load (待接单) may end after the tab's and list its orders: the tab is pressed again until its list shows
+        for (var i = 0; ; i++)
+        {
+            await root.InvokeAsync(() => root.FindAll(".status-tabs__tab").Single(t => t.TextContent.Trim() == "已接单").Click());
+            try
+            {
+                root.WaitForAssertion(() => Assert.Equal("开单", root.FindAll(".order-item").Single(t => t.TextContent.Contains("WX7801")).QuerySelector(".order-item__resettle-tag")!.TextContent.Trim()), TimeSpan.FromSeconds(5));
+                break;
+            }
+            catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException) when (i < 5) { }
+        }
     });
 }

@@ -422,6 +422,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
 					{
 						throw task.Exception?.InnerException == null ? task.Exception : task.Exception.InnerException;
 					}
+					await task;
 				}
 				catch (MessageException mex)
 				{
