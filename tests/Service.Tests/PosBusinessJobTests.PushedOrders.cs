@@ -57,6 +57,16 @@ public partial class PosBusinessJobTests
     });
 
     [Fact]
+    public Task ScanOrderWaitingInOrderTaking_IsCountedUnderEveryTab() => AfterPushedOrdersSyncAsync(async () =>
+    {
+        var waiting = (await new OrderBusiness().GetWctOrders(1)).RList;
+
+        // 待处理(N) while 已接单 lists
+        Assert.Contains(waiting, t => t.Id == WctOrderRowId);
+        Assert.Equal(waiting.Count, (await new OrderBusiness().GetWctOrders(2)).TNewOrderCount);
+    });
+
+    [Fact]
     public Task TakeoutOrderFromThePlatform_IsListed_AndAcceptedMovesItToCooking() => AfterPushedOrdersSyncAsync(async () =>
     {
         Assert.Equal(ThirdTakeoutOrderTab.WatingAcceptOrder, (await new ThirdTakeoutBusiness().FindOrderList(7)).Single(t => t.Id == TakeoutOrderId).OrderStatusTab);

@@ -269,14 +269,14 @@ namespace DALLALIN.RMS.Business.Dals
         #region 微厨订单
 
         /// <summary>
-        /// 微厨订单列表（status 大于 0 时只取该状态，否则全部；新的在前）与其中待处理（status 1）的订单数
+        /// 微厨订单列表（status 大于 0 时只取该状态，否则全部；新的在前）与全部待处理（status 1）的订单数
         /// </summary>
         public async Task<(List<PosWctOrderInfo> RList, int TNewOrderCount)> GetWctOrders(int status)
         {
             var list = await GetDb().Queryable<PosWctOrderInfo>()
                 .WhereIF(status > 0, t => t.Status == status)
                 .OrderByDescending(t => t.OrderTime).ToListAsync();
-            return (list, list.Count(t => t.Status == 1));
+            return (list, await GetDb().Queryable<PosWctOrderInfo>().CountAsync(t => t.Status == 1));
         }
 
         /// <summary>
