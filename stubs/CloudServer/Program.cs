@@ -493,9 +493,10 @@ partial class Store
 
     public decimal CanUseBalance(JsonObject body)
     {
-        var card = One("cards", "CardId", Long(Get(body, "cardId"))) ?? throw new Refused("会员卡不存在");
+        var giftCard = SoldGiftCard(Long(Get(body, "cardId")));
+        var card = giftCard != null ? null : One("cards", "CardId", Long(Get(body, "cardId"))) ?? throw new Refused("会员卡不存在");
         var limit = Math.Min(Dec(Get(body, "payAmount")), Dec(Get(body, "consumeAmount")) - Dec(Get(body, "notAllowCardPayDishAmount")));
-        return Math.Max(0, Math.Min(Dec(card["TotalMoney"]), limit));
+        return Math.Max(0, Math.Min(card != null ? Dec(card["TotalMoney"]) : Dec(giftCard["SelfBalance"]) + Dec(giftCard["GiveBalance"]), limit));
     }
 
     public JsonObject OpenCard(JsonObject body, bool existingMember)

@@ -382,18 +382,24 @@ partial class Store
     public JsonObject BalanceChange(bool isStored, JsonObject param)
     {
         if (param == null) throw new Refused("参数错误");
-        var card = Card(Long(Get(param, "CardId")));
+        // a sold gift card keeps its balances on the physical card (SelfBalance, GiveBalance)
+        var giftCard = SoldGiftCard(Long(Get(param, "CardId")));
+        var card = giftCard ?? Card(Long(Get(param, "CardId")));
+        var (selfName, giftName) = giftCard != null ? ("SelfBalance", "GiveBalance") : ("Money", "PresentMoney");
         var self = Dec(Get(param, "SelfBalance"));
         var gift = Dec(Get(param, "GiveBalance"));
         if (self < 0 || gift < 0 || self + gift <= 0) throw new Refused("调整金额必需大于0");
-        var (money, present) = (Dec(card["Money"]), Dec(card["PresentMoney"]));
+        var (money, present) = (Dec(card[selfName]), Dec(card[giftName]));
         if (!isStored && (money < self || present < gift)) throw new Refused("卡内余额不足");
         var sign = isStored ? 1 : -1;
-        SetMoney(card, money + sign * self, present + sign * gift);
+        if (giftCard != null) (giftCard["SelfBalance"], giftCard["GiveBalance"]) = (money + sign * self, present + sign * gift);
+        else SetMoney(card, money + sign * self, present + sign * gift);
         var type = isStored ? 11 : 12;
-        if (self > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 1, isStored, money, self, Dec(card["Money"]));
-        if (gift > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 2, isStored, present, gift, Dec(card["PresentMoney"]));
-        return ChangeResult(card, param, NewId(), money + present, self, gift, Dec(card["Score"]), 0);
+        if (self > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 1, isStored, money, self, Dec(card[selfName]));
+        if (gift > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 2, isStored, present, gift, Dec(card[giftName]));
+        var result = ChangeResult(card, param, NewId(), money + present, self, gift, Dec(card["Score"]), 0);
+        if (giftCard != null) (result["CardNumber"], result["CardFaceNo"], result["AfterBalance"]) = (S(giftCard, "CardFaceNum"), S(giftCard, "CardFaceNum"), Dec(giftCard["SelfBalance"]) + Dec(giftCard["GiveBalance"]));
+        return result;
     }
 
     public JsonObject ScoreChange(bool isIncrease, JsonObject param)
@@ -670,6 +676,9 @@ partial class Store
         return true;
     }
     // ---- gift cards ----
+    /// <summary>A sold gift card (physicalCards, IsGiftCard 1, SalesStatus 2) by its CardId, else null.</summary>
+    private JsonObject SoldGiftCard(long cardId) =>
+        All("physicalCards").FirstOrDefault(p => Long(p["CardId"]) == cardId && Long(p["IsGiftCard"]) == 1 && Long(p["SalesStatus"]) == 2);
     public List<JsonObject> GiftCards(long memberId, string cardFaceNo)
     {
         if (memberId <= 0 && string.IsNullOrWhiteSpace(cardFaceNo)) throw new Refused("请输入会员或卡号");
