@@ -764,6 +764,10 @@ partial class Store
         var usedBefore = old != null ? UsedCoupons(old) : new();
         foreach (var (couponNo, num) in UsedCoupons(body).Where(c => !usedBefore.ContainsKey(c.Key)))
             if (One("coupons", "CouponNo", couponNo) is { } coupon) coupon["UseNum"] = Long(coupon["UseNum"]) + num;
+        // a creditor pay (挂账) is booked on its customer once per bill: what changed since the bill's last upload (a pay revoked, a bill returned take it back)
+        var creditsBefore = old != null ? BillCredits(old) : new();
+        foreach (var (customerId, amount) in BillCredits(body)) creditsBefore[customerId] = creditsBefore.GetValueOrDefault(customerId) - amount;
+        foreach (var (customerId, change) in creditsBefore) BookCredit(consumption, customerId, -change);
         if (old != null) List("uploadedConsumptions").Remove(old);
         var saved = body.DeepClone().AsObject();
         saved["LocalConsumptionId"] = localId;
@@ -777,6 +781,27 @@ partial class Store
         Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
         Part(upload, "promos").Where(p => !string.IsNullOrEmpty(S(p, "CouponNo")) && Dec(Get(p, "TotalPromoAmount")) > 0)
             .GroupBy(p => S(p, "CouponNo")).ToDictionary(g => g.Key, g => Math.Max(1, g.Max(p => Long(Get(p, "CurrentUseNum")))));
+    /// <summary>The credit a checked-out (99, 100) uploaded bill puts on each customer: its successful (3, 8) creditor pays (挂账, 1000) less their refunds.</summary>
+    private static Dictionary<long, decimal> BillCredits(JsonObject upload) =>
+        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        Part(upload, "pays").Where(p => Long(Get(p, "PaymentPatternType")) == 1000 && Long(Get(p, "PayStatus")) is (3 or 8) && Long(Get(p, "CreditorId")) > 0)
+            .GroupBy(p => Long(Get(p, "CreditorId"))).ToDictionary(g => g.Key, g => g.Sum(p => Dec(Get(p, "PaidAmount")) - Dec(Get(p, "RefundAmount"))));
+    /// <summary>Books a change of a bill's credit on its customer: the debt, the bill's credit order (挂账还款 lists and repays it) and a 挂账 (1) or 撤销挂账 (3) transaction.</summary>
+    private void BookCredit(JsonObject consumption, long customerId, decimal change)
+    {
+        if (change == 0 || One("creditCustomers", "Id", customerId) is not { } customer) return;
+        var consumptionId = Long(Get(consumption, "Id"));
+        var order = Where("creditUnpaid", "ConsumptionId", consumptionId).FirstOrDefault(u => Long(u["CreditCustomerId"]) == customerId)
+            ?? Add("creditUnpaid", new JsonObject { ["SerialNumber"] = S(consumption, "SerialNumber"), ["CreditCustomerId"] = customerId, ["ConsumptionId"] = consumptionId, ["CreatedOn"] = Now() });
+        order["CreditAmount"] = Dec(order["CreditAmount"]) + change;
+        order["PendingRepaymentAmount"] = Dec(order["PendingRepaymentAmount"]) + change;
+        customer["PendingRepaymentAmount"] = Dec(customer["PendingRepaymentAmount"]) + change;
+        Add("creditTransactions", new JsonObject
+        {
+            ["TransactionId"] = Long(order["Id"]), ["TransactionType"] = change > 0 ? 1 : 3, ["CreditCustomerId"] = customerId, ["CreditCustomerName"] = customer["Name"]?.ToString(),
+            ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = S(consumption, "SerialNumber"), ["TransactionAmount"] = Math.Abs(change), ["CreatedOn"] = Now(),
+        });
+    }
     /// <summary>Keeps uploaded rows by their Id (a row uploaded again replaces the old one); returns how many were kept.</summary>
     public int KeepById(string name, JsonArray rows)
     {
