@@ -207,6 +207,8 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         if (result == DialogResult.Yes)
         {
             isSuccess = true;
+            // 扫码窗口用自己的消费单服务收款，本页的消费单重新加载后才有这笔支付
+            await Service.Refresh(false);
             await RefreshOrderDishes();
         }
     }
