@@ -764,10 +764,14 @@ partial class Store
         var usedBefore = old != null ? UsedCoupons(old) : new();
         foreach (var (couponNo, num) in UsedCoupons(body).Where(c => !usedBefore.ContainsKey(c.Key)))
             if (One("coupons", "CouponNo", couponNo) is { } coupon) coupon["UseNum"] = Long(coupon["UseNum"]) + num;
-        // a creditor pay (挂账) is booked on its customer once per bill: what changed since the bill's last upload (a pay revoked, a bill returned take it back)
+        // a creditor pay (挂账) is booked on its customer and a deposit's use taken from its remainder, once per bill: what changed since the bill's last upload
+        // (a pay revoked, a bill returned give back what they took)
         var creditsBefore = old != null ? BillCredits(old) : new();
         foreach (var (customerId, amount) in BillCredits(body)) creditsBefore[customerId] = creditsBefore.GetValueOrDefault(customerId) - amount;
         foreach (var (customerId, change) in creditsBefore) BookCredit(consumption, customerId, -change);
+        var depositsBefore = old != null ? DepositUses(old) : new();
+        foreach (var (depositId, amount) in DepositUses(body)) depositsBefore[depositId] = depositsBefore.GetValueOrDefault(depositId) - amount;
+        foreach (var (depositId, change) in depositsBefore) UseDeposit(depositId, -change);
         if (old != null) List("uploadedConsumptions").Remove(old);
         var saved = body.DeepClone().AsObject();
         saved["LocalConsumptionId"] = localId;
@@ -801,6 +805,21 @@ partial class Store
             ["TransactionId"] = Long(order["Id"]), ["TransactionType"] = change > 0 ? 1 : 3, ["CreditCustomerId"] = customerId, ["CreditCustomerName"] = customer["Name"]?.ToString(),
             ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = S(consumption, "SerialNumber"), ["TransactionAmount"] = Math.Abs(change), ["CreatedOn"] = Now(),
         });
+    }
+    /// <summary>What a checked-out (99, 100) uploaded bill used of each deposit: its live deposit rows' PaidAmount.</summary>
+    private static Dictionary<long, decimal> DepositUses(JsonObject upload) =>
+        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        Part(upload, "deposits").Where(d => Long(Get(d, "StatusCode")) == 1 && Long(Get(d, "DepositId")) > 0)
+            .GroupBy(d => Long(Get(d, "DepositId"))).ToDictionary(g => g.Key, g => g.Sum(d => Dec(Get(d, "PaidAmount"))));
+    /// <summary>Takes a bill's use of a deposit from its remainder (and its booking's): 部分使用 (2) while some is left, 已转出 (5) when none, 未使用 (1) when all is back.</summary>
+    private void UseDeposit(long depositId, decimal used)
+    {
+        if (used == 0 || One("deposits", "Id", depositId) is not { } deposit) return;
+        var remain = Dec(deposit["RemainAmount"]) - used;
+        deposit["RemainAmount"] = remain;
+        if (Long(deposit["Status"]) is 1 or 2 or 5) deposit["Status"] = remain <= 0 ? 5 : remain < Dec(deposit["TotalAmount"]) ? 2 : 1;
+        if (Long(deposit["BookingOrderId"]) is var bookingId && bookingId > 0 && One("bookings", "Id", bookingId) is { } booking)
+            booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) - used;
     }
     /// <summary>Keeps uploaded rows by their Id (a row uploaded again replaces the old one); returns how many were kept.</summary>
     public int KeepById(string name, JsonArray rows)
