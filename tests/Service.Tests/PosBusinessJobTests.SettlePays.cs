@@ -24,7 +24,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long CreditBillTable = 990000000003401, GiftCardBillTable = 990000000003402, DepositBillTable = 990000000003403, ScanPayBillTable = 990000000003404;
+    private const long CreditBillTable = 990000000003401, GiftCardBillTable = 990000000003402, DepositBillTable = 990000000003403, ScanPayBillTable = 990000000003404, ReturnedCreditBillTable = 990000000003405;
     private const long ScanPatternId = 990000000003411, ScanAccountId = 990000000003412;
 
     /// <summary>The service's upload worker has sent the bill to the cloud.</summary>
@@ -112,6 +112,26 @@ public partial class PosBusinessJobTests
         Assert.Equal(6m, (await new CreditApi().GetCreditCustomerDetailAsync(customerId)).PendingRepaymentAmount);
         Assert.Equal(6m, (await new CreditApi().GetCreditUnpaidListAsync(new CustomerUnpaidCreditListParamModel { CustomerId = customerId, PageNum = 1, PageSize = 10 }))
             .Items.Single(o => o.SerialNumber == bill.OrderLogic.Consumption.SerialNumber).PendingRepaymentAmount);
+    }
+
+    [Fact]
+    public async Task CreditPayOfAReturnedBill_IsNoLongerOwed()
+    {
+        await UseCloudAsync();
+        var customerId = await new CreditApi().CreditCustomerSaveAsync(new CreditCustomerSaveModel { Name = $"Test creditor {DateTime.Now.Ticks}" });
+        var bill = await OpenTableWithDishAsync(ReturnedCreditBillTable);
+        var consumptionId = bill.OrderLogic.Consumption.Id;
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CreditPay(new CreditPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, CreditorId = customerId, CreditorName = "Test creditor", OperatorId = StaffId, OperatorName = "Service test" });
+        await CheckOutAsync(bill);
+        await UploadedAsync(consumptionId);
+        var owed = (await new CreditApi().GetCreditCustomerDetailAsync(customerId)).PendingRepaymentAmount;
+
+        await ConsumptionService.ReturnOrder(new ReturnOrderParamVModel { ConsumptionId = consumptionId, ReasonName = "Test return", OperatorId = StaffId, OperatorName = "Service test" });
+        await ExecuteAsync("UPDATE `pos_consumption_sync` SET `upload_status` = 0 WHERE `consumption_id` = @id", ("@id", consumptionId));
+        await UploadedAsync(consumptionId);
+
+        Assert.Equal((12.5m, 0m), (owed, (await new CreditApi().GetCreditCustomerDetailAsync(customerId)).PendingRepaymentAmount));
     }
 
     [Fact]
