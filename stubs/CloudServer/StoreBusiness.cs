@@ -81,6 +81,13 @@ partial class Store
         remain -= refund + transfer;
         deposit["RemainAmount"] = remain;
         deposit["Status"] = remain > 0 ? 3 : refund > 0 ? 4 : 5;
+        // its booking's deposit goes down by what went back (the refund) and its remainder by all that left it
+        if (Long(deposit["BookingOrderId"]) is var bookingId && bookingId > 0 && One("bookings", "Id", bookingId) is { } booking)
+        {
+            booking["DepositAmount"] = Dec(booking["DepositAmount"]) - refund;
+            booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) - refund - transfer;
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
+        }
         return Add("depositRefunds", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["DepositOrderId"] = Long(deposit["Id"]), ["BusinessId"] = Long(deposit["Id"]), ["BusinessNumber"] = deposit["SerialNumber"]?.ToString(),
