@@ -268,7 +268,7 @@ partial class Store
         if (One("rechargeOrders", "TradeNo", tradeNo) is { } old) return old;
         var cardId = Long(Get(body, "CardId"));
         var physical = saleCard ? One("physicalCards", "CardId", cardId) ?? throw new Refused("实体卡不存在") : One("physicalCards", "CardId", cardId);
-        if (saleCard && Long(physical["SalesStatus"]) != 1) throw new Refused("该卡已售出");
+        if (saleCard && Long(physical["SalesStatus"]) != 4) throw new Refused("该卡已售出"); // only a card for sale (待售, 4) is sold
         var card = saleCard ? One("cards", "CardId", cardId) : Card(cardId);
         var holder = card ?? physical;
         if (holder["IsStored"] is { } stored && !Bool(stored)) throw new Refused("该卡不支持储值");
@@ -323,6 +323,8 @@ partial class Store
                     physical["SalesChannel"] = Long(Get(body, "TerminalType"));
                     physical["SourceType"] = Long(Get(body, "TerminalType"));
                     physical["OrderNo"] = tradeNo;
+                    // the member the sale named (the dialog's 绑定会员) owns the card from now on
+                    if (Long(Get(body, "MemberId")) is var memberId && memberId > 0) BindMember(cardId, memberId);
                 }
             }
         }

@@ -50,10 +50,10 @@ public enum CardSalesStatus
     NotSale = UnSold,
 
     /// <summary>
-    /// 同 UnSold（可售卡）
+    /// 同 SalePending（可售卡：实体卡页对待售的卡给出售卡，售卡弹窗据此按售卡办理）
     /// </summary>
-    [Description("未销售")]
-    BuyCard = UnSold,
+    [Description("待售")]
+    BuyCard = SalePending,
 
     /// <summary>
     /// 同 Sold
