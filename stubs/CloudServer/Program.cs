@@ -184,8 +184,8 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["wine/SaveLocation"] = r => store.SaveWineLab("LocationItems", r.Body),
     ["wine/SaveExpiredLab"] = r => store.SaveWineLab("ExpiredLabItems", r.Body),
     // wine: deposit, take-out (remaining quantities, a record per dish) and the dishes that can be deposited
-    ["wine/WineSave"] = r => store.WineSave(r.Body, r.Shop),
-    ["wine/WineTakeOut"] = r => store.WineTakeOut(r.Body, r.Shop),
+    ["wine/WineSave"] = r => store.WineSave(r.Body, r.Shop, r.User),
+    ["wine/WineTakeOut"] = r => store.WineTakeOut(r.Body, r.Shop, r.User),
     ["wineDishMenu/GetPagedWineSaveDishList"] = r => store.WineDishes(r.Body),
     // test hooks (a test's own call sets the payment outcome / reads the sms code it needs)
     ["test/SetPayResult"] = r => store.SetPayResult(r.S("tradeNo"), (int)r.L("executeStatus")),
@@ -232,12 +232,15 @@ class Req
     public JsonObject Body = new();
     public JsonObject Shop;
     public string ShopCode, Sign, SignText, Timestamp, FileName;
+    /// <summary>The signed-in operator the caller names (headers UserId, UserName): { OperUserId, OperUserName }.</summary>
+    public JsonObject User;
     public byte[] File;
     public string BaseUrl;
 
     public static async Task<Req> Read(HttpContext http, Store store)
     {
         var r = new Req { ShopCode = http.Request.Headers["ShopCode"], Sign = http.Request.Headers["Sign"], Timestamp = http.Request.Headers["Timestamp"], BaseUrl = $"{http.Request.Scheme}://{http.Request.Host}" };
+        r.User = new JsonObject { ["OperUserId"] = long.TryParse(http.Request.Headers["UserId"], out var userId) ? userId : 0, ["OperUserName"] = Uri.UnescapeDataString(http.Request.Headers["UserName"].ToString()) };
         if (http.Request.HasFormContentType)
         {
             var file = (await http.Request.ReadFormAsync()).Files["file"];

@@ -74,6 +74,8 @@ namespace DALLALIN.RMS.Business.Apis
             var shop = ShopConfig.Instance;
             var timestamp = DateTimeOffset.Now.ToUnixTimeMilliseconds().ToString();
             var terminal = ServiceContext.Current?.RequestTerminal;
+            // 操作人：云端记下的经手人（如存取酒记录的操作人）
+            var user = ServiceContext.Current?.User;
             return $"{BaseUrl}/{path.TrimStart('/')}"
                 .WithTimeout(timeoutSeconds)
                 .AllowAnyHttpStatus()
@@ -82,6 +84,8 @@ namespace DALLALIN.RMS.Business.Apis
                 .WithHeader("OrgId", shop.OrgId)
                 .WithHeader("ClientId", SecurityUtil.ClientId)
                 .WithHeader("DeviceId", terminal?.DeviceId ?? 0L)
+                .WithHeader("UserId", user?.StaffId ?? 0L)
+                .WithHeader("UserName", Uri.EscapeDataString(user?.DisplayName ?? string.Empty))
                 .WithHeader("Timestamp", timestamp)
                 .WithHeader("Sign", CreateSign(shop.ShopCode, timestamp, body, shop.ShopKey));
         }
