@@ -244,13 +244,19 @@ partial class Store
             [name == "scoreFlows" ? "AfterScore" : "AfterBalance"] = after, ["CreatedOn"] = Now(),
         });
 
-    private static void SetMoney(JsonObject card, decimal self, decimal gift)
+    private void SetMoney(JsonObject card, decimal self, decimal gift)
     {
         card["Money"] = self;
         card["PresentMoney"] = gift;
         card["TotalMoney"] = self + gift;
         card["Balance"] = self + gift;
         card["ActualMoney"] = self + gift;
+        // the card's physical card (same CardId) holds the same account
+        if (One("physicalCards", "CardId", Long(card["CardId"])) is { } physical)
+        {
+            physical["SelfBalance"] = self;
+            physical["GiveBalance"] = gift;
+        }
     }
 
     private static void SetScore(JsonObject card, decimal score)
