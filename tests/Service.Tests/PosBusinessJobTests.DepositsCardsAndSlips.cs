@@ -135,14 +135,22 @@ public partial class PosBusinessJobTests
         await MemberAsync();
         // 余额调整 +20 on 张三's card 880001, whose physical card is PC0002
         await new BalanceChangeService().BalanceChangeAsync(true, new MemberCardBalanceChangeParamModel { CardId = 5001, SelfBalance = 20, TradeNo = $"9{ShopCode}{DateTime.Now.Ticks}" });
-        var card = await new MemberApi().GetMemberCardById(5001);
-        var physical = await new MemberApi().GetPhysicalCardByCardFaceNum("PC0002");
-        // the 充值与消费记录 of its page
-        var flows = await new MemberApi().GetBalanceFlowPageList(new QueryAccountFlowPageListParamModel { CardId = physical.CardId, PageNum = 1, PageSize = 20 });
+        try
+        {
+            var card = await new MemberApi().GetMemberCardById(5001);
+            var physical = await new MemberApi().GetPhysicalCardByCardFaceNum("PC0002");
+            // the 充值与消费记录 of its page
+            var flows = await new MemberApi().GetBalanceFlowPageList(new QueryAccountFlowPageListParamModel { CardId = physical.CardId, PageNum = 1, PageSize = 20 });
 
-        Assert.Equal((card.TotalMoney, TerminalType.POS), (physical.Balance, physical.SourceType));
-        Assert.True(physical.OperateTime.Year > 1);
-        Assert.Contains(flows.Items, f => f.ChangeMoney == 20);
+            Assert.Equal((card.TotalMoney, TerminalType.POS), (physical.Balance, physical.SourceType));
+            Assert.True(physical.OperateTime.Year > 1);
+            Assert.Contains(flows.Items, f => f.ChangeMoney == 20);
+        }
+        finally
+        {
+            // 张三's balance as the other tests read it
+            await new BalanceChangeService().BalanceChangeAsync(false, new MemberCardBalanceChangeParamModel { CardId = 5001, SelfBalance = 20, TradeNo = $"9{ShopCode}{DateTime.Now.Ticks}" });
+        }
     }
 
     [Fact]
