@@ -81,6 +81,13 @@ partial class Store
         remain -= refund + transfer;
         deposit["RemainAmount"] = remain;
         deposit["Status"] = remain > 0 ? 3 : refund > 0 ? 4 : 5;
+        // its booking's deposit goes down by what went back (the refund) and its remainder by all that left it
+        if (Long(deposit["BookingOrderId"]) is var bookingId && bookingId > 0 && One("bookings", "Id", bookingId) is { } booking)
+        {
+            booking["DepositAmount"] = Dec(booking["DepositAmount"]) - refund;
+            booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) - refund - transfer;
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
+        }
         return Add("depositRefunds", new JsonObject
         {
             ["TradeNo"] = tradeNo, ["DepositOrderId"] = Long(deposit["Id"]), ["BusinessId"] = Long(deposit["Id"]), ["BusinessNumber"] = deposit["SerialNumber"]?.ToString(),
@@ -237,13 +244,19 @@ partial class Store
             [name == "scoreFlows" ? "AfterScore" : "AfterBalance"] = after, ["CreatedOn"] = Now(),
         });
 
-    private static void SetMoney(JsonObject card, decimal self, decimal gift)
+    private void SetMoney(JsonObject card, decimal self, decimal gift)
     {
         card["Money"] = self;
         card["PresentMoney"] = gift;
         card["TotalMoney"] = self + gift;
         card["Balance"] = self + gift;
         card["ActualMoney"] = self + gift;
+        // the card's physical card (same CardId) holds the same account
+        if (One("physicalCards", "CardId", Long(card["CardId"])) is { } physical)
+        {
+            physical["SelfBalance"] = self;
+            physical["GiveBalance"] = gift;
+        }
     }
 
     private static void SetScore(JsonObject card, decimal score)
@@ -261,7 +274,7 @@ partial class Store
         if (One("rechargeOrders", "TradeNo", tradeNo) is { } old) return old;
         var cardId = Long(Get(body, "CardId"));
         var physical = saleCard ? One("physicalCards", "CardId", cardId) ?? throw new Refused("实体卡不存在") : One("physicalCards", "CardId", cardId);
-        if (saleCard && Long(physical["SalesStatus"]) != 1) throw new Refused("该卡已售出");
+        if (saleCard && Long(physical["SalesStatus"]) != 4) throw new Refused("该卡已售出"); // only a card for sale (待售, 4) is sold
         var card = saleCard ? One("cards", "CardId", cardId) : Card(cardId);
         var holder = card ?? physical;
         if (holder["IsStored"] is { } stored && !Bool(stored)) throw new Refused("该卡不支持储值");
@@ -316,6 +329,8 @@ partial class Store
                     physical["SalesChannel"] = Long(Get(body, "TerminalType"));
                     physical["SourceType"] = Long(Get(body, "TerminalType"));
                     physical["OrderNo"] = tradeNo;
+                    // the member the sale named (the dialog's 绑定会员) owns the card from now on
+                    if (Long(Get(body, "MemberId")) is var memberId && memberId > 0) BindMember(cardId, memberId);
                 }
             }
         }
