@@ -60,13 +60,13 @@ partial class Store
     private IEnumerable<(JsonObject Upload, JsonObject C)> Uploads(JsonObject body) =>
         All("uploadedConsumptions").Select(u => (u, Get(u, "consumption") as JsonObject)).Where(t => InDays(Get(t.Item2, "BusinessDate"), body));
 
-    /// <summary>The dish rows (ItemType 1 dishes, 2 feedings) of the checked-out bills, filtered by the asked dishes, types, departments, tables, specs
+    /// <summary>The dish rows (ItemType 1 dishes, 2 feedings) of the checked-out and returned bills, filtered by the asked dishes, types, departments, tables, specs
     /// and SaleType (1 单品+套餐, 2 单品, 3 套餐, 4 套餐子菜, 5 单品+套餐子菜, otherwise all; PackageFlag 0 单品, 1 套餐, 2 套餐子菜).</summary>
     private List<(Bill Bill, JsonObject D)> DishRows(JsonObject body, long itemType = 1)
     {
         var flags = Long(Get(body, "SaleType")) switch { 1 => new long[] { 0, 1 }, 2 => new long[] { 0 }, 3 => new long[] { 1 }, 4 => new long[] { 2 }, 5 => new long[] { 0, 2 }, _ => new long[] { 0, 1, 2 } };
         var filters = new[] { ("DishIds", "ItemId"), ("DishTypeIds", "ItemTypeId"), ("BigDishTypeIds", "BigItemTypeId"), ("DepartmentIds", "DepartmentId"), ("TableIds", "TableId"), ("SpecIds", "SpecId"), ("RequestIds", "RequestId") };
-        return Bills(body).SelectMany(b => b.Dishes.Select(d => (b, d)))
+        return Bills(body, true).SelectMany(b => b.Dishes.Select(d => (b, d)))
             .Where(t => Long(Get(t.d, "ItemType")) == itemType && flags.Contains(Long(Get(t.d, "PackageFlag"))) && filters.All(f => InList(body, f.Item1, Get(t.d, f.Item2))))
             .ToList();
     }
@@ -362,9 +362,9 @@ partial class Store
 
     // ---- 优惠统计 ----
 
-    /// <summary>The promo rows of the checked-out bills, filtered by the asked promotion codes and promo or activity name.</summary>
+    /// <summary>The promo rows of the checked-out bills (with their gifts), filtered by the asked promotion codes and promo or activity name.</summary>
     private List<(Bill Bill, JsonObject P)> PromoRows(JsonObject body, string nameField) =>
-        Bills(body).SelectMany(b => Part(b.Upload, "promos").Select(p => (b, p)))
+        Bills(body).SelectMany(b => Promos(b.Upload).Select(p => (b, p)))
             .Where(t => InList(body, "PromotionCodeList", Get(t.p, "PromoCode")) && (S(Get(body, nameField)) is not { Length: > 0 } word || PromoName(t.p).Contains(word)))
             .ToList();
 
@@ -518,7 +518,7 @@ partial class Store
     // ---- 经营报表：账单异常、菜品异常 ----
 
     /// <summary>账单异常统计 by ExceptionType: 1 反结账 (bills settled again; the refunds made), 2 整单退款 (returned bills, status 102), 3 部分退款 (bills with
-    /// part returns; their refunds), 4 折扣 (whole-bill and item manual discounts and reductions), 5 功能组件 (抹零), 6 优惠销售 (免单 and gifts).</summary>
+    /// part returns; their refunds), 4 折扣 (whole-bill and item manual discounts and reductions), 5 功能组件 (抹零), 6 优惠销售 (免单 and gifts, given dishes among them).</summary>
     private List<JsonObject> ConsumptionExceptions(JsonObject body)
     {
         var type = Long(Get(body, "ExceptionType")) is var t && t > 0 ? t : 1;
@@ -538,10 +538,16 @@ partial class Store
             var refunds = Part(upload, "payRefunds");
             var refunded = Total(refunds, "RefundAmount");
             if (type == 1 && Long(Get(c, "ResettleCount")) > 0) rows.Add(Row(refunded, "", "", S(Get(c, "LastCheckoutStaffName")), Get(c, "LastResettleTime")));
-            if (type == 2 && Long(Get(c, "ConsumptionStatus")) == 102) rows.Add(Row(Dec(Get(c, "TotalIncomeAmount")), S(Get(c, "CancelReason")), "", S(Get(c, "CheckoutStaffName")), Get(c, "CancelTime")));
+            // a returned bill: its refunds, and as sold what its dishes came to before they were returned (the bill's own amounts are what is left, 0)
+            if (type == 2 && Long(Get(c, "ConsumptionStatus")) == 102)
+            {
+                var row = Row(refunded, S(Get(c, "CancelReason")), S(refunds.FirstOrDefault()?["AuthName"]), S(Get(c, "CheckoutStaffName")), Get(c, "CancelTime"));
+                row["OriginAmount"] = Part(upload, "orderDishes").Where(d => Long(Get(d, "ParentItemId")) == 0).Sum(Origin);
+                rows.Add(row);
+            }
             if (type == 3 && Long(Get(c, "ReturnStatus")) == 2) rows.Add(Row(refunded, "", S(refunds.FirstOrDefault()?["AuthName"]), S(refunds.FirstOrDefault()?["CreatedName"]), refunds.FirstOrDefault()?["CreatedOn"]));
             if (codes.TryGetValue(type, out var promoCodes))
-                rows.AddRange(Part(upload, "promos").Where(p => promoCodes.Contains(Long(Get(p, "PromoCode"))))
+                rows.AddRange(Promos(upload).Where(p => promoCodes.Contains(Long(Get(p, "PromoCode"))))
                     .Select(p => Row(Dec(Get(p, "TotalPromoAmount")), S(Get(p, "Reason")), S(Get(p, "AuthName")), S(Get(p, "CreatedName")), Get(p, "CreatedOn"))));
         }
         return rows.OrderBy(r => S(r["OperatorTime"])).ToList();

@@ -11,9 +11,9 @@ partial class Store
     private static bool InDays(JsonNode date, JsonObject body) =>
         Date(date)?.Date is { } d && d >= (Date(Get(body, "BeginTime"))?.Date ?? DateTime.MinValue) && d <= (Date(Get(body, "EndTime"))?.Date ?? DateTime.MaxValue);
 
-    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台) on the asked days, order sources and order types; rows count while live
-    /// (StatusCode 1), pays when paid (PayStatus 3).</summary>
-    private List<Bill> Bills(JsonObject body)
+    /// <summary>The uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台; with <paramref name="returned"/> also the returned ones, 102 退单, whose
+    /// dishes the dish reports count as returned) on the asked days, order sources and order types; rows count while live (StatusCode 1), pays when paid (PayStatus 3).</summary>
+    private List<Bill> Bills(JsonObject body, bool returned = false)
     {
         var sources = IdSet(body, "OrderSourceList", "OrderSourceTypes", "OrderSourceItems");
         var types = IdSet(body, "OrderTypes", "OrderTypeList");
@@ -21,7 +21,7 @@ partial class Store
         foreach (var upload in All("uploadedConsumptions"))
         {
             var c = Get(upload, "consumption") as JsonObject;
-            if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100)) continue;
+            if (!InDays(Get(c, "BusinessDate"), body) || Long(Get(c, "ConsumptionStatus")) is not (99 or 100) && !(returned && Long(Get(c, "ConsumptionStatus")) == 102)) continue;
             if (sources?.Contains(Long(Get(c, "OrderSource"))) == false || types?.Contains(Long(Get(c, "OrderType"))) == false) continue;
             bills.Add(new Bill(c, Date(Get(c, "BusinessDate")).Value.Date, Dishes(upload), Part(upload, "pays").Where(p => Long(Get(p, "PayStatus")) == 3).ToList(), upload));
         }
@@ -30,19 +30,37 @@ partial class Store
 
     /// <summary>A bill's live dish rows, each ordered dish (ParentItemId 0; its package dishes, feedings and cooking ways share its flag) with its share of the
     /// bill's promos: the promo rows whose ItemGroupUniFlag is its group flag (else its UId, else its Id); ItemTotalPromoAmount all of them, ItemPayPromoAmount
-    /// those its ItemActualAmount still holds (all but the item discount and reduction, 10 and 11).</summary>
+    /// those its ItemActualAmount still holds (all but the item discount and reduction, 10 and 11, and the gift, 17).</summary>
     private static List<JsonObject> Dishes(JsonObject upload)
     {
-        var promos = Part(upload, "promos");
+        var promos = Promos(upload);
         return Part(upload, "orderDishes").Select(d =>
         {
-            var flag = new[] { "GroupUniFlag", "UId", "Id" }.Select(f => S(Get(d, f))).FirstOrDefault(f => f != "");
+            var flag = Flag(d);
             var own = promos.Where(p => flag != null && Long(Get(d, "ParentItemId")) == 0 && S(Get(p, "ItemGroupUniFlag")) == flag).ToList();
             var copy = d.DeepClone().AsObject();
             copy["ItemTotalPromoAmount"] = Total(own, "TotalPromoAmount");
-            copy["ItemPayPromoAmount"] = Total(own.Where(p => Long(Get(p, "PromoCode")) is not (10 or 11)), "TotalPromoAmount");
+            copy["ItemPayPromoAmount"] = Total(own.Where(p => Long(Get(p, "PromoCode")) is not (10 or 11 or 17)), "TotalPromoAmount");
             return copy;
         }).ToList();
+    }
+
+    /// <summary>A dish row's group flag, by which the bill's promo rows name it: its GroupUniFlag, else its UId, else its Id.</summary>
+    private static string Flag(JsonObject d) => new[] { "GroupUniFlag", "UId", "Id" }.Select(f => S(Get(d, f))).FirstOrDefault(f => f != "");
+
+    /// <summary>A bill's live promo rows, and a gift (17 赠送) for each ordered dish given (FreeType) without one: the POS marks a given dish on its row only
+    /// (its ItemActualAmount 0, the bill's PresentAmount), so its promo is what it and its package dishes came to (TotalOriginAmount), by its operator.</summary>
+    private static List<JsonObject> Promos(JsonObject upload)
+    {
+        var promos = Part(upload, "promos");
+        var gifts = Part(upload, "orderDishes").Where(d => Long(Get(d, "ParentItemId")) == 0 && Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0
+            && !promos.Any(p => Long(Get(p, "PromoCode")) == 17 && S(Get(p, "ItemGroupUniFlag")) == Flag(d)));
+        return promos.Concat(gifts.Select(d => new JsonObject
+        {
+            ["PromoCode"] = 17, ["PromoName"] = "赠送", ["ItemGroupUniFlag"] = Flag(d), ["ItemId"] = Long(Get(d, "ItemId")), ["ItemName"] = S(Get(d, "ItemName")), ["ItemNum"] = Dec(Get(d, "ItemNum")),
+            ["TotalPromoAmount"] = Dec(Get(d, "TotalOriginAmount")) is var total && total > 0 ? total : Dec(Get(d, "ItemOriginAmount")),
+            ["CreatedName"] = S(Get(d, "CreatedName")), ["CreatedOn"] = Get(d, "ModifiedOn")?.DeepClone() ?? Get(d, "CreatedOn")?.DeepClone(), ["StatusCode"] = 1,
+        })).ToList();
     }
 
     /// <summary>The recharge orders paid (OrderStatus 1) on the asked days.</summary>
@@ -85,7 +103,7 @@ partial class Store
     /// <summary>营业概况-菜品销售: the dish rows (ItemType 1) summed, and one ranking row per dish; returned rows (IsReturn) and gifts (FreeType) apart.</summary>
     public JsonObject OverviewDishSale(JsonObject body)
     {
-        var dishes = Bills(body).SelectMany(b => b.Dishes).Where(d => Long(Get(d, "ItemType")) == 1).ToList();
+        var dishes = Bills(body, true).SelectMany(b => b.Dishes).Where(d => Long(Get(d, "ItemType")) == 1).ToList();
         (decimal Count, decimal Origin, decimal Income, decimal Promo, decimal ReturnCount, decimal ReturnAmount, decimal GiftCount, decimal GiftAmount) Figures(IEnumerable<JsonObject> rows)
         {
             var sold = rows.Where(d => Long(Get(d, "IsReturn")) == 0).ToList();
