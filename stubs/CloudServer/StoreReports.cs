@@ -71,22 +71,67 @@ partial class Store
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
 
     /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source;
-    /// 其它业务收入: the paid recharges (their own money) and the credit repayments of the days, the cards' balances and the customers' debts.</summary>
+    /// 未结账: the uploaded bills still open (neither checked out nor cancelled or returned), their guests and tables; 营业指标: the bills' order and table
+    /// figures; 优惠明细: the checked-out bills' promos (gifts among them) by type and name; 敏感操作统计: the count and amount of each kind of the bill and
+    /// dish exception reports; 其它业务收入: the paid recharges (their own money) and the credit repayments of the days, the cards' balances and the customers' debts.</summary>
     public JsonObject OverviewSummary(JsonObject body)
     {
         var recharges = PaidRecharges(body);
         var repayments = All("creditTransactions").Where(t => Long(t["TransactionType"]) == 2 && InDays(t["CreatedOn"], body)).ToList();
-        var bills = Bills(body).Select(b => b.C).ToList();
+        var checkedOut = Bills(body);
+        var bills = checkedOut.Select(b => b.C).ToList();
         var origin = Total(bills, "TotalOriginAmount");
         var promo = Total(bills, "TotalPromoAmount");
+        var sources = IdSet(body, "OrderSourceList", "OrderSourceTypes", "OrderSourceItems");
+        var types = IdSet(body, "OrderTypes", "OrderTypeList");
+        var open = Uploads(body).Select(u => u.C).Where(c => Long(Get(c, "ConsumptionStatus")) is > 0 and < 99 && Long(Get(c, "StatusCode")) == 1
+            && sources?.Contains(Long(Get(c, "OrderSource"))) != false && types?.Contains(Long(Get(c, "OrderType"))) != false).ToList();
+        var tables = All("sync_bi_dining_table").Count;
+        var roomTables = bills.SelectMany(c => S(Get(c, "TableIds")).Split(',', StringSplitOptions.RemoveEmptyEntries)).ToList();
+        var people = Total(bills, "PeopleNum");
+        JsonObject Metric(string name, object data, string desc = "") => new() { ["MetricsName"] = name, ["MetricsData"] = data.ToString(), ["MetricsDesc"] = desc };
+        JsonObject Metrics(int id, string name, params JsonObject[] details) => new() { ["MetricsTypeId"] = id, ["MetricsTypeName"] = name, ["Detials"] = new JsonArray(details) };
+        JsonObject Exceptions(string name, Func<JsonObject, List<JsonObject>> report, params (long Type, string Name)[] kinds) => new()
+        {
+            ["TypeName"] = name,
+            ["Details"] = new JsonArray(kinds.Select(k =>
+            {
+                var asked = body.DeepClone().AsObject();
+                asked["ExceptionType"] = k.Type;
+                var rows = report(asked);
+                return (JsonNode)new JsonObject
+                {
+                    ["ExceptionTypeName"] = k.Name, ["CountPrefix"] = "次数", ["Count"] = rows.Count, ["AmountPrefix"] = "金额", ["Amount"] = Total(rows, "ExceptionAmount"), ["Desc"] = k.Name + "的次数与金额",
+                };
+            }).ToArray()),
+        };
+        var promoTypes = checkedOut.SelectMany(b => Promos(b.Upload)).GroupBy(p => Long(Get(p, "PromoCode"))).OrderBy(g => g.Key).Select(g => (JsonNode)new JsonObject
+        {
+            ["PromoTypeName"] = S(Get(g.First(), "PromoName")), ["PromoTypeDesc"] = S(Get(g.First(), "PromoName")), ["PromoTypeAmount"] = Total(g, "TotalPromoAmount"),
+            ["GroupList"] = new JsonArray(g.GroupBy(PromoName).Select(n => (JsonNode)new JsonObject { ["GroupName"] = n.Key, ["GroupAmount"] = Total(n, "TotalPromoAmount") }).ToArray()),
+        }).ToArray();
         JsonArray By(Func<JsonObject, string> name) => new(bills.Where(c => !string.IsNullOrEmpty(name(c))).GroupBy(name).Select(g => (JsonNode)new JsonObject
         {
             ["TypeName"] = g.Key, ["IncomeAmount"] = Total(g, "TotalIncomeAmount"), ["OrderCount"] = g.Count(), ["PeopleNum"] = (int)Total(g, "PeopleNum"),
         }).ToArray());
         return new JsonObject
         {
-            ["BusinessSummary"] = new JsonObject { ["IncomeAmount"] = Total(bills, "TotalIncomeAmount"), ["OrginAmount"] = origin, ["PromoAmount"] = promo, ["PromoRatio"] = Ratio(promo, origin), ["OrderCount"] = bills.Count },
-            ["BusinessPromo"] = new JsonObject { ["BusinessPromoAmount"] = promo },
+            ["BusinessSummary"] = new JsonObject
+            {
+                ["IncomeAmount"] = Total(bills, "TotalIncomeAmount"), ["OrginAmount"] = origin, ["PromoAmount"] = promo, ["PromoRatio"] = Ratio(promo, origin), ["OrderCount"] = bills.Count,
+                ["TakeIncomeAmount"] = Total(open, "TotalIncomeAmount"), ["TakeOrginAmount"] = Total(open, "TotalOriginAmount"), ["TakePromoAmount"] = Total(open, "TotalPromoAmount"),
+                ["TakeOrderCount"] = open.Count, ["TakePeopleNum"] = (int)Total(open, "PeopleNum"),
+                ["TakeTableStr"] = string.Join("、", open.Select(c => S(Get(c, "TableNames"))).Where(t => t != "")),
+            },
+            ["MetricsTypes"] = new JsonArray(
+                Metrics(1, "订单指标", Metric("订单数", bills.Count), Metric("就餐人数", people), Metric("单均消费", Avg(Total(bills, "TotalIncomeAmount"), bills.Count), "营业收入/订单数"),
+                    Metric("人均消费", Avg(Total(bills, "TotalIncomeAmount"), people), "营业收入/就餐人数")),
+                Metrics(2, "桌台指标", Metric("开台数", roomTables.Count), Metric("开台率", Ratio(roomTables.Distinct().Count(), tables), "使用的桌台/门店桌台"),
+                    Metric("翻台率", Ratio(roomTables.Count, tables), "开台数/门店桌台"))),
+            ["BusinessExceptions"] = new JsonArray(
+                Exceptions("订单", ConsumptionExceptions, (1, "反结账"), (2, "整单退款"), (3, "部分退款"), (4, "折扣"), (6, "优惠销售")),
+                Exceptions("菜品", DishExceptions, (7, "菜品赠送"), (8, "菜品废弃"), (4, "折扣"), (9, "改价"))),
+            ["BusinessPromo"] = new JsonObject { ["BusinessPromoAmount"] = promo, ["PromoTypeList"] = new JsonArray(promoTypes) },
             ["TimeSpanStatistics"] = By(c => Get(c, "BusinessTimespanName")?.ToString()),
             ["FloorStatistics"] = By(c => Get(c, "FloorNames")?.ToString()),
             ["OrderTypeStatistics"] = By(c => OrderTypes.GetValueOrDefault(Long(Get(c, "OrderType")), "")),

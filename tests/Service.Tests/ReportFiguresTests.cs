@@ -89,4 +89,21 @@ public class ReportFiguresTests
         Assert.Equal(new[] { ("单品手动折扣", 3.8m), ("赠送", 5m) }, promos.Items.Select(p => (p.PromotionCodeName, p.PromoAmount)).ToArray());
         Assert.Equal(5m, sales.Items.Single().ExceptionAmount);
     }
+
+    [Fact]
+    public async Task BusinessOverview_ShowsTheOpenTable_TheMetrics_ThePromosAndTheSensitiveOperations()
+    {
+        // the gift and discount bill checked out, and A3 still dining (status 3) with 宫保鸡丁 38
+        var day = Day();
+        await UploadGiftAndDiscountAsync(day);
+        await UploadAsync(day, 3, "A3", new[] { (Chicken, "Test chicken", 1, 38m, 0, 0) });
+
+        var summary = await new ReportApi().BusinessOverviewSummaryData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
+
+        var s = summary.BusinessSummary;
+        Assert.Equal((38m, 1m, 2, "A3"), (s.TakeIncomeAmount, s.TakeOrderCount, s.TakePeopleNum, s.TakeTableStr));
+        Assert.Contains(summary.MetricsTypes.SelectMany(m => m.Detials), d => (d.MetricsName, d.MetricsData) == ("订单数", "1"));
+        Assert.Equal(new[] { ("单品手动折扣", 3.8m), ("赠送", 5m) }, summary.BusinessPromo.PromoTypeList.Select(p => (p.PromoTypeName, p.PromoTypeAmount)).ToArray());
+        Assert.Contains(summary.BusinessExceptions.SelectMany(e => e.Details), d => (d.ExceptionTypeName, d.Count, d.Amount) == ("菜品赠送", 1m, 5m));
+    }
 }
