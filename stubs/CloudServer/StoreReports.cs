@@ -182,16 +182,26 @@ partial class Store
         };
     }
 
-    /// <summary>营业概况-收款方式: the paid amounts (less refunds) per payment; every one is business income.</summary>
+    /// <summary>营业概况-收款方式: the paid amounts (less refunds) per payment; pays of money taken elsewhere (PaymentAccountType 10 储值, 11 挂账, 12 订金,
+    /// 13 礼品卡) are business income only when IncludeAdvancePayment is 1, and are summed apart (the header's Desc).</summary>
     public JsonObject OverviewPayment(JsonObject body)
     {
-        var rows = Bills(body).SelectMany(b => b.Pays).GroupBy(p => Long(Get(p, "PaymentPatternId"))).Select((g, i) => new JsonObject
+        var include = Long(Get(body, "IncludeAdvancePayment")) == 1;
+        var pays = Bills(body).SelectMany(b => b.Pays).ToList();
+        bool IsAdvance(JsonObject p) => Long(Get(p, "PaymentAccountType")) is 10 or 11 or 12 or 13;
+        decimal Advance(long account) => pays.Where(p => Long(Get(p, "PaymentAccountType")) == account).Sum(PayAmount);
+        var rows = pays.GroupBy(p => Long(Get(p, "PaymentPatternId"))).Select((g, i) => new JsonObject
         {
             ["RowNum"] = (i + 1).ToString(), ["PaymentPatternId"] = g.Key, ["PaymentPatternName"] = Get(g.First(), "PaymentName")?.ToString(),
-            ["TotalIncomeAmount"] = g.Sum(PayAmount), ["BusinessIncomeAmount"] = g.Sum(PayAmount),
+            ["TotalIncomeAmount"] = g.Sum(PayAmount), ["BusinessIncomeAmount"] = g.Where(p => include || !IsAdvance(p)).Sum(PayAmount),
         }).ToList();
-        var total = Total(rows, "TotalIncomeAmount");
-        return new JsonObject { ["TotalIncomeAmount"] = total, ["BusinessIncomeAmount"] = total, ["SummaryDataList"] = new JsonArray(rows.ToArray<JsonNode>()) };
+        var (member, credit, deposit, giftCard) = (Advance(10), Advance(11), Advance(12), Advance(13));
+        return new JsonObject
+        {
+            ["TotalIncomeAmount"] = Total(rows, "TotalIncomeAmount"), ["BusinessIncomeAmount"] = Total(rows, "BusinessIncomeAmount"), ["SummaryDataList"] = new JsonArray(rows.ToArray<JsonNode>()),
+            ["MemberConsumptionAmount"] = member, ["CreditConsumptionAmount"] = credit, ["DepositConsumptionAmount"] = deposit, ["GiftCardConsumptionAmount"] = giftCard,
+            ["Desc"] = $"会员卡储值消费{member:0.##}，挂账{credit:0.##}，订金抵扣{deposit:0.##}，礼品卡余额消费{giftCard:0.##}，{(include ? "已计入" : "未计入")}营业收款",
+        };
     }
 
     /// <summary>营业概况-会员: members' bills and stored-value pays (PaymentPatternType 2) of the days; members, balances and paid recharges from the member cards.</summary>
