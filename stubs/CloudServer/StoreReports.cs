@@ -204,7 +204,8 @@ partial class Store
         };
     }
 
-    /// <summary>营业概况-会员: members' bills and stored-value pays (PaymentPatternType 2) of the days; members, balances and paid recharges from the member cards.</summary>
+    /// <summary>营业概况-会员: the stored-value pays (PaymentPatternType 2) of the days' bills, what members paid from their balances (储值消费); members, balances
+    /// and paid recharges from the member cards.</summary>
     public JsonObject OverviewMember(JsonObject body)
     {
         var bills = Bills(body);
@@ -219,7 +220,7 @@ partial class Store
             ["MemberSummary"] = new JsonObject
             {
                 ["MemberCount"] = Members(cards), ["RechargeBalance"] = Total(cards, "TotalMoney"), ["RechargeAmount"] = Total(recharges, "TotalRechargeAmount"),
-                ["ConsumptionAmount"] = Total(bills.Where(b => Long(Get(b.C, "MemberId")) > 0).Select(b => b.C), "TotalIncomeAmount"),
+                ["ConsumptionAmount"] = stored.Sum(PayAmount),
             },
             ["MemberCount"] = new JsonObject
             {

@@ -106,4 +106,45 @@ public class ReportFiguresTests
         Assert.Equal(new[] { ("单品手动折扣", 3.8m), ("赠送", 5m) }, summary.BusinessPromo.PromoTypeList.Select(p => (p.PromoTypeName, p.PromoTypeAmount)).ToArray());
         Assert.Contains(summary.BusinessExceptions.SelectMany(e => e.Details), d => (d.ExceptionTypeName, d.Count, d.Amount) == ("菜品赠送", 1m, 5m));
     }
+
+    /// <summary>A member's bill of 72: 50 from his balance (会员储值, PaymentAccountType 10), 22 in cash, uploaded by the service's worker.</summary>
+    private async Task UploadMemberBillAsync(DateTime day)
+    {
+        var id = Random.Shared.NextInt64(1L << 60, long.MaxValue - 20);
+        _service.Track(id);
+        await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `member_id`, `total_origin_amount`, `total_income_amount`, `people_num`, `status_code`) " +
+                           "VALUES (@id, 99, @day, 990000000000301, 72, 72, 3, 1)", ("@id", id), ("@day", day));
+        foreach (var (pay, pattern, name, type, account, amount) in new[] { (id + 1, 802L, "会员储值", 2, 10, 50m), (id + 2, CashPatternId, "Test cash", 10, 0, 22m) })
+        {
+            await ExecuteAsync("INSERT INTO `pos_consumption_pay` (`id`, `consumption_id`, `payment_pattern_id`, `payment_name`, `payment_pattern_type`, `payment_account_type`, `paid_amount`, `pay_status`, `status_code`) " +
+                               "VALUES (@pay, @id, @pattern, @name, @type, @account, @amount, 3, 1)",
+                ("@pay", pay), ("@id", id), ("@pattern", pattern), ("@name", name), ("@type", type), ("@account", account), ("@amount", amount));
+        }
+        await _service.UploadForReportsAsync(id);
+    }
+
+    [Fact]
+    public async Task PaymentReconciliation_NamesTheBalancePay_AndCountsItAsBusinessIncomeOnlyWhenAsked()
+    {
+        var day = Day();
+        await UploadMemberBillAsync(day);
+
+        var api = new ReportApi();
+        var apart = await api.BusinessOverviewPaymentData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day, IncludeAdvancePayment = 0 });
+        var counted = await api.BusinessOverviewPaymentData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day, IncludeAdvancePayment = 1 });
+
+        Assert.StartsWith("会员卡储值消费50，", apart.Desc);
+        Assert.Equal((50m, 22m, 72m), (apart.MemberConsumptionAmount, apart.BusinessIncomeAmount, counted.BusinessIncomeAmount));
+    }
+
+    [Fact]
+    public async Task MemberOverview_StoredValueUse_IsWhatTheMemberPaidFromHisBalance()
+    {
+        var day = Day();
+        await UploadMemberBillAsync(day);
+
+        var members = await new ReportApi().BusinessOverviewMemberData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
+
+        Assert.Equal(50m, members.MemberSummary.ConsumptionAmount);
+    }
 }
