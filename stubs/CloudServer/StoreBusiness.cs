@@ -390,7 +390,8 @@ partial class Store
         if (!isStored && (money < self || present < gift)) throw new Refused("卡内余额不足");
         var sign = isStored ? 1 : -1;
         SetMoney(card, money + sign * self, present + sign * gift);
-        var type = isStored ? 11 : 12;
+        // the flow's type is the business the caller names (8 会员消费支付 for a bill's balance pay), else 余额调增 11 / 余额调减 12
+        var type = Long(Get(param, "BusinessType")) is var asked && asked > 0 ? asked : isStored ? 11 : 12;
         if (self > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 1, isStored, money, self, Dec(card["Money"]));
         if (gift > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 2, isStored, present, gift, Dec(card["PresentMoney"]));
         return ChangeResult(card, param, NewId(), money + present, self, gift, Dec(card["Score"]), 0);
