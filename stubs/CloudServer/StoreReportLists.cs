@@ -280,7 +280,7 @@ partial class Store
         }).ToList();
     }
 
-    /// <summary>部门菜品销售统计: per department, dish, spec and package flag.</summary>
+    /// <summary>部门菜品销售统计: per department (named as the shop's base data names it where the row doesn't), dish, spec and package flag.</summary>
     private List<JsonObject> DepartmentSale(JsonObject body)
     {
         return DishRows(body).GroupBy(t => (Dept: Long(Get(t.D, "DepartmentId")), Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")), Flag: Long(Get(t.D, "PackageFlag"))))
@@ -288,7 +288,7 @@ partial class Store
             {
                 var s = Sums(g.Select(t => t.D));
                 var row = DishNames(g.First().D);
-                row["DepartmentId"] = g.Key.Dept; row["DepartmentName"] = S(Get(g.First().D, "DepartmentName"));
+                row["DepartmentId"] = g.Key.Dept; row["DepartmentName"] = S(Get(g.First().D, "DepartmentName")) is { Length: > 0 } name ? name : S(One("sync_bi_department", "DepartmentId", g.Key.Dept)?["DepartmentName"]);
                 row["PackageFlagName"] = g.Key.Flag switch { 1 => "套餐主菜", 2 => "套餐子菜", _ => "普通菜品" };
                 row["DishNum"] = s.Num; row["DishAmount"] = s.Amount; row["SaleNum"] = s.SaleNum; row["SaleAmount"] = s.SaleAmount;
                 row["ReutrnNum"] = s.ReturnNum; row["ReutrnAmount"] = s.ReturnAmount; row["ReutrnRatio"] = Ratio(s.ReturnNum, s.Num);

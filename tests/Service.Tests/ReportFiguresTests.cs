@@ -20,7 +20,7 @@ public class ReportFiguresTests
     private static DateTime Day() => new DateTime(2001, 1, 1).AddDays(Random.Shared.Next(3650));
 
     /// <summary>A bill of the day in the state, with its dish rows (item, name, number, price, returned, given; the amounts as the POS keeps them: a returned
-    /// or given row takes nothing), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
+    /// or given row takes nothing; the department as a dish of the shop's base data gives it, 201, by id only), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
     private async Task UploadAsync(DateTime day, int status, string table, (long Item, string Name, int Num, decimal Price, int Return, int Free)[] dishes,
         (int Code, string Name, string Flag, decimal Amount)[] promos = null, decimal refund = 0)
     {
@@ -38,8 +38,8 @@ public class ReportFiguresTests
             var d = dishes[i];
             var amount = d.Return == 0 ? d.Num * d.Price : 0;
             await ExecuteAsync("INSERT INTO `pos_order_dish` (`id`, `consumption_id`, `item_type`, `item_id`, `item_name`, `item_num`, `item_origin_price`, `item_origin_amount`, `total_origin_amount`, " +
-                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `created_name`, `status_code`) " +
-                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 'Test staff', 1)",
+                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `department_id`, `created_name`, `status_code`) " +
+                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 201, 'Test staff', 1)",
                 ("@dish", id + 1 + i), ("@id", id), ("@item", d.Item), ("@name", d.Name), ("@num", d.Num), ("@price", d.Price), ("@amount", amount),
                 ("@actual", d.Free != 0 ? 0 : amount - promos.Where(p => p.Flag == i.ToString() && p.Code is 10 or 11).Sum(p => p.Amount)), ("@return", d.Return), ("@free", d.Free), ("@flag", $"{id}-{i}"));
         }
@@ -146,5 +146,17 @@ public class ReportFiguresTests
         var members = await new ReportApi().BusinessOverviewMemberData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
 
         Assert.Equal(50m, members.MemberSummary.ConsumptionAmount);
+    }
+
+    [Fact]
+    public async Task DepartmentSale_NamesTheDishesDepartment()
+    {
+        var day = Day();
+        await UploadGiftAndDiscountAsync(day);
+
+        var rows = await new ReportApi().GetDepartmentSaleStatisticsData(new DepartmentSaleStatisticsParamModel { BeginTime = day, EndTime = day, PageSize = 20 });
+
+        Assert.All(rows.Items, r => Assert.Equal((201L, "厨房"), (r.DepartmentId, r.DepartmentName)));
+        Assert.Equal(2, rows.Items.Count);
     }
 }
