@@ -572,13 +572,18 @@ partial class Store
                 ["BillDate"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"), ["BillDateStr"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"),
             };
             if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0).Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), "", "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
+            // a returned bill (退单) marks its rows returned only: its reason and time are the bill's
             if (type == 8) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) != 0)
-                .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")), S(Get(d, "ReturnAuthName")), S(Get(d, "ReturnStaffName")), Get(d, "ReturnTime"))));
+                .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")) is { Length: > 0 } reason ? reason : S(Get(c, "CancelReason")), S(Get(d, "ReturnAuthName")),
+                    S(Get(d, "ReturnStaffName")), Date(Get(d, "ReturnTime")) is { Year: > 1 } ? Get(d, "ReturnTime") : Get(c, "CancelTime"))));
             if (type == 9) rows.AddRange(dishes.Where(d => Long(Get(d, "IsChangePrice")) == 1).Select(d => (D: d, X: JsonNode.Parse(S(Get(d, "ChangePriceExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject))
                 .Select(t => Row(t.D, (Dec(Get(t.X, "OriginalPrice")) - Dec(Get(t.X, "LastPrice"))) * Dec(Get(t.D, "ItemNum")), S(Get(t.X, "Reason")), "", S(Get(t.X, "OperatorName")), Get(t.X, "LastChangeTime"))));
-            if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11 && InList(body, "DishIds", Get(p, "ItemId")))
-                .Select(p => Row(dishes.FirstOrDefault(d => Long(Get(d, "ItemId")) == Long(Get(p, "ItemId"))) ?? new JsonObject { ["ItemName"] = S(Get(p, "ItemName")), ["ItemNum"] = Dec(Get(p, "ItemNum")) },
-                    Dec(Get(p, "TotalPromoAmount")), S(Get(p, "Reason")), S(Get(p, "AuthName")), S(Get(p, "CreatedName")), Get(p, "CreatedOn"))));
+            // an item discount names its dish by the dish's group flag (ItemGroupUniFlag; the POS leaves its ItemId 0)
+            if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11)
+                .Select(p => (P: p, D: dishes.FirstOrDefault(d => Flag(d) == S(Get(p, "ItemGroupUniFlag"))) ?? dishes.FirstOrDefault(d => Long(Get(p, "ItemId")) > 0 && Long(Get(d, "ItemId")) == Long(Get(p, "ItemId")))))
+                .Where(t => InList(body, "DishIds", t.D?["ItemId"] ?? Get(t.P, "ItemId")))
+                .Select(t => Row(t.D ?? new JsonObject { ["ItemName"] = S(Get(t.P, "ItemName")), ["ItemNum"] = Dec(Get(t.P, "ItemNum")) },
+                    Dec(Get(t.P, "TotalPromoAmount")), S(Get(t.P, "Reason")), S(Get(t.P, "AuthName")), S(Get(t.P, "CreatedName")), Get(t.P, "CreatedOn"))));
         }
         return rows.OrderBy(r => S(r["OperatorTime"])).ToList();
     }

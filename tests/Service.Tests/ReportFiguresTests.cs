@@ -16,11 +16,11 @@ public class ReportFiguresTests
 
     public ReportFiguresTests(ServiceFixture service) => _service = service;
 
-    /// <summary>A business day of its own, far back, so that no other bill counts.</summary>
-    private static DateTime Day() => new DateTime(2001, 1, 1).AddDays(Random.Shared.Next(3650));
+    /// <summary>A business day of its own, far back (in the last century, before the other report tests' days), so that no other bill counts.</summary>
+    private static DateTime Day() => new DateTime(1901, 1, 1).AddDays(Random.Shared.Next(36500));
 
     /// <summary>A bill of the day in the state, with its dish rows (item, name, number, price, returned, given; the amounts as the POS keeps them: a returned
-    /// or given row takes nothing; the department as a dish of the shop's base data gives it, 201, by id only), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
+    /// or given row takes nothing; the department as a dish of the shop's base data gives it, 201, by id only; no return time, as 退单 leaves it), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
     private async Task UploadAsync(DateTime day, int status, string table, (long Item, string Name, int Num, decimal Price, int Return, int Free)[] dishes,
         (int Code, string Name, string Flag, decimal Amount)[] promos = null, decimal refund = 0)
     {
@@ -38,10 +38,10 @@ public class ReportFiguresTests
             var d = dishes[i];
             var amount = d.Return == 0 ? d.Num * d.Price : 0;
             await ExecuteAsync("INSERT INTO `pos_order_dish` (`id`, `consumption_id`, `item_type`, `item_id`, `item_name`, `item_num`, `item_origin_price`, `item_origin_amount`, `total_origin_amount`, " +
-                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `department_id`, `created_name`, `status_code`) " +
-                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 201, 'Test staff', 1)",
+                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `department_id`, `return_time`, `created_name`, `status_code`) " +
+                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 201, @never, 'Test staff', 1)",
                 ("@dish", id + 1 + i), ("@id", id), ("@item", d.Item), ("@name", d.Name), ("@num", d.Num), ("@price", d.Price), ("@amount", amount),
-                ("@actual", d.Free != 0 ? 0 : amount - promos.Where(p => p.Flag == i.ToString() && p.Code is 10 or 11).Sum(p => p.Amount)), ("@return", d.Return), ("@free", d.Free), ("@flag", $"{id}-{i}"));
+                ("@actual", d.Free != 0 ? 0 : amount - promos.Where(p => p.Flag == i.ToString() && p.Code is 10 or 11).Sum(p => p.Amount)), ("@return", d.Return), ("@free", d.Free), ("@flag", $"{id}-{i}"), ("@never", DateTime.MinValue));
         }
         for (var i = 0; i < promos.Length; i++)
         {
@@ -158,5 +158,20 @@ public class ReportFiguresTests
 
         Assert.All(rows.Items, r => Assert.Equal((201L, "厨房"), (r.DepartmentId, r.DepartmentName)));
         Assert.Equal(2, rows.Items.Count);
+    }
+
+    [Fact]
+    public async Task DishExceptions_NameTheDiscountedDish_AndDateTheReturnedBillsDishes()
+    {
+        var day = Day().AddHours(11);
+        await UploadGiftAndDiscountAsync(day);
+        await UploadAsync(day, 102, "", new[] { (Cola, "Test cola", 2, 5m, 1, 0) }, refund: 10m);
+
+        var api = new ReportApi();
+        var discounts = await api.GetDishExceptionData(new DishExceptionReportParamModel { BeginTime = day, EndTime = day, ExceptionType = 4, PageSize = 20 });
+        var returns = await api.GetDishExceptionData(new DishExceptionReportParamModel { BeginTime = day, EndTime = day, ExceptionType = 8, PageSize = 20 });
+
+        Assert.Equal(("Test chicken", 38m, 3.8m), (discounts.Items.Single().DishName, discounts.Items.Single().DishOriginAmount, discounts.Items.Single().ExceptionAmount));
+        Assert.Equal(day.ToString("yyyy-MM-dd HH:mm:ss"), returns.Items.Single().OperatorTimeStr);
     }
 }
