@@ -262,18 +262,20 @@ partial class Store
         }).ToList();
     }
 
-    /// <summary>规格销售统计: sold, returned, promo and income per dish and spec; SaleNumRatio is the spec's share of the dish's sold number.</summary>
+    /// <summary>规格销售统计: sold, returned, promo and income per spec (StatisticsType 0, 按规格汇总统计) or per dish and spec (1); SaleNumRatio is the spec's
+    /// share of all sold (0) or of the dish's sold number (1).</summary>
     private List<JsonObject> SpecSale(JsonObject body)
     {
         var rows = DishRows(body);
-        return rows.GroupBy(t => (Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")))).Select(g =>
+        var bySpec = Long(Get(body, "StatisticsType")) == 0;
+        return rows.GroupBy(t => (Dish: bySpec ? 0 : Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")))).Select(g =>
         {
             var s = Sums(g.Select(t => t.D));
-            var dishSold = Sums(rows.Where(t => Long(Get(t.D, "ItemId")) == g.Key.Dish).Select(t => t.D)).SaleNum;
+            var dishSold = Sums(rows.Where(t => bySpec || Long(Get(t.D, "ItemId")) == g.Key.Dish).Select(t => t.D)).SaleNum;
             var d = g.First().D;
             return new JsonObject
             {
-                ["DishId"] = g.Key.Dish, ["DishName"] = S(Get(d, "ItemName")), ["DishTypeId"] = Long(Get(d, "ItemTypeId")), ["DishTypeName"] = S(Get(d, "ItemTypeName")),
+                ["DishId"] = g.Key.Dish, ["DishName"] = bySpec ? "" : S(Get(d, "ItemName")), ["DishTypeId"] = bySpec ? 0 : Long(Get(d, "ItemTypeId")), ["DishTypeName"] = bySpec ? "" : S(Get(d, "ItemTypeName")),
                 ["SpecId"] = g.Key.Spec, ["SpecName"] = S(Get(d, "SpecName")), ["SaleNum"] = s.SaleNum, ["SaleAmount"] = s.SaleAmount, ["PromoAmount"] = s.Promo,
                 ["ReturnNum"] = s.ReturnNum, ["ReturnAmount"] = s.ReturnAmount, ["IncomeAmount"] = s.Income, ["SaleNumRatio"] = Ratio(s.SaleNum, dishSold),
             };

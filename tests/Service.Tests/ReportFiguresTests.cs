@@ -20,7 +20,7 @@ public class ReportFiguresTests
     private static DateTime Day() => new DateTime(1901, 1, 1).AddDays(Random.Shared.Next(36500));
 
     /// <summary>A bill of the day in the state, with its dish rows (item, name, number, price, returned, given; the amounts as the POS keeps them: a returned
-    /// or given row takes nothing; the department as a dish of the shop's base data gives it, 201, by id only; no return time, as 退单 leaves it), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
+    /// or given row takes nothing; the department and spec as a dish of the shop's base data gives them, 201 by id only and 701 标准; no return time, as 退单 leaves it), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
     private async Task UploadAsync(DateTime day, int status, string table, (long Item, string Name, int Num, decimal Price, int Return, int Free)[] dishes,
         (int Code, string Name, string Flag, decimal Amount)[] promos = null, decimal refund = 0)
     {
@@ -38,8 +38,8 @@ public class ReportFiguresTests
             var d = dishes[i];
             var amount = d.Return == 0 ? d.Num * d.Price : 0;
             await ExecuteAsync("INSERT INTO `pos_order_dish` (`id`, `consumption_id`, `item_type`, `item_id`, `item_name`, `item_num`, `item_origin_price`, `item_origin_amount`, `total_origin_amount`, " +
-                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `department_id`, `return_time`, `created_name`, `status_code`) " +
-                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 201, @never, 'Test staff', 1)",
+                               "`item_actual_amount`, `is_return`, `free_type`, `u_id`, `group_uni_flag`, `department_id`, `spec_id`, `spec_name`, `return_time`, `created_name`, `status_code`) " +
+                               "VALUES (@dish, @id, 1, @item, @name, @num, @price, @amount, @amount, @actual, @return, @free, @flag, @flag, 201, 701, '标准', @never, 'Test staff', 1)",
                 ("@dish", id + 1 + i), ("@id", id), ("@item", d.Item), ("@name", d.Name), ("@num", d.Num), ("@price", d.Price), ("@amount", amount),
                 ("@actual", d.Free != 0 ? 0 : amount - promos.Where(p => p.Flag == i.ToString() && p.Code is 10 or 11).Sum(p => p.Amount)), ("@return", d.Return), ("@free", d.Free), ("@flag", $"{id}-{i}"), ("@never", DateTime.MinValue));
         }
@@ -173,5 +173,18 @@ public class ReportFiguresTests
 
         Assert.Equal(("Test chicken", 38m, 3.8m), (discounts.Items.Single().DishName, discounts.Items.Single().DishOriginAmount, discounts.Items.Single().ExceptionAmount));
         Assert.Equal(day.ToString("yyyy-MM-dd HH:mm:ss"), returns.Items.Single().OperatorTimeStr);
+    }
+
+    [Fact]
+    public async Task SpecSaleSummary_SumsEachSpecOnce()
+    {
+        // two dishes of the one spec (标准): 按规格汇总统计 gives one row of both
+        var day = Day();
+        await UploadGiftAndDiscountAsync(day);
+
+        var specs = await new ReportApi().GetSpecSaleStatisticsData(new SpecSaleStatisticsParamModel { BeginTime = day, EndTime = day, StatisticsType = 0, PageSize = 20 });
+
+        var row = Assert.Single(specs.Items);
+        Assert.Equal(("标准", 2m, "100%"), (row.SpecName, row.SaleNum, row.SaleNumRatio));
     }
 }
