@@ -145,7 +145,8 @@ partial class Store
         };
     }
 
-    /// <summary>营业概况-菜品销售: the dish rows (ItemType 1) summed, and one ranking row per dish; returned rows (IsReturn) and gifts (FreeType) apart.</summary>
+    /// <summary>营业概况-菜品销售: the dish rows (ItemType 1) summed, and one ranking row per dish; returned rows (IsReturn) and gifts (FreeType) apart;
+    /// 菜品销售汇总指标: the sale, promo and income amounts, each also per dish category.</summary>
     public JsonObject OverviewDishSale(JsonObject body)
     {
         var dishes = Bills(body, true).SelectMany(b => b.Dishes).Where(d => Long(Get(d, "ItemType")) == 1).ToList();
@@ -178,6 +179,14 @@ partial class Store
                 ["SaleCount"] = all.Count, ["SaleIncomeAmount"] = all.Income, ["PromoAmount"] = all.Promo, ["OriginAmount"] = all.Origin,
                 ["ReturnCount"] = all.ReturnCount, ["ReturnAmount"] = all.ReturnAmount, ["GiftCount"] = all.GiftCount, ["GiftAmount"] = all.GiftAmount,
             },
+            ["DishSummaryMetrics"] = new JsonArray(new (string Name, Func<(decimal Count, decimal Origin, decimal Income, decimal Promo, decimal, decimal, decimal, decimal), decimal> Amount)[]
+            {
+                ("菜品销售金额", f => f.Origin), ("菜品优惠金额", f => f.Promo), ("菜品收入", f => f.Income),
+            }.Select(m => (JsonNode)new JsonObject
+            {
+                ["Name"] = m.Name, ["Amount"] = m.Amount(all).ToString("0.00"),
+                ["Children"] = new JsonArray(dishes.GroupBy(d => S(Get(d, "ItemTypeName"))).Select(g => (JsonNode)new JsonObject { ["Name"] = g.Key, ["Amount"] = m.Amount(Figures(g)).ToString("0.00") }).ToArray()),
+            }).ToArray()),
             ["DishRankingList"] = new JsonArray(ranking),
         };
     }

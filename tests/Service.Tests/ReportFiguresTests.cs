@@ -187,4 +187,15 @@ public class ReportFiguresTests
         var row = Assert.Single(specs.Items);
         Assert.Equal(("标准", 2m, "100%"), (row.SpecName, row.SaleNum, row.SaleNumRatio));
     }
+
+    [Fact]
+    public async Task DishSale_GivesItsSummaryMetrics()
+    {
+        var day = Day();
+        await UploadGiftAndDiscountAsync(day);
+
+        var dishes = await new ReportApi().BusinessOverviewDishSaleData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day });
+
+        Assert.Equal(new[] { ("菜品销售金额", "43.00"), ("菜品优惠金额", "8.80"), ("菜品收入", "34.20") }, dishes.DishSummaryMetrics.Select(m => (m.Name, m.Amount)).ToArray());
+    }
 }
