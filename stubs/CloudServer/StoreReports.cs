@@ -71,7 +71,8 @@ partial class Store
     private static string Ratio(decimal part, decimal whole) => whole == 0 ? "0%" : $"{part / whole * 100:0.##}%";
 
     /// <summary>营业概况-营业汇总: income = origin - promo of the checked-out bills, and the same per service period, floor, order type and order source;
-    /// 未结账: the uploaded bills still open (neither checked out nor cancelled or returned), their guests and tables; 营业指标: the bills' order and table
+    /// 未结账: the uploaded bills still open (neither checked out nor cancelled or returned), what they are to take (TotalActualAmount: an open bill's income is
+    /// set at checkout), their guests and tables; 营业指标: the bills' order and table
     /// figures; 优惠明细: the checked-out bills' promos (gifts among them) by type and name; 敏感操作统计: the count and amount of each kind of the bill and
     /// dish exception reports; 其它业务收入: the paid recharges (their own money) and the credit repayments of the days, the cards' balances and the customers' debts.</summary>
     public JsonObject OverviewSummary(JsonObject body)
@@ -119,7 +120,7 @@ partial class Store
             ["BusinessSummary"] = new JsonObject
             {
                 ["IncomeAmount"] = Total(bills, "TotalIncomeAmount"), ["OrginAmount"] = origin, ["PromoAmount"] = promo, ["PromoRatio"] = Ratio(promo, origin), ["OrderCount"] = bills.Count,
-                ["TakeIncomeAmount"] = Total(open, "TotalIncomeAmount"), ["TakeOrginAmount"] = Total(open, "TotalOriginAmount"), ["TakePromoAmount"] = Total(open, "TotalPromoAmount"),
+                ["TakeIncomeAmount"] = Total(open, "TotalActualAmount"), ["TakeOrginAmount"] = Total(open, "TotalOriginAmount"), ["TakePromoAmount"] = Total(open, "TotalPromoAmount"),
                 ["TakeOrderCount"] = open.Count, ["TakePeopleNum"] = (int)Total(open, "PeopleNum"),
                 ["TakeTableStr"] = string.Join("、", open.Select(c => S(Get(c, "TableNames"))).Where(t => t != "")),
             },

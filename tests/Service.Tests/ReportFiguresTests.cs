@@ -19,7 +19,7 @@ public class ReportFiguresTests
     /// <summary>A business day of its own, far back (in the last century, before the other report tests' days), so that no other bill counts.</summary>
     private static DateTime Day() => new DateTime(1901, 1, 1).AddDays(Random.Shared.Next(36500));
 
-    /// <summary>A bill of the day in the state, with its dish rows (item, name, number, price, returned, given; the amounts as the POS keeps them: a returned
+    /// <summary>A bill of the day in the state (an open one's income is set at checkout, 0 till then), with its dish rows (item, name, number, price, returned, given; the amounts as the POS keeps them: a returned
     /// or given row takes nothing; the department and spec as a dish of the shop's base data gives them, 201 by id only and 701 标准; no return time, as 退单 leaves it), its promo rows (code, name, the dish's flag, amount) and its refunds, uploaded by the service's worker.</summary>
     private async Task UploadAsync(DateTime day, int status, string table, (long Item, string Name, int Num, decimal Price, int Return, int Free)[] dishes,
         (int Code, string Name, string Flag, decimal Amount)[] promos = null, decimal refund = 0)
@@ -30,9 +30,9 @@ public class ReportFiguresTests
         var origin = dishes.Where(d => d.Return == 0).Sum(d => d.Num * d.Price);
         var promo = promos.Sum(p => p.Amount) + dishes.Where(d => d.Return == 0 && d.Free != 0).Sum(d => d.Num * d.Price);
         await ExecuteAsync("INSERT INTO `pos_consumption` (`id`, `consumption_status`, `business_date`, `created_on`, `bill_date`, `cancel_time`, `table_ids`, `table_names`, `serial_number`, " +
-                           "`total_origin_amount`, `total_promo_amount`, `total_income_amount`, `people_num`, `status_code`) " +
-                           "VALUES (@id, @status, @day, @day, @day, @day, @table, @table, @no, @origin, @promo, @income, 2, 1)",
-            ("@id", id), ("@status", status), ("@day", day), ("@table", table), ("@no", "R" + id), ("@origin", origin), ("@promo", promo), ("@income", origin - promo));
+                           "`total_origin_amount`, `total_promo_amount`, `total_actual_amount`, `total_income_amount`, `people_num`, `status_code`) " +
+                           "VALUES (@id, @status, @day, @day, @day, @day, @table, @table, @no, @origin, @promo, @actual, @income, 2, 1)",
+            ("@id", id), ("@status", status), ("@day", day), ("@table", table), ("@no", "R" + id), ("@origin", origin), ("@promo", promo), ("@actual", origin - promo), ("@income", status < 99 ? 0 : origin - promo));
         for (var i = 0; i < dishes.Length; i++)
         {
             var d = dishes[i];
