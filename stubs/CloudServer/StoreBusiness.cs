@@ -409,7 +409,8 @@ partial class Store
         var sign = isStored ? 1 : -1;
         if (giftCard != null) (giftCard["SelfBalance"], giftCard["GiveBalance"]) = (money + sign * self, present + sign * gift);
         else SetMoney(card, money + sign * self, present + sign * gift);
-        var type = isStored ? 11 : 12;
+        // the flow's type is the business the caller names (8 会员消费支付 for a bill's balance pay), else 余额调增 11 / 余额调减 12
+        var type = Long(Get(param, "BusinessType")) is var asked && asked > 0 ? asked : isStored ? 11 : 12;
         if (self > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 1, isStored, money, self, Dec(card[selfName]));
         if (gift > 0) Flow("balanceFlows", card, type, S(param, "TradeNo"), 2, isStored, present, gift, Dec(card[giftName]));
         var result = ChangeResult(card, param, NewId(), money + present, self, gift, Dec(card["Score"]), 0);

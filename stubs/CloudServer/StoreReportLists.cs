@@ -60,13 +60,13 @@ partial class Store
     private IEnumerable<(JsonObject Upload, JsonObject C)> Uploads(JsonObject body) =>
         All("uploadedConsumptions").Select(u => (u, Get(u, "consumption") as JsonObject)).Where(t => InDays(Get(t.Item2, "BusinessDate"), body));
 
-    /// <summary>The dish rows (ItemType 1 dishes, 2 feedings) of the checked-out bills, filtered by the asked dishes, types, departments, tables, specs
+    /// <summary>The dish rows (ItemType 1 dishes, 2 feedings) of the checked-out and returned bills, filtered by the asked dishes, types, departments, tables, specs
     /// and SaleType (1 单品+套餐, 2 单品, 3 套餐, 4 套餐子菜, 5 单品+套餐子菜, otherwise all; PackageFlag 0 单品, 1 套餐, 2 套餐子菜).</summary>
     private List<(Bill Bill, JsonObject D)> DishRows(JsonObject body, long itemType = 1)
     {
         var flags = Long(Get(body, "SaleType")) switch { 1 => new long[] { 0, 1 }, 2 => new long[] { 0 }, 3 => new long[] { 1 }, 4 => new long[] { 2 }, 5 => new long[] { 0, 2 }, _ => new long[] { 0, 1, 2 } };
         var filters = new[] { ("DishIds", "ItemId"), ("DishTypeIds", "ItemTypeId"), ("BigDishTypeIds", "BigItemTypeId"), ("DepartmentIds", "DepartmentId"), ("TableIds", "TableId"), ("SpecIds", "SpecId"), ("RequestIds", "RequestId") };
-        return Bills(body).SelectMany(b => b.Dishes.Select(d => (b, d)))
+        return Bills(body, true).SelectMany(b => b.Dishes.Select(d => (b, d)))
             .Where(t => Long(Get(t.d, "ItemType")) == itemType && flags.Contains(Long(Get(t.d, "PackageFlag"))) && filters.All(f => InList(body, f.Item1, Get(t.d, f.Item2))))
             .ToList();
     }
@@ -262,25 +262,27 @@ partial class Store
         }).ToList();
     }
 
-    /// <summary>规格销售统计: sold, returned, promo and income per dish and spec; SaleNumRatio is the spec's share of the dish's sold number.</summary>
+    /// <summary>规格销售统计: sold, returned, promo and income per spec (StatisticsType 0, 按规格汇总统计) or per dish and spec (1); SaleNumRatio is the spec's
+    /// share of all sold (0) or of the dish's sold number (1).</summary>
     private List<JsonObject> SpecSale(JsonObject body)
     {
         var rows = DishRows(body);
-        return rows.GroupBy(t => (Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")))).Select(g =>
+        var bySpec = Long(Get(body, "StatisticsType")) == 0;
+        return rows.GroupBy(t => (Dish: bySpec ? 0 : Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")))).Select(g =>
         {
             var s = Sums(g.Select(t => t.D));
-            var dishSold = Sums(rows.Where(t => Long(Get(t.D, "ItemId")) == g.Key.Dish).Select(t => t.D)).SaleNum;
+            var dishSold = Sums(rows.Where(t => bySpec || Long(Get(t.D, "ItemId")) == g.Key.Dish).Select(t => t.D)).SaleNum;
             var d = g.First().D;
             return new JsonObject
             {
-                ["DishId"] = g.Key.Dish, ["DishName"] = S(Get(d, "ItemName")), ["DishTypeId"] = Long(Get(d, "ItemTypeId")), ["DishTypeName"] = S(Get(d, "ItemTypeName")),
+                ["DishId"] = g.Key.Dish, ["DishName"] = bySpec ? "" : S(Get(d, "ItemName")), ["DishTypeId"] = bySpec ? 0 : Long(Get(d, "ItemTypeId")), ["DishTypeName"] = bySpec ? "" : S(Get(d, "ItemTypeName")),
                 ["SpecId"] = g.Key.Spec, ["SpecName"] = S(Get(d, "SpecName")), ["SaleNum"] = s.SaleNum, ["SaleAmount"] = s.SaleAmount, ["PromoAmount"] = s.Promo,
                 ["ReturnNum"] = s.ReturnNum, ["ReturnAmount"] = s.ReturnAmount, ["IncomeAmount"] = s.Income, ["SaleNumRatio"] = Ratio(s.SaleNum, dishSold),
             };
         }).ToList();
     }
 
-    /// <summary>部门菜品销售统计: per department, dish, spec and package flag.</summary>
+    /// <summary>部门菜品销售统计: per department (named as the shop's base data names it where the row doesn't), dish, spec and package flag.</summary>
     private List<JsonObject> DepartmentSale(JsonObject body)
     {
         return DishRows(body).GroupBy(t => (Dept: Long(Get(t.D, "DepartmentId")), Dish: Long(Get(t.D, "ItemId")), Spec: Long(Get(t.D, "SpecId")), Flag: Long(Get(t.D, "PackageFlag"))))
@@ -288,7 +290,7 @@ partial class Store
             {
                 var s = Sums(g.Select(t => t.D));
                 var row = DishNames(g.First().D);
-                row["DepartmentId"] = g.Key.Dept; row["DepartmentName"] = S(Get(g.First().D, "DepartmentName"));
+                row["DepartmentId"] = g.Key.Dept; row["DepartmentName"] = S(Get(g.First().D, "DepartmentName")) is { Length: > 0 } name ? name : S(One("sync_bi_department", "DepartmentId", g.Key.Dept)?["DepartmentName"]);
                 row["PackageFlagName"] = g.Key.Flag switch { 1 => "套餐主菜", 2 => "套餐子菜", _ => "普通菜品" };
                 row["DishNum"] = s.Num; row["DishAmount"] = s.Amount; row["SaleNum"] = s.SaleNum; row["SaleAmount"] = s.SaleAmount;
                 row["ReutrnNum"] = s.ReturnNum; row["ReutrnAmount"] = s.ReturnAmount; row["ReutrnRatio"] = Ratio(s.ReturnNum, s.Num);
@@ -362,9 +364,9 @@ partial class Store
 
     // ---- 优惠统计 ----
 
-    /// <summary>The promo rows of the checked-out bills, filtered by the asked promotion codes and promo or activity name.</summary>
+    /// <summary>The promo rows of the checked-out bills (with their gifts), filtered by the asked promotion codes and promo or activity name.</summary>
     private List<(Bill Bill, JsonObject P)> PromoRows(JsonObject body, string nameField) =>
-        Bills(body).SelectMany(b => Part(b.Upload, "promos").Select(p => (b, p)))
+        Bills(body).SelectMany(b => Promos(b.Upload).Select(p => (b, p)))
             .Where(t => InList(body, "PromotionCodeList", Get(t.p, "PromoCode")) && (S(Get(body, nameField)) is not { Length: > 0 } word || PromoName(t.p).Contains(word)))
             .ToList();
 
@@ -518,7 +520,7 @@ partial class Store
     // ---- 经营报表：账单异常、菜品异常 ----
 
     /// <summary>账单异常统计 by ExceptionType: 1 反结账 (bills settled again; the refunds made), 2 整单退款 (returned bills, status 102), 3 部分退款 (bills with
-    /// part returns; their refunds), 4 折扣 (whole-bill and item manual discounts and reductions), 5 功能组件 (抹零), 6 优惠销售 (免单 and gifts).</summary>
+    /// part returns; their refunds), 4 折扣 (whole-bill and item manual discounts and reductions), 5 功能组件 (抹零), 6 优惠销售 (免单 and gifts, given dishes among them).</summary>
     private List<JsonObject> ConsumptionExceptions(JsonObject body)
     {
         var type = Long(Get(body, "ExceptionType")) is var t && t > 0 ? t : 1;
@@ -538,10 +540,16 @@ partial class Store
             var refunds = Part(upload, "payRefunds");
             var refunded = Total(refunds, "RefundAmount");
             if (type == 1 && Long(Get(c, "ResettleCount")) > 0) rows.Add(Row(refunded, "", "", S(Get(c, "LastCheckoutStaffName")), Get(c, "LastResettleTime")));
-            if (type == 2 && Long(Get(c, "ConsumptionStatus")) == 102) rows.Add(Row(Dec(Get(c, "TotalIncomeAmount")), S(Get(c, "CancelReason")), "", S(Get(c, "CheckoutStaffName")), Get(c, "CancelTime")));
+            // a returned bill: its refunds, and as sold what its dishes came to before they were returned (the bill's own amounts are what is left, 0)
+            if (type == 2 && Long(Get(c, "ConsumptionStatus")) == 102)
+            {
+                var row = Row(refunded, S(Get(c, "CancelReason")), S(refunds.FirstOrDefault()?["AuthName"]), S(Get(c, "CheckoutStaffName")), Get(c, "CancelTime"));
+                row["OriginAmount"] = Part(upload, "orderDishes").Where(d => Long(Get(d, "ParentItemId")) == 0).Sum(Origin);
+                rows.Add(row);
+            }
             if (type == 3 && Long(Get(c, "ReturnStatus")) == 2) rows.Add(Row(refunded, "", S(refunds.FirstOrDefault()?["AuthName"]), S(refunds.FirstOrDefault()?["CreatedName"]), refunds.FirstOrDefault()?["CreatedOn"]));
             if (codes.TryGetValue(type, out var promoCodes))
-                rows.AddRange(Part(upload, "promos").Where(p => promoCodes.Contains(Long(Get(p, "PromoCode"))))
+                rows.AddRange(Promos(upload).Where(p => promoCodes.Contains(Long(Get(p, "PromoCode"))))
                     .Select(p => Row(Dec(Get(p, "TotalPromoAmount")), S(Get(p, "Reason")), S(Get(p, "AuthName")), S(Get(p, "CreatedName")), Get(p, "CreatedOn"))));
         }
         return rows.OrderBy(r => S(r["OperatorTime"])).ToList();
@@ -566,13 +574,18 @@ partial class Store
                 ["BillDate"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"), ["BillDateStr"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"),
             };
             if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0).Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), "", "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
+            // a returned bill (退单) marks its rows returned only: its reason and time are the bill's
             if (type == 8) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) != 0)
-                .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")), S(Get(d, "ReturnAuthName")), S(Get(d, "ReturnStaffName")), Get(d, "ReturnTime"))));
+                .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")) is { Length: > 0 } reason ? reason : S(Get(c, "CancelReason")), S(Get(d, "ReturnAuthName")),
+                    S(Get(d, "ReturnStaffName")), Date(Get(d, "ReturnTime")) is { Year: > 1 } ? Get(d, "ReturnTime") : Get(c, "CancelTime"))));
             if (type == 9) rows.AddRange(dishes.Where(d => Long(Get(d, "IsChangePrice")) == 1).Select(d => (D: d, X: JsonNode.Parse(S(Get(d, "ChangePriceExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject))
                 .Select(t => Row(t.D, (Dec(Get(t.X, "OriginalPrice")) - Dec(Get(t.X, "LastPrice"))) * Dec(Get(t.D, "ItemNum")), S(Get(t.X, "Reason")), "", S(Get(t.X, "OperatorName")), Get(t.X, "LastChangeTime"))));
-            if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11 && InList(body, "DishIds", Get(p, "ItemId")))
-                .Select(p => Row(dishes.FirstOrDefault(d => Long(Get(d, "ItemId")) == Long(Get(p, "ItemId"))) ?? new JsonObject { ["ItemName"] = S(Get(p, "ItemName")), ["ItemNum"] = Dec(Get(p, "ItemNum")) },
-                    Dec(Get(p, "TotalPromoAmount")), S(Get(p, "Reason")), S(Get(p, "AuthName")), S(Get(p, "CreatedName")), Get(p, "CreatedOn"))));
+            // an item discount names its dish by the dish's group flag (ItemGroupUniFlag; the POS leaves its ItemId 0)
+            if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11)
+                .Select(p => (P: p, D: dishes.FirstOrDefault(d => Flag(d) == S(Get(p, "ItemGroupUniFlag"))) ?? dishes.FirstOrDefault(d => Long(Get(p, "ItemId")) > 0 && Long(Get(d, "ItemId")) == Long(Get(p, "ItemId")))))
+                .Where(t => InList(body, "DishIds", t.D?["ItemId"] ?? Get(t.P, "ItemId")))
+                .Select(t => Row(t.D ?? new JsonObject { ["ItemName"] = S(Get(t.P, "ItemName")), ["ItemNum"] = Dec(Get(t.P, "ItemNum")) },
+                    Dec(Get(t.P, "TotalPromoAmount")), S(Get(t.P, "Reason")), S(Get(t.P, "AuthName")), S(Get(t.P, "CreatedName")), Get(t.P, "CreatedOn"))));
         }
         return rows.OrderBy(r => S(r["OperatorTime"])).ToList();
     }
