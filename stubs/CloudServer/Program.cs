@@ -50,8 +50,8 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     // flows and orders
     ["member/GetBalanceFlowPageList"] = r => store.Page(store.Query("balanceFlows", r.Body, eq: new[] { "CardId", "BusinessType" }, range: "CreatedOn"), r.Body),
     ["member/GetScoreFlowPageList"] = r => store.Page(store.Query("scoreFlows", r.Body, eq: new[] { "CardId", "BusinessType" }, range: "CreatedOn"), r.Body),
-    ["member/QueryConsumeFlowList"] = r => store.Page(store.Query("consumeFlows", r.Body, eq: new[] { "MemberId" }, range: "EndTime"), r.Body),
-    ["member/GetConsumptionDetail"] = r => store.All("consumptions").FirstOrDefault(c => Store.Long(c["ConsumptionId"]) == r.L("consumptionId") && (r.L("orgId") == 0 || Store.Long(c["OrgId"]) == r.L("orgId")))?["Detail"] is { } detail ? (detail is JsonValue ? detail.ToString() : detail.ToJsonString()) : null,
+    ["member/QueryConsumeFlowList"] = r => store.ConsumeFlowList(r.Body),
+    ["member/GetConsumptionDetail"] = r => store.ConsumptionDetail(r.L("consumptionId"), r.L("orgId")),
     ["member/RechargeQueryPageList"] = r => store.Page(store.Query("rechargeOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "BusinessType", "SourceType", "HandoverId" }, range: "CreatedOn"), r.Body),
     ["member/RechargeDetail"] = r => store.One("rechargeOrders", "OrderNo", r.S("orderNo")),
     // coupons, packages, equities cards
@@ -443,8 +443,8 @@ partial class Store
         ["CardTypes"] = new JsonArray(cards.Select(c => (JsonNode)new JsonObject { ["Value"] = Long(c["CardTypeId"]), ["Text"] = c["CardTypeName"]?.ToString() }).ToArray()),
     };
 
-    /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, and its recharges (the
-    /// paid recharge orders' amounts less what was refunded of them).</summary>
+    /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, its recharges (the
+    /// paid recharge orders' amounts less what was refunded of them) and its member's bills (消费信息).</summary>
     public JsonObject WithAssets(JsonObject card)
     {
         if (card == null) return null;
@@ -452,6 +452,7 @@ partial class Store
         copy["CouponCount"] = MemberCoupons(Long(card["MemberId"]), new()).Sum(c => Long(c["TotalNum"]) - Long(c["UseNum"]));
         copy["EquitiesCardCount"] = Where("memberEquitiesCards", "CardId", Long(card["CardId"])).Count();
         copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
+        WithConsumeInfo(card, copy);
         return copy;
     }
 
