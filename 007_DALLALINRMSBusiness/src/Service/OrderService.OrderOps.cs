@@ -125,6 +125,27 @@ namespace DALLALIN.RMS.Business.Services
         #region 测试单
 
         /// <summary>
+        /// 不能设为测试单的支付方式：会员卡（储值、积分）、礼品卡、团购券、挂账、订金
+        /// </summary>
+        private static readonly List<PaymentPatternType> NotTestPayTypes = new()
+        {
+            PaymentPatternType.MemberStoreValue, PaymentPatternType.MemberScore, PaymentPatternType.GiftCardPay, PaymentPatternType.GroupCouponPay,
+            PaymentPatternType.MeiTuan, PaymentPatternType.Douyin, PaymentPatternType.DaZhongDianPin, PaymentPatternType.CreditPay, PaymentPatternType.DepositPay
+        };
+
+        /// <summary>
+        /// 不能设为测试单的消费单：已开发票，或有上述支付方式的成功支付
+        /// </summary>
+        private static async Task<List<long>> NotTestConsumptionIds(List<long> consumptionIds)
+        {
+            if (consumptionIds.Count == 0) return new List<long>();
+            var db = DbConnectHelper.Db;
+            var invoiced = (await db.Queryable<PosConsumptionInfo>().Where(t => consumptionIds.Contains(t.Id) && t.InvoiceStatus == ConsumptionInvoiceOpened).ToListAsync()).Select(t => t.Id);
+            var pays = await db.Queryable<PosConsumptionPayInfo>().Where(t => consumptionIds.Contains(t.ConsumptionId) && NotTestPayTypes.Contains(t.PaymentPatternType) && t.StatusCode == 1).ToListAsync();
+            return invoiced.Concat(pays.Where(t => t.IsSuccessPay).Select(t => t.ConsumptionId)).Distinct().ToList();
+        }
+
+        /// <summary>
         /// 标记或取消测试单：消费单及其订单、菜品、费用、支付的测试标记，通知上传
         /// </summary>
         public static async Task MakingTest(long consumptionId, bool isTest)
@@ -132,6 +153,8 @@ namespace DALLALIN.RMS.Business.Services
             var db = DbConnectHelper.Db;
             var consumption = await db.Queryable<PosConsumptionInfo>().InSingleAsync(consumptionId);
             if (consumption == null) throw new MessageException("消费单不存在");
+            if (isTest && (await NotTestConsumptionIds(new List<long> { consumptionId })).Count > 0)
+                throw new MessageException("已开发票或使用会员卡/礼品卡/团购券、挂账、订金支付的订单不支持设置测试单");
             int flag = isTest ? 1 : 0;
             var now = DateTime.Now;
             var result = await db.UseTranAsync(async () =>
@@ -167,8 +190,11 @@ namespace DALLALIN.RMS.Business.Services
                 if (paidIds.Count == 0) return (new List<TestOrderListViewModel>(), 0);
             }
             bool hasText = !queryText.IsNullOrWhiteSpace();
+            var inRange = await db.Queryable<PosConsumptionInfo>().Where(t => t.StatusCode == 1 && settled.Contains(t.ConsumptionStatus) && t.BusinessDate >= begin && t.BusinessDate < stop).ToListAsync();
+            var notTestIds = await NotTestConsumptionIds(inRange.Select(t => t.Id).ToList());
             var query = db.Queryable<PosConsumptionInfo>()
                 .Where(t => t.StatusCode == 1 && t.IsTest == test && settled.Contains(t.ConsumptionStatus) && t.BusinessDate >= begin && t.BusinessDate < stop)
+                .WhereIF(notTestIds.Count > 0, t => !notTestIds.Contains(t.Id))
                 .WhereIF(orderSources != null && orderSources.Count > 0, t => orderSources.Contains(t.OrderSource))
                 .WhereIF(paidIds != null, t => paidIds.Contains(t.Id))
                 .WhereIF(hasText, t => t.SerialNumber.Contains(queryText) || t.TableNames.Contains(queryText) || t.SnackTakeNumber.Contains(queryText));
