@@ -90,6 +90,18 @@ namespace DALLALIN.RMS.Business.Services
                 orderData.OrderType = source.OrderType;
                 orderData.OrderProperty = (OrderPropertyType)wctOrder.OrderProperty;
                 if (orderData.BusinessDate == default) orderData.BusinessDate = wctOrder.BusinessDate == default ? DataCache.Instance.CurrentBusinessDate : wctOrder.BusinessDate;
+                // 市别与区域（报表的餐段分布、区域分布按它们统计）：市别取当前市别，区域取桌台所在区域
+                if (orderData.BusinessTimespanId == 0) orderData.BusinessTimespanId = DataCache.Instance.GetCurrentBusinessTimespan()?.BusinessTimespanId ?? 0;
+                if (orderData.FloorId == 0 && source.TableId > 0)
+                {
+                    long tableId = source.TableId;
+                    var table = await db.Queryable<BiDiningTableInfo>().Where(t => t.DiningTableId == tableId).FirstAsync();
+                    if (table != null && table.FloorId > 0)
+                    {
+                        orderData.FloorId = table.FloorId;
+                        orderData.FloorName = (await db.Queryable<BiFloorInfo>().Where(t => t.FloorId == table.FloorId).FirstAsync())?.FloorName;
+                    }
+                }
                 orderData.CreatedOn = now;
                 var consumption = new ConsumptionData
                 {
