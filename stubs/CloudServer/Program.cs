@@ -444,7 +444,7 @@ partial class Store
     };
 
     /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, its recharges (the
-    /// paid recharge orders' amounts less what was refunded of them) and its member's bills (消费信息).</summary>
+    /// paid recharge orders' amounts less what was refunded of them, and what of them can still be invoiced) and its member's bills (消费信息).</summary>
     public JsonObject WithAssets(JsonObject card)
     {
         if (card == null) return null;
@@ -453,6 +453,8 @@ partial class Store
         copy["EquitiesCardCount"] = Where("memberEquitiesCards", "CardId", Long(card["CardId"])).Count();
         copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
         WithConsumeInfo(card, copy);
+        // 储值开票: what the recharges hold less the recharge invoices (OrderType 2) issued on the card and not flushed red
+        copy["InvoiceQuota"] = Math.Max(0, Dec(copy["RechargeAmount"]) - All("invoiceRecords").Where(i => Long(i["CardId"]) == Long(card["CardId"]) && Long(i["OrderType"]) == 2 && Long(i["InvoiceStatus"]) is 1 or 2 or 4).Sum(i => Dec(i["InvoiceAmount"])));
         return copy;
     }
 

@@ -1,0 +1,31 @@
+using DALLALIN.RMS.Business.Apis;
+using DALLALIN.RMS.Business.Services.MemberCard;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.Models.Enums.Invoice;
+using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ViewModels.Invoice;
+using static Service.Tests.ServiceFixture;
+
+namespace Service.Tests;
+
+/// <summary>储值开票记录: the card's 可开票金额额度 grows by a paid recharge and shrinks by the invoice issued on it.</summary>
+public partial class PosBusinessJobTests
+{
+    [Fact]
+    public async Task RechargeInvoiceQuota_OffersThePaidRecharge_UntilItIsInvoiced()
+    {
+        var before = (await MemberAsync()).InvoiceQuota;
+        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
+        {
+            CardId = MemberCardId, Amount = 40, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}"
+        });
+        var quota = (await new MemberApi().GetMemberCardById(MemberCardId)).InvoiceQuota;
+
+        // 开发票 as the dialog sends it after 重置: the card's quota, no order
+        await new InvoiceApi().ApplyInvoice(new ApplyInvoiceRequestVModel { OrderType = InvoiceOrderType.StoreValueCardRecharge, CardId = MemberCardId, InvoiceAmount = quota, StaffId = StaffId });
+
+        Assert.Equal(before + 40, quota);
+        Assert.Equal(0, (await new MemberApi().GetMemberCardById(MemberCardId)).InvoiceQuota);
+    }
+}
