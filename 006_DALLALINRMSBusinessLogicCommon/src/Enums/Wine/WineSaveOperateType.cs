@@ -12,4 +12,16 @@ public enum WineSaveOperateType
     /// </summary>
     [Description("全部")]
     None = 0,
+
+    /// <summary>
+    /// 存酒
+    /// </summary>
+    [Description("存酒")]
+    Save = 1,
+
+    /// <summary>
+    /// 取酒
+    /// </summary>
+    [Description("取酒")]
+    TakeOut = 2,
 }
