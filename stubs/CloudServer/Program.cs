@@ -213,7 +213,11 @@ app.MapPost("/{area}/{action}", async (HttpContext http, string area, string act
         var req = await Req.Read(http, store);
         if (!key.Equals("shop/RegisterShop", StringComparison.OrdinalIgnoreCase) && !key.StartsWith("test/", StringComparison.OrdinalIgnoreCase)) req.Authorize();
         object data;
-        lock (store) data = handler(req);
+        lock (store)
+        {
+            store.SetRequest(req.Body);
+            data = handler(req);
+        }
         return Results.Text(JsonSerializer.Serialize(new { status = 0, msg = "ok", data }), "application/json");
     }
     catch (Refused ex)

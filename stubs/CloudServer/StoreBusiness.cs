@@ -38,7 +38,7 @@ partial class Store
             ["BookingOrderId"] = Long(Get(body, "BookingOrderId")), ["BookingOrderNumber"] = S(body, "BookingOrderNumber"),
             ["ConsumptionId"] = Long(Get(body, "ConsumptionId")), ["ConsumptionNumber"] = S(body, "ConsumptionNumber"),
             ["TableName"] = S(body, "TableNames"), ["Remark"] = S(body, "Remark"), ["HandoverId"] = Long(Get(body, "HandoverId")),
-            ["CreatedOn"] = Now(), ["DepositCreateTime"] = Now(), ["PaymentTime"] = null,
+            ["CreatedOn"] = Now(), ["DepositCreateTime"] = Now(), ["PaymentTime"] = null, ["CreatedBy"] = Operator.Id, ["CreatedByName"] = Operator.Name,
             ["BusinessDate"] = Date(Get(body, "BusinessDate"))?.ToString("yyyy-MM-dd"),
         }, o =>
         {
@@ -234,7 +234,7 @@ partial class Store
         {
             ["CardId"] = Long(card["CardId"]), ["MemberId"] = Long(card["MemberId"]), ["BalanceAccountType"] = accountType, ["BusinessType"] = businessType, ["BusinessNo"] = businessNo,
             ["IsAdd"] = isAdd ? 1 : 0, [name == "scoreFlows" ? "PreScore" : "PreBalance"] = pre, [name == "scoreFlows" ? "ChangeScore" : "ChangeMoney"] = change,
-            [name == "scoreFlows" ? "AfterScore" : "AfterBalance"] = after, ["CreatedOn"] = Now(),
+            [name == "scoreFlows" ? "AfterScore" : "AfterBalance"] = after, ["CreatedOn"] = Now(), ["CreatedBy"] = Operator.Id, ["CreatedName"] = Operator.Name, ["Remark"] = Remark,
         });
 
     private static void SetMoney(JsonObject card, decimal self, decimal gift)
@@ -286,7 +286,7 @@ partial class Store
             ["PreAmount"] = preSelf + preGift, ["PreSeftAmount"] = preSelf, ["PreGiftAmount"] = preGift, ["PreScore"] = preScore,
             ["ExecuteStatus"] = PayResultOf(body), ["ExecuteErrorMsg"] = paid ? null : "支付未完成", ["OrderStatus"] = paid ? 1 : 0, ["SourceType"] = Long(Get(body, "TerminalType")),
             ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["ActivityId"] = Long(Get(body, "ActivityId")), ["TapPositionId"] = Long(Get(body, "TapPositionId")), ["Remark"] = S(body, "Remark"),
-            ["SettlementSelfAmount"] = paid ? amount : 0, ["SettlementGiveAmount"] = paid ? gift : 0,
+            ["SettlementSelfAmount"] = paid ? amount : 0, ["SettlementGiveAmount"] = paid ? gift : 0, ["SalesName"] = Operator.Name,
         }, o =>
         {
             o["OrderId"] = o["Id"]?.DeepClone();
@@ -405,6 +405,7 @@ partial class Store
         var pre = Dec(card["Score"]);
         if (!isIncrease && pre < score) throw new Refused("卡内积分不足");
         SetScore(card, isIncrease ? pre + score : pre - score);
+        if (isIncrease) card["TotalScore"] = Dec(card["TotalScore"]) + score;
         Flow("scoreFlows", card, 9, S(param, "TradeNo"), 3, isIncrease, pre, score, Dec(card["Score"]));
         return ChangeResult(card, param, NewId(), Dec(card["TotalMoney"]), 0, 0, pre, score);
     }

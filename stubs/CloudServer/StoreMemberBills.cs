@@ -88,3 +88,23 @@ partial class Store
         copy["LastConsumeTime"] = bills.Count > 0 ? BillEndTime(bills[0]).ToString("yyyy-MM-dd HH:mm:ss") : null;
     }
 }
+
+partial class Store
+{
+    /// <summary>The staff member working the request being answered and the remark it gives (a change's reason), set by SetRequest before each route runs;
+    /// the flows and orders the request writes keep them.</summary>
+    public (long Id, string Name) Operator;
+    public string Remark;
+
+    /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards) else the one who opened its shift (HandoverId, of the
+    /// shifts the POS uploaded), and its Remark: the body's own fields or those of its "param".</summary>
+    public void SetRequest(JsonObject body)
+    {
+        var param = Get(body, "param") as JsonObject ?? body;
+        var staffId = Long(Get(param, "StaffId"));
+        var shift = Long(Get(param, "HandoverId")) is var shiftId && shiftId > 0 ? One("uploadedHandovers", "Id", shiftId) : null;
+        Operator = staffId > 0 ? (staffId, One("sync_bi_staff", "StaffId", staffId)?["StaffName"]?.ToString())
+            : shift != null ? (Long(Get(shift, "OpenHandoverOperatorId")), Get(shift, "OpenHandoverOperatorName")?.ToString()) : (0, null);
+        Remark = Get(param, "Remark")?.ToString();
+    }
+}
