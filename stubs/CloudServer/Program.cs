@@ -215,7 +215,7 @@ app.MapPost("/{area}/{action}", async (HttpContext http, string area, string act
         object data;
         lock (store)
         {
-            store.SetRequest(req.Body);
+            store.SetRequest(req.Body, req.Shop);
             data = handler(req);
         }
         return Results.Text(JsonSerializer.Serialize(new { status = 0, msg = "ok", data }), "application/json");
@@ -457,6 +457,7 @@ partial class Store
         copy["EquitiesCardCount"] = Where("memberEquitiesCards", "CardId", Long(card["CardId"])).Count();
         copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
         WithConsumeInfo(card, copy);
+        WithHeader(card, copy);
         // 储值开票: what the recharges hold less the recharge invoices (OrderType 2) issued on the card and not flushed red
         copy["InvoiceQuota"] = Math.Max(0, Dec(copy["RechargeAmount"]) - All("invoiceRecords").Where(i => Long(i["CardId"]) == Long(card["CardId"]) && Long(i["OrderType"]) == 2 && Long(i["InvoiceStatus"]) is 1 or 2 or 4).Sum(i => Dec(i["InvoiceAmount"])));
         return copy;
@@ -524,7 +525,8 @@ partial class Store
             ["CardTypeId"] = typeId, ["CardTypeName"] = type["CardTypeName"]?.ToString(), ["LevelId"] = levelId,
             ["LevelName"] = levels?.FirstOrDefault(x => Long(x?["Value"]) == levelId)?["Text"]?.ToString(),
             ["CardFaceNo"] = $"{DateTime.Now:yyMMdd}{_nextId % 100000:00000}", ["Pwd"] = Get(body, "Password")?.ToString(),
-            ["Money"] = 0, ["PresentMoney"] = 0, ["TotalMoney"] = 0, ["Score"] = 0, ["OpenCardTime"] = Now(),
+            ["Money"] = 0, ["PresentMoney"] = 0, ["TotalMoney"] = 0, ["Score"] = 0, ["OpenCardTime"] = Now(), ["OpenCardOrgName"] = ShopName,
+            ["Sex"] = Long(member?["Sex"] ?? Get(body, "Sex")), ["Birthday"] = (member?["Birthday"] ?? Get(body, "Birthday"))?.ToString(),
         };
         List("cards").Add(card);
         return new JsonObject
@@ -631,10 +633,12 @@ partial class Store
             o["EquitiesCardName"] = equities["EquitiesName"]?.ToString();
             o["GearPositionName"] = Get(body, "GearPositionName")?.ToString();
             o["ExpireTime"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss");
+            o["Days"] = TierDays(equities, body);
             o["PayAmount"] = Dec(Get(body, "PayActualAmount")) > 0 ? Dec(Get(body, "PayActualAmount")) : Dec(Get(body, "OperationAmount"));
         });
         if (IsPaid(body))
-            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss") });
+            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss"),
+                ["CardNumber"] = $"E{NewId()}", ["GearPositionId"] = Long(Get(body, "GearPositionId")), ["GearPositionName"] = order["GearPositionName"]?.ToString() });
         return order;
     }
 

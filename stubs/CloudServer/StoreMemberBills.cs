@@ -87,6 +87,21 @@ partial class Store
         copy["ConsumeAmount"] = bills.Sum(u => Dec(Get(Get(u, "consumption") as JsonObject, "TotalActualAmount")));
         copy["LastConsumeTime"] = bills.Count > 0 ? BillEndTime(bills[0]).ToString("yyyy-MM-dd HH:mm:ss") : null;
     }
+
+    /// <summary>The card header's texts: the member's sex (1 男, 2 女) and birthday, in the Gregorian and the Chinese calendar.</summary>
+    private static void WithHeader(JsonObject card, JsonObject copy)
+    {
+        copy["SexStr"] = Long(card["Sex"]) switch { 1 => "男", 2 => "女", _ => "未知" };
+        if (Date(card["Birthday"]) is not { Year: > 1900 } birthday) return;
+        var lunar = new System.Globalization.ChineseLunisolarCalendar();
+        var (year, month, day) = (lunar.GetYear(birthday), lunar.GetMonth(birthday), lunar.GetDayOfMonth(birthday));
+        var leap = lunar.GetLeapMonth(year);
+        var isLeap = leap > 0 && month == leap;
+        if (leap > 0 && month >= leap) month--;
+        string[] months = { "正", "二", "三", "四", "五", "六", "七", "八", "九", "十", "冬", "腊" }, tens = { "初", "十", "廿", "三" }, ones = { "十", "一", "二", "三", "四", "五", "六", "七", "八", "九" };
+        copy["GregorianCalendarBirthdayStr"] = birthday.ToString("yyyy-MM-dd");
+        copy["ChineseCalendarBirthdayStr"] = $"农历{(isLeap ? "闰" : "")}{months[month - 1]}月{(day == 10 ? "初十" : day == 20 ? "二十" : day == 30 ? "三十" : tens[day / 10] + ones[day % 10])}";
+    }
 }
 
 partial class Store
@@ -95,11 +110,13 @@ partial class Store
     /// the flows and orders the request writes keep them.</summary>
     public (long Id, string Name) Operator;
     public string Remark;
+    public string ShopName;
 
     /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards) else the one who opened its shift (HandoverId, of the
     /// shifts the POS uploaded), and its Remark: the body's own fields or those of its "param".</summary>
-    public void SetRequest(JsonObject body)
+    public void SetRequest(JsonObject body, JsonObject shop)
     {
+        ShopName = shop?["ShopName"]?.ToString();
         var param = Get(body, "param") as JsonObject ?? body;
         var staffId = Long(Get(param, "StaffId"));
         var shift = Long(Get(param, "HandoverId")) is var shiftId && shiftId > 0 ? One("uploadedHandovers", "Id", shiftId) : null;
