@@ -130,7 +130,8 @@ namespace DALLALIN.RMS.Business.Services
         private static readonly List<PaymentPatternType> NotTestPayTypes = new()
         {
             PaymentPatternType.MemberStoreValue, PaymentPatternType.MemberScore, PaymentPatternType.GiftCardPay, PaymentPatternType.GroupCouponPay,
-            PaymentPatternType.MeiTuan, PaymentPatternType.Douyin, PaymentPatternType.DaZhongDianPin, PaymentPatternType.CreditPay, PaymentPatternType.DepositPay
+            PaymentPatternType.MeituanGroupon, PaymentPatternType.DouyinGroupon, PaymentPatternType.DianpingGroupon, PaymentPatternType.KoubeiGroupon,
+            PaymentPatternType.CreditPay, PaymentPatternType.DepositPay
         };
 
         /// <summary>
