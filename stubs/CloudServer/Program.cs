@@ -50,8 +50,8 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     // flows and orders
     ["member/GetBalanceFlowPageList"] = r => store.Page(store.Query("balanceFlows", r.Body, eq: new[] { "CardId", "BusinessType" }, range: "CreatedOn"), r.Body),
     ["member/GetScoreFlowPageList"] = r => store.Page(store.Query("scoreFlows", r.Body, eq: new[] { "CardId", "BusinessType" }, range: "CreatedOn"), r.Body),
-    ["member/QueryConsumeFlowList"] = r => store.Page(store.Query("consumeFlows", r.Body, eq: new[] { "MemberId" }, range: "EndTime"), r.Body),
-    ["member/GetConsumptionDetail"] = r => store.All("consumptions").FirstOrDefault(c => Store.Long(c["ConsumptionId"]) == r.L("consumptionId") && (r.L("orgId") == 0 || Store.Long(c["OrgId"]) == r.L("orgId")))?["Detail"] is { } detail ? (detail is JsonValue ? detail.ToString() : detail.ToJsonString()) : null,
+    ["member/QueryConsumeFlowList"] = r => store.ConsumeFlowList(r.Body),
+    ["member/GetConsumptionDetail"] = r => store.ConsumptionDetail(r.L("consumptionId"), r.L("orgId")),
     ["member/RechargeQueryPageList"] = r => store.Page(store.Query("rechargeOrders", r.Body, eq: new[] { "CardId", "MemberId", "OrderNo", "Mobile", "OrderStatus", "BusinessType", "SourceType", "HandoverId" }, range: "CreatedOn"), r.Body),
     ["member/RechargeDetail"] = r => store.One("rechargeOrders", "OrderNo", r.S("orderNo")),
     // coupons, packages, equities cards
@@ -213,7 +213,11 @@ app.MapPost("/{area}/{action}", async (HttpContext http, string area, string act
         var req = await Req.Read(http, store);
         if (!key.Equals("shop/RegisterShop", StringComparison.OrdinalIgnoreCase) && !key.StartsWith("test/", StringComparison.OrdinalIgnoreCase)) req.Authorize();
         object data;
-        lock (store) data = handler(req);
+        lock (store)
+        {
+            store.SetRequest(req.Body, req.Shop);
+            data = handler(req);
+        }
         return Results.Text(JsonSerializer.Serialize(new { status = 0, msg = "ok", data }), "application/json");
     }
     catch (Refused ex)
@@ -446,8 +450,8 @@ partial class Store
         ["CardTypes"] = new JsonArray(cards.Select(c => (JsonNode)new JsonObject { ["Value"] = Long(c["CardTypeId"]), ["Text"] = c["CardTypeName"]?.ToString() }).ToArray()),
     };
 
-    /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, and its recharges (the
-    /// paid recharge orders' amounts less what was refunded of them).</summary>
+    /// <summary>The card with what it holds: the member's unused coupons (those coupon/QueryCouponList lists), its equities cards, its recharges (the
+    /// paid recharge orders' amounts less what was refunded of them, and what of them can still be invoiced) and its member's bills (消费信息).</summary>
     public JsonObject WithAssets(JsonObject card)
     {
         if (card == null) return null;
@@ -455,6 +459,10 @@ partial class Store
         copy["CouponCount"] = MemberCoupons(Long(card["MemberId"]), new()).Sum(c => Long(c["TotalNum"]) - Long(c["UseNum"]));
         copy["EquitiesCardCount"] = Where("memberEquitiesCards", "CardId", Long(card["CardId"])).Count();
         copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
+        WithConsumeInfo(card, copy);
+        WithHeader(card, copy);
+        // 储值开票: what the recharges hold less the recharge invoices (OrderType 2) issued on the card and not flushed red
+        copy["InvoiceQuota"] = Math.Max(0, Dec(copy["RechargeAmount"]) - All("invoiceRecords").Where(i => Long(i["CardId"]) == Long(card["CardId"]) && Long(i["OrderType"]) == 2 && Long(i["InvoiceStatus"]) is 1 or 2 or 4).Sum(i => Dec(i["InvoiceAmount"])));
         return copy;
     }
 
@@ -521,7 +529,8 @@ partial class Store
             ["CardTypeId"] = typeId, ["CardTypeName"] = type["CardTypeName"]?.ToString(), ["LevelId"] = levelId,
             ["LevelName"] = levels?.FirstOrDefault(x => Long(x?["Value"]) == levelId)?["Text"]?.ToString(),
             ["CardFaceNo"] = $"{DateTime.Now:yyMMdd}{_nextId % 100000:00000}", ["Pwd"] = Get(body, "Password")?.ToString(),
-            ["Money"] = 0, ["PresentMoney"] = 0, ["TotalMoney"] = 0, ["Score"] = 0, ["OpenCardTime"] = Now(),
+            ["Money"] = 0, ["PresentMoney"] = 0, ["TotalMoney"] = 0, ["Score"] = 0, ["OpenCardTime"] = Now(), ["OpenCardOrgName"] = ShopName,
+            ["Sex"] = Long(member?["Sex"] ?? Get(body, "Sex")), ["Birthday"] = (member?["Birthday"] ?? Get(body, "Birthday"))?.ToString(),
         };
         List("cards").Add(card);
         return new JsonObject
@@ -628,10 +637,12 @@ partial class Store
             o["EquitiesCardName"] = equities["EquitiesName"]?.ToString();
             o["GearPositionName"] = Get(body, "GearPositionName")?.ToString();
             o["ExpireTime"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss");
+            o["Days"] = TierDays(equities, body);
             o["PayAmount"] = Dec(Get(body, "PayActualAmount")) > 0 ? Dec(Get(body, "PayActualAmount")) : Dec(Get(body, "OperationAmount"));
         });
         if (IsPaid(body))
-            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss") });
+            List("memberEquitiesCards").Add(new JsonObject { ["CardId"] = Long(card["CardId"]), ["EquitiesCardId"] = Long(equities["EquitiesCardId"]), ["EquitiesName"] = equities["EquitiesName"]?.ToString(), ["BeginDate"] = Now(), ["EndDate"] = DateTime.Now.AddDays(TierDays(equities, body)).ToString("yyyy-MM-dd HH:mm:ss"),
+                ["CardNumber"] = $"E{NewId()}", ["GearPositionId"] = Long(Get(body, "GearPositionId")), ["GearPositionName"] = order["GearPositionName"]?.ToString() });
         return order;
     }
 
