@@ -215,7 +215,7 @@ app.MapPost("/{area}/{action}", async (HttpContext http, string area, string act
         object data;
         lock (store)
         {
-            store.SetRequest(req.Body, req.Shop);
+            store.SetRequest(req.Body, req.Shop, req.User);
             data = handler(req);
         }
         return Results.Text(JsonSerializer.Serialize(new { status = 0, msg = "ok", data }), "application/json");

@@ -112,16 +112,15 @@ partial class Store
     public string Remark;
     public string ShopName;
 
-    /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards) else the one who opened its shift (HandoverId, of the
-    /// shifts the POS uploaded), and its Remark: the body's own fields or those of its "param".</summary>
-    public void SetRequest(JsonObject body, JsonObject shop)
+    /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards) else the signed-in staff its headers name, and its
+    /// Remark: the body's own fields or those of its "param".</summary>
+    public void SetRequest(JsonObject body, JsonObject shop, JsonObject user)
     {
         ShopName = shop?["ShopName"]?.ToString();
         var param = Get(body, "param") as JsonObject ?? body;
         var staffId = Long(Get(param, "StaffId"));
-        var shift = Long(Get(param, "HandoverId")) is var shiftId && shiftId > 0 ? One("uploadedHandovers", "Id", shiftId) : null;
         Operator = staffId > 0 ? (staffId, One("sync_bi_staff", "StaffId", staffId)?["StaffName"]?.ToString())
-            : shift != null ? (Long(Get(shift, "OpenHandoverOperatorId")), Get(shift, "OpenHandoverOperatorName")?.ToString()) : (0, null);
+            : (Long(user?["OperUserId"]), user?["OperUserName"]?.ToString());
         Remark = Get(param, "Remark")?.ToString();
     }
 }
