@@ -108,6 +108,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
 
             FillPayData(result);
             FillBusinessData(result);
+            FillSaleData(result);
             return result;
         }
 
@@ -166,6 +167,9 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 result.DataRecord.OnlineRecord.EquitiesCardPays = DayPays(online.EquitiesCardPays);
                 result.DataRecord.OnlineRecord.CouponPackagePays = DayPays(online.CouponPackagePays);
             }
+
+            // 已结账单的菜品：按菜品、规格、类别、出品部门合并
+            result.DataRecord.DishRecords = await HandoverService.LoadDishRecordsAsync(db, settled.Select(t => t.Id).ToList());
 
             // 已结账单：按订单类型与来源汇总
             result.DataRecord.OrderRecords = settled
@@ -334,6 +338,27 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                     PeopleCount = g.Sum(t => t.PeopleCount)
                 })
                 .ToList();
+        }
+
+        /// <summary>
+        /// 菜品统计（由菜品记录汇总，与交班同一算法）：按大类、小类、出品部门、菜品、规格汇总销售，及退菜、赠菜
+        /// </summary>
+        private static void FillSaleData(DaySettlementResultViewModel result)
+        {
+            var sale = HandoverService.GetSaleData(result.DataRecord.DishRecords);
+            static List<DaySettlementDishStatisticsViewModel> Summary(List<HandoverDishStatisticsViewModel> list) => list
+                .Select(t => new DaySettlementDishStatisticsViewModel { Name = t.Name, SaleNum = t.SaleNum, SaleAmount = t.SaleAmount, PromoAmount = t.PromoAmount, SaleIncome = t.SaleIncome })
+                .ToList();
+            result.SaleDishData = new DaySettlementSaleDataViewModel
+            {
+                DishBigTypeSummary = Summary(sale.DishBigTypeSummary),
+                DishTypeSummary = Summary(sale.DishTypeSummary),
+                DepartmentSummary = Summary(sale.DepartmentSummary),
+                DishSummary = Summary(sale.DishSummary),
+                DishSpecSummary = Summary(sale.DishSpecSummary),
+                DishReturnSummary = sale.DishReturnSummary.Select(t => new DaySettlementDishReturnSummaryViewModel { DishName = t.DishName, ReturnNum = t.ReturnNum, ReturnAmount = t.ReturnAmount }).ToList(),
+                DishGiveSummary = sale.DishGiveSummary.Select(t => new DaySettlementDishGiveSummaryViewModel { DishName = t.DishName, GiveNum = t.GiveNum, GiveAmount = t.GiveAmount }).ToList()
+            };
         }
 
         #endregion

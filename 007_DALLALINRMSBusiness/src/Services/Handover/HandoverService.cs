@@ -497,6 +497,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                         OrderCount = dayConsumptions.Count,
                         PeopleCount = dayConsumptions.Sum(t => t.PeopleNum)
                     };
+                    dayData.SaleDishData = GetSaleData(await LoadDishRecordsAsync(db, dayConsumptions.Select(t => t.Id).ToList()));
                     result.BusinessDayPayDatas.Add(dayData);
                 }
             }
