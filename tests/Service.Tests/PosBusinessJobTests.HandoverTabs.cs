@@ -1,7 +1,14 @@
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Handover;
+using DALLALIN.RMS.Business.Services.MemberCard;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ViewModels.Handover;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
@@ -11,7 +18,12 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long HandoverDishTable = 990000000003501;
+    private const long HandoverDishTable = 990000000003501, HandoverPaysTable = 990000000003502, HandoverTakeoutTable = 990000000003503, CreditCustomerId = 4001;
+
+    /// <summary>The shift's detail of the current business day (the dialog shows one day at a time).</summary>
+    private static async Task<BusinessDateDataViewModel> ShiftDayAsync() =>
+        (await new HandoverService().GetResultViewByHandoverAsync(await HandoverService.GetCurrentHandoverAsync(), true, true))
+        .BusinessDayPayDatas.SingleOrDefault(t => t.DataDate == DataCache.Instance.CurrentBusinessDate.Date) ?? new BusinessDateDataViewModel();
 
     [Fact]
     public async Task DishesSoldGivenAndReturned_AreListedInTheHandoverAndDaySettlementDishTabs()
@@ -39,5 +51,84 @@ public partial class PosBusinessJobTests
         Assert.Equal(2, day.DishSummary.Single(t => t.Name == "Test noodles").SaleNum);
         Assert.Equal(1, day.DishReturnSummary.Single(t => t.DishName == "Test noodles").ReturnNum);
         Assert.Equal(1, day.DishGiveSummary.Single(t => t.DishName == "Test noodles").GiveNum);
+    }
+
+    [Fact]
+    public async Task MemberCreditAndCouponPays_AndATopUp_AreCountedInTheMemberCreditAndGroupBuyingTabs()
+    {
+        await _service.SignInAsync(); // the shift is open
+        var card = await MemberAsync();
+        var handover = await HandoverService.GetCurrentHandoverAsync();
+        var shiftBefore = await ShiftDayAsync();
+        var dayBefore = await DaySettlementAsync();
+
+        // 37.5: 会员储值 12.5, 挂账 12.5 to 某某公司, a 美团 coupon for the rest; then a 现金 充值 of 100
+        var bill = await OpenTableWithDishAsync(HandoverPaysTable, Dish(3));
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.MemberLogin(card);
+        await bill.MemberPay(new MemberCardPayParamVModel { Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test" },
+            new BiPaymentPatternInfo { PaymentPatternId = StoredPatternId, PaymentPatternType = 2, PaymentPatternName = "会员储值" });
+        await bill.CreditPay(new CreditPayParamVModel { Amount = 12.5m, CreditorId = CreditCustomerId, CreditorName = "某某公司", OperatorId = StaffId, OperatorName = "Service test" },
+            new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.CreditPay, PaymentPatternName = "挂账" });
+        await bill.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel { CouponCode = "TP0001", CouponCodes = { "TP0001" }, UsedCouponNum = 1, PlatformType = ThirdPlatformType.Meituan, OperatorId = StaffId, OperatorName = "Service test" },
+            new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.MeiTuan, PaymentPatternName = "美团" });
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
+        {
+            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}", HandoverId = handover.Id
+        });
+        var shift = await ShiftDayAsync();
+        var day = await DaySettlementAsync();
+
+        // 会员统计: the top-up and the balance spent; the card count from the cloud
+        Assert.Equal((100m, 12.5m), (shift.MemberData.MemberRecharge.RechargeAmount - shiftBefore.MemberData.MemberRecharge.RechargeAmount,
+            shift.MemberData.MemberConsumption.RechargeAmount - shiftBefore.MemberData.MemberConsumption.RechargeAmount));
+        Assert.True(shift.MemberData.MemberCount.TotalMemberCount > 0);
+        Assert.Equal((100m, 12.5m), (day.MemberData.MemberRecharge.RechargeAmount - dayBefore.MemberData.MemberRecharge.RechargeAmount,
+            day.MemberData.MemberConsumption.RechargeAmount - dayBefore.MemberData.MemberConsumption.RechargeAmount));
+        // 挂账统计: 某某公司 with the bill's credit
+        decimal Credit(List<HandoverCreditOrderDataViewModel> rows) => rows.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount);
+        Assert.Equal(12.5m, Credit(shift.CreditData.CreditOrderDataList) - Credit(shiftBefore.CreditData.CreditOrderDataList));
+        Assert.Equal(12.5m, day.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount)
+            - dayBefore.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount));
+        // 团购统计: the 美团 coupon under its platform's tab
+        Assert.Equal(1, shift.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount)
+            - shiftBefore.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount));
+        Assert.Equal(1, day.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount)
+            - dayBefore.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount));
+    }
+
+    [Fact]
+    public async Task SettledTakeoutBill_IsCountedInTheTakeoutTabUnderItsPlatform()
+    {
+        await _service.SignInAsync(); // the shift is open
+        var shiftBefore = await ShiftDayAsync();
+        var dayBefore = await DaySettlementAsync();
+        var bill = await OpenTableWithDishAsync(HandoverTakeoutTable);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        // the bill is a 美团 takeout: its source and the platform's order, as the takeout import writes them
+        var consumptionId = bill.OrderLogic.Consumption.Id;
+        await ExecuteAsync("UPDATE `pos_consumption` SET `order_source` = @source WHERE `id` = @id", ("@source", (int)OrderSourceType.Meituan), ("@id", consumptionId));
+        await DbConnectHelper.Db.Insertable(new TpThirdTakeoutOrderInfo
+        {
+            Id = consumptionId + 1, ThirdPlatformType = 6, ThirdOrderId = "MT" + consumptionId, ConsumptionId = consumptionId, DishAmount = 12.5m, DeliveryFeeAmount = 3m,
+            TotalActualAmount = 15.5m, PlatformCommissionAmount = 1m, MerchantIncomeAmount = 11.5m, StatusCode = 1
+        }).ExecuteCommandAsync();
+        try
+        {
+            var shift = await ShiftDayAsync();
+            var day = await DaySettlementAsync();
+
+            decimal Income(IEnumerable<(OrderSourceType Source, decimal Income)> rows) => rows.Where(t => t.Source == OrderSourceType.Meituan).Sum(t => t.Income);
+            Assert.Equal(11.5m, Income(shift.ThirdTakeoutOrderDatas.Select(t => (t.OrderSource, t.MerchantIncomeAmount))) - Income(shiftBefore.ThirdTakeoutOrderDatas.Select(t => (t.OrderSource, t.MerchantIncomeAmount))));
+            Assert.Equal(11.5m, Income(day.ThirdTakeoutOrderDatas.Select(t => (t.OrderSource, t.MerchantIncomeAmount))) - Income(dayBefore.ThirdTakeoutOrderDatas.Select(t => (t.OrderSource, t.MerchantIncomeAmount))));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `tp_third_takeout_order` WHERE `consumption_id` = @id", ("@id", consumptionId));
+        }
     }
 }

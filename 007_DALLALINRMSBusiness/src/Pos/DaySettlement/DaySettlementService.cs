@@ -109,6 +109,10 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             FillPayData(result);
             FillBusinessData(result);
             FillSaleData(result);
+            result.MemberData = result.DataRecord.OnlineRecord.MemberData;
+            result.CreditData = result.DataRecord.OnlineRecord.CreditData;
+            result.GroupCouponDatas = result.DataRecord.GroupCouponReocrds;
+            result.ThirdTakeoutOrderDatas = result.DataRecord.ThirdTakeoutOrderReocrds;
             return result;
         }
 
@@ -155,6 +159,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
 
+            IEnumerable<HandoverOnlineBusinessDataViewModel> onlineDatas = new List<HandoverOnlineBusinessDataViewModel>();
             // 订金收款在云端：联网时取营业日收取的订金单（按订金单计一笔）
             if (!result.IsOffline)
             {
@@ -166,7 +171,17 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 result.DataRecord.OnlineRecord.CreditRepaymentPays = DayPays(online.CreditRepaymentPays);
                 result.DataRecord.OnlineRecord.EquitiesCardPays = DayPays(online.EquitiesCardPays);
                 result.DataRecord.OnlineRecord.CouponPackagePays = DayPays(online.CouponPackagePays);
+                onlineDatas = online.HandoverBusinessDataDic.Values;
             }
+
+            // 会员、挂账、团购、外卖（与交班同一算法；会员数、卡余额、挂账客户为日结时云端的数据，随日结保存）
+            var other = new BusinessDateDataViewModel { DataDate = businessDate };
+            await HandoverService.FillOtherDataAsync(db, other, pays, settled, onlineDatas, beginTime, endTime, !result.IsOffline);
+            result.DataRecord.OnlineRecord.MemberData = Copy<DaySettlementOnlineRecord.DaySettlementMemberDataRecord>(other.MemberData);
+            result.DataRecord.OnlineRecord.CreditData = Copy<DaySettlementOnlineRecord.DaySettlementCreditDataRecord>(other.CreditData);
+            result.DataRecord.OnlineRecord.MemberBalanceChange = Copy<List<DaySettlementMemberBalanceChangeRecord>>(onlineDatas.SelectMany(t => t.MemberBalanceChange));
+            result.DataRecord.GroupCouponReocrds = Copy<List<DaySettlementGroupCouponRecord>>(other.GroupCouponDatas);
+            result.DataRecord.ThirdTakeoutOrderReocrds = Copy<List<DaySettlementThirdTakeoutOrderReocrd>>(other.ThirdTakeoutOrderDatas);
 
             // 已结账单的菜品：按菜品、规格、类别、出品部门合并
             result.DataRecord.DishRecords = await HandoverService.LoadDishRecordsAsync(db, settled.Select(t => t.Id).ToList());
@@ -190,6 +205,11 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
         }
+
+        /// <summary>
+        /// 交班的统计转为日结的记录（两者的模型字段同名）
+        /// </summary>
+        private static T Copy<T>(object value) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
 
         /// <summary>
         /// 云端收款单据转为日结收款流水（如订金收款流水，按支付方式名称与账单收款合为一行）

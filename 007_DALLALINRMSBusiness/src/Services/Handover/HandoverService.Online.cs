@@ -45,6 +45,14 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 var credits = await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { HandoverId = handoverId, BeginTime = beginTime ?? default, EndTime = endTime ?? default, TransactionType = CreditTransactionType.Repayment, PageSize = int.MaxValue });
                 online.CreditRepaymentPays = (credits?.PagedList?.Items ?? new List<CreditTransactionListViewModel>())
                     .Select(t => OnlinePay(BusinessType.挂账还款, t.CreatedOn, t.TransactionAmount, t.TransactionAmount - t.CouponAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
+                // 挂账统计：按营业日记下各客户的还款
+                foreach (var credit in credits?.PagedList?.Items ?? new List<CreditTransactionListViewModel>())
+                {
+                    OnlineBusinessData(online, credit.CreatedOn).CreditData.CreditOrderDataList.Add(new HandoverCreditOrderDataViewModel
+                    {
+                        CreatedDate = credit.CreatedOn, SourceType = 1, CreditCustomerName = credit.CreditCustomerName, CreditRepaymentAmount = credit.TransactionAmount
+                    });
+                }
 
                 var memberApi = new MemberApi();
                 var recharges = (await memberApi.RechargeQueryPageList(new QueryRechargePageListParamModel { HandoverId = handoverId, BeginTime = beginTime ?? DateTime.MinValue, EndTime = endTime ?? DateTime.MinValue, PageSize = int.MaxValue }))?.Items ?? new();
@@ -52,6 +60,15 @@ namespace DALLALIN.RMS.Business.Services.Handover
                     .Select(t => OnlinePay(t.RechargeType, t.CreatedOn, t.SelfAmount, t.SelfAmount, t.PaymentPatternType, t.PaymentPatternName)).ToList();
                 online.RechargePays = rechargePays.Where(t => !GiftCardRechargeTypes.Contains(t.BusinessType)).ToList();
                 online.GiftCardPays = rechargePays.Where(t => GiftCardRechargeTypes.Contains(t.BusinessType)).ToList();
+                // 会员统计：按营业日记下会员充值（本金与赠送）
+                foreach (var recharge in recharges.Where(t => IsPaidOrder(t.OrderStatus) && !GiftCardRechargeTypes.Contains(t.RechargeType)))
+                {
+                    OnlineBusinessData(online, recharge.CreatedOn).MemberBalanceChange.Add(new HandoverMemberBalanceChangeViewModel
+                    {
+                        CreatedDate = recharge.CreatedOn, BusinessType = recharge.RechargeType, TotalAmount = recharge.TotalRechargeAmount,
+                        SelfAmount = recharge.SelfAmount, GiveAmount = recharge.TotalRechargeAmount - recharge.SelfAmount, BillCount = 1
+                    });
+                }
 
                 var equitiesCards = (await memberApi.EquitiesCardBuyQueryPageList(new QueryEquitiesCardPageListParamModel { HandoverId = handoverId, BeginTime = beginTime, EndTime = endTime, PageSize = int.MaxValue }))?.Items ?? new();
                 online.EquitiesCardPays = equitiesCards.Where(t => IsPaidOrder(t.OrderStatus))
@@ -121,7 +138,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 foreach (var pay in list)
                 {
                     // 营业日按门店的营业日切换时间，不早于班次的营业日
-                    var date = (pay.CreatedDate - DataCache.Instance.BusinessDayStartTime).Date;
+                    var date = OnlineBusinessDate(pay.CreatedDate);
                     date = date < handoverBusinessDate.Date ? handoverBusinessDate.Date : date;
                     var day = result.BusinessDayPayDatas.FirstOrDefault(t => t.DataDate == date);
                     if (day == null)

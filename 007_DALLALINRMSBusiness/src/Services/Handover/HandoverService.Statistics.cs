@@ -1,4 +1,9 @@
+using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
+using DALLALIN.RMS.Common.Log;
+using DALLALIN.RMS.Models.ParamModel.Report;
+using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.DaySettlement;
@@ -84,6 +89,153 @@ namespace DALLALIN.RMS.Business.Services.Handover
                     .Select(g => new HandoverDishGiveSummaryViewModel { DishName = g.Key, GiveNum = g.Sum(t => t.GiftCount), GiveAmount = g.Sum(t => t.GiftAmount) })
                     .ToList()
             };
+        }
+
+        #endregion
+
+        #region 会员、挂账、团购、外卖统计（交班与日结共用）
+
+        /// <summary>
+        /// 团购券支付的方式类型（美团、抖音、大众点评、电子小票；团购统计按它分页）
+        /// </summary>
+        private static readonly PaymentPatternType[] GroupCouponPatternTypes = { PaymentPatternType.MeiTuan, PaymentPatternType.Douyin, PaymentPatternType.DaZhongDianPin, PaymentPatternType.DianZiXiaoPiao };
+
+        /// <summary>
+        /// 云端收款单据的营业日（按门店的营业日切换时间）
+        /// </summary>
+        internal static DateTime OnlineBusinessDate(DateTime createdOn) => (createdOn - DataCache.Instance.BusinessDayStartTime).Date;
+
+        /// <summary>
+        /// 云端单据所在营业日的业务数据（会员余额变动、客户还款），没有时加入
+        /// </summary>
+        private static HandoverOnlineBusinessDataViewModel OnlineBusinessData(HandoverOnlineDataViewModel online, DateTime createdOn)
+        {
+            var date = OnlineBusinessDate(createdOn);
+            if (!online.HandoverBusinessDataDic.TryGetValue(date, out var data))
+            {
+                data = online.HandoverBusinessDataDic[date] = new HandoverOnlineBusinessDataViewModel();
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// 会员、挂账、团购、外卖统计：由账单收款（储值支付、挂账、团购券）、已结账单（外卖订单）及云端本期的充值与还款汇总；
+        /// 会员数、卡余额与挂账客户（累计数、剩余可挂账额度）只在云端，联网时取截至本期结束的
+        /// </summary>
+        /// <param name="data">填入的营业日数据</param>
+        /// <param name="pays">本期账单收款（支付成功的）</param>
+        /// <param name="settled">本期已结账单</param>
+        /// <param name="onlineDatas">本期云端的充值与还款</param>
+        internal static async Task FillOtherDataAsync(ISqlSugarClient db, BusinessDateDataViewModel data, List<PosConsumptionPayInfo> pays, List<PosConsumptionInfo> settled,
+            IEnumerable<HandoverOnlineBusinessDataViewModel> onlineDatas, DateTime beginTime, DateTime endTime, bool isNetOk)
+        {
+            var onlines = (onlineDatas ?? Enumerable.Empty<HandoverOnlineBusinessDataViewModel>()).ToList();
+
+            // 会员：充值（云端）、卡余额消费（储值支付，本金与赠送）
+            var recharges = onlines.SelectMany(t => t.MemberBalanceChange).ToList();
+            var cardPays = pays.Where(t => t.PaymentAccountType == (long)OnlinePaymentAccountType.储值支付).ToList();
+            var member = data.MemberData;
+            member.MemberRecharge = new HandoverMemberRechargeViewModel { RechargeAmount = recharges.Sum(t => t.TotalAmount), SelfAmount = recharges.Sum(t => t.SelfAmount), GiveAmount = recharges.Sum(t => t.GiveAmount) };
+            member.MemberConsumption = new HandoverMemberRechargeViewModel
+            {
+                RechargeAmount = cardPays.Sum(t => t.PaidAmount - t.RefundAmount),
+                SelfAmount = cardPays.Sum(t => t.PrincipalPaidAmount - t.RefundPrincipalAmount),
+                GiveAmount = cardPays.Sum(t => t.GiftPaidAmount - t.RefundGiftAmount)
+            };
+            member.MemberSummary.RechargeAmount = member.MemberRecharge.RechargeAmount;
+            member.MemberSummary.ConsumptionAmount = member.MemberConsumption.RechargeAmount;
+
+            // 挂账：账单的挂账（按挂账客户）、云端的还款
+            var creditPays = pays.Where(t => t.PaymentAccountType == (long)OnlinePaymentAccountType.挂账消费).ToList();
+            var repayments = onlines.SelectMany(t => t.CreditData.CreditOrderDataList).ToList();
+            var credit = data.CreditData;
+            credit.CreditSummaryData.CreditAmount = creditPays.Sum(t => t.PaidAmount - t.RefundAmount);
+            credit.CreditSummaryData.CreditRepaymentAmount = repayments.Sum(t => t.CreditRepaymentAmount);
+            credit.CreditOrderDataList = creditPays.Select(t => (Name: t.CreditorName, t.ConsumptionId, Credit: t.PaidAmount - t.RefundAmount, Repayment: 0m))
+                .Concat(repayments.Select(t => (Name: t.CreditCustomerName, ConsumptionId: 0L, Credit: 0m, Repayment: t.CreditRepaymentAmount)))
+                .GroupBy(t => t.Name ?? string.Empty)
+                .Select(g => new HandoverCreditOrderDataViewModel
+                {
+                    CreditCustomerName = g.Key,
+                    OrderCount = g.Where(t => t.ConsumptionId > 0).Select(t => t.ConsumptionId).Distinct().Count(),
+                    CreditAmount = g.Sum(t => t.Credit),
+                    CreditRepaymentAmount = g.Sum(t => t.Repayment)
+                })
+                .ToList();
+
+            // 团购：团购券支付（外卖平台的在线支付除外），按平台与券名
+            data.GroupCouponDatas = pays.Where(t => GroupCouponPatternTypes.Contains(t.PaymentPatternType) && t.IsFromOnline == 0)
+                .GroupBy(t => new { PaymentAccountType = (long)t.PaymentPatternType, CouponName = t.CouponName.IsNullOrWhiteSpace() ? t.PaymentName : t.CouponName })
+                .Select(g => new HandoverGroupCouponDataViewModel
+                {
+                    PaymentAccountType = g.Key.PaymentAccountType,
+                    CouponName = g.Key.CouponName,
+                    OrderCount = g.Select(t => t.ConsumptionId).Distinct().Count(),
+                    PayCount = g.Sum(t => Math.Max(t.CouponCounts, 1)),
+                    OriginAmount = g.Sum(t => t.PaidAmount),
+                    PromoAmount = g.Sum(t => t.PaidPromoAmount),
+                    IncomeAmount = g.Sum(t => t.PaidIncomeAmount - t.RefundAmount)
+                })
+                .ToList();
+
+            // 外卖：已结账单的三方外卖订单，按订单来源（平台）
+            var sources = settled.ToDictionary(t => t.Id, t => (OrderSourceType)t.OrderSource);
+            var consumptionIds = sources.Keys.ToList();
+            var takeouts = consumptionIds.Count == 0 ? new List<TpThirdTakeoutOrderInfo>() : await db.Queryable<TpThirdTakeoutOrderInfo>()
+                .Where(t => consumptionIds.Contains(t.ConsumptionId) && t.StatusCode == 1)
+                .ToListAsync();
+            data.ThirdTakeoutOrderDatas = takeouts.GroupBy(t => sources[t.ConsumptionId])
+                .Select(g => new HandoverThirdTakeoutOrderViewModel
+                {
+                    OrderSource = g.Key,
+                    OrderCount = g.Count(),
+                    DishAmount = g.Sum(t => t.DishAmount),
+                    PlatformActivityPromoAmount = g.Sum(t => t.PlatformActivityPromoAmount),
+                    MerchantActivityPromoAmount = g.Sum(t => t.MerchantActivityPromoAmount),
+                    MerchantDeliveryPromoAmount = g.Sum(t => t.MerchantDeliveryPromoAmount),
+                    MerchantOtherPromoAmount = g.Sum(t => t.MerchantOtherPromoAmount),
+                    TotalPromoAmount = g.Sum(t => t.TotalPromoAmount),
+                    DeliveryFeeAmount = g.Sum(t => t.DeliveryFeeAmount),
+                    TotalAmount = g.Sum(t => t.TotalActualAmount),
+                    PlatformCommissionAmount = g.Sum(t => t.PlatformCommissionAmount),
+                    MerchantIncomeAmount = g.Sum(t => t.MerchantIncomeAmount)
+                })
+                .ToList();
+
+            if (!isNetOk)
+            {
+                return;
+            }
+            try
+            {
+                var report = await new ReportApi().BusinessOverviewMemberData(new BusinessOverviewReportParamModel { BeginTime = beginTime, EndTime = endTime });
+                if (report != null)
+                {
+                    member.MemberSummary.MemberCount = report.MemberSummary.MemberCount;
+                    member.MemberSummary.NewMemberCount = report.MemberCount.NewTotalMemberCount;
+                    member.MemberSummary.RechargeBalance = report.MemberSummary.RechargeBalance;
+                    member.MemberCount = new HandoverMemberCountViewModel
+                    {
+                        TotalMemberCount = report.MemberCount.TotalMemberCount,
+                        NewMemberCount = report.MemberCount.NewTotalMemberCount,
+                        TotalRechargeMemberCount = report.MemberCount.RechargeMemberCount,
+                        NewRechargeMemberCount = report.MemberCount.NewRechargeMemberCount
+                    };
+                    member.MemberBalance = new HandoverMemberRechargeViewModel { RechargeAmount = report.MemberBalance.RechargeAmount, SelfAmount = report.MemberBalance.SelfAmount, GiveAmount = report.MemberBalance.GiveAmount };
+                }
+                var customers = (await new CreditApi().GetCreditCustomerListAsync(new CreditCustomerListParamModel { SourceType = CreditCustomerSourceType.全部, Type = CreditCustomerType.全部, PageNum = 1, PageSize = int.MaxValue }))?.PagedList?.Items ?? new List<CreditCustomerListViewModel>();
+                credit.CreditSummaryData.CreditCustomerCount = customers.Count;
+                foreach (var row in credit.CreditOrderDataList)
+                {
+                    var customer = customers.FirstOrDefault(t => t.Name == row.CreditCustomerName);
+                    row.RemainingCreditAmount = customer?.RemainAmount ?? 0;
+                    row.SourceType = (int)(customer?.SourceType ?? default);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error("读取会员与挂账客户数据失败", ex);
+            }
         }
 
         #endregion

@@ -508,6 +508,18 @@ namespace DALLALIN.RMS.Business.Services.Handover
                 result.OnlineDataRecords = await LoadOnlineDataAsync(handoverId);
             }
             AddOnlinePays(result, handoverInfo.BusinessDate, isCalcDetail);
+            if (isCalcDetail)
+            {
+                // 会员、挂账、团购、外卖：按营业日（云端单据的营业日不早于班次的营业日，与收款汇总一致）
+                foreach (var day in result.BusinessDayPayDatas)
+                {
+                    var dayPays = pays.Where(t => t.BusinessDate.Date == day.DataDate).ToList();
+                    var dayConsumptionIds = dayPays.Select(t => t.ConsumptionId).ToHashSet();
+                    var dayOnlines = result.OnlineDataRecords.HandoverBusinessDataDic
+                        .Where(t => (t.Key < handoverInfo.BusinessDate.Date ? handoverInfo.BusinessDate.Date : t.Key) == day.DataDate).Select(t => t.Value);
+                    await FillOtherDataAsync(db, day, dayPays, settled.Where(t => dayConsumptionIds.Contains(t.Id)).ToList(), dayOnlines, beginTime, endTime, isNetOk);
+                }
+            }
 
             return result;
         }
