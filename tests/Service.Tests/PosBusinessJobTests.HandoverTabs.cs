@@ -29,7 +29,8 @@ public partial class PosBusinessJobTests
     public async Task DishesSoldGivenAndReturned_AreListedInTheHandoverAndDaySettlementDishTabs()
     {
         await _service.SignInAsync(); // the shift is open
-        var handover = await HandoverService.GetCurrentHandoverAsync();
+        var shiftBefore = (await ShiftDayAsync()).SaleDishData;
+        var dayBefore = (await DaySettlementAsync()).SaleDishData;
         var bill = await OpenTableWithDishAsync(HandoverDishTable, Dish(3));
         await bill.StandartSaveOrder(SaveParam(), null);
         var noodles = bill.OrderLogic.OrderItems.First(t => !t.IsShopCart);
@@ -38,19 +39,19 @@ public partial class PosBusinessJobTests
         await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
         await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
 
-        var shift = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
-        var sale = shift.BusinessDayPayDatas.Single(t => t.DataDate == DataCache.Instance.CurrentBusinessDate.Date).SaleDishData;
+        var sale = (await ShiftDayAsync()).SaleDishData;
         var day = (await DaySettlementAsync()).SaleDishData;
 
-        // 1 sold, 1 given (both sold), 1 returned
-        Assert.Equal(2, sale.DishSummary.Single(t => t.Name == "Test noodles").SaleNum);
-        Assert.Equal(2, sale.DishSpecSummary.Single(t => t.Name == "Test noodles(Bowl)").SaleNum);
-        Assert.Equal((1m, 12.5m), sale.DishReturnSummary.Where(t => t.DishName == "Test noodles").Select(t => (t.ReturnNum, t.ReturnAmount)).Single());
-        Assert.Equal((1m, 12.5m), sale.DishGiveSummary.Where(t => t.DishName == "Test noodles").Select(t => (t.GiveNum, t.GiveAmount)).Single());
+        // 1 sold, 1 given (both sold), 1 returned; the other tests' noodles are taken off
+        static decimal Sold(IEnumerable<(string Name, decimal Num)> rows, string name) => rows.Where(t => t.Name == name).Sum(t => t.Num);
+        Assert.Equal(2, Sold(sale.DishSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles") - Sold(shiftBefore.DishSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles"));
+        Assert.Equal(2, Sold(sale.DishSpecSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles(Bowl)") - Sold(shiftBefore.DishSpecSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles(Bowl)"));
+        Assert.Equal(12.5m, Sold(sale.DishReturnSummary.Select(t => (t.DishName, t.ReturnAmount)), "Test noodles") - Sold(shiftBefore.DishReturnSummary.Select(t => (t.DishName, t.ReturnAmount)), "Test noodles"));
+        Assert.Equal(12.5m, Sold(sale.DishGiveSummary.Select(t => (t.DishName, t.GiveAmount)), "Test noodles") - Sold(shiftBefore.DishGiveSummary.Select(t => (t.DishName, t.GiveAmount)), "Test noodles"));
         Assert.Equal(sale.DishSummary.Sum(t => t.SaleNum), sale.DishTypeSummary.Sum(t => t.SaleNum));
-        Assert.Equal(2, day.DishSummary.Single(t => t.Name == "Test noodles").SaleNum);
-        Assert.Equal(1, day.DishReturnSummary.Single(t => t.DishName == "Test noodles").ReturnNum);
-        Assert.Equal(1, day.DishGiveSummary.Single(t => t.DishName == "Test noodles").GiveNum);
+        Assert.Equal(2, Sold(day.DishSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles") - Sold(dayBefore.DishSummary.Select(t => (t.Name, t.SaleNum)), "Test noodles"));
+        Assert.Equal(1, Sold(day.DishReturnSummary.Select(t => (t.DishName, t.ReturnNum)), "Test noodles") - Sold(dayBefore.DishReturnSummary.Select(t => (t.DishName, t.ReturnNum)), "Test noodles"));
+        Assert.Equal(1, Sold(day.DishGiveSummary.Select(t => (t.DishName, t.GiveNum)), "Test noodles") - Sold(dayBefore.DishGiveSummary.Select(t => (t.DishName, t.GiveNum)), "Test noodles"));
     }
 
     [Fact]

@@ -49,7 +49,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
                         PromoAmount = sold.Sum(t => t.ItemTotalPromoAmount),
                         IncomeAmount = sold.Sum(t => t.ItemActualAmount - t.ItemPayPromoAmount),
                         ReturnCount = returned.Sum(t => t.ItemNum),
-                        ReturnAmount = returned.Sum(t => t.ItemOriginPrice * t.ItemNum),
+                        ReturnAmount = returned.Sum(t => Math.Round(t.ItemOriginPrice * t.ItemNum, 2)),
                         GiftCount = given.Sum(t => t.ItemNum),
                         GiftAmount = given.Sum(t => t.ItemOriginAmount)
                     };
