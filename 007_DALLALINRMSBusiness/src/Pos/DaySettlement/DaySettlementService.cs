@@ -108,6 +108,11 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
 
             FillPayData(result);
             FillBusinessData(result);
+            FillSaleData(result);
+            result.MemberData = result.DataRecord.OnlineRecord.MemberData;
+            result.CreditData = result.DataRecord.OnlineRecord.CreditData;
+            result.GroupCouponDatas = result.DataRecord.GroupCouponReocrds;
+            result.ThirdTakeoutOrderDatas = result.DataRecord.ThirdTakeoutOrderReocrds;
             return result;
         }
 
@@ -154,6 +159,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
 
+            IEnumerable<HandoverOnlineBusinessDataViewModel> onlineDatas = new List<HandoverOnlineBusinessDataViewModel>();
             // 订金收款在云端：联网时取营业日收取的订金单（按订金单计一笔）
             if (!result.IsOffline)
             {
@@ -165,7 +171,20 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 result.DataRecord.OnlineRecord.CreditRepaymentPays = DayPays(online.CreditRepaymentPays);
                 result.DataRecord.OnlineRecord.EquitiesCardPays = DayPays(online.EquitiesCardPays);
                 result.DataRecord.OnlineRecord.CouponPackagePays = DayPays(online.CouponPackagePays);
+                onlineDatas = online.HandoverBusinessDataDic.Values;
             }
+
+            // 会员、挂账、团购、外卖（与交班同一算法；会员数、卡余额、挂账客户为日结时云端的数据，随日结保存）
+            var other = new BusinessDateDataViewModel { DataDate = businessDate };
+            await HandoverService.FillOtherDataAsync(db, other, pays, settled, onlineDatas, beginTime, endTime, !result.IsOffline);
+            result.DataRecord.OnlineRecord.MemberData = Copy<DaySettlementOnlineRecord.DaySettlementMemberDataRecord>(other.MemberData);
+            result.DataRecord.OnlineRecord.CreditData = Copy<DaySettlementOnlineRecord.DaySettlementCreditDataRecord>(other.CreditData);
+            result.DataRecord.OnlineRecord.MemberBalanceChange = Copy<List<DaySettlementMemberBalanceChangeRecord>>(onlineDatas.SelectMany(t => t.MemberBalanceChange));
+            result.DataRecord.GroupCouponReocrds = Copy<List<DaySettlementGroupCouponRecord>>(other.GroupCouponDatas);
+            result.DataRecord.ThirdTakeoutOrderReocrds = Copy<List<DaySettlementThirdTakeoutOrderReocrd>>(other.ThirdTakeoutOrderDatas);
+
+            // 已结账单的菜品：按菜品、规格、类别、出品部门合并
+            result.DataRecord.DishRecords = await HandoverService.LoadDishRecordsAsync(db, settled.Select(t => t.Id).ToList());
 
             // 已结账单：按订单类型与来源汇总
             result.DataRecord.OrderRecords = settled
@@ -186,6 +205,11 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                 })
                 .ToList();
         }
+
+        /// <summary>
+        /// 交班的统计转为日结的记录（两者的模型字段同名）
+        /// </summary>
+        private static T Copy<T>(object value) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
 
         /// <summary>
         /// 云端收款单据转为日结收款流水（如订金收款流水，按支付方式名称与账单收款合为一行）
@@ -334,6 +358,27 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
                     PeopleCount = g.Sum(t => t.PeopleCount)
                 })
                 .ToList();
+        }
+
+        /// <summary>
+        /// 菜品统计（由菜品记录汇总，与交班同一算法）：按大类、小类、出品部门、菜品、规格汇总销售，及退菜、赠菜
+        /// </summary>
+        private static void FillSaleData(DaySettlementResultViewModel result)
+        {
+            var sale = HandoverService.GetSaleData(result.DataRecord.DishRecords);
+            static List<DaySettlementDishStatisticsViewModel> Summary(List<HandoverDishStatisticsViewModel> list) => list
+                .Select(t => new DaySettlementDishStatisticsViewModel { Name = t.Name, SaleNum = t.SaleNum, SaleAmount = t.SaleAmount, PromoAmount = t.PromoAmount, SaleIncome = t.SaleIncome })
+                .ToList();
+            result.SaleDishData = new DaySettlementSaleDataViewModel
+            {
+                DishBigTypeSummary = Summary(sale.DishBigTypeSummary),
+                DishTypeSummary = Summary(sale.DishTypeSummary),
+                DepartmentSummary = Summary(sale.DepartmentSummary),
+                DishSummary = Summary(sale.DishSummary),
+                DishSpecSummary = Summary(sale.DishSpecSummary),
+                DishReturnSummary = sale.DishReturnSummary.Select(t => new DaySettlementDishReturnSummaryViewModel { DishName = t.DishName, ReturnNum = t.ReturnNum, ReturnAmount = t.ReturnAmount }).ToList(),
+                DishGiveSummary = sale.DishGiveSummary.Select(t => new DaySettlementDishGiveSummaryViewModel { DishName = t.DishName, GiveNum = t.GiveNum, GiveAmount = t.GiveAmount }).ToList()
+            };
         }
 
         #endregion
