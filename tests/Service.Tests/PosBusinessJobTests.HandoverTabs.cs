@@ -71,7 +71,7 @@ public partial class PosBusinessJobTests
             new BiPaymentPatternInfo { PaymentPatternId = StoredPatternId, PaymentPatternType = 2, PaymentPatternName = "会员储值" });
         await bill.CreditPay(new CreditPayParamVModel { Amount = 12.5m, CreditorId = CreditCustomerId, CreditorName = "某某公司", OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.CreditPay, PaymentPatternName = "挂账" });
-        await bill.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel { CouponCode = "TP0001", CouponCodes = { "TP0001" }, UsedCouponNum = 1, PlatformType = ThirdPlatformType.Meituan, OperatorId = StaffId, OperatorName = "Service test" },
+        await bill.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel { CouponCode = "TP0002", CouponCodes = { "TP0002" }, UsedCouponNum = 1, PlatformType = ThirdPlatformType.Meituan, OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.MeiTuan, PaymentPatternName = "美团" });
         await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
         await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
