@@ -1,4 +1,5 @@
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Handover;
@@ -8,6 +9,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ParamModel.Member;
+using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.Models.ViewModels.Handover;
 using static Service.Tests.ServiceFixture;
 
@@ -18,7 +20,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long HandoverDishTable = 990000000003501, HandoverPaysTable = 990000000003502, HandoverTakeoutTable = 990000000003503, CreditCustomerId = 4001;
+    private const long HandoverDishTable = 990000000003501, HandoverPaysTable = 990000000003502, HandoverTakeoutTable = 990000000003503;
 
     /// <summary>The shift's detail of the current business day (the dialog shows one day at a time).</summary>
     private static async Task<BusinessDateDataViewModel> ShiftDayAsync() =>
@@ -62,14 +64,17 @@ public partial class PosBusinessJobTests
         var handover = await HandoverService.GetCurrentHandoverAsync();
         var shiftBefore = await ShiftDayAsync();
         var dayBefore = await DaySettlementAsync();
+        // a credit customer of its own, so that the others' debts stay as the stand-in seeds them
+        var creditor = $"Test creditor {DateTime.Now.Ticks}";
+        var creditorId = await new CreditApi().CreditCustomerSaveAsync(new CreditCustomerSaveModel { Name = creditor });
 
-        // 37.5: 会员储值 12.5, 挂账 12.5 to 某某公司, a 美团 coupon for the rest; then a 现金 充值 of 100
+        // 37.5: 会员储值 12.5, 挂账 12.5 to the credit customer, a 美团 coupon for the rest; then a 现金 充值 of 100
         var bill = await OpenTableWithDishAsync(HandoverPaysTable, Dish(3));
         await bill.StandartSaveOrder(SaveParam(), null);
         await bill.MemberLogin(card);
         await bill.MemberPay(new MemberCardPayParamVModel { Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternId = StoredPatternId, PaymentPatternType = 2, PaymentPatternName = "会员储值" });
-        await bill.CreditPay(new CreditPayParamVModel { Amount = 12.5m, CreditorId = CreditCustomerId, CreditorName = "某某公司", OperatorId = StaffId, OperatorName = "Service test" },
+        await bill.CreditPay(new CreditPayParamVModel { Amount = 12.5m, CreditorId = creditorId, CreditorName = creditor, OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.CreditPay, PaymentPatternName = "挂账" });
         await bill.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel { CouponCode = "TP0002", CouponCodes = { "TP0002" }, UsedCouponNum = 1, PlatformType = ThirdPlatformType.Meituan, OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.MeiTuan, PaymentPatternName = "美团" });
@@ -88,11 +93,11 @@ public partial class PosBusinessJobTests
         Assert.True(shift.MemberData.MemberCount.TotalMemberCount > 0);
         Assert.Equal((100m, 12.5m), (day.MemberData.MemberRecharge.RechargeAmount - dayBefore.MemberData.MemberRecharge.RechargeAmount,
             day.MemberData.MemberConsumption.RechargeAmount - dayBefore.MemberData.MemberConsumption.RechargeAmount));
-        // 挂账统计: 某某公司 with the bill's credit
-        decimal Credit(List<HandoverCreditOrderDataViewModel> rows) => rows.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount);
+        // 挂账统计: the credit customer with the bill's credit
+        decimal Credit(List<HandoverCreditOrderDataViewModel> rows) => rows.Where(t => t.CreditCustomerName == creditor).Sum(t => t.CreditAmount);
         Assert.Equal(12.5m, Credit(shift.CreditData.CreditOrderDataList) - Credit(shiftBefore.CreditData.CreditOrderDataList));
-        Assert.Equal(12.5m, day.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount)
-            - dayBefore.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == "某某公司").Sum(t => t.CreditAmount));
+        Assert.Equal(12.5m, day.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == creditor).Sum(t => t.CreditAmount)
+            - dayBefore.CreditData.CreditOrderDataList.Where(t => t.CreditCustomerName == creditor).Sum(t => t.CreditAmount));
         // 团购统计: the 美团 coupon under its platform's tab
         Assert.Equal(1, shift.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount)
             - shiftBefore.GroupCouponDatas.Where(t => t.PaymentAccountType == (long)PaymentPatternType.MeiTuan).Sum(t => t.PayCount));
