@@ -27,6 +27,24 @@ public partial class PosBusinessJobTests
         (await new HandoverService().GetResultViewByHandoverAsync(await HandoverService.GetCurrentHandoverAsync(), true, true))
         .BusinessDayPayDatas.SingleOrDefault(t => t.DataDate == DataCache.Instance.CurrentBusinessDate.Date) ?? new BusinessDateDataViewModel();
 
+    /// <summary>An ordered dish carries its department's name, by which the 出品部门 tabs group it (they read 未分类 without it).</summary>
+    [Fact]
+    public Task OrderedDish_CarriesItsDepartmentsName() => WithDishesAsync(async () =>
+    {
+        const long department = 990000000003510;
+        await ExecuteAsync("INSERT INTO `bi_department` (`id`, `department_id`, `department_name`, `status_code`) VALUES (@id, @id, 'Test kitchen', 1)", ("@id", department));
+        await ExecuteAsync("UPDATE `bi_dish` SET `department_id` = @id WHERE `dish_id` = @dish", ("@id", department), ("@dish", Noodles.Dish.DishId));
+        DataCache.Instance.ClearAll();
+        try
+        {
+            Assert.Equal("Test kitchen", Dish(1)[0].DepartmentName);
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `bi_department` WHERE `department_id` = @id", ("@id", department));
+        }
+    });
+
     [Fact]
     public async Task DishesSoldGivenAndReturned_AreListedInTheHandoverAndDaySettlementDishTabs()
     {

@@ -235,6 +235,7 @@ namespace DALLALIN.RMS.Business.Services
                 DishProperty = (OrderDishProperty)dish.DishProperty,
                 IsTemp = dish.IsTemporary,
                 DepartmentId = dish.DepartmentId,
+                DepartmentName = DataCache.Instance.Departments.Find(t => t.DepartmentId == dish.DepartmentId)?.DepartmentName,
                 IncomeSubjectId = dish.IncomeSubjectId,
                 TaxRate = dish.TaxRate,
                 EstimatedCosts = map?.EstimatedCosts ?? 0,

@@ -126,6 +126,7 @@ namespace DALLALIN.RMS.Business
                 DishProperty = (OrderDishProperty)dish.Dish.DishProperty,
                 IsTemp = dish.Dish.IsTemporary,
                 DepartmentId = baseDish?.DepartmentId ?? 0,
+                DepartmentName = DataCache.Instance.Departments.Find(t => t.DepartmentId == baseDish?.DepartmentId)?.DepartmentName,
                 IncomeSubjectId = baseDish?.IncomeSubjectId ?? 0,
                 TaxRate = baseDish?.TaxRate ?? 0,
                 ItemNum = num,
