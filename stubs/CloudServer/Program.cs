@@ -184,8 +184,8 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["wine/SaveLocation"] = r => store.SaveWineLab("LocationItems", r.Body),
     ["wine/SaveExpiredLab"] = r => store.SaveWineLab("ExpiredLabItems", r.Body),
     // wine: deposit, take-out (remaining quantities, a record per dish) and the dishes that can be deposited
-    ["wine/WineSave"] = r => store.WineSave(r.Body, r.Shop, r.User),
-    ["wine/WineTakeOut"] = r => store.WineTakeOut(r.Body, r.Shop, r.User),
+    ["wine/WineSave"] = r => store.WineSave(r.Body, r.Shop),
+    ["wine/WineTakeOut"] = r => store.WineTakeOut(r.Body, r.Shop),
     ["wineDishMenu/GetPagedWineSaveDishList"] = r => store.WineDishes(r.Body),
     // test hooks (a test's own call sets the payment outcome / reads the sms code it needs)
     ["test/SetPayResult"] = r => store.SetPayResult(r.S("tradeNo"), (int)r.L("executeStatus")),

@@ -165,7 +165,7 @@ partial class Store
     private const int WineSaving = 1, WineAllTaken = 2, WineOpSave = 1, WineOpTakeOut = 2;
 
     /// <summary>A deposit order with its dishes (remaining = saved); the same BusinessNo gives back the order it made.</summary>
-    public JsonObject WineSave(JsonObject body, JsonObject shop, JsonObject user)
+    public JsonObject WineSave(JsonObject body, JsonObject shop)
     {
         var businessNo = S(body, "BusinessNo");
         var order = string.IsNullOrWhiteSpace(businessNo) ? null : One("wineOrders", "BusinessNo", businessNo);
@@ -192,7 +192,7 @@ partial class Store
                     ["ExpireTime"] = expire.ToString("yyyy-MM-dd HH:mm:ss"), ["Status"] = WineSaving, ["IsOutside"] = Long(Get(i, "IsOutSide")),
                 };
                 order["DishItems"].AsArray().Add(dish);
-                WineRecord(order, dish, WineOpSave, Dec(dish["SaveQuantity"]), businessNo, S(body, "Remark"), shop, user);
+                WineRecord(order, dish, WineOpSave, Dec(dish["SaveQuantity"]), businessNo, S(body, "Remark"), shop);
             }
             WineBaseInfo(order);
             List("wineOrders").Add(order);
@@ -201,7 +201,7 @@ partial class Store
     }
 
     /// <summary>Takes quantities out of an order's dishes (none above what remains); a dish with nothing left, and an order with no dish left, become all taken out.</summary>
-    public JsonObject WineTakeOut(JsonObject body, JsonObject shop, JsonObject user)
+    public JsonObject WineTakeOut(JsonObject body, JsonObject shop)
     {
         var orderId = Long(Get(body, "WineSaveOrderId"));
         var order = (orderId > 0 ? One("wineOrders", "Id", orderId) : One("wineOrders", "SerialNumber", S(body, "WineSaveOrderNumber"))) ?? throw new Refused("存酒单不存在");
@@ -220,14 +220,14 @@ partial class Store
         {
             dish["RemainQuantity"] = Dec(dish["RemainQuantity"]) - quantity;
             if (Dec(dish["RemainQuantity"]) <= 0) dish["Status"] = WineAllTaken;
-            WineRecord(order, dish, WineOpTakeOut, quantity, businessNo, S(body, "Remark"), shop, user);
+            WineRecord(order, dish, WineOpTakeOut, quantity, businessNo, S(body, "Remark"), shop);
         }
         if (dishes.All(d => Dec(d["RemainQuantity"]) <= 0)) order["Status"] = WineAllTaken;
         WineBaseInfo(order);
         return WineResult(order);
     }
 
-    private void WineRecord(JsonObject order, JsonObject dish, int operateType, decimal quantity, string businessNo, string remark, JsonObject shop, JsonObject user)
+    private void WineRecord(JsonObject order, JsonObject dish, int operateType, decimal quantity, string businessNo, string remark, JsonObject shop)
     {
         var record = Add("wineRecords", new JsonObject
         {
@@ -236,7 +236,7 @@ partial class Store
             ["UnitId"] = Long(dish["UnitId"]), ["UnitName"] = dish["UnitName"]?.ToString(), ["OperateQuantity"] = quantity, ["IsOpeningBottle"] = Long(dish["IsOpeningBottle"]),
             ["CreatedOn"] = Now(), ["OperateTime"] = Now(), ["BusinessDate"] = BusinessDay(), ["OperOrgName"] = shop?["ShopName"]?.ToString(), ["CustomerName"] = order["CustomerName"]?.ToString(),
             ["CustomerPhone"] = order["CustomerPhone"]?.ToString(), ["ExpireTime"] = dish["ExpireTime"]?.ToString(), ["Remark"] = remark, ["IsCross"] = Long(order["IsCorss"]),
-            ["OperUserId"] = user?["OperUserId"]?.DeepClone(), ["OperUserName"] = user?["OperUserName"]?.ToString(),
+            ["OperUserId"] = Operator.Id, ["OperUserName"] = Operator.Name,
         });
         order["RecordItems"].AsArray().Add(record.DeepClone());
     }
