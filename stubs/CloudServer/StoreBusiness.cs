@@ -799,12 +799,14 @@ partial class Store
     }
     /// <summary>The coupons a checked-out (99, 100) uploaded bill used: the codes on its live promo rows with an amount, and the number used of each.</summary>
     private static Dictionary<string, long> UsedCoupons(JsonObject upload) =>
-        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        !CheckedOut(upload) ? new() :
         Part(upload, "promos").Where(p => !string.IsNullOrEmpty(S(p, "CouponNo")) && Dec(Get(p, "TotalPromoAmount")) > 0)
             .GroupBy(p => S(p, "CouponNo")).ToDictionary(g => g.Key, g => Math.Max(1, g.Max(p => Long(Get(p, "CurrentUseNum")))));
+    /// <summary>Whether an uploaded bill is checked out (ConsumptionStatus 99 结账, 100 离台).</summary>
+    private static bool CheckedOut(JsonObject upload) => Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is 99 or 100;
     /// <summary>The credit a checked-out (99, 100) uploaded bill puts on each customer: its successful (3, 8) creditor pays (挂账, 1000) less their refunds.</summary>
     private static Dictionary<long, decimal> BillCredits(JsonObject upload) =>
-        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        !CheckedOut(upload) ? new() :
         Part(upload, "pays").Where(p => Long(Get(p, "PaymentPatternType")) == 1000 && Long(Get(p, "PayStatus")) is (3 or 8) && Long(Get(p, "CreditorId")) > 0)
             .GroupBy(p => Long(Get(p, "CreditorId"))).ToDictionary(g => g.Key, g => g.Sum(p => Dec(Get(p, "PaidAmount")) - Dec(Get(p, "RefundAmount"))));
     /// <summary>Books a change of a bill's credit on its customer: the debt, the bill's credit order (挂账还款 lists and repays it) and a 挂账 (1) or 撤销挂账 (3) transaction.</summary>
@@ -825,7 +827,7 @@ partial class Store
     }
     /// <summary>What a checked-out (99, 100) uploaded bill used of each deposit: its live deposit rows' PaidAmount.</summary>
     private static Dictionary<long, decimal> DepositUses(JsonObject upload) =>
-        Long(Get(Get(upload, "consumption") as JsonObject, "ConsumptionStatus")) is not (99 or 100) ? new() :
+        !CheckedOut(upload) ? new() :
         Part(upload, "deposits").Where(d => Long(Get(d, "StatusCode")) == 1 && Long(Get(d, "DepositId")) > 0)
             .GroupBy(d => Long(Get(d, "DepositId"))).ToDictionary(g => g.Key, g => g.Sum(d => Dec(Get(d, "PaidAmount"))));
     /// <summary>Takes a bill's use of a deposit from its remainder (and its booking's): 部分使用 (2) while some is left, 已转出 (5) when none, 未使用 (1) when all is back.</summary>

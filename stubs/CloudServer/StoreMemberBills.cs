@@ -6,7 +6,7 @@ partial class Store
 {
     /// <summary>The member's uploaded bills checked out (ConsumptionStatus 99 结账, 100 离台), latest first.</summary>
     private List<JsonObject> MemberBills(long memberId) =>
-        All("uploadedConsumptions").Where(u => memberId > 0 && Get(u, "consumption") is JsonObject c && Long(Get(c, "MemberId")) == memberId && Long(Get(c, "ConsumptionStatus")) is 99 or 100)
+        All("uploadedConsumptions").Where(u => memberId > 0 && Long(Get(Get(u, "consumption") as JsonObject, "MemberId")) == memberId && CheckedOut(u))
             .OrderByDescending(BillEndTime).ToList();
 
     /// <summary>When a bill ended: its EndTime, else when it was uploaded.</summary>
