@@ -573,7 +573,9 @@ partial class Store
                 ["OperatorTime"] = Date(when)?.ToString("yyyy-MM-dd HH:mm:ss"), ["OperatorTimeStr"] = Date(when)?.ToString("yyyy-MM-dd HH:mm:ss"), ["OrderNo"] = S(Get(c, "SerialNumber")),
                 ["BillDate"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"), ["BillDateStr"] = Date(Get(c, "BillDate"))?.ToString("yyyy-MM-dd HH:mm:ss"),
             };
-            if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0).Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), "", "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
+            // a gift's reason is kept in its row's business extra (GiftReasonName)
+            if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0)
+                .Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), S(Get(JsonNode.Parse(S(Get(d, "BusinessExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject, "GiftReasonName")), "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
             // a returned bill (退单) marks its rows returned only: its reason and time are the bill's
             if (type == 8) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) != 0)
                 .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")) is { Length: > 0 } reason ? reason : S(Get(c, "CancelReason")), S(Get(d, "ReturnAuthName")),

@@ -1,7 +1,9 @@
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ParamModel.Report;
 using static Service.Tests.ServiceFixture;
@@ -9,10 +11,33 @@ using static Service.Tests.ServiceFixture;
 namespace Service.Tests;
 
 /// <summary>
-/// 储值明细 over a member's balance pay as a bill's member pay sends it to the cloud stand-in (member/BalanceChange).
+/// 储值明细 over a member's balance pay as a bill's member pay sends it to the cloud stand-in (member/BalanceChange);
+/// 菜品敏感操作 over a dish given with a reason (赠菜), as the service uploads the bill.
 /// </summary>
 public partial class PosBusinessJobTests
 {
+    private const long GiftReasonTable = 990000000003601;
+
+    [Fact]
+    public async Task GivenDishsReason_ReadsInTheDishSensitiveOperations()
+    {
+        await UseCloudAsync();
+        var bill = await OpenTableWithDishAsync(GiftReasonTable, Dish(2));
+        await bill.StandartSaveOrder(SaveParam(), null);
+        var noodles = bill.OrderLogic.OrderItems.First(t => !t.IsShopCart);
+        await bill.OrderItemPresent(new ManualPresentParamVModel { ItemIdNumMaps = { [noodles.Id] = 1 }, ReasonId = 1, ReasonName = "Test regular guest", OperatorId = StaffId, OperatorName = "Service test" });
+        await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(
+            "SELECT IFNULL(MAX(`upload_status`), 0) FROM `pos_consumption_sync` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) == 1, TimeSpan.FromSeconds(20)));
+
+        var day = DataCache.Instance.CurrentBusinessDate.Date;
+        var gifts = await new ReportApi().GetDishExceptionData(new DishExceptionReportParamModel
+            { BeginTime = day, EndTime = day, ExceptionType = 7, OrderNo = bill.OrderLogic.Consumption.SerialNumber, PageSize = 20 });
+
+        Assert.Equal(("Test noodles", "Test regular guest"), (gifts.Items.Single().DishName, gifts.Items.Single().Reason));
+    }
+
     [Fact]
     public async Task BalancePayOfABill_ReadsInTheStoredValueDetail_AsTheMembersConsumption()
     {

@@ -122,6 +122,7 @@ namespace DALLALIN.RMS.Business.Services
                 data.ItemPrice = d.ItemOriginPrice;
                 data.Quantity = d.ItemNum;
                 data.IsShopCart = false;
+                data.BizExtra = d.BusinessExtra;
                 return (entity: d, data);
             }).ToList();
             var byId = datas.ToDictionary(t => t.data.Id, t => t);
@@ -251,6 +252,8 @@ namespace DALLALIN.RMS.Business.Services
             entity.BigItemTypeId = item.ItemTypeExtraVm?.BigDishTypeId ?? entity.BigItemTypeId;
             entity.BigItemTypeName = item.ItemTypeExtraVm?.BigDishTypeName ?? entity.BigItemTypeName;
             entity.UId = item.Guid;
+            // 菜品业务扩展信息（赠送原因、智盘标签等）存于 business_extra
+            entity.BusinessExtra = item.BizExtra ?? entity.BusinessExtra;
             entity.OrderId = order.Id;
             entity.ConsumptionId = order.ConsumptionId;
             entity.ConsumptionSerialNumber = order.ConsumptionSerialNumber;

@@ -36,6 +36,7 @@ namespace DALLALIN.RMS.Business.Services
                 if (num == item.ItemNum)
                 {
                     item.FreeType = FreeTypePresent;
+                    SetGiftReason(item, param);
                     continue;
                 }
                 var present = ConsumptionLogic.DeserializeAmountLogic(ConsumptionLogic.SerializeAmountLogic(new ConsumptionLogic
@@ -46,6 +47,7 @@ namespace DALLALIN.RMS.Business.Services
                 present.GroupUniFlag = present.Guid;
                 present.ItemNum = num;
                 present.FreeType = FreeTypePresent;
+                SetGiftReason(present, param);
                 item.ItemNum -= num;
                 var order = OrderLogic.Orders.First(t => t.OrderItems.Contains(item));
                 order.OrderItems.Insert(order.OrderItems.IndexOf(item) + 1, present);
@@ -62,6 +64,16 @@ namespace DALLALIN.RMS.Business.Services
                 });
                 if (!result.IsSuccess) throw new MessageException("赠菜失败：" + result.ErrorMessage);
             }
+        }
+
+        /// <summary>
+        /// 赠送原因记在菜品业务扩展信息中（随菜品上传，菜品敏感操作报表按它显示原因）
+        /// </summary>
+        private static void SetGiftReason(OrderItemData item, ManualPresentParamVModel param)
+        {
+            item.BizExtraVm.GiftReasonId = param.ReasonId;
+            item.BizExtraVm.GiftReasonName = param.ReasonName;
+            item.RefreshBizExtra(item.BizExtraVm);
         }
 
         /// <summary>
