@@ -12,11 +12,29 @@ namespace Service.Tests;
 
 /// <summary>
 /// 储值明细 over a member's balance pay as a bill's member pay sends it to the cloud stand-in (member/BalanceChange);
-/// 菜品敏感操作 over a dish given with a reason (赠菜), as the service uploads the bill.
+/// 菜品敏感操作 over a dish given with a reason (赠菜), and 营业数据's 未结账 over a table still dining, as the service uploads the bills.
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long GiftReasonTable = 990000000003601;
+    private const long GiftReasonTable = 990000000003601, OpenBillTable = 990000000003602;
+
+    [Fact]
+    public async Task OrderedDishesOfATableStillDining_CountInTheUnpaidBusiness()
+    {
+        await UseCloudAsync();
+        var day = DataCache.Instance.CurrentBusinessDate.Date;
+        async Task<decimal> UnpaidAsync() => (await new ReportApi().BusinessOverviewSummaryData(new BusinessOverviewReportParamModel { BeginTime = day, EndTime = day })).BusinessSummary.TakeOrginAmount;
+        var before = await UnpaidAsync();
+
+        var bill = await OpenTableWithDishAsync(OpenBillTable, Dish(2));
+        // the opened table is uploaded before anything is ordered
+        Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(
+            "SELECT IFNULL(MAX(`upload_status`), 0) FROM `pos_consumption_sync` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) == 1, TimeSpan.FromSeconds(20)));
+        await bill.StandartSaveOrder(SaveParam(), null);
+
+        // two bowls of 12.50, uploaded as ordered
+        Assert.True(await _service.EventuallyAsync(async () => await UnpaidAsync() - before == 25m, TimeSpan.FromSeconds(20)));
+    }
 
     [Fact]
     public async Task GivenDishsReason_ReadsInTheDishSensitiveOperations()

@@ -96,6 +96,8 @@ namespace DALLALIN.RMS.Business.Services
             var db = Db;
             var names = string.Join("、", selected.Select(t => $"{t.ItemName}×{t.ItemNum:0.##}"));
             await AddOperationLogAsync(db, OrderLogic.Consumption, LogOperationType.OrderDishes, "下单", "下单：" + names, param.OperatorId, param.OperatorName, 0, null);
+            // 未结账的消费单随下单上传（云端营业数据的未结账按它统计）
+            NotifyUpload(OrderLogic.Consumption.Id);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace DALLALIN.RMS.Business.Services
         private static ISqlSugarClient Db => new CommonBusiness().GetDb();
 
         /// <summary>
-        /// 设置消费单变化后通知上传的方法（结账、退单、反结账后调用）
+        /// 设置消费单变化后通知上传的方法（下单、结账、退单、反结账后调用）
         /// </summary>
         public static void SetUploadConsumptionAction(Action action)
         {
