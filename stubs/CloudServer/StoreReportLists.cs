@@ -562,6 +562,8 @@ partial class Store
         var type = Long(Get(body, "ExceptionType")) is var t && t > 0 ? t : 7;
         var names = new Dictionary<long, string> { [4] = "折扣", [7] = "菜品赠送", [8] = "菜品废弃", [9] = "改价", [10] = "时价菜品调整" };
         var rows = new List<JsonObject>();
+        // a dish row's json text field (its business extra, its price change) as an object, empty when unset
+        static JsonObject Extra(JsonObject d, string name) => JsonNode.Parse(S(Get(d, name)) is { Length: > 0 } x ? x : "{}") as JsonObject;
         foreach (var (upload, c) in Uploads(body).Where(u => S(Get(body, "OrderNo")) is not { Length: > 0 } no || S(Get(u.C, "SerialNumber")).Contains(no)))
         {
             var dishes = Part(upload, "orderDishes").Where(d => Long(Get(d, "ItemType")) == 1 && InList(body, "DishIds", Get(d, "ItemId"))).ToList();
@@ -575,12 +577,12 @@ partial class Store
             };
             // a gift's reason is kept in its row's business extra (GiftReasonName)
             if (type == 7) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) == 0 && Long(Get(d, "FreeType")) != 0)
-                .Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), S(Get(JsonNode.Parse(S(Get(d, "BusinessExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject, "GiftReasonName")), "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
+                .Select(d => Row(d, Dec(Get(d, "ItemOriginAmount")), S(Get(Extra(d, "BusinessExtra"), "GiftReasonName")), "", S(Get(d, "CreatedName")), Get(d, "CreatedOn"))));
             // a returned bill (退单) marks its rows returned only: its reason and time are the bill's
             if (type == 8) rows.AddRange(dishes.Where(d => Long(Get(d, "IsReturn")) != 0)
                 .Select(d => Row(d, Origin(d), S(Get(d, "ReturnReason")) is { Length: > 0 } reason ? reason : S(Get(c, "CancelReason")), S(Get(d, "ReturnAuthName")),
                     S(Get(d, "ReturnStaffName")), Date(Get(d, "ReturnTime")) is { Year: > 1 } ? Get(d, "ReturnTime") : Get(c, "CancelTime"))));
-            if (type == 9) rows.AddRange(dishes.Where(d => Long(Get(d, "IsChangePrice")) == 1).Select(d => (D: d, X: JsonNode.Parse(S(Get(d, "ChangePriceExtra")) is { Length: > 0 } x ? x : "{}") as JsonObject))
+            if (type == 9) rows.AddRange(dishes.Where(d => Long(Get(d, "IsChangePrice")) == 1).Select(d => (D: d, X: Extra(d, "ChangePriceExtra")))
                 .Select(t => Row(t.D, (Dec(Get(t.X, "OriginalPrice")) - Dec(Get(t.X, "LastPrice"))) * Dec(Get(t.D, "ItemNum")), S(Get(t.X, "Reason")), "", S(Get(t.X, "OperatorName")), Get(t.X, "LastChangeTime"))));
             // an item discount names its dish by the dish's group flag (ItemGroupUniFlag; the POS leaves its ItemId 0)
             if (type == 4) rows.AddRange(Part(upload, "promos").Where(p => Long(Get(p, "PromoCode")) is 10 or 11)

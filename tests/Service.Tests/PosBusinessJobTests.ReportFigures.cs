@@ -28,8 +28,7 @@ public partial class PosBusinessJobTests
 
         var bill = await OpenTableWithDishAsync(OpenBillTable, Dish(2));
         // the opened table is uploaded before anything is ordered
-        Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(
-            "SELECT IFNULL(MAX(`upload_status`), 0) FROM `pos_consumption_sync` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) == 1, TimeSpan.FromSeconds(20)));
+        await UploadedAsync(bill.OrderLogic.Consumption.Id);
         await bill.StandartSaveOrder(SaveParam(), null);
 
         // two bowls of 12.50, uploaded as ordered
@@ -45,9 +44,8 @@ public partial class PosBusinessJobTests
         var noodles = bill.OrderLogic.OrderItems.First(t => !t.IsShopCart);
         await bill.OrderItemPresent(new ManualPresentParamVModel { ItemIdNumMaps = { [noodles.Id] = 1 }, ReasonId = 1, ReasonName = "Test regular guest", OperatorId = StaffId, OperatorName = "Service test" });
         await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
-        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
-        Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(
-            "SELECT IFNULL(MAX(`upload_status`), 0) FROM `pos_consumption_sync` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) == 1, TimeSpan.FromSeconds(20)));
+        await CheckOutAsync(bill);
+        await UploadedAsync(bill.OrderLogic.Consumption.Id);
 
         var day = DataCache.Instance.CurrentBusinessDate.Date;
         var gifts = await new ReportApi().GetDishExceptionData(new DishExceptionReportParamModel

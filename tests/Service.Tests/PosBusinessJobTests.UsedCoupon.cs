@@ -32,8 +32,7 @@ public partial class PosBusinessJobTests
         await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
         await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
         // the service's upload worker sends the checked-out bill to the cloud
-        Assert.True(await _service.EventuallyAsync(async () => Convert.ToInt32(await ScalarAsync(
-            "SELECT IFNULL(MAX(`upload_status`), 0) FROM `pos_consumption_sync` WHERE `consumption_id` = @id", ("@id", bill.OrderLogic.Consumption.Id))) == 1, TimeSpan.FromSeconds(20)));
+        await UploadedAsync(bill.OrderLogic.Consumption.Id);
 
         var next = await BillWithTheCouponAsync(CouponNextTable);
 
