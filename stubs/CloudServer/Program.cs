@@ -142,7 +142,9 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     // invoices
     ["invoice/ApplyInvoice"] = r => store.ApplyInvoice(r.Body, r.Shop),
     ["invoice/InvoiceFlushRed"] = r => store.FlushRed(r.Body),
-    ["invoice/GetOpenInvoiceRecord"] = r => store.Query("invoiceRecords", r.Body, eq: new[] { "OrderType", "OrderId", "OrderNo:OrderSerial", "CardId", "InvoiceStatus" }, range: "InvoiceTime").ToList(),
+    // 开票状态 全部 (InvoiceStatus.All, -1) lists every status
+    ["invoice/GetOpenInvoiceRecord"] = r => store.Query("invoiceRecords", r.Body, eq: new[] { "OrderType", "OrderId", "OrderNo:OrderSerial", "CardId" }, range: "InvoiceTime")
+        .Where(i => r.L("InvoiceStatus") is -1 or 0 || Store.Long(i["InvoiceStatus"]) == r.L("InvoiceStatus")).ToList(),
     // stored-value activities
     ["activity/GetStoredValueActivities"] = r => store.Activities(r.L("activityType"), 0, 0),
     ["activity/GetStoredValueActivityList"] = r => store.Activities(0, r.L("cardLevelId"), r.L("cardTypeId")),
@@ -461,8 +463,10 @@ partial class Store
         copy["RechargeAmount"] = Where("rechargeOrders", "CardId", Long(card["CardId"])).Where(o => Long(o["OrderStatus"]) > 0).Sum(o => Dec(o["RechargeAmount"]) - Dec(o["RefundSelfAmount"]));
         WithConsumeInfo(card, copy);
         WithHeader(card, copy);
-        // 储值开票: what the recharges hold less the recharge invoices (OrderType 2) issued on the card and not flushed red
-        copy["InvoiceQuota"] = Math.Max(0, Dec(copy["RechargeAmount"]) - All("invoiceRecords").Where(i => Long(i["CardId"]) == Long(card["CardId"]) && Long(i["OrderType"]) == 2 && Long(i["InvoiceStatus"]) is 1 or 2 or 4).Sum(i => Dec(i["InvoiceAmount"])));
+        // 储值开票: what the recharges hold less the recharge invoices (OrderType 2) issued on the card and not flushed red; its 储值开票记录 counts them all
+        var invoices = All("invoiceRecords").Where(i => Long(i["CardId"]) == Long(card["CardId"]) && Long(i["OrderType"]) == 2).ToList();
+        copy["InvoiceQuota"] = Math.Max(0, Dec(copy["RechargeAmount"]) - invoices.Where(i => Long(i["InvoiceStatus"]) is 1 or 2 or 4).Sum(i => Dec(i["InvoiceAmount"])));
+        copy["InvoiceRecordCount"] = invoices.Count;
         return copy;
     }
 
@@ -654,7 +658,7 @@ partial class Store
             ["CardFaceNumber"] = card["CardFaceNo"]?.ToString(), ["CreatedOn"] = Now(), ["OperateTime"] = Now(),
             ["BuyDate"] = Now(), ["ExecuteStatus"] = PayResultOf(body), ["ExecuteErrorMsg"] = IsPaid(body) ? null : "支付未完成", ["OrderStatus"] = IsPaid(body) ? 1 : 0,
             ["PaymentPatternName"] = Get(body, "PaymentPatternName")?.ToString(), ["SourceType"] = Long(Get(body, "TerminalType")),
-            ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")),
+            ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["CreatedBy"] = Operator.Id, ["CreatedName"] = Operator.Name,
         }, o => { o["VoucherNo"] = "V" + o["Id"]; fill(o); });
 
     public JsonObject Refund(string name, JsonObject body)

@@ -192,7 +192,7 @@ partial class Store
             ["TransactionId"] = Long(repayment["Id"]), ["TransactionType"] = 2, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(),
             ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = repayment["SerialNumber"]?.ToString(), ["TransactionAmount"] = amount, ["CreatedOn"] = Now(),
             ["CouponAmount"] = repayment["CouponAmount"]?.DeepClone(), ["PaymentPatternName"] = repayment["PaymentPatternName"]?.DeepClone(),
-            ["PaymentPatternType"] = repayment["PaymentPatternType"]?.DeepClone(), ["HandoverId"] = repayment["HandoverId"]?.DeepClone(),
+            ["PaymentPatternType"] = repayment["PaymentPatternType"]?.DeepClone(), ["HandoverId"] = repayment["HandoverId"]?.DeepClone(), ["CustomerPendingRepaymentAmount"] = pending,
         });
         repayment["CustomerPendingRepaymentAmount"] = pending;
         repayment["RemainAmount"] = pending;
@@ -225,6 +225,7 @@ partial class Store
         {
             ["TransactionId"] = Long(repayment["Id"]), ["TransactionType"] = 4, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(),
             ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = repayment["SerialNumber"]?.ToString(), ["TransactionAmount"] = amount, ["Remark"] = S(body, "Remark"), ["CreatedOn"] = Now(),
+            ["CustomerPendingRepaymentAmount"] = pending,
         });
         return Add("creditReversals", new JsonObject
         {
@@ -313,10 +314,11 @@ partial class Store
             {
                 SetMoney(card, afterSelf, afterGift);
                 SetScore(card, afterScore);
-                Flow("balanceFlows", card, Long(order["BusinessType"]), tradeNo, 1, true, preSelf, amount, afterSelf);
-                if (gift > 0) Flow("balanceFlows", card, Long(order["BusinessType"]), tradeNo, 2, true, preGift, gift, afterGift);
                 if (giftScore > 0) Flow("scoreFlows", card, Long(order["BusinessType"]), tradeNo, 3, true, preScore, giftScore, afterScore);
             }
+            // a card for sale has no member card: its flows are its physical card's (same CardId)
+            Flow("balanceFlows", holder, Long(order["BusinessType"]), tradeNo, 1, true, preSelf, amount, afterSelf);
+            if (gift > 0) Flow("balanceFlows", holder, Long(order["BusinessType"]), tradeNo, 2, true, preGift, gift, afterGift);
             if (physical != null)
             {
                 physical["SelfBalance"] = afterSelf;
@@ -823,6 +825,7 @@ partial class Store
         {
             ["TransactionId"] = Long(order["Id"]), ["TransactionType"] = change > 0 ? 1 : 3, ["CreditCustomerId"] = customerId, ["CreditCustomerName"] = customer["Name"]?.ToString(),
             ["CreditCustomerPhone"] = customer["Phone"]?.ToString(), ["TransactionNumber"] = S(consumption, "SerialNumber"), ["TransactionAmount"] = Math.Abs(change), ["CreatedOn"] = Now(),
+            ["CustomerPendingRepaymentAmount"] = customer["PendingRepaymentAmount"]?.DeepClone(),
         });
     }
     /// <summary>What a checked-out (99, 100) uploaded bill used of each deposit: its live deposit rows' PaidAmount.</summary>

@@ -1,4 +1,6 @@
+using Bunit;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
@@ -6,14 +8,16 @@ using DALLALIN.RMS.Business.Services.DaySettlement;
 using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
+using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
+using DALLALIN.RMS.POS.Components;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
 
 /// <summary>
 /// 日结 and 交班 counts: a deposit taken in the cloud counts as 订金收款; the empty bill the snack page keeps open
-/// for its next customer is no unsettled bill.
+/// for its next customer is no unsettled bill; 日结详情 opened from 日结记录 reads the settled day.
 /// </summary>
 public partial class PosBusinessJobTests
 {
@@ -36,6 +40,31 @@ public partial class PosBusinessJobTests
         var after = await DaySettlementAsync();
 
         Assert.Equal(100m, after.PayData.TotalPay.DepositAmount - before.PayData.TotalPay.DepositAmount);
+    }
+
+    [Fact]
+    public async Task DaySettlementOpenedFromItsRecord_ReadsItsBusinessDay()
+    {
+        // a day settled long ago, as 日结记录 lists it
+        var settled = new PosDaySettlementInfo
+        {
+            Id = 990000000003701, BusinessDate = new DateTime(1950, 6, 1), DaySettlementMode = 1, BeginTime = new DateTime(1950, 6, 1, 5, 0, 0),
+            EndTime = new DateTime(1950, 6, 2, 4, 59, 59), CreatedOn = DateTime.Now, SyncStatus = 1
+        };
+        await DbConnectHelper.Db.Insertable(settled).ExecuteCommandAsync();
+        try
+        {
+            // 查看详情 hands on the record's id alone
+            var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<DALLALIN.RMS.POS.Pages.DaySettlement.DaySettlementDetailDialog, BootstrapBlazor.Components.DialogResult>(
+                new DialogCompOption { ComponentParamters = new Dictionary<string, object> { ["DaySettlementId"] = settled.Id } }));
+            await using var __ = context;
+
+            root.WaitForAssertion(() => Assert.Contains("1950-06-01", root.FindAll(".basic-info__item").Single(t => t.TextContent.Contains("营业日")).TextContent), TimeSpan.FromSeconds(30));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `pos_day_settlement` WHERE `id` = @id", ("@id", settled.Id));
+        }
     }
 
     [Fact]

@@ -126,7 +126,9 @@ public partial class PosBusinessJobTests
 
         Assert.True(await _service.EventuallyAsync(async () => (await new MemberApi().GetPhysicalCardByCardFaceNum("PC0019")).SalesStatus == CardSalesStatus.Sold, TimeSpan.FromSeconds(20)));
         var sold = await new MemberApi().GetPhysicalCardByCardFaceNum("PC0019");
-        Assert.Equal((7002L, 100m), (sold.MemberId, sold.Balance));
+        // its 充值与消费记录: the 100 it was sold with
+        var flows = await new MemberApi().GetBalanceFlowPageList(new QueryAccountFlowPageListParamModel { CardId = 6019, PageNum = 1, PageSize = 100, BusinessType = BusinessType.AllMethod });
+        Assert.Equal((7002L, 100m, 100m), (sold.MemberId, sold.Balance, flows.Items.Sum(f => f.ChangeMoney)));
     }
 
     [Fact]

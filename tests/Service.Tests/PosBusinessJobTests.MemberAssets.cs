@@ -147,6 +147,9 @@ public partial class PosBusinessJobTests
 
         Assert.True(await _service.EventuallyAsync(async () => (await new MemberApi().GetMemberEquitiesCards(new QueryMemberEquitiesCardListParamModel { CardId = MemberCardId }))
             .Any(c => c.EquitiesCardId == 61), TimeSpan.FromSeconds(20)));
+        // 权益卡订单 names who sold it: the signed-in staff, whom the stand-in's staff list doesn't hold by name
+        var order = (await new MemberApi().EquitiesCardBuyQueryPageList(new QueryEquitiesCardPageListParamModel { Mobile = card.Mobile, PageNum = 1, PageSize = 100 })).Items.OrderBy(o => o.CreatedOn).Last();
+        Assert.Equal(LocalData.CurrentStaffId, order.CreatedBy);
     }
 
     [Fact]

@@ -12,11 +12,12 @@ namespace Service.Tests;
 
 /// <summary>
 /// 储值明细 over a member's balance pay as a bill's member pay sends it to the cloud stand-in (member/BalanceChange);
-/// 菜品敏感操作 over a dish given with a reason (赠菜), and 营业数据's 未结账 over a table still dining, as the service uploads the bills.
+/// 菜品敏感操作 and 订单敏感操作稽核 over a dish given and discounts made with a reason, the operator of a dish returned at the order page,
+/// and 营业数据's 未结账 over a table still dining, as the service uploads the bills.
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long GiftReasonTable = 990000000003601, OpenBillTable = 990000000003602;
+    private const long GiftReasonTable = 990000000003601, OpenBillTable = 990000000003602, ReturnOperatorTable = 990000000003603;
 
     [Fact]
     public async Task OrderedDishesOfATableStillDining_CountInTheUnpaidBusiness()
@@ -36,13 +37,21 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
-    public async Task GivenDishsReason_ReadsInTheDishSensitiveOperations()
+    public async Task ReasonsOfAGiftAndOfDiscounts_ReadInTheSensitiveOperations()
     {
         await UseCloudAsync();
         var bill = await OpenTableWithDishAsync(GiftReasonTable, Dish(2));
         await bill.StandartSaveOrder(SaveParam(), null);
         var noodles = bill.OrderLogic.OrderItems.First(t => !t.IsShopCart);
+        // one bowl given, the other at 9折 by itself and again by the whole bill's 9折
         await bill.OrderItemPresent(new ManualPresentParamVModel { ItemIdNumMaps = { [noodles.Id] = 1 }, ReasonId = 1, ReasonName = "Test regular guest", OperatorId = StaffId, OperatorName = "Service test" });
+        await bill.SetItemManualDiscount(new ManualItemDiscountParamVModel
+        {
+            Type = ManualItemDiscountParamVModel.DiscountType.Discount, DiscountOrAmount = 9, GroupUniFlags = { noodles.GroupUniFlag },
+            ReasonId = 2, ReasonName = "Test item reason", OperatorId = StaffId, OperatorName = "Service test"
+        });
+        await bill.SetOrderManualDiscount(new ManualOrderDiscountParamVModel
+            { Type = ManualOrderDiscountParamVModel.DiscountType.Rate, DiscountOrAmount = 9, ReasonId = 3, ReasonName = "Test order reason", OperatorId = StaffId, OperatorName = "Service test" });
         await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
         await CheckOutAsync(bill);
         await UploadedAsync(bill.OrderLogic.Consumption.Id);
@@ -50,8 +59,28 @@ public partial class PosBusinessJobTests
         var day = DataCache.Instance.CurrentBusinessDate.Date;
         var gifts = await new ReportApi().GetDishExceptionData(new DishExceptionReportParamModel
             { BeginTime = day, EndTime = day, ExceptionType = 7, OrderNo = bill.OrderLogic.Consumption.SerialNumber, PageSize = 20 });
+        var discounts = await new ReportApi().GetConsumptionExceptionData(new ConsumptionExceptionReportParamModel
+            { BeginTime = day, EndTime = day, ExceptionType = 4, OrderNo = bill.OrderLogic.Consumption.SerialNumber, PageSize = 20 });
 
+        // 菜品敏感操作's 菜品赠送 and 订单敏感操作稽核's 折扣
         Assert.Equal(("Test noodles", "Test regular guest"), (gifts.Items.Single().DishName, gifts.Items.Single().Reason));
+        Assert.Equal(new[] { "Test item reason", "Test order reason" }, discounts.Items.Select(t => t.Reason).Order());
+    }
+
+    [Fact]
+    public async Task DishReturnedAtTheOrderPage_NamesTheSignedInStaff()
+    {
+        // signed in for this test's own flow, as the POS's login does
+        ServiceContext.Current = new ServiceContext { User = new AccountService().AccountLogin(StaffSerial, StaffPassword, false) };
+        var bill = await OpenTableWithDishAsync(ReturnOperatorTable);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        var noodles = bill.OrderLogic.OrderItems.First(t => !t.IsShopCart);
+
+        // the order page's 退菜 dialog names the dishes, the reason and nobody
+        await bill.ReturnOrderItem(new ReturnOrderItemParamVModel { ItemIdNumMaps = { [noodles.Id] = 1 }, ReasonName = "Test wrong dish" });
+
+        Assert.Equal((StaffId, ServiceContext.Current.User.DisplayName), (Convert.ToInt64(await ScalarAsync("SELECT `return_staff_id` FROM `pos_order_dish` WHERE `id` = @id", ("@id", noodles.Id))),
+            (string)await ScalarAsync("SELECT `return_staff_name` FROM `pos_order_dish` WHERE `id` = @id", ("@id", noodles.Id))));
     }
 
     [Fact]

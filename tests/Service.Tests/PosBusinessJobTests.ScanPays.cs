@@ -63,7 +63,9 @@ public partial class PosBusinessJobTests
             root.WaitForAssertion(() => Assert.Contains("撤销支付", root.Markup), TimeSpan.FromSeconds(30));
             await SetPaidAsync(repayment.TradeNo);
             await closed.WaitAsync(TimeSpan.FromSeconds(30));
-            Assert.Equal((PayStatus.Success, owed - 1m), (paid.PayStatus, paid.CustomerPendingRepaymentAmount));
+            // 挂账客户 详情's row of the repayment: what the customer owed after it
+            var rows = (await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { CustomerId = 4001, PageNum = 1, PageSize = 100 })).PagedList.Items;
+            Assert.Equal((PayStatus.Success, owed - 1m, owed - 1m), (paid.PayStatus, paid.CustomerPendingRepaymentAmount, rows.Single(t => t.TransactionNumber == paid.BusinessNumber).CustomerPendingRepaymentAmount));
         }
         finally
         {

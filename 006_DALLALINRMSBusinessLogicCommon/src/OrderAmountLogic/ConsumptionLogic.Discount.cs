@@ -99,7 +99,9 @@ public partial class ConsumptionLogic
                 TotalPromoAmount = amount,
                 Quantity = item.ItemNum,
                 AuthId = param.AuthId,
-                AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId
+                AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId,
+                ReasonId = param.ReasonId,
+                Reason = param.ReasonName
             });
         }
         CalcConsumptionAmount();
@@ -182,7 +184,9 @@ public partial class ConsumptionLogic
                 TotalPromoAmount = amount,
                 Quantity = item.ItemNum,
                 AuthId = param.AuthId,
-                AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId
+                AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId,
+                ReasonId = param.ReasonId,
+                Reason = param.ReasonName
             });
         }
         CalcConsumptionAmount();

@@ -91,4 +91,14 @@ public partial class ConsumptionPromoData
     /// 权益卡编号
     /// </summary>
     public long EquitiesCardId { get; set; }
+
+    /// <summary>
+    /// 原因Id
+    /// </summary>
+    public long ReasonId { get; set; }
+
+    /// <summary>
+    /// 原因
+    /// </summary>
+    public string Reason { get; set; }
 }

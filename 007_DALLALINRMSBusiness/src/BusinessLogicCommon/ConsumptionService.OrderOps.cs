@@ -1,3 +1,4 @@
+using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
@@ -84,6 +85,11 @@ namespace DALLALIN.RMS.Business.Services
             if (status == DiningOrderStatus.ClearPaid || status == DiningOrderStatus.LeftTable || status == DiningOrderStatus.Cancel || status == DiningOrderStatus.BackOrdered)
             {
                 throw new MessageException("订单已结束，不能退菜");
+            }
+            if (param.OperatorId <= 0)
+            {
+                param.OperatorId = ServiceContext.Current?.User?.StaffId ?? 0;
+                param.OperatorName = ServiceContext.Current?.User?.DisplayName;
             }
             var returnedIds = new List<long>();
             var returnedItems = new List<OrderItemData>();

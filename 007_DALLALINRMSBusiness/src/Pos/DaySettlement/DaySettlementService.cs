@@ -60,7 +60,8 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
         /// <param name="settledResult">已保存的日结结果（查看已日结的记录时传入，沿用其时间段、方式、操作人与日结时间）</param>
         public async Task<DaySettlementResultViewModel> GetResultByBusinessDateAsync(DateTime businessDate, DateTimeRange timeRange, bool isNetOk, DaySettlementResultViewModel settledResult = null)
         {
-            businessDate = businessDate.Date;
+            // 已日结的记录按其保存的营业日
+            businessDate = (settledResult?.BusinessDate ?? businessDate).Date;
             DateTime beginTime;
             DateTime endTime;
             if (settledResult != null && settledResult.EndTime > settledResult.BeginTime)
