@@ -196,7 +196,9 @@ public partial class PosBusinessJobTests
         await ClickAsync(root, "确认");
 
         await closed.WaitAsync(TimeSpan.FromSeconds(30));
-        Assert.Equal((int)DiningOrderStatus.ClearPaid, await StatusAsync(bill.OrderLogic.Consumption.Id));
+        // the bill is closed, its 免单 row keeping the reason
+        Assert.Equal(((int)DiningOrderStatus.ClearPaid, "test"), (await StatusAsync(bill.OrderLogic.Consumption.Id),
+            (string)await ScalarAsync("SELECT `reason` FROM `pos_consumption_promo` WHERE `consumption_id` = @id AND `promo_code` = 16 AND `status_code` = 1", ("@id", bill.OrderLogic.Consumption.Id))));
     }
 
     [Fact]

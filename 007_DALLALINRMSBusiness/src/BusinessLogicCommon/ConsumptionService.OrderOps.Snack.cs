@@ -62,7 +62,9 @@ namespace DALLALIN.RMS.Business.Services
                 ActivityName = ConsumptionLogic.GetPromoName(PromotionCode.ManualFreeOrderAmountPromo),
                 AuthId = param.AuthId,
                 AuthStaffId = param.AuthId,
-                Quantity = 1
+                Quantity = 1,
+                ReasonId = param.ReasonId,
+                Reason = param.ReasonName
             };
             OrderLogic.ConsumptionPromos.Add(promo);
             OrderLogic.CalcConsumptionAmount();
@@ -74,9 +76,6 @@ namespace DALLALIN.RMS.Business.Services
                 AuthName = param.AuthName,
                 PrintSettleBill = param.PrintSettleBill
             });
-            long promoId = promo.Id;
-            await db.Updateable<PosConsumptionPromoInfo>().SetColumns(t => new PosConsumptionPromoInfo { ReasonId = param.ReasonId, Reason = param.ReasonName })
-                .Where(t => t.Id == promoId).ExecuteCommandAsync();
             await AddOperationLogAsync(db, consumption, LogOperationType.FreeOrder, "免单", $"免单{amount:0.##}元，原因：{param.ReasonName}", param.OperatorId, param.OperatorName, param.AuthId, param.AuthName);
         }
 
