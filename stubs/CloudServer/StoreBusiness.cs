@@ -316,8 +316,8 @@ partial class Store
                 SetScore(card, afterScore);
                 if (giftScore > 0) Flow("scoreFlows", card, Long(order["BusinessType"]), tradeNo, 3, true, preScore, giftScore, afterScore);
             }
-            // a card for sale has no member card: its flows are its physical card's (same CardId)
-            Flow("balanceFlows", holder, Long(order["BusinessType"]), tradeNo, 1, true, preSelf, amount, afterSelf);
+            // a card for sale has no member card: its flows are its physical card's (same CardId); a card sold without a top-up has none
+            if (amount > 0) Flow("balanceFlows", holder, Long(order["BusinessType"]), tradeNo, 1, true, preSelf, amount, afterSelf);
             if (gift > 0) Flow("balanceFlows", holder, Long(order["BusinessType"]), tradeNo, 2, true, preGift, gift, afterGift);
             if (physical != null)
             {
