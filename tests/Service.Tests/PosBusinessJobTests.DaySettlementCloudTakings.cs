@@ -1,6 +1,3 @@
-using DALLALIN.RMS.Business.Services.MemberCard;
-using DALLALIN.RMS.BusinessLogicCommon.Enums;
-using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels.DaySettlement;
 using static Service.Tests.ServiceFixture;
 
@@ -16,11 +13,7 @@ public partial class PosBusinessJobTests
     {
         await MemberAsync();
         var before = await DaySettlementAsync();
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}"
-        });
+        await CashRechargeAsync(100);
         var after = await DaySettlementAsync();
 
         Assert.Equal((100m, 100m), (after.PayData.TotalPay.MemberAmount - before.PayData.TotalPay.MemberAmount, after.PayData.TotalPay.TotalAmount - before.PayData.TotalPay.TotalAmount));

@@ -3,12 +3,10 @@ using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Dals;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Handover;
-using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.ThirdPlatform;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Models.Entitys;
-using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.Models.ViewModels.Handover;
 using static Service.Tests.ServiceFixture;
@@ -97,11 +95,7 @@ public partial class PosBusinessJobTests
         await bill.ThirdGroupCouponPay(new ThirdGroupCouponPayParamVModel { CouponCode = "TP0002", CouponCodes = { "TP0002" }, UsedCouponNum = 1, PlatformType = ThirdPlatformType.Meituan, OperatorId = StaffId, OperatorName = "Service test" },
             new BiPaymentPatternInfo { PaymentPatternType = (int)PaymentPatternType.MeiTuan, PaymentPatternName = "美团" });
         await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}", HandoverId = handover.Id
-        });
+        await CashRechargeAsync(100, handover.Id);
         var shift = await ShiftDayAsync();
         var day = await DaySettlementAsync();
 

@@ -36,6 +36,18 @@ public partial class PosBusinessJobTests
         await File.WriteAllTextAsync(ShopConfig.AppConfigFilePath, "{\"ApiUrl\":\"http://127.0.0.1:5080\",\"MqttHost\":\"127.0.0.1\"}");
     }
 
+    /// <summary>A 储值充值 of the member's card paid in cash, as the recharge dialog sends it (the stand-in records it paid at once); answers its trade number.</summary>
+    private static async Task<string> CashRechargeAsync(decimal amount, long handoverId = 0, long staffId = 0)
+    {
+        var tradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}";
+        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
+        {
+            CardId = MemberCardId, Amount = amount, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = tradeNo, HandoverId = handoverId, StaffId = staffId
+        });
+        return tradeNo;
+    }
+
     /// <summary>The stand-in's card 5017, the signed-in staff member working the pages.</summary>
     private static async Task<CardDetailVModel> MemberAsync()
     {
@@ -94,12 +106,7 @@ public partial class PosBusinessJobTests
     {
         await MemberAsync();
         // the recharge dialog's top-up (储值充值), its order numbered by the trade
-        var tradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}";
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 50, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = tradeNo
-        });
+        var tradeNo = await CashRechargeAsync(50);
         var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
         {
             b.OpenComponent<MemberRechargeListPage>(0);

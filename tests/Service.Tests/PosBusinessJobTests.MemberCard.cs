@@ -1,5 +1,4 @@
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using static Service.Tests.ServiceFixture;
@@ -18,11 +17,7 @@ public partial class PosBusinessJobTests
     public async Task MembersCard_ShowsItsEquitiesCardsRechargesAndUnusedCoupons()
     {
         var before = await MemberAsync();
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}"
-        });
+        await CashRechargeAsync(100);
         await new BuyEquitiesCardService().OrderPayAsync(new BuyEquitiesCardParamModel
         {
             CardId = MemberCardId, EquitiesCardId = 61, GearPositionId = 611, OperationAmount = 30, BusinessType = BusinessType.BuyMemEquitiesCard, PaymentPatternId = CashPatternId,

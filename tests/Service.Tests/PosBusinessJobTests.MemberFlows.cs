@@ -1,6 +1,5 @@
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services;
-using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using static Service.Tests.ServiceFixture;
@@ -32,12 +31,7 @@ public partial class PosBusinessJobTests
     public async Task Recharge_NamesItsOperator_OnItsFlowsAndOrder_AndTheFlowsAccount()
     {
         await MemberAsync();
-        var tradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}";
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 30, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = tradeNo, StaffId = CloudStaffId
-        });
+        var tradeNo = await CashRechargeAsync(30, staffId: CloudStaffId);
 
         var flow = (await new MemberApi().GetBalanceFlowPageList(new QueryAccountFlowPageListParamModel { CardId = MemberCardId, PageNum = 1, PageSize = 100, BusinessType = BusinessType.AllMethod }))
             .Items.Single(f => f.BusinessNo == tradeNo);

@@ -1,8 +1,5 @@
 using DALLALIN.RMS.Business.Apis;
-using DALLALIN.RMS.Business.Services.MemberCard;
-using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Models.Enums.Invoice;
-using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels.Invoice;
 using static Service.Tests.ServiceFixture;
 
@@ -15,11 +12,7 @@ public partial class PosBusinessJobTests
     public async Task RechargeInvoiceQuota_OffersThePaidRecharge_UntilItIsInvoiced()
     {
         var before = await MemberAsync();
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 40, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}"
-        });
+        await CashRechargeAsync(40);
         var quota = (await new MemberApi().GetMemberCardById(MemberCardId)).InvoiceQuota;
 
         // 开发票 as the dialog sends it after 重置: the card's quota, no order

@@ -1,9 +1,7 @@
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Handover;
-using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
-using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.Handover;
 using static Service.Tests.ServiceFixture;
@@ -32,11 +30,7 @@ public partial class PosBusinessJobTests
             Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 60m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
             PaymentPatternType = (int)PaymentPatternType.Cash, HandoverId = handover.Id
         });
-        await new RechargeService().OrderPayAsync(new MemberRechargeParamModel
-        {
-            CardId = MemberCardId, Amount = 100, BusinessType = BusinessType.StoredValueRecharge, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.StoredValueRecharge}{ShopCode}{DateTime.Now.Ticks}", HandoverId = handover.Id
-        });
+        await CashRechargeAsync(100, handover.Id);
         var after = await new HandoverService().GetResultViewByHandoverAsync(handover, true, true);
 
         // 收款场景统计: 订金收款 and 会员收款; 会员收款组成: 充值收款; the cash to hand over, in the total and in the detail
