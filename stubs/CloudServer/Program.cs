@@ -88,7 +88,7 @@ var routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgn
     ["credit/GetCreditCustomerList"] = r => store.Summary(store.Query("creditCustomers", r.Body, eq: new[] { "SourceType", "Type" }, keyword: ("SearchKeyWord", new[] { "Name", "Phone" })), r.Body, "CustomerUseType", "StatusCountList"),
     ["credit/GetCreditTransactionList"] = r => store.Summary(store.Query("creditTransactions", r.Body, eq: new[] { "CustomerId:CreditCustomerId", "HandoverId" }, keyword: ("SearchKeyWord", new[] { "CreditCustomerName", "CreditCustomerPhone", "TransactionNumber" }), range: "CreatedOn"), r.Body, "TransactionType", "TypeCountList"),
     ["credit/GetCreditUnpaidList"] = r => store.Paged(store.Query("creditUnpaid", r.Body, eq: new[] { "CustomerId:CreditCustomerId" }, range: "CreatedOn").Where(o => Store.Dec(o["PendingRepaymentAmount"]) > 0), r.Body),
-    ["credit/GetRepaymentDetail"] = r => store.One("creditRepayments", "Id", r.L("id")),
+    ["credit/GetRepaymentDetail"] = r => store.One("creditTransactions", "Id", r.L("id")) is { } t ? store.One("creditRepayments", "Id", Store.Long(t["TransactionId"])) : null,
     // deposit
     ["deposit/GetDepositOrderList"] = r => store.Summary(store.Query("deposits", r.Body, eq: new[] { "Type", "CreateBy:CreatedBy", "ConsumptionId", "HandoverId" }, keyword: ("SearchKeyWord", new[] { "CustomerName", "CustomerPhone", "SerialNumber" }), range: "BusinessDate", except: ("ExceptDepositIds", "Id")).Where(d => !Store.Bool(r.Body["HasRemainAmount"]) || Store.Dec(d["RemainAmount"]) > 0), r.Body, "Status", "StatusCountList"),
     ["deposit/GetDepositOrderDetail"] = r => store.One("deposits", "Id", r.L("id")),

@@ -152,7 +152,7 @@ partial class Store
         {
             ["TradeNo"] = tradeNo, ["CreditCustomerId"] = Long(customer["Id"]), ["CreditCustomerName"] = customer["Name"]?.ToString(), ["CreditCustomerPhone"] = customer["Phone"]?.ToString(),
             ["RepaymentType"] = Long(Get(body, "RepaymentType")), ["CreditRepaymentAmount"] = amount, ["CouponAmount"] = Dec(Get(body, "DiscountAmount")), ["ActualAmount"] = Dec(Get(body, "ActualAmount")),
-            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["Status"] = 0, ["PayStatus"] = 2, ["ErrMsg"] = "支付未完成",
+            ["PaymentPatternName"] = S(body, "PaymentPatternName"), ["PaymentPatternType"] = Long(Get(body, "PaymentPatternType")), ["HandoverId"] = Long(Get(body, "HandoverId")), ["OrgName"] = ShopName, ["Status"] = 0, ["PayStatus"] = 2, ["ErrMsg"] = "支付未完成",
             ["TransactionType"] = 2, ["TransactionAmount"] = amount, ["Remark"] = S(body, "Remark"), ["CreatedOn"] = Now(), ["Details"] = new JsonArray(), ["CreditOrderIds"] = Copy(body, "CreditOrderIds"),
         }, o =>
         {
@@ -496,6 +496,7 @@ partial class Store
         {
             ["OrderType"] = orderType, ["OrderId"] = orderId, ["OrderSerial"] = S(body, "OrderSerial"), ["CardId"] = Long(Get(body, "CardId")), ["StaffId"] = Long(Get(body, "StaffId")),
             ["InvoiceType"] = Long(Get(body, "InvoiceType")), ["InvoiceStatus"] = 1, ["InvoiceTime"] = Now(), ["InvoiceAmount"] = amount, ["InvoiceShopName"] = shop?["ShopName"]?.ToString(),
+            ["InvoiceStaffName"] = Operator.Name,
         }, o =>
         {
             o["InvoiceRecordId"] = o["Id"]?.DeepClone();

@@ -112,15 +112,15 @@ partial class Store
     public string Remark;
     public string ShopName;
 
-    /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards) else the signed-in staff its headers name, and its
-    /// Remark: the body's own fields or those of its "param".</summary>
+    /// <summary>The request's staff member, its StaffId (recharges, card sales, equities cards, invoices; named from the shop's staff, else by the headers
+    /// when it is the signed-in staff) else the signed-in staff its headers name, and its Remark: the body's own fields or those of its "param".</summary>
     public void SetRequest(JsonObject body, JsonObject shop, JsonObject user)
     {
         ShopName = shop?["ShopName"]?.ToString();
         var param = Get(body, "param") as JsonObject ?? body;
         var staffId = Long(Get(param, "StaffId"));
-        Operator = staffId > 0 ? (staffId, One("sync_bi_staff", "StaffId", staffId)?["StaffName"]?.ToString())
-            : (Long(user?["OperUserId"]), user?["OperUserName"]?.ToString());
+        var signedIn = (Id: Long(user?["OperUserId"]), Name: user?["OperUserName"]?.ToString());
+        Operator = staffId > 0 ? (staffId, One("sync_bi_staff", "StaffId", staffId)?["StaffName"]?.ToString() ?? (staffId == signedIn.Id ? signedIn.Name : null)) : signedIn;
         Remark = Get(param, "Remark")?.ToString();
     }
 }

@@ -2,6 +2,8 @@ using Bunit;
 using Bunit.Rendering;
 using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Business.Services.Print;
+using DALLALIN.RMS.BusinessLogicCommon;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Business.Infrastructure;
@@ -21,7 +23,7 @@ public partial class PosBusinessJobTests
     private const long RemindAllTable = 990000000000231, RemindOneTable = 990000000000232, UrgentTable = 990000000000233, PriceTable = 990000000000234,
         DiscountTable = 990000000000235, QuantityTable = 990000000000236, RoundOffTable = 990000000000237, FreeOrderTable = 990000000000238,
         PreSettleTable = 990000000000239, ReturnTable = 990000000000240, RevokedPayTable = 990000000000241, CouponTable = 990000000000242,
-        ConsumeBillTable = 990000000000243, PromoTotalTable = 990000000000244;
+        ConsumeBillTable = 990000000000243, PromoTotalTable = 990000000000244, ReprintTable = 990000000003604;
 
     /// <summary>A table with the test dishes (Test noodles and Test rice, of the type Test dishes) ordered, as the page orders them.</summary>
     private async Task<ConsumptionService> OrderedTestDishesAsync(long tableId)
@@ -196,9 +198,11 @@ public partial class PosBusinessJobTests
         await ClickAsync(root, "确认");
 
         await closed.WaitAsync(TimeSpan.FromSeconds(30));
-        // the bill is closed, its 免单 row keeping the reason
-        Assert.Equal(((int)DiningOrderStatus.ClearPaid, "test"), (await StatusAsync(bill.OrderLogic.Consumption.Id),
-            (string)await ScalarAsync("SELECT `reason` FROM `pos_consumption_promo` WHERE `consumption_id` = @id AND `promo_code` = 16 AND `status_code` = 1", ("@id", bill.OrderLogic.Consumption.Id))));
+        // the bill is closed, its 免单 row keeping the reason and who authorised it
+        Assert.Equal(((int)DiningOrderStatus.ClearPaid, "test", LocalData.AuthStaffName), (await StatusAsync(bill.OrderLogic.Consumption.Id),
+            (string)await ScalarAsync("SELECT `reason` FROM `pos_consumption_promo` WHERE `consumption_id` = @id AND `promo_code` = 16 AND `status_code` = 1", ("@id", bill.OrderLogic.Consumption.Id)),
+            (string)await ScalarAsync("SELECT `auth_name` FROM `pos_consumption_promo` WHERE `consumption_id` = @id AND `promo_code` = 16 AND `status_code` = 1", ("@id", bill.OrderLogic.Consumption.Id))));
+        Assert.NotEmpty(LocalData.AuthStaffName);
     }
 
     [Fact]
@@ -238,6 +242,22 @@ public partial class PosBusinessJobTests
             ("@serial", bill.OrderLogic.Consumption.SerialNumber), ("@type", (int)PrintTicketType.Checkout));
         // the pay of 12.50 only, not the revoked 5.00
         Assert.DoesNotContain("\"5.00\"", content);
+    }
+
+    [Fact]
+    public async Task SettlementTicketReprintedFromTheOrderCentre_NamesTheShopAndTheOperator()
+    {
+        var bill = await CheckedOutTableBillAsync(ReprintTable);
+
+        // 订单's 补打 › 结账单 (ShopOrderPage.OnRePrint): the bill and its order, naming neither the shop nor the operator
+        var printService = new PrintService();
+        await printService.AddTicketPrintTask(new PrintOrderModel { Logic = bill.OrderLogic, OrderModel = bill.OrderLogic.Orders[0] }, PrintTicketType.Checkout, true, "补打");
+        await printService.BatchSaveRecord();
+
+        var content = (string)await ScalarAsync("SELECT `print_content` FROM `pos_print_order_record` WHERE `serial_number` = @serial AND `print_ticket_type` = @type AND `is_manual_repair` = 1",
+            ("@serial", bill.OrderLogic.Consumption.SerialNumber), ("@type", (int)PrintTicketType.Checkout));
+        Assert.Contains(ShopConfig.Instance.ShopName, content);
+        Assert.Contains("操作员", content);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
-    public async Task ReasonsOfAGiftAndOfDiscounts_ReadInTheSensitiveOperations()
+    public async Task ReasonsOfAGiftAndOfDiscounts_AndTheirAuthorizer_ReadInTheSensitiveOperations()
     {
         await UseCloudAsync();
         var bill = await OpenTableWithDishAsync(GiftReasonTable, Dish(2));
@@ -48,10 +48,10 @@ public partial class PosBusinessJobTests
         await bill.SetItemManualDiscount(new ManualItemDiscountParamVModel
         {
             Type = ManualItemDiscountParamVModel.DiscountType.Discount, DiscountOrAmount = 9, GroupUniFlags = { noodles.GroupUniFlag },
-            ReasonId = 2, ReasonName = "Test item reason", OperatorId = StaffId, OperatorName = "Service test"
+            ReasonId = 2, ReasonName = "Test item reason", OperatorId = StaffId, OperatorName = "Service test", AuthId = StaffId, AuthName = "Test authorizer"
         });
         await bill.SetOrderManualDiscount(new ManualOrderDiscountParamVModel
-            { Type = ManualOrderDiscountParamVModel.DiscountType.Rate, DiscountOrAmount = 9, ReasonId = 3, ReasonName = "Test order reason", OperatorId = StaffId, OperatorName = "Service test" });
+            { Type = ManualOrderDiscountParamVModel.DiscountType.Rate, DiscountOrAmount = 9, ReasonId = 3, ReasonName = "Test order reason", OperatorId = StaffId, OperatorName = "Service test", AuthId = StaffId, AuthName = "Test authorizer" });
         await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
         await CheckOutAsync(bill);
         await UploadedAsync(bill.OrderLogic.Consumption.Id);
@@ -65,6 +65,7 @@ public partial class PosBusinessJobTests
         // 菜品敏感操作's 菜品赠送 and 订单敏感操作稽核's 折扣
         Assert.Equal(("Test noodles", "Test regular guest"), (gifts.Items.Single().DishName, gifts.Items.Single().Reason));
         Assert.Equal(new[] { "Test item reason", "Test order reason" }, discounts.Items.Select(t => t.Reason).Order());
+        Assert.All(discounts.Items, t => Assert.Equal("Test authorizer", t.Authorizer));
     }
 
     [Fact]

@@ -65,7 +65,16 @@ public partial class PosBusinessJobTests
             await closed.WaitAsync(TimeSpan.FromSeconds(30));
             // 挂账客户 详情's row of the repayment: what the customer owed after it
             var rows = (await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { CustomerId = 4001, PageNum = 1, PageSize = 100 })).PagedList.Items;
-            Assert.Equal((PayStatus.Success, owed - 1m, owed - 1m), (paid.PayStatus, paid.CustomerPendingRepaymentAmount, rows.Single(t => t.TransactionNumber == paid.BusinessNumber).CustomerPendingRepaymentAmount));
+            var row = rows.Single(t => t.TransactionNumber == paid.BusinessNumber);
+            Assert.Equal((PayStatus.Success, owed - 1m, owed - 1m), (paid.PayStatus, paid.CustomerPendingRepaymentAmount, row.CustomerPendingRepaymentAmount));
+
+            // 挂账还款明细's 详情 of that row shows the repayment
+            var (detailContext, detail, _) = await ShowAsync(alert => alert.ShowDialog<CreditRepaymentRecordDetailDialog, DialogResult>(new DialogCompOption
+            {
+                ComponentParamters = new Dictionary<string, object> { ["TransactionRecordId"] = row.Id, ["CustomerId"] = 4001L }
+            }));
+            await using var ___ = detailContext;
+            detail.WaitForAssertion(() => Assert.Contains(paid.BusinessNumber, detail.Markup), TimeSpan.FromSeconds(30));
         }
         finally
         {

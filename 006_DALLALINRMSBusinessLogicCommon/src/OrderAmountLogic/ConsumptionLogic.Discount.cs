@@ -99,6 +99,7 @@ public partial class ConsumptionLogic
                 TotalPromoAmount = amount,
                 Quantity = item.ItemNum,
                 AuthId = param.AuthId,
+                AuthName = param.AuthName,
                 AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId,
                 ReasonId = param.ReasonId,
                 Reason = param.ReasonName
@@ -184,6 +185,7 @@ public partial class ConsumptionLogic
                 TotalPromoAmount = amount,
                 Quantity = item.ItemNum,
                 AuthId = param.AuthId,
+                AuthName = param.AuthName,
                 AuthStaffId = param.AuthId > 0 ? param.AuthId : param.OperatorId,
                 ReasonId = param.ReasonId,
                 Reason = param.ReasonName

@@ -48,6 +48,11 @@ public partial class ConsumptionPromoData
     public long AuthId { get; set; }
 
     /// <summary>
+    /// 授权人
+    /// </summary>
+    public string AuthName { get; set; }
+
+    /// <summary>
     /// 授权员工Id
     /// </summary>
     public long AuthStaffId { get; set; }

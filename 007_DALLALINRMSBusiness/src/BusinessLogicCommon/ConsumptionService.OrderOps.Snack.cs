@@ -61,6 +61,7 @@ namespace DALLALIN.RMS.Business.Services
                 TotalPromoAmount = amount,
                 ActivityName = ConsumptionLogic.GetPromoName(PromotionCode.ManualFreeOrderAmountPromo),
                 AuthId = param.AuthId,
+                AuthName = param.AuthName,
                 AuthStaffId = param.AuthId,
                 Quantity = 1,
                 ReasonId = param.ReasonId,

@@ -136,14 +136,7 @@ namespace DALLALIN.RMS.Business.Services.Print
                 ticketName = $"{ticketName}[{repairTitle}]";
             }
             model.TicketName = ticketName;
-            if (model.OrgName.IsNullOrWhiteSpace())
-            {
-                model.OrgName = ShopConfig.Instance.ShopName;
-            }
-            if (model.OperatorName.IsNullOrWhiteSpace())
-            {
-                model.OperatorName = ServiceContext.Current?.User?.DisplayName;
-            }
+            FillShopAndOperator(model);
             if (ticketOutVModel?.TicketOut?.IsPrintDishAlias == 1 && model is PrintOrderModel orderModel && orderModel.OrderModel != null)
             {
                 foreach (var item in orderModel.OrderModel.OrderItems.Where(t => !t.ItemAlias.IsNullOrWhiteSpace()))
@@ -152,6 +145,21 @@ namespace DALLALIN.RMS.Business.Services.Print
                 }
             }
             return model;
+        }
+
+        /// <summary>
+        /// 打印模型没有门店名称、操作员时，补上本店名称和当前登录员工
+        /// </summary>
+        private static void FillShopAndOperator(BasePrintModel model)
+        {
+            if (model.OrgName.IsNullOrWhiteSpace())
+            {
+                model.OrgName = ShopConfig.Instance.ShopName;
+            }
+            if (model.OperatorName.IsNullOrWhiteSpace())
+            {
+                model.OperatorName = ServiceContext.Current?.User?.DisplayName;
+            }
         }
 
         #endregion

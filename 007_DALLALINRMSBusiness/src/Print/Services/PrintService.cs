@@ -4,6 +4,7 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
+using DALLALIN.RMS.BusinessLogicCommon.PrintModel;
 using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Common.Log;
 using DALLALIN.RMS.Common.SnowFlake;
@@ -59,6 +60,7 @@ namespace DALLALIN.RMS.Business.Services.Print
         public async Task AddTicketPrintTask<T>(T model, PrintTicketType ticketType, bool isRepair = false, string repairTitle = "", TicketOutVModel ticketOutVModel = null, long printerId = 0, int printCount = 1) where T : class
         {
             if (model == null) throw new ArgumentNullException(nameof(model));
+            if (model is BasePrintModel printModel) FillShopAndOperator(printModel);
             var document = TicketContentBuilder.Build(model, ticketType, isRepair ? repairTitle : string.Empty, OpertionOn);
             var targets = await GetTargetPrinters(ticketType, ticketOutVModel, printerId, printCount);
             var orderModel = model as PrintOrderModel;

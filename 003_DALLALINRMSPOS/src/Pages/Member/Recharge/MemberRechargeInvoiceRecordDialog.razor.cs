@@ -230,9 +230,9 @@ public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
         };
 
         var result = await AlertDialog.ShowDialog<InvoiceFlushRedDialog, BootstrapBlazor.Components.DialogResult>(option);
-        // Only a Close result is treated as a completed reversal; any other result leaves the page
-        // unchanged.
-        if (result == BootstrapBlazor.Components.DialogResult.Close)
+        // Only a Yes result (the dialog's 确认) is treated as a completed reversal; any other result
+        // leaves the page unchanged.
+        if (result == BootstrapBlazor.Components.DialogResult.Yes)
         {
             await AlertDialog.ShowInfoMessage("操作成功");
             await OnRest();
