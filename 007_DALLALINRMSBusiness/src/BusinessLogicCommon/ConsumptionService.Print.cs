@@ -132,7 +132,6 @@ namespace DALLALIN.RMS.Business.Services
             {
                 var model = new PrintOrderModel
                 {
-                    OrgName = ShopConfig.Instance.ShopName,
                     OperatorName = operatorName,
                     Logic = OrderLogic,
                     OrderModel = new OrderModel(order.Order, order.OrderFees.Where(t => t.StatusCode == 1).ToList(),
@@ -185,7 +184,6 @@ namespace DALLALIN.RMS.Business.Services
                     await printService.AddTicketPrintTask(new PrintOrderModel
                     {
                         TicketName = "厨打总单",
-                        OrgName = ShopConfig.Instance.ShopName,
                         OperatorName = operatorName,
                         OrderModel = new OrderModel(order.Order, new List<OrderFeeData>(), group.ToList())
                     }, ticketType, isRepair, repairTitle);
@@ -196,7 +194,6 @@ namespace DALLALIN.RMS.Business.Services
                     {
                         await printService.AddTicketPrintTask(new PrintOrderModel
                         {
-                            OrgName = ShopConfig.Instance.ShopName,
                             OperatorName = operatorName,
                             OrderModel = new OrderModel(order.Order, new List<OrderFeeData>(), new List<OrderItemData> { item })
                         }, ticketType, isRepair, repairTitle);
@@ -222,7 +219,6 @@ namespace DALLALIN.RMS.Business.Services
             return new PrintOrderModel
             {
                 TicketName = ticketName,
-                OrgName = ShopConfig.Instance.ShopName,
                 OperatorName = operatorName,
                 Logic = OrderLogic,
                 OrderModel = new OrderModel(order, OrderLogic.OrderFees, OrderLogic.OrderItems.Where(t => !t.IsShopCart).ToList())

@@ -123,7 +123,6 @@ namespace DALLALIN.RMS.Business.Services
                 var model = new FieldsPrintModel
                 {
                     TicketName = ticketName,
-                    OrgName = ShopConfig.Instance.ShopName,
                     OperatorName = operatorName
                 };
                 model.Add("单号", OrderLogic.Consumption.SerialNumber)

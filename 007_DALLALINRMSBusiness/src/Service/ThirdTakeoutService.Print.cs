@@ -1,5 +1,4 @@
 using DALLALIN.RMS.Business.Dals;
-using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
@@ -53,8 +52,6 @@ namespace DALLALIN.RMS.Business.Services.ThirdTakeout
                 await printService.AddTicketPrintTask(new PrintOrderModel
                 {
                     TicketName = $"{takeoutOrder.ThirdDaySeq}外卖单",
-                    OrgName = ShopConfig.Instance.ShopName,
-                    OperatorName = ServiceContext.Current?.User?.DisplayName,
                     Logic = logic,
                     OrderModel = new OrderModel(main.Order, logic.OrderFees, items)
                 }, PrintTicketType.TakeoutCenter, isRepair, isRepair ? "补打" : string.Empty);

@@ -529,9 +529,7 @@ namespace DALLALIN.RMS.Business.Services.DaySettlement
             }
             var model = new FieldsPrintModel
             {
-                TicketName = PrintTicketType.DailyChange.GetDescription(),
-                OrgName = ShopConfig.Instance.ShopName,
-                OperatorName = ServiceContext.Current?.User?.DisplayName
+                TicketName = PrintTicketType.DailyChange.GetDescription()
             }
             .Add("营业日期", result.BusinessDate.ToString("yyyy-MM-dd"))
             .Add("开始时间", result.BeginTime.ToString("yyyy-MM-dd HH:mm:ss"))

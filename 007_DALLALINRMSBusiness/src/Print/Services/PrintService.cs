@@ -311,11 +311,7 @@ namespace DALLALIN.RMS.Business.Services.Print
         public async Task PrintMemberOpenCard(MemberOpenCardResponse response)
         {
             if (response == null) return;
-            var model = new FieldsPrintModel
-            {
-                OrgName = ShopConfig.Instance.ShopName,
-                OperatorName = ServiceContext.Current?.User?.DisplayName,
-            }
+            var model = new FieldsPrintModel()
             .Add("会员姓名", response.MemberName)
             .Add("手机号", response.Mobile)
             .Add("卡号", response.CardFaceNo)
@@ -432,8 +428,6 @@ namespace DALLALIN.RMS.Business.Services.Print
                 var model = new FieldsPrintModel
                 {
                     TicketName = "储值消费凭证",
-                    OrgName = ShopConfig.Instance.ShopName,
-                    OperatorName = ServiceContext.Current?.User?.DisplayName,
                 }
                 .Add("消费单号", logic.Consumption?.SerialNumber)
                 .Add("桌台", logic.Consumption?.TableNames)

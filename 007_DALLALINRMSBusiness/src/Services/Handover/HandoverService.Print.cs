@@ -1,4 +1,3 @@
-using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services.Print;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.Extends;
@@ -24,9 +23,7 @@ namespace DALLALIN.RMS.Business.Services.Handover
 
             var model = new FieldsPrintModel
             {
-                TicketName = PrintTicketType.ShiftChange.GetDescription(),
-                OrgName = ShopConfig.Instance.ShopName,
-                OperatorName = ServiceContext.Current?.User?.DisplayName
+                TicketName = PrintTicketType.ShiftChange.GetDescription()
             }
             .Add("营业日期", handoverInfo.BusinessDate.ToString("yyyy-MM-dd"))
             .Add("班次", handoverInfo.ShiftName)
