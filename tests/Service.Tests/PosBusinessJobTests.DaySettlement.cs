@@ -8,6 +8,7 @@ using DALLALIN.RMS.Business.Services.DaySettlement;
 using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
+using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
@@ -17,7 +18,7 @@ namespace Service.Tests;
 
 /// <summary>
 /// 日结 and 交班 counts: a deposit taken in the cloud counts as 订金收款; the empty bill the snack page keeps open
-/// for its next customer is no unsettled bill; 日结详情 opened from 日结记录 reads the settled day.
+/// for its next customer is no unsettled bill; 日结详情 opened from 日结记录 reads the settled day; the 日结 page opens with no shift open.
 /// </summary>
 public partial class PosBusinessJobTests
 {
@@ -98,5 +99,26 @@ public partial class PosBusinessJobTests
 
         Assert.Equal(consumptionId, next.OrderLogic.Consumption.Id);
         Assert.Equal(DataCache.Instance.CurrentBusinessDate.Date, Convert.ToDateTime(await ScalarAsync("SELECT `business_date` FROM `pos_consumption` WHERE `id` = @id", ("@id", consumptionId))).Date);
+    }
+
+    [Fact]
+    public async Task DaySettlementPageAfterTheDaysLastHandover_OpensWithoutAnError()
+    {
+        await CloseTestHandoversAsync(); // 交班 closed the shift
+        var errors = new List<object>();
+        Action<object, MsgEventArgs> listen = (_, e) => errors.Add(e.Data); // Main shows these
+        MsgEvent.Receive("ShowErrorMessage", listen);
+        try
+        {
+            var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b => { b.OpenComponent<DALLALIN.RMS.POS.Pages.DaySettlement.DaySettlementPage>(0); b.CloseComponent(); });
+            await using var __ = context;
+
+            root.WaitForAssertion(() => Assert.Contains(" 至 ", root.Markup), TimeSpan.FromSeconds(30));
+            Assert.Empty(errors);
+        }
+        finally
+        {
+            MsgEvent.RemoveListener("ShowErrorMessage", listen);
+        }
     }
 }

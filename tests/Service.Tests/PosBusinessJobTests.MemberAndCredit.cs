@@ -5,20 +5,24 @@ using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.Business.Services.Credit;
+using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Configs;
+using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
 using DALLALIN.RMS.POS.Pages.Credit;
 using DALLALIN.RMS.POS.Pages.Member;
 using DALLALIN.RMS.POS.Pages.ShopSetting;
+using Microsoft.AspNetCore.Components.Web;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
 
 /// <summary>
-/// Pages backed by the cloud stand-in and the device's config: 挂账还款's repayment page, a member's coupons after the
+/// Pages backed by the cloud stand-in and the device's config: 挂账还款's repayment page and the slip of a part repaid, a member's coupons after the
 /// login's download, and 设置's 快捷键 page on a device set up before the download.
 /// </summary>
 public partial class PosBusinessJobTests
@@ -31,11 +35,9 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
-    public async Task RepaymentPage_OpensWithTheAmountOwed_AndOffersCash()
+    public async Task RepaymentPage_OpensWithTheAmountOwed_AndPrintsTheAmountOfAPartRepaidInCash()
     {
         await UseCloudAsync();
-
-        // 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json)
         var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
         {
             b.OpenComponent<CreditRepaymentPage>(0);
@@ -43,9 +45,29 @@ public partial class PosBusinessJobTests
             b.CloseComponent();
         });
         await using var __ = context;
+        // 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json)
+        var owed = (await new CreditApi().GetCreditCustomerDetailAsync(4001)).PendingRepaymentAmount;
+        root.WaitForAssertion(() => Assert.Contains(owed.ToString("F2"), root.Markup), TimeSpan.FromSeconds(30));
 
-        root.WaitForAssertion(() => Assert.Contains("1280.00", root.Markup), TimeSpan.FromSeconds(30));
-        Assert.Contains(root.FindAll(".method-options__title"), t => t.TextContent == "Test cash");
+        // 现金: the dialog offers the whole amount owed, lowered to 20 before 收款
+        var repaid = root.InvokeAsync(() => root.FindAll(".method-options__item").First(t => t.TextContent.Contains("Test cash")).ClickAsync(new MouseEventArgs()));
+        root.WaitForAssertion(() => Assert.NotNull(root.Find("[data-flag=CreditRepaymentDialog] input")), TimeSpan.FromSeconds(30));
+        await root.InvokeAsync(() => Type(root.Find("[data-flag=CreditRepaymentDialog] input"), "20"));
+        await root.InvokeAsync(() => root.Find("[data-flag=CreditRepaymentDialog] .m-modal__btn--primary").ClickAsync(new MouseEventArgs()));
+        await repaid.WaitAsync(TimeSpan.FromSeconds(30)); // printed and reloaded
+
+        var row = (await new CreditApi().GetCreditTransactionListAsync(new CreditTransactionListParamModel { CustomerId = 4001, PageNum = 1, PageSize = 100 })).PagedList.Items.MaxBy(t => t.Id);
+        try
+        {
+            var content = (string)await ScalarAsync("SELECT `print_content` FROM `pos_print_order_record` WHERE `print_ticket_type` = @type AND `print_content` LIKE @number",
+                ("@type", (int)PrintTicketType.挂账客还款小票), ("@number", $"%{row.TransactionNumber}%"));
+            Assert.Contains("还款金额：20.00", content);
+            Assert.Contains("实收金额：20.00", content);
+        }
+        finally
+        {
+            await new CreditService().CreditRepaymentReserveAsync(new RepaymentReverseParamModel { CreditRepaymentOrderId = row.TransactionId });
+        }
     }
 
     [Fact]

@@ -338,8 +338,8 @@ namespace DALLALIN.RMS.POS.Pages.Credit
 
             CreditRepaymentResponseModel responseModel = new CreditRepaymentResponseModel();
             // The dialogs get a JSON round-tripped copy of ParamModel, so edits a dialog makes to
-            // its parameter model do not flow back into the page state that the receipt and the
-            // next render read.
+            // its parameter model do not flow back into the page state that the next render reads;
+            // the receipt reads the copy, with the amounts the repayment was paid with.
             CreditRepaymentPayParamModel param = JsonConvert.DeserializeObject<CreditRepaymentPayParamModel>(JsonConvert.SerializeObject(ParamModel));
 
             // 对接支付
@@ -386,10 +386,10 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             if (responseModel?.PayStatus == BusinessLogicCommon.Enums.PayStatus.Success)
             {
                 await AlertDialog.ShowInfoMessage("收款成功");
-                // The receipt is printed before the customer is reloaded, because the reload
-                // resets ParamModel's amounts through ToggleRepaymentType and the receipt reads
-                // them.
-                await OnPrint(responseModel);
+                // The receipt is printed before the customer is reloaded; its amounts come from
+                // the dialog's copy, since the reload resets ParamModel's amounts through
+                // ToggleRepaymentType.
+                await OnPrint(responseModel, param);
                 await GetCustomerDetail();
                 // Re-entering the current mode recomputes the amounts from the refreshed balance,
                 // and in order mode it also reloads the unpaid list, so paid orders disappear and
@@ -403,8 +403,9 @@ namespace DALLALIN.RMS.POS.Pages.Credit
         /// 打印小票
         /// </summary>
         /// <param name="responseModel"></param>
+        /// <param name="paid">the dialog's copy of ParamModel, with the amounts paid</param>
         /// <returns></returns>
-        private async Task OnPrint(CreditRepaymentResponseModel responseModel)
+        private async Task OnPrint(CreditRepaymentResponseModel responseModel, CreditRepaymentPayParamModel paid)
         {
             PrintService printService = new();
             await printService.AddTicketPrintTask(new CreditRepaymentPrintModel
@@ -415,9 +416,9 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                 RepaymentDetail = new()
                 {
                     CustomerName = ParamModel.CreditCustomerPhone.IsNullOrEmpty() ? ParamModel.CreditCustomerName : $"{ParamModel.CreditCustomerName}({ParamModel.CreditCustomerPhone})",
-                    RepaymentAmount = ParamModel.RepaymentAmount.ToString("F2"),
-                    DiscountAmount = ParamModel.DiscountAmount.ToString("F2"),
-                    ActualAmount = ParamModel.ActualAmount.ToString("F2"),
+                    RepaymentAmount = paid.RepaymentAmount.ToString("F2"),
+                    DiscountAmount = paid.DiscountAmount.ToString("F2"),
+                    ActualAmount = paid.ActualAmount.ToString("F2"),
                     RemainAmount = responseModel.RemainAmount.ToString("F2"),
                 },
                 OperatorName = ServiceContext.Current.User.DisplayName,

@@ -62,7 +62,8 @@ public class DaySettlementPage:BasePage
 
     private async Task GetHandoverInfoData()
     {
-        var currentHandoverInfo = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverAsync();
+        // With no shift open the service answers null, which is read as an unsaved handover, Id 0.
+        var currentHandoverInfo = await DALLALIN.RMS.Business.Services.Handover.HandoverService.GetCurrentHandoverAsync() ?? new PosHandoverInfo();
         List<PosHandoverInfo> handoverInfos = new List<PosHandoverInfo>();
         // Type 1 lists every handover of that handover's business date. Any other type shows only
         // the current handover.
