@@ -1203,12 +1203,12 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByDSFID(antennaID, timeOut);
+                    int resultCode = hFReader.LockByDSFID(uid, antennaID, timeOut);
                     return resultCode;
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByDSFID(antennaID, timeOut);
+                    int resultCode = hFReaderTcpClient.LockByDSFID(uid, antennaID, timeOut);
                     return resultCode;
                 }
                 return -1;
