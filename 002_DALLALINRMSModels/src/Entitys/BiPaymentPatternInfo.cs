@@ -183,10 +183,10 @@ public class BiPaymentPatternInfo : Model
             // one result replaces the other.
             if (_extraVm == null)
             {
-                // Newtonsoft throws ArgumentNullException when ExtraConfigJson is null. An empty
+                // A null ExtraConfigJson is not parsed and yields null. An empty
                 // or whitespace string yields null, the cache stays empty, and every later read
                 // parses again and returns null, so callers must check the result before using it.
-                _extraVm = JsonConvert.DeserializeObject<PaymentPatternBizExtraVModel>(this.ExtraConfigJson);
+                _extraVm = this.ExtraConfigJson == null ? null : JsonConvert.DeserializeObject<PaymentPatternBizExtraVModel>(this.ExtraConfigJson);
             }
             // The same instance is returned on every read once cached, so a change one caller
             // makes to it is seen by every other caller holding this entity.
