@@ -925,11 +925,10 @@ public class PosConsumptionInfo : Model
             // RefreshBusinessExtraInfo writes them back.
             if (_extraInfo is null)
             {
-                // When BusinessExtra is empty or whitespace, a new default object is returned but
-                // not cached. Each such call gives a separate instance, so edits to one are not
-                // seen by the next read.
+                // When BusinessExtra is empty or whitespace, a new default object is created and
+                // cached, so later reads return that same instance and edits to it are kept.
                 if (string.IsNullOrWhiteSpace(BusinessExtra))
-                    return new ConsumptionBizExtraVModel();
+                    return _extraInfo = new ConsumptionBizExtraVModel();
                 // If the stored text is the JSON literal null, DeserializeObject returns null, and
                 // both the cache and the result stay null. Malformed JSON throws from this getter.
                 _extraInfo =
