@@ -206,16 +206,16 @@ public class CouponTemplateResponse
     public int TotalNum
     {
         // Only Good coupons report a count: 1 when no verify count is configured, otherwise
-        // VerifyNum. Every other type reports 0. This getter skips the empty-config check that the
-        // others make.
+        // VerifyNum. Every other type reports 0. A missing or empty config counts as no verify
+        // count configured.
         get
         {
             //具体菜品券才能确定购买总张数，
             if (CouponType == CouponType.Good)
             {
-                CouponGoodPreferentialRuleConfig config =
+                CouponGoodPreferentialRuleConfig config = string.IsNullOrEmpty(PreferentialConfig) ? null :
                     JsonConvert.DeserializeObject<CouponGoodPreferentialRuleConfig>(PreferentialConfig);
-                if (!config.IsVerifyNum)
+                if (config == null || !config.IsVerifyNum)
                     return 1;
                 return config.VerifyNum;
             }
