@@ -660,12 +660,12 @@ namespace DALLALIN.RMS.Models.ViewModels.Configs
 
             TableOrderDetailFuncSetting = InitLocalConfig(TableOrderDetailFuncSetting, Enum.GetValues<TableOrderDetailFuncType>().Where(t => t != TableOrderDetailFuncType.TableOrderDetailCustomFuncClosed).Cast<Enum>().ToList());
 
-            // The shortcut setting is replaced before the group initialisers run. Every group
-            // below therefore starts empty and receives its enum defaults on each call.
-            ShortcutKeySetting = new ShortcutKeySettingVModel();
+            // The shortcut setting is created only when missing. Groups that already hold keys
+            // are kept, and only empty groups receive their enum defaults.
+            ShortcutKeySetting ??= new ShortcutKeySettingVModel();
 
             // Each pair of private methods acts as getter and setter for one group of
-            // ShortcutKeySetting. They resolve through the new instance assigned above.
+            // ShortcutKeySetting. They resolve through the instance ensured above.
             InitializeShortcutKeys<FixedShortcutKeyFuncType>(FixedShortcutKeyFuncTypeList, FixedShortcutKeyFuncTypeList);
 
             InitializeShortcutKeys<CheckoutShortcutKeyFuncType>(CheckoutShortcutKeyFuncTypeList, CheckoutShortcutKeyFuncTypeList);
