@@ -177,9 +177,7 @@ namespace DALLALIN.RMS.Models.ViewModels.ThirdTakeout
                 }
                 else if (OrderStatus == ThirdTakeoutOrderStatus.Confirmed && DeliveryStatus == ThirdTakeoutDeliveryStatus.Delivering && RefundStatus == ThirdTakeoutRefundStatus.None)
                 {
-                    // Dereferences OrderInfo and DeliveryInfo directly, so these must be present
-                    // whenever an order is in the Delivering state.
-                    str = $"骑手:{this.OrderInfo.DeliveryInfo.RiderName}配送中";
+                    str = $"骑手:{this.OrderInfo?.DeliveryInfo?.RiderName}配送中";
                 }
                 else if ((OrderStatus == ThirdTakeoutOrderStatus.Pending || OrderStatus == ThirdTakeoutOrderStatus.Confirmed || OrderStatus == ThirdTakeoutOrderStatus.Completed) &&
                     RefundStatus == ThirdTakeoutRefundStatus.Refunded)
@@ -224,10 +222,10 @@ namespace DALLALIN.RMS.Models.ViewModels.ThirdTakeout
                             str = "寻找骑手中";
                             break;
                         case ThirdTakeoutDeliveryStatus.Delivering:
-                            str = $"骑手:{this.OrderInfo.DeliveryInfo.RiderName}配送中";
+                            str = $"骑手:{this.OrderInfo?.DeliveryInfo?.RiderName}配送中";
                             break;
                         case ThirdTakeoutDeliveryStatus.Delivered:
-                            str = $"骑手:{this.OrderInfo.DeliveryInfo.RiderName}已送达";
+                            str = $"骑手:{this.OrderInfo?.DeliveryInfo?.RiderName}已送达";
                             break;
                         default: str = ""; break;
                     }
