@@ -147,8 +147,8 @@ public class CarouselImageComp : BaseModuleComp, IAsyncDisposable
         if (jsInited && !string.IsNullOrEmpty(AssignImage))
         {
             // Only runs after the slider is initialised; before that, slideTo would have nothing
-            // to move. An address that is not in Images is ignored.
-            var index = Images.IndexOf(AssignImage);
+            // to move. An address that is not among the loaded images is ignored.
+            var index = loadedImages.FindIndex(x => x.Image == AssignImage);
             if (index >= 0 && index != SelectedIndex)
             {
                 SelectedIndex = index;
@@ -358,9 +358,9 @@ public class CarouselImageComp : BaseModuleComp, IAsyncDisposable
         if (index != SelectedIndex)
         {
             SelectedIndex = index;
-            // The index is from the slider, which follows loadedImages. Using it on Images picks
-            // the wrong address when some images were skipped during loading.
-            AssignImage = Images.ElementAtOrDefault(index) ?? "";
+            // The index is from the slider, which follows loadedImages, so the address is taken
+            // from there.
+            AssignImage = loadedImages.ElementAtOrDefault(index)?.Image ?? "";
             // 同步更新 SelectedIndex 到父组件
             if (SelectedIndexChanged.HasDelegate)
             {
