@@ -34,7 +34,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
 
 		public void UnRegisterDialog(DialogComp dialogComp)
 		{
-			_queueDialog.Clear();
+			_queueDialog = new ConcurrentQueue<DialogComp>(_queueDialog.Where(d => d != dialogComp));
 		}
 		public List<BaseDialog> ListShowDialog => _listShowDialog;
 
