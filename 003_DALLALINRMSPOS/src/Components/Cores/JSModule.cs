@@ -47,13 +47,13 @@ namespace DALLALIN.RMS.POS.Components.Cores
         /// <param name="timeout">超时时间</param>
         /// <param name="args">可变参数 Such as: abc,123</param>
         /// <returns><see cref="ValueTask"/></returns>
-        public virtual ValueTask InvokeVoidAsync(string identifier, TimeSpan timeout, params object[] args)
+        public virtual async ValueTask InvokeVoidAsync(string identifier, TimeSpan timeout, params object[] args)
         {
-            // Infinite timeout means no token source. The source is disposed when this method
-            // returns, while the returned ValueTask may still be pending.
+            // Infinite timeout means no token source. The source is disposed once the call
+            // completes.
             using var cts = timeout == Timeout.InfiniteTimeSpan ? null : new CancellationTokenSource(timeout);
             var token = cts?.Token ?? CancellationToken.None;
-            return InvokeVoidAsync(identifier, token, args);
+            await InvokeVoidAsync(identifier, token, args);
         }
 
         /// <summary>
@@ -106,13 +106,13 @@ namespace DALLALIN.RMS.POS.Components.Cores
         /// <param name="timeout">超时时间</param>
         /// <param name="args">可变参数 Such as: abc,123</param>
         /// <returns><see cref="ValueTask"/></returns>
-        public virtual ValueTask<TValue> InvokeAsync<TValue>(string identifier, TimeSpan timeout, params object[] args)
+        public virtual async ValueTask<TValue> InvokeAsync<TValue>(string identifier, TimeSpan timeout, params object[] args)
         {
-            // Same timeout handling as the void overload; the source is disposed on return, before
-            // the call completes.
+            // Same timeout handling as the void overload; the source is disposed once the call
+            // completes.
             using var cts = timeout == Timeout.InfiniteTimeSpan ? null : new CancellationTokenSource(timeout);
             var token = cts?.Token ?? CancellationToken.None;
-            return InvokeAsync<TValue>(identifier, token, args);
+            return await InvokeAsync<TValue>(identifier, token, args);
         }
 
         /// <summary>
