@@ -202,7 +202,8 @@ namespace DALLALIN.RMS.POS.Components.Cores
                         // then handles it.
                         foreach (var item in keyComs)
                         {
-                            await _keyComponentInputCallbacks[item].Invoke(key);
+                            if (_keyComponentInputCallbacks.TryGetValue(item, out var compCallback) && compCallback != null)
+                                await compCallback.Invoke(key);
                         }
                     }
                     var isGoing = true;
