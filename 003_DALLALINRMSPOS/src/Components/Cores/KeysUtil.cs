@@ -73,7 +73,7 @@ namespace DALLALIN.RMS.POS.Components.Cores
 			OperatorKeys.Add(System.Windows.Forms.Keys.V, "V");
 			OperatorKeys.Add(System.Windows.Forms.Keys.W, "W");
 			OperatorKeys.Add(System.Windows.Forms.Keys.X, "X");
-			OperatorKeys.Add(System.Windows.Forms.Keys.Y, "T");
+			OperatorKeys.Add(System.Windows.Forms.Keys.Y, "Y");
 			OperatorKeys.Add(System.Windows.Forms.Keys.Z, "Z");
 			OperatorKeys.Add(System.Windows.Forms.Keys.F1, "F1");
 			OperatorKeys.Add(System.Windows.Forms.Keys.F2, "F2");
