@@ -79,11 +79,14 @@ public class DallalinPopover : BaseModuleComp
     {
         if (e.Data.ToStr() == Id)
         {
-            ShowContent = false;
-            if (OnClose.HasDelegate)
+            await this.InvokeAsync(async () =>
             {
-                await OnClose.InvokeAsync();
-            }
+                ShowContent = false;
+                if (OnClose.HasDelegate)
+                {
+                    await OnClose.InvokeAsync();
+                }
+            });
 
             // Rerenders through InvokeAsync because the message may arrive off the renderer's
             // thread.
