@@ -11,10 +11,9 @@ public class DatePickerComp : BaseComponent
     public DateTime Value { get; set; }
 
     /// <summary>
-    /// Never assigned here, so the id attribute and the renderDateTime call receive whatever the
-    /// field holds.
+    /// Unique per instance, so the id attribute and the renderDateTime call refer to this input.
     /// </summary>
-    string Id;
+    string Id = $"datepicker-{Guid.NewGuid():N}";
 
     [Parameter]
     public bool ReadOnly { get; set; }
