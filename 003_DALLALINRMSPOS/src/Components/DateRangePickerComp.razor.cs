@@ -44,6 +44,7 @@ namespace DALLALIN.RMS.POS.Components
         private DateTime draftStart;
         private DateTime draftEnd;
         private bool isExpanded = false;
+        private bool lastExpanded = false;
         private bool showTimePicker = false;
         private bool timePickerRendered = false;
         private DateTime startDisplayMonth;
@@ -72,6 +73,21 @@ namespace DALLALIN.RMS.POS.Components
             BuildMonthCells();
 
             await base.OnInitializedAsync();
+        }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            await base.OnParametersSetAsync();
+            // 外部参数变化时同步展开状态
+            if (Expanded != lastExpanded)
+            {
+                lastExpanded = Expanded;
+                if (Expanded != isExpanded)
+                {
+                    if (Expanded) await ToggleExpand();
+                    else await Collapse();
+                }
+            }
         }
 
         #region 事件逻辑
