@@ -11,7 +11,7 @@ namespace DALLALIN.RMS.POS.Components
     {
         #region Fields
 
-        private string Id;
+        private string Id = "dtp-" + Guid.NewGuid().ToString("N");
 
         #endregion
 
