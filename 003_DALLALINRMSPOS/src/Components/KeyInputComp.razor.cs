@@ -127,7 +127,7 @@ public partial class KeyInputComp : BaseComponent, IDisposable
                         {
                             if (Value.Split(".")[1].Trim().Length >= Digits)
                             {
-                                return;
+                                break;
                             }
                         }
 
@@ -145,7 +145,7 @@ public partial class KeyInputComp : BaseComponent, IDisposable
                     // it.
                     if (k.Value == ".")
                     {
-                        return;
+                        break;
                     }
 
                     if (NumberDefined.Contains(k.Value))
@@ -201,7 +201,7 @@ public partial class KeyInputComp : BaseComponent, IDisposable
                 {
                     if (OnEnter.HasDelegate)
                     {
-                        await OnEnter.InvokeAsync();
+                        await OnEnter.InvokeAsync(Value);
                     }
                 }
             }
