@@ -54,6 +54,7 @@ public class NumberKeyboardCompForSystem : Cores.BaseComponent
     /// </summary>
     private int longPressTime = 800;
     private bool isStartTouch = false;
+    private int touchVersion = 0;
 
 
     /// <summary>
@@ -62,11 +63,12 @@ public class NumberKeyboardCompForSystem : Cores.BaseComponent
     /// </summary>
     private async Task StartHandleTouch()
     {
+        var version = ++touchVersion;
         isStartTouch = true;
         await Task.Delay(longPressTime);
-        // The loop only stops when EndHandleTouch clears the flag, so a missing touchend event
-        // leaves it deleting forever.
-        while (isStartTouch)
+        // The loop stops when EndHandleTouch clears the flag or a newer touch begins, so a missing
+        // touchend event leaves it deleting until then.
+        while (isStartTouch && version == touchVersion)
         {
             await KeyboardHelper.SendDel();
             await Task.Delay(100);
