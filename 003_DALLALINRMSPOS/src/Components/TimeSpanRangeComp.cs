@@ -14,7 +14,7 @@ namespace DALLALIN.RMS.POS.Components
     /// </summary>
     public class TimeSpanRangeComp : BaseComponent
     {
-        private String Id;
+        private String Id = "timespan-range-" + Guid.NewGuid().ToString("N");
         [Parameter]
         public String Value { get; set; }
 
@@ -85,7 +85,10 @@ namespace DALLALIN.RMS.POS.Components
                 // The text is split on dashes with empty parts dropped, so "08:00 - 12:00" gives
                 // two parts that TimeSpan.Parse accepts with spaces around them.
                 var arr = this.Value.Split("-", StringSplitOptions.RemoveEmptyEntries);
-                await this.ValueChanged.InvokeAsync((TimeSpan.Parse(arr[0]), TimeSpan.Parse(arr[1])));
+                if (arr.Length >= 2 && TimeSpan.TryParse(arr[0], out var start) && TimeSpan.TryParse(arr[1], out var end))
+                {
+                    await this.ValueChanged.InvokeAsync((start, end));
+                }
             }
            
         }
