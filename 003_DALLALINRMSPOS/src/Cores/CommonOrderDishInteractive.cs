@@ -129,6 +129,7 @@ namespace DALLALIN.RMS.POS.Cores
                     if (weightResult != null)
                     {
                         _orderLogic.ChangeSharCartWeight(dish.Id, weightResult.OrderDish.ItemNum, weightResult.OrderDish.OrderUnitNum);
+                        await DishInteractive.RefreshOrderDishes();
                     }
                 }
                 else
