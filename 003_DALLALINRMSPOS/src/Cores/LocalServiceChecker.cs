@@ -62,7 +62,7 @@ public class LocalServiceChecker
                 break;
             case ServiceControllerStatus.Paused:
                 LocalData.ServiceRunStatus = LocalData.MyServiceControllerStatus.Paused;
-                AutoStartService(service);
+                if (autoStart) service.Continue();
                 break;
             case ServiceControllerStatus.PausePending:
                 LocalData.ServiceRunStatus = LocalData.MyServiceControllerStatus.PausePending;
@@ -93,7 +93,11 @@ public class LocalServiceChecker
                 if (service.Status == ServiceControllerStatus.Running)
                 {
                     service.Stop();
-                    await Task.Delay(1000);
+                    for (var i = 0; i < 30 && service.Status != ServiceControllerStatus.Stopped; i++)
+                    {
+                        await Task.Delay(1000);
+                        service.Refresh();
+                    }
 
                     service.Start();
                     await Task.Delay(1000);
