@@ -174,10 +174,10 @@ namespace DALLALIN.RMS.POS.Cores
                             copyDish.PackageChildItems.ForEach(pd =>
                             {
                                 // Each child's new quantity is the typed number times its
-                                // MultipleNum times the main dish's current ItemNum. For example,
-                                // input 3, MultipleNum 2 and current ItemNum 1 give 6. Each child
-                                // is checked against the sale-out data before the cart changes.
-                                pd.ItemNum = inputNum * pd.MultipleNum * dish.ItemNum;
+                                // MultipleNum. For example, input 3 and MultipleNum 2 give 6.
+                                // Each child is checked against the sale-out data before the
+                                // cart changes.
+                                pd.ItemNum = inputNum * pd.MultipleNum;
                                 if (saleoutData.IsNullOrEmpty() == false && this._orderLogic.IsDishSaleOut(pd, saleoutData))
                                 {
                                     throw new MessageException("商品销售数量不足");
@@ -227,11 +227,10 @@ namespace DALLALIN.RMS.POS.Cores
                         dish.PackageChildItems.ForEach(pd =>
                         {
                             checkDish = ObjectCopyUtil.DeepCloneByEmit(pd);
-                            // The clone keeps the child's current ItemNum and adds the quantity it
-                            // would have after one step. For example, a main dish at 1, a step of
-                            // 1 and MultipleNum 2 add 4 to the child's current count before the
-                            // check.
-                            checkDish.ItemNum += (dish.ItemNum + stepNum) * checkDish.MultipleNum;
+                            // The clone is set to the quantity the child would have after one
+                            // step. For example, a main dish at 1, a step of 1 and MultipleNum 2
+                            // give 4 before the check.
+                            checkDish.ItemNum = (dish.ItemNum + stepNum) * checkDish.MultipleNum;
                             var saleoutData = SaleoutStateManager.GetCurrentSaleouts();
                             if (saleoutData.IsNullOrEmpty() == false && this._orderLogic.IsDishSaleOut(checkDish, saleoutData))
                             {
