@@ -103,10 +103,10 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 throw new MessageException("撞大运优惠券不可叠加");
             await ExBeforeRefreshOrderDishes(async () =>
             {
-                // Assigns the real coupon id from the subrogation check to the coupon object only.
-                // selectCoupon was built earlier with the original id, so the UseCoupons call
-                // below still sends that id.
+                // Assigns the real coupon id from the subrogation check to the coupon object and
+                // to selectCoupon, so the UseCoupons call below sends the real id.
                 randomCoupon.CouponId = useConditions.RealCouponId;
+                selectCoupon.CouponId = useConditions.RealCouponId;
                 await amwf.Service.UseCoupons([selectCoupon]);
             });
         }
