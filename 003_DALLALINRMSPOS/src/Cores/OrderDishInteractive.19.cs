@@ -366,10 +366,9 @@ namespace DALLALIN.RMS.POS.Cores
                         if (Service.OrderLogic.Consumption.OrderProperty == OrderPropertyType.堂吃)
                             await SetSelectionTable(cItem);
                         bool existsCancelItem = OrderLogic.Consumption.Details.Exists(t => t.CurrentState == PosOrderItemState.DeletedItem);
-                        // Returns true only when the dialog did not close with OK and at least one
-                        // item is now marked deleted, for example through the broadcast button.
-                        // All other outcomes return false.
-                        return !(res.Dialog == ModalResult.OK || existsCancelItem == false);
+                        // Returns true only when the dialog closed with OK and at least one
+                        // item is now marked deleted. All other outcomes return false.
+                        return res.Dialog == ModalResult.OK && existsCancelItem;
                     }
                     else
                     {
