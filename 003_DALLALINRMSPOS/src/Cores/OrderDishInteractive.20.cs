@@ -241,6 +241,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             await Task.Delay(50);
             isOk = true;
         });
+        callBack?.Invoke(isOk ? tmpPayInfo : null);
     }
     #endregion
 }
