@@ -497,9 +497,8 @@ namespace DALLALIN.RMS.POS.Cores
         /// <param name="eventArgs"></param>
         private void PlusDish(OrderDishEventArgs eventArgs)
         {
-            // The whole flow runs on a pool thread, and Wait() blocks the caller until it
-            // finishes.
-            Task.Run(async () =>
+            // The whole flow runs on a pool thread, and the caller returns at once.
+            _ = Task.Run(async () =>
             {
                 var isSuccess = false;
                 var ok = await ToastService.Confirm("加菜", "确认加菜吗？");
@@ -516,8 +515,8 @@ namespace DALLALIN.RMS.POS.Cores
                     var orderDishDto = eventArgs.OrderDish.OrderDish;
                     //根据加菜菜品是否临时加菜来判断 true 不是 false 是
                     var isTemp = string.IsNullOrEmpty(orderDishDto.TempDishName);
-                    // Task t is never awaited. The temp-dish block and the success handling below
-                    // can run before it sets quantity or isSuccess.
+                    // Task t is awaited before the temp-dish block and the success handling below
+                    // read quantity or isSuccess.
                     Task t = Task.Run(async () =>
                     {
                         //如果不是临时加菜
@@ -598,7 +597,7 @@ namespace DALLALIN.RMS.POS.Cores
                                                                 // 1 0.5 (0, 1)
                                                                 if ((plusQuantity - (int)plusQuantity != 0) && plusQuantity > 1)
                                                                 {
-                                                                    quantity = (int)Math.Round(plusQuantity, MidpointRounding.AwayFromZero);
+                                                                    quantity = (int)Math.Floor(plusQuantity);
                                                                 }
                                                                 else
                                                                 {
@@ -656,10 +655,6 @@ namespace DALLALIN.RMS.POS.Cores
                                             Quantity = quantity,
                                             TimeBasedChargeInfo = eventArgs.UpdateTimeBasedChargeInfo
                                         });
-                                        // The counters are reset after each add so a later step
-                                        // does not send the same quantity again.
-                                        giveQuantity = 0;
-                                        quantity = 0;
                                         isSuccess = result.IsOk;
                                         return;
                                     }
@@ -680,8 +675,6 @@ namespace DALLALIN.RMS.POS.Cores
                                         TimeBasedChargeInfo = eventArgs.UpdateTimeBasedChargeInfo
                                     });
                                     var addedQuantity = quantity;
-                                    giveQuantity = 0;
-                                    quantity = 0;
                                     isSuccess = result.IsOk;
                                     if (isSuccess)
                                     {
@@ -699,16 +692,17 @@ namespace DALLALIN.RMS.POS.Cores
                             }
                         }
                     });
+                    await t;
                     var plusDishModel = new PlsuOrderDishSuccessModel();
                     // 获取当前订单id
                     var orderId = eventArgs.OrderId;
-                    if (isTemp)
+                    if (!string.IsNullOrEmpty(orderDishDto.TempDishName))
                     {
                         makeMethods = orderDishDto.MakeMethods;
                         giveQuantity = orderDishDto.GiveQuantity;
-                        // int.Parse on the decimal's text throws for any fractional quantity, such
-                        // as 1.5.
-                        quantity = int.Parse(orderDishDto.Quantity.ToString());
+                        // The decimal quantity is taken as it is, so a fractional quantity such
+                        // as 1.5 is kept.
+                        quantity = orderDishDto.Quantity;
                         remark = orderDishDto.Remark;
                         var printDish = orderDishDto.Copy<SubmitedOrderDish>();
                         var orderDishVM = new Business.Services.OrderService.OrderDishVM();
@@ -735,11 +729,8 @@ namespace DALLALIN.RMS.POS.Cores
                             Quantity = quantity,
                             TimeBasedChargeInfo = eventArgs.UpdateTimeBasedChargeInfo
                         }, orderId);
-                        // Both counters are zeroed here, before the success block below copies
-                        // them into submitted dishes and the success model, so those always
-                        // receive 0 on this path.
-                        giveQuantity = 0;
-                        quantity = 0;
+                        // Both counters are kept until the success block below has copied them
+                        // into submitted dishes and the success model.
                         await ContainerStateHasChanged();
                         isSuccess = result.IsOk;
                         if (isSuccess)
@@ -796,9 +787,11 @@ namespace DALLALIN.RMS.POS.Cores
                         plusDishModel.MachineName = LocalData.Local.HostName;
                         plusDishModel.SubmitedOrderDishes = submitedOrderDishes;
                         await IPandPrintManage(Service.OrderLogic.Hospital, plusDishModel);
+                        giveQuantity = 0;
+                        quantity = 0;
                     }
                 }
-            }).Wait();
+            });
         }
 
 
