@@ -126,9 +126,8 @@ public sealed partial class OrderDishInteractive: BaseOrderDishInteractive, IAsy
                 // Entries with no inner order dish are skipped but still keep their index, so
                 // weigh units are looked up by position in trayDishData.
                 if (innerItem is null) continue;
-                // The first tray dish uses its own weigh unit; each later one takes the weigh unit
-                // of the entry before it in trayDishData.
-                var weighUnit=i==0?trayDishData[i].FirstOriginItem.BizExtraVm.WeighUnit:trayDishData[i-1].FirstOriginItem.BizExtraVm.WeighUnit;
+                // Each tray dish uses the weigh unit of its own entry in trayDishData.
+                var weighUnit=trayDishData[i].FirstOriginItem.BizExtraVm.WeighUnit;
                 var trayDishItem = innerItem.DeepCloneByEmit();
                 trayDishItem.BizExtraVm.WeighUnit = weighUnit;
                 trayDishItem.BizExtraVm.TreeParentItemId = "";
