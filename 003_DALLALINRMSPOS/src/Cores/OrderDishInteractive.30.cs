@@ -256,13 +256,15 @@ namespace DALLALIN.RMS.POS.Cores
                 if (dish is not null)
                 {
                     // 找到菜品对应的规格
-                    DishSpecModel spec = dish.Specs.FirstOrDefault(c => c.SpecId == item.FirstOriginItem.SpecId)!;
+                    DishSpecModel spec = (dish.Specs.FirstOrDefault(c => c.SpecId == item.FirstOriginItem.SpecId)
+                        ?? changedPriceItemMaps.Keys.Where(k => k.BasicInfo.BarCode == dish.BasicInfo.BarCode)
+                            .SelectMany(k => k.Specs).FirstOrDefault(c => c.SpecId == item.FirstOriginItem.SpecId))!;
                     if (spec is not null)
                     {
                         var saleInfo = dish.GetSaleInfo(spec);
 
                         // 已经有该规格了，不同订单中可能存在多个同菜品不同规格的菜品
-                        var matchedKey = changedPriceItemMaps.Keys.Where(k => k.Specs.Contains(spec)).FirstOrDefault();
+                        var matchedKey = changedPriceItemMaps.Keys.Where(k => k.BasicInfo.BarCode == dish.BasicInfo.BarCode && k.Specs.Any(s => s.SpecId == spec.SpecId)).FirstOrDefault();
                         if (matchedKey is not null)
                         {
                             changedPriceItemMaps[matchedKey].Add(item.FirstOriginItem);
@@ -273,10 +275,11 @@ namespace DALLALIN.RMS.POS.Cores
                             // still contains the changed spec. The matchedKey lookup depends on
                             // that.
                             var clsDish = dish.DeepCloneByEmit();
+                            clsDish.Specs.RemoveAll(c => c.SpecId != spec.SpecId);
                             // Removing the spec from the cached dish means a later cart item with
-                            // the same dish and spec finds no spec here. So it can never open a
-                            // second entry for that spec; it gets grouped under the clone via the
-                            // matchedKey branch.
+                            // the same dish and spec finds the spec in the clone instead. So it can
+                            // never open a second entry for that spec; it gets grouped under the
+                            // clone via the matchedKey branch.
                             dish.Specs.RemoveAll(c => c.SpecId == spec.SpecId);
                             changedPriceItemMaps.Add(clsDish, [item.FirstOriginItem]);
                         }
