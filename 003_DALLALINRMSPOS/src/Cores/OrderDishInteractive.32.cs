@@ -189,9 +189,8 @@ namespace DALLALIN.RMS.POS.Cores
             if (dishDecimal > 0)
                 amount = amount / (int)Math.Pow(10, dishDecimal);
 
-            // Uses > 1 where the amount uses > 0, so a weight degree of 1 leaves the weight
-            // undivided.
-            if (weightDecimal > 1)
+            // Uses > 0 like the amount, so any positive weight degree divides the weight.
+            if (weightDecimal > 0)
                 weight = weight / (int)Math.Pow(10, weightDecimal);
 
             //扫码点菜不能手输重量和金额
