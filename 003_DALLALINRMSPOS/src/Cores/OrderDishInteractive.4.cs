@@ -170,7 +170,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             // dialog asks to open member consumption.
             Func<Task<ConsumptionLogic>> predicate = async () =>
             {
-                var remarks = CheckIsEmptyMulptileSelectedItem(true, "")?[0]?.Item?.RemakList ?? new List<string>();
+                var remarks = CheckIsEmptyMulptileSelectedItem(true, "")?.FirstOrDefault()?.Item?.RemakList ?? new List<string>();
                 var r = await CardDetailDialog.BusinessMakeRemarkShow(remarks, card);
 
                 if (r.OpenMemberConsumption)
