@@ -24,7 +24,7 @@ namespace DALLALIN.RMS.POS.Cores;
 /// <summary>
 /// 已下单菜品的交互逻辑
 /// </summary>
-public sealed class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
+public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {
     /// <summary>
     /// Set after a deposit refund and after a manual discount is saved.

@@ -9,7 +9,7 @@ namespace DALLALIN.RMS.POS.Cores;
 /// </summary>
 /// <param name="deviceTag">设备号</param>
 /// <param name="parent">父级容器组件</param>
-public sealed class OrderDishInteractive(string deviceTag, IComponentWrapParent parent) : BaseOrderDishInteractive(deviceTag, parent), IAsyncDisposable
+public sealed partial class OrderDishInteractive(string deviceTag, IComponentWrapParent parent) : BaseOrderDishInteractive(deviceTag, parent), IAsyncDisposable
 {
         /// <summary>
     /// 会员使用储值支付
