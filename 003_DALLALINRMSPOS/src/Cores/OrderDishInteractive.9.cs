@@ -237,7 +237,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             })
         };
 
-        await amwf.Container.Modal.Show<Pages.SharePages.Dialogs.ServiceFeeListDialog>(param);
+        await amwf.Container.Modal.Show<Pages.SharePages.ChangeServiceFeeAmountDialog>(param);
     }
 
 
