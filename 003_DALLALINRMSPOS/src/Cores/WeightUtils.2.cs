@@ -862,10 +862,10 @@ namespace DALLALIN.RMS.POS.Cores
                                 // Unit code "001" halves the value, so 10 gives 5.
                                 tempWn = wn / 2;
                                 break;
-                            case "0x2":
+                            case "010":
                                 tempWn = wn * 0.454M;
                                 break;
-                            case "0x4":
+                            case "100":
                                 tempWn = wn * 0.028M;
                                 break;
                             default:
