@@ -66,7 +66,7 @@ namespace DALLALIN.RMS.POS.Cores
                         break;
                     case SteelyardBrandEnum.映拓:
                         timer.Stop();
-                        _ = TestYintuoWeightAsync();
+                        await TestYintuoWeightAsync();
                         timer.Start();
                         break;
                 }
@@ -118,7 +118,7 @@ namespace DALLALIN.RMS.POS.Cores
                         if (serialPort.Send(new byte[] { 0x7E, 0x00, 0xE4, 0x9A, 0x7F }))
                         {
                             await Task.Delay(100);
-                            serialPort.Send(new byte[] { 0x7E, 0x00, 0xE4, 0x9A, 0x7F });
+                            _clearZeroResult = serialPort.Send(new byte[] { 0x7E, 0x00, 0xE4, 0x9A, 0x7F });
                         }
                     }
                 }
@@ -178,7 +178,7 @@ namespace DALLALIN.RMS.POS.Cores
                         if (serialPort.Send(new byte[] { 0x3C, 0x5A, 0x4B, 0x3E, 0x09 }))
                         {
                             await Task.Delay(100);
-                            serialPort.Send(new byte[] { 0x3C, 0x5A, 0x4B, 0x3E, 0x09 });
+                            _clearZeroResult = serialPort.Send(new byte[] { 0x3C, 0x5A, 0x4B, 0x3E, 0x09 });
                         }
                     }
                 }
