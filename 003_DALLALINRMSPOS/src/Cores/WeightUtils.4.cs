@@ -100,9 +100,8 @@ namespace DALLALIN.RMS.POS.Cores
         /// </summary>
         async Task<bool> PeelSkinPS1X()
         {
-            // Set to true before anything is sent. The outcome of Send does not change it, so this
-            // routine returns true unless something else writes the field.
-            _peelSkinResult = true;
+            // Set to true only once the first command has been sent successfully.
+            _peelSkinResult = false;
             try
             {
                 if (serialPort != null)
@@ -115,6 +114,7 @@ namespace DALLALIN.RMS.POS.Cores
                     {
                         if (serialPort.Send(new byte[] { 0x3c, 0x54, 0x4b, 0x3e, 0x09 }))
                         {
+                            _peelSkinResult = true;
                             // The pause keeps the repeated commands from being sent back to back.
                             await Task.Delay(100);
                             if (serialPort.Send(new byte[] { 0x3c, 0x54, 0x4b, 0x3e, 0x09 }))
