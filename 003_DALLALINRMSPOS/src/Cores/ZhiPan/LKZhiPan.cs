@@ -417,7 +417,7 @@ namespace DALLALIN.RMS.POS.Cores.ZhiPan
             if (!IsNumericString(dataCleaned))
                 return (false, "写入数据必须为纯数字（0-9）");
 
-            if(blockData.Trim().Length != 8)
+            if(dataCleaned.Length != 8)
                 return (false, $"蓝凯350L智盘要求菜品编码为{8}位数字");
 
             if (dataCleaned.Length > 8)

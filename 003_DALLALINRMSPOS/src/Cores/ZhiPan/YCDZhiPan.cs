@@ -730,7 +730,7 @@ public class YCDZhiPan : AbstractZhiPanReader
             return (false, "写入数据必须为纯数字（0-9）");
         }
         // 易创达智盘仅支持 8 位数字菜品编码
-        if (blockData.Trim().Length != 8)
+        if (trimmed.Length != 8)
         {
             return (false, "易创达智盘要求菜品编码为8位数字");
         }
