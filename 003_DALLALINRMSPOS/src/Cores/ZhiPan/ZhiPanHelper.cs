@@ -44,7 +44,7 @@ namespace DALLALIN.RMS.POS.Cores.ZhiPan
             // The reader must be connected before InventoryAsync. On a failed connect it returns
             // without calling Disconnect.
             var reader = CreateCurrentReader();
-            if (!await reader.ConnectAsync())
+            if (reader == null || !await reader.ConnectAsync())
             {
                 return;
             }
