@@ -111,8 +111,12 @@ namespace DALLALIN.RMS.Client
             services.AddSingleton(new AlertDialog());
             services.AddSingleton(WindowsHelper.ServiceProvider.GetRequiredService<SecondaryDisplayManager>());
             services.AddSingleton(WindowsHelper.ServiceProvider.GetRequiredService<IErrorBoundaryLogger>());
-            blazorWebView1.Services = services.BuildServiceProvider();
-            blazorWebView1.HostPage = "wwwroot\\secondary_windows.html";
+            var serviceProvider = services.BuildServiceProvider();
+            this.Invoke(() =>
+            {
+                blazorWebView1.Services = serviceProvider;
+                blazorWebView1.HostPage = "wwwroot\\secondary_windows.html";
+            });
             CultureInfo.CurrentCulture = new CultureInfo("zh-CN");
             CultureInfo.CurrentUICulture = new CultureInfo("zh-CN");
             this.Invoke(this.LoadRootComponentsCore);
