@@ -661,13 +661,14 @@ public class BookingAddDishDialog : BaseDialog<DialogResult>, ICommonOrderDishIn
             OpenScopedElement(builder, 120, "div", "order-template");
             builder.OpenComponent<Checkbox<int>>(123);
             builder.AddComponentParameter(124, "class", "order__footer-checkbox");
-            builder.AddComponentParameter(125, "State", CheckboxState.Checked);
+            builder.AddComponentParameter(125, "State", Order.IsBanquetPackageDiscount == (int)YesOrNoStatus.是 ? CheckboxState.Checked : CheckboxState.UnChecked);
             // The discount flag is bound as an int by Value, ValueChanged and ValueExpression. The
-            // checkbox state is fixed at Checked.
+            // checkbox state follows the flag, and StateChanged writes the flag back.
             builder.AddComponentParameter(126, "Value", Order.IsBanquetPackageDiscount);
             builder.AddComponentParameter(127, "ValueChanged", EventCallback.Factory.Create<int>(this, value => Order.IsBanquetPackageDiscount = value));
             builder.AddComponentParameter(128, "ValueExpression", (Expression<Func<int>>)(() => Order.IsBanquetPackageDiscount));
-            builder.AddComponentParameter(129, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(0, $"<span {CssScope}>参与手动打折/减免</span>")));
+            builder.AddComponentParameter(129, "StateChanged", EventCallback.Factory.Create<CheckboxState>(this, state => Order.IsBanquetPackageDiscount = state == CheckboxState.Checked ? (int)YesOrNoStatus.是 : (int)YesOrNoStatus.否));
+            builder.AddComponentParameter(130, "ChildContent", (RenderFragment)(content => content.AddMarkupContent(0, $"<span {CssScope}>参与手动打折/减免</span>")));
             builder.CloseComponent();
             builder.CloseElement();
         }
