@@ -198,11 +198,12 @@ public class BookingIndexPage : BasePage
                 // DayOfWeek counts Sunday as 0, so Sunday is remapped to 6. This gives a
                 // Monday-first index from 0 (Monday) to 6 (Sunday), which matches weekDayNames.
                 int todayDayOfWeekIndex = today.DayOfWeek == DayOfWeek.Sunday ? 6 : (int)today.DayOfWeek - 1;
-                // Both dates are shifted back by the same number of days, so this is the whole-day
-                // gap between the picked date and today divided by 7, truncated toward zero. For
-                // example, 14 days ahead gives 2 and 20 days ahead gives 2.
-                WeekOffset = (data.AddDays(-todayDayOfWeekIndex) - today.AddDays(-todayDayOfWeekIndex)).Days / 7;
-                await GetWeekDayList();
+                int dataDayOfWeekIndex = data.DayOfWeek == DayOfWeek.Sunday ? 6 : (int)data.DayOfWeek - 1;
+                // Each date is moved back to the Monday of its own week, so this is the whole-week
+                // gap between the picked date's week and today's week. For example, next Monday
+                // gives 1.
+                WeekOffset = (data.Date.AddDays(-dataDayOfWeekIndex) - today.AddDays(-todayDayOfWeekIndex)).Days / 7;
+                await OnOrderIndexChanged();
             
         }
         else
