@@ -25,6 +25,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         protected override async Task OnInitializedAsync()
         {
             Year = SelectedMonth.Year;
+            PickerMonth = SelectedMonth;
             await base.OnInitializedAsync();
         }
         /// <summary>
@@ -39,7 +40,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         }
         public async Task Confirm()
         {
-            // If no tile was clicked, PickerMonth is still default(DateTime), so that value is
+            // If no tile was clicked, PickerMonth still holds the initial month, so that value is
             // what gets stored.
             SelectedMonth = PickerMonth;
             await this.Close(DialogResult.Yes);
