@@ -81,12 +81,13 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         private async Task OnStatusChange(BookingOrderStatus status)
         {
             selectedStatus = status;
-            // A tab click sends only the status; IsOrderDish keeps its model default, and
+            // A tab click sends the status together with the current IsOrderDish condition, and
             // ActiveFilterLabels are left as they were.
             await OnSearchParamChanged.InvokeAsync(new BookingOrderListParamModel
             {
                 PageNum = 1,
                 PageSize = int.MaxValue,
+                IsOrderDish = isOrderDish,
                 Status = selectedStatus
             });
         }
@@ -145,7 +146,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                 Size = BootstrapBlazor.Components.Size.Medium,
                 ComponentParamters = new Dictionary<string, object?>()
                 {
-                    ["BookingOrders"] = BookingOrders!.Items,
+                    ["BookingOrders"] = BookingOrders?.Items ?? new List<BookingOrderLisViewModel>(),
                     ["SelectedDate"] = SelectedDate
                 }
             };
