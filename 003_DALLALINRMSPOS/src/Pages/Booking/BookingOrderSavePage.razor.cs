@@ -376,6 +376,8 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                 //第一级别
                 Order.FirstBanquetTypeId = banquetType.Id;
                 Order.FirstBanquetTypeName = banquetType.Name;
+                Order.SecondBanquetTypeId = 0;
+                Order.SecondBanquetTypeName = "";
             }
             else
             {
@@ -1046,7 +1048,7 @@ namespace DALLALIN.RMS.POS.Pages.Booking
                 builder.AddComponentParameter(66, "MaxLength", 11);
                 builder.AddComponentParameter(67, "UseInputEvent", true);
                 builder.AddComponentParameter(68, "Value", Order.CustomerPhone);
-                builder.AddComponentParameter(69, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Order.CustomerPhone = value));
+                builder.AddComponentParameter(69, "ValueChanged", EventCallback.Factory.Create<string>(this, ValidatePhoneInput));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.CloseElement();
