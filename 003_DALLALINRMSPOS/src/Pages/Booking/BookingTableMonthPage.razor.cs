@@ -60,10 +60,10 @@ public class BookingTableMonthPage : BasePage
         // Rebuilding only on a month change keeps parameter updates such as a new SelectedDate
         // from refetching. Because of that, the IsSelected stored on each day can go stale; the
         // render compares SelectedDate directly instead.
-        if (lastSelectedMonth != SelectedMonth)
+        while (lastSelectedMonth != SelectedMonth)
         {
-            // A month change that arrives while a load is running is dropped. lastSelectedMonth is
-            // still the old value, so the next parameter set after the load finishes retries it.
+            // A month change that arrives while a load is running is dropped here. lastSelectedMonth
+            // holds the month that was loaded, so the running load loops and loads the new month.
             if (isBusy)
             {
                 return;
@@ -77,13 +77,15 @@ public class BookingTableMonthPage : BasePage
                 // place, so a render during the await sees the partly built list.
                 await Task.Delay(25);
 
+                var loadingMonth = SelectedMonth;
+
                 CalendarWeeksInit();
 
                 await MonthListSearch();
 
                 // Updated only after a successful load. If the search throws, the month stays
                 // marked as unloaded and the next parameter set tries again.
-                lastSelectedMonth = SelectedMonth;
+                lastSelectedMonth = loadingMonth;
             }
             finally
             {
