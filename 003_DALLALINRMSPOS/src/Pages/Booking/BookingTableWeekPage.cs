@@ -128,15 +128,17 @@ namespace DALLALIN.RMS.POS.Pages.Booking
         {
             await base.OnParametersSetAsync();
 
-            // Each parameter change rebuilds the table list with the default arguments: all areas
-            // and all search types. Any area or state chosen before is not reapplied here, even
-            // though ChoosedAreaId and SearchType keep their values for the highlighted tab.
+            // Each parameter change first rebuilds the table list with the default arguments: all
+            // areas and all search types. The chosen area and state are reapplied below, after the
+            // tab counts are taken, so the list matches the highlighted tab.
             SearchTableList();
 
             // This runs after SearchTableList so the tab counts reflect the unfiltered list,
             // rebuilt just now. Counts are not recomputed when an area or state filter is picked
             // later, so each tab keeps showing whole-store totals.
             OnInitBookingTableSearchTypeListAsync();
+
+            SearchTableList(this.ChoosedAreaId, this.SearchType);
         }
         /// <summary>
         /// Ons the initialize booking table search type list asynchronous.
