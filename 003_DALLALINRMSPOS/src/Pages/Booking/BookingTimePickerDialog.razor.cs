@@ -102,10 +102,10 @@ public partial class BookingTimePickerDialog : BaseDialog<BookingTimeSelectedMod
 
                     if(BookingTimeSelected.BusinessTimespan != null)
                     {
-                        await ToggleBusinessTimespan(BookingTimeSelected.BusinessTimespan);
-
                         // A default arrival date falls back to the date passed in.
                         PickerDate = BookingTimeSelected.ExpectedArriveTime.Date.IsDefaultDateTime() ? SelectedDate : BookingTimeSelected.ExpectedArriveTime.Date;
+
+                        await ToggleBusinessTimespan(BookingTimeSelected.BusinessTimespan);
                     }
                 }
             }
@@ -293,11 +293,11 @@ public partial class BookingTimePickerDialog : BaseDialog<BookingTimeSelectedMod
         {
             // The booking time is the latest of the period start, the picked arrival time and now,
             // so a period already under way books from now rather than its start.
-            bookingTime = new DateTime(PickerDate.Year, PickerDate.Month, PickerDate.Day, SelectedBusinessTimespan.StartTime.Hours, SelectedBusinessTimespan.StartTime.Minutes, 0);
+            bookingTime = new DateTime(SelectedDate.Year, SelectedDate.Month, SelectedDate.Day, SelectedBusinessTimespan.StartTime.Hours, SelectedBusinessTimespan.StartTime.Minutes, 0);
             bookingTime = bookingTime > selectedBookingTime ? bookingTime : selectedBookingTime;
             bookingTime = bookingTime > nowTime ? bookingTime : nowTime;
 
-            expectedArriveTime = new DateTime(PickerDate.Year, PickerDate.Month, PickerDate.Day, SelectedBusinessTimespan.EndTime.Hours, SelectedBusinessTimespan.EndTime.Minutes, 0);
+            expectedArriveTime = new DateTime(SelectedDate.Year, SelectedDate.Month, SelectedDate.Day, SelectedBusinessTimespan.EndTime.Hours, SelectedBusinessTimespan.EndTime.Minutes, 0);
             // A period past midnight ends on the next day, e.g. 22:00-02:00 picked on the 5th
             // gives an expected arrival of 02:00 on the 6th.
             if(SelectedBusinessTimespan.StartTime.Hours > SelectedBusinessTimespan.EndTime.Hours)
