@@ -867,11 +867,10 @@ namespace DALLALIN.RMS.POS.Pages.Components
                     {
                         return;
                     }
-                    // Page count is Floor(lines * perLineHeight / perPageHeight), so a part-filled
-                    // last page is dropped. For example, 10 lines of 80px with 3 lines per page
-                    // (240px) gives Floor(800/240) = 3 pages. The padding rows added in BindData
-                    // are what usually let the final real cards fall inside a counted page.
-                    var pageCount = (int)Math.Floor(lines * perLineHeight * 1M / perPageHeight);
+                    // Page count is Ceiling(real lines / pageLines), so a part-filled last page is
+                    // kept. The two padding rows added in BindData are left out, so they never add
+                    // a page of their own: 6 real lines at 5 lines per page give 2 pages, 5 give 1.
+                    var pageCount = (int)Math.Ceiling((lines - 2) * 1M / pageLines);
 
                     pageInfos = [];
                     for (var i = 1; i <= pageCount; i++)
