@@ -149,7 +149,7 @@ public class RequestAndFeedingSelectComp : BaseComponent
                             )
                         {
                             var request = DataCache.Instance.Cookings.FirstOrDefault(t => t.RequestId == cooking.RequestId);
-                            if (request != null)
+                            if (request != null && !IsSaleOut(request, out _))
                             {
                                 mustAddList.Add((request, requestType));
                             }
