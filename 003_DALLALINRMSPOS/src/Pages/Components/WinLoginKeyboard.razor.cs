@@ -25,6 +25,8 @@ namespace DALLALIN.RMS.POS.Pages.Components
 
         private bool isStartTouch;
 
+        private int touchGeneration;
+
         /// <summary>
         /// Blazor CSS isolation scope attribute. It must match the scope of this component's
         /// isolated stylesheet, or the keyboard classes below lose their styling.
@@ -66,13 +68,14 @@ namespace DALLALIN.RMS.POS.Pages.Components
         private async Task StartHandleTouch()
         {
             isStartTouch = true;
+            int generation = ++touchGeneration;
             await Task.Delay(longPressTime);
 
             while (true)
             {
                 // The flag is checked before each send, so a release during the wait or between
                 // repeats stops further deletes.
-                if (!isStartTouch) break;
+                if (!isStartTouch || generation != touchGeneration) break;
                 await DALLALIN.RMS.Common.KeyboardHelper.SendDel();
                 await Task.Delay(100);
             }
