@@ -95,12 +95,13 @@ namespace DALLALIN.RMS.POS.Pages.Credit
         }
 
         /// <summary>
-        /// Switching tabs reloads immediately, unlike the header filters, and keeps the current
-        /// page number.
+        /// Switching tabs reloads immediately, unlike the header filters, and returns to the
+        /// first page.
         /// </summary>
         public async Task OnCustomerUseTypeChanged(int value)
         {
             ParamModel.CustomerUseType = value;
+            ParamModel.PageNum = 1;
             await OnSearch();
         }
 
@@ -261,7 +262,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             builder.AddAttribute(72, CssScope);
             builder.OpenElement(73, "button");
             builder.AddAttribute(74, "class", "search-bar-btns__btn");
-            builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearch));
+            builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { ParamModel.PageNum = 1; return OnSearch(); }));
             builder.AddAttribute(76, CssScope);
             builder.AddContent(77, "查询");
             builder.CloseElement();
