@@ -7,6 +7,7 @@ using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Credit;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Credit;
 using DALLALIN.RMS.Common.Platforms;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.ViewModels.Configs;
@@ -22,7 +23,7 @@ using static Service.Tests.ServiceFixture;
 namespace Service.Tests;
 
 /// <summary>
-/// Pages backed by the cloud stand-in and the device's config: 挂账还款's repayment page and the slip of a part repaid, a member's coupons after the
+/// Pages backed by the cloud stand-in and the device's config: 挂账还款's repayment page and the slip of a part repaid, a reversal the cloud refuses, a member's coupons after the
 /// login's download, and 设置's 快捷键 page on a device set up before the download.
 /// </summary>
 public partial class PosBusinessJobTests
@@ -68,6 +69,30 @@ public partial class PosBusinessJobTests
         {
             await new CreditService().CreditRepaymentReserveAsync(new RepaymentReverseParamModel { CreditRepaymentOrderId = row.TransactionId });
         }
+    }
+
+    [Fact]
+    public async Task RepaymentReversal_ThatTheCloudRefuses_ClosesItsDialogWithNo()
+    {
+        await UseCloudAsync();
+        // 某某公司 repays 1 in cash (paid at once), and that repayment is reversed once already
+        var paid = await new CreditService().CreditRepaymentPayAsync(new CreditRepaymentPayParamModel
+        {
+            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash, TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
+        });
+        await new CreditService().CreditRepaymentReserveAsync(new RepaymentReverseParamModel { CreditRepaymentOrderId = paid.BusinessId });
+
+        // 挂账还款明细's 撤销 of that row again: the cloud refuses, so the page must not say 撤销成功
+        var result = DialogResult.Unset;
+        var (context, root, closed) = await ShowAsync(async alert => result = await alert.ShowDialog<CreditRepaymentRecordCancelDialog, DialogResult>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { ["ParamModel"] = new RepaymentReverseParamModel { CreditRepaymentOrderId = paid.BusinessId, Remark = "Test reverse again" } }
+        }), _ => { });
+        await using var __ = context;
+        await root.InvokeAsync(() => root.Find("[data-flag=CreditRepaymentRecordCancelDialog] .m-modal__btn--primary").ClickAsync(new MouseEventArgs()));
+        await closed.WaitAsync(TimeSpan.FromSeconds(90)); // the reversal's search gives up after 60 s
+        Assert.Equal(DialogResult.No, result);
     }
 
     [Fact]

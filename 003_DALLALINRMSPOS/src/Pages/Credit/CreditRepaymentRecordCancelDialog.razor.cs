@@ -77,6 +77,14 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                     // Reversed; the query reuses the TradeNo generated above, so both phases refer
                     // to the same reversal.
                     result = await new CreditService().CreditRepaymentReserveSearchAsync(ParamModel.TradeNo);
+
+                    if (result?.PayStatus == PayStatus.Reversed)
+                    {
+                        await Close(DialogResult.Yes);
+                        return;
+                    }
+
+                    await AlertDialog.ShowErrorMessage(string.IsNullOrEmpty(result?.ErrMsg) ? "撤销还款未完成" : result.ErrMsg);
                 }
                 catch (Exception ex)
                 {
@@ -84,9 +92,8 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                     await AlertDialog.ShowErrorMessage(result.ErrMsg);
                 }
 
-                // The dialog closes with Yes even after a query error, so the caller cannot tell
-                // from the result alone whether the reversal completed.
-                await Close(DialogResult.Yes);
+                // The dialog closes with No when the reversal is not confirmed as completed.
+                await Close(DialogResult.No);
             }, "加载中，请稍候...");
         }
     }
