@@ -105,7 +105,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                     RemainAmount = Order.RemainAmount.ToString("F2")
                 },
                 OperatorName = ServiceContext.Current.User.DisplayName,
-                RepaymentTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                RepaymentTime = Order.CreatedOn.ToDateHHmmssString(),
             }, PrintTicketType.CreditRepayment);
             // The ticket is queued first and the print record is saved after it. BatchSaveRecord
             // depends on the task that AddTicketPrintTask has just added to this same PrintService
@@ -302,8 +302,8 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             builder.OpenElement(126, "div");
             builder.AddAttribute(127, "class", "info__value");
             builder.AddAttribute(128, Scope);
-            // The transaction time comes from the stored CreatedOn value, while the reprinted
-            // receipt uses the current time as RepaymentTime. The two can differ.
+            // The transaction time comes from the stored CreatedOn value, which the reprinted
+            // receipt also uses as RepaymentTime.
             builder.AddContent(129, Order.CreatedOn.ToDateHHmmssString());
             builder.CloseElement();
             builder.CloseElement();
