@@ -90,10 +90,16 @@ namespace DALLALIN.RMS.POS.Pages.Credit
         {
             await InvokeInLoadingWithLoadingTimer(async () =>
             {
-                ParamModel.BeginTime = this.DateRange.Start;
                 // The picker returns a date at its start; ToDateMaxString pushes the end to the
                 // last moment of that day so the whole end day is included in the query.
-                ParamModel.EndTime = this.DateRange.End.ToDateMaxString().ToDateTime();
+                var endTime = this.DateRange.End.ToDateMaxString().ToDateTime();
+                // A new date range has a different result count, so paging restarts at page 1.
+                if (ParamModel.BeginTime != this.DateRange.Start || ParamModel.EndTime != endTime)
+                {
+                    ParamModel.PageNum = 1;
+                }
+                ParamModel.BeginTime = this.DateRange.Start;
+                ParamModel.EndTime = endTime;
                 var response = await new CreditApi().GetCreditTransactionListAsync(ParamModel);
                 this.TranscationPageList = response.PagedList;
 
