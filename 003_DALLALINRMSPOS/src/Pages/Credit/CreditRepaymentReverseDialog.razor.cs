@@ -79,14 +79,19 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                  {
                      var service = new CreditService();
                      result = await service.CreditRepaymentReserveSearchAsync(ParamModel.TradeNo);
+                     if (result.PayStatus != PayStatus.Reversed)
+                     {
+                         await AlertDialog.ShowErrorMessage(result.ErrMsg ?? "撤销还款失败");
+                         return;
+                     }
                  }
                  catch (Exception ex)
                  {
                      result.ErrMsg = ex.Message;
                      await AlertDialog.ShowErrorMessage(result.ErrMsg);
                  }
-                 // The dialog closes with Yes whether or not the query succeeded, so the caller
-                 // should refresh rather than trust the outcome.
+                 // The dialog closes with Yes when the query confirms success or cannot answer, so
+                 // the caller should refresh rather than trust the outcome.
                  await Close(DialogResult.Yes);
              }, @"加载中，请稍候...");
         }
