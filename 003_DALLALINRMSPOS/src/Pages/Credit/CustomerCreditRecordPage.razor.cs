@@ -24,10 +24,10 @@ public partial class CustomerCreditRecordPage : BasePage
     [Parameter]
     public string CustomerIdStr { get; set; }
     /// <summary>
-    /// Throws on a missing or non-numeric route value; the bare "/customer-credit-record" route
-    /// leaves CustomerIdStr null, so every load on that route fails here.
+    /// Yields 0 on a missing or non-numeric route value; the bare "/customer-credit-record" route
+    /// leaves CustomerIdStr null.
     /// </summary>
-    private long CustomerId => long.Parse(CustomerIdStr);
+    private long CustomerId => long.TryParse(CustomerIdStr, out var id) ? id : 0;
     private CreditTransactionListParamModel ParamModel = new();
     private CreditCustomerListViewModel Customer { get; set; }
     private PagedList<CreditTransactionListViewModel> TranscationPageList { get; set; }
