@@ -81,9 +81,9 @@ namespace DALLALIN.RMS.POS.Pages.Credit
                 return;
             }
 
-            // Only the exact text "0" is refused here; "0.00" or "00" pass this check and reach
-            // the parse below.
-            if (InputAmount == "0")
+            // Text that does not parse, or parses to zero or less, is refused here before the
+            // parse below.
+            if (InputAmount.ToDecimal(0) <= 0)
             {
                 await AlertDialog.ShowErrorMessage("金额不能为0");
                 return;
