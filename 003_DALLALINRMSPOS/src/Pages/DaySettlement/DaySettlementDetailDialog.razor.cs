@@ -349,8 +349,9 @@ namespace DALLALIN.RMS.POS.Pages.DaySettlement
                         // 用户选择打印
                         if (result == DialogResult.Yes)
                         {
-                            // This prints the displayed result, not the just-submitted one. The
-                            // two match here only because the turnover check above passed.
+                            // The just-submitted result is taken as the displayed one before
+                            // printing, so the printout carries the settlement time and fresh figures.
+                            DaySettlementResult = daySettlementResult;
                             await OnClickPrint();
                         }
                     });
