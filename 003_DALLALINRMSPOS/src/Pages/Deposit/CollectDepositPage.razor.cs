@@ -192,7 +192,7 @@ public class CollectDepositPage : BaseComponent
                 {
                     await AlertDialog.ShowErrorMessage("请输入手机号");
                 }
-                else if (!RegexUtil.IsValidChineseMobile(customerPhone))
+                else if (!string.IsNullOrWhiteSpace(customerPhone) && !RegexUtil.IsValidChineseMobile(customerPhone))
                 {
                     await AlertDialog.ShowErrorMessage("手机号格式不正确");
                 }
