@@ -347,7 +347,7 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
             builder.AddComponentParameter(46, "DisplayText", "string");
             builder.AddComponentParameter(47, "Value", ParamModel.CreateBy);
             // The creator, type and keyword filters write straight into ParamModel but take effect
-            // only on the next search, which keeps the current page number.
+            // only on the next search, which starts again from page 1.
             builder.AddComponentParameter(48, "ValueChanged", EventCallback.Factory.Create<long>(this, value => ParamModel.CreateBy = value));
             builder.AddComponentParameter(49, "ValueExpression", (Expression<Func<long>>)(() => ParamModel.CreateBy));
             builder.CloseComponent();
@@ -401,9 +401,9 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
             builder.AddAttribute(82, ScopeAttribute);
             builder.OpenElement(83, "button");
             builder.AddAttribute(84, "class", "search-bar-btns__btn");
-            // The search button keeps the current PageNum, so a narrower filter can ask for a page
+            // The search button returns to page 1, so a narrower filter never asks for a page
             // beyond the new result count.
-            builder.AddAttribute(85, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearch));
+            builder.AddAttribute(85, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { ParamModel.PageNum = 1; return OnSearch(); }));
             builder.AddAttribute(86, ScopeAttribute);
             builder.AddMarkupContent(87, "查询");
             builder.CloseElement();
