@@ -75,6 +75,9 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
                             // skipped.
                             continue;
                         }
+
+                        // Any other status is confirmed through the lookup below.
+                        isError = true;
                     }
                     catch (Exception ex)
                     {
