@@ -135,21 +135,26 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
                         await Close(result);
                         return;
                     }
+                    isError = true;
                 }
                 catch (Exception ex)
                 {
-                    // A MessageException ends the attempt quietly and leaves the dialog open; any
+                    // A MessageException shows its message and leaves the dialog open; any
                     // other exception marks the outcome as unknown so the status is re-queried
                     // rather than reported as a failure.
                     if (ex is not MessageException)
                     {
                         isError = true;
                     }
+                    else
+                    {
+                        await AlertDialog.ShowErrorMessage(ex.Message);
+                    }
                 }
 
-                // This block runs only after an unexpected exception. When the service returns a
-                // status other than success without throwing, the dialog stays open and shows no
-                // message.
+                // This block runs after an unexpected exception, or when the service returns a
+                // status other than success without throwing; the status is re-queried and the
+                // outcome is reported.
                 if (isError)
                 {
                     try
