@@ -71,8 +71,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
         private async Task OnSearch()
         {
             // The range is copied on every search, so the Query button always sends the picker's
-            // current values. It does not reset PageNum, so a new range keeps the page that was
-            // last open.
+            // current values. The Query button starts from page 1.
             QueryRequest.BeginTime = MaxMinDateTimeRangeValue.Start;
             QueryRequest.EndTime = MaxMinDateTimeRangeValue.End;
 

@@ -238,7 +238,7 @@ public class WineOrderRecordPage : BasePage
         builder.AddAttribute(53, CssScope);
         builder.OpenElement(54, "button");
         builder.AddAttribute(55, "class", "m-search-bar__btn m-search-bar__btn--submit");
-        builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearch));
+        builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnPageChanged(1)));
         builder.AddAttribute(57, CssScope);
         builder.AddContent(58, "查询");
         builder.CloseElement();

@@ -243,9 +243,13 @@ namespace DALLALIN.RMS.POS.Pages.Expiry.ExpiryReport
             builder.AddAttribute(70, CssScope);
             builder.OpenElement(71, "button");
             builder.AddAttribute(72, "class", "m-search-bar__btn m-search-bar__btn--submit");
-            // The button runs a search with the current page number, so a search started from a
-            // later page stays on that page.
-            builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, this.OnSearch));
+            // The button runs a search from the first page, so changed filters never leave the
+            // query on a page that no longer exists.
+            builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
+            {
+                this.queryRequest.PageNum = 1;
+                await this.OnSearch();
+            }));
             builder.AddAttribute(74, CssScope);
             builder.AddMarkupContent(75, "查询");
             builder.CloseElement();
