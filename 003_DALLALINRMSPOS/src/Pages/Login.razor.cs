@@ -355,7 +355,7 @@ public partial class Login : BasePage
             existsCardNoStaff = DataCache.Instance.Staffs.Any(t => !t.StaffCard.IsNullOrWhiteSpace() && t.StaffCard.Trim().Length > 1);
 
             {
-                var posLocalConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn());
+                var posLocalConfig = DataCache.Instance.GetLocalConfig(WindowsHelper.GetDeviceSn()) ?? _localConfig;
                 defaultLoginType = posLocalConfig.DefaultLoginType;
                 if (defaultLoginType <= 0 || (!existsCardNoStaff && defaultLoginType == 2))
                 {
