@@ -181,6 +181,13 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
                     return;
                 }
 
+                if (!CurrentMemberCard.IsStored)
+                {
+                    await AlertDialog.ShowErrorMessage("该卡不支持储值，无法购买！");
+                    isExcuting = false;
+                    return;
+                }
+
                 // The re-entry guard sits after validation; the earlier exits clear the flag
                 // themselves.
                 if (isExcuting) return;
