@@ -140,8 +140,8 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
         //查询
         private async Task OnPageClick(int pageIndex)
         {
-            // Page changes set PageNum before searching. The search button calls OnSearch
-            // directly, so it keeps whatever PageNum was last used.
+            // Page changes set PageNum before searching. The search button comes through here
+            // with page 1, so a new search always starts from the first page.
             QueryRequest.PageNum = pageIndex;
             await OnSearch();
         }
@@ -257,7 +257,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
             builder.AddAttribute(14, "class", "m-search-bar__item");
             builder.OpenElement(15, "button");
             builder.AddAttribute(16, "class", "m-search-bar__btn m-search-bar__btn--submit");
-            builder.AddAttribute(17, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearch));
+            builder.AddAttribute(17, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnPageClick(1)));
             builder.AddContent(18, "查询");
             builder.CloseElement();
             builder.CloseElement();
