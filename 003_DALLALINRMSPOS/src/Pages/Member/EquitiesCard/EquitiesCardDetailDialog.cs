@@ -37,9 +37,8 @@ namespace DALLALIN.RMS.POS.Pages.Member.EquitiesCard
     private List<CouponTemplateResponse>? CouponList { get; set; } = new List<CouponTemplateResponse>();
 
     /// <summary>
-    /// Running number for the perk rows. It is incremented during rendering and never reset, so
-    /// every re-render continues from the last value. For example, two shown perks read 1 and 2 the
-    /// first time and 3 and 4 on the next render.
+    /// Running number for the perk rows. It is reset at the start of each render and incremented
+    /// per perk row, so every render numbers the perks from 1.
     /// </summary>
     private int Index { get; set; }
 
@@ -106,6 +105,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.EquitiesCard
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            Index = 0;
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "m-modal equity-modal");
             builder.AddAttribute(2, "data-flag", "EquitiesCardDetailDialog");
