@@ -140,7 +140,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
         CurrentEquitiesCard = item;
         // A new card picks its recommended tier, else its first tier, else none; the payment list
         // then follows that tier's price.
-        CurrentGearPosition = CurrentEquitiesCard.SaleConfigModel.Positions.FirstOrDefault(x => x.IsRec) ?? CurrentEquitiesCard.SaleConfigModel.Positions.FirstOrDefault();
+        CurrentGearPosition = CurrentEquitiesCard.SaleConfigModel?.Positions?.FirstOrDefault(x => x.IsRec) ?? CurrentEquitiesCard.SaleConfigModel?.Positions?.FirstOrDefault();
         LoadPaymentData(CurrentGearPosition?.SalePrice ?? 0);
         await Task.CompletedTask;
     }
