@@ -26,6 +26,7 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
 
     private List<SelectedItem> OrderStatusItems { get; set; }
     private List<SelectedItem> SourceTypeItems { get; set; }
+    private bool _keepPageNum;
 
     protected override async Task OnInitializedAsync()
     {
@@ -73,9 +74,9 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
     /// </summary>
     private async Task OnPageClick(int pageIndex)
     {
-        // Only the paging buttons move the page number; the search button keeps the current page,
-        // so a narrower filter can land on a page past the new end.
+        // Only the paging buttons choose the page number; the search button starts from the first page.
         QueryRequest.PageNum = pageIndex;
+        _keepPageNum = true;
         await OnSearch();
     }
 
@@ -83,6 +84,11 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
     {
         // The date range is read on every search, so a range cleared in the picker sends no begin
         // or end time.
+        if (!_keepPageNum)
+        {
+            QueryRequest.PageNum = 1;
+        }
+        _keepPageNum = false;
         QueryRequest.BeginTime = MaxMinDateTimeRangeValue?.Start;
         QueryRequest.EndTime = MaxMinDateTimeRangeValue?.End;
 
@@ -160,6 +166,7 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
         // confirmed refund reloads it so the status and the refund button update.
         if (retVal == DialogResult.Yes)
         {
+            _keepPageNum = true;
             await OnSearch();
         }
     }
