@@ -183,9 +183,13 @@ namespace DALLALIN.RMS.POS.Pages.Member
             // principal.
             CurrentGearPosition = item;
             isFreeRecharge = false;
-            // Can be null when a custom amount matches no preset; then only the selection and mode
-            // change.
-            if (CurrentGearPosition != null)
+            // Can be null when a custom amount matches no preset; then the selection and mode
+            // change and the bonus is cleared.
+            if (CurrentGearPosition == null)
+            {
+                giftAmount = 0;
+            }
+            else
             {
                 rechargeAmount = CurrentGearPosition.SelfAmount;
                 // With "no gift" on, the bonus stays at 0 even when a preset is picked.
