@@ -166,7 +166,7 @@ public class MemberSearchPage : BasePage
         // This runs after the loading wrapper finishes, so the listener receives the key and the
         // card as they stand once the search is complete. It is not reached when the permission
         // check fails.
-        await OnEmitSearchMember?.Invoke(SearchMemberKey, CurrentMemberCard);
+        await (OnEmitSearchMember?.Invoke(SearchMemberKey, CurrentMemberCard) ?? Task.CompletedTask);
     }
     
     /// <summary>
@@ -195,9 +195,8 @@ public class MemberSearchPage : BasePage
         {
             var memberCard = await new MemberApi().GetMemberCardById(item.CardId);
             CurrentMemberCard = memberCard;
-            // The stored-wine count is not reloaded for the clicked card. It carries over the
-            // value from the last SearchWineInfo call.
-            CurrentMemberCard.WineOrderCount = WineOrderCount;
+            // The stored-wine count is reloaded for the clicked card.
+            await SearchWineInfo();
             
             return true;
         });
@@ -206,7 +205,7 @@ public class MemberSearchPage : BasePage
     private async Task SearchWineInfo()
     {
         // Only TotalCount is read from the result, so one row per page is enough. The count is
-        // written only when it is above zero.
+        // written whenever a result comes back, including zero.
         await InvokeInLoadingWithLoadingTimer(async () =>
         {
             // 查询用户存酒数量（使用数量参数而不是列表）
@@ -217,7 +216,7 @@ public class MemberSearchPage : BasePage
                 Limit = 1,
                 PageSize = 1
             });
-            if (orders?.TotalCount > 0)
+            if (orders != null)
             {
                 // The count is also copied onto the current card, because the assets tab renders
                 // it from CurrentMemberCard.WineOrderCount.
