@@ -111,6 +111,7 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
     private decimal _giftAmount;
     private decimal _giftScore;
     private bool _isNoGift;
+    private bool _isGiftEdited;
     /// <summary>
     /// True only while the custom-amount tab is active. TabChange sets it.
     /// </summary>
@@ -260,6 +261,7 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
     private void OnChangeTapPosition(StoredValueRuleFixedTapPosition tapPosition)
     {
         _currentTapPosition = tapPosition;
+        _isGiftEdited = false;
         if (_currentTapPosition != null)
         {
             // The Real* values are shown here. On submit, GiveAmount/GiveScore from the tier are
@@ -321,11 +323,13 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
         if (result > 0 && type == 1)
         {
             this._giftAmount = result;
+            this._isGiftEdited = true;
         }
         //输入有效才赋值
         if (result > 0 && type == 2)
         {
             this._giftScore = result;
+            this._isGiftEdited = true;
         }
     }
     /// <summary>
@@ -394,17 +398,20 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
             {
                 return null;
             }
-            // Tier values are reapplied from the tier itself on submit. This also overwrites any
-            // gift amount edited by hand when a tier is selected.
+            // Tier values are reapplied from the tier itself on submit. Gift values edited by
+            // hand or cleared by "no gift" are kept.
             if (_currentTapPosition != null)
             {
                 _rechargeAmount = _currentTapPosition.StoredAmount;
-                _giftAmount = _currentTapPosition.GiveAmount;
-                //如果是返利的，需要主动计算
-                if (_currentTapPosition.TapPositionType == StoredValueRuleTapPositionType.BackRebate)
+                if (!_isNoGift && !_isGiftEdited)
                 {
-                    _giftAmount = _rechargeAmount * _currentTapPosition.GiveAmount / 100;
-                    _giftScore = _rechargeAmount * _currentTapPosition.GiveScore / 100;
+                    _giftAmount = _currentTapPosition.GiveAmount;
+                    //如果是返利的，需要主动计算
+                    if (_currentTapPosition.TapPositionType == StoredValueRuleTapPositionType.BackRebate)
+                    {
+                        _giftAmount = _rechargeAmount * _currentTapPosition.GiveAmount / 100;
+                        _giftScore = _rechargeAmount * _currentTapPosition.GiveScore / 100;
+                    }
                 }
             }
 
@@ -455,7 +462,7 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
                 CardId = CardDetail.CardId,
                 OperationAmount = _rechargeAmount,
                 PayActualAmount = (_currentPayment.RealIncomeRatio * _rechargeAmount / 100).ToFixed(2),
-                SalerId = LocalData.CurrentStaffId,
+                SalerId = _curStaff?.StaffId ?? LocalData.CurrentStaffId,
                 StaffId = LocalData.CurrentStaffId,
                 JhfMerchantCode = string.Empty,
                 ActivityId = this._currentTapPosition?.ActivityId ?? 0,
