@@ -463,7 +463,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
                         confirmRequest = await AlertDialog.ShowDialog<ScanPayDialog, ConfirmPaymentResponse>(dialogOption);
                         // The scanned code is copied into the request so the order call can charge
                         // it.
-                        BuyRequest.BarCode = confirmRequest.BarCode;
+                        BuyRequest.BarCode = confirmRequest?.BarCode;
                         break;
                 }
 

@@ -307,6 +307,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
             // the request sends ActivityId and TapPositionId as 0.
             giftAmount = 0;
             giftScore = 0;
+            rechargeAmount = 0;
             isFreeRecharge = true;
             ClearActivity();
         }
@@ -588,9 +589,8 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
                             orderResult = await AlertDialog.ShowDialog<ScanPayDialog, ConfirmPaymentResponse>(option);
 
                             // The scanned code is copied into the request before submission. If
-                            // the scan dialog returns null, this line throws, and isExcuting is
-                            // not reset.
-                            BuyRequest.BarCode = orderResult.BarCode;
+                            // the scan dialog returns null, the lock is released below.
+                            BuyRequest.BarCode = orderResult?.BarCode;
                         }
                         break;
                     default:
