@@ -128,7 +128,7 @@ public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
             // The end is pushed to the last second of the chosen day, so a range ending on a given
             // date includes invoices issued late that day; for an end of 2:00 PM on some day,
             // End.Date plus one day minus one second gives 11:59:59 PM on that same day.
-            _queryParam.EndTime = dateTimeRange.End.Date.AddDays(1).AddSeconds(-1);
+            _queryParam.EndTime = (dateTimeRange.End == DateTime.MinValue ? DateTime.Today : dateTimeRange.End).Date.AddDays(1).AddSeconds(-1);
             // The record list and the card are refetched together on every search, so the quota
             // shown next to the invoice button reflects invoices issued or reversed since the last
             // load.
@@ -189,7 +189,7 @@ public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
         // first dialog offers the InvoiceAmount parameter; every later open, including the button,
         // offers the card's current InvoiceQuota as fetched by the last OnSearch. Clearing the
         // flag right after makes the parameter amount a one-time default.
-        _invoiceParam.InvoiceAmount = _isLoading ? InvoiceAmount : Card.InvoiceQuota;
+        _invoiceParam.InvoiceAmount = _isLoading ? InvoiceAmount : (Card?.InvoiceQuota ?? 0);
         _isLoading = false;
 
         var result = await AlertDialog.ShowDialog<OpenInvoiceDialog, ApplyInvoiceResultVModel>(option);
