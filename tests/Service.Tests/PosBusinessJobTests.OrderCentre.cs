@@ -8,12 +8,12 @@ using static Service.Tests.ServiceFixture;
 namespace Service.Tests;
 
 /// <summary>
-/// The order centre (订单, ShopOrderPage) on one bill, as its route /order-shop-order/{SerialNumber} opens it: a table bill
+/// The order centre (订单, ShopOrderPage) on one bill, as its route /order-shop-order/{SerialNumber} or 订单's /order-index/1/{SerialNumber} opens it: a table bill
 /// from the POS or the handheld is a 正餐 bill, whose settled detail offers 反结账.
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long OrderCentreTable = 990000000000261, HandheldCentreTable = 990000000000262, InvoiceTable = 990000000000263;
+    private const long OrderCentreTable = 990000000000261, HandheldCentreTable = 990000000000262, InvoiceTable = 990000000000263, RouteCentreTable = 990000000003605, RouteCentreLaterTable = 990000000003607;
 
     /// <summary>The order centre opened on the bill with this serial number; loaded when its detail panel names the bill's table.</summary>
     private static async Task<(BunitContext Context, IRenderedComponent<ContainerFragment> Root)> ShowOrderCentreAsync(string serialNumber)
@@ -50,6 +50,24 @@ public partial class PosBusinessJobTests
         Assert.Contains(root.FindAll("button"), b => b.TextContent.Trim() == "反结账");
         // 支付明细 lists the cash pay
         root.WaitForAssertion(() => Assert.Contains(root.FindAll(".pay-info__pay-detail-name"), t => t.TextContent.Trim() == "Test cash"), TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public async Task OrderCentreOpenedByTheRouteWithTabAndSerial_ShowsTheBill()
+    {
+        var bill = await CheckedOutTableBillAsync(RouteCentreTable);
+        await CheckedOutTableBillAsync(RouteCentreLaterTable);
+
+        // /order-index/1/{SerialNumber} of the earlier bill, as 测试订单 navigates (the 交班 and 日结 reminders name the tab alone)
+        var (context, root, _) = await ShowAsync(_ => Task.CompletedTask, b =>
+        {
+            b.OpenComponent<OrderIndexPage>(0);
+            b.AddAttribute(1, "TabIndex", "1");
+            b.AddAttribute(2, "DataValue", bill.OrderLogic.Consumption.SerialNumber);
+            b.CloseComponent();
+        });
+        await using var __ = context;
+        root.WaitForAssertion(() => Assert.Contains(root.FindAll(".order-info__value"), t => t.TextContent.Trim() == bill.OrderLogic.Consumption.SerialNumber), TimeSpan.FromSeconds(30));
     }
 
     [Fact]

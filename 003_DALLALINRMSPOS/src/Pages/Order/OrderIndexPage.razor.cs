@@ -43,8 +43,10 @@ namespace DALLALIN.RMS.POS.Pages.Order
         /// Holds the tab number as a string, matching the route segment and the razor switch ("1"
         /// to "8"). Values 4 and 5 have no tab button but still render their page.
         /// </summary>
-        private string TabIndex { get; set; }
-        private string DataValue { get; set; }
+        [Parameter]
+        public string TabIndex { get; set; }
+        [Parameter]
+        public string DataValue { get; set; }
 
         /// <summary>
         /// 切换Tab
