@@ -1377,8 +1377,8 @@ public partial class ShopOrderPage
                 else
                 {
                     // The other ticket types print one ticket per order. With a dish selection,
-                    // only orders that own a chosen item print, and each such ticket gets the full
-                    // chosen list.
+                    // only orders that own a chosen item print, and each such ticket gets only the
+                    // chosen items of its own order.
                     foreach (var item in _consumptionLogic.Orders)
                     {
                         var orderModel = new PrintOrderModel
@@ -1392,7 +1392,7 @@ public partial class ShopOrderPage
                             if (orderItems.Where(x => x.OrderId == item.Order.Id).ToList().Count > 0)
                             {
                                 orderModel.OrderModel.OrderItems.Clear();
-                                orderModel.OrderModel.OrderItems.AddRange(orderItems);
+                                orderModel.OrderModel.OrderItems.AddRange(orderItems.Where(x => x.OrderId == item.Order.Id));
                                 await printService.AddTicketPrintTask(orderModel, ticketType, true, "补打");
                             }
                         }
