@@ -105,17 +105,19 @@ public class TestOrderManagePage : BasePage
     }
 
     /// <summary>
-    /// Switching between non-test and test orders reloads with the current page number and filters
+    /// Switching between non-test and test orders reloads from page 1 with the filters
     /// kept.
     /// </summary>
     private async Task OnSwitchMode(int mode)
     {
         Mode = mode;
+        CurrentPageNum = 1;
         await QueryConsumptionList();
     }
 
     private async Task OnQuery()
     {
+        CurrentPageNum = 1;
         await QueryConsumptionList();
     }
 
