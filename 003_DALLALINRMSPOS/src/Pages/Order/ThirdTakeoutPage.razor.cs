@@ -244,6 +244,11 @@ public partial class ThirdTakeoutPage : BaseComponent, IDisposable
     /// <returns></returns>
     private async Task AcceptOrder()
     {
+        if (_selectedOrder == null)
+        {
+            await AlertDialog.ShowErrorMessage("请先选择要操作的订单");
+            return;
+        }
         var paramModel = new ThirdTakeoutAcceptParamModel
         {
             ConsumptionId = _selectedOrder.ConsumptionId,
