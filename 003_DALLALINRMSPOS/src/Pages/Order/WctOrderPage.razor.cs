@@ -210,7 +210,14 @@ public partial class WctOrderPage:BasePage
                 ImportLogId = result.ImportLogId,
                 ConsumptionId = result.ConsumptionId
             });
-            await AlertDialog.ShowInfoMessage("接单成功");
+            if (result.Status == WctOrderImportStatus.Success)
+            {
+                await AlertDialog.ShowInfoMessage("接单成功");
+            }
+            else
+            {
+                await AlertDialog.ShowErrorMessage(result.ErrMsg);
+            }
             await RefreshOrders();
         },"处理中...");
     }
