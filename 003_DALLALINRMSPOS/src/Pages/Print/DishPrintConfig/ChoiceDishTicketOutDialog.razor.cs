@@ -71,46 +71,55 @@ namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig
 
         private List<ChoiceTicketViewModel> choiceTicketViewModels = new List<ChoiceTicketViewModel>();
 
+        /// <summary>
+        /// The kitchen and label schemes, each checked as it covers this dish.
+        /// </summary>
+        private List<TicketOutViewModel> LoadTicketOuts()
+        {
+            // Only kitchen and label schemes are offered. Other ticket out types are left out
+            // of both the display and the saved list.
+            var models = InitViewModelUtils.GetAllTicketOutViewModel().Where(x => x.TicketOutType == RomTicketOutType.OptKitchenTicketOut || x.TicketOutType == RomTicketOutType.OptTagTicketOut).ToList();
+            var allDishes = DataCache.Instance.Dishes ?? new List<BiDishInfo>();
+            // If no request map or dish entry matches dishId, both requsestId and dishTypeId
+            // fall back to 0. Types 2 and 3 are then matched against 0. In batch mode dishId
+            // is 0, so these lookups also use 0.
+            var requsestId = DataCache.Instance.DishRequestMaps.FirstOrDefault(x => x.DishId == dishId)?.RequestId ?? 0;
+            var dishTypeId = allDishes.FirstOrDefault(x => x.DishId == dishId)?.DishTypeId ?? 0;
+            foreach (var item in models)
+            {
+                // The mapping type decides how IsChecked is derived. 0 covers every dish, 1
+                // checks the dish id list, 2 checks the dish type id list, and 3 checks the
+                // request id list.
+                if (item.DishMappingType == 0)
+                {
+                    item.IsChecked = true;
+                }
+                else if (item.DishMappingType == 1)
+                {
+                    item.IsChecked = item.RelatedDishIds.Contains(dishId);
+                }
+                else if (item.DishMappingType == 2)
+                {
+                    item.IsChecked = item.RelatedDishTypeIds.Contains(dishTypeId);
+                }
+                else if (item.DishMappingType == 3)
+                {
+                    item.IsChecked = item.RelatedRequestIds.Contains(requsestId);
+                }
+
+                // Only schemes linked to individual dishes (mapping type 1) can be toggled
+                // here. The other types only show whether they already cover this dish through
+                // "all dishes", its dish type or its request.
+                item.CanChecked = item.DishMappingType == 1;//只有关联菜品打印方案才可以设置。
+            }
+            return models;
+        }
+
         protected async override Task OnInitializedAsync()
         {
             await Invoke(() =>
             {
-                // Only kitchen and label schemes are offered. Other ticket out types are left out
-                // of both the display and the saved list.
-                var models = InitViewModelUtils.GetAllTicketOutViewModel().Where(x => x.TicketOutType == RomTicketOutType.OptKitchenTicketOut || x.TicketOutType == RomTicketOutType.OptTagTicketOut).ToList();
-                var allDishes = DataCache.Instance.Dishes ?? new List<BiDishInfo>();
-                // If no request map or dish entry matches dishId, both requsestId and dishTypeId
-                // fall back to 0. Types 2 and 3 are then matched against 0. In batch mode dishId
-                // is 0, so these lookups also use 0.
-                var requsestId = DataCache.Instance.DishRequestMaps.FirstOrDefault(x => x.DishId == dishId)?.RequestId ?? 0;
-                var dishTypeId = allDishes.FirstOrDefault(x => x.DishId == dishId)?.DishTypeId ?? 0;
-                foreach (var item in models)
-                {
-                    // The mapping type decides how IsChecked is derived. 0 covers every dish, 1
-                    // checks the dish id list, 2 checks the dish type id list, and 3 checks the
-                    // request id list.
-                    if (item.DishMappingType == 0)
-                    {
-                        item.IsChecked = true;
-                    }
-                    else if (item.DishMappingType == 1)
-                    {
-                        item.IsChecked = item.RelatedDishIds.Contains(dishId);
-                    }
-                    else if (item.DishMappingType == 2)
-                    {
-                        item.IsChecked = item.RelatedDishTypeIds.Contains(dishTypeId);
-                    }
-                    else if (item.DishMappingType == 3)
-                    {
-                        item.IsChecked = item.RelatedRequestIds.Contains(requsestId);
-                    }
-
-                    // Only schemes linked to individual dishes (mapping type 1) can be toggled
-                    // here. The other types only show whether they already cover this dish through
-                    // "all dishes", its dish type or its request.
-                    item.CanChecked = item.DishMappingType == 1;//只有关联菜品打印方案才可以设置。
-                }
+                var models = LoadTicketOuts();
                 ticketOuts = models;
                 // Snapshot of the editable, checked schemes at open time. Save builds its list
                 // with the same CanChecked && IsChecked filter, so the two lists compare like for
@@ -188,8 +197,20 @@ namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig
             {
                 // After a new scheme is saved, the list is reloaded with the same type filter so
                 // the new scheme appears among the options.
-                var models = InitViewModelUtils.GetAllTicketOutViewModel().Where(x => x.TicketOutType == RomTicketOutType.OptKitchenTicketOut || x.TicketOutType == RomTicketOutType.OptTagTicketOut).ToList();
+                var models = LoadTicketOuts();
+                foreach (var item in models)
+                {
+                    // Schemes already shown keep their current state, so toggles made before adding are kept.
+                    var old = ticketOuts.FirstOrDefault(x => x.TicketOutId == item.TicketOutId);
+                    if (old != null)
+                    {
+                        item.IsChecked = old.IsChecked;
+                    }
+                }
                 ticketOuts = models;
+                choiceTicketViewModels[0].TicketOutViews = models;
+                choiceTicketViewModels[1].TicketOutViews = models.Where(x => x.TicketOutType == RomTicketOutType.OptKitchenTicketOut).ToList();
+                choiceTicketViewModels[2].TicketOutViews = models.Where(x => x.TicketOutType == RomTicketOutType.OptTagTicketOut).ToList();
                 StateHasChanged();
             }
         }
