@@ -104,9 +104,15 @@ public class DishPrintConfigPage : BasePage
                { "DishId", dishId }
            }
        };  
-       // The single-dish dialog result is ignored and nothing is reloaded here, so the row keeps
-       // its old printers and schemes until the page data is rebuilt.
-       await AlertDialog.ShowDialog<ChoiceDishTicketOutDialog, BootstrapBlazor.Components.DialogResult>(option);
+       // When the dialog returns Yes, the page data is rebuilt so the row shows its new printers
+       // and schemes.
+       var rs = await AlertDialog.ShowDialog<ChoiceDishTicketOutDialog, BootstrapBlazor.Components.DialogResult>(option);
+       if (rs == BootstrapBlazor.Components.DialogResult.Yes)
+       {
+           await InitData();
+           dishVModels = GetDishConfig();
+           StateHasChanged();
+       }
    }
 
    private void CheckDish(DishViewModel dishVModel)
@@ -332,7 +338,7 @@ public class DishPrintConfigPage : BasePage
   }
 
   /// <summary>
-  /// Applies the category tab and the scheme and text filters to allDishVModel. Only the selection
+  /// Applies the category tab and the text filter to allDishVModel. Only the selection
   /// for the active tab is applied. Switching tabs keeps the other tab's id, and it comes back into
   /// effect when that tab is reselected.
   /// </summary>
@@ -358,10 +364,6 @@ public class DishPrintConfigPage : BasePage
           }
       }
       
-      if (searchTicketOutId > 0)
-      {
-          dishVModelList = dishVModelList.Where(x => x.TicketOuts.Exists(w => w.TicketOutId == searchTicketOutId)).ToList();
-      }   
       var queryText = searchText;
       // Name and serial are matched case-sensitively. The mnemonic code is matched against the
       // lowercased query.
