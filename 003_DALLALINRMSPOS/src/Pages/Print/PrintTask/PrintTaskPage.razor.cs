@@ -84,6 +84,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
 
         private PrintOrderRecordPage orderRecordPage;
         private PrintRecordPage printRecordPage;
+        private Func<Task>? pendingRecordLoad;
         private string PrinterName = string.Empty;
         
 
@@ -103,6 +104,27 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
             await OnSelectTypeClick(SelectType);
             await base.OnInitializedAsync();
         }      
+
+        /// <summary>
+        /// Runs a record-pane load that was requested before the pane for the current mode rendered.
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            await base.OnAfterRenderAsync(firstRender);
+            if (pendingRecordLoad != null && (SelectType == 0 ? orderRecordPage != null : printRecordPage != null))
+            {
+                var load = pendingRecordLoad;
+                pendingRecordLoad = null;
+                try
+                {
+                    await load();
+                }
+                catch (Exception ex)
+                {
+                    LogUtil.Error($"PrintTaskPage.OnAfterRenderAsync:{ex}");
+                }
+            }
+        }
 
         /// <summary>
         /// Loads one page of consumptions for the current tab, search text and page. It then
@@ -183,7 +205,10 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                     {
                         return Convert.ToInt64(x);
                     }).ToList();
-                    await orderRecordPage.SearchOrderRecordListByOrderId(orderIds);
+                    if (orderRecordPage == null)
+                        pendingRecordLoad = async () => await orderRecordPage.SearchOrderRecordListByOrderId(orderIds);
+                    else
+                        await orderRecordPage.SearchOrderRecordListByOrderId(orderIds);
                 }, "加载中，请稍候...", null, null);
             }
             catch (Exception ex)
@@ -212,7 +237,10 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                 // records of a printer that is no longer listed.
                 if (printerList.Count == 0)
                 {
-                    await printRecordPage.ClearPrintRecordList();
+                    if (printRecordPage == null)
+                        pendingRecordLoad = async () => await printRecordPage.ClearPrintRecordList();
+                    else
+                        await printRecordPage.ClearPrintRecordList();
                 }
                 else 
                 {
@@ -229,7 +257,10 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                     {
                         model.PrintTicketType = (int)PrintTicketType;
                     }
-                    await printRecordPage.SearchPrintRecordList(model);
+                    if (printRecordPage == null)
+                        pendingRecordLoad = async () => await printRecordPage.SearchPrintRecordList(model);
+                    else
+                        await printRecordPage.SearchPrintRecordList(model);
                 }
             }, "加载中，请稍候...", null, null);
            
@@ -296,6 +327,12 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
         /// </summary>
         private async Task OnSelectTypeClick(int type)
         {
+            if (SelectType != type)
+            {
+                orderRecordPage = null!;
+                printRecordPage = null!;
+            }
+            pendingRecordLoad = null;
             SelectType = type;
             checkedPrinterId = 0;
             checkedConsumption = null;
@@ -624,13 +661,12 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
             builder.AddAttribute(177, "class", "print-task__right");
             builder.AddAttribute(178, CssScope);
             // Only one record pane exists at a time, depending on mode. The reference for the
-            // other pane keeps whatever instance it captured last.
+            // other pane is cleared when the mode changes.
             if (SelectType == 0)
             {
                 builder.OpenComponent<PrintOrderRecordPage>(179);
                 // The reference is captured only after this component has rendered.
-                // QueryConsumptionList calls into it, so it depends on this capture having
-                // happened.
+                // Until then, QueryConsumptionList defers its call to OnAfterRenderAsync.
                 builder.AddComponentReferenceCapture(180, value => orderRecordPage = (PrintOrderRecordPage)value);
                 builder.CloseComponent();
             }
