@@ -71,7 +71,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                                 PrinterType = PrinterType.Ticket
                             };
                         }
-                        serachPrinterList.Add(old);
+                        await InvokeAsync(() => serachPrinterList.Add(old));
                     }
                     // This runs on a thread-pool thread, so rendering goes through InvokeAsync
                     // onto the component's dispatcher.
@@ -98,7 +98,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                                 PrinterType = PrinterType.Ticket
                             };
                         }
-                        serachPrinterList.Add(old);
+                        await InvokeAsync(() => serachPrinterList.Add(old));
                     }
                     await InvokeAsync(StateHasChanged);
                 }, cts.Token);
@@ -184,7 +184,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                                 PrintMode = PrintMode.Default,
                                 PrinterType = PrinterType.Ticket
                             };
-                            serachPrinterList.Add(printer);
+                            await InvokeAsync(() => serachPrinterList.Add(printer));
                             // Each network printer that is found is rendered as soon as it
                             // answers, without waiting for the whole sweep.
                             await InvokeAsync(StateHasChanged);
