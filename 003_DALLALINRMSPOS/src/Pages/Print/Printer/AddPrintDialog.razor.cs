@@ -44,6 +44,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
             await Invoke(async () =>
             {
                 serachPrinterList = new List<PrinterViewModel>();
+                cts = new CancellationTokenSource(60000);
                 isSerach = true;
 
                 Task usbTask = Task.Run(async () =>

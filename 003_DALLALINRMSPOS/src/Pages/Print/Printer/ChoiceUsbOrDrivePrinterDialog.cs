@@ -42,9 +42,9 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
 
         bool isSerach = true;
         /// <summary>
-        /// Created once per dialog with a 60-second timeout and shared by every search, including
-        /// re-searches. A search started after it expires is cancelled before its Task.Run body
-        /// runs. The cancellation is then swallowed below and the list stays empty.
+        /// Replaced with a new 60-second timeout at the start of every search, including
+        /// re-searches, so each search gets its own time limit. A cancelled scan is swallowed
+        /// below and the list keeps whatever was collected.
         /// </summary>
         CancellationTokenSource cts = new CancellationTokenSource(1000 * 60);
 
@@ -72,6 +72,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                 // A fresh list on every run, so a re-search shows only devices found this time and
                 // never duplicates from an earlier run.
                 serachPrinterList = new();
+                cts = new CancellationTokenSource(1000 * 60);
                 // Set before the scan starts so the bar shows the waiting text and the empty tips
                 // stay hidden until the scan finishes.
                 isSerach = true;
@@ -293,7 +294,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                 builder.AddMarkupContent(42, $"<span {CssScope}>台打印机</span>");
 
                 builder.OpenElement(43, "div");
-                // Re-search reuses the same token, so it also falls under the dialog's 60-second
+                // Re-search starts with a new token, so each run gets its own 60-second
                 // limit.
                 builder.AddAttribute(44, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SearchPrinter));
                 builder.AddAttribute(45, CssScope);
