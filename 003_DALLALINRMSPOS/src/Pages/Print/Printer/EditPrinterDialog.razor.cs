@@ -146,13 +146,18 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                         await PrintService.SavePrinter(printer);
                         await AlertDialog.ShowInfoMessage("保存成功");
                     }
+                    else
+                    {
+                        await AlertDialog.ShowErrorMessage("保存失败");
+                        isNext = false;
+                    }
                 }
                 catch (Exception ex)
                 {
                     LogUtil.Error("EditPrinterDialog.SavePrinterNextStep：" + ex);
                     await AlertDialog.ShowErrorMessage("保存异常：" + ex.Message);
                     // A failed save clears isNext, so the routing dialog does not open for an
-                    // unsaved printer. A null result with no exception leaves isNext unchanged.
+                    // unsaved printer. A null result with no exception clears isNext as well.
                     isNext = false;
                 }
             }, "加载中，请稍候...", null, null, 0);
