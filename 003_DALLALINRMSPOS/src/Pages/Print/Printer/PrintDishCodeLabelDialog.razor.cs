@@ -335,7 +335,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                     // of one dish come out before the next dish starts.
                     for (int i = 0; i < printCount; i++)
                     {
-                        result.AddRange(cmd);
+                        result.Add(cmd);
                     }
 
                 }
