@@ -246,7 +246,7 @@ public class PrintSealLabelDialog : BaseDialog<BootstrapBlazor.Components.Dialog
         // printCount 0 yields an empty result, and StartPrintClick then returns without a message.
         for (int i = 0; i < printCount; i++)
         {
-            result.AddRange(datas);
+            result.Add(datas);
         }
 
         return result;
@@ -351,6 +351,8 @@ public class PrintSealLabelDialog : BaseDialog<BootstrapBlazor.Components.Dialog
             // The try below only covers queuing that work, not the code that runs inside it.
             WindowsHelper.ServiceProvider.GetRequiredService<MainApp>().BeginInvoke(async () =>
             {
+                try
+                {
                 using (OpenFileDialog openFileDialog = new OpenFileDialog())
                 {
                     // 设置文件过滤器，只显示图片文件
@@ -375,6 +377,11 @@ public class PrintSealLabelDialog : BaseDialog<BootstrapBlazor.Components.Dialog
                             await InvokeAsync(StateHasChanged);
                         }
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("加载图片时出现错误: " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             });
         }
