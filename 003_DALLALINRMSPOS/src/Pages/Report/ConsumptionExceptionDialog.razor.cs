@@ -97,6 +97,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
             // currentType drives the column set and amount labels. It is only updated here, before
             // the fetch, so the headers match the type being queried.
             currentType = (OrderExceptionType)param.ExceptionType;
+            param.PageNum = 1;
             await SerachData();
         }
     }

@@ -117,6 +117,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
             // The label type is read from the bound radio value, so the "amount" and "count"
             // headings follow the selected operation.
             currentType = (OrderExceptionType)param.ExceptionType;
+            param.PageNum = 1;
             await SerachData();
         }
 
