@@ -113,9 +113,10 @@ public class DayBusinessDetailDialog : BaseDialog<DialogResult>
                try
                {
                    var headerBuilder = new TableHeaderBuilder();
-                   // The header rows come from the same column tree as the keys, so the leaf order
-                   // here should match the key order above.
+                   // The header rows come from the same column tree, and the keys are then taken
+                   // from the leaf columns, so the cells follow the leaf header order.
                    headerCellList = headerBuilder.ConvertToFlatTableHeaders(r.Columns, out var leafColumns);
+                   keys = leafColumns.Select(x => x.Key ?? string.Empty).ToList();
                }
                catch (Exception ex)
                {
