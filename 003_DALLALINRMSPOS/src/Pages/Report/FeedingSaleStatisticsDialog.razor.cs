@@ -374,7 +374,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
             item.AloneFeedingSaleAmount,
             item.AloneFeedingReturnAmount,
             item.AlonePromoAmount,
-            item.AloneFeedingReturnAmount,
+            item.AloneIncomeAmount,
             item.AloneServiceIncomeAmount,
 
             item.RelatedFeedingSaleNum,
