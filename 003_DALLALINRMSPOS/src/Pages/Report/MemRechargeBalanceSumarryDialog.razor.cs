@@ -365,6 +365,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(108, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(109, "PageCount", pageCount);
                     builder.AddComponentParameter(110, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(112, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }
