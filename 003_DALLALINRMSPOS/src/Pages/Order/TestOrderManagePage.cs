@@ -459,6 +459,7 @@ public class TestOrderManagePage : BasePage
             // The pagination reports the clicked page number, which triggers a new query for that
             // page.
             builder.AddComponentParameter(146, "OnPageLinkClick", new Func<int, Task>(OnPageChange));
+            builder.AddComponentParameter(173, "PageIndex", CurrentPageNum);
             builder.CloseComponent();
         }
         else

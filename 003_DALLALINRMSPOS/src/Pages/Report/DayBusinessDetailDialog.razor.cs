@@ -458,6 +458,7 @@ public class DayBusinessDetailDialog : BaseDialog<DialogResult>
                 builder.AddComponentParameter(34, "Class", "m-table-layout__bs-pagination");
                 builder.AddComponentParameter(35, "PageCount", pageCount);
                 builder.AddComponentParameter(36, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                builder.AddComponentParameter(38, "PageIndex", param.PageNum);
                 builder.CloseComponent();
             }
         }

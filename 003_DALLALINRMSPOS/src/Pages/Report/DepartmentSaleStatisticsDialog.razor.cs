@@ -348,6 +348,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(14, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(15, "PageCount", pageCount);
                     builder.AddComponentParameter(16, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(18, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

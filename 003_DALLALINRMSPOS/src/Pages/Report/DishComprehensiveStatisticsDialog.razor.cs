@@ -488,6 +488,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(84, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(85, "PageCount", pageCount);
                     builder.AddComponentParameter(86, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(88, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

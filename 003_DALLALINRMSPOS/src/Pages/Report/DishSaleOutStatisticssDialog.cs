@@ -307,6 +307,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     // The pager callback awaits the fetch, so the table updates once the new page
                     // has arrived.
                     builder.AddComponentParameter(73, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(75, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

@@ -325,6 +325,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(26, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(27, "PageCount", pageCount);
                     builder.AddComponentParameter(28, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(30, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

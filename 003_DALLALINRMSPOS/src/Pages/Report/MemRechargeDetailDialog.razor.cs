@@ -453,6 +453,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(144, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(145, "PageCount", pageCount);
                     builder.AddComponentParameter(146, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(148, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

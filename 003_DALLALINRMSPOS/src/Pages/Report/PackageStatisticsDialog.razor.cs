@@ -351,6 +351,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(19, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(20, "PageCount", pageCount);
                     builder.AddComponentParameter(21, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(23, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

@@ -371,6 +371,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(77, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(78, "PageCount", pageCount);
                     builder.AddComponentParameter(79, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(81, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

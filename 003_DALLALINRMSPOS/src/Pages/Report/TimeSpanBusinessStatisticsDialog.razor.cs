@@ -682,6 +682,7 @@ namespace DALLALIN.RMS.POS.Pages.Report
                     builder.AddComponentParameter(17, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(18, "PageCount", pageCount);
                     builder.AddComponentParameter(19, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(21, "PageIndex", param.PageNum);
                     builder.CloseComponent();
                 }
             }

@@ -366,6 +366,7 @@ namespace DALLALIN.RMS.POS.Pages.Expiry.ExpiryReport
                     // A page click sets the page number and runs the search again with the current
                     // filters.
                     builder.AddComponentParameter(137, "OnPageLinkClick", new Func<int, Task>(this.OnPageClick));
+                    builder.AddComponentParameter(139, "PageIndex", queryRequest.PageNum);
                     builder.CloseComponent();
                 }
             }

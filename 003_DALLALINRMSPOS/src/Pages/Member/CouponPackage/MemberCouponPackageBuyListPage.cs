@@ -295,6 +295,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
                     builder.AddComponentParameter(28, "Class", "m-table-layout__bs-pagination");
                     builder.AddComponentParameter(29, "PageCount", PageCount);
                     builder.AddComponentParameter(30, "OnPageLinkClick", new Func<int, Task>(OnPageClick));
+                    builder.AddComponentParameter(32, "PageIndex", QueryRequest.PageNum);
                     builder.CloseComponent();
                 }
             }

@@ -344,6 +344,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.Recharge
                     builder.AddComponentParameter(20, "PageCount", PageCount);
                     builder.AddComponentParameter(21, "OnGotoPage", EventCallback.Factory.Create<int>(this, pageIndex => OnPageClick(pageIndex)));
                     builder.AddComponentParameter(22, "ShowPageInfo", true);
+                    builder.AddComponentParameter(24, "CurrentPage", QueryRequest.PageNum);
                     builder.CloseComponent();
                 }
             }
