@@ -263,6 +263,7 @@ public partial class SpecSaleStatisticsDialog : BaseDialog<DialogResult>
         // filters, so the list and its paging keep using the user's own selection.
         var param = ObjectCopyUtil.DeepCloneByEmit(this.param);
         param.SpecIds = [specId];
+        param.PageNum = 1;
         // 1 is the per-dish mode; the detail dialog gets the same date and filter values with the
         // spec narrowed to the clicked row.
         param.StatisticsType = 1;
