@@ -244,16 +244,16 @@ namespace DALLALIN.RMS.POS.Pages.Report
 
         /// <summary>
         /// Returns false, which blocks the pick, when this row already has a set end time that does
-        /// not come after its current begin time, or when the current begin time falls inside any
-        /// fully set row. That check counts the row itself, and its bounds are inclusive. Otherwise
-        /// it returns true. The check looks at the row's current begin time, not at the candidate
-        /// item.
+        /// not come after the chosen begin time, or when the chosen begin time falls inside any
+        /// other fully set row. That check leaves out the row itself, and its bounds are inclusive.
+        /// Otherwise it returns true. The check looks at the candidate item.
         /// </summary>
         private bool BeginTimeIsDisabled(SelectedItem selectedItem, BusinessLogicCommon.Models.TimeRange timeRange)
         {
+            var selectedTime = timeRangeStrList.Find(x => x.Minutes.ToString() == selectedItem.Value).TimeSpan;
             if (timeRange.EndTime.TotalMinutes >= 0)
             {
-                if (timeRange.BeginTime.TotalMinutes >= timeRange.EndTime.TotalMinutes)
+                if (selectedTime.TotalMinutes >= timeRange.EndTime.TotalMinutes)
                 {
                     return false;
                 }
@@ -261,14 +261,14 @@ namespace DALLALIN.RMS.POS.Pages.Report
 
             // Rows with an unset bound are left out so their negative sentinels never match as an
             // overlap.
-            var list = param.TimeRangeList.Where(x => x.BeginTime.TotalMinutes >= 0 && x.EndTime.TotalMilliseconds >= 0).ToList();
+            var list = param.TimeRangeList.Where(x => x.BeginTime.TotalMinutes >= 0 && x.EndTime.TotalMilliseconds >= 0 && !ReferenceEquals(x, timeRange)).ToList();
             if (list.Count > 0)
             {
                 foreach (var item in list)
                 {
-                    if (timeRange.BeginTime.TotalMinutes >= item.BeginTime.TotalMinutes)
+                    if (selectedTime.TotalMinutes >= item.BeginTime.TotalMinutes)
                     {
-                        if (timeRange.BeginTime.TotalMinutes <= item.EndTime.TotalMinutes)
+                        if (selectedTime.TotalMinutes <= item.EndTime.TotalMinutes)
                         {
                             return false;
                         }
@@ -292,9 +292,10 @@ namespace DALLALIN.RMS.POS.Pages.Report
 
         private bool EndTimeIsDisabled(SelectedItem selectedItem, BusinessLogicCommon.Models.TimeRange timeRange)
         {
+            var selectedTime = timeRangeStrList.Find(x => x.Minutes.ToString() == selectedItem.Value).TimeSpan;
             if (timeRange.BeginTime.TotalMinutes > 0)
             {
-                if (timeRange.EndTime.TotalMinutes <= timeRange.EndTime.TotalMinutes)
+                if (selectedTime.TotalMinutes <= timeRange.BeginTime.TotalMinutes)
                 {
                     return false;
                 }
@@ -302,16 +303,16 @@ namespace DALLALIN.RMS.POS.Pages.Report
 
 
 
-            // The same overlap test as for begin times, run on the row's current end time and
-            // counting the row itself.
-            var list = param.TimeRangeList.Where(x => x.BeginTime.TotalMinutes >= 0 && x.EndTime.TotalMilliseconds >= 0).ToList();
+            // The same overlap test as for begin times, run on the chosen end time and leaving
+            // out the row itself.
+            var list = param.TimeRangeList.Where(x => x.BeginTime.TotalMinutes >= 0 && x.EndTime.TotalMilliseconds >= 0 && !ReferenceEquals(x, timeRange)).ToList();
             if (list.Count > 0)
             {
                 foreach (var item in list)
                 {
-                    if (timeRange.EndTime.TotalMinutes >= item.BeginTime.TotalMinutes)
+                    if (selectedTime.TotalMinutes >= item.BeginTime.TotalMinutes)
                     {
-                        if (timeRange.EndTime.TotalMinutes <= item.EndTime.TotalMinutes)
+                        if (selectedTime.TotalMinutes <= item.EndTime.TotalMinutes)
                         {
                             return false;
                         }
