@@ -386,7 +386,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
             }
             else
             {
-                numOperationComp.RefreshUI(item, this.compOrderDishList.Dishes);
+                numOperationComp?.RefreshUI(item, this.compOrderDishList.Dishes);
             }
             // With multi-select on the page redraws itself so checkbox states match.
             if (orderDishInteractive.IsMultipleSelectItem)
