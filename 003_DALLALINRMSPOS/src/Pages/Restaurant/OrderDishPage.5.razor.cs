@@ -368,9 +368,9 @@ public partial class OrderDishPage : BaseDialog<OrderDishPageResult>, IOrderDish
 
         if (consumptionService != null)
         {
-            // Unlike the lines above, this chain isn't null-guarded past consumptionService.
-            // OrderLogic, SelectedOrder and Order must all be set whenever the service is present.
-            var tableRemark = consumptionService.OrderLogic.SelectedOrder.Order.TableRemark;
+            // Like the lines above, this chain is null-guarded: a missing OrderLogic, SelectedOrder
+            // or Order leaves the remark null, which hides the row.
+            var tableRemark = consumptionService.OrderLogic?.SelectedOrder?.Order?.TableRemark;
             // A blank or whitespace-only table remark hides the whole row.
             if (!tableRemark.IsNullOrWhiteSpace())
             {
