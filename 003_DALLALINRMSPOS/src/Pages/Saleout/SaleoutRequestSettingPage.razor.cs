@@ -120,7 +120,7 @@ namespace DALLALIN.RMS.POS.Pages.Saleout
             {
                 // An unchanged keyword, compared case-insensitively, returns without calling the
                 // base, so the component keeps its current parameters and does not re-render.
-                if (value.Equals(Keyword, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(value, Keyword, StringComparison.OrdinalIgnoreCase))
                 {
                     return;
                 }
