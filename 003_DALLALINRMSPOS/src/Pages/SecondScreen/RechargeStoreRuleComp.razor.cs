@@ -23,35 +23,7 @@ namespace DALLALIN.RMS.POS.Pages.SecondScreen
                 this.lastCardLevelId = this.CurrentShowData?.AmountLogic?.CardInfo?.LevelId ?? 0;
                 this.lastCardTypeId = this.CurrentShowData?.AmountLogic?.CardInfo?.CardTypeId ?? 0;
                 this.currentRules = await this.LoadActivityData();
-                // Max throws on an empty sequence, so the reward lines are built only when at
-                // least one rule was loaded.
-                if (!this.currentRules.IsNullOrEmpty())
-                {
-                    // RMS开启充值立减，拿到最大RealGiveAmount配置展示
-                    List<string> rewards = new List<string>();
-                    decimal maxGiveAmount = currentRules.Max(g => Math.Max(g.GiveAmount, g.RealGiveScore));
-                    if (maxGiveAmount > decimal.Zero)
-                    {
-                        rewards.Add("¥" + maxGiveAmount.ToString("g0"));
-                    }
-                    decimal maxGiveScore = currentRules.Max(g => Math.Max(g.GiveScore, g.RealGiveScore));
-                    if (maxGiveScore > decimal.Zero)
-                    {
-                        rewards.Add("积分" + maxGiveScore.ToString("g0"));
-                    }
-                    // Counts are added up per rule, then the largest rule total is kept. Coupons
-                    // of 2 and 1 in one rule count as 3, and 3 beats another rule's 2.
-                    int maxGiveCouponCount = currentRules.Max(g => g.GiveCoupons?.Sum(s => s.GiveCount) ?? 0);
-                    if (maxGiveCouponCount > 0)
-                    {
-                        rewards.Add($"优惠券{maxGiveCouponCount}张");
-                    }
-                    // If no reward is positive, the default title is kept.
-                    if (rewards.Count > 0)
-                    {
-                        this.title = "余额不足，充值最高赠" + string.Join("/", rewards);
-                    }
-                }
+                this.RefreshTitle();
             }
             catch
             {
@@ -71,8 +43,44 @@ namespace DALLALIN.RMS.POS.Pages.SecondScreen
                 this.lastCardLevelId = levelId;
                 this.lastCardTypeId = cardTypeId;
                 this.currentRules = await this.LoadActivityData();
+                this.RefreshTitle();
                 this.StateHasChanged();
             }
+        }
+
+        private void RefreshTitle()
+        {
+            string newTitle = "余额不足，记得充值哟";
+            // Max throws on an empty sequence, so the reward lines are built only when at
+            // least one rule was loaded.
+            if (!this.currentRules.IsNullOrEmpty())
+            {
+                // RMS开启充值立减，拿到最大RealGiveAmount配置展示
+                List<string> rewards = new List<string>();
+                decimal maxGiveAmount = currentRules.Max(g => Math.Max(g.GiveAmount, g.RealGiveAmount));
+                if (maxGiveAmount > decimal.Zero)
+                {
+                    rewards.Add("¥" + maxGiveAmount.ToString("g0"));
+                }
+                decimal maxGiveScore = currentRules.Max(g => Math.Max(g.GiveScore, g.RealGiveScore));
+                if (maxGiveScore > decimal.Zero)
+                {
+                    rewards.Add("积分" + maxGiveScore.ToString("g0"));
+                }
+                // Counts are added up per rule, then the largest rule total is kept. Coupons
+                // of 2 and 1 in one rule count as 3, and 3 beats another rule's 2.
+                int maxGiveCouponCount = currentRules.Max(g => g.GiveCoupons?.Sum(s => s.GiveCount) ?? 0);
+                if (maxGiveCouponCount > 0)
+                {
+                    rewards.Add($"优惠券{maxGiveCouponCount}张");
+                }
+                // If no reward is positive, the default title is kept.
+                if (rewards.Count > 0)
+                {
+                    newTitle = "余额不足，充值最高赠" + string.Join("/", rewards);
+                }
+            }
+            this.title = newTitle;
         }
 
         /// <summary>
