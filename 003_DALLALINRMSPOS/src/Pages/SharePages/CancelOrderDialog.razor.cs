@@ -56,9 +56,10 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
         private void OnSelectReason(BiReasonInfo reasonInfo)
         {
             selectedReason = reasonInfo;
-            // Picking a listed reason hides the custom input but keeps customRemark, which still
-            // wins in Submit.
+            // Picking a listed reason hides the custom input and clears customRemark, so the
+            // picked reason is what Submit sends.
             customerRemarkVisible = false;
+            customRemark = null;
         }
 
         /// <summary>
