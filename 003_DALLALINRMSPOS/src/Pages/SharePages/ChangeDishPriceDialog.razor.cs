@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                 LastPrice = priceStr.ToDecimal(),
                 OperatorId = LocalData.CurrentStaffId,
                 OperatorName = DataCache.Instance.GetStaffDisplayNameById(LocalData.CurrentStaffId),
-                OriginalPrice = oldChangePriceExtraVm?.OriginalPrice ?? Dish.ItemOriginAmount,
+                OriginalPrice = oldChangePriceExtraVm?.OriginalPrice ?? Dish.ItemOriginPrice,
             });
         }
         #endregion
