@@ -57,8 +57,8 @@ public partial class InputDishNumDialog
     /// </summary>
     public override async Task Submit()
     {
-        // Only null is rejected; an empty or non-numeric string goes to TryConvertUtil.ToDecimal.
-        if (number == null)
+        // An empty or non-numeric string is rejected before it goes to TryConvertUtil.ToDecimal.
+        if (string.IsNullOrWhiteSpace(number) || !decimal.TryParse(number, out _))
         {
             await AlertDialog.ShowErrorMessage("请输入数量");
             return;
