@@ -47,10 +47,9 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            // Flattens every plan's dishes into one list. If two plans share the same
-            // OrderItemData instance, it appears twice here. Its map entry is then written twice,
-            // and it would be selected twice on Submit.
-            orderItems = MustOrderPlans?.Values.SelectMany(t => t).ToList() ?? new List<OrderItemData>();
+            // Flattens every plan's dishes into one list, keeping one entry per dish id, so a dish
+            // required by several plans has one map entry and is selected once on Submit.
+            orderItems = MustOrderPlans?.Values.SelectMany(t => t).DistinctBy(t => t.Id).ToList() ?? new List<OrderItemData>();
             foreach (var orderItemData in orderItems)
             {
                 // Resets the caller's objects in place, so counts left from an earlier opening
