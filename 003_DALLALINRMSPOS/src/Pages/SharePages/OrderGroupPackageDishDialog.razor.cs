@@ -103,7 +103,7 @@ public class OrderGroupPackageDishDialog : BaseDialog<List<OrderItemData>>
                 // rebuilt with 3.
                 packageItemNum = CurrentDish.ItemNum;
                 CurrentDish.ItemNum = 1;
-                OrderModel.ChangeOrderPackageItemsNum([CurrentDish, .. EditSubDishes]);
+                OrderModel.ChangeOrderPackageItemsNum([CurrentDish, .. EditSubDishes ?? []]);
                 // Group flags of the sub dishes being edited are passed with every
                 // SyncTemporarySaleoutItems call, alongside the current selection. Null when
                 // EditSubDishes is null.
