@@ -110,9 +110,9 @@ public class OrderMultiDishDialog : BaseDialog<List<OrderItemData>>
     {
         if (!EditSubDishes.IsNullOrEmpty())
         {
-            // The edit list is used by reference. Adding, removing and changing dishes here
-            // therefore changes the caller's list as well, even when the dialog is cancelled.
-            _selectedSubDishes = EditSubDishes;
+            // The edit list is deep-cloned. Adding, removing and changing dishes here therefore
+            // leaves the caller's list untouched until the selection is returned on confirm.
+            _selectedSubDishes = EditSubDishes.Select(t => ObjectCopyUtil.DeepCloneByEmit(t)).ToList();
 
             // Portion numbers are rebuilt from the dishes' MultiPart strings. When the list is
             // new, one empty portion numbered 1 is started.
@@ -286,6 +286,8 @@ public class OrderMultiDishDialog : BaseDialog<List<OrderItemData>>
         var origin = _selectedSubDishes.FirstOrDefault(t => t.MultiPart == part.ToString());
 
         if (origin is not null && origin.ItemId == dish.ItemId && origin.SpecId == dish.SpecId) return;
+
+        if (CheckDishSaleoutData(dish.ItemId, dish.SpecId).exist) return;
 
         if (origin is not null) _selectedSubDishes.Remove(origin);
 
@@ -669,8 +671,8 @@ public class OrderMultiDishDialog : BaseDialog<List<OrderItemData>>
                         var cookingDesc = isSelected ? selectDish!.GetFeedingOrCookingDesc() : string.Empty;
 
                         builder.OpenElement(113, "div");
-                        // A sold-out card is only styled as disabled. Its click handler is still
-                        // attached.
+                        // A sold-out card is styled as disabled. Its click handler is still
+                        // attached, but DishItemClick refuses a sold-out dish.
                         builder.AddAttribute(114, "class", "dish-card " + (isSaleout ? "disabled" : "") + " " + (isSelected ? "active" : ""));
                         builder.AddAttribute(115, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DishItemClick(dish, part)));
                         builder.AddAttribute(116, CssScope);
