@@ -192,10 +192,10 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
         {
             _dishTypes = ObjectCopyUtil.DeepCloneByEmit(DishTypes);
             _dishes = ObjectCopyUtil.DeepCloneByEmit(BaseDishes);
-            // Only enabled, non-add-on, mixable normal dishes are offered, and the main dish
-            // itself is excluded so it cannot be combined with itself.
+            // Only enabled, non-add-on, mixable dishes from normal up to optional kinds are
+            // offered, and the main dish itself is excluded so it cannot be combined with itself.
             _dishes = _dishes.FindAll(t =>
-                t.Dish.DishProperty == DishPropertyType.NormalDish &&
+                t.Dish.DishProperty >= DishPropertyType.NormalDish &&
                 t.Dish.DishProperty <= DishPropertyType.OptionalDish &&
                 t.Dish.IsEnable == 1 &&
                 t.Dish.IsFeedingDish == 0 &&

@@ -177,9 +177,9 @@ public partial class OrderTempPackageDishDialog : BaseDialog<List<OrderItemData>
     private async Task InitDishData()
     {
         _dishTypes = DishTypes.DeepCloneByEmit();
-        // Only enabled standard dishes that are not feeding dishes are kept.
+        // Only enabled dishes from standard up to marinateable accompanying kinds that are not feeding dishes are kept.
         _dishes = BaseDishes.DeepCloneByEmit()
-            .FindAll(t => t.Dish.DishProperty == DishPropertyType.StandardDish &&
+            .FindAll(t => t.Dish.DishProperty >= DishPropertyType.StandardDish &&
             t.Dish.DishProperty <= DishPropertyType.AccompanyingDishesMarinateable &&
             t.Dish.IsEnable == 1 && t.Dish.IsFeedingDish == 0);
 
