@@ -101,6 +101,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                 // The spec is read after allSpecs is built, so the select has its items ready when
                 // it gets its value.
                 dishSpec = CurrentDish.SpecId.ToStr();
+                selectedTicketoutId = Convert.ToInt64(CurrentDish.TicketOutId);
                 return Task.CompletedTask;
             });
 
@@ -376,8 +377,8 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
         private void RenderTicketOutItem(RenderTreeBuilder builder, int sequence, string ticketOutName, long ticketOutId)
         {
             builder.OpenRegion(sequence);
-            // selectedTicketoutId starts at 0 and is not read from CurrentDish, so the default
-            // option is the one highlighted when the dialog opens.
+            // selectedTicketoutId is read from CurrentDish, so the dish's current plan is the one
+            // highlighted when the dialog opens.
             OpenScopedElement(builder, 0, "div", "temporary-dish-modal-form__item " + (ticketOutId == selectedTicketoutId ? "selected" : ""));
             // Clicking only stores the id. The dish itself is updated in Submit.
             builder.AddAttribute(3, "onclick", EventCallback.Factory.Create(this, () => selectedTicketoutId = ticketOutId));
