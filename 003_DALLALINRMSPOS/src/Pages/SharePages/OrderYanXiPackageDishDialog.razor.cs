@@ -240,7 +240,7 @@ public class OrderYanXiPackageDishDialog: BaseDialog<List<OrderItemData>>, IOrde
         _dishTypes = DishTypes.DeepCloneByEmit();
         // 过滤出客户要求所提供餐点
         _dishes = BaseDishes.DeepCloneByEmit()
-            .FindAll(t => t.Dish.DishProperty == DishPropertyType.Common && t.Dish.DishProperty <= DishPropertyType.单品推荐 && t.Dish.IsEnable == 1 && t.Dish.IsFeedingDish == 0);
+            .FindAll(t => t.Dish.DishProperty >= DishPropertyType.Common && t.Dish.DishProperty <= DishPropertyType.单品推荐 && t.Dish.IsEnable == 1 && t.Dish.IsFeedingDish == 0);
 
         _cookingMappingDishIdList = DataCache.Instance.DishRequestMaps.GroupBy(l => l.DishId)
             .ToDictionary(k => k.Key, d => d.ToList());
