@@ -356,6 +356,7 @@ public class BeginScanPayDialog : BaseDialog<DialogResult>
         if (isPaying)
         {
             showCancel = true;
+            await InvokeAsync(StateHasChanged);
         }
     }
 
@@ -365,7 +366,10 @@ public class BeginScanPayDialog : BaseDialog<DialogResult>
         if (model == null)
         {
             this.isPaying = false;
+            this.showClose = true;
             this.tipMsg = "支付异常";
+            DisposeTimer();
+            await InvokeAsync(StateHasChanged);
             return;
         }
 
@@ -380,12 +384,13 @@ public class BeginScanPayDialog : BaseDialog<DialogResult>
             catch (Exception ex)
             {
                 LogUtil.Error("获取支付状态数据错误", ex);
-                tipMsg = $"支付失败,数据库或服务连接失败！";
+                tipMsg = $"数据库或服务连接失败，正在重试...";
                 await InvokeAsync(this.StateHasChanged);
+                return;
             }
 
-            // A failed or empty read counts as a failure with a generic network message, which
-            // stops the polling.
+            // An empty read counts as a failure with a generic network message, which stops the
+            // polling; a read error returns above and the next tick queries again.
             var payStatus = PayStatus.Fail;
             var failMsg = "网络错,请重试!";
             if (payInfo != null)
