@@ -289,7 +289,7 @@ public class MemberCardPayDialog : BaseDialog<DialogResult>
         // Only shows the shortfall when the entered amount is positive and something is still
         // owed. totalObligationAmount is only set in PayAmountChanged, so the label stays hidden
         // until the amount is edited.
-        if (maxCanPayAmount > Service?.OrderLogic?.TotalObligationAmount
+        if (maxCanPayAmount < Service?.OrderLogic?.TotalObligationAmount
             && payAmount.ToDecimal() > 0
             && totalObligationAmount > 0)
         {
