@@ -118,7 +118,7 @@ public partial class MemberScorePayDialog : BaseDialog<DialogResult>
                 return;
             }
 
-            if (currentDeductAmount < 0)
+            if (currentDeductAmount <= 0)
             {
                 await AlertDialog.ShowErrorMessage("无法抵扣到金额");
                 return;
