@@ -205,7 +205,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                         // the user sees the "platform not recognised" error below.
                         currentPay = payments.FirstOrDefault(x => x.PaymentPatternType == (int)PaymentPatternType.DaZhongDianPin);
                         //p:027105285618;
-                        code = code.Split("p:")[1].Replace(";", "");
+                        code = code.Split(new[] { "p:", "P:" }, StringSplitOptions.None)[1].Replace(";", "");
                     }
                     else if (CommonUtil.IsNumber(first3))
                     {

@@ -116,7 +116,7 @@ public partial class ThirdCouponPayDialog : BaseDialog<ThirdCouponPayDialogResul
                 _currentPay = payments.FirstOrDefault((x) => x.PaymentPatternType == 102);
                 // Keeps the text after the first "p:" and drops semicolons, e.g. "x;p:123;"
                 // becomes "123".
-                scanValue = scanValue.Split("p:")[1].Replace(";", "");
+                scanValue = scanValue.Split(new[] { "p:", "P:" }, StringSplitOptions.None)[1].Replace(";", "");
             }
             else if (preStr.IsNumber())
             {
