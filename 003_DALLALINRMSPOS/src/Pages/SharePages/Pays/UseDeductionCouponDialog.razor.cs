@@ -135,7 +135,7 @@ public partial class UseDeductionCouponDialog: BaseDialog<UseDeductionCouponDial
             {
                 // At zero the payment is removed from Pays and realUsedInfo cleared, so the next
                 // add creates a new payment.
-                copyOrderLogic.Pays.RemoveAll(t => t.Pay.Id == realUsedInfo.Id);
+                copyOrderLogic.Pays.RemoveAll(t => t.Pay.Id == realUsedInfo?.Id);
                 realUsedInfo = null;
                 copyOrderLogic.CalcConsumptionAmount();
             }

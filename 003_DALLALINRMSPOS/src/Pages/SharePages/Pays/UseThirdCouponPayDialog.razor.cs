@@ -256,7 +256,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays;
                     {
                         // RemoveAll goes before realUsedInfo is cleared because its Id selects the
                         // pay to remove.
-                        copyOrderLogic.Pays.RemoveAll(t => t.Pay.Id == realUsedInfo.Id);
+                        copyOrderLogic.Pays.RemoveAll(t => t.Pay.Id == realUsedInfo?.Id);
                         realUsedInfo = null;
                         copyOrderLogic.CalcConsumptionAmount(false, false, false, false);
                     }
