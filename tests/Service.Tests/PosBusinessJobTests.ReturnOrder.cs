@@ -1,17 +1,21 @@
 using Bunit;
+using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.BusinessLogicCommon.POSBiz.Models;
 using DALLALIN.RMS.Models.Entitys;
+using DALLALIN.RMS.POS.Components;
+using DALLALIN.RMS.POS.Pages.SharePages;
+using Microsoft.AspNetCore.Components.Web;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
 
-/// <summary>The order centre's 退单 of a checked-out bill: its label in 其他信息, and a pay from the member's balance going back to the card.</summary>
+/// <summary>The order centre's 退单 of a checked-out bill: its label in 其他信息, a pay from the member's balance going back to the card, and 退菜 of twelve of its dishes.</summary>
 public partial class PosBusinessJobTests
 {
-    private const long ReturnLabelTable = 990000000000402, ReturnMemberPayTable = 990000000000403;
+    private const long ReturnLabelTable = 990000000000402, ReturnMemberPayTable = 990000000000403, ReturnDishesTable = 990000000003606;
 
     private static Task ReturnOrderAsync(long consumptionId) =>
         ConsumptionService.ReturnOrder(new ReturnOrderParamVModel { ConsumptionId = consumptionId, ReasonName = "Test return", OperatorId = StaffId, OperatorName = "Service test" });
@@ -42,5 +46,30 @@ public partial class PosBusinessJobTests
         await ReturnOrderAsync(bill.OrderLogic.Consumption.Id);
 
         Assert.Equal(card.TotalMoney, (await new MemberApi().GetMemberCardById(MemberCardId)).TotalMoney);
+    }
+
+    [Fact]
+    public async Task TwelveDishesReturnedFromACheckedOutBill_AreReturned()
+    {
+        // twelve lines, whose ids (about 9e17 each) add up past a long
+        var bill = await OpenTableWithDishAsync(ReturnDishesTable, Enumerable.Range(0, 12).SelectMany(_ => Dish(1)).ToList());
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CashPay(new CashPayParamVModel { Amount = bill.OrderLogic.TotalObligationAmount, OperatorId = StaffId, OperatorName = "Service test" }, await CashAsync());
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+
+        // the order centre's 退菜: 1 of each line, refunded to the cash pay
+        var (context, root, closed) = await ShowAsync(alert => alert.ShowDialog<ReturnOrderItemForSettledDialog, DialogResult>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { [nameof(ReturnOrderItemForSettledDialog.OrderLogic)] = bill.OrderLogic }
+        }), _ => { });
+        await using var __ = context;
+        for (var index = 0; index < 12; index++)
+        {
+            await root.InvokeAsync(() => Type(root.FindAll("[data-flag=ReturnOrderItemForSettledDialog] .stepper input")[index], "1"));
+        }
+        await root.InvokeAsync(() => root.Find("[data-flag=ReturnOrderItemForSettledDialog] .m-modal__btn--primary").ClickAsync(new MouseEventArgs()));
+        await closed.WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(12L, Convert.ToInt64(await ScalarAsync("SELECT COUNT(*) FROM `pos_order_dish` WHERE `consumption_id` = @id AND `is_return` = 1", ("@id", bill.OrderLogic.Consumption.Id))));
     }
 }

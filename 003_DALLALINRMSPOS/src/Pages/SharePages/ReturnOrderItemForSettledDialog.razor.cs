@@ -183,7 +183,7 @@ public partial class ReturnOrderItemForSettledDialog : BaseDialog<DialogResult>
                 await AlertDialog.ShowErrorMessage("请选择要退的菜品");
                 return;
             }
-            if (returnItemMaps.Sum(t => t.Key) <= 0)
+            if (returnItemMaps.Sum(t => t.Value.Item1) <= 0)
             {
                 await AlertDialog.ShowErrorMessage("请选择要退的菜品");
                 return;
