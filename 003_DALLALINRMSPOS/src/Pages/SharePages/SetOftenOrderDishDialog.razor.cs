@@ -184,12 +184,15 @@ namespace DALLALIN.RMS.POS.Pages.SharePages {
     }
 
     /// <summary>
-    /// Toggles one dish. An already selected dish is removed and any other dish is appended. The
-    /// same handler serves both the dish grid and the delete button in the selected list.
+    /// Toggles one dish. An already selected dish is removed and any other dish is appended while
+    /// fewer than MAX_DISH_COUNT are selected. The same handler serves both the dish grid and the
+    /// delete button in the selected list.
     /// </summary>
     private void SelectDish(DishViewModel dish) {
       if (selectedDishes.Any(t => t.Dish.Dish.DishId == dish.Dish.DishId)) {
         selectedDishes.RemoveAll(t => t.Dish.Dish.DishId == dish.Dish.DishId);
+      } else if (selectedDishes.Count >= MAX_DISH_COUNT) {
+        AlertDialog.ShowErrorMessage($"最多只能设置{MAX_DISH_COUNT}个菜品");
       } else {
         selectedDishes.Add(new DisplaySelectedDishVModel() { Dish = dish, SortIndex = selectedDishes.IsNullOrEmpty() ? 1 : selectedDishes.Max(t => t.SortIndex) });
       }
