@@ -217,6 +217,8 @@ public class SetWholeManualDiscountDialog : BaseDialog<BootstrapBlazor.Component
         // "g0" drops trailing zeros, so a preset of 8.50 shows as "8.5" and fits the field's
         // length limit.
         discount = dis.ToString("g0");
+        lastSetDiscount = discount;
+        PromoTypeChanged();
     }
 
     /// <summary>
@@ -225,9 +227,11 @@ public class SetWholeManualDiscountDialog : BaseDialog<BootstrapBlazor.Component
     /// <param name="reduceAmount"></param>
     private void SetReduceAmount(decimal reduceAmount)
     {
-        // Setting a preset bypasses ReduceAmountChanged. The value is not range-checked and the
-        // estimate is not refreshed until the next edit or toggle.
+        // Setting a preset bypasses ReduceAmountChanged, so the value is not range-checked; the
+        // estimate is refreshed at once.
         this.reduceAmount = reduceAmount.ToStr();
+        lastSetReduce = this.reduceAmount;
+        PromoTypeChanged();
     }
 
     private void ReduceAmountChanged()
