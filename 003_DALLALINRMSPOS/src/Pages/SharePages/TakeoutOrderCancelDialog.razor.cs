@@ -46,6 +46,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
         private void OnSelectReason(BiReasonInfo reasonInfo)
         {
             this.selectedReason = reasonInfo;
+            customRemark = null;
             customerRemarkVisible = false;
         }
 
