@@ -72,8 +72,9 @@ public class UseCouponDialog : BaseDialog<DialogResult>
                 _currentCoupons =
                     await new CouponApi().QueryCouponList(OrderLogic.CardInfo!.MemberId, _usedCouponIds.ToList(), true);
             }, "加载中，请稍候...", showLoadingTimer: 200);
-            // If the query returns null, SaveCoupons is not called and the lines below read
-            // _copyOrdrLogic, which is only set inside this branch.
+            // A null query result is treated as an empty list so SaveCoupons always sets
+            // _copyOrdrLogic, which the lines below read.
+            _currentCoupons ??= new();
             if (_currentCoupons != null)
             {
                 _copyOrdrLogic = await SaveCoupons(_currentCoupons);
@@ -429,7 +430,7 @@ public class UseCouponDialog : BaseDialog<DialogResult>
                     var singleCoupons = coupons.Where(t => t.TotalNum <= 1).ToList();
                     if (singleCoupons.Any())
                     {
-                        RenderMergedCouponCard(builder, singleCoupons.FirstOrDefault()!, coupons, singleCoupons.Count, false);
+                        RenderMergedCouponCard(builder, singleCoupons.FirstOrDefault()!, singleCoupons, singleCoupons.Count, false);
                     }
 
                     var timesCoupons = coupons.Where(t => t.TotalNum > 1);
