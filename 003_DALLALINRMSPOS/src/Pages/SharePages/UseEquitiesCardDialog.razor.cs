@@ -96,8 +96,8 @@ public class UseEquitiesCardDialog : BaseDialog<DialogResult>
     /// </summary>
     private void EquitiesCardSort()
     {
-        // EquitiesCards is not null-checked here, unlike the calls in OnInitializedAsync.
-        foreach (var card in CurrentMemberCard.EquitiesCards)
+        // EquitiesCards may be null, so an empty list stands in for it, as in OnInitializedAsync.
+        foreach (var card in CurrentMemberCard.EquitiesCards ?? new List<MemberEquitiesCardVModel>())
         {
             if (card.IsExpire == false && card.IsEffect)
             {
@@ -147,7 +147,7 @@ public class UseEquitiesCardDialog : BaseDialog<DialogResult>
 
         // Valid cards come first, then cards with more usable promotions. A card with no map entry
         // sorts as having 0. The ordering is stable, so ties keep the order of EquitiesCards.
-        equitiesCardVModels = CurrentMemberCard.EquitiesCards.OrderByDescending(t => t.IsExpire == false && t.IsEffect ? 1 : 0).ThenByDescending(t => equitiesCardActivityInfoMap.TryGetValue(t.EquitiesCardId, out var info) ? info.Item2 : 0).ToList();
+        equitiesCardVModels = (CurrentMemberCard.EquitiesCards ?? new List<MemberEquitiesCardVModel>()).OrderByDescending(t => t.IsExpire == false && t.IsEffect ? 1 : 0).ThenByDescending(t => equitiesCardActivityInfoMap.TryGetValue(t.EquitiesCardId, out var info) ? info.Item2 : 0).ToList();
     }
 
     /// <summary>
