@@ -105,22 +105,22 @@ public class UseCouponDialog : BaseDialog<DialogResult>
         foreach (var coupon in _copyOrdrLogic.MemberCoupons)
         {
             // 已使用的优惠券，默认为空
-            if (_usedCouponIds.Contains(coupon.Id))
+            if (_usedCouponIds.Contains(coupon.CouponId))
             {
-                _couponNotUseReasonMap[coupon.Id] = string.Empty;
+                _couponNotUseReasonMap[coupon.CouponId] = string.Empty;
                 continue;
             }
             var couponVM = (BaseCouponVModel)coupon;
             // 尝试从字典中获取，如果已存在则直接使用
             if (templateNotUseReasonDict.TryGetValue(couponVM.TemplateRecordId, out var existReason))
             {
-                _couponNotUseReasonMap[coupon.Id] = existReason;
+                _couponNotUseReasonMap[coupon.CouponId] = existReason;
             }
             else
             {
                 // 不存在则调用方法获取，并存储到字典
                 _copyOrdrLogic.CheckCanUseCouponPromo(coupon.Id, false, out var reason);
-                _couponNotUseReasonMap[coupon.Id] = reason;
+                _couponNotUseReasonMap[coupon.CouponId] = reason;
                 templateNotUseReasonDict[couponVM.TemplateRecordId] = reason; // 存入字典
             }
         }
@@ -134,12 +134,12 @@ public class UseCouponDialog : BaseDialog<DialogResult>
             if (coupone is not GoodsCouponVModel goodsCoupon || goodsCoupon.TotalNum <= 1) continue;
             
             _copyOrdrLogic.CheckCanUseTimesCouponPromo(coupone.Id, out var notUseReason,out int useMaxNum);
-            _timesCouponMaxUseNumMap[coupone.Id] = useMaxNum;
+            _timesCouponMaxUseNumMap[coupone.CouponId] = useMaxNum;
             // An in-use voucher keeps its empty reason even if the check now returns one, so it
             // can still be adjusted or removed.
-            if (!_usedCouponIds.Contains(coupone.Id))
+            if (!_usedCouponIds.Contains(coupone.CouponId))
             {
-                _couponNotUseReasonMap[coupone.Id] = notUseReason;
+                _couponNotUseReasonMap[coupone.CouponId] = notUseReason;
             }
         }
 

@@ -56,8 +56,8 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                     // returns how many units this order can take, and the card component shows
                     // that number as its limit.
                     copyOrdrLogic.CheckCanUseTimesCouponPromo(goodsCoupon.Id, out notUseReason, out var maxUseNum);
-                    timesCouponMaxUseNumMap[goodsCoupon.Id] = maxUseNum;
-                    couponNotUseReasonMap[goodsCoupon.Id] = notUseReason;
+                    timesCouponMaxUseNumMap[goodsCoupon.CouponId] = maxUseNum;
+                    couponNotUseReasonMap[goodsCoupon.CouponId] = notUseReason;
                     if (notUseReason.IsNullOrWhiteSpace())
                     {
                         // When the coupon is usable, one unit is preselected. Passing usedType 1
@@ -68,7 +68,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
                 else
                 {
                     copyOrdrLogic.CheckCanUseCouponPromo(Coupon.Id, false, out notUseReason);
-                    couponNotUseReasonMap[Coupon.Id] = notUseReason;
+                    couponNotUseReasonMap[Coupon.CouponId] = notUseReason;
                     if (notUseReason.IsNullOrWhiteSpace())
                     {
                         await SetCouponUsedNum(1, 1);
