@@ -283,6 +283,11 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.BusinessSetting
                         CurrentReasons.Add(result);
                         newNoteIds.Remove(note.Id);
                     }
+                    else
+                    {
+                        await AlertDialog.ShowErrorMessage("保存失败！");
+                        return;
+                    }
                 }
                 else
                 {
@@ -308,12 +313,18 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.BusinessSetting
                             CurrentReasons[index] = updatedNote;
                         }
                     }
+                    else
+                    {
+                        await AlertDialog.ShowErrorMessage("保存失败！");
+                        return;
+                    }
                 }
           
                 // The displayed list is rebuilt from the cache filtered by reason type. The swaps
-                // above only matter until this line replaces the whole list, and rows still being
-                // added are no longer shown.
-                CurrentReasons = reasons.Where(r => r.ReasonType == (int)this.ReasonType).ToList();
+                // above only matter until this line replaces the whole list. Rows still being
+                // added are appended so they stay on screen.
+                CurrentReasons = reasons.Where(r => r.ReasonType == (int)this.ReasonType)
+                    .Concat(CurrentReasons.Where(r => newNoteIds.Contains(r.Id))).ToList();
                 await AlertDialog.ShowInfoMessage("保存成功！");
 
                 // These run only after the save call returns without an exception. On failure the
@@ -444,6 +455,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.BusinessSetting
             if (e?.Code == "Enter")
             {
                 await ConfirmEditAndSave(note);
+                await InvokeAsync(StateHasChanged);
             }
             else if (e?.Code == "Escape")
             {
