@@ -477,7 +477,7 @@ namespace DALLALIN.RMS.POS.Pages.SecondScreen
         private List<DishPriceModel> GetDishesForList(EMenuElementData el)
         {
             if (el.DishListProps == null) return new List<DishPriceModel>();
-            var selected = el.DishListProps.SelectedDishes;
+            var selected = el.DishListProps.SelectedDishes ?? new List<EMenuDishItemInfo>();
             if (selected.Count > 0)
                 return BuildDishPriceModelsFromSnapshots(selected);
 

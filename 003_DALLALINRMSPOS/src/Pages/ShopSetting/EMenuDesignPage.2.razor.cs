@@ -471,9 +471,9 @@ public partial class EMenuDesignPage : BaseDialog<string>
     private string GetSelectedDishTypeNames()
     {
         if (SelectedElement?.DishListProps == null) return "未选择菜品";
-        // DishListProps is checked for null, but SelectedDishes is not; OnDishSelectConfirm can
-        // set it to null.
-        var count = SelectedElement.DishListProps.SelectedDishes.Count;
+        // DishListProps is checked for null; a null SelectedDishes, which OnDishSelectConfirm can
+        // set, counts as none.
+        var count = SelectedElement.DishListProps.SelectedDishes?.Count ?? 0;
         return count > 0 ? $"已选 {count} 个菜品" : "未选择菜品";
     }
     #endregion
