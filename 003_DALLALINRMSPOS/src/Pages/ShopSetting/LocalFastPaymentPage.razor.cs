@@ -129,6 +129,8 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                 sortIndex++;
             }
             localConfig.FastPaymentSettingSort.DragDropItems = sourceList;
+            dragDropItemList.Clear();
+            dragDropItemList.AddRange(sourceList);
             await Task.CompletedTask;
         }
         
