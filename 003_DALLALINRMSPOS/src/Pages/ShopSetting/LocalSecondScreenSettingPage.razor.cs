@@ -275,6 +275,7 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                 // The cached plan is dropped after the local write so the next read of
                 // CurrentSecondScreenConfig reloads it from the database.
                 DataCache.Instance.RemoveCache<BiSecondScreenSettingPlanInfo>();
+                config = DataCache.Instance.CurrentSecondScreenConfig ?? config;
                 await AlertDialog.ShowInfoMessage("保存成功！");
             }, "保存中...");
         }
