@@ -81,9 +81,14 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
 
             #region 验证是否存在
 
-            // The duplicate check looks only at the Checkout group, whatever the type, and skips
-            // the item itself by Id so re-pressing its own key is allowed.
-            var shortcutKeyItem = localConfig.ShortcutKeySetting.Checkout.Where(x => x.ShortcutKey == item.ShortcutKey && x.Id != item.Id)
+            // The duplicate check looks across all groups, whatever the type, and skips
+            // the item itself by reference (Ids repeat across groups) so re-pressing its own key is allowed.
+            var shortcutKeyItem = localConfig.ShortcutKeySetting.Checkout
+                                .Concat(localConfig.ShortcutKeySetting.Order)
+                                .Concat(localConfig.ShortcutKeySetting.Preferential)
+                                .Concat(localConfig.ShortcutKeySetting.Table)
+                                .Concat(localConfig.ShortcutKeySetting.Other)
+                                .Where(x => x.ShortcutKey == item.ShortcutKey && x != item)
                                 .FirstOrDefault();
 
             if (shortcutKeyItem != null)
