@@ -111,6 +111,8 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
 
             // 刷新列表
             this.paymentPatterns = list;
+            dragDropItemList.Clear();
+            dragDropItemList.AddRange(this.paymentPatterns);
             await Task.CompletedTask;
         }
 
