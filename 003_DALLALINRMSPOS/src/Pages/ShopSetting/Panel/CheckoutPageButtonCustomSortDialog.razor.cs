@@ -130,6 +130,10 @@ public class CheckoutPageButtonCustomSortDialog : BaseDialog<DialogResult>
 
         localConfig!.CheckoutPageButtonCustomSort.DragDropItems = items;
 
+        dragDropItemList.Clear();
+        dragDropItemList.AddRange(items);
+        StateHasChanged();
+
         await Task.CompletedTask;
     }
 
