@@ -18,9 +18,18 @@ public partial class DishCardSizeDialog : BaseDialog<int>
     [Parameter]
     public PosLocalConfigVModel localConfig { get; set; } = new PosLocalConfigVModel();
 
+    private int originalDishCardSize;
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        originalDishCardSize = localConfig.DishCardSize;
+    }
+
     private async Task OnCancel()
     {
-        await Close(localConfig.DishCardSize);
+        localConfig.DishCardSize = originalDishCardSize;
+        await Close(originalDishCardSize);
     }
 
     private async Task OnConfirm()
