@@ -156,6 +156,8 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.Panel
             }
 
             localConfig.OrderPageButtonCustomSort.DragDropItems = list;
+            dragDropItemList.Clear();
+            dragDropItemList.AddRange(list);
             await Task.CompletedTask;
         }
 
