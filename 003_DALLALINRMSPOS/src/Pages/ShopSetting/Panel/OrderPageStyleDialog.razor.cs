@@ -19,12 +19,24 @@ public partial class OrderPageStyleDialog : BaseDialog<int>
     public PosLocalConfigVModel localConfig { get; set; } = new PosLocalConfigVModel();
 
     /// <summary>
-    /// Cancel returns the current style too, and the card clicks already wrote it into the shared
-    /// localConfig, so cancelling never reverts a selection.
+    /// 打开时的风格
+    /// </summary>
+    private int originalStyle;
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        originalStyle = localConfig.SnackOrderPageStyle;
+    }
+
+    /// <summary>
+    /// Cancel restores the style that was set when the dialog opened, reverting any card selection
+    /// written into the shared localConfig.
     /// </summary>
     private async Task OnCancel()
     {
-        await Close(localConfig.SnackOrderPageStyle);
+        localConfig.SnackOrderPageStyle = originalStyle;
+        await Close(originalStyle);
     }
 
     private async Task OnConfirm()
