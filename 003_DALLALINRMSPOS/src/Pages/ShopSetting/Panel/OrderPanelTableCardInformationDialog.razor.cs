@@ -141,6 +141,9 @@ public partial class OrderPanelTableCardInformationDialog : BaseDialog<DialogRes
 
         localConfig.TableCardInformation.DragDropItems = list;
 
+        dragDropItemList.Clear();
+        dragDropItemList.AddRange(list);
+
         await Task.CompletedTask;
     }
 
