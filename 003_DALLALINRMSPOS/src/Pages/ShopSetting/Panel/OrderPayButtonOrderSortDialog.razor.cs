@@ -126,6 +126,8 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting.Panel
 
             // 赋值给绑定的数据源
             localConfig.OrderPayButtonOrderSort.DragDropItems = items;
+            dragDropItemList.Clear();
+            dragDropItemList.AddRange(localConfig.OrderPayButtonOrderSort.DragDropItems);
 
             await Task.CompletedTask;
         }
