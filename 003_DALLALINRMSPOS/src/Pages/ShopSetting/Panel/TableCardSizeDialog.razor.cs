@@ -43,11 +43,20 @@ public class TableCardSizeDialog : BaseDialog<int>
     public PosLocalConfigVModel localConfig { get; set; } = new();
 
     /// <summary>
-    /// Cancel and confirm return the same value: the click handlers write straight into
-    /// localConfig, so a pick made before cancelling is not rolled back here.
+    /// Size held by localConfig before the first pick in this dialog; null until a card is clicked.
+    /// </summary>
+    private int? originalCardSize;
+
+    /// <summary>
+    /// The click handlers write straight into localConfig, so cancelling restores the size
+    /// held before the first pick and returns it.
     /// </summary>
     async Task OnCancel()
     {
+        if (originalCardSize.HasValue)
+        {
+            localConfig.TableCardSize = originalCardSize.Value;
+        }
         await Close(localConfig.TableCardSize);
     }
 
@@ -92,6 +101,7 @@ public class TableCardSizeDialog : BaseDialog<int>
             builder.AddAttribute(21, "class", "b-setting-cards__item " + (localConfig.TableCardSize == columns ? "selected" : ""));
             builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
+                originalCardSize ??= localConfig.TableCardSize;
                 localConfig.TableCardSize = columns;
             }));
             builder.AddAttribute(23, ScopeId);
