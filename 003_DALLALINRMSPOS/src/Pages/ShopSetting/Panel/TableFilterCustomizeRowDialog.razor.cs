@@ -139,9 +139,10 @@ public class TableFilterCustomizeRowDialog : BaseDialog<DialogResult>
             index += 1;
         }
 
-        // dragDropItemList is not reordered here, so the rendered rows keep their load order while
-        // the saved list follows the drag.
+        // dragDropItemList is reordered to match, so the rendered rows follow the saved list.
         localConfig.TableFilterCustomizeRow.DragDropItems = items;
+        dragDropItemList.Clear();
+        dragDropItemList.AddRange(items);
 
         await Task.CompletedTask;
     }
