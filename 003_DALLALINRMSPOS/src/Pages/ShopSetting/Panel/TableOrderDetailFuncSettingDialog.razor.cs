@@ -95,6 +95,8 @@ public class TableOrderDetailFuncSettingDialog : BaseDialog<DialogResult>
         {
             items[i].SortIndex = i;
         }
+        dragDropItemList.Clear();
+        dragDropItemList.AddRange(items);
         await Task.CompletedTask;
     }
 
