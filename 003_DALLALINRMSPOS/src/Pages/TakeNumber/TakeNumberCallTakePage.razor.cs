@@ -170,7 +170,7 @@ public partial class TakeNumberCallTakePage : BasePage
                 item.CallNumberTimes= await new TakeNumberService().CallNumber(new CallNumberParamModel
                 {
                     Id = item.Id,
-                    SnackTakeNumber = SnackTakeNumber,
+                    SnackTakeNumber = item.SnackTakeNumber,
                     CallNumberType = CallNumberType.Other,
                     Content = onlineConfig.VoiceCallContentFormat
                 });

@@ -172,7 +172,7 @@ public partial class TakeNumberHistoryPage : BasePage
                 item.CallNumberTimes = await new TakeNumberService().CallNumber(new CallNumberParamModel
                 {
                     Id = item.Id,
-                    SnackTakeNumber = SnackTakeNumber,
+                    SnackTakeNumber = item.SnackTakeNumber,
                     CallNumberType = CallNumberType.takeMeelCancel,
                     Content = onlineConfig.VoiceCallContentFormat
                 });
