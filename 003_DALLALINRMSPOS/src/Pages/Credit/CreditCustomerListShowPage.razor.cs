@@ -262,7 +262,7 @@ namespace DALLALIN.RMS.POS.Pages.Credit
             builder.AddAttribute(72, CssScope);
             builder.OpenElement(73, "button");
             builder.AddAttribute(74, "class", "search-bar-btns__btn");
-            builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { ParamModel.PageNum = 1; return OnSearch(); }));
+            builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnPageChanged(1)));
             builder.AddAttribute(76, CssScope);
             builder.AddContent(77, "查询");
             builder.CloseElement();

@@ -403,7 +403,7 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
             builder.AddAttribute(84, "class", "search-bar-btns__btn");
             // The search button returns to page 1, so a narrower filter never asks for a page
             // beyond the new result count.
-            builder.AddAttribute(85, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { ParamModel.PageNum = 1; return OnSearch(); }));
+            builder.AddAttribute(85, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnPageChanged(1)));
             builder.AddAttribute(86, ScopeAttribute);
             builder.AddMarkupContent(87, "查询");
             builder.CloseElement();

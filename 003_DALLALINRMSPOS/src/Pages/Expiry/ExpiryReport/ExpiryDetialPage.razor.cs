@@ -245,11 +245,7 @@ namespace DALLALIN.RMS.POS.Pages.Expiry.ExpiryReport
             builder.AddAttribute(72, "class", "m-search-bar__btn m-search-bar__btn--submit");
             // The button runs a search from the first page, so changed filters never leave the
             // query on a page that no longer exists.
-            builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
-            {
-                this.queryRequest.PageNum = 1;
-                await this.OnSearch();
-            }));
+            builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => this.OnPageClick(1)));
             builder.AddAttribute(74, CssScope);
             builder.AddMarkupContent(75, "查询");
             builder.CloseElement();

@@ -26,7 +26,6 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
 
     private List<SelectedItem> OrderStatusItems { get; set; }
     private List<SelectedItem> SourceTypeItems { get; set; }
-    private bool _keepPageNum;
 
     protected override async Task OnInitializedAsync()
     {
@@ -76,7 +75,6 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
     {
         // Only the paging buttons choose the page number; the search button starts from the first page.
         QueryRequest.PageNum = pageIndex;
-        _keepPageNum = true;
         await OnSearch();
     }
 
@@ -84,11 +82,6 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
     {
         // The date range is read on every search, so a range cleared in the picker sends no begin
         // or end time.
-        if (!_keepPageNum)
-        {
-            QueryRequest.PageNum = 1;
-        }
-        _keepPageNum = false;
         QueryRequest.BeginTime = MaxMinDateTimeRangeValue?.Start;
         QueryRequest.EndTime = MaxMinDateTimeRangeValue?.End;
 
@@ -166,7 +159,6 @@ public partial class MemberEquitiesCardBuyListPage : BasePage
         // confirmed refund reloads it so the status and the refund button update.
         if (retVal == DialogResult.Yes)
         {
-            _keepPageNum = true;
             await OnSearch();
         }
     }

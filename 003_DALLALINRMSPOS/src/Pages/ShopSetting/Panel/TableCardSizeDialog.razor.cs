@@ -43,21 +43,24 @@ public class TableCardSizeDialog : BaseDialog<int>
     public PosLocalConfigVModel localConfig { get; set; } = new();
 
     /// <summary>
-    /// Size held by localConfig before the first pick in this dialog; null until a card is clicked.
+    /// Size held by localConfig when the dialog opened.
     /// </summary>
-    private int? originalCardSize;
+    private int originalCardSize;
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        originalCardSize = localConfig.TableCardSize;
+    }
 
     /// <summary>
     /// The click handlers write straight into localConfig, so cancelling restores the size
-    /// held before the first pick and returns it.
+    /// held when the dialog opened and returns it.
     /// </summary>
     async Task OnCancel()
     {
-        if (originalCardSize.HasValue)
-        {
-            localConfig.TableCardSize = originalCardSize.Value;
-        }
-        await Close(localConfig.TableCardSize);
+        localConfig.TableCardSize = originalCardSize;
+        await Close(originalCardSize);
     }
 
     async Task OnConfirm()
@@ -101,7 +104,6 @@ public class TableCardSizeDialog : BaseDialog<int>
             builder.AddAttribute(21, "class", "b-setting-cards__item " + (localConfig.TableCardSize == columns ? "selected" : ""));
             builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
-                originalCardSize ??= localConfig.TableCardSize;
                 localConfig.TableCardSize = columns;
             }));
             builder.AddAttribute(23, ScopeId);
