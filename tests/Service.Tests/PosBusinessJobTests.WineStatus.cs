@@ -1,13 +1,15 @@
 using Bunit;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services.Wine;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Wine;
+using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 using DALLALIN.RMS.POS.Pages.Wine;
 
 namespace Service.Tests;
 
 /// <summary>
-/// 取酒 lists a wine order taken out in full with its status in words.
+/// 取酒 lists a wine order taken out in full with its status in words; 存酒's 添加本店商品 lists the shop's wines as it opens.
 /// </summary>
 public partial class PosBusinessJobTests
 {
@@ -37,5 +39,19 @@ public partial class PosBusinessJobTests
         await using var __ = context;
 
         root.WaitForAssertion(() => Assert.Equal("已取完", root.FindAll(".wine-card-item").Single(t => t.TextContent.Contains("Wine test")).QuerySelector(".wine-take-statu-tag")!.TextContent.Trim()), TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task AddingShopWine_ListsTheWinesAsItOpens()
+    {
+        await UseCloudAsync();
+
+        var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<AddWineItemDialog, List<WineSaveDishItemViewModel>>(new DialogCompOption
+        {
+            ComponentParamters = new() { [nameof(AddWineItemDialog.WineSaveDishItems)] = new List<WineSaveDishItemViewModel>(), [nameof(AddWineItemDialog.UseScenario)] = WineDishScene.ThisShop }
+        }));
+        await using var __ = context;
+
+        root.WaitForAssertion(() => Assert.Contains(root.FindAll(".dish-card__name"), t => t.TextContent.Trim() == "啤酒"), TimeSpan.FromSeconds(20));
     }
 }

@@ -90,6 +90,7 @@ namespace DALLALIN.RMS.POS.Pages.Wine
                 // in each category.
                 DishTypeItems = WineDishItems.Select(x => new SelectedItem() { Text = x.DishTypeName, Value = x.DishTypeId.ToString() })
                     .DistinctBy(x => x.Value).ToList();
+                SwitchDishTypeType(SelectedDishTypeId);
             });
         }
 
@@ -180,9 +181,15 @@ namespace DALLALIN.RMS.POS.Pages.Wine
                     {
                         // The edited quantity is merged into the whole row, and the opened row is
                         // removed so the dish is not listed twice. If no whole row exists, the
-                        // list is left unchanged.
+                        // opened row itself is changed to whole.
                         wholeDish.SaveQuantity += resDish.SaveQuantity;
                         WineSaveDishItems.Remove(oldDish);
+                    }
+                    else
+                    {
+                        oldDish.IsSaleAsOpeningBottle = resDish.IsSaleAsOpeningBottle;
+                        oldDish.SaveQuantity = resDish.SaveQuantity;
+                        oldDish.QuantityRateDesc = resDish.QuantityRateDesc;
                     }
                 }
                 else
