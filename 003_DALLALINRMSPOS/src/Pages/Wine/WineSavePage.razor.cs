@@ -408,7 +408,16 @@ public class WineSavePage : BasePage
                 // because the slip is built from the items in param.
                 if (IsPrintWineSaveOrder)
                 {
-                    await OnPrint(param, result);
+                    try
+                    {
+                        await OnPrint(param, result);
+                    }
+                    catch (Exception printEx)
+                    {
+                        // The deposit is already saved, so a print error is only logged and the
+                        // success flow continues.
+                        LogUtil.Error($"打印存酒单失败", printEx);
+                    }
                 }
 
                 await AlertDialog.ShowInfoMessage("商品寄存成功");
