@@ -312,9 +312,9 @@ public class WineTakeoutPage : BasePage
         builder.AddMarkupContent(29, "\r\n\r\n                            ");
         builder.OpenElement(30, "button");
         builder.AddAttribute(31, "class", "info-search__btn");
-        // The search button passes isSearch false. This means an empty result does not take the
-        // grey-out path, and the typed keyword is not saved into lastSearchKeyWord.
-        builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OrderListSearch(false)));
+        // The search button passes isSearch true. This means an empty result takes the
+        // grey-out path, and the typed keyword is saved into lastSearchKeyWord.
+        builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OrderListSearch(true)));
         builder.AddAttribute(33, CssScope);
         builder.AddMarkupContent(34, "搜索");
         builder.CloseElement();
