@@ -141,7 +141,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
             // Clear detaches controls without disposing them; they stay in the item list for other
             // pages.
             this.Container.Controls.Clear();
-            if (_items.Count == 0)
+            if (_items == null || _items.Count == 0)
             {
                 return;
             }
