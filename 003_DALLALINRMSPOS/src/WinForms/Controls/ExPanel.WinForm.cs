@@ -40,7 +40,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
 		}
 
 		/// <inheritdoc/>
-		protected override void OnResize(EventArgs eventargs) { Refresh(); }
+		protected override void OnResize(EventArgs eventargs) { base.OnResize(eventargs); Refresh(); }
 
 		/// <inheritdoc/>
 		protected override void OnPaint(PaintEventArgs e)
