@@ -130,9 +130,10 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                 //  存在分割
                                 if (lastMarkIndex != -1)
                                 {
-                                    rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString.Substring(0, lastMarkIndex + 1);
-                                    rm_lastpinyinSegmentStrig_part = rm_lastpinyinSegmentStrig_part.Remove(rm_lastpinyinSegmentStrig_part.Length - 1, 1);
-                                    text2 = rm_lastpinyinSegmentStrig_part.Substring(0, 2);
+                                    rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString.Substring(lastMarkIndex + 1);
+                                    if (rm_lastpinyinSegmentStrig_part.Length > 1)
+                                        rm_lastpinyinSegmentStrig_part = rm_lastpinyinSegmentStrig_part.Remove(rm_lastpinyinSegmentStrig_part.Length - 1, 1);
+                                    text2 = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
                                 }
                                 //  只有一个字母
                                 else if (numsPinyinSegmentsString.Length == 1)
@@ -144,7 +145,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                 {
                                     rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString;
                                     rm_lastpinyinSegmentStrig_part = rm_lastpinyinSegmentStrig_part.Remove(rm_lastpinyinSegmentStrig_part.Length - 1, 1);
-                                    text2 = rm_lastpinyinSegmentStrig_part.Substring(0, 2);
+                                    text2 = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
                                 }
 
                                 // zh, ch and sh are two letters long, so the remaining final is
@@ -163,13 +164,18 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                 else
                                 {
                                     B = rm_lastpinyinSegmentStrig_part.ElementAt(0);
-                                    if (GetFinals(B.ToString()).ToList().Contains(rm_lastpinyinSegmentStrig_part.Substring(1)))
+                                    if (GetFinals(B.ToString())?.Contains(rm_lastpinyinSegmentStrig_part.Substring(1)) == true)
                                     {
                                         numsPinyinSegmentsString = numsPinyinSegmentsString.Remove(numsPinyinSegmentsString.Length - 1, 1).TrimEnd('\'') + '\'';
                                         A_1--;
                                     }
                                 }
                             }
+
+                            // A syllable that keeps its last letter gets its apostrophe back, so
+                            // "ang" then "e" gives "ang'e'".
+                            if (numsPinyinSegmentsString.Length > 0 && !numsPinyinSegmentsString.EndsWith('\''))
+                                numsPinyinSegmentsString += '\'';
 
                             // Matches a zero-initial final in the text after A_1. Continuing the
                             // example, A_1 = 3 and the rest is "an", so num2 = 2 + 1. The
@@ -178,7 +184,8 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                             int num2 = 0;
                             int n3 = A_1;
                             var list3 = ZeroInitialFinals.ToList().OrderByDescending(a => a.Length).ToList();
-                            var str2 = A_0.Substring(A_1 + 1);
+                            int offset = A_0.ElementAt(A_1).ToString() == text ? 0 : 1;
+                            var str2 = A_0.Substring(A_1 + offset);
                             foreach (var s in list3)
                             {
                                 if (str2.StartsWith(s))
@@ -189,7 +196,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                             }
                             if (num2 > 0)
                             {
-                                num2++;
+                                num2 += offset;
                                 if (A_0.Length >= A_1 + num2)
                                 {
                                     numsPinyinSegmentsString = numsPinyinSegmentsString + A_0.Substring(n3, num2 + A_1 - n3).TrimEnd('\'') + '\'';
