@@ -841,7 +841,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                 // number of segments. For example, "ni'h" gives "ni" and 2.
                 var firstInput = input.Split('\'');
                 var extraCount = firstInput.Length;
-                if (_pinyinFirstKeyDict.TryGetValue(firstInput[0], out var vs))
+                if (input.Length > 0 && _pinyinFirstKeyDict.TryGetValue(input.Substring(0, 1), out var vs))
                 {
                     // Each apostrophe becomes ".*'", and ".*" is appended. For example, "ni'h"
                     // becomes "ni.*'h.*". Regex.IsMatch is not anchored, so the pattern may match
@@ -921,6 +921,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                     // range.
                                     this.Invoke(new Action(() =>
                                     {
+                                        handWordLables[i].Text = recognitionAlternates.Item(i + 1).String;
                                         handWordLables[i].CandidatesString = string.Empty;
                                         var candi = handWordLables[i].CandidatesDropDownMenu;
                                         foreach (System.Windows.Forms.ToolStripItem item in candi.Items)
