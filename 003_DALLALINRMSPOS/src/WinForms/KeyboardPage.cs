@@ -145,7 +145,7 @@ namespace DALLALIN.RMS.POS.WinForms
 
             // When the low word of wParam says active, activation goes to the window in lParam, or
             // is cleared when lParam is zero; the message still reaches the base handler.
-            if (m.Msg == WM_NCACTIVATE)
+            if (m.Msg == WM_ACTIVATE)
             {
                 if (((int)m.WParam & 0xFFFF) != WA_INACTIVE)
                 {
