@@ -112,7 +112,7 @@ namespace App.Sync
                         }
                     }
                     LogUtil.Error("处理业务错误", ex);
-                    await Task.Delay(2000 * errorCount, stoppingToken);
+                    await Task.Delay(2000 * Math.Max(errorCount, 1), stoppingToken);
                 }
                 finally
                 {
