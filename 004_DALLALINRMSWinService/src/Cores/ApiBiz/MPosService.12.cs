@@ -40,8 +40,8 @@ public partial class MPosService : BaseWebApiServiceFacade
         if (string.IsNullOrWhiteSpace(request.BarCode))
             throw new MessageException("请先扫描用户付款码");
 
-        // Spaces are stripped before the code type is detected and before the member lookup, but
-        // the raw code with spaces is what goes to the pay call.
+        // Spaces are stripped before the code type is detected, before the member lookup and
+        // before the pay call.
         var barcodeType = BusinessLogicBiz.GetBarcodeType(request.BarCode.Replace(" ", ""));
         // An unrecognised code returns a result instead of throwing, so the terminal can show the
         // message and ask for a rescan.
@@ -119,7 +119,7 @@ public partial class MPosService : BaseWebApiServiceFacade
         var payInfo = await consumption.ScanBarcdePay(new ScanPayParamVModel
         {
             Amount = payAmount,
-            BarCode = request.BarCode,
+            BarCode = request.BarCode.Replace(" ", ""),
             BarcodeType = barcodeType,
             OperatorId = staffId,
             OperatorName = staffName,
