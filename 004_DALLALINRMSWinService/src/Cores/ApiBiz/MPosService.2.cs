@@ -587,10 +587,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 return null;
             }
 
-            // Only the first item with a positive member id is cleared. Other items keep their
-            // member data.
-            var memberItem = addedItems.FirstOrDefault(static x => x?.BizExtraVm?.MemberId > 0);
-            if (memberItem?.BizExtraVm != null)
+            // Every item with a positive member id is cleared.
+            var memberItems = addedItems.Where(static x => x?.BizExtraVm?.MemberId > 0).ToList();
+            if (memberItems.Count == 0)
+            {
+                return null;
+            }
+
+            foreach (var memberItem in memberItems)
             {
                 memberItem.BizExtraVm.MemberId = 0;
                 memberItem.BizExtraVm.MemberName = string.Empty;
@@ -600,8 +604,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 memberItem.RefreshBizExtra(memberItem.BizExtraVm);
             }
 
-            // A non-empty list is always recalculated and returns the notice text, whether or not
-            // a member item was found. A null or empty list returns null.
+            // The items are recalculated and the notice text returned only when a member item was
+            // cleared. Otherwise null is returned.
             await service.RecalculateAllItemsAsync();
             return "已清除有效登记会员，转为非会员加菜";
         }
