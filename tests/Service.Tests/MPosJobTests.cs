@@ -162,6 +162,36 @@ public class MPosJobTests
     }
 
     [Fact]
+    public async Task ChangeGroup_TakesInAnEmptyTable()
+    {
+        var headers = await _service.SignInAsync();
+        var consumptionId = await _service.OpenTableAsync(Tables.GroupMain, headers);
+        var secondConsumptionId = await _service.OpenTableAsync(Tables.GroupSecond, headers);
+        async Task<long> OrderIdAsync(long id) => Convert.ToInt64(await ScalarAsync("SELECT `id` FROM `pos_order` WHERE `consumption_id` = @id", ("@id", id)));
+        var (mainOrderId, secondOrderId) = (await OrderIdAsync(consumptionId), await OrderIdAsync(secondConsumptionId));
+        string Operation(int type, object tables) => Json(new { ConsumptionId = consumptionId, OperationType = type, OperationParam = Json(tables) });
+
+        AssertOk(await _service.CallAsync("DALLALIN.MPOS.OrderOperation", Operation(23, new
+        {
+            Tables = new[] { new { TableId = Tables.GroupMain, OrderId = mainOrderId }, new { TableId = Tables.GroupSecond, OrderId = secondOrderId } }
+        }), headers: headers));
+        var changed = await _service.CallAsync("DALLALIN.MPOS.OrderOperation", Operation(25, new
+        {
+            CurrentConsumptionId = consumptionId,
+            Tables = new[]
+            {
+                new { TableId = Tables.GroupMain, OrderId = mainOrderId }, new { TableId = Tables.GroupSecond, OrderId = secondOrderId },
+                new { TableId = Tables.GroupAdded, OrderId = 0L }
+            }
+        }), headers: headers);
+
+        AssertOk(changed);
+        Assert.Equal(3L, Convert.ToInt64(await ScalarAsync(
+            "SELECT COUNT(*) FROM `pos_order` WHERE `consumption_id` = @id AND `table_id` IN (@main, @second, @added)",
+            ("@id", consumptionId), ("@main", Tables.GroupMain), ("@second", Tables.GroupSecond), ("@added", Tables.GroupAdded))));
+    }
+
+    [Fact]
     public async Task BookOrderArrived_MarksTheBookingArrived()
     {
         var headers = await _service.SignInAsync();

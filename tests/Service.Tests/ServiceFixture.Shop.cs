@@ -25,7 +25,8 @@ public sealed partial class ServiceFixture
     {
         public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124, Deposit = 990000000000125;
         public const long Booked = 990000000000126, Upload = 990000000000127, Creator = 990000000000128, Search = 990000000000129;
-        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator, Search };
+        public const long GroupMain = 990000000000130, GroupSecond = 990000000000131, GroupAdded = 990000000000132;
+        public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator, Search, GroupMain, GroupSecond, GroupAdded };
     }
 
     // shifts left open before the run: closed while it runs, opened again afterwards

@@ -7,6 +7,7 @@ using DALLALIN.RMS.Common.Extends;
 using DALLALIN.RMS.Models.Entitys;
 using DALLALIN.RMS.Models.Enums;
 using DALLALIN.RMS.Models.ViewModels;
+using DALLALIN.RMS.Models.ViewModels.Consumption;
 
 using SqlSugar;
 
@@ -207,13 +208,24 @@ namespace DALLALIN.RMS.Business.Services
         }
 
         /// <summary>
-        /// 联台加台：加入的订单改属主单的消费单，编为联台序号；原消费单没有其他订单时取消；重算主消费单。
+        /// 联台加台：加入的桌台没有订单时先开台；加入的订单改属主单的消费单，编为联台序号；原消费单没有其他订单时取消；重算主消费单。
         /// db 为调用方的连接：其中已有事务时在该事务中执行（由调用方提交），否则自开事务
         /// </summary>
         public static async Task AddGroupOrders(GroupAddOrdersParamVModel param, ISqlSugarClient db = null)
         {
             if (param?.MainOrder == null) throw new MessageException("联台主台数据异常");
             db ??= Db;
+            foreach (var table in param.Tables?.Where(t => t.OrderId <= 0) ?? [])
+            {
+                table.OrderId = await OrderService.AddOrderBySingle(new AddOrderVModel
+                {
+                    TableId = table.TableId,
+                    PeopleNum = 1,
+                    CreateBy = param.OperatorId,
+                    OrderSource = OrderSourceType.POS,
+                    PropertyType = OrderPropertyType.Standard
+                });
+            }
             long mainOrderId = param.MainOrder.OrderId;
             var mainOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(mainOrderId);
             if (mainOrder == null) throw new MessageException("联台主台数据异常");

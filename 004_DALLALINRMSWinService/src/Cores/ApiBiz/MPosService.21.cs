@@ -174,11 +174,11 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                         {
                             throw new MessageException($"桌台[{existingTable.DisplayTableName}]存在拼桌，不能联台");
                         }
-                        if (existingTable.CurrentOrder.GroupSerial > 0)
+                        if (existingTable.CurrentOrder?.GroupSerial > 0)
                         {
                             throw new MessageException($"桌台[{existingTable.DisplayTableName}]已是联台，不能重复联台");
                         }
-                        if (existingTable.CurrentOrder.BanquetType > 0)
+                        if (existingTable.CurrentOrder?.BanquetType > 0)
                         {
                             throw new MessageException($"桌台[{existingTable.DisplayTableName}]为宴席，不能联台");
                         }
