@@ -572,7 +572,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 var param = new CpsDishChanged()
                 {
                     OriginQuantity = orderItem.Quantity,
-                    Quantity = orderItem.Quantity - back,
+                    Quantity = orderItem.Quantity - decimal.Abs(back),
                     IsPriceChanged = true,
                     ItemPrice = orderItem.ItemPrice,
                     OriItemPrice = orderItem.OrItemPrice,
