@@ -296,7 +296,7 @@ public partial class MPosService : BaseWebApiServiceFacade
             // For a fixed period, the end date is widened to the last second of that day. A
             // missing begin date means no lower bound.
             beginTime = timeConfigList.BeginDate?.Date ?? DateTime.MinValue;
-            endTime = timeConfigList.EndDate?.Date.AddDays(1).AddSeconds(-1) ?? DateTime.MinValue;
+            endTime = timeConfigList.EndDate?.Date.AddDays(1).AddSeconds(-1) ?? DateTime.MaxValue;
         }
         // 有效天数
         else if (timeConfigList.ValidityPeriodType == ValidityPeriodType.ValidDays)
@@ -310,10 +310,10 @@ public partial class MPosService : BaseWebApiServiceFacade
             endTime = eTime.AddSeconds(-1);
         }
 
-        // This comparison reads BeginDate and EndDate straight from the time config, not the
-        // computed beginTime and endTime. A null date compares false, so a missing bound never
-        // rejects the coupon.
-        if (timeConfigList.BeginDate > currentTime || timeConfigList.EndDate < currentTime)
+        // Only a fixed period is compared, through the computed beginTime and endTime, and a
+        // missing bound never rejects the coupon. A valid-days period counts from the day the
+        // coupon was given, which its ExpireTime above already covers.
+        if (timeConfigList.ValidityPeriodType == ValidityPeriodType.Fixed && (beginTime > currentTime || endTime < currentTime))
         {
             return false;
         }
