@@ -103,9 +103,9 @@ public partial class MPosService : BaseWebApiServiceFacade
                 result.BookingTableCount = 1;
             }
 
-            // The check is against the total number of tables returned, not the number of empty
-            // ones, so it can pass while too few tables are free.
-            if (result.BookingTableCount > tables.Count)
+            // The check is against the number of empty tables returned, so it fails when too few
+            // tables are free.
+            if (result.BookingTableCount > tables.Count(item => item.IsEmpty))
             {
                 throw new MessageException("桌台数不够，无法开台");
             }
