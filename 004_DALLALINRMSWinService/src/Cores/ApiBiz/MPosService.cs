@@ -636,10 +636,10 @@ public partial class MPosService : BaseWebApiServiceFacade
         var result = await AppTableOrderService.Instance.UpdateTableOrder(request.GlobalVersion, request.FindRelatedOrderMap);
         PruneTableOrderVersionSnapshots();
         result ??= new TableOrderResult();
-        var globalVersion = result.GlobalVersion ?? string.Empty;
         var tableOrders = result.TableOrders ?? [];
         var currentItemSnapshots = BuildTableOrderVersionMap(tableOrders);
         var currentVersion = ComputeGlobalVersion(currentItemSnapshots);
+        var globalVersion = currentVersion;
 
         if (tableOrders.Count <= 0)
         {
