@@ -185,18 +185,15 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
         public static Dictionary<string, object> ApiSession(string sessionId)
         {
-            if (!_apiSession.ContainsKey(sessionId))
+            lock (lockerSession)
             {
-                lock (lockerSession)
+                if (!_apiSession.ContainsKey(sessionId))
                 {
-                    if (!_apiSession.ContainsKey(sessionId))
-                    {
-                        _apiSession.Add(sessionId, new Dictionary<string, object>());
-                    }
+                    _apiSession.Add(sessionId, new Dictionary<string, object>());
                 }
-            }
 
-            return _apiSession[sessionId];
+                return _apiSession[sessionId];
+            }
         }
 
         public static string GetSessionId(HttpRequest request)
@@ -234,7 +231,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         public static void RemoveSession(HttpRequest request)
         {
             var sessionId = GetSessionId(request);
-            _apiSession.Remove(sessionId);
+            lock (lockerSession) _apiSession.Remove(sessionId);
             RemoveApiSession(sessionId);
         }
         /// <summary>
