@@ -18,7 +18,10 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
 
         public bool CheckExists()
         {
-            return _dic.ContainsKey(_sessionId);
+            lock (locker)
+            {
+                return _dic.ContainsKey(_sessionId);
+            }
         }
 
         public void SaveSession()
