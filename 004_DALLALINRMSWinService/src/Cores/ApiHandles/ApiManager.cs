@@ -121,9 +121,9 @@ public static class ApiManager
         var parameters = methodInfo.GetParameters();
         var parameterTypes = parameters.Select(p => p.ParameterType).ToArray();
 
-        // For static methods the instance parameter is null, and the lambda below is then given a
-        // null parameter.
-        var instanceParam = methodInfo.IsStatic ? null : Expression.Parameter(typeof(object));
+        // For static methods the instance parameter is still declared but left unused, so every
+        // delegate has the same signature.
+        var instanceParam = Expression.Parameter(typeof(object));
         var parametersParam = Expression.Parameter(typeof(object[]));
 
         var callParameters = new Expression[parameterTypes.Length];
