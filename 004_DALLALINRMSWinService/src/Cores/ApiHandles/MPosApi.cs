@@ -140,6 +140,11 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
             try
             {
                 var syncCacheError = MposSyncCoreLogic.SyncData((int)requestData.ShopId.AsInt64());
+                if (syncCacheError != null)
+                {
+                    MposLog.Error($"≥≥2、同步失败 ≤≤：{syncCacheError}");
+                    return new CloudResultWrap<string>(SystemConstants.Error.NORMAL, $"{syncCacheError}");
+                }
 
                 //执行配号拉取信息
                 TrackCoreLogic.PullInfoImm();
