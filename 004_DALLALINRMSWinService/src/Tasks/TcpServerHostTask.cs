@@ -63,8 +63,11 @@ namespace DALLALIN.RMS.WinService.Tasks
                         int port = await ServerHostService.GetServerHostPort();
                         if(port > 0)
                         {
-                            _server = new ServerHostServer(IPAddress.Any, port);
-                            _server.Start();
+                            var server = new ServerHostServer(IPAddress.Any, port);
+                            if (server.Start())
+                                _server = server;
+                            else
+                                server.Dispose();
                         }
                     }
                     else
