@@ -25,7 +25,7 @@ public sealed partial class ServiceFixture
     {
         public const long List = 990000000000121, EMenu = 990000000000122, Checkout = 990000000000123, Member = 990000000000124, Deposit = 990000000000125;
         public const long Booked = 990000000000126, Upload = 990000000000127, Creator = 990000000000128, Search = 990000000000129;
-        public const long GroupMain = 990000000000130, GroupSecond = 990000000000131, GroupAdded = 990000000000132;
+        public const long GroupMain = 990000000003608, GroupSecond = 990000000003609, GroupAdded = 990000000003610;
         public static readonly long[] All = { List, EMenu, Checkout, Member, Deposit, Booked, Upload, Creator, Search, GroupMain, GroupSecond, GroupAdded };
     }
 

@@ -127,6 +127,17 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
         }
 
         /// <summary>
+        /// Runs a record-pane load now when its pane has rendered, else leaves it to OnAfterRenderAsync.
+        /// </summary>
+        private async Task LoadRecordPane(bool paneRendered, Func<Task> load)
+        {
+            if (paneRendered)
+                await load();
+            else
+                pendingRecordLoad = load;
+        }
+
+        /// <summary>
         /// Loads one page of consumptions for the current tab, search text and page. It then
         /// selects the first row and loads the print records for that row's orders. Any exception
         /// is logged and swallowed, so the previous list stays on screen.
@@ -205,10 +216,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                     {
                         return Convert.ToInt64(x);
                     }).ToList();
-                    if (orderRecordPage == null)
-                        pendingRecordLoad = async () => await orderRecordPage.SearchOrderRecordListByOrderId(orderIds);
-                    else
-                        await orderRecordPage.SearchOrderRecordListByOrderId(orderIds);
+                    await LoadRecordPane(orderRecordPage != null, () => orderRecordPage.SearchOrderRecordListByOrderId(orderIds));
                 }, "加载中，请稍候...", null, null);
             }
             catch (Exception ex)
@@ -237,10 +245,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                 // records of a printer that is no longer listed.
                 if (printerList.Count == 0)
                 {
-                    if (printRecordPage == null)
-                        pendingRecordLoad = async () => await printRecordPage.ClearPrintRecordList();
-                    else
-                        await printRecordPage.ClearPrintRecordList();
+                    await LoadRecordPane(printRecordPage != null, () => printRecordPage.ClearPrintRecordList());
                 }
                 else 
                 {
@@ -257,10 +262,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.PrintTask
                     {
                         model.PrintTicketType = (int)PrintTicketType;
                     }
-                    if (printRecordPage == null)
-                        pendingRecordLoad = async () => await printRecordPage.SearchPrintRecordList(model);
-                    else
-                        await printRecordPage.SearchPrintRecordList(model);
+                    await LoadRecordPane(printRecordPage != null, () => printRecordPage.SearchPrintRecordList(model));
                 }
             }, "加载中，请稍候...", null, null);
            
