@@ -8,30 +8,26 @@ namespace HF_ReaderLib.Tool
     {
         internal static byte[] GetCRC(this byte[] pFrame)
         {
-            // Reflected CRC-16 with polynomial 0x8408 and initial value 0xFFFF, no final XOR; the
-            // masks with 0xFFFF do nothing after the ushort casts.
-            ushort num2 = 0xffff;
+            // Reflected CRC-16 with polynomial 0x8408 and initial value 0xFFFF, no final XOR.
+            ushort crc = 0xffff;
             for (int i = 0; i < pFrame.Length; i++)
             {
-                num2 = (ushort)(num2 ^ pFrame[i]);
-                num2 = (ushort)(num2 & 0xffff);
+                crc = (ushort)(crc ^ pFrame[i]);
                 for (int j = 0; j < 8; j++)
                 {
-                    if ((num2 & 1) != 0)
+                    if ((crc & 1) != 0)
                     {
-                        num2 = (ushort)((num2 >> 1) ^ 0x8408);
-                        num2 = (ushort)(num2 & 0xffff);
+                        crc = (ushort)((crc >> 1) ^ 0x8408);
                     }
                     else
                     {
-                        num2 = (ushort)(num2 >> 1);
+                        crc = (ushort)(crc >> 1);
                     }
                 }
             }
             // BitConverter follows host byte order, so on little-endian machines the low byte
             // comes first.
-            byte[] bytes = BitConverter.GetBytes(num2);
-            return bytes;
+            return BitConverter.GetBytes(crc);
         }
 
         /// <summary>
@@ -46,7 +42,7 @@ namespace HF_ReaderLib.Tool
             s = s.Replace(" ", "");
             byte[] buffer = new byte[s.Length / 2];
             for (int i = 0; i < s.Length; i += 2)
-                buffer[i / 2] = (byte)Convert.ToByte(s.Substring(i, 2), 16);         //每两个字符是一个byte
+                buffer[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);         //每两个字符是一个byte
             return buffer;
         }
 
