@@ -113,13 +113,13 @@ namespace HF_ReaderLib
                     byte[] rec_data = new byte[4096];
                     // Read is called only when bytes are waiting, since a blocking Read would keep
                     // the timeOut check above from running while the reader is silent.
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
-                        recLog.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     // recLog and List_recData receive the same bytes, so checking recLog's count
                     // before indexing List_recData is equivalent.
@@ -237,13 +237,13 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        recLog.AddRange(rec_data.Take(num).ToArray());
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (data_long == 0 && List_recData.Count >= 4)//累计判断数据包是否接收完毕
                     {
@@ -338,12 +338,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
-                        recLog.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (data_long == 0 && recLog.Count >= 4)
                     {
@@ -403,12 +403,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -468,12 +468,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -539,12 +539,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -629,12 +629,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -724,12 +724,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -808,12 +808,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -878,12 +878,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -946,12 +946,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1014,12 +1014,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1074,12 +1074,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1132,12 +1132,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1203,12 +1203,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1261,12 +1261,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1319,12 +1319,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1388,12 +1388,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1448,12 +1448,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1506,12 +1506,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1564,12 +1564,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1622,12 +1622,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1693,12 +1693,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1785,12 +1785,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1863,12 +1863,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -1931,12 +1931,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2023,12 +2023,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2081,12 +2081,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2150,12 +2150,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2209,12 +2209,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2267,12 +2267,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2336,12 +2336,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2395,12 +2395,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2453,12 +2453,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2522,12 +2522,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2582,12 +2582,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2659,12 +2659,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2748,12 +2748,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2817,12 +2817,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2888,12 +2888,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -2957,12 +2957,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -3036,13 +3036,13 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        recLog.AddRange(rec_data.Take(num).ToArray());
-                        recGetInfo.AddRange(rec_data.Take(num).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
+                        recGetInfo.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (data_long == 0 && recGetInfo.Count >= 4)//累计判断数据包是否接收完毕
                     {
@@ -3103,11 +3103,11 @@ namespace HF_ReaderLib
         /// </summary>
         private void ConfigParams(string types, string values)
         {
-            string[] temp_a = new string[12] { "51", "52", "53", "54", "55", "56", "57", "58", "59", "5A", "5B", "5C" };
-            string[] temp_p = new string[2] { "30", "31" };
+            string[] antennaTypes = new string[12] { "51", "52", "53", "54", "55", "56", "57", "58", "59", "5A", "5B", "5C" };
+            string[] afiTypes = new string[2] { "30", "31" };
             // Types 51 to 5C each stand for one antenna, added in the order the frames arrive.
             // Only the value FF counts as present.
-            if (temp_a.Contains(types)) // Antenna
+            if (antennaTypes.Contains(types)) // Antenna
             {
                 if (values == "FF")
                 {
@@ -3120,7 +3120,7 @@ namespace HF_ReaderLib
                     antenna.Add(false);
                 }
             }
-            else if (temp_p.Contains(types))
+            else if (afiTypes.Contains(types))
             {
                 switch (types)
                 {
@@ -3234,12 +3234,12 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (realLength == 0 && List_recData.Count >= 4)
                     {
@@ -3307,13 +3307,13 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
-                        recLog.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (data_long == 0 && List_recData.Count >= 4)//累计判断数据包是否接收完毕
                     {
@@ -3401,13 +3401,13 @@ namespace HF_ReaderLib
                         return -8;
                     }
                     byte[] rec_data = new byte[4096];
-                    int num = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
-                    if (num > 0)
+                    int bytesRead = networkStream.DataAvailable ? networkStream.Read(rec_data, 0, rec_data.Length) : 0;
+                    if (bytesRead > 0)
                     {
                         dt_cmdTimeOut = Environment.TickCount;
                         //取RFID有效字节（4096是数组长度）
-                        List_recData.AddRange(rec_data.Take(num).ToArray());
-                        recLog.AddRange(rec_data.Take(num).ToArray());
+                        List_recData.AddRange(rec_data.Take(bytesRead).ToArray());
+                        recLog.AddRange(rec_data.Take(bytesRead).ToArray());
                     }
                     if (data_long == 0 && List_recData.Count >= 4)//累计判断数据包是否接收完毕
                     {
