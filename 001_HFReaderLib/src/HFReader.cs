@@ -95,10 +95,7 @@ namespace HF_ReaderLib
 
             // The defaults are static fields, so changing them affects every later call to this
             // overload.
-            int result = Open(HFReader.DefaultPortName, HFReader.DefaultBaudRate, out message, out serialPort);
-
-           
-            return result;
+            return Open(HFReader.DefaultPortName, HFReader.DefaultBaudRate, out message, out serialPort);
         }
 
         /// <summary>
@@ -193,7 +190,7 @@ namespace HF_ReaderLib
                         // "2024年06月".
                         hardwareinfo.ManufactureDate = reportData[9].ToString("X2") + reportData[10].ToString("X2") + "年" + reportData[11].ToString("X2") + "月";
 
-                        hardwareinfo.ChannelNo = (int)reportData[12];
+                        hardwareinfo.ChannelNo = reportData[12];
                         // The high nibble becomes the whole part and the low nibble the fraction.
                         // For example, 0x15 gives "1.5W" and 0x0A gives "0.10W".
                         hardwareinfo.Power = Convert.ToInt32(reportData[13].ToString("X2").Substring(0, 1), 16) + "." + Convert.ToInt32(reportData[13].ToString("X2").Substring(1), 16) + "W";
@@ -3432,11 +3429,11 @@ namespace HF_ReaderLib
         {
             // These lists are compared against uppercase two-character hex text, so types must
             // arrive in the "X2" form Get_Info produces.
-            string[] new_antenna_tpye = new string[] { "51", "52", "53", "54", "55", "56", "57", "58", "59", "5A", "5B", "5C" };
-            string[] aFIScreening_value_tpye = new string[] { "30", "31" };
+            string[] antennaTypes = new string[] { "51", "52", "53", "54", "55", "56", "57", "58", "59", "5A", "5B", "5C" };
+            string[] afiTypes = new string[] { "30", "31" };
             // Types 51 to 5C each report one antenna. A value of FF means enabled. Flags are
             // appended in the order frames arrive, so list index i follows the i-th antenna frame.
-            if (new_antenna_tpye.Contains(types))
+            if (antennaTypes.Contains(types))
             {
 
                 if (values == "FF")
@@ -3450,7 +3447,7 @@ namespace HF_ReaderLib
                     antenna.Add(false);
                 }
             }
-            else if (aFIScreening_value_tpye.Contains(types))
+            else if (afiTypes.Contains(types))
             {
                 switch (types)
                 {
@@ -3888,12 +3885,12 @@ namespace HF_ReaderLib
             // overwrites those two bytes. So data must already carry two placeholder bytes at its
             // end. For example, a 10-byte input gets its CRC from bytes 0 to 7, written into bytes
             // 8 and 9.
-            byte[] temps = Converter.GetCRC(bytedata.Take(bytedata.Length - 2).ToArray());
+            byte[] crc = Converter.GetCRC(bytedata.Take(bytedata.Length - 2).ToArray());
 
-            // The order of temps is kept as GetCRC returns it: element 0 goes to the
+            // The order of crc is kept as GetCRC returns it: element 0 goes to the
             // second-to-last byte and element 1 to the last byte.
-            bytedata[bytedata.Length - 2] = temps[0];
-            bytedata[bytedata.Length - 1] = temps[1];
+            bytedata[bytedata.Length - 2] = crc[0];
+            bytedata[bytedata.Length - 1] = crc[1];
 
             // recdata is the hex form of the same array that is returned, CRC included, so the
             // listener text and the bytes on the wire match.

@@ -97,8 +97,7 @@ namespace HF_ReaderLib
             // The listeners must be handed over before Open so that the serial reader has them
             // from the first received frame.
             hFReader.listeners = listeners;
-            int ResultCode = hFReader.Open(portName, baudRate, out message, out serialPort);
-            return ResultCode;
+            return hFReader.Open(portName, baudRate, out message, out serialPort);
         }
 
         /// <summary>
@@ -164,8 +163,7 @@ namespace HF_ReaderLib
                 // returned. A non-numeric serverPort throws in Int32.Parse and also yields -1.
                 if (hFReaderTcpClient.IsConnected == false)
                 {
-                    int resultCode = hFReaderTcpClient.Open(serverIP, Int32.Parse(serverPort), out string message);
-                    return resultCode;
+                    return hFReaderTcpClient.Open(serverIP, Int32.Parse(serverPort), out string message);
                 }
             }
             catch (Exception)
@@ -235,13 +233,11 @@ namespace HF_ReaderLib
                 // TCP is never used. With neither connected the result is -1.
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.GetInformation(out hardwareinfo, timeOut);
-                    return resultCode;
+                    return hFReader.GetInformation(out hardwareinfo, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.GetInformation(out hardwareinfo, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.GetInformation(out hardwareinfo, timeOut);
                 }
                 return -1;
             }
@@ -325,13 +321,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Inventory(antennaID, out tagInfoList, timeOut);
-                    return resultCode;
+                    return hFReader.Inventory(antennaID, out tagInfoList, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Inventory(antennaID, out tagInfoList, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Inventory(antennaID, out tagInfoList, timeOut);
                 }
                 return -1;
             }
@@ -413,13 +407,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.StayQuiet(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.StayQuiet(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.StayQuiet(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.StayQuiet(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -451,13 +443,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockBlock(blockIndex, blockCount, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockBlock(blockIndex, blockCount, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockBlock(blockIndex, blockCount, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockBlock(blockIndex, blockCount, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -490,13 +480,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockBlock(uid, blockIndex, blockCount, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockBlock(uid, blockIndex, blockCount, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockBlock(uid, blockIndex, blockCount, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockBlock(uid, blockIndex, blockCount, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -533,13 +521,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ReadMultBlock(blockIndex, blockCount, out blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ReadMultBlock(blockIndex, blockCount, out blockData, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ReadMultBlock(blockIndex, blockCount, out blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ReadMultBlock(blockIndex, blockCount, out blockData, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -576,13 +562,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ReadMultBlock(uid, blockIndex, blockCount, out blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ReadMultBlock(uid, blockIndex, blockCount, out blockData, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ReadMultBlock(uid, blockIndex, blockCount, out blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ReadMultBlock(uid, blockIndex, blockCount, out blockData, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -629,13 +613,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WriteMultBlock(blockIndex, blockCount, blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WriteMultBlock(blockIndex, blockCount, blockData, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WriteMultBlock(blockIndex, blockCount, blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WriteMultBlock(blockIndex, blockCount, blockData, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -682,13 +664,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WriteMultBlock(uid, blockIndex, blockCount, blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WriteMultBlock(uid, blockIndex, blockCount, blockData, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WriteMultBlock(uid, blockIndex, blockCount, blockData, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WriteMultBlock(uid, blockIndex, blockCount, blockData, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -720,13 +700,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.SelectionByUid(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.SelectionByUid(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.SelectionByUid(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.SelectionByUid(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -757,13 +735,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ResetToReady(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ResetToReady(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ResetToReady(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ResetToReady(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -796,13 +772,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ResetToReady(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ResetToReady(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ResetToReady(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ResetToReady(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -834,13 +808,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WritebyAFI(afi, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WritebyAFI(afi, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WritebyAFI(afi, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WritebyAFI(afi, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -872,13 +844,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WritebyAFI(uid, afi, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WritebyAFI(uid, afi, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WritebyAFI(uid, afi, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WritebyAFI(uid, afi, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -925,13 +895,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WriteAFIByPassWord(uid, afi, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WriteAFIByPassWord(uid, afi, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WriteAFIByPassWord(uid, afi, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WriteAFIByPassWord(uid, afi, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -961,13 +929,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByAFI(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByAFI(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByAFI(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByAFI(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -998,13 +964,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByAFI(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByAFI(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByAFI(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByAFI(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1048,13 +1012,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockAFIByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockAFIByPassWord(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockAFIByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockAFIByPassWord(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1090,13 +1052,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WritebyDSFID(dSFID, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WritebyDSFID(dSFID, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WritebyDSFID(dSFID, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WritebyDSFID(dSFID, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1129,13 +1089,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.WritebyDSFID(uid, dSFID, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.WritebyDSFID(uid, dSFID, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.WritebyDSFID(uid, dSFID, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.WritebyDSFID(uid, dSFID, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1165,13 +1123,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByDSFID(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByDSFID(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByDSFID(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByDSFID(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1203,13 +1159,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByDSFID(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByDSFID(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByDSFID(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByDSFID(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1243,13 +1197,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.GetBySystemInfo(out tagSystemInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.GetBySystemInfo(out tagSystemInfo, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.GetBySystemInfo(out tagSystemInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.GetBySystemInfo(out tagSystemInfo, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1282,13 +1234,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.GetBySystemInfo(uid, out tagSystemInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.GetBySystemInfo(uid, out tagSystemInfo, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.GetBySystemInfo(uid, out tagSystemInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.GetBySystemInfo(uid, out tagSystemInfo, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1457,13 +1407,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.GetMultBlockSecurityStatus(blockIndex, blockCount, out blockStatus, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.GetMultBlockSecurityStatus(blockIndex, blockCount, out blockStatus, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.GetMultBlockSecurityStatus(blockIndex, blockCount, out blockStatus, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.GetMultBlockSecurityStatus(blockIndex, blockCount, out blockStatus, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1498,13 +1446,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.GetMultBlockSecurityStatus(uid, blockIndex, blockCount, out blockStatus, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.GetMultBlockSecurityStatus(uid, blockIndex, blockCount, out blockStatus, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.GetMultBlockSecurityStatus(uid, blockIndex, blockCount, out blockStatus, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.GetMultBlockSecurityStatus(uid, blockIndex, blockCount, out blockStatus, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1563,13 +1509,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.SetEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.SetEAS(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.SetEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.SetEAS(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1600,13 +1544,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.SetEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.SetEAS(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.SetEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.SetEAS(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1650,13 +1592,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.SetEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.SetEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.SetEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.SetEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1686,13 +1626,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ReSetEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ReSetEAS(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ReSetEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ReSetEAS(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1723,13 +1661,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ReSetEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ReSetEAS(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ReSetEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ReSetEAS(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1773,13 +1709,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.ReSetEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.ReSetEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.ReSetEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.ReSetEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1809,13 +1743,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByEAS(antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByEAS(antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByEAS(antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1846,13 +1778,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockByEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockByEAS(uid, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockByEAS(uid, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockByEAS(uid, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -1896,13 +1826,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.LockEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.LockEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.LockEASByPassWord(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.LockEASByPassWord(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2070,13 +1998,11 @@ namespace HF_ReaderLib
                     // Unlike the int-only overloads, this returns the reader's code unchanged and
                     // exposes the raw state through eASStatus. eASStatus stays Null when no link
                     // is open.
-                    int result = hFReader.AlarmEAS(out eASStatus, antennaID, timeOut);
-                    return result;
+                    return hFReader.AlarmEAS(out eASStatus, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int result = hFReaderTcpClient.AlarmEAS(out eASStatus, antennaID, timeOut);
-                    return result;
+                    return hFReaderTcpClient.AlarmEAS(out eASStatus, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2115,13 +2041,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int result = hFReader.AlarmEAS(uid, out eASStatus, antennaID, timeOut);
-                    return result;
+                    return hFReader.AlarmEAS(uid, out eASStatus, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int result = hFReaderTcpClient.AlarmEAS(uid, out eASStatus, antennaID, timeOut);
-                    return result;
+                    return hFReaderTcpClient.AlarmEAS(uid, out eASStatus, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2166,13 +2090,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Password_ProtectEAS(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.Password_ProtectEAS(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Password_ProtectEAS(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Password_ProtectEAS(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2216,13 +2138,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Password_ProtectAFI(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.Password_ProtectAFI(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Password_ProtectAFI(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Password_ProtectAFI(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2270,13 +2190,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Write_Password(uid, pdType, oldPassword, newPassword, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.Write_Password(uid, pdType, oldPassword, newPassword, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Write_Password(uid, pdType, oldPassword, newPassword, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Write_Password(uid, pdType, oldPassword, newPassword, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2396,13 +2314,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Lock_Password(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.Lock_Password(uid, password, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Lock_Password(uid, password, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Lock_Password(uid, password, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2447,13 +2363,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Get_Info(out antennas, out aFIScreenings, out aFIValues, out baudRates, out rfPowers, timeOut);
-                    return resultCode;
+                    return hFReader.Get_Info(out antennas, out aFIScreenings, out aFIValues, out baudRates, out rfPowers, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Get_Info(out antennas, out aFIScreenings, out aFIValues, out baudRates, out rfPowers, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Get_Info(out antennas, out aFIScreenings, out aFIValues, out baudRates, out rfPowers, timeOut);
                 }
                 return -1;
             }
@@ -2633,13 +2547,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Set_Info(types, value, timeOut);
-                    return resultCode;
+                    return hFReader.Set_Info(types, value, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Set_Info(types, value, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Set_Info(types, value, timeOut);
                 }
                 return -1;
             }
@@ -2675,13 +2587,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.Inventory_AFI(afi, out tagInfoList, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.Inventory_AFI(afi, out tagInfoList, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.Inventory_AFI(afi, out tagInfoList, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.Inventory_AFI(afi, out tagInfoList, antennaID, timeOut);
                 }
                 return -1;
             }
@@ -2776,13 +2686,11 @@ namespace HF_ReaderLib
             {
                 if (hFReader.IsConnected)
                 {
-                    int resultCode = hFReader.InventoryMultipleBlocks(blockIndex, blockCount, out tagBlockInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReader.InventoryMultipleBlocks(blockIndex, blockCount, out tagBlockInfo, antennaID, timeOut);
                 }
                 if (hFReaderTcpClient.IsConnected)
                 {
-                    int resultCode = hFReaderTcpClient.InventoryMultipleBlocks(blockIndex, blockCount, out tagBlockInfo, antennaID, timeOut);
-                    return resultCode;
+                    return hFReaderTcpClient.InventoryMultipleBlocks(blockIndex, blockCount, out tagBlockInfo, antennaID, timeOut);
                 }
                 return -1;
             }
