@@ -481,9 +481,7 @@ namespace DALLALIN.RMS.Models.Entitys
             // The result comes from ObjectCopyUtil.CopyFrom and is returned unchanged. Fields this
             // method does not set itself depend on what that utility copies, and the lazily cached
             // Config object is not rebuilt here.
-            var model = ObjectCopyUtil.CopyFrom<BiDishInfo, DishModel>(this);
-
-            return model;
+            return ObjectCopyUtil.CopyFrom<BiDishInfo, DishModel>(this);
         }
 
 

@@ -75,8 +75,7 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
                     return new MemEquitiesCardScopeConfig();
                 // Malformed JSON throws from this getter. The JSON text "null" returns null, which
                 // IsSoldOut would then dereference.
-                var obj = JsonConvert.DeserializeObject<MemEquitiesCardScopeConfig>(ScopeConfig);
-                return obj;
+                return JsonConvert.DeserializeObject<MemEquitiesCardScopeConfig>(ScopeConfig);
             }
         }
 
@@ -95,8 +94,7 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
             {
                 if (string.IsNullOrWhiteSpace(RewardConfig))
                     return new MemEquitiesCardRewardConfig();
-                var obj = JsonConvert.DeserializeObject<MemEquitiesCardRewardConfig>(RewardConfig);
-                return obj;
+                return JsonConvert.DeserializeObject<MemEquitiesCardRewardConfig>(RewardConfig);
             }
         }
         /// <summary>
@@ -209,9 +207,7 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
             {
                 if (string.IsNullOrWhiteSpace(ScoreConfig))
                     return new MemEquitiesCardScoreConfig();
-                var obj = JsonConvert.DeserializeObject<MemEquitiesCardScoreConfig>(ScoreConfig);
-
-                return obj;
+                return JsonConvert.DeserializeObject<MemEquitiesCardScoreConfig>(ScoreConfig);
             }
         }
 
@@ -230,9 +226,7 @@ namespace DALLALIN.RMS.Models.ResponseModel.Member
             {
                 if (string.IsNullOrWhiteSpace(SaleConfig))
                     return new MemEquitiesCardSaleConfig();
-                var obj = JsonConvert.DeserializeObject<MemEquitiesCardSaleConfig>(SaleConfig);
-
-                return obj;
+                return JsonConvert.DeserializeObject<MemEquitiesCardSaleConfig>(SaleConfig);
             }
         }
         /// <summary>
