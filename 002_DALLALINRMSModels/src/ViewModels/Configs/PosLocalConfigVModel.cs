@@ -736,23 +736,23 @@ namespace DALLALIN.RMS.Models.ViewModels.Configs
             this.FastPaymentSettingSort.DragDropItems ??= new List<DragDropItemVModel>();
             // The Ids are captured before pruning. The removed Ids are not in the new set, so they
             // are never re-added.
-            var exitsIds = FastPaymentSettingSort.DragDropItems.Select(t => t.Id).ToList();
+            var existingIds = FastPaymentSettingSort.DragDropItems.Select(t => t.Id).ToList();
             var newIds = payments.Select(t => t.PaymentPatternId).ToList();
             FastPaymentSettingSort.DragDropItems.RemoveAll(t => !newIds.Contains(t.Id));
-            // New items use ++i, so they start one above the current maximum. For example, a max
+            // New items use ++sortIndex, so they start one above the current maximum. For example, a max
             // of 4 gives 5, 6… An empty list gives 1, 2…, unlike InitLocalConfig, which starts at
             // 0.
-            int i = FastPaymentSettingSort.DragDropItems.Any() ? FastPaymentSettingSort.DragDropItems.Max(t => t.SortIndex) : 0;
+            int sortIndex = FastPaymentSettingSort.DragDropItems.Any() ? FastPaymentSettingSort.DragDropItems.Max(t => t.SortIndex) : 0;
             foreach (var item in payments)
             {
-                if (!exitsIds.Contains(item.PaymentPatternId))
+                if (!existingIds.Contains(item.PaymentPatternId))
                 {
                     FastPaymentSettingSort.DragDropItems.Add(new DragDropItemVModel
                     {
                         Id = item.PaymentPatternId,
                         Name = item.PaymentPatternName,
                         IsShow = true,
-                        SortIndex = ++i,
+                        SortIndex = ++sortIndex,
                     });
                 }
             }
@@ -803,24 +803,24 @@ namespace DALLALIN.RMS.Models.ViewModels.Configs
             // therefore never used as the base for new items.
             model.DragDropItems.RemoveAll(t => !validEnumIds.Contains(t.Id));
 
-            var exitsIds = model.DragDropItems.Select(t => t.Id).ToHashSet();
+            var existingIds = model.DragDropItems.Select(t => t.Id).ToHashSet();
             // Appended items continue after the largest surviving index. For example, kept indexes
             // 0, 3 and 5 give new items 6, 7 and so on. Gaps left by removed entries are not
             // closed.
-            int k = model.DragDropItems.Any() ? model.DragDropItems.Max(t => t.SortIndex) + 1 : 0;
+            int sortIndex = model.DragDropItems.Any() ? model.DragDropItems.Max(t => t.SortIndex) + 1 : 0;
 
             foreach (var item in allFuncTypeItems)
             {
                 int addId = Convert.ToInt32(item);
 
-                if (!exitsIds.Contains(addId))
+                if (!existingIds.Contains(addId))
                 {
                     model.DragDropItems.Add(new DragDropItemVModel
                     {
                         Id = addId,
                         Name = item.GetName(),
                         IsShow = true,
-                        SortIndex = k++,
+                        SortIndex = sortIndex++,
                     });
                 }
             }
