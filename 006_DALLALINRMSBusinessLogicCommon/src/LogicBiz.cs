@@ -17,7 +17,7 @@ public static partial class LogicBiz
     public static string SetPaymentAccountTypeName(long paymentAccountType)
     {
         if (paymentAccountType < int.MinValue || paymentAccountType > int.MaxValue) return string.Empty;
-        var accountType = (OnlinePaymentAccountType)(int)paymentAccountType;
+        var accountType = (OnlinePaymentAccountType)paymentAccountType;
         if (accountType == OnlinePaymentAccountType.None || !Enum.IsDefined(typeof(OnlinePaymentAccountType), accountType))
         {
             return string.Empty;

@@ -482,7 +482,7 @@ public class PosConsumptionPayInfo : Model
     [IgnoreMember]
     [Newtonsoft.Json.JsonIgnore]
     [System.Text.Json.Serialization.JsonIgnore]
-    public bool IsSuccessPay => (int)PayStatus == 3 || (int)PayStatus == 8;
+    public bool IsSuccessPay => PayStatus == DALLALIN.RMS.BusinessLogicCommon.Enums.PayStatus.Success || PayStatus == DALLALIN.RMS.BusinessLogicCommon.Enums.PayStatus.PaySuccess;
 
     /// <summary>
     /// Backing cache for PaymentPatternExtraVm. It is null until the first successful read, and

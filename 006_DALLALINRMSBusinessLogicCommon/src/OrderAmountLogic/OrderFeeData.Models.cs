@@ -13,7 +13,7 @@ public partial class OrderFeeData
     /// </summary>
     [JsonIgnore]
     public string FeeCode => Enum.IsDefined(typeof(OrderFeeCode), (int)FeeType)
-        ? ((OrderFeeCode)(int)FeeType).ToString()
+        ? ((OrderFeeCode)FeeType).ToString()
         : ((int)FeeType).ToString();
 
     /// <summary>
