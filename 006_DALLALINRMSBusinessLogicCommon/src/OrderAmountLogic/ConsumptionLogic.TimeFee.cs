@@ -114,11 +114,11 @@ public partial class ConsumptionLogic
     /// </summary>
     private static ServiceTimeRuleItem FindRuleItem(List<ServiceTimeRuleItem> items, DateTime time)
     {
-        var tod = time.TimeOfDay;
+        var timeOfDay = time.TimeOfDay;
         return (items ?? new List<ServiceTimeRuleItem>()).FirstOrDefault(t =>
         {
-            if (!TimeSpan.TryParse(t.BeginTime, out var b) || !TimeSpan.TryParse(t.EndTime, out var e)) return false;
-            return b < e ? tod >= b && tod < e : tod >= b || tod < e;
+            if (!TimeSpan.TryParse(t.BeginTime, out var begin) || !TimeSpan.TryParse(t.EndTime, out var end)) return false;
+            return begin < end ? timeOfDay >= begin && timeOfDay < end : timeOfDay >= begin || timeOfDay < end;
         });
     }
 
@@ -127,15 +127,15 @@ public partial class ConsumptionLogic
     /// </summary>
     private static int OverlapSeconds(DateTime from, DateTime to, string beginText, string endText)
     {
-        if (!TimeSpan.TryParse(beginText, out var b) || !TimeSpan.TryParse(endText, out var e)) return 0;
+        if (!TimeSpan.TryParse(beginText, out var begin) || !TimeSpan.TryParse(endText, out var end)) return 0;
         double total = 0;
         for (var day = from.Date.AddDays(-1); day <= to.Date; day = day.AddDays(1))
         {
-            var wb = day + b;
-            var we = e > b ? day + e : day.AddDays(1) + e;
-            var ob = wb > from ? wb : from;
-            var oe = we < to ? we : to;
-            if (oe > ob) total += (oe - ob).TotalSeconds;
+            var windowBegin = day + begin;
+            var windowEnd = end > begin ? day + end : day.AddDays(1) + end;
+            var overlapBegin = windowBegin > from ? windowBegin : from;
+            var overlapEnd = windowEnd < to ? windowEnd : to;
+            if (overlapEnd > overlapBegin) total += (overlapEnd - overlapBegin).TotalSeconds;
         }
         return (int)total;
     }
