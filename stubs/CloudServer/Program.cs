@@ -428,7 +428,7 @@ partial class Store
         rows.GroupBy(o => Date(Get(o, "BookingTime")).Value.Date).OrderBy(g => g.Key).Select(g =>
         {
             var day = new JsonObject { ["Date"] = g.Key.ToString("yyyy-MM-dd"), ["BookingCount"] = g.Count() };
-            if (withItems) day["Items"] = new JsonArray(g.Select(o => (JsonNode)o.DeepClone()).ToArray());
+            if (withItems) day["Items"] = new JsonArray(g.Select(o => o.DeepClone()).ToArray());
             return day;
         }).ToList();
 
@@ -693,8 +693,8 @@ partial class Store
         return new JsonObject
         {
             ["TicketOutInfo"] = info.DeepClone(),
-            ["TicketOutDetailInfos"] = new JsonArray(Where("ticketOutDetails", "TicketOutId", id).Select(x => (JsonNode)x.DeepClone()).ToArray()),
-            ["PrinterTicketOutMapInfos"] = new JsonArray(Where("printerTicketOutMaps", "TicketOutId", id).Select(x => (JsonNode)x.DeepClone()).ToArray()),
+            ["TicketOutDetailInfos"] = new JsonArray(Where("ticketOutDetails", "TicketOutId", id).Select(x => x.DeepClone()).ToArray()),
+            ["PrinterTicketOutMapInfos"] = new JsonArray(Where("printerTicketOutMaps", "TicketOutId", id).Select(x => x.DeepClone()).ToArray()),
         };
     }
 

@@ -59,7 +59,7 @@ partial class Store
         {
             booking["DepositAmount"] = Dec(booking["DepositAmount"]) + amount;
             booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) + amount;
-            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => d.DeepClone()).ToArray());
         }
         return deposit;
     }
@@ -86,7 +86,7 @@ partial class Store
         {
             booking["DepositAmount"] = Dec(booking["DepositAmount"]) - refund;
             booking["DepositRemainAmount"] = Dec(booking["DepositRemainAmount"]) - refund - transfer;
-            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => (JsonNode)d.DeepClone()).ToArray());
+            booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", bookingId).Select(d => d.DeepClone()).ToArray());
         }
         return Add("depositRefunds", new JsonObject
         {
@@ -456,7 +456,7 @@ partial class Store
                 booking[f] = old[f]?.DeepClone();
             List("bookings").Remove(old);
         }
-        booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", id).Select(d => (JsonNode)d.DeepClone()).ToArray());
+        booking["DepositOrderItems"] = new JsonArray(Where("deposits", "BookingOrderId", id).Select(d => d.DeepClone()).ToArray());
         booking["ModifiedOn"] = Now();
         List("bookings").Add(booking);
         return booking;
@@ -767,7 +767,7 @@ partial class Store
         pageSize = pageSize <= 0 ? 500 : pageSize;
         return new JsonObject
         {
-            ["Rows"] = new JsonArray(rows.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(o => (JsonNode)o.DeepClone()).ToArray()),
+            ["Rows"] = new JsonArray(rows.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(o => o.DeepClone()).ToArray()),
             ["Total"] = rows.Count,
             ["SyncTime"] = Now(),
         };
@@ -915,7 +915,7 @@ partial class Store
         }
         foreach (var c in All("sync_pos_consumption"))
         {
-            JsonArray Rows(string table) => new(Where(table, "ConsumptionId", Long(c["Id"])).Select(r => (JsonNode)r.DeepClone()).ToArray());
+            JsonArray Rows(string table) => new(Where(table, "ConsumptionId", Long(c["Id"])).Select(r => r.DeepClone()).ToArray());
             List("uploadedConsumptions").Add(new JsonObject
             {
                 ["consumption"] = c.DeepClone(), ["orders"] = Rows("sync_pos_order"), ["orderDishes"] = Rows("sync_pos_order_dish"), ["pays"] = Rows("sync_pos_consumption_pay"),

@@ -65,16 +65,16 @@ partial class Store
             ["Orders"] = new JsonArray(Part(upload, "orders").OrderBy(o => Date(Get(o, "CreatedOn"))).Select(o => (JsonNode)new JsonObject
             {
                 ["Order"] = o.DeepClone(),
-                ["OrderItems"] = new JsonArray(roots.Where(d => Long(Get(d, "OrderId")) == Long(Get(o, "Id"))).Select(d => (JsonNode)d.DeepClone()).ToArray()),
-                ["OrderFees"] = new JsonArray(fees.Where(f => Long(Get(f, "OrderId")) == Long(Get(o, "Id"))).Select(f => (JsonNode)f.DeepClone()).ToArray()),
+                ["OrderItems"] = new JsonArray(roots.Where(d => Long(Get(d, "OrderId")) == Long(Get(o, "Id"))).Select(d => d.DeepClone()).ToArray()),
+                ["OrderFees"] = new JsonArray(fees.Where(f => Long(Get(f, "OrderId")) == Long(Get(o, "Id"))).Select(f => f.DeepClone()).ToArray()),
             }).ToArray()),
             ["Pays"] = new JsonArray(Part(upload, "pays").Select(p => (JsonNode)new JsonObject
             {
                 ["Pay"] = p.DeepClone(),
-                ["Refunds"] = new JsonArray(refunds.Where(r => Long(Get(r, "PaymentId")) == Long(Get(p, "Id"))).Select(r => (JsonNode)r.DeepClone()).ToArray()),
+                ["Refunds"] = new JsonArray(refunds.Where(r => Long(Get(r, "PaymentId")) == Long(Get(p, "Id"))).Select(r => r.DeepClone()).ToArray()),
             }).ToArray()),
             ["ConsumptionPromos"] = new JsonArray(Part(upload, "promos").Select(p => { var x = p.DeepClone().AsObject(); x["Quantity"] = Dec(Get(p, "ItemNum")); return (JsonNode)x; }).ToArray()),
-            ["ConsumptionDeposits"] = new JsonArray(Part(upload, "deposits").Select(d => (JsonNode)d.DeepClone()).ToArray()),
+            ["ConsumptionDeposits"] = new JsonArray(Part(upload, "deposits").Select(d => d.DeepClone()).ToArray()),
         };
         return logic.ToJsonString();
     }

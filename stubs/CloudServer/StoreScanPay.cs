@@ -259,7 +259,7 @@ partial class Store
         var index = Math.Max(Long(Get(body, "PageIndex")), 1);
         return new JsonObject
         {
-            ["Data"] = new JsonArray(rows.Skip((int)Math.Min((index - 1) * size, int.MaxValue)).Take(size).Select(o => (JsonNode)o.DeepClone()).ToArray()),
+            ["Data"] = new JsonArray(rows.Skip((int)Math.Min((index - 1) * size, int.MaxValue)).Take(size).Select(o => o.DeepClone()).ToArray()),
             ["TotalCount"] = rows.Count,
         };
     }

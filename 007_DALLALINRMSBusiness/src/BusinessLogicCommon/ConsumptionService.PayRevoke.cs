@@ -288,7 +288,7 @@ namespace DALLALIN.RMS.Business.Services
             if (!pay.IsSuccessPay) throw new MessageException("支付未成功，不能退款");
             decimal left = pay.PaidAmount;
             if (param.RefundAmount > left) throw new MessageException($"{pay.PaymentName}最多可退{left:0.##}元");
-            var type = (PaymentPatternType)pay.PaymentPatternType;
+            var type = pay.PaymentPatternType;
             if (type == PaymentPatternType.MemberScore || pay.UsedScore > 0) throw new MessageException("积分抵扣不能退款，请撤销支付");
             if (pay.CouponCounts > 0 && !pay.ThirdTradeNo.IsNullOrWhiteSpace()) throw new MessageException("团购券支付不能退款，请撤销支付");
 

@@ -51,7 +51,7 @@ namespace DALLALIN.RMS.Business.Services.Print
             var floors = DataCache.Instance.Floors;
             foreach (var ticketOut in ticketOuts)
             {
-                ticketOut.Tip = ((RomTicketOutType)ticketOut.TicketOutType).GetDescription();
+                ticketOut.Tip = ticketOut.TicketOutType.GetDescription();
                 ticketOut.RelatedTicketTypeName = string.Join("、", GetTicketConfigs(ticketOut).Select(x => ((PrintTicketType)x.TicketType).GetDescription() + $"*{x.PrintCount}"));
                 var dataIds = details.Where(x => x.TicketOutId == ticketOut.TicketOutId);
                 if (ticketOut.RelatedDiningTable == (int)RelatedDiningTable.Table)
