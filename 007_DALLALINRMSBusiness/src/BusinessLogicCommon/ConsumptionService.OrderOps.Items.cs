@@ -25,7 +25,7 @@ namespace DALLALIN.RMS.Business.Services
             if (childItems == null || childItems.Count == 0) throw new MessageException("子菜不能为空");
             foreach (var child in childItems)
             {
-                PrepareCartSubItemForOps(child, item);
+                PrepareCartSubItem(child, item);
             }
             item.ChildItems = childItems;
             item.Remark = remark;
@@ -60,7 +60,7 @@ namespace DALLALIN.RMS.Business.Services
                 if (edit.ItemNum <= 0) throw new MessageException($"{edit.ItemName}的数量必须大于0");
                 foreach (var sub in edit.AllSubItems().ToList())
                 {
-                    PrepareCartSubItemForOps(sub, edit);
+                    PrepareCartSubItem(sub, edit);
                 }
                 var order = OrderLogic.Orders.First(t => t.OrderItems.Contains(old));
                 order.OrderItems[order.OrderItems.IndexOf(old)] = edit;
@@ -72,7 +72,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 购物车子项：补齐条目Id与标识，挂到主菜品下，标记为购物车菜品
         /// </summary>
-        private static void PrepareCartSubItemForOps(OrderItemData sub, OrderItemData parent)
+        private static void PrepareCartSubItem(OrderItemData sub, OrderItemData parent)
         {
             if (sub.Id == 0) sub.Id = ConsumptionLogic.GetSnowFlakeId();
             if (string.IsNullOrEmpty(sub.Guid)) sub.Guid = System.Guid.NewGuid().ToString("N");
@@ -81,7 +81,7 @@ namespace DALLALIN.RMS.Business.Services
             sub.OrderId = parent.OrderId;
             sub.ConsumptionId = parent.ConsumptionId;
             sub.IsShopCart = true;
-            foreach (var child in sub.AllSubItems()) PrepareCartSubItemForOps(child, sub);
+            foreach (var child in sub.AllSubItems()) PrepareCartSubItem(child, sub);
         }
 
         #endregion
@@ -183,7 +183,7 @@ namespace DALLALIN.RMS.Business.Services
                 var boxDish = DataCache.Instance.GetBaseDishById(map.PackingBoxDishId);
                 if (boxDish == null) continue;
                 decimal ownerNum = owner == item ? item.ItemNum : owner.ItemNum;
-                var box = NewItemFromDishForOps(boxDish, map.PackingBoxDishNum * ownerNum);
+                var box = NewItemFromDish(boxDish, map.PackingBoxDishNum * ownerNum);
                 if (box == null) continue;
                 box.ItemType = OrderDishItemType.LunchBox;
                 box.GroupQty = 2;
@@ -206,7 +206,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 由菜品（默认规格）生成购物车条目：售价、原价取规格价，单位、部门、收入科目、税率取菜品
         /// </summary>
-        private static OrderItemData NewItemFromDishForOps(BiDishInfo dish, decimal num, long specId = 0)
+        private static OrderItemData NewItemFromDish(BiDishInfo dish, decimal num, long specId = 0)
         {
             var maps = DataCache.Instance.DishSpecMaps.Where(t => t.DishId == dish.DishId).ToList();
             var map = (specId > 0 ? maps.FirstOrDefault(t => t.SpecId == specId) : null) ?? maps.FirstOrDefault(t => t.IsDefault == 1) ?? maps.FirstOrDefault();
@@ -308,7 +308,7 @@ namespace DALLALIN.RMS.Business.Services
                     decimal ordered = items.Where(t => t.ItemId == dishId && (specId == 0 || t.SpecId == specId)).Sum(t => t.ItemNum);
                     decimal lack = plan.MustOrderRule == 1 ? mustNum - ordered : (ordered > 0 ? 0 : 1);
                     if (lack <= 0) continue;
-                    var item = NewItemFromDishForOps(dish, plan.MustOrderRule == 1 ? lack : 0, specId);
+                    var item = NewItemFromDish(dish, plan.MustOrderRule == 1 ? lack : 0, specId);
                     result.Add(new SaveOrderMustItemVModel
                     {
                         Item = item,

@@ -25,7 +25,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 已结束的订单状态（不能再加菜、转入菜品）
         /// </summary>
-        private static readonly DiningOrderStatus[] FinishedStatusForOps =
+        private static readonly DiningOrderStatus[] FinishedStatuses =
         {
             DiningOrderStatus.ClearPaid, DiningOrderStatus.LeftTable, DiningOrderStatus.Cancel, DiningOrderStatus.BackOrdered
         };
@@ -63,9 +63,9 @@ namespace DALLALIN.RMS.Business.Services
                 var target = cartOnly
                     ? await CreateConsumptionServiceFromShopCart(targetOrder.ConsumptionId)
                     : await CreateConsumptionServiceByConsumptionId(targetOrder.ConsumptionId);
-                if (FinishedStatusForOps.Contains(target.OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{targetOrder.TableName}]的订单已结束");
-                var added = target.OrderLogic.AddToShopCart(sources.Select(CopyAsNewItemForOps).ToList());
-                MoveToOrderForOps(target.OrderLogic, added, targetOrderId);
+                if (FinishedStatuses.Contains(target.OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{targetOrder.TableName}]的订单已结束");
+                var added = target.OrderLogic.AddToShopCart(sources.Select(CopyAsNewItem).ToList());
+                MoveToOrder(target.OrderLogic, added, targetOrderId);
                 if (cartOnly)
                 {
                     await target.SaveShopCartAsync();
@@ -84,7 +84,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 复制为新的购物车条目：新的条目Id与标识，去掉退菜、赠送、划菜、起菜、称重确认等状态
         /// </summary>
-        private static OrderItemData CopyAsNewItemForOps(OrderItemData source)
+        private static OrderItemData CopyAsNewItem(OrderItemData source)
         {
             var copy = JsonConvert.DeserializeObject<OrderItemData>(JsonConvert.SerializeObject(source));
             void Clear(OrderItemData item)
@@ -109,7 +109,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 加入主订单的菜品移到指定订单（联台时目标订单不一定是主订单）
         /// </summary>
-        private static void MoveToOrderForOps(ConsumptionLogic logic, List<OrderItemData> items, long orderId)
+        private static void MoveToOrder(ConsumptionLogic logic, List<OrderItemData> items, long orderId)
         {
             var order = logic.Orders.FirstOrDefault(t => t.Order.Id == orderId);
             if (order == null) return;
@@ -139,7 +139,7 @@ namespace DALLALIN.RMS.Business.Services
         public async Task ItemSwitchOrder(ItemSwitchOrderParam param)
         {
             if (param?.OrderItemIds == null || param.OrderItemIds.Count == 0) throw new MessageException("请选择要转的菜品");
-            if (FinishedStatusForOps.Contains(OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException("订单已结束，不能转菜");
+            if (FinishedStatuses.Contains(OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException("订单已结束，不能转菜");
             var items = OrderLogic.OrderItems.Where(t => param.OrderItemIds.Contains(t.Id)).ToList();
             if (items.Count == 0) throw new MessageException("未找到要移动的菜品");
             if (items.Any(t => t.IsShopCart)) throw new MessageException("购物车中的菜品不能转菜");
@@ -167,7 +167,7 @@ namespace DALLALIN.RMS.Business.Services
 
             if (aimOrder.ConsumptionId == OrderLogic.Consumption.Id)
             {
-                MoveToOrderForOps(OrderLogic, items, aimOrderId);
+                MoveToOrder(OrderLogic, items, aimOrderId);
                 var result = await db.UseTranAsync(async () =>
                 {
                     await ConsumptionDbMapper.SaveAsync(db, OrderLogic, param.OperatorId, param.OperatorName);
@@ -179,7 +179,7 @@ namespace DALLALIN.RMS.Business.Services
             }
 
             var aimLogic = await CreateConsumptionLogicByConsumptionId(aimOrder.ConsumptionId);
-            if (FinishedStatusForOps.Contains(aimLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{aimOrder.TableName}]的订单已结束");
+            if (FinishedStatuses.Contains(aimLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{aimOrder.TableName}]的订单已结束");
             var aimModel = aimLogic.Orders.FirstOrDefault(t => t.Order.Id == aimOrderId) ?? throw new MessageException("目标订单不存在");
             long aimCid = aimLogic.Consumption.Id;
             void SetTarget(OrderItemData item)
@@ -190,7 +190,7 @@ namespace DALLALIN.RMS.Business.Services
             }
             foreach (var item in items)
             {
-                RemoveFromOrderForOps(item);
+                RemoveFromOrder(item);
                 SetTarget(item);
                 aimModel.OrderItems.Add(item);
             }
@@ -227,7 +227,7 @@ namespace DALLALIN.RMS.Business.Services
             if (param == null || param.FromOrderId <= 0 || param.ToOrderId <= 0) throw new MessageException("目标订单信息不能为空");
             if (param.FromOrderId == param.ToOrderId) throw new MessageException("不能并到同一桌台");
             var fromModel = OrderLogic.Orders.FirstOrDefault(t => t.Order.Id == param.FromOrderId) ?? throw new MessageException("并入的订单不存在");
-            if (FinishedStatusForOps.Contains(OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException("订单已结束，不能并台");
+            if (FinishedStatuses.Contains(OrderLogic.Consumption.ConsumptionStatus)) throw new MessageException("订单已结束，不能并台");
             var db = Db;
             long toOrderId = param.ToOrderId;
             var toOrder = await db.Queryable<PosOrderInfo>().InSingleAsync(toOrderId);
@@ -237,7 +237,7 @@ namespace DALLALIN.RMS.Business.Services
             long toCid = toOrder.ConsumptionId;
             bool sameConsumption = toCid == fromCid;
             var toLogic = sameConsumption ? OrderLogic : await CreateConsumptionLogicByConsumptionId(toCid);
-            if (FinishedStatusForOps.Contains(toLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{toOrder.TableName}]的订单已结束");
+            if (FinishedStatuses.Contains(toLogic.Consumption.ConsumptionStatus)) throw new MessageException($"桌台[{toOrder.TableName}]的订单已结束");
             var toModel = toLogic.Orders.FirstOrDefault(t => t.Order.Id == toOrderId) ?? throw new MessageException("目标订单不存在");
 
             // 购物车菜品不随并台移动（留在购物车由设备下单）

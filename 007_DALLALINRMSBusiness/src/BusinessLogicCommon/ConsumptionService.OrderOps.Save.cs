@@ -69,14 +69,14 @@ namespace DALLALIN.RMS.Business.Services
             {
                 OrderLogic.AddToShopCart(mustItems.Where(t => t.ItemNum > 0).ToList());
             }
-            if (param.IsCrossDish) PlaceShopCartItemsByTableForOps();
+            if (param.IsCrossDish) PlaceShopCartItemsByTable();
             var keys = param.GroupUniKeys ?? new List<string>();
             var cartItems = OrderLogic.GetShopCartItems();
             var selected = keys.Count == 0
                 ? cartItems
                 : cartItems.Where(t => keys.Contains(t.GroupUniFlag) || keys.Contains(t.Guid) || (!string.IsNullOrEmpty(t.PrincipalChildUniFlag) && keys.Contains(t.PrincipalChildUniFlag))).ToList();
             if (selected.Count == 0) throw new MessageException("没有要下单的商品！");
-            if (param.CheckSaleout) await CheckSaleoutForOps(selected);
+            if (param.CheckSaleout) await CheckSaleout(selected);
 
             // 未选中的购物车菜品先取出，下单后放回购物车
             var kept = cartItems.Except(selected).Select(t => (item: t, order: OrderLogic.Orders.First(o => o.OrderItems.Contains(t)))).ToList();
@@ -103,7 +103,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 售罄检查：长期沽清、今日沽清的菜品不能下单；按总数沽清的菜品（剩余数不小于 0 时）下单数量不能超过剩余数
         /// </summary>
-        private static async Task CheckSaleoutForOps(List<OrderItemData> items)
+        private static async Task CheckSaleout(List<OrderItemData> items)
         {
             var all = items.SelectMany(t => new[] { t }.Concat(t.AllSubItems())).Where(t => t.ItemId > 0).ToList();
             var saleouts = await new DishSaleOutBusiness().GetDishOrCookingSaleOutList(all.Select(t => t.ItemId).Distinct().ToList());

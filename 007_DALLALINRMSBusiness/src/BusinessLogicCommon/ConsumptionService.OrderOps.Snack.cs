@@ -233,13 +233,13 @@ namespace DALLALIN.RMS.Business.Services
             // 去掉上次分配的复制菜品，只保留原菜品
             foreach (var copy in cartItems.Where(t => (t.GroupUniFlag ?? string.Empty).Contains(GroupRangeSeparator)))
             {
-                RemoveFromOrderForOps(copy);
+                RemoveFromOrder(copy);
             }
             var templates = OrderLogic.GetShopCartItems();
             var first = orders[0];
             foreach (var item in templates)
             {
-                SetItemOrderForOps(item, first.Order);
+                SetItemOrder(item, first.Order);
                 var from = OrderLogic.Orders.First(t => t.OrderItems.Contains(item));
                 if (from != first)
                 {
@@ -256,7 +256,7 @@ namespace DALLALIN.RMS.Business.Services
                     ResetIds(copy, 0);
                     copy.ParentItemId = 0;
                     foreach (var sub in new[] { copy }.Concat(copy.AllSubItems()).Where(t => t.GroupUniFlag == item.GroupUniFlag)) sub.GroupUniFlag = group;
-                    SetItemOrderForOps(copy, order.Order);
+                    SetItemOrder(copy, order.Order);
                     order.OrderItems.Add(copy);
                 }
             }
@@ -269,18 +269,18 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         private const string GroupRangeSeparator = "#";
 
-        private static void SetItemOrderForOps(OrderItemData item, OrderData order)
+        private static void SetItemOrder(OrderItemData item, OrderData order)
         {
             item.OrderId = order.Id;
             item.TableId = order.TableId;
             item.TableName = order.TableName;
-            foreach (var sub in item.AllSubItems()) SetItemOrderForOps(sub, order);
+            foreach (var sub in item.AllSubItems()) SetItemOrder(sub, order);
         }
 
         /// <summary>
         /// 购物车菜品按条目的桌台放入联台中该桌台的订单（没有对应订单的留在原订单）
         /// </summary>
-        private void PlaceShopCartItemsByTableForOps()
+        private void PlaceShopCartItemsByTable()
         {
             if (!OrderLogic.IsGroupOrder) return;
             foreach (var item in OrderLogic.GetShopCartItems())
@@ -290,7 +290,7 @@ namespace DALLALIN.RMS.Business.Services
                 var from = OrderLogic.Orders.First(t => t.OrderItems.Contains(item));
                 if (target == null || target == from) continue;
                 from.OrderItems.Remove(item);
-                SetItemOrderForOps(item, target.Order);
+                SetItemOrder(item, target.Order);
                 target.OrderItems.Add(item);
             }
         }

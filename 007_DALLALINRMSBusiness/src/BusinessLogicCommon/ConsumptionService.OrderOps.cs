@@ -45,7 +45,7 @@ namespace DALLALIN.RMS.Business.Services
             var returnedIds = new List<long>();
             foreach (var item in OrderLogic.OrderItems.Where(t => t.IsReturn == 0))
             {
-                MarkReturnForOps(item, returnedIds);
+                MarkReturn(item, returnedIds);
             }
             consumption.ConsumptionStatus = DiningOrderStatus.Cancel;
             // 作废的账单时间为作废时间
@@ -105,12 +105,12 @@ namespace DALLALIN.RMS.Business.Services
                 if (item.IsShopCart)
                 {
                     cartChanged = true;
-                    if (num == item.ItemNum) RemoveFromOrderForOps(item);
+                    if (num == item.ItemNum) RemoveFromOrder(item);
                     else item.ItemNum -= num;
                     continue;
                 }
-                var target = num == item.ItemNum ? item : SplitOffItemForOps(item, num);
-                MarkReturnForOps(target, returnedIds);
+                var target = num == item.ItemNum ? item : SplitOffItem(item, num);
+                MarkReturn(target, returnedIds);
                 returnedItems.Add(target);
             }
             OrderLogic.CalcConsumptionAmount();
@@ -161,11 +161,11 @@ namespace DALLALIN.RMS.Business.Services
             if (!result.IsSuccess) throw new MessageException("取消退菜失败：" + result.ErrorMessage);
         }
 
-        private static void MarkReturnForOps(OrderItemData item, List<long> ids)
+        private static void MarkReturn(OrderItemData item, List<long> ids)
         {
             item.IsReturn = 1;
             ids.Add(item.Id);
-            foreach (var sub in item.AllSubItems()) MarkReturnForOps(sub, ids);
+            foreach (var sub in item.AllSubItems()) MarkReturn(sub, ids);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace DALLALIN.RMS.Business.Services
             var item = FindItemsByKeysForOps(new List<string> { key }).FirstOrDefault(t => t.IsReturn == 0);
             if (item == null) throw new MessageException("请选择要拆分的菜品");
             if (splitNum <= 0 || splitNum >= item.ItemNum) throw new MessageException($"{item.ItemName}的拆分数量必须大于0且小于{item.ItemNum:0.##}");
-            SplitOffItemForOps(item, splitNum);
+            SplitOffItem(item, splitNum);
             OrderLogic.CalcConsumptionAmount();
             await SaveChangesAsync(item.IsShopCart);
         }
@@ -214,7 +214,7 @@ namespace DALLALIN.RMS.Business.Services
         /// <summary>
         /// 从条目拆出指定数量：复制一条（新的条目Id与标识），数量为拆出数量，插在原条目之后；原条目减去该数量。返回拆出的条目
         /// </summary>
-        private OrderItemData SplitOffItemForOps(OrderItemData item, decimal num)
+        private OrderItemData SplitOffItem(OrderItemData item, decimal num)
         {
             var copy = JsonConvert.DeserializeObject<OrderItemData>(JsonConvert.SerializeObject(item));
             string oldGroup = item.GroupUniFlag;
@@ -231,7 +231,7 @@ namespace DALLALIN.RMS.Business.Services
             return copy;
         }
 
-        private void RemoveFromOrderForOps(OrderItemData item)
+        private void RemoveFromOrder(OrderItemData item)
         {
             foreach (var order in OrderLogic.Orders)
             {
