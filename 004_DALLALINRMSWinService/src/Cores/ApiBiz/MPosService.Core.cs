@@ -503,7 +503,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
         /// </summary>
         private sealed class DelegateCache
         {
-            public static readonly DelegateCache Instance2 = new DelegateCache();
+            public static readonly DelegateCache Instance = new DelegateCache();
 
             /// <summary>
             /// 是否券类优惠

@@ -32,16 +32,16 @@ public partial class MPosService : BaseWebApiServiceFacade
         // A zero setting means each snack submission creates a new order; the flag is returned so
         // the client knows which way was taken.
         bool createNewOrder = DataCache.Instance.OnlineConfig.SnackOrderdNotToSettlePage == 0;
-        ConsumptionService consumption14 = await GetConsumptionServiceAsync(request.ConsumptionId, MPosOrderContextType.DrawerOrderContext);
-        List<OrderItemData> list = consumption14.OrderLogic?.GetShopCartItems() ?? new List<OrderItemData>();
-        if (IEnumerableExtend.IsNullOrEmpty(list))
+        ConsumptionService consumption = await GetConsumptionServiceAsync(request.ConsumptionId, MPosOrderContextType.DrawerOrderContext);
+        List<OrderItemData> cartItems = consumption.OrderLogic?.GetShopCartItems() ?? new List<OrderItemData>();
+        if (IEnumerableExtend.IsNullOrEmpty(cartItems))
         {
             throw new MessageException("没有要下单的商品！");
         }
         // Only the cart groups named in the request, matched against the cart contents, are
         // submitted.
-        List<string> groupKeys = CollectDistinctItemIds(request.GroupUniKeys, list);
-        List<ShowOrderItemVModel> orderItems = GetShowItemsByKeys(consumption14, groupKeys);
+        List<string> groupKeys = CollectDistinctItemIds(request.GroupUniKeys, cartItems);
+        List<ShowOrderItemVModel> orderItems = GetShowItemsByKeys(consumption, groupKeys);
         if (IEnumerableExtend.IsNullOrEmpty(orderItems))
         {
             throw new MessageException("没有要下单的商品！");
@@ -50,9 +50,9 @@ public partial class MPosService : BaseWebApiServiceFacade
         // before any permission error.
         CheckRole(PosOperateType.Order_SaveOrder, "");
         BuildTableOrderVersionMap(orderItems);
-        CheckMealTimeLimit(consumption14);
-        await ApplyPresentItemsAsync(consumption14, orderItems);
-        await GetPackingBoxChildItems(consumption14, orderItems);
+        CheckMealTimeLimit(consumption);
+        await ApplyPresentItemsAsync(consumption, orderItems);
+        await GetPackingBoxChildItems(consumption, orderItems);
         var user = ServiceContext.Current?.User;
         OrderDishParam scanParam = new OrderDishParam
         {
@@ -64,7 +64,7 @@ public partial class MPosService : BaseWebApiServiceFacade
             IsOrderDish = true,
             GroupUniKeys = groupKeys
         };
-        await consumption14.SaveSnackOrder(scanParam, createNewOrder);
+        await consumption.SaveSnackOrder(scanParam, createNewOrder);
         return new SaveSnackOrderResult
         {
             CreateNewOrder = createNewOrder
@@ -75,7 +75,7 @@ public partial class MPosService : BaseWebApiServiceFacade
     {
         CheckRole(PosOperateType.DrawerOrder_Offline_SaveOrder, "");
         PosGlobalConfigVModel configModel = DataCache.Instance.OfflineConfigClone;
-        if ((object)configModel == null)
+        if (configModel == null)
         {
             configModel = new PosGlobalConfigVModel();
         }
@@ -98,20 +98,20 @@ public partial class MPosService : BaseWebApiServiceFacade
         {
             throw new MessageException("参数错误");
         }
-        string text = request.CouponCode.Trim();
+        string couponCode = request.CouponCode.Trim();
         // Codes shorter than 15 characters after trimming are rejected without calling the coupon
         // service.
-        if (text.Length < 15)
+        if (couponCode.Length < 15)
         {
             throw new MessageException("券码错误");
         }
-        couponContext.coupon = await new CouponApi().QueryByNo(text);
+        couponContext.coupon = await new CouponApi().QueryByNo(couponCode);
         if (couponContext.coupon == null)
         {
             throw new MessageException("券码不存在或无效的券码");
         }
-        ConsumptionService consumption15 = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
-        CardDetailVModel cardDetail = consumption15.OrderLogic.CardInfo;
+        ConsumptionService consumption = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
+        CardDetailVModel cardDetail = consumption.OrderLogic.CardInfo;
         // A logged-in card whose member differs from the coupon's owner is rejected here, so every
         // path below has either no card or the owner's card.
         if (cardDetail != null && couponContext.coupon.MemberId != cardDetail.MemberId)
@@ -122,55 +122,55 @@ public partial class MPosService : BaseWebApiServiceFacade
         // into the order if the scanned one is not among them yet, and skip any login.
         if (cardDetail != null && couponContext.coupon.MemberId == cardDetail.MemberId)
         {
-            if (!consumption15.OrderLogic.MemberCoupons.Any(couponContext.IsSameCoupon))
+            if (!consumption.OrderLogic.MemberCoupons.Any(couponContext.IsSameCoupon))
             {
                 // Coupon ids already applied as promos on this order are sent along with the
                 // coupon query.
-                List<long> value = consumption15.OrderLogic.ConsumptionPromos
-                    .Where(DelegateCache.Instance2.IsCouponPromo)
-                    .Select(DelegateCache.Instance2.GetPromoCouponId)
+                List<long> promoCouponIds = consumption.OrderLogic.ConsumptionPromos
+                    .Where(DelegateCache.Instance.IsCouponPromo)
+                    .Select(DelegateCache.Instance.GetPromoCouponId)
                     .ToList();
-                List<BaseCouponVModel> list = await new CouponApi().QueryCouponList(cardDetail.MemberId, value, bSwitchMemberInfo: true);
-                if (!IEnumerableExtend.IsNullOrEmpty(list))
+                List<BaseCouponVModel> memberCoupons = await new CouponApi().QueryCouponList(cardDetail.MemberId, promoCouponIds, bSwitchMemberInfo: true);
+                if (!IEnumerableExtend.IsNullOrEmpty(memberCoupons))
                 {
-                    await consumption15.SaveCoupons(list);
+                    await consumption.SaveCoupons(memberCoupons);
                 }
             }
             return new MPosScanCouponPrepareResult
             {
                 Coupon = couponContext.coupon,
-                OrderLogic = BuildOrderLogicResult(consumption15)
+                OrderLogic = BuildOrderLogicResult(consumption)
             };
         }
         // No member is logged in to the order, so the coupon's owner has to be logged in first by
         // one of their cards.
-        List<CardVModel> list2 = await new MemberApi().GetMemberCardByMemberId(couponContext.coupon.MemberId);
-        if (IEnumerableExtend.IsNullOrEmpty(list2))
+        List<CardVModel> ownerCards = await new MemberApi().GetMemberCardByMemberId(couponContext.coupon.MemberId);
+        if (IEnumerableExtend.IsNullOrEmpty(ownerCards))
         {
             throw new MessageException("未找到对应的会员信息");
         }
         // With several cards and no choice yet, the caller gets the card list back and is expected
         // to repeat the request with SelectedCardId set; nothing on the order changes in this
         // round.
-        if (list2.Count > 1 && !request.SelectedCardId.HasValue)
+        if (ownerCards.Count > 1 && !request.SelectedCardId.HasValue)
         {
             return new MPosScanCouponPrepareResult
             {
                 Coupon = couponContext.coupon,
                 NeedsCardSelection = true,
-                CardList = list2
+                CardList = ownerCards
             };
         }
         // With exactly one card and no choice, that card is used; zero only results from a
         // caller-supplied id of zero or a card without an id.
-        long cardId = request.SelectedCardId ?? list2.FirstOrDefault()?.CardId ?? 0;
+        long cardId = request.SelectedCardId ?? ownerCards.FirstOrDefault()?.CardId ?? 0;
         if (cardId <= 0)
         {
             throw new MessageException("未选择会员卡");
         }
         // A caller-supplied card id must belong to the coupon's owner, so a client cannot log in
         // an unrelated card through this path.
-        if (!list2.Any(c => c.CardId == cardId))
+        if (!ownerCards.Any(c => c.CardId == cardId))
         {
             throw new MessageException("所选会员卡不属于该票券的会员");
         }
@@ -181,19 +181,19 @@ public partial class MPosService : BaseWebApiServiceFacade
         }
         // Login has to come before the coupon sync and ProcessCardAsync, which work on the member
         // now attached to the order.
-        await consumption15.MemberLogin(cardDetail, MemberLoginType.SmallCoupon, bRefreshMemberInfo: false);
+        await consumption.MemberLogin(cardDetail, MemberLoginType.SmallCoupon, bRefreshMemberInfo: false);
         // An empty id list is passed here, whereas the logged-in branch passes the coupon ids
         // already used by the order's promos.
-        List<BaseCouponVModel> list3 = await new CouponApi().QueryCouponList(cardDetail.MemberId, new List<long>(), bSwitchMemberInfo: true);
-        if (!IEnumerableExtend.IsNullOrEmpty(list3))
+        List<BaseCouponVModel> ownerCoupons = await new CouponApi().QueryCouponList(cardDetail.MemberId, new List<long>(), bSwitchMemberInfo: true);
+        if (!IEnumerableExtend.IsNullOrEmpty(ownerCoupons))
         {
-            await consumption15.SaveCoupons(list3);
+            await consumption.SaveCoupons(ownerCoupons);
         }
-        await ProcessCardAsync(consumption15, cardDetail.CardId);
+        await ProcessCardAsync(consumption, cardDetail.CardId);
         return new MPosScanCouponPrepareResult
         {
             Coupon = couponContext.coupon,
-            OrderLogic = BuildOrderLogicResult(consumption15),
+            OrderLogic = BuildOrderLogicResult(consumption),
             NeedsCardSelection = false
         };
     }

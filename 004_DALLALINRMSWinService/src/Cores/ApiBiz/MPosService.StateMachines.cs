@@ -58,7 +58,7 @@ public partial class MPosService : BaseWebApiServiceFacade
 						// The client's TradeNo is only an idempotency key. It is mapped to a
 						// server trade number, so a retry with the same key reuses the same number
 						// instead of creating a new charge.
-						scratchCode = MPosService.GetOrCreateIdempotentTradeNo(scratchText, DelegateCache.OrderNumberSupplier ??= DelegateCache.Instance2.CreateOrderNumber);
+						scratchCode = MPosService.GetOrCreateIdempotentTradeNo(scratchText, DelegateCache.OrderNumberSupplier ??= DelegateCache.Instance.CreateOrderNumber);
 					}
 					try
 					{
