@@ -476,12 +476,12 @@ namespace DALLALIN.RMS.WinService.Cores
 
 
                     LogUtil.Error("发生未知错误", ex);
-                    var result1 = new Dictionary<string, dynamic>()
+                    var unknownErrorResult = new Dictionary<string, dynamic>()
                 {
                     { "status", ActionResultCode.Failed },
                     { "msg", "非常抱歉，系统运行发生了错误！" }
                 };
-                    return new OkObjectResult(result1);
+                    return new OkObjectResult(unknownErrorResult);
                 }
             }
         }

@@ -668,13 +668,13 @@ public class MqttMessageTask : BackgroundService
                                     break;
                             }
                         }
-                        catch (Exception ex2)
+                        catch (Exception ex)
                         {
-                            LogUtil.Error("处理扫码点餐消息异常", ex2);
+                            LogUtil.Error("处理扫码点餐消息异常", ex);
                             resposeModel = new MqttMsgResponseData()
                             {
                                 compressed = false,
-                                data = ex2.Message,
+                                data = ex.Message,
                                 requestId = messageInfo.MsgId,
                                 status = 1
                             };

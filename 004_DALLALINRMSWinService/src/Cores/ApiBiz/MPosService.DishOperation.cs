@@ -91,12 +91,12 @@ public partial class MPosService : BaseWebApiServiceFacade
                 // The same key-to-quantity map drives both the return records and the in-memory
                 // return below, so both act on identical quantities.
                 var itemAmounts = BuildItemAmountDictionary(consumptionService.OrderLogic, request.DishKeys);
-                var loginInfo2 = GetAuthorizedLoginInfo();
+                var authLoginInfo = GetAuthorizedLoginInfo();
                 await ReturnOrderItemsAsync(
                     consumptionService.OrderLogic.Consumption.Id,
                     consumptionService.OrderLogic.OrderItems.DeepCloneByEmit(),
                     itemAmounts,
-                    loginInfo2);
+                    authLoginInfo);
                 // The operator is the logged-in user, while the authorizer is whoever was approved
                 // by GetAuthorizedLoginInfo. The two can be different staff.
                 await consumptionService.ReturnOrderItem(new ReturnOrderItemParamVModel
@@ -105,8 +105,8 @@ public partial class MPosService : BaseWebApiServiceFacade
                     ReasonName = GetRemark(returnParam),
                     OperatorId = authId,
                     OperatorName = authName,
-                    AuthId = loginInfo2.StaffId,
-                    AuthName = loginInfo2.DisplayName,
+                    AuthId = authLoginInfo.StaffId,
+                    AuthName = authLoginInfo.DisplayName,
                     PrintKitBill = returnParam?.PrintKitBill ?? true,
                     ReturnType = OrderDishReturnType.Normal
                 });

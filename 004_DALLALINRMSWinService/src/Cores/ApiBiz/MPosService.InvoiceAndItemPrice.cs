@@ -53,21 +53,20 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                     ClearGiftReasons(giftItems);
                     return "当前用户没有赠菜权限，菜品已按原价加入购物车";
                 }
-                long? staffId = ServiceContext.Current?.User?.StaffId;
-                long operatorId3 = staffId.GetValueOrDefault();
+                long operatorId = ServiceContext.Current?.User?.StaffId ?? 0;
                 string operatorName = ServiceContext.Current?.User?.DisplayName ?? string.Empty;
                 LoginInfo authInfo = GetAuthorizedLoginInfo();
-                Dictionary<long, decimal> dictionary = new Dictionary<long, decimal>();
+                Dictionary<long, decimal> giftItemNums = new Dictionary<long, decimal>();
                 foreach (OrderItemData current in giftItems)
                 {
                     // Quantities are keyed by item id, so a repeated id keeps only the last
                     // quantity.
-                    dictionary[current.Id] = current.ItemNum;
+                    giftItemNums[current.Id] = current.ItemNum;
                 }
                 List<OrderItemData> existingOrderItems = ObjectCopyUtil.DeepCloneByEmit(service.OrderLogic.OrderItems);
                 // The check works on a deep clone of the order items, so nothing it does to the
                 // list can alter the live order before the gifts are applied.
-                string permissionCheckMsg = await ConsumptionService.CheckPresentItemsSpecialPermission(service.OrderLogic.Consumption, service.OrderLogic.ConsumptionPromos, existingOrderItems, dictionary, authInfo);
+                string permissionCheckMsg = await ConsumptionService.CheckPresentItemsSpecialPermission(service.OrderLogic.Consumption, service.OrderLogic.ConsumptionPromos, existingOrderItems, giftItemNums, authInfo);
                 if (!permissionCheckMsg.IsNullOrWhiteSpace())
                 {
                     ClearGiftReasons(giftItems);
@@ -93,7 +92,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                         ItemIdNumMaps = itemIdNumMaps,
                         ReasonId = reasonId,
                         ReasonName = reasonName,
-                        OperatorId = operatorId3,
+                        OperatorId = operatorId,
                         OperatorName = operatorName,
                         AuthId = authInfo.StaffId,
                         AuthName = authInfo.DisplayName
@@ -115,27 +114,27 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 throw new MessageException("开票参数错误");
             }
             OrderBusiness orderBusiness = new OrderBusiness();
-            PosConsumptionInfo consumption19 = orderBusiness.GetConsumptionById(request.ConsumptionId);
+            PosConsumptionInfo consumption = orderBusiness.GetConsumptionById(request.ConsumptionId);
             // Invoicing requires the order status to be 99 and the invoice status to be 0 or 3.
             // Any other state is refused before invoice amounts are calculated.
-            if (consumption19 == null || consumption19.ConsumptionStatus != 99)
+            if (consumption == null || consumption.ConsumptionStatus != (int)DiningOrderStatus.Settled)
             {
                 throw new MessageException("订单状态错误");
             }
-            if (consumption19.InvoiceStatus != 0 && consumption19.InvoiceStatus != 3)
+            if (consumption.InvoiceStatus != 0 && consumption.InvoiceStatus != 3)
             {
                 throw new MessageException("订单发票状态不允许开票");
             }
-            ConsumptionLogic logic = await ConsumptionService.CreateConsumptionLogicByConsumption(consumption19);
+            ConsumptionLogic logic = await ConsumptionService.CreateConsumptionLogicByConsumption(consumption);
             ApplyInvoiceRequestVModel invoiceRequest = new ApplyInvoiceRequestVModel
             {
                 OrderType = InvoiceOrderType.Consumption,
-                OrderId = consumption19.Id,
-                OrderAmount = consumption19.TotalActualAmount,
+                OrderId = consumption.Id,
+                OrderAmount = consumption.TotalActualAmount,
                 InvoiceAmount = logic.GetInvoiceAmount(PaymentPatternType.None, false),
                 WithOutCradInvoiceAmount = logic.GetInvoiceAmount(PaymentPatternType.HdPay, true),
-                OrderSerial = consumption19.SerialNumber,
-                CardId = consumption19.CardId
+                OrderSerial = consumption.SerialNumber,
+                CardId = consumption.CardId
             };
             invoiceRequest.StaffId = ServiceContext.Current.User?.StaffId ?? 0;
             invoiceRequest.InvoiceType = request.InvoiceType;
@@ -177,14 +176,14 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             {
                 throw new MessageException("参数错误");
             }
-            ConsumptionService service2 = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
-            await service2.AutoChangeOriginalItemPrice(request.ItemKeyPriceMaps);
+            ConsumptionService service = await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType);
+            await service.AutoChangeOriginalItemPrice(request.ItemKeyPriceMaps);
             // As in AddToShopCart, pending changes are flushed only outside snack orders.
             if (request.OrderContextType != MPosOrderContextType.Snack)
             {
                 await FlushPending();
             }
-            return BuildOrderLogicResult(service2);
+            return BuildOrderLogicResult(service);
         }
     }
 }

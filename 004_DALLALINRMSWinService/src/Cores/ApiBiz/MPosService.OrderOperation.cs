@@ -469,8 +469,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                     }
                     else
                     {
-                        var usePromoParam4 = ConvertRequestBody<UsePromoActivityParam>(request);
-                        await consumptionService.ManualUseMemberPriceActivity(usePromoParam4?.ActivityId ?? 0);
+                        var memberPriceParam = ConvertRequestBody<UsePromoActivityParam>(request);
+                        await consumptionService.ManualUseMemberPriceActivity(memberPriceParam?.ActivityId ?? 0);
                     }
                     break;
 
@@ -483,8 +483,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                     }
                     else
                     {
-                        var usePromoParam5 = ConvertRequestBody<UsePromoActivityParam>(request);
-                        await consumptionService.ManualUseMemberDayActivity(usePromoParam5?.ActivityId ?? 0);
+                        var memberDayParam = ConvertRequestBody<UsePromoActivityParam>(request);
+                        await consumptionService.ManualUseMemberDayActivity(memberDayParam?.ActivityId ?? 0);
                     }
                     break;
                     
