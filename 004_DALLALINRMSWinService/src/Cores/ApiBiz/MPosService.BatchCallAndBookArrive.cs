@@ -38,7 +38,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             var shopSystemConfigVModel = DataCache.Instance.OnlineConfig;
             // A configured broadcast count of 0 means the voice is still played once. Any other
             // value is passed on unchanged as the repeat count.
-            var num = shopSystemConfigVModel.CallNumberBroadcastCount == 0 ? 1 : shopSystemConfigVModel.CallNumberBroadcastCount;
+            var broadcastCount = shopSystemConfigVModel.CallNumberBroadcastCount == 0 ? 1 : shopSystemConfigVModel.CallNumberBroadcastCount;
             //2.调用客户端的叫号播放
             foreach (var item in request.Items)
             {
@@ -54,7 +54,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
                 // do not match the format rules make string.Format throw partway through the loop,
                 // after the earlier items have already been called.
                 var voiceText = string.Format(request.Content, item.SnackTakeNumber);
-                TcpServerHostTask.SendPlayVoice(voiceText, num, true);
+                TcpServerHostTask.SendPlayVoice(voiceText, broadcastCount, true);
             }
             // A single notification is published after all items are processed, not one per item.
             // It is skipped if any call above throws.

@@ -107,13 +107,13 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             }
             // Lines with zero or negative sale quantity are ignored, and an empty result needs no
             // permission.
-            List<ShowOrderItemVModel> list = submittedShowItems.Where((ShowOrderItemVModel s) => s.SaleQty > 0.0m).ToList();
-            if (list.IsNullOrEmpty())
+            List<ShowOrderItemVModel> presentShowItems = submittedShowItems.Where((ShowOrderItemVModel s) => s.SaleQty > 0.0m).ToList();
+            if (presentShowItems.IsNullOrEmpty())
             {
                 return;
             }
             // ToDictionary throws if two submitted lines share an ItemId.
-            Dictionary<long, decimal> presentItems = list.ToDictionary((ShowOrderItemVModel s) => s.ItemId, (ShowOrderItemVModel s) => s.SaleQty);
+            Dictionary<long, decimal> presentItems = presentShowItems.ToDictionary((ShowOrderItemVModel s) => s.ItemId, (ShowOrderItemVModel s) => s.SaleQty);
             // The items are deep cloned, so marking them FreeType.Normal changes only the copy
             // passed to the permission check, not the live order.
             List<OrderItemData> items = DALLALIN.RMS.BusinessLogicCommon.ObjectCopyUtil.DeepCloneByEmit<List<OrderItemData>>(service.OrderLogic.OrderItems);
@@ -125,7 +125,7 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             List<ConsumptionPromoData> consumptionPromos = service.OrderLogic.ConsumptionPromos;
             // A promo belongs to this present request when its GroupTag matches the GroupTag of a
             // submitted line.
-            HashSet<string> presentGroupFlags = list.Select((ShowOrderItemVModel s) => s.GroupTag).ToHashSet();
+            HashSet<string> presentGroupFlags = presentShowItems.Select((ShowOrderItemVModel s) => s.GroupTag).ToHashSet();
             HashSet<long> presentPromoIds = consumptionPromos.Where((ConsumptionPromoData p) => presentGroupFlags.Contains(p.GroupTag)).Select((ConsumptionPromoData p) => p.Id).ToHashSet();
             List<ConsumptionPromoData> allPresentPromos = consumptionPromos.Where((ConsumptionPromoData p) => presentPromoIds.Contains(p.Id)).ToList();
             long authStaffId = consumptionPromos.Where((ConsumptionPromoData p) => presentGroupFlags.Contains(p.GroupTag) && p.AuthStaffId > 0).Select((ConsumptionPromoData p) => p.AuthStaffId).FirstOrDefault();

@@ -135,10 +135,10 @@ public partial class MPosService : BaseWebApiServiceFacade
         var consumptionId = service.OrderLogic.Consumption.Id;
         var consumptionPromos = service.OrderLogic.ConsumptionPromos;
 
-        var fullReducePromos = consumptionPromos.Where(p => (int)p.PromoCode == (int)PromotionCode.满减优惠).ToList();
+        var fullReducePromos = consumptionPromos.Where(p => p.PromoCode == PromotionCode.满减优惠).ToList();
 
         var manualItemDiscPromos =
-            consumptionPromos.Where(p => (int)p.PromoCode == (int)PromotionCode.单品折扣).ToList();
+            consumptionPromos.Where(p => p.PromoCode == PromotionCode.单品折扣).ToList();
 
         if (fullReducePromos.IsNullOrEmpty() && manualItemDiscPromos.IsNullOrEmpty()) return;
 
