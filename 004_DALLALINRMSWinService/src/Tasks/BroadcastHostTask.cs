@@ -117,10 +117,10 @@ namespace DALLALIN.RMS.WinService.Tasks
                                     //替换字符串中对于服务端才能访问到的部分
                                     {
                                         string sendMsg = $"{head}|{(getDbConnectStr(clientHostIP))}|http://{NetWorkUtil.GetSegmentIP(clientHostIP)}:{ServerHostService.WebAPIPort}|{Environment.MachineName}";
-                                        byte[] bytes2 = System.Text.Encoding.ASCII.GetBytes(sendMsg);
+                                        byte[] sendBytes = System.Text.Encoding.ASCII.GetBytes(sendMsg);
                                         IPAddress iPAddress = System.Net.IPAddress.Parse(clientHostIP);
                                         IPEndPoint iPEndPoint = new System.Net.IPEndPoint(iPAddress, clientPort);
-                                        await sendClient.SendToAsync(bytes2, iPEndPoint);
+                                        await sendClient.SendToAsync(sendBytes, iPEndPoint);
                                     }
                                 }
                             }

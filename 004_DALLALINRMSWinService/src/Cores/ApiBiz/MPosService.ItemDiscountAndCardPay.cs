@@ -171,10 +171,10 @@ namespace DALLALIN.RMS.WinService.Cores.ApiBiz
             // The service works out whether the payment amount needs the card password, and also
             // reports whether the amount is within the password-free limit and whether a password
             // is forced anyway.
-            bool needCheckPassword2 = (await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType)).CardPayNeedCheckPassword(request.PayAmount, out bool isFreeCheckAmountPay, out bool forceCheckMemberPwd);
+            bool needCheckPassword = (await GetConsumptionServiceAsync(request.ConsumptionId, request.OrderContextType)).CardPayNeedCheckPassword(request.PayAmount, out bool isFreeCheckAmountPay, out bool forceCheckMemberPwd);
             return new MPosCheckMemberCardPayResult
             {
-                NeedCheckPassword = needCheckPassword2,
+                NeedCheckPassword = needCheckPassword,
                 IsFreeCheckAmountPay = isFreeCheckAmountPay,
                 ForceCheckMemberPwd = forceCheckMemberPwd
             };
