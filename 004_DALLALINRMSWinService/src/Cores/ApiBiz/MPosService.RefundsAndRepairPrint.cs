@@ -59,7 +59,7 @@ public partial class MPosService : BaseWebApiServiceFacade
                 throw new MessageException("关联的消费单不存在，无法执行退款");
             }
 
-            if (consumption.ConsumptionStatus != 99)
+            if (consumption.ConsumptionStatus != (int)DiningOrderStatus.Settled)
             {
                 throw new MessageException("消费单未结账，无法执行退款");
             }
