@@ -3,7 +3,7 @@ using DALLALIN.RMS.POS.Cores.Models;
 namespace DALLALIN.RMS.POS.Cores;
 
 /// <summary>
-/// 返回点餐界面、清空购物车（原在不参与编译的分部文件 OrderDishInteractive.30.cs 中，主文件和点餐页调用）
+/// 返回点餐界面、清空购物车（原在不参与编译的分部文件 OrderDishInteractive.OrderingCommon.cs 中，主文件和点餐页调用）
 /// </summary>
 public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {

@@ -3,7 +3,7 @@ using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.ExtraVModels;
 namespace DALLALIN.RMS.POS.Cores;
 
 /// <summary>
-/// 修改购物车菜品数量（快餐点餐页调用；OrderDishInteractive.18.cs 中的同名方法不参与编译）
+/// 修改购物车菜品数量（快餐点餐页调用；OrderDishInteractive.ItemDiscountAndQuantity.cs 中的同名方法不参与编译）
 /// </summary>
 public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {

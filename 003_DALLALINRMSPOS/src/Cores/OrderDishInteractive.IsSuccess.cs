@@ -1,7 +1,7 @@
 namespace DALLALIN.RMS.POS.Cores;
 
 /// <summary>
-/// 操作成功标记（原在不参与编译的分部文件 OrderDishInteractive.14.cs 中，其他分部文件都用到）
+/// 操作成功标记（原在不参与编译的分部文件 OrderDishInteractive.DepositRefundAndManualDiscount.cs 中，其他分部文件都用到）
 /// </summary>
 public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAsyncDisposable
 {

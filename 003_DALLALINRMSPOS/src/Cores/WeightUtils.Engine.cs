@@ -10,7 +10,7 @@ namespace DALLALIN.RMS.POS.Cores
     /// </summary>
     public partial class WeightUtils
     {
-        #region 状态、重量与单例字段（WeightUtils.2.cs 中的同名成员；该片段调用的测试方法与配置类不存在，留在编译之外）
+        #region 状态、重量与单例字段（WeightUtils.ScaleProtocols.cs 中的同名成员；该片段调用的测试方法与配置类不存在，留在编译之外）
 
         /// <summary>
         /// PS-1X系列 查询失败重试次数
