@@ -108,9 +108,9 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                 bool findFlag = false;
                 if (items != null)
                 {
-                    foreach (var item1 in items)
+                    foreach (var newItem in items)
                     {
-                        if(item == item1)           //找到匹配的对象
+                        if(item == newItem)           //找到匹配的对象
                         {
                             findFlag = true;
                             break;

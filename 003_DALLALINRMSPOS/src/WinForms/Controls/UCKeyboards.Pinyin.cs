@@ -38,33 +38,33 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
             /// take back a trailing g, n or r from the syllable before it. Null, empty or
             /// whitespace input gives an empty string.
             /// </summary>
-            public static string SegmentPinyin(string A_0)
+            public static string SegmentPinyin(string letters)
             {
-                if (string.IsNullOrWhiteSpace(A_0)) { return ""; }
+                if (string.IsNullOrWhiteSpace(letters)) { return ""; }
 
                 string numsPinyinSegmentsString = string.Empty;
 
-                for (int A_1 = 0; A_1 < A_0.Length; A_1++)
+                for (int index = 0; index < letters.Length; index++)
                 {
                     string text;
-                    var B = A_0.ElementAt(A_1);
-                    text = B.ToString();
+                    var letter = letters.ElementAt(index);
+                    text = letter.ToString();
 
                     // Only consonant initials lead this branch; a, e, i, o, u, v and any other
                     // character go to the else branch.
                     if (shenmu.Contains(text))
                     {
-                        int num2 = 0;
-                        int n2 = A_1;
+                        int syllableLength = 0;
+                        int syllableStart = index;
 
                         #region  处理'z', 'c', 's'，判断是否存在h 这种i是否在zcs中存在h
 
-                        // A following h joins z, c or s into zh, ch or sh and is consumed here. n2
+                        // A following h joins z, c or s into zh, ch or sh and is consumed here. syllableStart
                         // still marks where the syllable started, so the substring below covers
                         // both letters.
-                        if (SibilantInitials.Contains(text) && A_1 + 1 < A_0.Length && A_0.ElementAt(A_1 + 1) == 'h')
+                        if (SibilantInitials.Contains(text) && index + 1 < letters.Length && letters.ElementAt(index + 1) == 'h')
                         {
-                            A_1++;
+                            index++;
                             text += 'h';
                         }
 
@@ -72,30 +72,30 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
 
                         // Longest finals are tried first, so "xiang" takes "iang" rather than "ia"
                         // or "i".
-                        var list2 = GetFinals(text).ToList().OrderByDescending(a => a.Length).ToList();
-                        var str = A_0.Substring(A_1 + 1);
+                        var finals = GetFinals(text).ToList().OrderByDescending(a => a.Length).ToList();
+                        var rest = letters.Substring(index + 1);
 
-                        foreach (var s in list2)
+                        foreach (var s in finals)
                         {
-                            if (str.StartsWith(s))
+                            if (rest.StartsWith(s))
                             {
-                                num2 += s.Length;
+                                syllableLength += s.Length;
                                 break;
                             }
                         }
-                        // num2 becomes the final's length plus one for the initial letter; for zh,
-                        // ch and sh the extra h is covered because A_1 has already moved past it.
-                        // Example: "zhang" gives num2 = 4, A_1 = 1, and a substring length of 4 +
+                        // syllableLength becomes the final's length plus one for the initial letter; for zh,
+                        // ch and sh the extra h is covered because index has already moved past it.
+                        // Example: "zhang" gives syllableLength = 4, index = 1, and a substring length of 4 +
                         // 1 - 0 = 5.
-                        if (num2 > 0)
+                        if (syllableLength > 0)
                         {
-                            num2++;
-                            if (A_0.Length >= A_1 + num2)
+                            syllableLength++;
+                            if (letters.Length >= index + syllableLength)
                             {
-                                numsPinyinSegmentsString = numsPinyinSegmentsString + A_0.Substring(n2, num2 + A_1 - n2).TrimEnd('\'') + '\'';
-                                // Moves A_1 to the last letter of the final, so the loop increment
+                                numsPinyinSegmentsString = numsPinyinSegmentsString + letters.Substring(syllableStart, syllableLength + index - syllableStart).TrimEnd('\'') + '\'';
+                                // Moves index to the last letter of the final, so the loop increment
                                 // lands on the next syllable.
-                                A_1 += num2 - 1;
+                                index += syllableLength - 1;
                             }
                         }
                         else
@@ -122,10 +122,10 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                 // start this vowel's syllable instead. It is given back only if
                                 // what remains is still a valid syllable. For "xianan" the first
                                 // pass yields "xian'"; at the second "a" this turns it into "xia'"
-                                // and steps A_1 back to the "n".
+                                // and steps index back to the "n".
                                 int lastMarkIndex = numsPinyinSegmentsString.LastIndexOf("'");
                                 string rm_lastpinyinSegmentStrig_part;
-                                string text2 = string.Empty;
+                                string leadingLetters = string.Empty;
 
                                 //  存在分割
                                 if (lastMarkIndex != -1)
@@ -133,41 +133,41 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                                     rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString.Substring(lastMarkIndex + 1);
                                     if (rm_lastpinyinSegmentStrig_part.Length > 1)
                                         rm_lastpinyinSegmentStrig_part = rm_lastpinyinSegmentStrig_part.Remove(rm_lastpinyinSegmentStrig_part.Length - 1, 1);
-                                    text2 = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
+                                    leadingLetters = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
                                 }
                                 //  只有一个字母
                                 else if (numsPinyinSegmentsString.Length == 1)
                                 {
                                     rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString;
-                                    text2 = rm_lastpinyinSegmentStrig_part;
+                                    leadingLetters = rm_lastpinyinSegmentStrig_part;
                                 }
                                 else
                                 {
                                     rm_lastpinyinSegmentStrig_part = numsPinyinSegmentsString;
                                     rm_lastpinyinSegmentStrig_part = rm_lastpinyinSegmentStrig_part.Remove(rm_lastpinyinSegmentStrig_part.Length - 1, 1);
-                                    text2 = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
+                                    leadingLetters = rm_lastpinyinSegmentStrig_part.Length >= 2 ? rm_lastpinyinSegmentStrig_part.Substring(0, 2) : rm_lastpinyinSegmentStrig_part;
                                 }
 
                                 // zh, ch and sh are two letters long, so the remaining final is
                                 // checked from index 2; other initials are checked from index 1.
-                                if (text2 == "zh" || text2 == "ch" || text2 == "sh")
+                                if (leadingLetters == "zh" || leadingLetters == "ch" || leadingLetters == "sh")
                                 {
-                                    if (GetFinals(text2).ToList().Contains(rm_lastpinyinSegmentStrig_part.Substring(2)))
+                                    if (GetFinals(leadingLetters).ToList().Contains(rm_lastpinyinSegmentStrig_part.Substring(2)))
                                     {
                                         numsPinyinSegmentsString = numsPinyinSegmentsString.Remove(numsPinyinSegmentsString.Length - 1, 1).TrimEnd('\'') + '\'';
-                                        // A_1 now points at the released consonant, which the
+                                        // index now points at the released consonant, which the
                                         // zero-initial lookup below uses as the start of the new
                                         // syllable.
-                                        A_1--;
+                                        index--;
                                     }
                                 }
                                 else
                                 {
-                                    B = rm_lastpinyinSegmentStrig_part.ElementAt(0);
-                                    if (GetFinals(B.ToString())?.Contains(rm_lastpinyinSegmentStrig_part.Substring(1)) == true)
+                                    letter = rm_lastpinyinSegmentStrig_part.ElementAt(0);
+                                    if (GetFinals(letter.ToString())?.Contains(rm_lastpinyinSegmentStrig_part.Substring(1)) == true)
                                     {
                                         numsPinyinSegmentsString = numsPinyinSegmentsString.Remove(numsPinyinSegmentsString.Length - 1, 1).TrimEnd('\'') + '\'';
-                                        A_1--;
+                                        index--;
                                     }
                                 }
                             }
@@ -177,30 +177,30 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
                             if (numsPinyinSegmentsString.Length > 0 && !numsPinyinSegmentsString.EndsWith('\''))
                                 numsPinyinSegmentsString += '\'';
 
-                            // Matches a zero-initial final in the text after A_1. Continuing the
-                            // example, A_1 = 3 and the rest is "an", so num2 = 2 + 1. The
+                            // Matches a zero-initial final in the text after index. Continuing the
+                            // example, index = 3 and the rest is "an", so syllableLength = 2 + 1. The
                             // substring from index 3 of length 3 appends "nan'", giving
                             // "xia'nan'".
-                            int num2 = 0;
-                            int n3 = A_1;
-                            var list3 = ZeroInitialFinals.ToList().OrderByDescending(a => a.Length).ToList();
-                            int offset = A_0.ElementAt(A_1).ToString() == text ? 0 : 1;
-                            var str2 = A_0.Substring(A_1 + offset);
-                            foreach (var s in list3)
+                            int syllableLength = 0;
+                            int syllableStart = index;
+                            var finals = ZeroInitialFinals.ToList().OrderByDescending(a => a.Length).ToList();
+                            int offset = letters.ElementAt(index).ToString() == text ? 0 : 1;
+                            var rest = letters.Substring(index + offset);
+                            foreach (var s in finals)
                             {
-                                if (str2.StartsWith(s))
+                                if (rest.StartsWith(s))
                                 {
-                                    num2 += s.Length;
+                                    syllableLength += s.Length;
                                     break;
                                 }
                             }
-                            if (num2 > 0)
+                            if (syllableLength > 0)
                             {
-                                num2 += offset;
-                                if (A_0.Length >= A_1 + num2)
+                                syllableLength += offset;
+                                if (letters.Length >= index + syllableLength)
                                 {
-                                    numsPinyinSegmentsString = numsPinyinSegmentsString + A_0.Substring(n3, num2 + A_1 - n3).TrimEnd('\'') + '\'';
-                                    A_1 += num2 - 1;
+                                    numsPinyinSegmentsString = numsPinyinSegmentsString + letters.Substring(syllableStart, syllableLength + index - syllableStart).TrimEnd('\'') + '\'';
+                                    index += syllableLength - 1;
                                 }
                             }
                             else
@@ -223,74 +223,74 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
             /// Returns the finals allowed after an initial; zh, ch and sh share the lists of z, c
             /// and s. Anything not listed returns null.
             /// </summary>
-            private static string[] GetFinals(string A_0)
+            private static string[] GetFinals(string initial)
             {
-                string[] array = null;
-                switch (A_0)
+                string[] finals = null;
+                switch (initial)
                 {
                     case "b":
-                        array = FinalsB;
+                        finals = FinalsB;
                         break;
                     case "p":
-                        array = FinalsP;
+                        finals = FinalsP;
                         break;
                     case "m":
-                        array = FinalsM;
+                        finals = FinalsM;
                         break;
                     case "f":
-                        array = FinalsF;
+                        finals = FinalsF;
                         break;
                     case "d":
-                        array = FinalsD;
+                        finals = FinalsD;
                         break;
                     case "t":
-                        array = FinalsT;
+                        finals = FinalsT;
                         break;
                     case "n":
                     case "l":
-                        array = FinalsNL;
+                        finals = FinalsNL;
                         break;
                     case "g":
                     case "k":
                     case "h":
-                        array = FinalsGKH;
+                        finals = FinalsGKH;
                         break;
                     case "j":
                     case "q":
                     case "x":
-                        array = FinalsJQX;
+                        finals = FinalsJQX;
                         break;
                     case "zh":
                     case "z":
-                        array = FinalsZ;
+                        finals = FinalsZ;
                         break;
                     case "ch":
                     case "c":
-                        array = FinalsC;
+                        finals = FinalsC;
                         break;
                     case "sh":
                     case "s":
-                        array = FinalsS;
+                        finals = FinalsS;
                         break;
                     case "r":
-                        array = FinalsR;
+                        finals = FinalsR;
                         break;
                     case "y":
-                        array = FinalsY;
+                        finals = FinalsY;
                         break;
                     case "w":
-                        array = FinalsW;
+                        finals = FinalsW;
                         break;
                 }
 
-                return array;
+                return finals;
             }
             /// <summary>
             /// Initials that open the first branch of SegmentPinyin; y and w are treated as
             /// initials too.
             /// </summary>
-            public static string[] shenmu = ((IEnumerable<char>)"bpmfdtnlgkhjqxzcsywr".ToCharArray()).Select(text => text.ToString()).ToArray();
-            public static string[] SibilantInitials = ((IEnumerable<char>)"zcs".ToCharArray()).Select((char a) => a.ToString()).ToArray();
+            public static string[] shenmu = "bpmfdtnlgkhjqxzcsywr".ToCharArray().Select(text => text.ToString()).ToArray();
+            public static string[] SibilantInitials = "zcs".ToCharArray().Select((char a) => a.ToString()).ToArray();
             static string[] FinalsB = "a o ai ei ao an en ang eng i ie iao ian in ing u".Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             static string[] FinalsP = "a o ai ei ao ou an en ang eng i ie iao ian in ing u".Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             static string[] FinalsM = "a e o ai ei ao an en ang eng i ie iao iu ian in ing u".Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -314,11 +314,11 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
         }
         /// <summary>
         /// Sends the chosen text to the focused field, then clears the typed pinyin, its label and
-        /// the candidate list so the next input starts fresh. A_0 must not be null.
+        /// the candidate list so the next input starts fresh. text must not be null.
         /// </summary>
-        private void CommitPinyinText(object A_0)
+        private void CommitPinyinText(object text)
         {
-            DALLALIN.RMS.POS.Cores.WindowsKeyboardManager.SendTextToInput(A_0.ToString());
+            DALLALIN.RMS.POS.Cores.WindowsKeyboardManager.SendTextToInput(text.ToString());
             _inputPinyin.Clear();
             lblPinyin.Text = string.Empty;
             pyWords.DataSource = new List<string>();
