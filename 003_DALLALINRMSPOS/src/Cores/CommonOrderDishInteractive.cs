@@ -446,8 +446,8 @@ namespace DALLALIN.RMS.POS.Cores
                 var result = await orderDishHelper.EditOrderMultiDish(item.Item, item.Item.MutilChildItems);
                 if (result.Item1)
                 {
-                    var result2 = result.Item2;
-                    foreach (var play in result2)
+                    var editedItems = result.Item2;
+                    foreach (var play in editedItems)
                     {
                         //设置必点做法出品类型信息
                         if (play.ItemType == OrderDishItemType.NoCook && play.PackageFlag != OrderDishPackageFlag.Main)
@@ -458,9 +458,9 @@ namespace DALLALIN.RMS.POS.Cores
                             play.RefreshMustRequestExtra(OrderDishHelper.GetDishMustRequestTypes(play.ItemId, GetCookingMappingDishIdList.Invoke().GetValueOrDefault(play.ItemId)));
                         }
                     }
-                    ConvertOrderItemCooking(result2);
+                    ConvertOrderItemCooking(editedItems);
                     _orderLogic.RemoveShopCartItem(item.Id);
-                    _orderLogic.AddToShopCart(result2, false, false);
+                    _orderLogic.AddToShopCart(editedItems, false, false);
                     await DishInteractive.RefreshOrderDishes();
                 }
             }
@@ -495,8 +495,8 @@ namespace DALLALIN.RMS.POS.Cores
                     var result = await orderDishHelper.EditOrderPackageDish(packageItem.FirstOriginItem, unitCookings, allDishTypes, allDishes);
                     if (result.Item1)
                     {
-                        var result2 = result.Item2;
-                        foreach (var play in result2)
+                        var editedItems = result.Item2;
+                        foreach (var play in editedItems)
                         {
                             //设置必点做法出品类型信息
                             if (play.ItemType == OrderDishItemType.NoCook && play.PackageFlag != OrderDishPackageFlag.Main)
@@ -504,10 +504,10 @@ namespace DALLALIN.RMS.POS.Cores
                                 play.RefreshMustRequestExtra(OrderDishHelper.GetDishMustRequestTypes(play.ItemId, GetCookingMappingDishIdList.Invoke().GetValueOrDefault(play.ItemId)));
                             }
                         }
-                        ConvertOrderItemCooking(result2);
+                        ConvertOrderItemCooking(editedItems);
                         // The set-menu's child list is replaced in place under the same group id
                         // instead of being removed and re-added.
-                        _orderLogic.ChangeShopCartPackageInfo(packageItem.Id, result2);
+                        _orderLogic.ChangeShopCartPackageInfo(packageItem.Id, editedItems);
                         //刷新子商品菜单
                         await DishInteractive.RefreshOrderDishes();
                     }

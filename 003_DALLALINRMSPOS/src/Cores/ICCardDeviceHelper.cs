@@ -102,12 +102,12 @@ public static class ICCardDeviceHelper
                 AbstractCardDeviceApi cardDeviceApi = CardDeviceFactory.GetCardDeviceApi(item.ReaderType, "USB", 9600);
                 if (cardDeviceApi != null)
                 {
-                    (bool flag, string str) = cardDeviceApi.WriteCard(cardNo, ShopConfig.Instance.MerchantCode);
+                    (bool success, string result) = cardDeviceApi.WriteCard(cardNo, ShopConfig.Instance.MerchantCode);
                     // The first reader that reports success with a non-blank result wins; empty
                     // means every reader failed.
-                    if (flag && !str.IsNullOrWhiteSpace())
+                    if (success && !result.IsNullOrWhiteSpace())
                     {
-                        return str;
+                        return result;
                     }
                 }
             }
@@ -129,12 +129,12 @@ public static class ICCardDeviceHelper
                 AbstractCardDeviceApi cardDeviceApi = CardDeviceFactory.GetCardDeviceApi(item.ReaderType, "USB", 9600);
                 if (cardDeviceApi != null)
                 {
-                    (bool flag, string str) = cardDeviceApi.ResetToEmptyCard(ShopConfig.Instance.MerchantCode);
+                    (bool success, string result) = cardDeviceApi.ResetToEmptyCard(ShopConfig.Instance.MerchantCode);
                     // Same first-success rule as writing; the merchant code is passed so the
                     // device can reset the card for this merchant.
-                    if (flag && !str.IsNullOrWhiteSpace())
+                    if (success && !result.IsNullOrWhiteSpace())
                     {
-                        return str;
+                        return result;
                     }
                 }
             }

@@ -121,9 +121,9 @@ public static partial class LocalBusiness
         }
     }
 
-    public static BillTableStatusType GetTableStatus(TableOrderVModel temp)
+    public static BillTableStatusType GetTableStatus(TableOrderVModel table)
     {
-        return BusinessHelper.GetTableStatus(temp);
+        return BusinessHelper.GetTableStatus(table);
     }
 
     //获取符合搜索条件的台桌

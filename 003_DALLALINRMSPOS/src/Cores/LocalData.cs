@@ -258,12 +258,12 @@ public partial class LocalData
             // The default printer always comes first and is never repeated. If reading the drivers
             // fails partway, the printers found so far are still returned.
             lstPrinters.Add(DefaultPrinter);//添加默认打印机
-            foreach (string val in PrinterSettings.InstalledPrinters)
+            foreach (string printerName in PrinterSettings.InstalledPrinters)
             {
                 //排除重复打印机
-                if (!lstPrinters.Contains(val))
+                if (!lstPrinters.Contains(printerName))
                 {
-                    lstPrinters.Add(val);
+                    lstPrinters.Add(printerName);
                 }
             }
         }

@@ -89,9 +89,9 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
     /// <param name="ev">手动整单折扣事件参数</param>
     private async Task AfterDiscountSetAsync(ManualOrderDiscountEventArgs ev)
     {
-        // val is the same object as ev.Data, so the stamping below changes the event's data as
+        // discount is the same object as ev.Data, so the stamping below changes the event's data as
         // well.
-        var val = ev.Data;
+        var discount = ev.Data;
         // Promotion-type discounts are checked under SelectPromotionTypeDiscount with the discount
         // rule; every other type falls to SelectReduceTypeDiscount with the reduce rule.
         var hasPromoRight = ev.Data.Type == ManualOrderDiscountParamVModel.DiscountType.Promotion
@@ -103,21 +103,21 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    // discount for the check never touches the live
                                                    // order; only the copy gets the discount and promo
                                                    // list that the special-permission rule inspects.
-                                                   var service1 = Service.OrderLogic.DeepClone();
-                                                   var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
+                                                   var orderLogicCopy = Service.OrderLogic.DeepClone();
+                                                   var discountCopy = ObjectCopyUtil.DeepCloneByEmit(discount);
                                                    // The authorizer comes from LocalData.AuthStaffId
                                                    // while the operator is always the current staff, so
                                                    // the two names can differ when a supervisor
                                                    // authorizes for someone else.
-                                                   v1.AuthId      = LocalData.AuthStaffId;
-                                                   v1.AuthName    = DataCache.Instance.GetStaffDisplayNameById(v1.AuthId);
-                                                   v1.OperatorId   = LocalData.CurrentStaffId;
-                                                   v1.OperatorName = DataCache.Instance.GetStaffDisplayNameById(v1.OperatorId);
-                                                   service1.SetOrderManualDiscount(v1, false);
+                                                   discountCopy.AuthId      = LocalData.AuthStaffId;
+                                                   discountCopy.AuthName    = DataCache.Instance.GetStaffDisplayNameById(discountCopy.AuthId);
+                                                   discountCopy.OperatorId   = LocalData.CurrentStaffId;
+                                                   discountCopy.OperatorName = DataCache.Instance.GetStaffDisplayNameById(discountCopy.OperatorId);
+                                                   orderLogicCopy.SetOrderManualDiscount(discountCopy, false);
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
-                                                                                                  service1.Consumption.Id,
-                                                                                                  service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                  orderLogicCopy.Consumption.Id,
+                                                                                                  orderLogicCopy.ConsumptionPromos,
+                                                                                                  orderLogicCopy.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                   LocalData.CurrentUser);
                                                },
                                                checkOtherPower: loginInfo =>
@@ -126,48 +126,48 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                    // to authorize, so the copy is stamped with that
                                                    // staff member's id as AuthId and checked against
                                                    // their login info instead of the current user.
-                                                   var service1 = Service.OrderLogic.DeepClone();
-                                                   var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
-                                                   v1.AuthId      = loginInfo.StaffId;
-                                                   v1.AuthName    = DataCache.Instance.GetStaffDisplayNameById(v1.AuthId);
-                                                   v1.OperatorId   = LocalData.CurrentStaffId;
-                                                   v1.OperatorName = DataCache.Instance.GetStaffDisplayNameById(v1.OperatorId);
-                                                   service1.SetOrderManualDiscount(v1, false);
+                                                   var orderLogicCopy = Service.OrderLogic.DeepClone();
+                                                   var discountCopy = ObjectCopyUtil.DeepCloneByEmit(discount);
+                                                   discountCopy.AuthId      = loginInfo.StaffId;
+                                                   discountCopy.AuthName    = DataCache.Instance.GetStaffDisplayNameById(discountCopy.AuthId);
+                                                   discountCopy.OperatorId   = LocalData.CurrentStaffId;
+                                                   discountCopy.OperatorName = DataCache.Instance.GetStaffDisplayNameById(discountCopy.OperatorId);
+                                                   orderLogicCopy.SetOrderManualDiscount(discountCopy, false);
                                                    return UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog,
-                                                                                                  service1.Consumption.Id,
-                                                                                                  service1.ConsumptionPromos,
-                                                                                                  service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                  orderLogicCopy.Consumption.Id,
+                                                                                                  orderLogicCopy.ConsumptionPromos,
+                                                                                                  orderLogicCopy.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                   loginInfo);
                                                })
             : await Container.RightVerifyPower(Role.PosOperateType.SelectReduceTypeDiscount,
                                                andOtherPower: () =>
                                                {
-                                                   var service1 = Service.OrderLogic.DeepClone();
-                                                   var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
-                                                   v1.AuthId      = LocalData.AuthStaffId;
-                                                   v1.AuthName    = DataCache.Instance.GetStaffDisplayNameById(v1.AuthId);
-                                                   v1.OperatorId   = LocalData.CurrentStaffId;
-                                                   v1.OperatorName = DataCache.Instance.GetStaffDisplayNameById(v1.OperatorId);
-                                                   service1.SetOrderManualDiscount(v1, false);
+                                                   var orderLogicCopy = Service.OrderLogic.DeepClone();
+                                                   var discountCopy = ObjectCopyUtil.DeepCloneByEmit(discount);
+                                                   discountCopy.AuthId      = LocalData.AuthStaffId;
+                                                   discountCopy.AuthName    = DataCache.Instance.GetStaffDisplayNameById(discountCopy.AuthId);
+                                                   discountCopy.OperatorId   = LocalData.CurrentStaffId;
+                                                   discountCopy.OperatorName = DataCache.Instance.GetStaffDisplayNameById(discountCopy.OperatorId);
+                                                   orderLogicCopy.SetOrderManualDiscount(discountCopy, false);
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
-                                                                                                service1.Consumption.Id,
-                                                                                                service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                orderLogicCopy.Consumption.Id,
+                                                                                                orderLogicCopy.ConsumptionPromos,
+                                                                                                orderLogicCopy.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                 LocalData.CurrentUser);
                                                },
                                                checkOtherPower: loginInfo =>
                                                {
-                                                   var service1 = Service.OrderLogic.DeepClone();
-                                                   var v1       = ObjectCopyUtil.DeepCloneByEmit(val);
-                                                   v1.AuthId      = loginInfo.StaffId;
-                                                   v1.AuthName    = DataCache.Instance.GetStaffDisplayNameById(v1.AuthId);
-                                                   v1.OperatorId   = LocalData.CurrentStaffId;
-                                                   v1.OperatorName = DataCache.Instance.GetStaffDisplayNameById(v1.OperatorId);
-                                                   service1.SetOrderManualDiscount(v1, false);
+                                                   var orderLogicCopy = Service.OrderLogic.DeepClone();
+                                                   var discountCopy = ObjectCopyUtil.DeepCloneByEmit(discount);
+                                                   discountCopy.AuthId      = loginInfo.StaffId;
+                                                   discountCopy.AuthName    = DataCache.Instance.GetStaffDisplayNameById(discountCopy.AuthId);
+                                                   discountCopy.OperatorId   = LocalData.CurrentStaffId;
+                                                   discountCopy.OperatorName = DataCache.Instance.GetStaffDisplayNameById(discountCopy.OperatorId);
+                                                   orderLogicCopy.SetOrderManualDiscount(discountCopy, false);
                                                    return UIHelper.CheckReduceSpecialPermission(Container.AlertDialog,
-                                                                                                service1.Consumption.Id,
-                                                                                                service1.ConsumptionPromos,
-                                                                                                service1.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
+                                                                                                orderLogicCopy.Consumption.Id,
+                                                                                                orderLogicCopy.ConsumptionPromos,
+                                                                                                orderLogicCopy.ConsumptionPromos.Where(s => s.TotalPromoAmount > 0).ToList(),
                                                                                                 loginInfo);
                                                });
 
@@ -180,14 +180,14 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // The real discount is stamped with the authorizer and operator only after the check
         // passes. The copies above were throwaway, so these values have to be set again here on
         // the object that is actually applied.
-        val.AuthId       = LocalData.AuthStaffId;
-        val.AuthName     = DataCache.Instance.GetStaffDisplayNameById(val.AuthId);
-        val.OperatorId   = LocalData.CurrentStaffId;
-        val.OperatorName = DataCache.Instance.GetStaffDisplayNameById(val.OperatorId);
+        discount.AuthId       = LocalData.AuthStaffId;
+        discount.AuthName     = DataCache.Instance.GetStaffDisplayNameById(discount.AuthId);
+        discount.OperatorId   = LocalData.CurrentStaffId;
+        discount.OperatorName = DataCache.Instance.GetStaffDisplayNameById(discount.OperatorId);
 
         // A manual order discount can clash with promotions already on the order; an empty or null
         // result means there is no clash and the dialog is skipped.
-        var manualDiscountPromoConflicts = Service.OrderLogic.CheckManualOrderDiscountPromoConflict(val);
+        var manualDiscountPromoConflicts = Service.OrderLogic.CheckManualOrderDiscountPromoConflict(discount);
         if (!manualDiscountPromoConflicts.IsNullOrEmpty())
         {
             // Any answer other than Yes, including closing the dialog, leaves the order unchanged.
@@ -201,7 +201,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                                                                                                       {
                                                                                                           {
                                                                                                               nameof(OrderPromoConflictMsgDialog.CurrentPromoCode),
-                                                                                                              val.Type == ManualOrderDiscountParamVModel.DiscountType.Promotion ? PromotionCode.DISPLAY_MANUAL__DO__PROMOTION_DISC : PromotionCode.DISPLAY_MANUAL_REDUCE
+                                                                                                              discount.Type == ManualOrderDiscountParamVModel.DiscountType.Promotion ? PromotionCode.DISPLAY_MANUAL__DO__PROMOTION_DISC : PromotionCode.DISPLAY_MANUAL_REDUCE
                                                                                                           },
                                                                                                           {
                                                                                                               nameof(OrderPromoConflictMsgDialog.ConflictPromos), manualDiscountPromoConflicts
@@ -218,7 +218,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         // only if none of the earlier steps threw.
         await Container.InvokeInLoadingWithLoadingTimer(async () =>
                                                         {
-                                                            await Service.SetOrderManualDiscount(val);
+                                                            await Service.SetOrderManualDiscount(discount);
                                                             await ev.Sender.Close();
                                                             await RefreshOrderDishes();
                                                             isSuccess = true;
