@@ -36,8 +36,7 @@ public sealed partial class OrderDishInteractive:BaseOrderDishInteractive,IAsync
         });
         // The updated order logic is read only after the payment call finishes, so callers see the
         // state as it stands after the deposit was applied.
-        var logic = Service.OrderLogic;
-        return logic;
+        return Service.OrderLogic;
     }
 
     /// <summary>
@@ -95,7 +94,6 @@ public sealed partial class OrderDishInteractive:BaseOrderDishInteractive,IAsync
             OperatorName = LocalData.CurrentStaffName,
             ConsumptionDepositId = consumptionDeposit.Id
         });
-        var logic = Service.OrderLogic;
-        return logic;
+        return Service.OrderLogic;
     }
 }

@@ -109,8 +109,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 var loginBi = new AccountService().GenerateLoginInfo(authStaff);
                 if (loginBi != null)
                 {
-                    var permission = await UIHelper.CheckPresentItemsSpecialPermission(Container.AlertDialog, consumption, filteredPresentPromos, allItems, presentItems, loginBi);
-                    return permission;
+                    return await UIHelper.CheckPresentItemsSpecialPermission(Container.AlertDialog, consumption, filteredPresentPromos, allItems, presentItems, loginBi);
                 }
             }
         }
@@ -141,8 +140,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 var loginBi = new AccountService().GenerateLoginInfo(lastDiscountAuthStaff);
                 if (loginBi != null)
                 {
-                    var permission = await UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog, consumptionId, allPromos, discountPromos, loginBi);
-                    return permission;
+                    return await UIHelper.CheckDiscountSpecialPermission(Container.AlertDialog, consumptionId, allPromos, discountPromos, loginBi);
                 }
 
             }
@@ -170,8 +168,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
                 var loginBi = new AccountService().GenerateLoginInfo(lastReduceAuthStaff);
                 if (loginBi != null)
                 {
-                    var permission = await UIHelper.CheckReduceSpecialPermission(Container.AlertDialog, consumptionId, allPromos, reducePromos, loginBi);
-                    return permission;
+                    return await UIHelper.CheckReduceSpecialPermission(Container.AlertDialog, consumptionId, allPromos, reducePromos, loginBi);
                 }
             }
         }
