@@ -184,7 +184,7 @@ public class LocalServiceChecker
                 var settingConnectionString = await DbConnectHelper.GetSettingConnectionString();
                 await DbConnectHelper.SaveServiceSettingConnectionString(settingConnectionString);
 
-                var psi2 = new ProcessStartInfo{
+                var installStartInfo = new ProcessStartInfo{
                     FileName = "cmd.exe",
                     Arguments = "/C \"" + Path.Combine(winServicePath, "installService.bat") + "\"",
                     WindowStyle = ProcessWindowStyle.Hidden,
@@ -193,8 +193,8 @@ public class LocalServiceChecker
                     RedirectStandardOutput = true,
                     RedirectStandardError = true
                 };
-                using var processLPR = Process.Start(psi2);
-                processLPR?.WaitForExit();
+                using var installProcess = Process.Start(installStartInfo);
+                installProcess?.WaitForExit();
             }
 
             // This waits three seconds after the install script exits, before auto-start is turned

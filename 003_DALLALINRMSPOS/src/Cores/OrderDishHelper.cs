@@ -605,13 +605,13 @@ public class OrderDishHelper
             {
                 if (d.CurrentSpec != null)
                 {
-                    var dish2 = DataCache.Instance.GetDishViewById(d.Dish.Dish.DishId);
-                    if (dish2 != null)
+                    var dishView = DataCache.Instance.GetDishViewById(d.Dish.Dish.DishId);
+                    if (dishView != null)
                     {
                         var newdish = dishes.Find(t => t.Dish.DishId == d.Dish.Dish.DishId);
                         if (newdish == null)
                         {
-                            newdish = dish2.ToDishPriceModel();
+                            newdish = dishView.ToDishPriceModel();
                         }
                         if (newdish != null)
                         {
@@ -697,7 +697,7 @@ public class OrderDishHelper
     /// <returns></returns>
     public static List<OrderItemData> SetGroupPackageDishesResult(OrderItemData mainItem, List<PackageOrderDishViewModel> selectedDishes, decimal packageOrgPrice, string packageDishName, decimal packageItemNum)
     {
-        var dishitems2 = new List<OrderItemData>();
+        var packageItems = new List<OrderItemData>();
 
         // Works on a clone so the caller's main line is not changed.
         OrderItemData orderDish = mainItem.DeepCloneByEmit();
@@ -744,12 +744,12 @@ public class OrderDishHelper
             tdish.OrderDishModel.IsTakeOut = 0;
         }
 
-        dishitems2.Add(orderDish);
-        dishitems2.AddRange(tmpSelectedDishes.Select(t => t.OrderDishModel));
+        packageItems.Add(orderDish);
+        packageItems.AddRange(tmpSelectedDishes.Select(t => t.OrderDishModel));
 
         orderDish.ItemNum = packageItemNum;
-        OrderModel.ChangeOrderPackageItemsNum(dishitems2);
-        return dishitems2;
+        OrderModel.ChangeOrderPackageItemsNum(packageItems);
+        return packageItems;
     }
 
     /// <summary>

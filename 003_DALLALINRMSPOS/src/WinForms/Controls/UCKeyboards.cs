@@ -411,7 +411,7 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
 
 
 
-            var lblStyle1 = new LabelStyle()
+            var smallLblStyle = new LabelStyle()
             {
                 FontSize = 14,
             };
@@ -419,42 +419,42 @@ namespace DALLALIN.RMS.POS.WinForms.Controls
 
             // label48 and exLabel38 also receive the 18-point style above. This 14-point style is
             // applied last.
-            label27.SetUISytle(lblStyle1);
-            label37.SetUISytle(lblStyle1);
-            label48.SetUISytle(lblStyle1);
-            exLabel38.SetUISytle(lblStyle1);
-            label49.SetUISytle(lblStyle1);
-            label50.SetUISytle(lblStyle1);
-            label51.SetUISytle(lblStyle1);
-            btnEnter3.SetUISytle(lblStyle1);
-            btnBack3.SetUISytle(lblStyle1);
+            label27.SetUISytle(smallLblStyle);
+            label37.SetUISytle(smallLblStyle);
+            label48.SetUISytle(smallLblStyle);
+            exLabel38.SetUISytle(smallLblStyle);
+            label49.SetUISytle(smallLblStyle);
+            label50.SetUISytle(smallLblStyle);
+            label51.SetUISytle(smallLblStyle);
+            btnEnter3.SetUISytle(smallLblStyle);
+            btnBack3.SetUISytle(smallLblStyle);
 
 
-            exLabel39.SetUISytle(lblStyle1);
-            exLabel18.SetUISytle(lblStyle1);
-            exLabel40.SetUISytle(lblStyle1);
-            btnEnter4.SetUISytle(lblStyle1);
+            exLabel39.SetUISytle(smallLblStyle);
+            exLabel18.SetUISytle(smallLblStyle);
+            exLabel40.SetUISytle(smallLblStyle);
+            btnEnter4.SetUISytle(smallLblStyle);
 
-            btnBack4.SetUISytle(lblStyle1);
-            label4.SetUISytle(lblStyle1);
-            label15.SetUISytle(lblStyle1);
-            label14.SetUISytle(lblStyle1);
-            btnEnter1.SetUISytle(lblStyle1);
-            btnBack1.SetUISytle(lblStyle1);
-            exLabel6.SetUISytle(lblStyle1);
-            btnTopWord.SetUISytle(lblStyle1);
-            btnNormalWord1.SetUISytle(lblStyle1);
-            btnNormalWord2.SetUISytle(lblStyle1);
-            btnNormalWord3.SetUISytle(lblStyle1);
-            btnNormalWord4.SetUISytle(lblStyle1);
-            btnNormalWord5.SetUISytle(lblStyle1);
-            btnNormalWord6.SetUISytle(lblStyle1);
-            exLabel9.SetUISytle(lblStyle1);
-            exLabel12.SetUISytle(lblStyle1);
-            btnEnter2.SetUISytle(lblStyle1);
-            btnBack2.SetUISytle(lblStyle1);
-            lblHandWriteSpec.SetUISytle(lblStyle1);
-            exLabel13.SetUISytle(lblStyle1);
+            btnBack4.SetUISytle(smallLblStyle);
+            label4.SetUISytle(smallLblStyle);
+            label15.SetUISytle(smallLblStyle);
+            label14.SetUISytle(smallLblStyle);
+            btnEnter1.SetUISytle(smallLblStyle);
+            btnBack1.SetUISytle(smallLblStyle);
+            exLabel6.SetUISytle(smallLblStyle);
+            btnTopWord.SetUISytle(smallLblStyle);
+            btnNormalWord1.SetUISytle(smallLblStyle);
+            btnNormalWord2.SetUISytle(smallLblStyle);
+            btnNormalWord3.SetUISytle(smallLblStyle);
+            btnNormalWord4.SetUISytle(smallLblStyle);
+            btnNormalWord5.SetUISytle(smallLblStyle);
+            btnNormalWord6.SetUISytle(smallLblStyle);
+            exLabel9.SetUISytle(smallLblStyle);
+            exLabel12.SetUISytle(smallLblStyle);
+            btnEnter2.SetUISytle(smallLblStyle);
+            btnBack2.SetUISytle(smallLblStyle);
+            lblHandWriteSpec.SetUISytle(smallLblStyle);
+            exLabel13.SetUISytle(smallLblStyle);
         }
 
         /// <summary>
