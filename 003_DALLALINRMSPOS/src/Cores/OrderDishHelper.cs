@@ -796,10 +796,10 @@ public class OrderDishHelper
                         }
 
                         // A fixed count of 0 or less is treated as 1.
-                        decimal itemnum2 = d.PackageDish.SubDishFixNum > 0 ? d.PackageDish.SubDishFixNum : 1;
+                        decimal subDishNum = d.PackageDish.SubDishFixNum > 0 ? d.PackageDish.SubDishFixNum : 1;
                         if (tmpdish != null)
                         {
-                            tmpdish.MultipleNum = d.PackageDish.IsMust == 1 ? itemnum2 : 1;
+                            tmpdish.MultipleNum = d.PackageDish.IsMust == 1 ? subDishNum : 1;
                             tmpdish.PackgeFixedNum = d.PackageDish.SubDishFixNum;
                             // Required dishes start at multiple × number of sets. Optional dishes
                             // start at 0 unless they are marked as default below.
@@ -809,7 +809,7 @@ public class OrderDishHelper
                             tmpdish.PackageFlag = OrderDishPackageFlag.DisplayDish;
 
                             tmpdish.RefreshMustRequestExtra(GetDishMustRequestTypes(tmpdish.ItemId, mustRequestMaps.GetValueOrDefault(tmpdish.ItemId)));
-                            PackageOrderDishViewModel p2 = new()
+                            PackageOrderDishViewModel groupDish = new()
                             {
                                 OrderDishModel = tmpdish,
                                 Dish = d.Dish.Dish,
@@ -825,7 +825,7 @@ public class OrderDishHelper
 
                             if (d.PackageDish.IsMust == 1)
                             {
-                                p2.IsPackageMust = true;
+                                groupDish.IsPackageMust = true;
                             }
                             else
                             {
@@ -833,15 +833,15 @@ public class OrderDishHelper
                                 // An optional default dish is capped at the group's maximum choice
                                 // count. For example, a fixed count of 3 with a maximum of 2 gives
                                 // 2.
-                                itemnum2 = Math.Min(d.PackageDish.SubDishMaxChoiceNum, itemnum2);
+                                subDishNum = Math.Min(d.PackageDish.SubDishMaxChoiceNum, subDishNum);
                                 if (d.PackageDish.IsDefault == 1)
                                 {
-                                    tmpdish.MultipleNum = itemnum2;
-                                    tmpdish.ItemNum = itemnum2;
-                                    dtos.SelectedData.Add(p2);
+                                    tmpdish.MultipleNum = subDishNum;
+                                    tmpdish.ItemNum = subDishNum;
+                                    dtos.SelectedData.Add(groupDish);
                                 }
                             }
-                            dtos.DataSouce.Add(p2);
+                            dtos.DataSouce.Add(groupDish);
                         }
                     }
                 }

@@ -118,19 +118,19 @@ namespace DALLALIN.RMS.POS.Cores
                         break;
                     case SteelyardBrandEnum.顶尖PBX:
                     case SteelyardBrandEnum.顶尖OS2:
-                        byte[] bytes2 = { 17 };
-                        serialPort.Send(bytes2);
+                        byte[] pbxCommand = { 17 };
+                        serialPort.Send(pbxCommand);
                         break;
                     case SteelyardBrandEnum.大华ACS:
-                        byte[] bytes3 = { 80 };
-                        serialPort.Send(bytes3);
+                        byte[] acsCommand = { 80 };
+                        serialPort.Send(acsCommand);
                         break;
                     case SteelyardBrandEnum.大华ACS一30Ab:
                     case SteelyardBrandEnum.大华ACS一A系列:
                     case SteelyardBrandEnum.大华TCS一300Ab:
                     case SteelyardBrandEnum.建宇tcs一15:
-                        byte[] bytes4 = { 80 };
-                        serialPort.Send(bytes4);
+                        byte[] acsFamilyCommand = { 80 };
+                        serialPort.Send(acsFamilyCommand);
                         break;
                     case SteelyardBrandEnum.耐克斯ADSP:
                         // For ADSP, the zero, tare and cash-drawer handshakes run one after
@@ -285,8 +285,8 @@ namespace DALLALIN.RMS.POS.Cores
                     case SteelyardBrandEnum.顶尖OS2:
                         if (serialPort != null)
                         {
-                            byte[] bytes2 = { 17 };
-                            serialPort.Send(bytes2);
+                            byte[] pbxCommand = { 17 };
+                            serialPort.Send(pbxCommand);
 
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -301,8 +301,8 @@ namespace DALLALIN.RMS.POS.Cores
                     case SteelyardBrandEnum.迪宝G系列:
                         if (serialPort != null)
                         {
-                            byte[] bytes2 = { 36 };
-                            serialPort.Send(bytes2);
+                            byte[] gSeriesCommand = { 36 };
+                            serialPort.Send(gSeriesCommand);
 
                             if (ps1xQueryTimes >= dbgMaxErrorTimes)
                             {
@@ -330,8 +330,8 @@ namespace DALLALIN.RMS.POS.Cores
                     case SteelyardBrandEnum.大华ACS:
                         if (serialPort != null)
                         {
-                            byte[] bytes3 = { 80 };
-                            serialPort.Send(bytes3);
+                            byte[] acsCommand = { 80 };
+                            serialPort.Send(acsCommand);
 
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
@@ -388,8 +388,8 @@ namespace DALLALIN.RMS.POS.Cores
                         // 发送命令：55 AA 02 67 69
                         if (serialPort != null)
                         {
-                            byte[] bytes4 = { 0x55, 0xAA, 0x02, 0x67, 0x69 };
-                            serialPort.Send(bytes4);
+                            byte[] ytCommand = { 0x55, 0xAA, 0x02, 0x67, 0x69 };
+                            serialPort.Send(ytCommand);
 
                             if (ps1xQueryTimes >= ps1xMaxErrorTimes)
                             {
