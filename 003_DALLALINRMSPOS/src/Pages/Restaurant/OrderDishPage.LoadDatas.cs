@@ -11,7 +11,7 @@ namespace DALLALIN.RMS.POS.Pages.Restaurant
     public partial class OrderDishPage
     {
         /// <summary>
-        /// 加载菜谱：可点的菜品、分类与已下单菜品的出单记录（原在不参与编译的 OrderDishPage.2.cs 中，RefreshDishData 调用）
+        /// 加载菜谱：可点的菜品、分类与已下单菜品的出单记录（原在不参与编译的 OrderDishPage.PreSettleAndLoad.cs 中，RefreshDishData 调用）
         /// </summary>
         private async Task LoadDatas()
         {
