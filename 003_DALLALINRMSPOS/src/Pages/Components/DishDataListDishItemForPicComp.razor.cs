@@ -70,16 +70,16 @@ namespace DALLALIN.RMS.POS.Pages.Components
             await base.OnParametersSetAsync();
             // A missing Dish or inner Dish maps to id 0, so clearing the parameter is treated like
             // switching to dish 0 and drops the old image state.
-            long num = Dish?.Dish?.DishId ?? 0;
+            long dishId = Dish?.Dish?.DishId ?? 0;
             // Image bytes are fetched only when the dish id changes; a re-render with the same
             // dish keeps the bytes already held and does not reload them.
-            if (num == currentImageDishId)
+            if (dishId == currentImageDishId)
             {
                 return;
             }
 
-            currentImageDishId = num;
-            dishImage = UIHelper.GetDishImageBytes(num);
+            currentImageDishId = dishId;
+            dishImage = UIHelper.GetDishImageBytes(dishId);
             hasDishImage = dishImage != null && !dishImage.Bytes.IsNullOrEmpty();
             // Only a card that actually has image bytes waits for the next render to push them
             // into its img element; a card without an image never calls into script.

@@ -89,7 +89,7 @@ namespace DALLALIN.RMS.POS.Pages.Components
                     System.Threading.Timer timer = refreshTimer;
                     if (timer != null)
                     {
-                        timer.Change(-1, -1);
+                        timer.Change(Timeout.Infinite, Timeout.Infinite);
                     }
                     // Work happens only when weight or status changed since the last tick. A
                     // stable weight that stays the same is therefore reported once, not every 200
@@ -112,12 +112,12 @@ namespace DALLALIN.RMS.POS.Pages.Components
                 }
                 finally
                 {
-                    System.Threading.Timer timer2 = refreshTimer;
-                    if (timer2 != null)
+                    System.Threading.Timer timer = refreshTimer;
+                    if (timer != null)
                     {
                         try
                         {
-                            timer2.Change(refreshInterval, refreshInterval);
+                            timer.Change(refreshInterval, refreshInterval);
                         }
                         catch
                         {

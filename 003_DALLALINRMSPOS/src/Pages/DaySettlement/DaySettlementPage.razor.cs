@@ -219,7 +219,7 @@ public class DaySettlementPage:BasePage
                     }
 
                     //暗交班
-                    var dialogOption1 = new DialogCompOption
+                    var covertlyHandoverOption = new DialogCompOption
                     {
                         Title="暗交班",
                         IsKeyboard=false,
@@ -230,7 +230,7 @@ public class DaySettlementPage:BasePage
                         }
                     };
 
-                    await AlertDialog.ShowDialog<CovertlyHandoverDialog, DialogResult>(dialogOption1);
+                    await AlertDialog.ShowDialog<CovertlyHandoverDialog, DialogResult>(covertlyHandoverOption);
                 }
             }
 
@@ -275,7 +275,7 @@ public class DaySettlementPage:BasePage
 
             // Only the business date is passed in. The detail dialog loads its own data for that
             // date, not the totals shown on this page.
-            var dialogOption1 = new DialogCompOption
+            var settlementDetailOption = new DialogCompOption
             {
                 Title="",
                 FullScreen=true,
@@ -287,7 +287,7 @@ public class DaySettlementPage:BasePage
                 }
             };
 
-            await AlertDialog.ShowDialog<DaySettlementDetailDialog, DialogResult>(dialogOption1);
+            await AlertDialog.ShowDialog<DaySettlementDetailDialog, DialogResult>(settlementDetailOption);
         });
 
 

@@ -76,8 +76,8 @@ public partial class ModifyReserveFeeDialog : BaseDialog<DialogResult>
         await Invoke(async () =>
         {
             //金额输入框获取焦点
-            var flag = await JSRuntime.InvokeAsync<bool>("isTextFoucs");
-            if (!flag)
+            var isTextFocused = await JSRuntime.InvokeAsync<bool>("isTextFoucs");
+            if (!isTextFocused)
             {
                 await inputComp.FocusAsync();
             }

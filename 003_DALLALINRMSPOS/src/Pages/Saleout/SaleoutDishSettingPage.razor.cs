@@ -298,7 +298,7 @@ namespace DALLALIN.RMS.POS.Pages.Saleout
             if (data.CycleMode == DishSaleoutCycleMode.Product)
             {
 
-                DialogCompOption option1 = new()
+                DialogCompOption settingOption = new()
                 {
                     Title = $"沽清设置:{data.DishName}(单位:{data.SpecName})",
                     Size = Size.Large,
@@ -308,8 +308,8 @@ namespace DALLALIN.RMS.POS.Pages.Saleout
                     }
                 };
 
-                var result1 = await AlertDialog.ShowDialog<SaleoutDishSettingDialog, DialogResult>(option1);
-                if (result1 == DialogResult.Yes)
+                var settingResult = await AlertDialog.ShowDialog<SaleoutDishSettingDialog, DialogResult>(settingOption);
+                if (settingResult == DialogResult.Yes)
                 {
                     await RefreshSaleOutList();
                 }

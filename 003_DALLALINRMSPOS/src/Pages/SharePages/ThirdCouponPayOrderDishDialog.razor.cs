@@ -336,15 +336,15 @@ namespace DALLALIN.RMS.POS.Pages.SharePages
 
                 // A null result means the redemption dialog was cancelled. This dialog then stays
                 // open for another code.
-                var result2 = await AlertDialog.ShowDialog<UseThirdCouponPayDialog, UseThirdCouponPayDialogResult>(option);
-                if (result2 != null)
+                var redeemResult = await AlertDialog.ShowDialog<UseThirdCouponPayDialog, UseThirdCouponPayDialogResult>(option);
+                if (redeemResult != null)
                 {
                     // The voucher data (response, code, platform, payment) and the redemption
                     // result are handed back together so the caller can record the order line
                     // against this voucher.
                     await Close(new ThirdCouponPayOrderDishDialogResult
                     {
-                        PayCouponResult=result2.PayCouponResult,
+                        PayCouponResult=redeemResult.PayCouponResult,
                         PrepareResponseModel=response,
                         CouponCode=code,
                         PlatformType =platformType,

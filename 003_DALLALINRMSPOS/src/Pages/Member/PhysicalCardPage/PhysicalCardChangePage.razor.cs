@@ -112,14 +112,14 @@ namespace DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage
                 ReasonId = 0,
                 Reason = string.Empty
             };
-            var res2 = await this.InvokeInLoadingWithLoadingTimer<bool>(async () =>
+            var cardChanged = await this.InvokeInLoadingWithLoadingTimer<bool>(async () =>
             {
                 await new MemberApi().ChangeCard(request);
                 this.StateHasChanged();
                 return true;
             });
             // The success message appears only when the loading wrapper returns true.
-            if (res2)
+            if (cardChanged)
             {
                 await AlertDialog.ShowInfoMessage("换卡成功！");
             }

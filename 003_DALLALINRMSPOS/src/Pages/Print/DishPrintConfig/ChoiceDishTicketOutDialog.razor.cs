@@ -226,9 +226,9 @@ namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig
         /// order and repeated ids make no difference. For example, {1,2} against {2,3} gives {1,3}
         /// and returns true, {2,1} against {1,2,2} returns false, and two empty lists return false.
         /// </summary>
-        public bool GetDistinctElements(List<long> array1, List<long> array2)
+        public bool GetDistinctElements(List<long> ids, List<long> otherIds)
         {
-            var distinctElements = array1.Except(array2).Union(array2.Except(array1)).ToList();
+            var distinctElements = ids.Except(otherIds).Union(otherIds.Except(ids)).ToList();
             return distinctElements.Count > 0;
         }
 
@@ -239,7 +239,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig
             // their coverage is not set through this link.
             var ticketOutIds = ticketOuts.Where(x => x.CanChecked && x.IsChecked).Select(x => x.TicketOutId).ToList();
 
-            bool flag = GetDistinctElements(ticketOutIds.OrderBy(x => x).ToList(), oldTicketOutIds.OrderBy(x => x).ToList());
+            bool ticketOutsChanged = GetDistinctElements(ticketOutIds.OrderBy(x => x).ToList(), oldTicketOutIds.OrderBy(x => x).ToList());
 
             var dishIds = new List<long>();
             // With no dishes passed in, the dialog works on the single DishId. Otherwise every key
@@ -253,7 +253,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.DishPrintConfig
                 dishIds = dishDics.Keys.ToList();
             }
             // Nothing changed, so the dialog closes with No and makes no server call.
-            if (flag)
+            if (ticketOutsChanged)
             {
                 await InvokeInLoading(async () =>
                 {

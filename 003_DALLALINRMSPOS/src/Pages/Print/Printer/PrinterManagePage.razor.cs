@@ -17,7 +17,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
         /// </summary>
         List<PrinterViewModel> showPrinterViews = new List<PrinterViewModel>();
         List<ViewModel> viewModels = new List<ViewModel>();
-        static object obj = new object();
+        static object printerViewsLock = new object();
 
         protected override async Task OnInitializedAsync()
         {
@@ -52,7 +52,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                 var printerList = await PrintService.GetAllPrinterList();
                 // 更新UI数据
                 #region 更新UI数据
-                lock (obj)
+                lock (printerViewsLock)
                 {
                     viewModels[0].Detials = printerList;
                     viewModels[1].Detials = printerList.Where(x => x.ConnectType == BusinessLogicCommon.Enums.Print.PrinterConnectType.Net).ToList();
@@ -93,7 +93,7 @@ namespace DALLALIN.RMS.POS.Pages.Print.Printer
                     // Runs on a pool thread while the UI may also rebuild the lists, so both sides
                     // take the same static lock; the lock is static, so it is shared by every open
                     // instance of this page.
-                    lock (obj)
+                    lock (printerViewsLock)
                     {
                         viewModels[0].Detials = printerList;
                         viewModels[1].Detials = printerList.Where(x => x.ConnectType == BusinessLogicCommon.Enums.Print.PrinterConnectType.Net).ToList();

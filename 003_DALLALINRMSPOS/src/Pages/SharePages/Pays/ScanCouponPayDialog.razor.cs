@@ -184,7 +184,7 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
                 }
                 else
                 {
-                    CardVModel card2;
+                    CardVModel selectedCard;
                     var cards = await InvokeInLoadingWithLoadingTimer(async () => await new MemberApi().GetMemberCardByMemberId(coupon.MemberId), "加载中，请稍候...", null, null, 200);
                     // With more than one card, the cashier picks one. Cancelling the picker
                     // returns and leaves this dialog open.
@@ -200,22 +200,22 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays
                         // 选择券所属会员的会员卡
                         var card = await AlertDialog.ShowDialog<SelectMemberCardDialog, CardVModel>(dialogOption);
                         if (card == null) return;
-                        card2 = card;
+                        selectedCard = card;
 
                     }
                     else
                     {
                         // With exactly one card, it is used directly. With none or a null list,
-                        // card2 is null, so nothing closes and no message is shown.
-                        card2 = cards?.FirstOrDefault();
+                        // selectedCard is null, so nothing closes and no message is shown.
+                        selectedCard = cards?.FirstOrDefault();
                     }
-                    if (card2 != null)
+                    if (selectedCard != null)
                     {
                         await InvokeInLoadingWithLoadingTimer(async () =>
                       {
                           // The chosen list entry supplies only its CardId. The card placed in the
                           // result is fetched again by that id.
-                          var realCard = await new MemberApi().GetMemberCardById(card2.CardId);
+                          var realCard = await new MemberApi().GetMemberCardById(selectedCard.CardId);
                           await Close(new ScanCouponPayDialogResult() { Card = realCard, Coupon = coupon });
                       }, "加载中，请稍候...", null, null, 200);
                     }
