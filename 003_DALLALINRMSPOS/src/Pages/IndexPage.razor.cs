@@ -74,14 +74,14 @@ namespace DALLALIN.RMS.POS.Pages
                         if (!cons.IsNullOrEmpty())
                         {
                             var conIps = new List<string>();
-                            foreach(var l in cons)
+                            foreach(var savedConnection in cons)
                             {
                                 // Each saved connection has the form "name|connectionString". An
                                 // entry without a '|' throws here, and the outer catch then ends
                                 // startup with only a log entry.
-                                var l1=l.Split('|')[1];
-                                var c=new MySqlConnectionStringBuilder(l1);
-                                conIps.Add(c.Server);
+                                var connectionString=savedConnection.Split('|')[1];
+                                var connectionBuilder=new MySqlConnectionStringBuilder(connectionString);
+                                conIps.Add(connectionBuilder.Server);
                             }
 
                             // Localhost is offered as an extra choice only if no saved connection

@@ -426,13 +426,13 @@ public class OrderMultiDishDialog : BaseDialog<List<OrderItemData>>
             var dstSpan = CollectionsMarshal.AsSpan(dataCombine);
             var offset = 0;
 
-            var srcSpan2 = CollectionsMarshal.AsSpan(oldCookItems);
-            srcSpan2.CopyTo(dstSpan.Slice(offset, srcSpan2.Length));
-            offset += srcSpan2.Length;
+            var cookSpan = CollectionsMarshal.AsSpan(oldCookItems);
+            cookSpan.CopyTo(dstSpan.Slice(offset, cookSpan.Length));
+            offset += cookSpan.Length;
 
-            var srcSpan3 = CollectionsMarshal.AsSpan(oldFeedItems);
-            srcSpan3.CopyTo(dstSpan.Slice(offset, srcSpan3.Length));
-            offset += srcSpan3.Length;
+            var feedSpan = CollectionsMarshal.AsSpan(oldFeedItems);
+            feedSpan.CopyTo(dstSpan.Slice(offset, feedSpan.Length));
+            offset += feedSpan.Length;
 
             OrderModel.AddOrderItemCookingOrFeeding(dataCombine, item, dish, mustRequestExtraVm);
 

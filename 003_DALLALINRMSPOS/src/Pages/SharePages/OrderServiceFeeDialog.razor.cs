@@ -150,7 +150,7 @@ public class OrderServiceFeeDialog : BaseDialog<DialogResult>
     private void BuildOrderFeeMaps()
     {
         OrderFeeMaps?.Clear();
-        var OrderFeeMaps1 = new Dictionary<long, List<ServiceFeePlanVModel>>();
+        var newOrderFeeMaps = new Dictionary<long, List<ServiceFeePlanVModel>>();
         foreach (var order in OrderLogic.Orders)
         {
             // The configured list is deep-cloned because fees carried over from other plans are
@@ -159,7 +159,7 @@ public class OrderServiceFeeDialog : BaseDialog<DialogResult>
             var serviceFeePlans = order.Order.FloorId.GetServiceFeePlans().DeepCloneByEmit();
             if(serviceFeePlans.Count > 0)
             {
-                OrderFeeMaps1[order.Order.Id] = serviceFeePlans;
+                newOrderFeeMaps[order.Order.Id] = serviceFeePlans;
             }
             
             //不在配置的服务费 比如从其他方案带过来的服务费数据
@@ -175,17 +175,17 @@ public class OrderServiceFeeDialog : BaseDialog<DialogResult>
 
                 // When the floor has no configured plans, the list was empty and not stored above.
                 // It is stored here once the first carried-over fee has been added to it.
-                if (!OrderFeeMaps1.ContainsKey(order.Order.Id))
+                if (!newOrderFeeMaps.ContainsKey(order.Order.Id))
                 {
-                    OrderFeeMaps1[order.Order.Id] = serviceFeePlans;
+                    newOrderFeeMaps[order.Order.Id] = serviceFeePlans;
                 }
             }
         }
         // The old dictionary was already cleared at the top. If no order has any plan or fee, the
         // map is therefore left empty rather than stale.
-        if (OrderFeeMaps1.Count == 0)
+        if (newOrderFeeMaps.Count == 0)
             return;
-        OrderFeeMaps = OrderFeeMaps1;
+        OrderFeeMaps = newOrderFeeMaps;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)

@@ -40,8 +40,8 @@ public class ThirdGroupPayRevokeDialog : BaseDialog<ThirdGroupPayRevokeDialogRes
     protected override async Task OnInitializedAsync()
     {
         // Takes only the first redemption entry; a second entry with the same BizType is ignored.
-        var tradeExtraInfo1 = Pay.Pay.BizExtraInfo.GroupCouponTradeExtraInfo.FirstOrDefault(t => t.BizType == (int)BizTypeEnum.Use);
-        var details = tradeExtraInfo1.Details;
+        var useTradeExtraInfo = Pay.Pay.BizExtraInfo.GroupCouponTradeExtraInfo.FirstOrDefault(t => t.BizType == (int)BizTypeEnum.Use);
+        var details = useTradeExtraInfo.Details;
         // Deferred query over every cancel entry; any number of cancel records may exist and all
         // count.
         var refundCouponDetails = Pay.Pay.BizExtraInfo.GroupCouponTradeExtraInfo.Where(t => t.BizType == (int)BizTypeEnum.Cancel)

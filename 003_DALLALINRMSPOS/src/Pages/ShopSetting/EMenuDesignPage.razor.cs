@@ -88,10 +88,10 @@ public partial class EMenuDesignPage:BaseDialog<string>
                 {
                     // The stored design is Zstd-compressed JSON. An empty decompressed result
                     // leaves the current design and canvas size as they were.
-                    var json4 = CompressUtil.UnCompressByZstdEncoding(config.WhitoutOrderConfigObj.EMenuDesignJson);
-                    if (!string.IsNullOrEmpty(json4))
+                    var designJson = CompressUtil.UnCompressByZstdEncoding(config.WhitoutOrderConfigObj.EMenuDesignJson);
+                    if (!string.IsNullOrEmpty(designJson))
                     {
-                        design = JsonConvert.DeserializeObject<EMenuDesignData>(json4) ?? new EMenuDesignData();
+                        design = JsonConvert.DeserializeObject<EMenuDesignData>(designJson) ?? new EMenuDesignData();
                         canvasWidth = design.CanvasWidth;
                         canvasHeight = design.CanvasHeight;
                     }

@@ -124,8 +124,8 @@ namespace DALLALIN.RMS.POS.Pages.SharePages.Pays;
 
         private int GetDeductionNum()
         {
-            var num = copyOrderLogic.Pays.FirstOrDefault(t => t.Pay.Id == realUsedInfo?.Id)?.Pay?.ThirdCouponExtraVm?.UsedCouponNum;
-            return num.GetValueOrDefault();
+            var usedCouponNum = copyOrderLogic.Pays.FirstOrDefault(t => t.Pay.Id == realUsedInfo?.Id)?.Pay?.ThirdCouponExtraVm?.UsedCouponNum;
+            return usedCouponNum.GetValueOrDefault();
         }
 
         /// <summary>

@@ -112,9 +112,9 @@ public class SnackOrderDishFuncComp : BaseComponent, IDisposable
         localConfig = DataCache.Instance.GetLocalConfig(RMS.Common.Platforms.WindowsHelper.GetDeviceSn());
         // Passes every real enum value so that values added later are appended to the saved
         // configuration, and existing entries keep their order and visibility.
-        var allFuncTypeItems2 = Enum.GetValues<SnackOrderDishFuncType>().Where(t => t != SnackOrderDishFuncType.未用_占位容错).Cast<Enum>().ToList();
+        var allFuncTypeEnums = Enum.GetValues<SnackOrderDishFuncType>().Where(t => t != SnackOrderDishFuncType.未用_占位容错).Cast<Enum>().ToList();
         //如果配置文件还没有这个功能枚举项，就 拼接到配置文件里（导区正好可以先后追加此枚举，且旧的不删除，用以兼容旧点餐功能项的配置）
-        var jsonConfig = PosLocalConfigVModel.InitLocalConfig(localConfig.OrderPayButtonOrderSort, allFuncTypeItems2);
+        var jsonConfig = PosLocalConfigVModel.InitLocalConfig(localConfig.OrderPayButtonOrderSort, allFuncTypeEnums);
         localConfig.OrderPayButtonOrderSort = jsonConfig;
 
         //【按钮】
