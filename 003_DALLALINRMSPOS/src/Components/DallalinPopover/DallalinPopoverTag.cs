@@ -55,7 +55,7 @@ public class DallalinPopoverTag : ComponentBase
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "id", "dallalin_trigger_" + this.Id);
-        __builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object)this, DisplayContent));
+        __builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DisplayContent));
         __builder.AddAttribute(3, "class", this.ClassName);
         __builder.AddAttribute(4, "style", this.Style);
         __builder.AddContent(5, this.ChildContent);

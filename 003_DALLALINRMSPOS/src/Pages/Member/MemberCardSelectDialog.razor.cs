@@ -329,7 +329,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
             builder.OpenElement(102, "span");
             builder.AddAttribute(103, "class", "member-cards__field__value");
             builder.AddAttribute(104, CssScope);
-            builder.AddContent(105, (object)card.Score);
+            builder.AddContent(105, card.Score);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();

@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
                     // Value 0 stands for "all" in both drop-downs and is sent in the request like
                     // any other status or source value.
                     Text = "全部",
-                    Value = ((int)0).ToString(),
+                    Value = 0.ToString(),
                 },
                 new SelectedItem()
                 {
@@ -119,7 +119,7 @@ namespace DALLALIN.RMS.POS.Pages.Member.CouponPackage
                  new SelectedItem()
                 {
                     Text = "全部",
-                    Value = ((int)0).ToString(),
+                    Value = 0.ToString(),
                 },
                 new SelectedItem()
                 {

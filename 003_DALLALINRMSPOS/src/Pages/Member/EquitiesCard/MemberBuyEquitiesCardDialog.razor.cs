@@ -451,7 +451,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
             __builder.AddMarkupContent(7, "<div class=\"m-modal__title\" b-t0vbhdyapd>购买权益卡</div>\r\n        ");
             __builder.OpenElement(8, "div");
             __builder.AddAttribute(9, "class", "m-modal__close-btn");
-            __builder.AddAttribute<MouseEventArgs>(10, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => Close()));
+            __builder.AddAttribute<MouseEventArgs>(10, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => Close()));
             __builder.AddAttribute(11, "b-t0vbhdyapd");
             __builder.AddMarkupContent(12, "<i class=\"iconfont icon-modal-close\" b-t0vbhdyapd></i>");
             __builder.CloseElement();
@@ -505,7 +505,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
                             var ClassFlex79 = CurrentEquitiesCard?.EquitiesCardId == item.EquitiesCardId ? "active" : "";
                             __builder.OpenElement(34, "div");
                             __builder.AddAttribute(35, "class", "card-type-tab__item " + ClassFlex79);
-                            __builder.AddAttribute<MouseEventArgs>(36, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => this.OnEquitiesCardChange(item)));
+                            __builder.AddAttribute<MouseEventArgs>(36, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => this.OnEquitiesCardChange(item)));
                             __builder.AddAttribute(37, "b-t0vbhdyapd");
                             __builder.OpenElement(38, "span");
                             __builder.AddAttribute(39, "b-t0vbhdyapd");
@@ -533,7 +533,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
                     {
                         __builder.OpenElement(49, "div");
                         __builder.AddAttribute(50, "class", "card-choose__detail-btn");
-                        __builder.AddAttribute<MouseEventArgs>(51, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => this.GoEquitiesCardDetail()));
+                        __builder.AddAttribute<MouseEventArgs>(51, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => this.GoEquitiesCardDetail()));
                         __builder.AddAttribute(52, "b-t0vbhdyapd");
                         __builder.AddMarkupContent(53, "<span b-t0vbhdyapd>详情</span>\r\n                                <i class=\"iconfont icon-detail-link\" b-t0vbhdyapd></i>");
                         __builder.CloseElement();
@@ -547,7 +547,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
                                 var ClassFlex80 = CurrentGearPosition?.GearPositionId == gearPosition.GearPositionId ? "selected" : "";
                                 __builder.OpenElement(57, "div");
                                 __builder.AddAttribute(58, "class", "card-choose__item " + ClassFlex80);
-                                __builder.AddAttribute<MouseEventArgs>(59, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => this.OnEquitiesCardPositionChange(gearPosition)));
+                                __builder.AddAttribute<MouseEventArgs>(59, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => this.OnEquitiesCardPositionChange(gearPosition)));
                                 __builder.AddAttribute(60, "b-t0vbhdyapd");
                                 __builder.OpenElement(61, "div");
                                 __builder.AddAttribute(62, "class", "card-choose__item-name");
@@ -610,7 +610,7 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
                 __builder.AddComponentParameter(104, "CurrentPayment", CurrentPayment);
                 // Two-way binding: picking a method in the list writes back to CurrentPayment,
                 // which the purchase then reads.
-                __builder.AddComponentParameter(105, "CurrentPaymentChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<BiPaymentPatternInfo>((object) this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback((object) this, __value => this.CurrentPayment = __value, this.CurrentPayment)));
+                __builder.AddComponentParameter(105, "CurrentPaymentChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<BiPaymentPatternInfo>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.CurrentPayment = __value, this.CurrentPayment)));
                 __builder.CloseComponent();
                 __builder.CloseElement();
                 __builder.CloseElement();
@@ -643,14 +643,14 @@ public partial class MemberBuyEquitiesCardDialog : BaseDialog<DialogResult>
                 __builder.AddAttribute(127, "b-t0vbhdyapd");
                 __builder.OpenElement(128, "button");
                 __builder.AddAttribute(129, "class", "m-modal__btn m-modal__btn--default");
-                __builder.AddAttribute<MouseEventArgs>(130, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => this.Close()));
+                __builder.AddAttribute<MouseEventArgs>(130, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => this.Close()));
                 __builder.AddAttribute(131, "b-t0vbhdyapd");
                 __builder.AddMarkupContent(132, "关闭");
                 __builder.CloseElement();
                 __builder.AddMarkupContent(133, "\r\n                        ");
                 __builder.OpenElement(134, "button");
                 __builder.AddAttribute(135, "class", "m-modal__btn m-modal__btn--primary");
-                __builder.AddAttribute<MouseEventArgs>(136, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>((object) this, () => this.OnSubmit()));
+                __builder.AddAttribute<MouseEventArgs>(136, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, () => this.OnSubmit()));
                 __builder.AddAttribute(137, "b-t0vbhdyapd");
                 __builder.AddMarkupContent(138, "购买");
                 __builder.CloseElement();
