@@ -55,20 +55,20 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
         /// <summary>
         /// 获取组件类型显示顺序
         /// </summary>
-        private static int GetComponentTypeOrder(string k, Dictionary<string, int> coMap2)
+        private static int GetComponentTypeOrder(string componentType, Dictionary<string, int> orderMap)
         {
             // Any type missing from the map sorts after the mapped ones, since 99 is returned as
             // its order.
-            return coMap2.TryGetValue(k, out var num) ? num : 99;
+            return orderMap.TryGetValue(componentType, out var order) ? order : 99;
         }
 
         /// <summary>
         /// 获取组件类型显示顺序
         /// </summary>
-        private static int GetComponentTypeOrder1(string k, Dictionary<string, int> coMap)
+        private static int GetComponentTypeOrder1(string componentType, Dictionary<string, int> orderMap)
         {
             // Same fallback of 99 as the other overload, so unknown types sort last here too.
-            return coMap.TryGetValue(k, out var num) ? num : 99;
+            return orderMap.TryGetValue(componentType, out var order) ? order : 99;
         }
 
         /// <summary>
