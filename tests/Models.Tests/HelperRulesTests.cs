@@ -5,7 +5,7 @@ using ZstdSharp;
 namespace Models.Tests;
 
 /// <summary>
-/// Rules of the part's own helpers: ConvertHelper, MaskHelper, ZstdHelper and the extensions in 3We.cs.
+/// Rules of the part's own helpers: ConvertHelper, MaskHelper, ZstdHelper and the extensions in ExtensionMethods.cs.
 /// </summary>
 public class HelperRulesTests
 {
