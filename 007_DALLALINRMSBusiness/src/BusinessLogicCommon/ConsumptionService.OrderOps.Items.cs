@@ -108,7 +108,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task ChangeOrderedDishCommissionStaff(BiStaffInfo staff, List<string> keys)
         {
-            var items = FindItemsByKeysForOps(keys).Where(t => !t.IsShopCart).ToList();
+            var items = FindItemsByKeys(keys).Where(t => !t.IsShopCart).ToList();
             if (items.Count == 0) throw new MessageException("没有可修改营销员的菜品");
             var all = items.SelectMany(t => new[] { t }.Concat(t.AllSubItems())).ToList();
             var ids = all.Select(t => t.Id).ToList();
@@ -146,7 +146,7 @@ namespace DALLALIN.RMS.Business.Services
             foreach (var (key, price) in itemKeyPriceMaps)
             {
                 if (price < 0) throw new MessageException("价格不正确");
-                foreach (var item in FindItemsByKeysForOps(new List<string> { key }).Where(t => t.IsReturn == 0))
+                foreach (var item in FindItemsByKeys(new List<string> { key }).Where(t => t.IsReturn == 0))
                 {
                     if (item.ItemPrice == item.ItemOriginPrice && !item.IsManualUpdateDishPrice && item.IsChangePrice == 0)
                     {

@@ -133,7 +133,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task CancelReturnOrderItem(List<string> keys)
         {
-            var items = FindItemsByKeysForOps(keys).Where(t => !t.IsShopCart && t.IsReturn == 1).ToList();
+            var items = FindItemsByKeys(keys).Where(t => !t.IsShopCart && t.IsReturn == 1).ToList();
             if (items.Count == 0) throw new MessageException("没有可取消退菜的菜品");
             var status = OrderLogic.Consumption.ConsumptionStatus;
             if (status == DiningOrderStatus.ClearPaid || status == DiningOrderStatus.LeftTable || status == DiningOrderStatus.Cancel || status == DiningOrderStatus.BackOrdered)
@@ -203,7 +203,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task SplitOrderItem(string key, int splitNum)
         {
-            var item = FindItemsByKeysForOps(new List<string> { key }).FirstOrDefault(t => t.IsReturn == 0);
+            var item = FindItemsByKeys(new List<string> { key }).FirstOrDefault(t => t.IsReturn == 0);
             if (item == null) throw new MessageException("请选择要拆分的菜品");
             if (splitNum <= 0 || splitNum >= item.ItemNum) throw new MessageException($"{item.ItemName}的拆分数量必须大于0且小于{item.ItemNum:0.##}");
             SplitOffItem(item, splitNum);
@@ -239,17 +239,6 @@ namespace DALLALIN.RMS.Business.Services
             }
         }
 
-        /// <summary>
-        /// 按菜品键（菜品组标识、条目标识或条目Id）找主菜品（购物车与已下单）
-        /// </summary>
-        private List<OrderItemData> FindItemsByKeysForOps(List<string> keys)
-        {
-            if (keys == null || keys.Count == 0) return new List<OrderItemData>();
-            return OrderLogic.OrderItems
-                .Where(t => keys.Contains(t.GroupUniFlag) || keys.Contains(t.Guid) || keys.Contains(t.Id.ToString()))
-                .ToList();
-        }
-
         #endregion
 
         #region 划菜
@@ -259,7 +248,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task CrossItems(CrossItemParamVModel param)
         {
-            var items = FindItemsByKeysForOps(param?.ItemUniKeys).Where(t => !t.IsShopCart && t.IsReturn == 0).ToList();
+            var items = FindItemsByKeys(param?.ItemUniKeys).Where(t => !t.IsShopCart && t.IsReturn == 0).ToList();
             if (items.Count == 0) throw new MessageException("没有可划的菜品");
             items = items.Where(t => t.IsCrossed != 1).ToList();
             if (items.Count == 0) throw new MessageException("菜品已划菜");
@@ -285,7 +274,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task ConfirmItemWeight(string key, decimal itemNum, decimal orderUnitNum, bool printWeightBill)
         {
-            var item = FindItemsByKeysForOps(new List<string> { key }).FirstOrDefault(t => t.IsReturn == 0);
+            var item = FindItemsByKeys(new List<string> { key }).FirstOrDefault(t => t.IsReturn == 0);
             await ConfirmItemWeightAsync(item, itemNum, orderUnitNum);
         }
 
@@ -337,7 +326,7 @@ namespace DALLALIN.RMS.Business.Services
         /// </summary>
         public async Task SetItemWaitCall(List<string> keys, bool isCancel)
         {
-            var items = FindItemsByKeysForOps(keys).Where(t => t.IsReturn == 0).ToList();
+            var items = FindItemsByKeys(keys).Where(t => t.IsReturn == 0).ToList();
             if (items.Count == 0) throw new MessageException("没有可等叫的菜品");
             int status = isCancel ? 0 : CallUpStatusWait;
             if (!isCancel && items.Any(t => !t.IsShopCart && t.IsCallUp == 2)) throw new MessageException("已起菜的菜品不能等叫");
