@@ -56,7 +56,7 @@ namespace DALLALIN.RMS.POS.Pages.Components
         {
             try
             {
-                refreshTimer.Change(-1, -1);
+                refreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 refreshTimer?.Dispose();
                 refreshTimer = null;
             }
