@@ -511,11 +511,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
         {
             try
             {
-                string randomCode = requestData.randomCode;
-                MemberLimitModel memberLimitModel = requestData.memberLimitModel;
-                if (randomCode != memberLimitModel.VerifyCode) return CloudFailureWith(CommonErrorCodes.REFUND_SECURITY_VERIFY_FAIL_CODE);
-                long expireTimeStamp = memberLimitModel.ExpireTimeStamp.AsInt64();
-                if ((expireTimeStamp <= DateTimeHelper.GetCurrentTimeStampMillisecond())) return CloudFailureWith(CommonErrorCodes.RANDOM_CODE_EXPIRE, CommonErrorCodes.RANDOM_CODE_EXPIRE_MSG());
+                VerifyResult verifyResult = await ApiBiz.MPosService.Instance(this.Request).ValidVerifyCode(requestData);
+                if (!verifyResult.Success) return CloudFailureWith(CommonErrorCodes.REFUND_SECURITY_VERIFY_FAIL_CODE);
                 return CloudSuccess("success");
             }
             catch (Exception ex)
