@@ -184,7 +184,11 @@ namespace DALLALIN.RMS.POS.Components
 			var currentUids = new HashSet<string>(tags?.Select(t => t.Uid) ?? Enumerable.Empty<string>());
 
 			// 新增标签 - 读块数据，缓存，触发事件
-			var newUids = currentUids.Where(u => !_activeTags.ContainsKey(u)).ToList();
+			List<string> newUids;
+			lock (_timerLock)
+			{
+				newUids = currentUids.Where(u => !_activeTags.ContainsKey(u)).ToList();
+			}
 			foreach (var uid in newUids)
 			{
 				var readResult = await _reader.ReadBlockAsync(uid, TargetBlockIndex, TargetBlockCount);
@@ -192,16 +196,28 @@ namespace DALLALIN.RMS.POS.Components
 				// on every tick.
 				var blockData = readResult.Success ? readResult.Data : string.Empty;
 
-				_activeTags[uid] = blockData;
+				lock (_timerLock)
+				{
+					_activeTags[uid] = blockData;
+				}
 				await RaiseTagRead(uid, blockData);
 			}
 
 			// 已移开标签
-			var removedUids = _activeTags.Keys.Where(u => !currentUids.Contains(u)).ToList();
+			List<string> removedUids;
+			lock (_timerLock)
+			{
+				removedUids = _activeTags.Keys.Where(u => !currentUids.Contains(u)).ToList();
+			}
 			foreach (var uid in removedUids)
 			{
-				var blockData = _activeTags[uid];
-				_activeTags.Remove(uid);
+				// A tag that ResetActiveTags has cleared meanwhile is forgotten, not reported.
+				string? blockData;
+				lock (_timerLock)
+				{
+					if (!_activeTags.Remove(uid, out blockData))
+						continue;
+				}
 				await RaiseTagRemoved(uid, blockData);
 			}
 		}
@@ -213,9 +229,17 @@ namespace DALLALIN.RMS.POS.Components
 		private async Task HandleDisconnected()
 		{
 			// 记录被移除
-			foreach (var kvp in _activeTags)
+			List<KeyValuePair<string, string>> removedTags;
+			lock (_timerLock)
+			{
+				removedTags = _activeTags.ToList();
+			}
+			foreach (var kvp in removedTags)
 				await RaiseTagRemoved(kvp.Key, kvp.Value);
-			_activeTags.Clear();
+			lock (_timerLock)
+			{
+				_activeTags.Clear();
+			}
 
 			// 切换到快速重连模式
 			_isReconnecting = true;
