@@ -188,4 +188,34 @@ public class WeightUtilsTests
             Directory.Delete(dir, true);
         }
     }
+
+    /// <summary>
+    /// 启动称重后定时器每秒向秤查询一次：顶尖PS1X 启动时不发命令，串口上收到的 ENQ(5) 只能来自定时器
+    /// </summary>
+    [Fact]
+    public async Task StartEngine_StartsTheQueryTimer()
+    {
+        var dir = Directory.CreateTempSubdirectory("scale").FullName;
+        string app = Path.Combine(dir, "app"), dev = Path.Combine(dir, "dev");
+        using var socat = System.Diagnostics.Process.Start("socat", [$"pty,raw,echo=0,link={app}", $"pty,raw,echo=0,link={dev}"]);
+        try
+        {
+            for (var i = 0; i < 500 && !(File.Exists(app) && File.Exists(dev)); i++) await Task.Delay(10);
+            using var device = new FileStream(dev, FileMode.Open, FileAccess.ReadWrite);
+            var scale = new WeightUtils();
+
+            Assert.True(await scale.StartEngine(new SteelyardParam { Name = SteelyardBrandEnum.顶尖PS1X, Port = app, Baud = 9600 }));
+            var query = new byte[1];
+            var read = Task.Run(() => device.Read(query, 0, 1)).Wait(3000);
+            await scale.CloseEngine();
+
+            Assert.True(read);
+            Assert.Equal(5, query[0]);
+        }
+        finally
+        {
+            socat.Kill();
+            Directory.Delete(dir, true);
+        }
+    }
 }
