@@ -5,10 +5,13 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Pages.Components;
 using Microsoft.AspNetCore.Components.Web;
+using System.Reflection;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
@@ -18,7 +21,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long DepositTable = 990000000000520, BookedTable = 990000000000521;
+    private const long DepositTable = 990000000000520, BookedTable = 990000000000521, LeftDepositTable = 9900000000004001;
 
     /// <summary>Runs <paramref name="pay"/> against the cloud stand-in, which takes a cash payment at once.</summary>
     private static async Task PaidAsync(Func<Task> pay)
@@ -85,6 +88,51 @@ public partial class PosBusinessJobTests
         finally
         {
             await ExecuteAsync("DELETE FROM `pos_booking_order` WHERE `id` = @id", ("@id", booking.Id));
+        }
+    }
+
+    [Fact]
+    public async Task DepositLeftAtCheckout_UnderTheRefundPolicy_IsRefundedWithItsBalance()
+    {
+        LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
+        DepositOrderResponseModel deposit = null;
+        await PaidAsync(async () => deposit = await new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
+        {
+            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 60m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
+            PaymentPatternType = (int)PaymentPatternType.Cash
+        }));
+        var bill = await OpenTableWithDishAsync(LeftDepositTable);
+        await bill.StandartSaveOrder(SaveParam(), null);
+        await bill.CreateConsumptionDeposit(new CreateConsumptionDepositParamVModel
+        {
+            DepositOrderId = deposit.BusinessId, SerialNumber = deposit.BusinessNumber, DepositType = DepositType.Book, PaymentName = "Test cash",
+            TotalAmount = 60m, RemainAmount = 60m, CustomerName = "Test guest", OperatorId = StaffId, OperatorName = "Service test"
+        });
+        await bill.DepositPay(new DepositPayParamVModel
+        {
+            ConsumptionDepositId = bill.OrderLogic.ConsumptionDeposits.Single().Id, DepositOrderId = deposit.BusinessId, DepositSerial = deposit.BusinessNumber,
+            Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test"
+        });
+        var (context, root, _) = await ShowOrderPageAsync(bill, true);
+        await using var __ = context;
+        var policy = DataCache.Instance.OnlineConfig.DepositHandlingPolicyForRemainingBalance;
+        DataCache.Instance.OnlineConfig.DepositHandlingPolicyForRemainingBalance = 2; // what is left goes back to the guest
+        try
+        {
+            var interactive = root.FindComponent<OrderDishDialogComp>().Instance.ParentContainer;
+            var refund = typeof(OrderDishInteractive).GetMethod("OnDepositRefundAndTransferForROrPOrS", BindingFlags.Instance | BindingFlags.NonPublic)!;
+            Task<List<DepositRefundResponseModel>> refunded = null;
+            await root.InvokeAsync(() => { refunded = (Task<List<DepositRefundResponseModel>>)refund.Invoke(interactive, null); });
+            root.WaitForAssertion(() => Assert.NotNull(root.Find("[data-flag=DepositRefundOrTransferDialog] .m-modal__btn--primary")), TimeSpan.FromSeconds(30));
+            await PaidAsync(() => root.InvokeAsync(() => root.Find("[data-flag=DepositRefundOrTransferDialog] .m-modal__btn--primary").ClickAsync(new MouseEventArgs())));
+
+            // the 47.50 the bill left of the deposit
+            var result = Assert.Single(await refunded.WaitAsync(TimeSpan.FromSeconds(30)));
+            Assert.Equal((PayStatus.SUCCESS, 47.5m, deposit.BusinessNumber), (result.PayStatus, result.RefundAmount, result.BusinessNumber));
+        }
+        finally
+        {
+            DataCache.Instance.OnlineConfig.DepositHandlingPolicyForRemainingBalance = policy;
         }
     }
 }

@@ -62,7 +62,11 @@ namespace DALLALIN.RMS.POS.Cores
                                 TableNames = Service.OrderLogic.Consumption.TableNames,
                                 IsOnlyTransfer = depositHandlingPolicyForRemainingBalance == 3,
                                 Items = Service.OrderLogic.ConsumptionDeposits.Select(x => new DepositOrderRefundParamModel {
-                                    
+                                    BusinessId = x.DepositId,
+                                    DepositSerial = x.DepositSerial,
+                                    PaymentPatternName = x.PaymentName,
+                                    RefundAmount = x.BalanceAmount,
+                                    OperationAmount = x.BalanceAmount
                                 }).ToList()
                             }
                         }
@@ -95,7 +99,11 @@ namespace DALLALIN.RMS.POS.Cores
                                 RemainAmount = Service.OrderLogic.ConsumptionDeposits.Sum(x => x.BalanceAmount),
                                 TableNames = Service.OrderLogic.Consumption.TableNames,
                                 Items = Service.OrderLogic.ConsumptionDeposits.Select(x => new DepositOrderRefundParamModel {
-                                    
+                                    BusinessId = x.DepositId,
+                                    DepositSerial = x.DepositSerial,
+                                    PaymentPatternName = x.PaymentName,
+                                    RefundAmount = x.BalanceAmount,
+                                    OperationAmount = x.BalanceAmount
                                 }).ToList()
                             }
                         }
