@@ -372,7 +372,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
         }
 
         // An empty split means the card is not a Credit card, or it fell through with a nonzero
-        // count. The deposit is then checked directly. A single entry is consumed directly.
+        // count. The deposit is then checked and consumed directly. A single entry is consumed directly.
         var splitDepositData = DepositSplit(deposit);
         if (splitDepositData.Count == 0)
         {
@@ -381,6 +381,7 @@ public sealed partial class OrderDishInteractive : BaseOrderDishInteractive, IAs
             {
                 return null;
             }
+            return await ConsumptionDepositLogic(new ConsumptionDepositData() { R_DepositLogId = deposit.DepositLogId, R_DepositInfo = deposit.DepositInfo, Residue = deposit.Residue, DishGroup = DishGroupHelper.ParseDishGroup(deposit.DepositInfo.DishGroup) });
         }
         if (splitDepositData.Count == 1)
         {
