@@ -1,7 +1,10 @@
 using Bunit;
 using Bunit.Rendering;
+using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business.Services;
+using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic;
 using DALLALIN.RMS.BusinessLogicCommon.OrderAmountLogic.BusinessParams;
+using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.Order;
 using static Service.Tests.ServiceFixture;
 
@@ -95,5 +98,29 @@ public partial class PosBusinessJobTests
 
         var status = root.FindAll(".pay-info__detail-item").Single(t => t.QuerySelector(".pay-info__label")?.TextContent == "开票状态");
         Assert.Equal("未开票", status.QuerySelector(".pay-info__value")!.TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task ReprintOfSomeSubItemsOfADish_LeavesTheBillsDishWithAllOfThem()
+    {
+        var (egg, tofu) = (new OrderItemData { Id = 2, ItemName = "Test egg" }, new OrderItemData { Id = 3, ItemName = "Test tofu" });
+        var dish = new OrderItemData { Id = 1, ItemName = "Test noodles", ChildItems = [egg, tofu] };
+        List<OrderItemData> chosen = null;
+        var (context, root, closed) = await ShowAsync(async alert => chosen = await alert.ShowDialog<ChoiceReprintDishDialog, List<OrderItemData>>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object>
+            {
+                [nameof(ChoiceReprintDishDialog.ViewModels)] = new List<ChoiceReprintDishViewModel> { new() { OrderItemData = dish, ChildItems = [new() { OrderItemData = egg }, new() { OrderItemData = tofu }] } }
+            }
+        }));
+        await using var _ = context;
+
+        // only the tofu ticked (the boxes: the dish, its egg, its tofu, 全选)
+        await root.InvokeAsync(() => root.FindComponents<Checkbox<bool>>()[2].Instance.OnValueChanged(true));
+        await ClickAsync(root, "确定");
+        await closed.WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal([tofu], Assert.Single(chosen).ChildItems);
+        Assert.Equal([egg, tofu], dish.ChildItems);
     }
 }

@@ -49,8 +49,8 @@ public class ChoiceReprintDishDialog : BaseDialog<List<OrderItemData>>
     /// <returns></returns>
     private async Task OnConfirm()
     {
-        // Parents are added by reference, so changes to their ChildItems below change the caller's
-        // OrderItemData objects, not a copy.
+        // Checked parents are added by reference; a parent taken with only some of its children
+        // is added as a copy, so the caller's OrderItemData objects keep their ChildItems.
         List<OrderItemData> SelectDishes = new();
         // 整理选中菜品数据
         foreach (var viewModel in viewModels)
@@ -70,16 +70,17 @@ public class ChoiceReprintDishDialog : BaseDialog<List<OrderItemData>>
                 {
                     var childOrderItemData = childViewModel.OrderItemData;
                     
-                    // The first checked child of an unchecked parent adds the parent with its
-                    // ChildItems emptied, so only the checked children go out with it. For a
-                    // parent with children A, B and C where only B is checked, the result holds
-                    // the parent with ChildItems containing only B.
+                    // The first checked child of an unchecked parent adds a copy of the parent
+                    // with its ChildItems emptied, so only the checked children go out with it.
+                    // For a parent with children A, B and C where only B is checked, the result
+                    // holds the copy with ChildItems containing only B.
                     if (!SelectDishes.Contains(orderItemData))
                     {
-                        // 如果选中菜品中不存在父菜品，则清空父菜品的子菜品数据，添加父菜品
+                        // 如果选中菜品中不存在父菜品，则复制父菜品并清空其子菜品数据，添加父菜品
+                        orderItemData = orderItemData.DeepCloneByEmit();
                         SelectDishes.Add(orderItemData);
-                        // This clears the shared OrderItemData, so the dropped children are gone
-                        // from the caller's data too.
+                        // Only the copy is cleared; the caller's OrderItemData keeps all its
+                        // children.
                         orderItemData.ChildItems.Clear();
                     }
                     
