@@ -148,7 +148,7 @@ namespace DALLALIN.RMS.Business.Services
             #region 退菜授权额度
 
         /// <summary>
-        /// 退菜的授权额度检查：退菜金额 = 各退菜（条目Id→退菜数量）原价 × 数量，键不是菜品条目的（已结账退菜按支付Id→退款金额）直接计为金额；
+        /// 退菜的授权额度检查：退菜金额 = 各退菜（条目Id→退菜数量）原价 × 数量，键不是菜品条目的直接计为金额；
         /// 授权人超级管理员或没有当天的退菜额度时不限，否则 当天其他消费单由其授权的退菜金额 + 本次金额 不能超过额度。返回空字符串为通过，否则为原因
         /// </summary>
         public static async Task<string> CheckReturnItemsSpecialPermission(long consumptionId, List<OrderItemData> allItems, Dictionary<long, decimal> returnItems, LoginInfo authUser)

@@ -196,10 +196,10 @@ public partial class ReturnOrderItemForSettledDialog : BaseDialog<DialogResult>
                 return;
             }
             // The special permission check runs for the current user, and again for an authorising
-            // staff member if one is used, with the same order, items and refund split.
+            // staff member if one is used, with the same order and returned quantities.
             var isPass = await RightVerifyPower(PosOperateType.ReturnOrderItem, 0, string.Empty,
-                () => UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, OrderLogic.Consumption.Id, OrderLogic.OrderItems, overflowPayRefundAmountMaps, LocalData.CurrentUser),
-                (LoginInfo authStaff) => UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, OrderLogic.Consumption.Id, OrderLogic.OrderItems, overflowPayRefundAmountMaps, authStaff));
+                () => UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, OrderLogic.Consumption.Id, OrderLogic.OrderItems, returnItemMaps.ToDictionary(t => t.Key, t => t.Value.Item1), LocalData.CurrentUser),
+                (LoginInfo authStaff) => UIHelper.CheckReturnItemsSpecialPermission(AlertDialog, OrderLogic.Consumption.Id, OrderLogic.OrderItems, returnItemMaps.ToDictionary(t => t.Key, t => t.Value.Item1), authStaff));
             if (!isPass)
             {
                 return;
