@@ -1,5 +1,6 @@
 using System.Net.Http.Json;
 using Bunit;
+using Bunit.Rendering;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Services.Booking;
@@ -11,6 +12,7 @@ using DALLALIN.RMS.Models.ViewModels.Credit;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Pages.Credit;
+using DALLALIN.RMS.POS.Pages.Deposit;
 using static Service.Tests.ServiceFixture;
 
 namespace Service.Tests;
@@ -39,6 +41,37 @@ public partial class PosBusinessJobTests
         await SetPaidAsync(deposit.TradeNo);
         var done = await new DepositService().DepositOrderPaySearchAsync(deposit.TradeNo);
         Assert.Equal((PayStatus.Success, 20m), (done.PayStatus, done.RemainAmount));
+    }
+
+    /// <summary>The cashier presses 撤销支付 on a pay-in-progress dialog and answers 取消 to 您确定需要撤销？</summary>
+    private static async Task DeclineTheCancelAsync(IRenderedComponent<ContainerFragment> root)
+    {
+        root.WaitForAssertion(() => Assert.Contains("撤销支付", root.Markup), TimeSpan.FromSeconds(30));
+        await root.InvokeAsync(() => { _ = root.FindAll("button").Single(b => b.TextContent.Trim() == "撤销支付").ClickAsync(new()); });
+        root.WaitForAssertion(() => Assert.Contains("您确定需要撤销", root.Markup), TimeSpan.FromSeconds(30));
+        await root.InvokeAsync(() => root.FindAll("button").Single(b => b.TextContent.Trim() == "取消").ClickAsync(new()));
+    }
+
+    [Fact]
+    public async Task ScanPaidDeposit_WhoseCancelIsDeclined_StillWaitsUntilPaid()
+    {
+        var deposit = new DepositOrderCreateModel
+        {
+            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 20m, PaymentPatternName = "Test scan",
+            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", BusinessDate = new DateTime(2000, 1, 1)
+        };
+        await UseCloudAsync();
+        DepositOrderResponseModel paid = null;
+        var (context, root, closed) = await ShowAsync(async alert => paid = await alert.ShowDialog<DepositPayInProgressDialog, DepositOrderResponseModel>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { [nameof(DepositPayInProgressDialog.ParamModel)] = deposit }
+        }));
+        await using var __ = context;
+
+        await DeclineTheCancelAsync(root);
+        await SetPaidAsync(deposit.TradeNo);
+        await closed.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal(PayStatus.Success, paid.PayStatus);
     }
 
     [Fact]

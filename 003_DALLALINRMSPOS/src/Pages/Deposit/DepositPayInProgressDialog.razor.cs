@@ -136,12 +136,11 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
             if (cancellationToken != null)
             {
                 var dret = await AlertDialog.ShowConfirm("您确定需要撤销？", "操作提示");
-                // Any answer but Yes closes the dialog with an empty result and leaves the poll
-                // running; only Yes cancels it.
+                // Any answer but Yes leaves the dialog open and the poll running; only Yes cancels
+                // it.
                 if (dret != DialogResult.Yes)
                 {
 
-                    await Close(new DepositOrderResponseModel());
                     return; // 如果用户取消了支付，直接退出方法
                 }
                 // 取消支付
