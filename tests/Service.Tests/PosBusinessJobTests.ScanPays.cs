@@ -75,6 +75,36 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
+    public async Task ScanPaidRepayment_WhoseCancelIsDeclined_StillWaitsUntilPaid()
+    {
+        await UseCloudAsync();
+        var repayment = new CreditRepaymentPayParamModel
+        {
+            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, OperationAmount = 1m, PaymentPatternName = "Test scan",
+            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
+        };
+        CreditRepaymentResponseModel paid = null;
+        var (context, root, closed) = await ShowAsync(async alert => paid = await alert.ShowDialog<CreditRepaymentPayInProgressDialog, CreditRepaymentResponseModel>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { [nameof(CreditRepaymentPayInProgressDialog.ParamModel)] = repayment }
+        }));
+        await using var __ = context;
+        try
+        {
+            await DeclineTheCancelAsync(root);
+            await SetPaidAsync(repayment.TradeNo);
+            await closed.WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Equal(PayStatus.Success, paid.PayStatus);
+        }
+        finally
+        {
+            await SetPaidAsync(repayment.TradeNo);
+            var done = await new CreditService().CreditRepaymentPaySearchAsync(repayment.TradeNo);
+            await new CreditService().CreditRepaymentReserveAsync(new RepaymentReverseParamModel { CreditRepaymentOrderId = done.BusinessId });
+        }
+    }
+
+    [Fact]
     public async Task ScanPaidRepayment_WaitsInItsDialogUntilPaid_ThenLowersTheDebt()
     {
         await UseCloudAsync();

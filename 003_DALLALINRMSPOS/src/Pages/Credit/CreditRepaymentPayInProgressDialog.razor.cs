@@ -148,11 +148,9 @@ public class CreditRepaymentPayInProgressDialog : BaseDialog<CreditRepaymentResp
         if (cancellationToken != null)
         {
             var confirm = await AlertDialog.ShowConfirm("您确定需要撤销？");
-            // Any answer other than Yes closes the dialog with an empty result and leaves the poll
-            // uncancelled.
+            // Any answer other than Yes leaves the dialog open and the poll uncancelled.
             if (confirm != DialogResult.Yes)
             {
-                await Close(new CreditRepaymentResponseModel());
                 return;
             }
 
