@@ -10,12 +10,14 @@ using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Booking;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
 using DALLALIN.RMS.BusinessLogicCommon.PrintModel.Deposit;
+using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.Models.ViewModels.Booking;
 using DALLALIN.RMS.Models.ViewModels.Deposit;
 using DALLALIN.RMS.Models.ViewModels.Wine;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
+using DALLALIN.RMS.POS.Pages.Deposit;
 using DALLALIN.RMS.POS.Pages.Member.PhysicalCardPage;
 using Microsoft.AspNetCore.Components.Web;
 using static Service.Tests.ServiceFixture;
@@ -56,6 +58,32 @@ public partial class PosBusinessJobTests
         finally
         {
             await ExecuteAsync("DELETE FROM `pos_booking_order` WHERE `id` = @id", ("@id", booking.Id));
+        }
+    }
+
+    [Fact]
+    public async Task DepositRefundAtCheckout_TheCloudRefuses_ShowsItsReason()
+    {
+        await UseCloudAsync();
+        var errors = new List<object>();
+        Action<object, MsgEventArgs> listen = (_, e) => errors.Add(e.Data); // Main shows these
+        MsgEvent.Receive("ShowErrorMessage", listen);
+        try
+        {
+            // 退订金 at checkout of a deposit the cloud does not hold
+            var (context, root, closed) = await ShowAsync(alert => alert.ShowDialog<DepositRefundAndTransferDialog, List<DepositRefundResponseModel>>(new DialogCompOption
+            {
+                ComponentParamters = new() { ["ParamModel"] = new DepositOrderRefundAndTransferParamModel { RemainAmount = 10m, Items = [new() { BusinessId = 9900000000003801, RefundAmount = 10m, OperationAmount = 10m }] } }
+            }));
+            await using var __ = context;
+
+            await ClickAsync(root, "退款并结账");
+            await closed.WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Contains("订金单不存在", errors);
+        }
+        finally
+        {
+            MsgEvent.RemoveListener("ShowErrorMessage", listen);
         }
     }
 

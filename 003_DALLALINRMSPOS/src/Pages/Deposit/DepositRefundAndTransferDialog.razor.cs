@@ -81,12 +81,16 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
                     }
                     catch (Exception ex)
                     {
-                        // A business-rule message means the server rejected the refund, so no
-                        // lookup is made and the deposit is left out of the results; any other
-                        // error leaves the outcome unknown.
+                        // A business-rule message means the server rejected the refund, so the
+                        // message is shown, no lookup is made and the deposit is left out of the
+                        // results; any other error leaves the outcome unknown.
                         if (ex is not MessageException)
                         {
                             isError = true;
+                        }
+                        else
+                        {
+                            await AlertDialog.ShowErrorMessage(ex.Message);
                         }
                     }
                     

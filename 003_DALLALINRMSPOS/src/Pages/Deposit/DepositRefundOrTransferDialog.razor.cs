@@ -106,12 +106,16 @@ namespace DALLALIN.RMS.POS.Pages.Deposit
                     }
                     catch (Exception ex)
                     {
-                        // A MessageException does not trigger the status query. The line is then
-                        // left with no response in totalRes. Any other exception means the refund
-                        // may or may not have gone through.
+                        // A MessageException shows its message and does not trigger the status
+                        // query. The line is then left with no response in totalRes. Any other
+                        // exception means the refund may or may not have gone through.
                         if (ex is not MessageException)
                         {
                             isError = true;
+                        }
+                        else
+                        {
+                            await AlertDialog.ShowErrorMessage(ex.Message);
                         }
                     }
 
