@@ -7,7 +7,9 @@ using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.MemberCard;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
 using DALLALIN.RMS.BusinessLogicCommon.Enums.Member;
+using DALLALIN.RMS.BusinessLogicCommon.Enums.Role;
 using DALLALIN.RMS.BusinessLogicCommon.Models;
+using DALLALIN.RMS.Common.EventsManager;
 using DALLALIN.RMS.Models.ParamModel.Member;
 using DALLALIN.RMS.POS.Components;
 using DALLALIN.RMS.POS.Cores;
@@ -87,6 +89,39 @@ public partial class PosBusinessJobTests
         await ClickAsync(root, "确认调整");
 
         Assert.Equal(card.TotalMoney + 20, (await new MemberApi().GetMemberCardById(MemberCardId)).TotalMoney);
+    }
+
+    [Fact]
+    public async Task GiftCardRecharge_ByStaffWithTheRechargeRight_GoesOnWithoutAuthorisation()
+    {
+        await MemberAsync();
+        // the signed-in staff member holds 充值 (ChargeSave) alone
+        var signedIn = ServiceContext.Current.User;
+        var staff = new AccountService().AccountLogin(StaffSerial, StaffPassword, false);
+        (staff.IsSupperAdmin, staff.Operations) = (false, [(int)PosOperateType.ChargeSave]);
+        ServiceContext.Current.User = staff;
+        var errors = new List<object>();
+        Action<object, MsgEventArgs> listen = (_, e) => errors.Add(e.Data); // Main shows these
+        MsgEvent.Receive("ShowErrorMessage", listen);
+        try
+        {
+            // the stand-in's sold gift card PC0003, 充值并收款 before an amount is chosen
+            var card = (await new MemberApi().GetMemberGiftCards("PC0003")).Single();
+            var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<GiftCardRechargeDialog, BootstrapBlazor.Components.DialogResult>(new DialogCompOption
+            {
+                ComponentParamters = new() { [nameof(GiftCardRechargeDialog.CardId)] = card.CardId }
+            }));
+            await using var __ = context;
+
+            root.WaitForAssertion(() => Assert.NotNull(Button(root, "充值并收款")), TimeSpan.FromSeconds(20));
+            await ClickAsync(root, "充值并收款");
+            Assert.Contains("充值金额不能为0！", errors);
+        }
+        finally
+        {
+            MsgEvent.RemoveListener("ShowErrorMessage", listen);
+            ServiceContext.Current.User = signedIn;
+        }
     }
 
     [Fact]

@@ -353,7 +353,7 @@ namespace DALLALIN.RMS.POS.Pages.Member
             {
                 // The permission check runs first, so a staff member without the right sees no
                 // validation messages.
-                if (!await RightVerifyPower(PosOperateType.GiveTrainTickets))
+                if (!await RightVerifyPower(PosOperateType.ChargeSave))
                 {
                     return;
                 }
