@@ -90,6 +90,33 @@ public partial class PosBusinessJobTests
     }
 
     [Fact]
+    public async Task PasswordChange_ClosesTheDialogWithTrue()
+    {
+        var card = await MemberAsync();
+        var changed = false;
+        var (context, root, closed) = await ShowAsync(async alert => changed = await alert.ShowDialog<MemberCardUpdatePwdDialog, bool>(new DialogCompOption
+        {
+            ComponentParamters = new() { [nameof(MemberCardUpdatePwdDialog.CardInfo)] = card }
+        }), _ => { });
+        await using var __ = context;
+        try
+        {
+            // a first password: 新密码 and 确认密码, no 原密码
+            await root.InvokeAsync(() => Type(root.FindAll("input[type=password]")[1], "654321"));
+            await root.InvokeAsync(() => Type(root.FindAll("input[type=password]")[2], "654321"));
+            await ClickAsync(root, "确定");
+
+            await closed.WaitAsync(TimeSpan.FromSeconds(20));
+            Assert.True(changed);
+        }
+        finally
+        {
+            // the card is left without a password, as the stand-in holds it
+            await new MemberApi().UpdateMemberCardPwd(new MemberCardUpdatePwdParamModel { CardId = MemberCardId, OldPwd = SHA256Util.PasswrodEncrypt("654321", ShopConfig.Instance.MerchantCode), NewPwd = "" });
+        }
+    }
+
+    [Fact]
     public async Task ScoreFlow_ListsAScoreAdjustment_UnderAllTypes()
     {
         await MemberAsync();

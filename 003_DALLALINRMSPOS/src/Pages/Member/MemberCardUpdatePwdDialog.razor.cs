@@ -59,8 +59,9 @@ public class MemberCardUpdatePwdDialog : BaseDialog<bool>
         }
 
     
-        // InvokeInLoading's result is used as the success flag: the info message shows only when
-        // the update call returns true; a false result closes nothing and shows nothing here.
+        // InvokeInLoading's result is used as the success flag: the info message shows and the
+        // dialog closes with true only when the update call returns true; a false result closes
+        // nothing and shows nothing here.
         if (await InvokeInLoading(async () =>
             {
                 //旧密码有原密码，没有就是首次设置密码
@@ -89,6 +90,7 @@ public class MemberCardUpdatePwdDialog : BaseDialog<bool>
             }))
         {
             await AlertDialog.ShowInfoMessage("修改成功");
+            await Close(true);
         }
         
 
