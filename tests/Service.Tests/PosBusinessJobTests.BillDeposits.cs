@@ -21,7 +21,7 @@ namespace Service.Tests;
 /// </summary>
 public partial class PosBusinessJobTests
 {
-    private const long DepositTable = 990000000000520, BookedTable = 990000000000521, LeftDepositTable = 9900000000004001;
+    private const long DepositTable = 990000000000520, BookedTable = 990000000000521, LeftDepositTable = 990000000004001;
 
     /// <summary>Runs <paramref name="pay"/> against the cloud stand-in, which takes a cash payment at once.</summary>
     private static async Task PaidAsync(Func<Task> pay)

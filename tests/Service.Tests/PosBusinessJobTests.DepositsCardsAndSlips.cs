@@ -73,7 +73,7 @@ public partial class PosBusinessJobTests
             // 退订金 at checkout of a deposit the cloud does not hold
             var (context, root, closed) = await ShowAsync(alert => alert.ShowDialog<DepositRefundAndTransferDialog, List<DepositRefundResponseModel>>(new DialogCompOption
             {
-                ComponentParamters = new() { ["ParamModel"] = new DepositOrderRefundAndTransferParamModel { RemainAmount = 10m, Items = [new() { BusinessId = 9900000000003801, RefundAmount = 10m, OperationAmount = 10m }] } }
+                ComponentParamters = new() { ["ParamModel"] = new DepositOrderRefundAndTransferParamModel { RemainAmount = 10m, Items = [new() { BusinessId = 990000000003801, RefundAmount = 10m, OperationAmount = 10m }] } }
             }));
             await using var __ = context;
 

@@ -19,7 +19,7 @@ namespace Service.Tests;
 public partial class PosBusinessJobTests
 {
     private const long ReturnLabelTable = 990000000000402, ReturnMemberPayTable = 990000000000403, ReturnDishesTable = 990000000003606,
-        LimitReturnTable = 9900000000004002, LimitedCashierId = 9900000000004003, ReturnLimitId = 9900000000004004;
+        LimitReturnTable = 990000000004002, LimitedCashierId = 990000000004003, ReturnLimitId = 990000000004004;
 
     private static Task ReturnOrderAsync(long consumptionId) =>
         ConsumptionService.ReturnOrder(new ReturnOrderParamVModel { ConsumptionId = consumptionId, ReasonName = "Test return", OperatorId = StaffId, OperatorName = "Service test" });
