@@ -162,13 +162,8 @@ public class WeightUtilsTests
     [Fact]
     public async Task StartEngine_DaHuaAcs_SendsItsCommandAndReadsWeightsFromThePort()
     {
-        var dir = Directory.CreateTempSubdirectory("scale").FullName;
-        string app = Path.Combine(dir, "app"), dev = Path.Combine(dir, "dev");
-        using var socat = System.Diagnostics.Process.Start("socat", [$"pty,raw,echo=0,link={app}", $"pty,raw,echo=0,link={dev}"]);
-        try
+        await OnPtyPairAsync(async (app, device) =>
         {
-            for (var i = 0; i < 500 && !(File.Exists(app) && File.Exists(dev)); i++) await Task.Delay(10);
-            using var device = new FileStream(dev, FileMode.Open, FileAccess.ReadWrite);
             var scale = new WeightUtils();
 
             Assert.True(await scale.StartEngine(new SteelyardParam { Name = SteelyardBrandEnum.大华ACS, Port = app, Baud = 9600 }));
@@ -181,12 +176,7 @@ public class WeightUtilsTests
 
             Assert.Equal((byte)'P', command[0]);
             Assert.Equal((WeightStatusEnum.稳定, 1.25m), (scale.Status, scale.Weight));
-        }
-        finally
-        {
-            socat.Kill();
-            Directory.Delete(dir, true);
-        }
+        });
     }
 
     /// <summary>
@@ -195,13 +185,8 @@ public class WeightUtilsTests
     [Fact]
     public async Task StartEngine_StartsTheQueryTimer()
     {
-        var dir = Directory.CreateTempSubdirectory("scale").FullName;
-        string app = Path.Combine(dir, "app"), dev = Path.Combine(dir, "dev");
-        using var socat = System.Diagnostics.Process.Start("socat", [$"pty,raw,echo=0,link={app}", $"pty,raw,echo=0,link={dev}"]);
-        try
+        await OnPtyPairAsync(async (app, device) =>
         {
-            for (var i = 0; i < 500 && !(File.Exists(app) && File.Exists(dev)); i++) await Task.Delay(10);
-            using var device = new FileStream(dev, FileMode.Open, FileAccess.ReadWrite);
             var scale = new WeightUtils();
 
             Assert.True(await scale.StartEngine(new SteelyardParam { Name = SteelyardBrandEnum.顶尖PS1X, Port = app, Baud = 9600 }));
@@ -211,6 +196,20 @@ public class WeightUtilsTests
 
             Assert.True(read);
             Assert.Equal(5, query[0]);
+        });
+    }
+
+    /// <summary>Runs <paramref name="test"/> with the app's end of a socat pty pair (the scale's serial port) and the device's end opened</summary>
+    private static async Task OnPtyPairAsync(Func<string, FileStream, Task> test)
+    {
+        var dir = Directory.CreateTempSubdirectory("scale").FullName;
+        string app = Path.Combine(dir, "app"), dev = Path.Combine(dir, "dev");
+        using var socat = System.Diagnostics.Process.Start("socat", [$"pty,raw,echo=0,link={app}", $"pty,raw,echo=0,link={dev}"]);
+        try
+        {
+            for (var i = 0; i < 500 && !(File.Exists(app) && File.Exists(dev)); i++) await Task.Delay(10);
+            using var device = new FileStream(dev, FileMode.Open, FileAccess.ReadWrite);
+            await test(app, device);
         }
         finally
         {
