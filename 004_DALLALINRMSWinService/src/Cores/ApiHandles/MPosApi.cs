@@ -480,6 +480,8 @@ namespace DALLALIN.RMS.WinService.Cores.ApiHandles
                 Id = request.memberSaleOrderId,
                 MemberCheckState = MemberSaleOrderCheckStateType.CHECKED,
             })!.ErrorCode;
+            if (errorCode != ErrorCode.Success)
+                return new CloudResultWrap<string>(SystemConstants.Error.NORMAL, $"{errorCode}");
 
             return cloudResult;
         }
