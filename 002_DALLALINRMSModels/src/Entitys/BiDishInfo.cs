@@ -99,7 +99,7 @@ namespace DALLALIN.RMS.Models.Entitys
         public long UnitId { get; set; }
 
         /// <summary>
-        /// 单位重量换算率(1:销售重量单位 0.5:斤)
+        /// 单位重量换算率(每销售单位的克数，称重数×1000÷换算率得销售数量；0、1:按秤的重量 500:斤)
         /// </summary>
         [SugarColumn(ColumnName = "unit_weight_rate")]
         public int UnitWeightRate { get; set; }
