@@ -636,10 +636,11 @@ namespace HF_ReaderLib
                     string data = Converter.ByteArrayToHexString(reportData.Skip(8).Take(reportData[6] * (reportData[7] + 1)).ToArray()).Replace(" ","");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        // Each block is cut as 10 hex characters, meaning 5 bytes, at offset i
-                        // times 10. For example, block 1 of 2 is characters 10 to 19. If the data
-                        // string is shorter, Substring throws and the call returns -9.
-                        blockData[i] = data.Substring(i * 5 * 2, 10);
+                        // Each block is cut as byte 7 plus one bytes, twice that many hex
+                        // characters. For example, with byte 7 equal to 4, block 1 of 2 is
+                        // characters 10 to 19. If the data string is shorter, Substring throws and
+                        // the call returns -9.
+                        blockData[i] = data.Substring(i * (reportData[7] + 1) * 2, (reportData[7] + 1) * 2);
                     }
 
                     return 0;
@@ -719,7 +720,7 @@ namespace HF_ReaderLib
                     string data = Converter.ByteArrayToHexString(reportData.Skip(8).Take(reportData[6] * (reportData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        blockData[i] = data.Substring(i * 5 * 2, 10);
+                        blockData[i] = data.Substring(i * (reportData[7] + 1) * 2, (reportData[7] + 1) * 2);
                     }
 
                     return 0;

@@ -570,9 +570,10 @@ namespace HF_ReaderLib
                     string Rec_Data2 = Converter.ByteArrayToHexString(List_recData.Skip(8).Take(List_recData[6] * (List_recData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        // Each block is cut as 10 hex characters, that is 5 bytes. With 2 blocks
-                        // this takes characters 0 to 9 and 10 to 19.
-                        blockData[i] = Rec_Data2.Substring(i * 5 * 2, 10);
+                        // Each block is cut as byte 7 plus one bytes, twice that many hex
+                        // characters. With 2 blocks and byte 7 = 4 this takes characters 0 to 9
+                        // and 10 to 19.
+                        blockData[i] = Rec_Data2.Substring(i * (List_recData[7] + 1) * 2, (List_recData[7] + 1) * 2);
                     }
                     return 0;
                 }
@@ -656,7 +657,7 @@ namespace HF_ReaderLib
                     string Rec_Data2 = Converter.ByteArrayToHexString(List_recData.Skip(8).Take(List_recData[6] * (List_recData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        blockData[i] = Rec_Data2.Substring(i * 5 * 2, 10);
+                        blockData[i] = Rec_Data2.Substring(i * (List_recData[7] + 1) * 2, (List_recData[7] + 1) * 2);
                     }
                     return 0;
                 }

@@ -124,7 +124,8 @@ namespace HFReaderStub
                             replies.Add(Status(preamble, ant, cmd, status));
                             return replies;
                         }
-                        List<byte> body = new() { ant, cmd, (byte)count, 0x04 };
+                        // Count, the block size, then each block's lock byte and data.
+                        List<byte> body = new() { ant, cmd, (byte)count, (byte)tag.BlockSize };
                         for (int i = start; i < start + count; i++)
                         {
                             body.Add(tag.BlockLocked[i] ? (byte)0x01 : (byte)0x00);
@@ -149,7 +150,7 @@ namespace HFReaderStub
                     }
                 case 0x2B:
                     replies.Add(Build(preamble, new byte[] { ant, cmd, tag.Dsfid }.Concat(tag.Uid)
-                        .Concat(new byte[] { tag.Afi, (byte)(tag.Blocks.Length - 1), 0x03, tag.IcRef }).ToArray()));
+                        .Concat(new byte[] { tag.Afi, (byte)(tag.Blocks.Length - 1), (byte)(tag.BlockSize - 1), tag.IcRef }).ToArray()));
                     return replies;
             }
             replies.Add(Status(preamble, ant, cmd, TagCommand(tag, cmd, addressed, args)));
@@ -194,13 +195,13 @@ namespace HFReaderStub
                         byte status = BlockRange(tag, args, out int start, out int count);
                         if (status != Ok)
                             return status;
-                        // Block size 04, then exactly count blocks of data.
-                        if (args[2] != 0x04 || args.Length - 3 != count * 4)
+                        // The tag's block size, then exactly count blocks of data.
+                        if (args[2] != tag.BlockSize || args.Length - 3 != count * tag.BlockSize)
                             return Failed;
                         if (tag.BlockLocked.Skip(start).Take(count).Any(l => l))
                             return Locked;
                         for (int i = 0; i < count; i++)
-                            tag.Blocks[start + i] = args.Skip(3 + 4 * i).Take(4).ToArray();
+                            tag.Blocks[start + i] = args.Skip(3 + tag.BlockSize * i).Take(tag.BlockSize).ToArray();
                         return Ok;
                     }
                 case 0x27:

@@ -28,6 +28,7 @@ namespace HFReaderStub
         public byte Afi;
         public bool AfiLocked;
         public byte[][] Blocks;
+        public int BlockSize = 4;
         public bool[] BlockLocked;
         public bool Eas;
         public bool EasLocked;
@@ -64,6 +65,7 @@ namespace HFReaderStub
                     case "afi": tag.Afi = Convert.ToByte(value, 16); break;
                     case "dsfid": tag.Dsfid = Convert.ToByte(value, 16); break;
                     case "blocks": blocks = int.Parse(value); break;
+                    case "bsize": tag.BlockSize = int.Parse(value); break;
                     case "ant": tag.Antenna = byte.Parse(value); break;
                     case "ic": tag.IcRef = Convert.ToByte(value, 16); break;
                     case "type": tag.Type = Convert.ToByte(value, 16); break;
@@ -72,7 +74,7 @@ namespace HFReaderStub
                     default:
                         if (key.Length > 1 && key[0] == 'b' && int.TryParse(key.Substring(1), out int n))
                         {
-                            data[n] = FourBytes(value);
+                            data[n] = Convert.FromHexString(value);
                             break;
                         }
                         throw new FormatException("unknown tag key: " + key);
@@ -81,7 +83,9 @@ namespace HFReaderStub
             tag.Blocks = new byte[blocks][];
             tag.BlockLocked = new bool[blocks];
             for (int i = 0; i < blocks; i++)
-                tag.Blocks[i] = data.TryGetValue(i, out byte[] b) ? b : new byte[4];
+                tag.Blocks[i] = data.TryGetValue(i, out byte[] b) ? b : new byte[tag.BlockSize];
+            if (tag.Blocks.Any(b => b.Length != tag.BlockSize))
+                throw new FormatException($"blocks must be {tag.BlockSize} bytes ({2 * tag.BlockSize} hex digits)");
             foreach (byte id in PasswordIds)
                 if (!tag.Passwords.ContainsKey(id))
                     tag.Passwords[id] = new byte[4];

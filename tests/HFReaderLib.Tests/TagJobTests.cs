@@ -65,6 +65,16 @@ namespace HFReaderLib.Tests
         }
 
         [Theory, MemberData(nameof(Links), MemberType = typeof(Rig))]
+        public void ReadMultBlock_cuts_blocks_by_the_block_size_the_reader_reports(string link)
+        {
+            using Rig rig = new Rig(link, Uid1 + ":bsize=8:b0=0102030405060708:b1=1112131415161718");
+            Assert.Equal(new[] { "000102030405060708", "001112131415161718" }, rig.Read(Uid1, 0, 2));
+            string[] data = null;
+            Assert.Equal(0, rig.Reader.ReadMultBlock(1, 1, ref data));
+            Assert.Equal("001112131415161718", Assert.Single(data));
+        }
+
+        [Theory, MemberData(nameof(Links), MemberType = typeof(Rig))]
         public void LockBlock_shows_in_the_security_status_and_refuses_writes(string link)
         {
             using Rig rig = new Rig(link, Tag1);
