@@ -2871,8 +2871,8 @@ namespace HF_ReaderLib
                     Thread.Sleep(5);
                 }
 
-                // Byte 6 of the reply carries the alarm state, not a status code. 0x59, 0x95 and
-                // 0x97 map to the three EAS states, and anything else gives Null.
+                // Byte 6 of the reply carries the alarm state. 0x59, 0x95 and 0x97 map to the
+                // three EAS states; anything else gives Null and is returned as a status code.
                 switch (reportData[6])
                 {
                     case 0x59:
@@ -2882,11 +2882,11 @@ namespace HF_ReaderLib
                     case 0x97:
                         eASStatus = EASStatus.LockEAS; break;
                     default:
-                        eASStatus = EASStatus.Null; break;
+                        eASStatus = EASStatus.Null; return ReceiveDataHandler.RecvStatus(reportData[6]);
                 }
 
-                // The return value is the status for a fixed 0x59, so it does not depend on the
-                // reply. The outcome is carried in eASStatus.
+                // For the three states the return value is the status for 0x59. The outcome is
+                // carried in eASStatus.
                 return ReceiveDataHandler.RecvStatus(0x59);
             }
             catch (Exception ex)
@@ -2955,8 +2955,8 @@ namespace HF_ReaderLib
 
                     Thread.Sleep(5);
                 }
-                // The state comes from byte 6, as in the overload without a UID. The return value
-                // below is likewise independent of the reply.
+                // The state comes from byte 6, as in the overload without a UID, and any other
+                // value is likewise returned as a status code.
                 switch (reportData[6])
                 {
                     case 0x59:
@@ -2966,7 +2966,7 @@ namespace HF_ReaderLib
                     case 0x97:
                         eASStatus = EASStatus.LockEAS; break;
                     default:
-                        eASStatus = EASStatus.Null; break;
+                        eASStatus = EASStatus.Null; return ReceiveDataHandler.RecvStatus(reportData[6]);
                 }
 
                 return ReceiveDataHandler.RecvStatus(0x59);

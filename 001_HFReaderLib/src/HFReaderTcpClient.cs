@@ -2604,7 +2604,7 @@ namespace HF_ReaderLib
                 #endregion
                 #region 解析数据
                 // Byte 6 of the reply is read as the tag's EAS state: 0x59 means set, 0x95 reset
-                // and 0x97 locked. Any other value gives Null.
+                // and 0x97 locked. Any other value gives Null and is returned as a status code.
                 switch (List_recData[6])
                 {
                     case 0x59:
@@ -2619,7 +2619,7 @@ namespace HF_ReaderLib
 
                     default:
                         eASStatus = EASStatus.Null;
-                        break;
+                        return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(List_recData[6]);
                 }
                 return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(0x59);
                 #endregion
@@ -2681,7 +2681,7 @@ namespace HF_ReaderLib
                 #endregion
                 #region 解析数据
                 // Same mapping from byte 6 as the call without a UID: 0x59 set, 0x95 reset, 0x97
-                // locked, otherwise Null.
+                // locked, otherwise Null with byte 6 returned as a status code.
                 switch (List_recData[6])
                 {
                     case 0x59:
@@ -2696,7 +2696,7 @@ namespace HF_ReaderLib
 
                     default:
                         eASStatus = EASStatus.Null;
-                        break;
+                        return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(List_recData[6]);
                 }
                 return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(0x59);
                 #endregion

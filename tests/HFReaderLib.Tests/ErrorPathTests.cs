@@ -65,9 +65,12 @@ namespace HFReaderLib.Tests
             Assert.Equal(-3, r.WriteMultBlock(unknown, 0, 1, new[] { "00", "00", "00", "00" }));
             Assert.Equal(-3, r.GetBySystemInfo(unknown, out TagSystemInfo info));
             Assert.Null(info);
+            Assert.Equal(-3, r.AlarmEAS(unknown, out EASStatus eas));
             Assert.Equal(0, r.StayQuiet(Uid1));
             Assert.Equal(-3, r.Inventory(0, out List<TagInfoEntity> tags));
             Assert.Empty(tags);
+            Assert.Equal(-3, r.AlarmEAS(out eas));
+            Assert.Equal(EASStatus.Null, eas);
         }
 
         /// <summary>
