@@ -55,8 +55,9 @@ namespace HF_ReaderLib
         internal int Open(string portName, int baudRate, out string message, out SerialPort serialPort)
         {
             // A new port object replaces the field every time, so IsConnected and all commands act
-            // on the most recent Open. The port runs at 8 data bits, 1 stop bit and no parity.
-            // Reads and writes time out after 1 second.
+            // on the most recent Open; the port it replaces is closed first. The port runs at 8
+            // data bits, 1 stop bit and no parity. Reads and writes time out after 1 second.
+            _serialPort.Dispose();
             _serialPort = new SerialPort
             {
                 PortName = portName,

@@ -1,3 +1,4 @@
+using System.IO.Ports;
 using HF_ReaderLib;
 using HF_ReaderLib.Entity;
 using static HFReaderLib.Tests.Rig;
@@ -57,6 +58,19 @@ namespace HFReaderLib.Tests
             Assert.Equal("0A", afi);
             Assert.Equal(38400, baud);
             Assert.Equal("8.5", power);
+        }
+
+        [Fact]
+        public void OpenPort_again_closes_the_port_it_replaces()
+        {
+            using PtyPair pty = new PtyPair();
+            HF_readerlib r = new HF_readerlib();
+            Assert.Equal(0, r.OpenPort(pty.AppEnd, 115200));
+            SerialPort first = r.Com;
+            Assert.Equal(0, r.OpenPort(pty.AppEnd, 115200));
+            Assert.False(first.IsOpen);
+            Assert.True(r.Com.IsOpen);
+            r.ClosePort();
         }
 
         [Theory, MemberData(nameof(Links), MemberType = typeof(Rig))]
