@@ -3324,6 +3324,8 @@ namespace HF_ReaderLib
             aFIValues = null;
             baudRates = 0;
             rfPowers = null;
+            // The antenna list starts empty on each call, so it holds only this reply's antennas.
+            Antenna = new List<bool>();
             try
             {
                 _serialPort.DiscardInBuffer();
@@ -3397,8 +3399,9 @@ namespace HF_ReaderLib
                     Thread.Sleep(1);
                 }
 
-                // The out values are taken from fields that ConfigParams fills. They keep whatever
-                // earlier calls stored for any setting not reported this time.
+                // The out values are taken from fields that ConfigParams fills. Apart from the
+                // antenna list, they keep whatever earlier calls stored for any setting not reported
+                // this time.
                 antennas = Antenna;
                 aFIScreenings = AFIScreening;
                 aFIValues = AFIValue;
@@ -3440,8 +3443,8 @@ namespace HF_ReaderLib
 
                 if (values == "FF")
                 {
-                    // Nothing in this class clears the list, so each call to Get_Info appends
-                    // after the entries from earlier calls.
+                    // Get_Info starts each call with an empty list, so entries follow this
+                    // reply's antenna frames only.
                     antenna.Add(true);
                 }
                 else
@@ -3512,8 +3515,7 @@ namespace HF_ReaderLib
         }
 
         /// <summary>
-        /// The antenna list is created once per reader instance and shared by every Get_Info call
-        /// on it.
+        /// Get_Info replaces the antenna list at the start of each call.
         /// </summary>
         private List<bool> antenna = new List<bool>();
 

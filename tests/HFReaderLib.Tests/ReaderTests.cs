@@ -58,6 +58,10 @@ namespace HFReaderLib.Tests
             Assert.Equal("0A", afi);
             Assert.Equal(38400, baud);
             Assert.Equal("8.5", power);
+
+            // A second call reports the same four antennas.
+            Assert.Equal(0, r.Get_Info(ref antennas, ref afiScreening, ref afi, ref baud, ref power));
+            Assert.Equal(new[] { true, false, true, true }, antennas);
         }
 
         [Fact]
