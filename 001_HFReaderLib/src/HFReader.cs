@@ -3456,10 +3456,9 @@ namespace HF_ReaderLib
             {
                 switch (types)
                 {
-                    // Type 30 only ever sets the screening flag to true. Its value byte is not
-                    // looked at, and nothing here sets the flag back to false.
+                    // Type 30 is the screening switch: 00 off, anything else on.
                     case "30":
-                        afiscreening = true;
+                        afiscreening = values != "00";
                         break;
                     case "31":
                         afivalue = values;

@@ -3125,9 +3125,8 @@ namespace HF_ReaderLib
             {
                 switch (types)
                 {
-                    // A type 30 frame marks screening as on whatever its value is. Nothing here
-                    // sets it back to false.
-                    case "30": AFIScreening = true; break;
+                    // A type 30 frame is the screening switch: 00 off, anything else on.
+                    case "30": AFIScreening = values != "00"; break;
                     case "31": AFIValue = values; break;
                     default:
                         break;

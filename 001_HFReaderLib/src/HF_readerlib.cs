@@ -2432,11 +2432,12 @@ namespace HF_ReaderLib
             }
             else if (afilist.Contains(types))
             {
-                // Code "31" stores the raw two-character value unchanged.
+                // Code "30" is the switch, "00" off and anything else on. Code "31" stores the raw
+                // two-character value unchanged.
                 switch (types)
                 {
                     case "30":
-                        afiscreening = true;
+                        afiscreening = values != "00";
                         break;
                     case "31":
                         afivalue = values;

@@ -58,10 +58,13 @@ namespace HFReaderLib.Tests
             Assert.Equal("0A", afi);
             Assert.Equal(38400, baud);
             Assert.Equal("8.5", power);
+            Assert.False(afiScreening);
 
-            // A second call reports the same four antennas.
+            // A second call reports the same four antennas, and the AFI screening switch anew.
+            Assert.Equal(0, r.Set_Info(0x30, 0x01));
             Assert.Equal(0, r.Get_Info(ref antennas, ref afiScreening, ref afi, ref baud, ref power));
             Assert.Equal(new[] { true, false, true, true }, antennas);
+            Assert.True(afiScreening);
         }
 
         [Fact]
