@@ -55,8 +55,9 @@ namespace HF_ReaderLib
         internal int Open(string portName, int baudRate, out string message, out SerialPort serialPort)
         {
             // A new port object replaces the field every time, so IsConnected and all commands act
-            // on the most recent Open. The port runs at 8 data bits, 1 stop bit and no parity.
-            // Reads and writes time out after 1 second.
+            // on the most recent Open; the port it replaces is closed first. The port runs at 8
+            // data bits, 1 stop bit and no parity. Reads and writes time out after 1 second.
+            _serialPort.Dispose();
             _serialPort = new SerialPort
             {
                 PortName = portName,
@@ -636,10 +637,11 @@ namespace HF_ReaderLib
                     string data = Converter.ByteArrayToHexString(reportData.Skip(8).Take(reportData[6] * (reportData[7] + 1)).ToArray()).Replace(" ","");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        // Each block is cut as 10 hex characters, meaning 5 bytes, at offset i
-                        // times 10. For example, block 1 of 2 is characters 10 to 19. If the data
-                        // string is shorter, Substring throws and the call returns -9.
-                        blockData[i] = data.Substring(i * 5 * 2, 10);
+                        // Each block is cut as byte 7 plus one bytes, twice that many hex
+                        // characters. For example, with byte 7 equal to 4, block 1 of 2 is
+                        // characters 10 to 19. If the data string is shorter, Substring throws and
+                        // the call returns -9.
+                        blockData[i] = data.Substring(i * (reportData[7] + 1) * 2, (reportData[7] + 1) * 2);
                     }
 
                     return 0;
@@ -719,7 +721,7 @@ namespace HF_ReaderLib
                     string data = Converter.ByteArrayToHexString(reportData.Skip(8).Take(reportData[6] * (reportData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        blockData[i] = data.Substring(i * 5 * 2, 10);
+                        blockData[i] = data.Substring(i * (reportData[7] + 1) * 2, (reportData[7] + 1) * 2);
                     }
 
                     return 0;
@@ -2870,8 +2872,8 @@ namespace HF_ReaderLib
                     Thread.Sleep(5);
                 }
 
-                // Byte 6 of the reply carries the alarm state, not a status code. 0x59, 0x95 and
-                // 0x97 map to the three EAS states, and anything else gives Null.
+                // Byte 6 of the reply carries the alarm state. 0x59, 0x95 and 0x97 map to the
+                // three EAS states; anything else gives Null and is returned as a status code.
                 switch (reportData[6])
                 {
                     case 0x59:
@@ -2881,11 +2883,11 @@ namespace HF_ReaderLib
                     case 0x97:
                         eASStatus = EASStatus.LockEAS; break;
                     default:
-                        eASStatus = EASStatus.Null; break;
+                        eASStatus = EASStatus.Null; return ReceiveDataHandler.RecvStatus(reportData[6]);
                 }
 
-                // The return value is the status for a fixed 0x59, so it does not depend on the
-                // reply. The outcome is carried in eASStatus.
+                // For the three states the return value is the status for 0x59. The outcome is
+                // carried in eASStatus.
                 return ReceiveDataHandler.RecvStatus(0x59);
             }
             catch (Exception ex)
@@ -2954,8 +2956,8 @@ namespace HF_ReaderLib
 
                     Thread.Sleep(5);
                 }
-                // The state comes from byte 6, as in the overload without a UID. The return value
-                // below is likewise independent of the reply.
+                // The state comes from byte 6, as in the overload without a UID, and any other
+                // value is likewise returned as a status code.
                 switch (reportData[6])
                 {
                     case 0x59:
@@ -2965,7 +2967,7 @@ namespace HF_ReaderLib
                     case 0x97:
                         eASStatus = EASStatus.LockEAS; break;
                     default:
-                        eASStatus = EASStatus.Null; break;
+                        eASStatus = EASStatus.Null; return ReceiveDataHandler.RecvStatus(reportData[6]);
                 }
 
                 return ReceiveDataHandler.RecvStatus(0x59);
@@ -3322,6 +3324,8 @@ namespace HF_ReaderLib
             aFIValues = null;
             baudRates = 0;
             rfPowers = null;
+            // The antenna list starts empty on each call, so it holds only this reply's antennas.
+            Antenna = new List<bool>();
             try
             {
                 _serialPort.DiscardInBuffer();
@@ -3395,8 +3399,9 @@ namespace HF_ReaderLib
                     Thread.Sleep(1);
                 }
 
-                // The out values are taken from fields that ConfigParams fills. They keep whatever
-                // earlier calls stored for any setting not reported this time.
+                // The out values are taken from fields that ConfigParams fills. Apart from the
+                // antenna list, they keep whatever earlier calls stored for any setting not reported
+                // this time.
                 antennas = Antenna;
                 aFIScreenings = AFIScreening;
                 aFIValues = AFIValue;
@@ -3438,8 +3443,8 @@ namespace HF_ReaderLib
 
                 if (values == "FF")
                 {
-                    // Nothing in this class clears the list, so each call to Get_Info appends
-                    // after the entries from earlier calls.
+                    // Get_Info starts each call with an empty list, so entries follow this
+                    // reply's antenna frames only.
                     antenna.Add(true);
                 }
                 else
@@ -3451,10 +3456,9 @@ namespace HF_ReaderLib
             {
                 switch (types)
                 {
-                    // Type 30 only ever sets the screening flag to true. Its value byte is not
-                    // looked at, and nothing here sets the flag back to false.
+                    // Type 30 is the screening switch: 00 off, anything else on.
                     case "30":
-                        afiscreening = true;
+                        afiscreening = values != "00";
                         break;
                     case "31":
                         afivalue = values;
@@ -3510,8 +3514,7 @@ namespace HF_ReaderLib
         }
 
         /// <summary>
-        /// The antenna list is created once per reader instance and shared by every Get_Info call
-        /// on it.
+        /// Get_Info replaces the antenna list at the start of each call.
         /// </summary>
         private List<bool> antenna = new List<bool>();
 

@@ -570,9 +570,10 @@ namespace HF_ReaderLib
                     string Rec_Data2 = Converter.ByteArrayToHexString(List_recData.Skip(8).Take(List_recData[6] * (List_recData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        // Each block is cut as 10 hex characters, that is 5 bytes. With 2 blocks
-                        // this takes characters 0 to 9 and 10 to 19.
-                        blockData[i] = Rec_Data2.Substring(i * 5 * 2, 10);
+                        // Each block is cut as byte 7 plus one bytes, twice that many hex
+                        // characters. With 2 blocks and byte 7 = 4 this takes characters 0 to 9
+                        // and 10 to 19.
+                        blockData[i] = Rec_Data2.Substring(i * (List_recData[7] + 1) * 2, (List_recData[7] + 1) * 2);
                     }
                     return 0;
                 }
@@ -656,7 +657,7 @@ namespace HF_ReaderLib
                     string Rec_Data2 = Converter.ByteArrayToHexString(List_recData.Skip(8).Take(List_recData[6] * (List_recData[7] + 1)).ToArray()).Replace(" ", "");
                     for (int i = 0; i < blockCount; i++)
                     {
-                        blockData[i] = Rec_Data2.Substring(i * 5 * 2, 10);
+                        blockData[i] = Rec_Data2.Substring(i * (List_recData[7] + 1) * 2, (List_recData[7] + 1) * 2);
                     }
                     return 0;
                 }
@@ -2603,7 +2604,7 @@ namespace HF_ReaderLib
                 #endregion
                 #region 解析数据
                 // Byte 6 of the reply is read as the tag's EAS state: 0x59 means set, 0x95 reset
-                // and 0x97 locked. Any other value gives Null.
+                // and 0x97 locked. Any other value gives Null and is returned as a status code.
                 switch (List_recData[6])
                 {
                     case 0x59:
@@ -2618,7 +2619,7 @@ namespace HF_ReaderLib
 
                     default:
                         eASStatus = EASStatus.Null;
-                        break;
+                        return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(List_recData[6]);
                 }
                 return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(0x59);
                 #endregion
@@ -2680,7 +2681,7 @@ namespace HF_ReaderLib
                 #endregion
                 #region 解析数据
                 // Same mapping from byte 6 as the call without a UID: 0x59 set, 0x95 reset, 0x97
-                // locked, otherwise Null.
+                // locked, otherwise Null with byte 6 returned as a status code.
                 switch (List_recData[6])
                 {
                     case 0x59:
@@ -2695,7 +2696,7 @@ namespace HF_ReaderLib
 
                     default:
                         eASStatus = EASStatus.Null;
-                        break;
+                        return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(List_recData[6]);
                 }
                 return HF_ReaderLib.Handler.ReceiveDataHandler.RecvStatus(0x59);
                 #endregion
@@ -3124,9 +3125,8 @@ namespace HF_ReaderLib
             {
                 switch (types)
                 {
-                    // A type 30 frame marks screening as on whatever its value is. Nothing here
-                    // sets it back to false.
-                    case "30": AFIScreening = true; break;
+                    // A type 30 frame is the screening switch: 00 off, anything else on.
+                    case "30": AFIScreening = values != "00"; break;
                     case "31": AFIValue = values; break;
                     default:
                         break;
