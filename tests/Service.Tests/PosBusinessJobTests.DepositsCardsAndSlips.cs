@@ -1,4 +1,5 @@
 using Bunit;
+using DALLALIN.RMS.Business;
 using DALLALIN.RMS.Business.Apis;
 using DALLALIN.RMS.Business.Infrastructure;
 using DALLALIN.RMS.Business.Services;
@@ -26,7 +27,7 @@ namespace Service.Tests;
 
 /// <summary>
 /// Against the cloud stand-in: a booking's deposit refunded, a slip printed on the downloaded front-desk plan, a physical card for
-/// sale (PC0018) on its page, one (PC0019) sold to 李四, and the wine records' operator.
+/// sale (PC0018) on its page, one (PC0019) sold to 李四, one (PC0001) sold by bank card, and the wine records' operator.
 /// </summary>
 public partial class PosBusinessJobTests
 {
@@ -157,6 +158,37 @@ public partial class PosBusinessJobTests
         // its 充值与消费记录: the 100 it was sold with
         var flows = await new MemberApi().GetBalanceFlowPageList(new QueryAccountFlowPageListParamModel { CardId = 6019, PageNum = 1, PageSize = 100, BusinessType = BusinessType.AllMethod });
         Assert.Equal((7002L, 100m, 100m), (sold.MemberId, sold.Balance, flows.Items.Sum(f => f.ChangeMoney)));
+    }
+
+    [Fact]
+    public async Task PhysicalCardSoldByBankCard_IsSold()
+    {
+        await MemberAsync();
+        const long bankCardPatternId = 990000000004401;
+        await ExecuteAsync("INSERT INTO `bi_payment_pattern` (`id`, `payment_pattern_id`, `payment_pattern_type`, `payment_pattern_name`, `is_enable`, `pay_scene`, `pay_terminal`, `extra_config_json`, `status_code`) " +
+                           "VALUES (@id, @id, 40, 'Test bank card', 1, '110', '100', '{}', 1)", ("@id", bankCardPatternId));
+        DataCache.Instance.ClearAll();
+        try
+        {
+            var (context, root, _) = await ShowAsync(alert => alert.ShowDialog<PhysicalCardSalesDialog, BootstrapBlazor.Components.DialogResult>(new DialogCompOption
+            {
+                ComponentParamters = new() { ["CardId"] = 6001L }
+            }), _ => { });
+            await using var __ = context;
+
+            // 售卡 of the gift card PC0001 alone, paid 银行卡 (taken on the bank's terminal)
+            AngleSharp.Dom.IElement BankCard() => root.FindAll(".pay-methods__item").FirstOrDefault(t => t.TextContent.Contains("Test bank card"));
+            root.WaitForAssertion(() => Assert.NotNull(BankCard()), TimeSpan.FromSeconds(20));
+            await root.InvokeAsync(() => BankCard().ClickAsync(new MouseEventArgs()));
+            _ = root.InvokeAsync(() => Button(root, "售卡并充值").ClickAsync(new MouseEventArgs()));
+
+            Assert.True(await _service.EventuallyAsync(async () => (await new MemberApi().GetPhysicalCardByCardFaceNum("PC0001")).SalesStatus == CardSalesStatus.Sold, TimeSpan.FromSeconds(20)));
+        }
+        finally
+        {
+            await ExecuteAsync("DELETE FROM `bi_payment_pattern` WHERE `id` = @id", ("@id", bankCardPatternId));
+            DataCache.Instance.ClearAll();
+        }
     }
 
     [Fact]

@@ -487,12 +487,13 @@ public class PhysicalCardSalesDialog : BaseDialog<DialogResult>
 
             #region 扫码支付
             var paymentResult = new ConfirmPaymentResponse();
-            // Lakala and any other type matched by no case leave IsPay false, so the submit ends
-            // with no call to the service.
+            // Any type matched by no case leaves IsPay false, so the submit ends with no call to
+            // the service.
             switch ((PaymentPatternType)_currentPayment.PaymentPatternType)
             {
-                //现金、免费及汇付都直接是支付成功
+                //现金、拉卡拉（银行卡，终端上收款）、免费及汇付都直接是支付成功
                 case PaymentPatternType.Cash:
+                case PaymentPatternType.Lakala:
                 case PaymentPatternType.Free:
                 case PaymentPatternType.JhfScanCodePay:
                     paymentResult.IsPay = true;
