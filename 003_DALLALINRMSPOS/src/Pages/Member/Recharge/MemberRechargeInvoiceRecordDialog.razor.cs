@@ -453,8 +453,8 @@ public class MemberRechargeInvoiceRecordDialog : BaseDialog<bool>
         builder.AddAttribute(121, ScopeId);
         builder.OpenComponent<Select<InvoiceStatus>>(122);
         builder.AddComponentParameter(123, "Class", "m-search-bar__bs-select");
-        // The list starts empty and nothing in this class fills it, so the status select shows no
-        // options unless items are added.
+        // The list starts empty and nothing in this class fills it: with no items, the Select of an
+        // enum value lists the enum's members (their descriptions) itself.
         builder.AddComponentParameter(124, "Items", (IEnumerable<SelectedItem>)_invoiceStatusItems);
         builder.AddComponentParameter(125, "Value", _queryParam.InvoiceStatus);
         builder.AddComponentParameter(126, "ValueChanged",
