@@ -183,7 +183,8 @@ namespace DALLALIN.RMS.POS.Pages.ShopSetting
                 var model = new DALLALIN.RMS.Models.ViewModels.ShopConfig.ShopConfigViewModel();
                 // The whole shop config is sent as JSON, then UTF-8, then Zstd, then Base64, but
                 // UpdateProperties limits the update to TableCardAmountFloorShow. Colours edited
-                // through the background colour dialog change shopConfig yet are not in that list.
+                // through the background colour dialog change shopConfig yet are not in that list:
+                // that dialog's own 保存 saves them (its TableBackgroupCardCustomColor section).
                 model.ShopConfig = Convert.ToBase64String(CompressUtil.CompressByZstd(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(shopConfig))));
 
                 // TableCardAmountFloorShow: 1 = receivable amount, 2 = amount still to collect, 3
