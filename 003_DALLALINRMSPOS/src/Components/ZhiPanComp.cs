@@ -21,6 +21,10 @@ namespace DALLALIN.RMS.POS.Components
 		/// </summary>
 		private readonly Dictionary<string, string> _activeTags = new();
 		private readonly object _timerLock = new();
+		/// <summary>
+		/// 读写器操作互斥：轮询一拍（盘点/读块/重连）与写卡不交错
+		/// </summary>
+		private readonly SemaphoreSlim _readerLock = new(1, 1);
 		private bool _isReconnecting;
 		private bool _isDisposed;
 
@@ -117,6 +121,8 @@ namespace DALLALIN.RMS.POS.Components
 			_timer.Stop();
 		}
 
+		// 写卡进行中时，本拍等它写完再操作读写器
+		await _readerLock.WaitAsync();
 		// Exceptions are swallowed because this is async void; an escaping one would end the
 		// process instead of reaching the component.
 		try
@@ -136,6 +142,7 @@ namespace DALLALIN.RMS.POS.Components
 		}
 			finally
 			{
+				_readerLock.Release();
 				lock (_timerLock)
 				{
 					if (!_isDisposed && _timer != null)
@@ -310,7 +317,7 @@ namespace DALLALIN.RMS.POS.Components
 			if (uids.Count == 0)
 				return results;
 
-			// 暂停定时器，避免读写冲突
+			// 暂停定时器，避免读写冲突；正在进行的一拍（定时器已被它停下）先做完再写
 			bool timerWasRunning = false;
 			lock (_timerLock)
 			{
@@ -321,6 +328,7 @@ namespace DALLALIN.RMS.POS.Components
 				}
 			}
 
+			await _readerLock.WaitAsync();
 			try
 			{
 				foreach (var uid in uids)
@@ -338,6 +346,7 @@ namespace DALLALIN.RMS.POS.Components
 			}
 			finally
 			{
+				_readerLock.Release();
 				if (timerWasRunning)
 				{
 					lock (_timerLock)
