@@ -119,7 +119,7 @@ public class WeightUtilsTests
     }
 
     /// <summary>
-    /// 大华地磅：13 字节一帧，'w' 开头、0x0A 结尾，第 2..7 字节重量，第 8 字节 '-' 为负；可分块到达
+    /// 大华地磅：13 字节一帧，'w' 开头、0x0A 结尾，第 2..7 字节重量，第 8 字节 '-' 为负；可分块到达，块中 'w' 前的字节丢掉
     /// </summary>
     [Fact]
     public void DaHuaWeighbridge_FrameOverChunks_MinusSignGivesNegativeLoad()
@@ -132,6 +132,10 @@ public class WeightUtilsTests
 
         Feed(scale, "WeightUtils_Receive_DaHua_DaBangOf", "wn000000+00\r\n");
         Assert.Equal((WeightStatusEnum.待称重, 0m), (scale.Status, scale.Weight));
+
+        // the tail of the last frame before the next one
+        Feed(scale, "WeightUtils_Receive_DaHua_DaBangOf", "0\r\nwn000500+00\r\n");
+        Assert.Equal((WeightStatusEnum.稳定, 500m), (scale.Status, scale.Weight));
     }
 
     /// <summary>

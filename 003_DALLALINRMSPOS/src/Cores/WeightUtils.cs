@@ -706,10 +706,11 @@ namespace DALLALIN.RMS.POS.Cores
                 return;
 
             // On the weighbridge, a frame is 13 bytes that start with 0x77 ('w') and end with
-            // 0x0A. The gathered bytes are dropped after a parse, or as soon as they grow past 13.
+            // 0x0A. Bytes before a 'w' in the chunk are dropped; the gathered bytes are dropped
+            // after a parse, or as soon as they grow past 13.
             var receivedBytes = receivedBytesBuffer.Skip(Array.FindIndex(receivedBytesBuffer, b => b == 0x77)).ToArray();
 
-            serialBytes = serialBytes.Concat(receivedBytesBuffer).ToArray();
+            serialBytes = serialBytes.Concat(receivedBytes).ToArray();
             if (serialBytes.Length >= 13 && serialBytes[0] == 119 && serialBytes[12] == 10)
             {
                 try
