@@ -95,24 +95,7 @@ public partial class PosBusinessJobTests
     public async Task DepositLeftAtCheckout_UnderTheRefundPolicy_IsRefundedWithItsBalance()
     {
         LocalData.SetCurrentUser(new AccountService().AccountLogin(StaffSerial, StaffPassword, false));
-        DepositOrderResponseModel deposit = null;
-        await PaidAsync(async () => deposit = await new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
-        {
-            Type = DepositType.Book, CustomerName = "Test guest", OperationAmount = 60m, PaymentPatternId = CashPatternId, PaymentPatternName = "Test cash",
-            PaymentPatternType = (int)PaymentPatternType.Cash
-        }));
-        var bill = await OpenTableWithDishAsync(LeftDepositTable);
-        await bill.StandartSaveOrder(SaveParam(), null);
-        await bill.CreateConsumptionDeposit(new CreateConsumptionDepositParamVModel
-        {
-            DepositOrderId = deposit.BusinessId, SerialNumber = deposit.BusinessNumber, DepositType = DepositType.Book, PaymentName = "Test cash",
-            TotalAmount = 60m, RemainAmount = 60m, CustomerName = "Test guest", OperatorId = StaffId, OperatorName = "Service test"
-        });
-        await bill.DepositPay(new DepositPayParamVModel
-        {
-            ConsumptionDepositId = bill.OrderLogic.ConsumptionDeposits.Single().Id, DepositOrderId = deposit.BusinessId, DepositSerial = deposit.BusinessNumber,
-            Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test"
-        });
+        var (bill, deposit) = await DepositPayingBillAsync(LeftDepositTable, 0);
         var (context, root, _) = await ShowOrderPageAsync(bill, true);
         await using var __ = context;
         var policy = DataCache.Instance.OnlineConfig.DepositHandlingPolicyForRemainingBalance;

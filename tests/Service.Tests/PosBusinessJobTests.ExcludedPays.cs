@@ -2,6 +2,7 @@ using Bunit;
 using System.Globalization;
 using BootstrapBlazor.Components;
 using DALLALIN.RMS.Business;
+using DALLALIN.RMS.Business.Services;
 using DALLALIN.RMS.Business.Services.Booking;
 using DALLALIN.RMS.Business.Services.Handover;
 using DALLALIN.RMS.BusinessLogicCommon.Enums;
@@ -27,6 +28,13 @@ public partial class PosBusinessJobTests
     /// <summary>收订金 60 in cash in the shift, then a bill of 12.5 paid with it in the settle view and checked out.</summary>
     private async Task DepositPaidBillAsync(long tableId, long handoverId)
     {
+        var (bill, _) = await DepositPayingBillAsync(tableId, handoverId);
+        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+    }
+
+    /// <summary>收订金 60 in cash in the shift, then a bill of 12.5 paid with it in the settle view, still open.</summary>
+    private async Task<(ConsumptionService Bill, DepositOrderResponseModel Deposit)> DepositPayingBillAsync(long tableId, long handoverId)
+    {
         DepositOrderResponseModel deposit = null;
         await PaidAsync(async () => deposit = await new DepositService().DepositOrderPayAsync(new DepositOrderCreateModel
         {
@@ -45,7 +53,7 @@ public partial class PosBusinessJobTests
             ConsumptionDepositId = bill.OrderLogic.ConsumptionDeposits.Single().Id, DepositOrderId = deposit.BusinessId, DepositSerial = deposit.BusinessNumber,
             Amount = 12.5m, OperatorId = StaffId, OperatorName = "Service test"
         });
-        await bill.StandartCheckOut(new CheckoutParamVModel { OperatorId = StaffId, OperatorName = "Service test" });
+        return (bill, deposit);
     }
 
     [Fact]

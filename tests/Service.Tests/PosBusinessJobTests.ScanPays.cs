@@ -26,6 +26,24 @@ public partial class PosBusinessJobTests
     private async Task SetPaidAsync(string tradeNo) =>
         (await _service.Http.PostAsJsonAsync("http://127.0.0.1:5080/test/SetPayResult", new { tradeNo, executeStatus = 2 })).EnsureSuccessStatusCode();
 
+    /// <summary>
+    /// 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json) repays 1 by scan pay, as CreditRepaymentScanPayDialog
+    /// hands it on, in the pay-in-progress dialog, whose result goes to <paramref name="paid"/> when it closes.
+    /// </summary>
+    private static async Task<(CreditRepaymentPayParamModel Repayment, BunitContext Context, IRenderedComponent<ContainerFragment> Root, Task Closed)> ShowScanRepaymentAsync(Action<CreditRepaymentResponseModel> paid)
+    {
+        var repayment = new CreditRepaymentPayParamModel
+        {
+            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, OperationAmount = 1m, PaymentPatternName = "Test scan",
+            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
+        };
+        var (context, root, closed) = await ShowAsync(async alert => paid(await alert.ShowDialog<CreditRepaymentPayInProgressDialog, CreditRepaymentResponseModel>(new DialogCompOption
+        {
+            ComponentParamters = new Dictionary<string, object> { [nameof(CreditRepaymentPayInProgressDialog.ParamModel)] = repayment }
+        })));
+        return (repayment, context, root, closed);
+    }
+
     [Fact]
     public async Task ScanPaidDeposit_WaitsUntilPaid_ThenCompletes()
     {
@@ -78,16 +96,8 @@ public partial class PosBusinessJobTests
     public async Task ScanPaidRepayment_WhoseCancelIsDeclined_StillWaitsUntilPaid()
     {
         await UseCloudAsync();
-        var repayment = new CreditRepaymentPayParamModel
-        {
-            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, OperationAmount = 1m, PaymentPatternName = "Test scan",
-            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
-        };
         CreditRepaymentResponseModel paid = null;
-        var (context, root, closed) = await ShowAsync(async alert => paid = await alert.ShowDialog<CreditRepaymentPayInProgressDialog, CreditRepaymentResponseModel>(new DialogCompOption
-        {
-            ComponentParamters = new Dictionary<string, object> { [nameof(CreditRepaymentPayInProgressDialog.ParamModel)] = repayment }
-        }));
+        var (repayment, context, root, closed) = await ShowScanRepaymentAsync(result => paid = result);
         await using var __ = context;
         try
         {
@@ -108,18 +118,10 @@ public partial class PosBusinessJobTests
     public async Task ScanPaidRepayment_WaitsInItsDialogUntilPaid_ThenLowersTheDebt()
     {
         await UseCloudAsync();
-        // 某某公司 of the stand-in (stubs/CloudServer/data/creditCustomers.json) repays 1, as CreditRepaymentScanPayDialog hands it on
+        // 某某公司 repays 1 (ShowScanRepaymentAsync)
         var owed = (await new CreditApi().GetCreditCustomerDetailAsync(4001)).PendingRepaymentAmount;
-        var repayment = new CreditRepaymentPayParamModel
-        {
-            CreditCustomerId = 4001, RepaymentType = RepaymentType.回收总额, RepaymentAmount = 1m, ActualAmount = 1m, OperationAmount = 1m, PaymentPatternName = "Test scan",
-            PaymentPatternType = (int)PaymentPatternType.ScanCode, BarCode = "134567890123456789", TradeNo = $"{(int)BusinessType.挂账还款}{ShopCode}{DateTime.Now.Ticks}"
-        };
         CreditRepaymentResponseModel paid = null;
-        var (context, root, closed) = await ShowAsync(async alert => paid = await alert.ShowDialog<CreditRepaymentPayInProgressDialog, CreditRepaymentResponseModel>(new DialogCompOption
-        {
-            ComponentParamters = new Dictionary<string, object> { [nameof(CreditRepaymentPayInProgressDialog.ParamModel)] = repayment }
-        }));
+        var (repayment, context, root, closed) = await ShowScanRepaymentAsync(result => paid = result);
         await using var __ = context;
         try
         {
